@@ -1,0 +1,9 @@
+namespace Common.UI.Domain
+{
+    public enum ExecutableDataType
+    {
+        CONSTANT,
+        PARAMETER,
+        PATH
+    }
+}

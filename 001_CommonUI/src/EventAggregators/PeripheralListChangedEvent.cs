@@ -1,0 +1,10 @@
+using NCheck.Core.Model;
+using Prism.Events;
+using System.Collections.Generic;
+
+namespace Common.UI.EventAggregators
+{
+    public class PeripheralListChangedEvent : PubSubEvent<IList<Peripheral>>
+    {
+    }
+}

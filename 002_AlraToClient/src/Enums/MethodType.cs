@@ -1,0 +1,9 @@
+namespace AlraTo.Client.Enums
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class MethodType
+    {
+    }
+}

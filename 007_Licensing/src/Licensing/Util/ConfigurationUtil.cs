@@ -1,0 +1,11 @@
+namespace Licensing.Util
+{
+    static class ConfigurationUtil
+    {
+        static ConfigurationUtil()
+        {
+            IrisEnabled = false;
+        }
+        public static bool IrisEnabled { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace NCheck.Licensing.Service;
+
+public enum LicenseStatus
+{
+    Inactive,
+    Active,
+    DeactivationPending
+}

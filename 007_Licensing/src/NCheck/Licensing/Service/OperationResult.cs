@@ -1,0 +1,9 @@
+namespace NCheck.Licensing.Service;
+
+public enum OperationResult
+{
+    Success,
+    Failed,
+    NetworkError,
+    ServerError
+}

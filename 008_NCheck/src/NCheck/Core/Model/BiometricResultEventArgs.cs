@@ -1,0 +1,22 @@
+namespace NCheck.Core.Model
+{
+    using System;
+    using System.Collections.Generic;
+
+    public class BiometricResultEventArgs : EventArgs
+    {
+        #region Properties
+
+        public BiometricResult Result { get; set; }
+
+        public List<object> Objects { get; set; }
+
+        public List<EventIdData> EventIdData { get; set; }
+
+        public string customData { get; set; }
+
+        public (string, object) Attribute { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace NCheck.Core.Model
+{
+    public enum BiometricType
+    {
+        FACE,
+        FINGER,
+        IRIS
+    }
+}

@@ -1,0 +1,11 @@
+namespace NCheck.Core.Model
+{
+    public enum CommunicationType
+    {
+        Usb = 0,
+        Serial,
+        NotDefined,
+        Networked,
+        COMDLL,
+    }
+}

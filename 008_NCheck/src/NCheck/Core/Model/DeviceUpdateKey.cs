@@ -1,0 +1,24 @@
+using NCheck.Core.Json;
+
+namespace NCheck.Core.Model
+{
+    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<DeviceUpdateKey>), UNKNOWN, "DeviceUpdateKey")]
+    public enum DeviceUpdateKey
+    {
+        UNKNOWN,
+        PERSON,
+        EVENTLOGS,
+        SHIFT,
+        ROSTER,
+        ROSTER_ITEM,
+        DEFAULT_PERIPHERAL_CONFIG,
+        SETTINGS,
+        RESTRICTED_LOCATIONS,
+        DEVICE,
+        GROUPS,
+        GROUP_MEMBERSHIPS,
+        RE_SYNC,
+        PASS,
+        LICENSE
+    }
+}

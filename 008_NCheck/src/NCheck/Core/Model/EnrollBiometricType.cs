@@ -1,0 +1,9 @@
+namespace NCheck.Core.Model
+{
+    public enum EnrollBiometricType
+    {
+        FACE,
+        FINGER,
+        IRIS
+    }
+}

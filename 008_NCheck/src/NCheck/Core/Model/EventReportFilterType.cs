@@ -1,0 +1,11 @@
+namespace NCheck.Core.Model
+{
+    public enum EventReportFilterType
+    {
+        Any = -1,
+        WhiteList,
+        BlackList,
+        CloseMatch,
+        Unidentified,
+    }
+}

@@ -1,0 +1,11 @@
+using NCheck.Core.Json;
+
+namespace NCheck.Core.Model
+{
+    public enum EventlogThumbnailSize
+    {
+        SMALL,
+        MEDIUM,
+        ORIGINAL
+    }
+}

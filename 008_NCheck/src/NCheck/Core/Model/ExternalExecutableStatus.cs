@@ -1,0 +1,7 @@
+namespace NCheck.Core.Model
+{
+    public enum ExternalExecutableStatus
+    {
+        ENABLED, DISABLED
+    }
+}

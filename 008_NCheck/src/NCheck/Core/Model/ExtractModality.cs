@@ -1,0 +1,9 @@
+namespace NCheck.Core.Model
+{
+    public enum ExtractModality
+    {
+        Face,
+        Finger,
+        Iris
+    }
+}

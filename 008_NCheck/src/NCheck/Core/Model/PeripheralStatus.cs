@@ -1,0 +1,10 @@
+using NCheck.Core.Json;
+
+namespace NCheck.Core.Model
+{
+    public enum PeripheralStatus
+    {
+        ENABLED,
+        DISABLED,
+    }
+}

@@ -1,0 +1,8 @@
+namespace NCheck.Core.Model
+{
+    public enum ReportType
+    {
+        WorkHourReport,
+        AttendanceReport
+    }
+}

@@ -1,0 +1,12 @@
+using NCheck.Core.Json;
+
+namespace NCheck.Core.Model
+{
+    public enum RestrictedLocationType
+
+    {
+          GEO_RESTRICTION,
+          PHYSICAL_RESTRICTION
+
+    }
+}

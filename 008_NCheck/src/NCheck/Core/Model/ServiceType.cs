@@ -1,0 +1,12 @@
+using System;
+
+namespace NCheck.Core.Model
+{
+    [Serializable]
+    public enum ServiceType
+    {
+        Cloud,
+        OnPremises,
+        Standalone
+    }
+}

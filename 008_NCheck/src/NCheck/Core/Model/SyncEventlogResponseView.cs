@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using NCheck.Core.Model.Enums;
+
+namespace NCheck.Core.Model
+{
+    public class SyncEventlogResponseView
+    {
+        [JsonProperty("syncEventlogView")]public SyncEventlogView SyncEventlogView { get; set; }
+
+        [JsonProperty("responseStatus")] public NCheckResponseStatus ResponseStatus { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NCheck.Core.Reports
+{
+    public enum ExportFormat
+    {
+        ExcelFormat,
+        CsvFormat,
+        PdfFormat
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NCheck.Core.Service.Keyboard
+{
+    public interface IKeyboardScannerService
+    {
+        void RefreshSources();
+
+        IEnumerable<IKeyboardScanner> GetSources();
+    }
+}

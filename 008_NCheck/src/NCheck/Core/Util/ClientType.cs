@@ -1,0 +1,12 @@
+namespace NCheck.Core.Util
+{
+    namespace URLUtils
+    {
+        public enum ClientType
+        {
+            STANDARD,
+            SURVEILLANCE
+
+        }
+    }
+}

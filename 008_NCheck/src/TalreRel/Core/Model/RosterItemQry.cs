@@ -1,0 +1,37 @@
+using System;
+
+namespace TalreRel.Core.Model
+{
+  public class RosterItemQry
+  {
+    public long RosterItemID { get; set; }
+
+    public Roster Roster { get; set; }
+
+    public long RosterID { get; set; }
+
+    public Shift Task { get; set; }
+
+    public PhysicalLocation JobLocation { get; set; }
+    public long? JobLocationID { get; set; }
+
+    public long ShiftID { get; set; }
+
+    public UserGroup UserGroup { get; set; }
+
+    public long? UserGroupID { get; set; }
+
+    public Person Person { get; set; }
+
+    public long? PersonID { get; set; }
+
+    public int DayNumber { get; set; }
+
+    public DateTime CreatedAt { get; set; }
+
+    public DateTime? ModifiedAt { get; set; }
+
+    public DateTime? DeletedDate { get; set; }
+    public DateTime RosterDate { get; set; }
+  }
+}

@@ -1,0 +1,10 @@
+using Spring.Rest.Client;
+using Spring.Social;
+
+namespace TalreRel.Core.Service
+{
+    public interface INCheckServiceOAuth2 : INCheckService, IApiBinding
+    {
+        IRestOperations RestOperations { get; }
+    }
+}

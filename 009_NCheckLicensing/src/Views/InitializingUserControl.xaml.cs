@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace NCheckLicensing.Views;
+
+/// <summary>
+/// Interaction logic for InitializingUserControl.xaml
+/// </summary>
+public partial class InitializingUserControl : UserControl
+{
+    public InitializingUserControl()
+    {
+        InitializeComponent();
+    }
+}

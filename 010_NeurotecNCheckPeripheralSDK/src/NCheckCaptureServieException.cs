@@ -1,0 +1,12 @@
+using System;
+
+namespace Neurotec.NCheck.PeripheralSDK
+{
+    public class NCheckCaptureServieException : Exception
+    {
+        public NCheckCaptureServieException()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Utility
+{
+    public enum ConnectionStatus
+    {
+        CONNECTED,
+        NOT_CONNECTED
+    }
+}

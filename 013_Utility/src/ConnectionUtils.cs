@@ -1,0 +1,7 @@
+namespace Utility
+{
+    public static class ConnectionUtils
+    {
+        public static ConnectionStatus ConnectionStatus;
+    }
+}

@@ -1,0 +1,8 @@
+namespace ControPanelLiteUI.Domain
+{
+    public static class ControlPanelLiteUtils
+    {
+        public static string SETTINGSSTR = "";
+
+    }
+}

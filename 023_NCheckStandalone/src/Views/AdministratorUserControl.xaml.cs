@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace NCheckStandalone.Views
+{
+    /// <summary>
+    /// Interaction logic for AdministratorUserControl.xaml
+    /// </summary>
+    public partial class AdministratorUserControl
+    {
+        public AdministratorUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Microsoft.Win32;
+using MigraDoc.DocumentObjectModel;
+using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDoc.Rendering;
+using NCheck.Core;
+using NCheck.Core.Base;
+using NCheck.Core.Base.Model;
+using NCheck.Core.Plugin;
+using NCheck.Core.Resources;
+using NCheckDatabase.DataAccess;
+using Common.UI;
+using System.Data.SQLite;
+using Prism.Regions;
+using NCheck.Core.Behaviors;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+
+namespace NCheckStandalone.Views
+{
+    /// <summary>
+    /// Interaction logic for ReportsUserControl.xaml
+    /// </summary>
+    public partial class ReportsUserControl : UserControl
+    {               
+        public ReportsUserControl()
+        {
+            InitializeComponent();
+        }
+
+        private void ReportUserControl_OnInitialized(object sender, EventArgs e)
+        {
+            
+        }
+
+        private void ReportGrid_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+        {
+            if (e.PropertyType == typeof(System.DateTime))
+            {
+                DataGridTextColumn textColumn = e.Column as DataGridTextColumn;
+                if (textColumn != null)
+                {
+                    if (textColumn.Header.Equals(Resource.Time_Str))
+                        textColumn.Binding.StringFormat = "yyyy-MM-dd HH:mm:ss";
+
+                    if (textColumn.Header.Equals(Resource.Date_Str))
+                        textColumn.Binding.StringFormat = "yyyy-MM-dd";
+                }
+            }
+        }
+    }
+}

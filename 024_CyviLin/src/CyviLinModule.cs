@@ -1,0 +1,33 @@
+/*
+ * Prism module for this interface assembly. Its constructor stores the injected region manager and
+ * event aggregator, and OnInitialized does nothing, so loading the module sets up no views.
+ */
+using System.Runtime.CompilerServices;
+using NCheck.Core.Common;
+using NCheckDatabase;
+using NCheckStandalone;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Modularity;
+using Prism.Regions;
+
+namespace CyviLin;
+
+public class CyviLinModule : IModule
+{
+	private IRegionManager _regionManager;
+
+	private IEventAggregator _eventAggregator;
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public CyviLinModule(IRegionManager regionManager, IEventAggregator eventAggregator)
+	{
+		_regionManager = regionManager;
+		_eventAggregator = eventAggregator;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public void OnInitialized(IContainerProvider containerProvider)
+	{
+	}
+}

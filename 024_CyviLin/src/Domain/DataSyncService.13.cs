@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Timers;
+using System.Xaml;
+using Common.UI.Common;
+using Common.UI.Helpers;
+using Common.UI.Model;
+using Microsoft.EntityFrameworkCore;
+using NCheck.Core.Contracts;
+using NCheck.Core.DBContext;
+using NCheck.Core.Model;
+using CyviLin.Properties;
+using Microsoft.Extensions.DependencyInjection;
+using CyviLin.Services;
+using NLog;
+using NLog.Targets;
+using Prism.Ioc;
+using Prism.Regions;
+using PassAssignment = NCheck.Core.Model.PassAssignment;
+
+namespace CyviLin.Domain
+{
+    public partial class DataSyncService
+    {
+        /// <summary>
+        /// kod do syncowania danych
+        /// </summary>
+        private void SyncPassAssignment(Pass dbPass, PassAssignment x)
+        {
+            var dbAssignment = dbPass.PassAssignments.FirstOrDefault(xdb => x.SystemId != null && x.SystemId.Equals(xdb.SystemId));
+            var person = context.People.FirstOrDefault(p => p.EmployeeCode.Equals(x.Person.EmployeeCode));
+            if (person != null)
+            {
+                if (dbAssignment == null)
+                {
+                    dbPass.PassAssignments.Add(new PassAssignment
+                    {
+                        Person = person,
+                        SystemId = x.SystemId,
+                        ValidFrom = x.ValidFrom,
+                        ValidTo = x.ValidTo,
+                        CreatedAt = x.CreatedAt,
+                        ModifiedAt = x.ModifiedAt,
+                        DeletedAt = x.DeletedAt
+                    });
+                    return;
+                }
+
+                dbAssignment.Person = person;
+                dbAssignment.ValidFrom = x.ValidFrom;
+                dbAssignment.ValidTo = x.ValidTo;
+                dbAssignment.CreatedAt = x.CreatedAt;
+                dbAssignment.ModifiedAt = x.ModifiedAt;
+                dbAssignment.DeletedAt = x.DeletedAt;
+                return;
+            }
+
+            Log.Error(string.Format("Pass is assigned to unknown person ({0})", x.Person.EmployeeCode));
+        }
+    }
+}

@@ -1,0 +1,335 @@
+using CyviLin.Dialogs;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using NCheck.Core.Logger;
+using NCheck.Core.Model;
+using Prism.Events;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Service;
+using NCheck.Core.Utils;
+using NCheckStandalone.Dialogs.Events;
+using NCheckDatabase;
+using Microsoft.EntityFrameworkCore;
+using NCheckDatabase.Utils;
+using NCheck.Core.Enum;
+using System.Xaml.Schema;
+using Prism.Ioc;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Storage;
+
+namespace CyviLin.Domain
+{
+    public partial class DataSyncService { 
+      
+        private void SyncEventLogs()
+        {
+            var events = GetEventLogs();
+
+            var service = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
+            if (service == null)
+            {
+                return;
+            }
+
+            // update event log
+            if (events != null && events.Count > 0)
+            {
+                var response = service.UpdateEventLogsToServer(events);
+
+                if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue !=null)
+                {
+                    var settings =
+                        Prism.Ioc.ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+
+                    if (settings.RegistrationInfo == null)
+                        return;
+
+                    for (int i = 0; i < events.Count && i < response.ReturnValue.Count; i++)
+                    {
+                        var syncEventLog = events[i];
+                        var syncEventLogResponse = response.ReturnValue[i];
+
+                        try
+                        {
+                            if (syncEventLogResponse.ResponseStatus == NCheckResponseStatus.Success && syncEventLogResponse.SyncEventlogView != null)
+                            {
+
+                                List<EventIdData> rlstEvents = null;
+                                using (var db = new LocalDbContext(
+                                               DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
+                                               rpuuOvaIx2.Application))
+                                {
+                                    rlstEvents = db.EventIdData
+                                        .Where(x => x.EventLogID == syncEventLog.EventlogID)
+                                        .Include(x => x.Peripheral)
+                                        .Include(x => x.ComplianceValues)
+                                        .OrderBy(x => x.EventIdDataID)
+                                        .ToList();
+                                }
+
+                                if (rlstEvents != null)
+                                {
+                                    var counter = 1;
+                                    foreach (var e in rlstEvents)
+                                    {
+                                        e.EventIdReference = counter++;
+                                        e.Peripheral = new Peripheral
+                                        {
+                                            PeripheralCode = e.Peripheral.PeripheralCode,
+                                            PeripheralType = e.Peripheral.PeripheralType
+                                        };
+
+                                        var res = service.UpdateEventData(syncEventLogResponse.SyncEventlogView.EventlogID.GetValueOrDefault(), e);
+
+                                        if (res != null && res.StatusCode == NCheckResponseStatus.Success)
+                                        {
+                                            WuIuQDcZHq.Info($"Sync event id data success");
+                                        }
+                                        else
+                                        {
+                                            WuIuQDcZHq.Info($"Sync event id data failed for {syncEventLog.EventlogID}");
+                                        }
+                                    }
+                                }
+                            }
+                            else if (syncEventLogResponse.ResponseStatus == NCheckResponseStatus.BadRequestError || syncEventLogResponse.ResponseStatus == NCheckResponseStatus.PersonNotFound)
+                            {
+                                DeletePerson(syncEventLogResponse.SyncEventlogView.PersonSystemId, settings);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            WuIuQDcZHq.Error($"Offline update event log failed : {syncEventLog.EventlogID}");
+                            WuIuQDcZHq.Error(ex);
+
+                        }
+                    }
+
+                    using (var db = new LocalDbContext(
+                                DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
+                                rpuuOvaIx2.Application))
+                    {
+
+                        var syncEventIdList = events.Where((t, i) =>
+                                response.ReturnValue[i].ResponseStatus == NCheckResponseStatus.Success)
+                            .Select(t => t.EventlogID).ToList();
+                        var eventLogs = db.EventLogs.Where(x => syncEventIdList.Contains(x.EventLogID)).ToList();
+
+                        var customers = db.Customers.First();
+
+                        foreach (var evLog in eventLogs)
+                        {
+                            evLog.SyncStatus = SyncStatus.SyncDone;
+                        }
+
+                        db.SaveChanges();
+
+                        db.Database.ExecuteSqlRaw(@"DELETE FROM ComplianceValues WHERE EventIdDataID in (select  eid.EventIdDataID from EventIdData eid INNER JOIN EventLogs el ON eid.EventLogID=el.EventLogID where el.eventtimelocal > {0} and el.eventtimelocal< {1} and el.SyncStatus=0)", customers.CreatedAt, DateTime.Now.Date.AddDays(-7));
+
+                        db.Database.ExecuteSqlRaw(@"DELETE FROM eventiddata WHERE eventlogid in (select  eventlogid from eventlogs where eventtimelocal > {0} and eventtimelocal< {1} and SyncStatus=0)", customers.CreatedAt, DateTime.Now.Date.AddDays(-7));
+
+                        db.Database.ExecuteSqlRaw(@"DELETE FROM eventlogs WHERE eventtimelocal > {0} and eventtimelocal< {1} and SyncStatus=0", customers.CreatedAt, DateTime.Now.Date.AddDays(-7));
+
+
+                        db.SaveChanges();
+                    }
+                }
+            }
+        }
+
+        private void DeletePerson(string personSystemId, Settings settings)
+        {
+            var personid = (long)-1;
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
+                                                rpuuOvaIx2.Application))
+            {
+                var person = db.People.FirstOrDefault(x => x.SystemId.Equals(personSystemId));
+                if (person != null)
+                {
+                    personid = person.PersonID;
+                    db.People.Remove(person);
+                }
+
+                db.SaveChanges();
+            }
+
+            if (personid > 0)
+            {
+                var biometricMatchingService = ContainerLocator.Container.Resolve<IBiometricMatchingService>("BiometricMatchingService");
+                if (biometricMatchingService != null)
+                {
+                    biometricMatchingService.RemoveTemplateInMatcher(personid);
+                }
+            }
+        }
+
+
+
+        private void SyncOfflineEventLog()
+        {
+
+            WuIuQDcZHq.Info($"Synchronizing Event Logs From Client To Server");
+            try
+            {
+                var settings =
+                       Prism.Ioc.ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+
+                var iNCheckService = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
+
+                if (iNCheckService == null || settings.RegistrationInfo == null)
+                    return;
+
+                int eventLogCount = 0;
+                using (var db = new LocalDbContext(
+                                DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
+                                rpuuOvaIx2.Application))
+                {
+                    eventLogCount = db.EventLogs.Count();
+                }
+
+                if (eventLogCount > 0)
+                {
+                    var localEventLogsList = new List<EventLogPairView>();
+                    var outofPlantEventLogsList = FetchLocalOfflineEventLogs();
+                    var inPlantEventLogsList = FetchLocalInPlantOfflineEventLogs();
+
+                    localEventLogsList.AddRange(outofPlantEventLogsList);
+                    localEventLogsList.AddRange(inPlantEventLogsList);
+
+
+                    foreach (var eventLog in localEventLogsList)
+                    {
+                        var response1 = iNCheckService.UpdateEventLogToServer(eventLog, false);
+
+                        if (response1.StatusCode == NCheckResponseStatus.Success   )
+                        {
+                            using (var db = new LocalDbContext(
+                                                                DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
+                                                                rpuuOvaIx2.Application))
+                            {
+                                using (var transaction = db.Database.BeginTransaction())
+                                {
+                                    try
+                                    {
+                                        if (eventLog.CheckinId != null)
+                                        {
+                                            var checkinEvent = db.EventLogs.Where(x => x.EventLogID == eventLog.CheckinId).FirstOrDefault();
+                                            if (checkinEvent != null)
+                                                checkinEvent.SyncStatus = SyncStatus.SyncDone;
+                                        }
+
+                                        if (eventLog.CheckoutId != null)
+                                        {
+                                            var checkoutEvent = db.EventLogs.Where(x => x.EventLogID == eventLog.CheckoutId).FirstOrDefault();
+                                            if (checkoutEvent != null)
+                                                checkoutEvent.SyncStatus = SyncStatus.SyncDone;
+                                        }
+
+                                        db.SaveChanges();
+                                        transaction.Commit();
+                                    }
+                                    catch (Exception exe)
+                                    {
+                                        WuIuQDcZHq.Error("Offline update event log failed");
+                                        WuIuQDcZHq.Error(exe);
+                                        transaction.Rollback();
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            WuIuQDcZHq.Error(response1.StatusCode);
+                        }
+                        
+
+                        if (response1 != null && response1.ReturnValue != null && response1.StatusCode == NCheckResponseStatus.Success)
+                        {
+                            var eventIds = new List<EventIdData>();
+                            var eventIdsOut = new List<EventIdData>();
+
+                            using (var db = new LocalDbContext(
+                                    DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                            {
+                                using (var transaction = db.Database.BeginTransaction())
+                                {
+                                    try
+                                    {
+                                        if (response1.ReturnValue.CheckinId != null)
+                                        {
+                                            if (eventLog.CheckinId != null)
+                                            {
+                                                eventIds = db.EventIdData.Include("Peripheral").Where(x =>
+                                                      x.EventLogID == eventLog.CheckinId && x.Peripheral != null).ToList();
+                                            }
+                                        }
+
+                                        if (response1.ReturnValue.CheckoutId != null)
+                                        {
+                                            if (eventLog.CheckoutId != null)
+                                            {
+                                                eventIdsOut = db.EventIdData.Include("Peripheral").Where(
+                                                    x => x.EventLogID == eventLog.CheckoutId && x.Peripheral != null).ToList();
+                                            }
+                                        }
+                                    }
+                                    catch (Exception exe)
+                                    {
+                                        WuIuQDcZHq.Error("Offline update event log failed");
+                                        WuIuQDcZHq.Error(exe);
+                                        transaction.Rollback();
+                                    }
+                                }
+                            }
+
+                            foreach (var item in eventIds)
+                            {
+                                var response = iNCheckService.UpdateEventData(
+                                response1.ReturnValue.CheckinId.Value, item);
+                                if (response != null
+                                    && response.StatusCode == NCheckResponseStatus.Success)
+                                {
+                                    WuIuQDcZHq.Info($"Sync event id data success");
+                                }
+                                else
+                                {
+                                    WuIuQDcZHq.Info($"Sync event id data failed");
+                                }
+                            }
+
+                            foreach (var item in eventIdsOut)
+                            {
+                                var response = iNCheckService.UpdateEventData(
+                                                response1.ReturnValue.CheckoutId.Value, item);
+                                if (response != null
+                                    && response.StatusCode == NCheckResponseStatus.Success)
+                                {
+                                    WuIuQDcZHq.Info($"Sync event id data success");
+                                }
+                                else
+                                {
+                                    WuIuQDcZHq.Info($"Sync event id data failed");
+                                }
+                            }
+                        }
+                        else
+                        {
+                            WuIuQDcZHq.Error("Error occurred. Ret value null");
+                        }
+                    }
+                }
+                else
+                {
+                    WuIuQDcZHq.Info($"No event logs to sync to server");
+                }
+            }
+            catch (Exception exc)
+            {
+                WuIuQDcZHq.Error(exc);
+            }
+            WuIuQDcZHq.Info($"Synchronizing Event Logs From Client To Server finished");
+        }
+    }
+}

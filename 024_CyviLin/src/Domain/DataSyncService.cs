@@ -1,0 +1,584 @@
+using Common.UI.EventAggregators;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheck.Core.Util;
+using NCheck.Core.Util.URLUtils;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Prism.Events;
+using Prism.Ioc;
+using System.Timers;
+
+namespace CyviLin.Domain
+{
+    public partial class DataSyncService
+    {
+        private readonly AutoResetEvent autoResetEvent;
+        private ClientInfo clientInfo;
+        private bool isPingInProgress;
+        private bool isSyncingData;
+        private bool IsSyncRequestPending;
+        private double OperationProgress;
+        private NCheckDataSyncServiceState serviceState = NCheckDataSyncServiceState.Stopped;
+        private IBiometricService biometricService;
+        private ILicensingService licensingService;
+        static readonly object syncclientStateObject = new object();
+        static readonly object syncReqObject = new object();
+        private DateTime startTileForHeartbeat;
+        private static readonly ILogger logger = LogManagerWrapper.GetCurrentClassLogger();
+        private readonly IEventAggregator eventAggregator;
+        private readonly INCheckAdminService localAdminService;
+        private Device latestHeartbeat;
+        private BackgroundWorker worker;
+        private bool isDataStorageRunning = false;
+        private System.Timers.Timer syncTimeout;
+        private bool isSyncTimeout;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public DataSyncService(IEventAggregator eventAggregator, INCheckService remoteService, INCheckAdminService localAdminService, ClientInfo clientInfo)
+        {
+            autoResetEvent = new AutoResetEvent(false);
+            var container = ContainerLocator.Container;
+            this.clientInfo =  clientInfo;
+            licensingService = container.Resolve<ILicensingService>();
+            biometricService = container.Resolve<IBiometricService>();
+            // Initialize the EventAggregator
+            this.eventAggregator = eventAggregator;
+            this.localAdminService = localAdminService;
+            isPingInProgress = false;
+            IsSyncRequestPending = false;
+            OperationProgress = 1.0;
+
+            //Subscribe to data service request event
+            eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Subscribe(OnHeartbeatDevice, ThreadOption.BackgroundThread);
+            //subscribe to data sync service state change event
+            eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Subscribe(OnDataSyncServiceStateChanged, ThreadOption.BackgroundThread);
+            //subscribe to manual data sync event
+            eventAggregator.GetEvent<ManualDataSyncEvent>().Subscribe(OnManualDataSync, ThreadOption.BackgroundThread);
+            //subscribe to manual data sync on button event
+            eventAggregator.GetEvent<ManualDataSyncOnButtonEvent>().Subscribe(OnManualDataSyncOnButton, ThreadOption.BackgroundThread);
+            //subscribe to app close notity
+            eventAggregator.GetEvent<AppCloseNotifyEvent>().Subscribe(OnAppCloseNotifyEvent, ThreadOption.BackgroundThread);
+            syncTimeout = new System.Timers.Timer();
+        }
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnManualDataSyncOnButton(SyncOption obj)
+        {
+            logger.Info("Update on manual data sync event");
+            //check sync process is already running If it is running set pending sync flag to true to inform sync process is updated
+            if (isSyncingData)
+            {
+                if (IsSyncRequestPending)
+                {
+                    logger.Info("Pending sync");
+                    return;
+                }
+                else
+                {
+                    //set syncRequestPending flag to true and do the sync as normal
+                    logger.Info("Set Pending sync flag to true");
+                    IsSyncRequestPending = true;
+                }
+            }
+
+            ManualDataSync(obj);
+
+            logger.Info("Finished update on manual data sync event");
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnAppCloseNotifyEvent()
+        {
+            try
+            {
+                if(worker != null && worker.IsBusy)
+                {
+                    StopService();
+                }
+            }
+            catch(Exception ex)
+            {
+                logger.Error(ex);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnHeartbeatDevice(NCheckDataServicePayload obj)
+        {
+                switch (obj.Operation)
+                {
+                    case NCheckOperation.UpdateDevice:
+                        Device device = null;
+                        device = obj.Request as Device;
+                        if (device != null)
+                        {
+                            latestHeartbeat = device;
+                            startTileForHeartbeat = DateTime.Now;
+                        } 
+                        break;
+                    default:
+                        break;
+                }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnManualDataSync(SyncOption obj)
+        {
+            ManualDataSync(obj);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnDataSyncServiceStateChanged(NCheckDataSyncServiceState serviceState)
+        {
+            lock (syncclientStateObject)
+            {
+                this.serviceState = serviceState;
+                logger.Info("DATA SYNC STATUS: " + serviceState.ToString());
+                switch (serviceState)
+                {
+                    case NCheckDataSyncServiceState.Starting:
+                        if (!isDataStorageRunning)
+                        {
+                            this.isDataStorageRunning = true;
+                            StartService();
+                        }
+                        else
+                        {
+                            logger.Info("Trying to start data sync service which is already started");
+                        }
+                        break;
+
+                    case NCheckDataSyncServiceState.Shutdown:
+                        if (isDataStorageRunning)
+                        {
+                            eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Unsubscribe(OnDataSyncServiceStateChanged);
+                            StopService();
+                        }
+                        else
+                        {
+                            logger.Info("Trying to stop data sync service which is not started");
+                        }
+
+                        break;
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void StopService()
+        {
+            logger.Info("Stopping data Synchronization service");
+            StopOfflineService();
+            eventAggregator.GetEvent<SyncDataOptionAvailabilityChangeEvent>().Publish(false);
+
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void StartService()
+        {
+            logger.Info("Starting data Synchronization service");
+            StartOfflineService();
+            eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.Running);
+            eventAggregator.GetEvent<SyncDataOptionAvailabilityChangeEvent>().Publish(true);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal void StopOfflineService()
+        {
+            worker.CancelAsync();
+            autoResetEvent.Set();
+            worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(OnStopOfflineDataAccessService);
+            worker.DoWork -= new DoWorkEventHandler(OnRunOfflineService);
+        }
+        
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnTimedEvent(object sender, ElapsedEventArgs e)
+        {
+            logger.Info("Set time out to true");
+            isSyncTimeout = true;
+            syncTimeout.Elapsed -= OnTimedEvent;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void StartOfflineService()
+        {
+            logger.Info("Starting offline service service");
+            worker = new BackgroundWorker();
+            worker.WorkerSupportsCancellation = true;
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(OnStopOfflineDataAccessService);
+            worker.DoWork += new DoWorkEventHandler(OnRunOfflineService);
+            worker.RunWorkerAsync();
+            
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnStopOfflineDataAccessService(object sender, RunWorkerCompletedEventArgs e)
+        {
+            
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnRunOfflineService(object sender, DoWorkEventArgs e)
+        {
+            logger.Info("Started offline service");
+            autoResetEvent.WaitOne(5000);
+
+            while (true)
+            {
+                if (worker.CancellationPending)
+                {
+                    logger.Info("Canceling offline service");
+                    e.Cancel = true;
+                    return;
+                }
+
+                if (serviceState == NCheckDataSyncServiceState.Running)
+                {
+                    Task.Run(UpdateUsingPalmfox);
+                }
+                var defaultSyncTime = 5;
+                var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+                if (settings.RegistrationInfo != null &&
+                    settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Local)
+                {
+                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                }
+                logger.Info("Syncing interval " + defaultSyncTime + " mins");
+
+                autoResetEvent.WaitOne(defaultSyncTime * 60 * 1000);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ManualDataSync(SyncOption syncOption)
+        {
+            lock (syncReqObject)
+            {
+                if (syncTimeout != null)
+                {
+                    try
+                    {
+                        syncTimeout.Elapsed -= OnTimedEvent;
+                        syncTimeout.Stop();
+                    }
+                    catch (Exception)
+                    {
+
+                    }
+                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    logger.Info("Set sync time out to false");
+                    isSyncTimeout = false;
+                    syncTimeout.Interval = syncMinutes * 60 * 1000;
+                    syncTimeout.Elapsed += OnTimedEvent;
+                    syncTimeout.Start();
+                }
+                logger.Info("Set is syncing flag to true");
+                isSyncingData = true;
+                try
+                {
+                    if (syncOption.HasFlag(SyncOption.DeleteResult) || syncOption.HasFlag(SyncOption.Transaction))
+                    {
+                        OperationProgress = 0;
+                        UpdateProgessBarSync(OperationProgress);
+                        eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Started);
+                        ModifyDataSets(syncOption);
+                        OperationProgress = 100;
+                        UpdateProgessBarSync(OperationProgress);
+                        eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Stopped);
+                        OperationProgress = 0;
+                        UpdateProgessBarSync(OperationProgress);
+                        return;
+                    }
+
+                    logger.Info("Call to ping");
+                    
+                    bool isPalmFoxEnrolmentEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.PalmFoxEnrolmentEnabled, false);
+
+                    int highestSyncId = 0;
+
+                    if (isPalmFoxEnrolmentEnabled)
+                    {
+                        highestSyncId = GetHighestSyncIDFromBiometricDatabase();
+                    }
+
+                    var getLatestStatusFromRemote = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.Ping(highestSyncId);
+
+                    if (getLatestStatusFromRemote != null && getLatestStatusFromRemote.StatusCode == NCheckResponseStatus.Success)
+                    {
+                        try
+                        {
+                            OperationProgress = 0;
+                            UpdateProgessBarSync(OperationProgress);
+                            eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Started);
+                            SyncLocalDataWithRemoteData(getLatestStatusFromRemote, syncOption);
+                            OperationProgress = 100;
+                            UpdateProgessBarSync(OperationProgress);
+                            eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Stopped);
+                            OperationProgress = 0;
+                            UpdateProgessBarSync(OperationProgress);
+                            eventAggregator.GetEvent<SyncDataResultChangeEvent>().Publish(true);
+                        }
+                        catch (Exception ex)
+                        {
+                            eventAggregator.GetEvent<SyncDataResultChangeEvent>().Publish(false);
+                            logger.Error(ex);
+                        }
+                    }
+                    else
+                    {
+                        eventAggregator.GetEvent<SyncDataResultChangeEvent>().Publish(false);
+                        logger.Info("Update device is not successfull - " + getLatestStatusFromRemote?.StatusCode);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex.Message);
+                }
+                finally
+                {
+                    logger.Info("Set is syncing flag to false");
+                    isSyncingData = false;
+                    logger.Info("Set Pending sync flag to false");
+                    IsSyncRequestPending = false;
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ModifyDataSets(SyncOption option)
+        {
+            var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (settings.RegistrationInfo == null)
+            {
+                return;
+            }
+            if (!licensingService.IsFree())
+            {
+                ModifyPass();
+            }
+            ModifyEvents();
+
+            if (option.HasFlag(SyncOption.DeleteResult))
+            {
+                if (string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0)
+                {
+                    ModifyResultWithRespectToDeletion();
+                }
+                else
+                {
+                    ModifyResultWithRespectToPerson();
+                }
+            }
+            
+            if (option.HasFlag(SyncOption.Transaction))
+            {
+                var settings2 = settings.RegistrationInfo?.ServiceInfo?.ServerVersion != null ? settings.RegistrationInfo?.ServiceInfo?.ServerVersion : null;
+                if (settings2 != null && string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0)
+                {
+                    ModifyFRTransaction_LastUpdateTime();
+                }
+                else
+                {
+                    ModifyFRTransaction();
+                }
+            }
+
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncRemoteChanges(List<DeviceUpdate> remoteUpdadedDeviceList, SyncOption option)
+        {
+            if (remoteUpdadedDeviceList != null)
+            {
+                if (option.HasFlag(SyncOption.Automatic) || option.HasFlag(SyncOption.Manual))
+                {
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncFRTransaction(remoteUpdadedDeviceList);
+
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncAuditLog(remoteUpdadedDeviceList);
+
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncPersonInfo(remoteUpdadedDeviceList);
+
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncUserGroupInfo(remoteUpdadedDeviceList);
+                    SyncUserMembershipInfo(remoteUpdadedDeviceList);
+
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncDeviceInfo(remoteUpdadedDeviceList);
+
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncPassInformation(remoteUpdadedDeviceList);
+
+                    if (IsSyncRequestPending || isSyncTimeout)
+                    {
+                        logger.Info("returning due to pending sync or sync time out");
+                        return;
+                    }
+                    SyncDailyShiftScheduleData(remoteUpdadedDeviceList);
+                }
+                SyncBiometricData();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncDailyShiftScheduleData(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (latestlocalOfflineSettings.RegistrationInfo == null)
+            {
+                return;
+            }
+            OperationProgress = 95;
+            UpdateProgessBarSync(OperationProgress);
+            var latestFRTransaction = remoteUpdadedDeviceList
+                .Where(obj => obj.type == ApplicationResourceType.DailyShiftSchedule)
+                .FirstOrDefault();
+            if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
+            {
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs) != 0)
+                {
+                    if (latestFRTransaction.lastUpdate < DateTime.Now.AddDays(-7))
+                    {
+                        latestFRTransaction.lastUpdate = DateTime.Now.AddDays(-7);
+                    }
+                    if (IsRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs)))
+                    {
+                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs = latestFRTransaction.lastUpdate;
+                        ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
+                    }
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncPersonInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            OperationProgress = 65;
+            UpdateProgessBarSync(OperationProgress);
+            var latestFRTransaction = remoteUpdadedDeviceList
+                .Where(obj => obj.type == ApplicationResourceType.PersonInformation)
+                .FirstOrDefault();
+            var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
+            {
+                latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson) != 0 ||
+                     (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson) == 0 &&
+                    latestFRTransaction.LastUpdateId > latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId))
+                {
+                    if (IsRecordTimeAndIDUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson), latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId))
+                    {
+                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson = latestFRTransaction.lastUpdate;
+                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId = latestFRTransaction.LastUpdateId;
+                        ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
+                    }
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncUserGroupInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            OperationProgress = 65;
+            UpdateProgessBarSync(OperationProgress);
+            var latestFRTransaction = remoteUpdadedDeviceList
+                .Where(obj => obj.type == ApplicationResourceType.UserGroupInformation)
+                .FirstOrDefault();
+            var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
+            {
+                latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup) != 0)
+                {
+                    if (IsUserGroupRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup)))
+                    {
+                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup = latestFRTransaction.lastUpdate;
+                        ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
+                    }
+
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncUserMembershipInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            OperationProgress = 65;
+            UpdateProgessBarSync(OperationProgress);
+            var latestFRTransaction = remoteUpdadedDeviceList
+                .Where(obj => obj.type == ApplicationResourceType.UserGroupMembershipInformation)
+                .FirstOrDefault();
+            var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
+            {
+                latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership) != 0)
+                {
+                    if (IsUserGroupMembershipRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership)))
+                    {
+                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership = latestFRTransaction.lastUpdate;
+                        ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
+                    }
+
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncDeviceInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            OperationProgress = 85;
+            UpdateProgessBarSync(OperationProgress);
+            var latestFRTransaction = remoteUpdadedDeviceList
+                .Where(obj => obj.type == ApplicationResourceType.DeviceInformation)
+                .FirstOrDefault();
+            var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
+            {
+                latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass) != 0)
+                {
+                    if (IsPassRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass)))
+                    {
+                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass = latestFRTransaction.lastUpdate;
+                        ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
+                        logger.Info("Synchronizing pass from server to client completed.");
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Prism.Mvvm;
+
+namespace CyviLin.ViewModels
+{
+	public class PausedUserControlViewModel : BindableBase
+	{
+		public PausedUserControlViewModel()
+		{
+		}
+	}
+}

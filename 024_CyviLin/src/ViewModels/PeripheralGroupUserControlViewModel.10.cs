@@ -1,0 +1,124 @@
+using CefSharp;
+using CefSharp.Handler;
+using Prism.Mvvm;
+using System.Device.Location;
+using Common.UI.ViewModels;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheck.Core.Util.URLUtils;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using CyviLin.Domain;
+
+namespace CyviLin.ViewModels
+{
+    public partial class PeripheralGroupUserControlViewModel : BindableBase
+    {
+            private async void Events_ListAlarmEvent(ReusableFingerUserControlViewModel ctr, BiometricResultEventArgs eventArgs)
+            {
+                try
+                {
+                    bool isAwaitingForInput = this.IsAwaitingForInput;
+                    if (isAwaitingForInput)
+                    {
+                        ctr.SetResult(true, true);
+                    }
+                    else
+                    {
+                        await this.FillFacilityPeripherals();
+                        string matchFingerId = ((ICaptureDevice)ctr.CurrentFinger).HardwareId;
+                        Peripheral peripheral = (from p in (from p in this._peripheralConfig.PeripheralList
+                                                            where p.PeripheralType == PeripheralType.ManualEntry
+                                                            select p).ToList<Peripheral>()
+                                                 where p.VendorModelId == matchFingerId
+                                                 select p).FirstOrDefault<Peripheral>();
+                        RegisterEventData registerEventData = new RegisterEventData
+                        {
+                            Time = DateTime.Now,
+                            TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+                            RegisterEventIdData = new List<EventIdData>
+                                {
+                                    new EventIdData
+                                    {
+                                        TemplateData = eventArgs.EventIdData[0].TemplateData,
+                                        PeripheralType = PeripheralType.ManualEntry,
+                                        RawData = eventArgs.EventIdData[0].RawData,
+                                        Peripheral = new Peripheral
+                                        {
+                                            PeripheralID = peripheral.PeripheralID,
+                                            PeripheralType = PeripheralType.ManualEntry,
+                                            PeripheralCode = peripheral.PeripheralCode
+                                        }
+                                    }
+                                }
+                        };
+                        if (this.ManualEventData != null)
+                        {
+                            registerEventData.EventType = this.ManualEventData.EventType;
+                        }
+                        // Geo-location check 
+                        if (string.Compare(this._clientConfig.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Kiosk)) == 0)
+                        {
+                            List<RestrictedLocation> _restrictedLocations = _registrationSingleton.RegistrationInfo.RestrictedLocations;
+                            if (_restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
+                            {
+                                ctr.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+                                ctr.SetResult(true, true);
+                                return;
+                            }
+                            PhysicalLocation deviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+                            if (!Util.CheckInsideRestrictedArea(deviceLocation.Latitude, deviceLocation.Longitude, _restrictedLocations))
+                            {
+                                foreach (RestrictedLocation restrictedLocation in _restrictedLocations)
+                                {
+                                    if (restrictedLocation.AllowBypass)
+                                    {
+                                        this.RegisterFingerEvent(ctr, registerEventData);
+                                        return;
+                                    }
+                                }
+                                if (_restrictedLocations.Count > 0)
+                                {
+                                    ctr.SetResult(true, true);
+                                    return;
+                                }
+                            }
+                        }
+                        Task.Run(delegate ()
+                        {
+                            this.RegisterFingerEvent(ctr, registerEventData);
+                        });
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex);
+                    ctr.SetResult(false, true);
+                }
+            }
+
+            private async Task InitializePeripherals()
+            {
+                await Task.Run(delegate ()
+                {
+                });
+            }
+    }
+
+    public class KioskRequestHandler : RequestHandler
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override bool OnCertificateError(IWebBrowser chromiumWebBrowser, IBrowser browser, CefErrorCode errorCode, string requestUrl, ISslInfo sslInfo, IRequestCallback callback)
+        {
+            return false;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public KioskRequestHandler()
+        {
+        }
+    }
+
+}

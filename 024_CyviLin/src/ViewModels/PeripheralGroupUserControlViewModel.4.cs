@@ -1,0 +1,495 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using BiometricSupportUI.Controls;
+using CefSharp.Wpf;
+using Common.UI;
+using Common.UI.Constant;
+using Common.UI.Domain;
+using Common.UI.Domain.Keypad;
+using Common.UI.EventAggregators;
+using Common.UI.Properties;
+using Common.UI.Service;
+using Common.UI.Support.Coachmarks;
+using Common.UI.Support.Coachmarks.ViewModel;
+using Common.UI.Util;
+using Common.UI.ViewModels;
+using ControlPanelUI.ViewModels;
+using TalreRel.Core.LoggerUtil;
+using TalreRel.Core.Model;
+using TalreRel.Core.Service;
+using TalreRel.Core.Util;
+using Newtonsoft.Json;
+using CyviLin.Constant;
+using CyviLin.Domain;
+using PeripheralSDK;
+using Prism.Commands;
+using Prism.Ioc;
+using Prism.Mvvm;
+using Prism.Services.Dialogs;
+
+namespace CyviLin.ViewModels
+{
+	public partial class PeripheralGroupUserControlViewModel : BindableBase
+	{
+		private void OnEventImageRegisteredSuccessfully(TalreRelResponse<EventReport> response, Peripheral peripheral, List<EventIdData> eventIdData)
+		{
+			int refNumber = 1;
+			foreach (EventIdData eventId in eventIdData)
+			{
+				Dictionary<string, object> collection = new Dictionary<string, object>
+				{
+					{ "eventImage", eventId },
+					{ "peripheral", eventId.Peripheral },
+					{ "statusCode", response.StatusCode },
+					{ "eventIdReference", refNumber++ }
+				};
+				TalreRelDataServicePayload eventIdDataPayload = new TalreRelDataServicePayload
+				{
+					ParameterMap = collection,
+					Operation = TalreRelOperation.UpdateEventIdData,
+					Request = response.ReturnValue
+				};
+				MFRSfuIiAZ.Add(eventIdDataPayload);
+				lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(eventIdDataPayload);
+			}
+		}
+
+		private void PeripheralSelectionDismissed(object arg1, string arg2 = null)
+		{
+			PeripheralBase peripheralBase = arg1 as PeripheralBase;
+			if (peripheralBase != null)
+			{
+				peripheralBase.EventStatusMessage = arg2;
+				peripheralBase.SetResult(isSuccessful: true);
+				qKJSENc0p7.Info("RegisterEvent: Set result");
+			}
+			else
+			{
+				qKJSENc0p7.Error("Clould not resolve Reusable peripheral VM");
+			}
+		}
+
+		public void ExecuteVisitorAppointment()
+		{
+			T8CSI3Qbjw.Stop();
+			VisitorFeedbackData.ExecuteVisitorAppointment();
+		}
+
+		public void SetEventReportData(EventReport returnValue)
+		{
+			EventReportViewData = new EventReportViewData(returnValue, lOvSeadm3e);
+			TalreRelDataServicePayload query = new TalreRelDataServicePayload
+			{
+				Operation = TalreRelOperation.PopulateEventReport,
+				Request = returnValue.EventLog.Person.SystemId
+			};
+			eoB2ttgfLj.Add(query, EventReportViewData);
+			lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(query);
+		}
+
+		private void CancelLastEvent(object obj)
+		{
+			qKJSENc0p7.Info("Cancelling the last event");
+			if (obj is EventReportViewData eventReportViewData)
+			{
+				try
+				{
+					TalreRelDataServicePayload cancelEvent = new TalreRelDataServicePayload
+					{
+						Operation = TalreRelOperation.CancelEvent
+					};
+					eoB2ttgfLj.Add(cancelEvent, eventReportViewData);
+					eventReportViewData.IsBusy = true;
+					lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(cancelEvent);
+				}
+				catch (Exception ex)
+				{
+					qKJSENc0p7.Error(ex);
+				}
+			}
+		}
+
+		private void OnReceivedEventReport(EventReport returnValue)
+		{
+			VisitorFeedbackData = new OnViewVisitorFeedbackData(lOvSeadm3e, returnValue, phwSrArxDa);
+			if (!string.IsNullOrWhiteSpace(VisitorFeedbackData.Address))
+			{
+				QpZ2l8LCYJ = true;
+				WebBrowser.Load(phwSrArxDa.RegistrationInfo.ServerUrl.TrimEnd('/') + "/" + VisitorFeedbackData.Address.TrimStart('/'));
+			}
+			VisitorFeedbackData.ExecuteVisitorAppointmentCommand = new DelegateCommand(ExecuteVisitorAppointment);
+			if (string.IsNullOrWhiteSpace(VisitorFeedbackData.CurrentVisit))
+			{
+				VisitorFeedbackData.CurrentVisit = phwSrArxDa.RegistrationInfo.DeviceInfo.Customer?.Company;
+			}
+			int closeWindowTimer = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.DialogCloseInterval, 5);
+			if (closeWindowTimer <= 0)
+			{
+				closeWindowTimer = 5;
+			}
+			if (T8CSI3Qbjw != null)
+			{
+				try
+				{
+					T8CSI3Qbjw.Stop();
+				}
+				catch (Exception)
+				{
+				}
+				T8CSI3Qbjw.Interval = closeWindowTimer * 1000;
+				T8CSI3Qbjw.Start();
+			}
+		}
+
+		private string BuildControlPanelConfiguration()
+		{
+			CallBackData callBackData = new CallBackData
+			{
+				DeviceInfo = phwSrArxDa.RegistrationInfo.DeviceInfo,
+				ServiceSettings = phwSrArxDa.RegistrationInfo.ServiceSettings
+			};
+			string text = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("TalreRelRemoteService")?.GetAccessToken();
+			callBackData.DeviceToken = "Bearer " + text;
+			return JsonConvert.SerializeObject(callBackData);
+		}
+
+		private string BuildCallbackMetaInfo()
+		{
+			if (VisitorFeedbackData?.EventReport != null)
+			{
+				return JsonConvert.SerializeObject(VisitorFeedbackData.EventReport);
+			}
+			return null;
+		}
+
+		public void ValidatePeripherals()
+		{
+			if (!NmuSaHODvp.IsFree() && kC62g2EtWu.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION && phwSrArxDa.RegistrationInfo.DeviceInfo.Person == null)
+			{
+				if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.OTHER).ToList().Count() > 0)
+				{
+					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGERPRINT || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.KEYBOARD || p.PeripheralType == PeripheralType.PASSWORD).ToList().Count() < 1)
+					{
+						HasError = true;
+						PeripheralGroupError = TalreRel.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
+					}
+					else
+					{
+						HasError = false;
+					}
+				}
+				else
+				{
+					HasError = true;
+					PeripheralGroupError = TalreRel.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForIdentification_Str;
+				}
+			}
+			FpScannerCount = ReusableFingerCollection.Count();
+			UserIdScannerCount = ReusableUserIdScannerCollection.Count();
+			CameraCount = ReusableCameraCollection.Count();
+			IrisScannerCount = ReusableIrisCollection.Count();
+			ExternalScannerCount = ReusableExternalScannerCollection.Count();
+			PasswordScannerCount = ReusablePasswordScannerCollection.Count();
+			FpScannerAndIrisCountCount = FpScannerCount + IrisScannerCount + ExternalScannerCount;
+			IsZeroPeripheral = CameraCount + FpScannerAndIrisCountCount <= 0;
+		}
+
+		public void StopAllPeripherals()
+		{
+			foreach (ReusableCameraUserControlViewModel item in ReusableCameraCollection.ToList())
+			{
+				item.OnImageCapturedEvent -= OnCameraImageCaptured;
+				item.OnBarcodeCapturedEvent -= OnCameraBarcodeCaptured;
+				item.OnCaptureSettingsChangedEvent -= OnCameraCaptureSettingsChanged;
+				item.StopCapturing();
+				ReusableCameraCollection.Remove(item);
+			}
+			foreach (ReusableFingerUserControlViewModel item2 in ReusableFingerCollection.ToList())
+			{
+				item2.OnImageCapturedEvent -= OnFpImageCaptured;
+				item2.StopCapturing();
+				ReusableFingerCollection.Remove(item2);
+			}
+			foreach (ReusableIrisUserControlViewModel item3 in ReusableIrisCollection.ToList())
+			{
+				item3.OnImageCapturedEvent -= OnIrisImageCaptured;
+				item3.StopCapturing();
+				ReusableIrisCollection.Remove(item3);
+			}
+			foreach (ReusableKeyboardUserControlViewModel item4 in ReusableUserIdScannerCollection.ToList())
+			{
+				item4.OnUserIdSubmitEvent -= OnUserIdDataSubmitted;
+				item4.StopCapturing();
+				ReusableUserIdScannerCollection.Remove(item4);
+			}
+			foreach (ReusablePasswordUserControlViewModel item5 in ReusablePasswordScannerCollection.ToList())
+			{
+				item5.OnPasswordSubmitEvent -= OnPasswordDataSubmitted;
+				ReusablePasswordScannerCollection.Remove(item5);
+			}
+			foreach (ReusableExternalPeripheralUserControlViewModel item6 in ReusableExternalScannerCollection.ToList())
+			{
+				item6.OnImageCapturedEvent -= OnBiometricImageCaptured;
+				item6.StopCapturing();
+				ReusableExternalScannerCollection.Remove(item6);
+			}
+		}
+
+		private void RegisterEvent(RegisterEventData registerEventInfo, PeripheralBase ctrl, int? respondedPeripheralId = null)
+		{
+			if (IsAwaitingForInput || bvG2xhNkGa != null)
+			{
+				ctrl.SetResult(isSuccessful: true);
+				return;
+			}
+			if (!IsAwaitingForInput)
+			{
+				try
+				{
+					if (ManualEventData != null)
+					{
+						registerEventInfo.EventType = ManualEventData.EventType;
+					}
+					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+					{
+						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
+						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
+						{
+							ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+							ctrl.SetResult(isSuccessful: true);
+							return;
+						}
+						PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+						if (!Domain.Util.CheckInsideRestrictedArea(preferedDeviceLocation.Latitude, preferedDeviceLocation.Longitude, restrictedLocations))
+						{
+							foreach (RestrictedLocation item in restrictedLocations)
+							{
+								if (item.AllowBypass)
+								{
+									ShowLocationBypassConfirmation(ctrl, registerEventInfo);
+									return;
+								}
+							}
+						}
+					}
+					Task.Run(delegate
+					{
+						lOvSeadm3e.GetEvent<RegisterEventTrigger>().Publish(registerEventInfo);
+						ctrl.EventStatusMessage = null;
+					});
+				}
+				catch (Exception ex)
+				{
+					qKJSENc0p7.Error(ex);
+					ctrl.SetResult(isSuccessful: false);
+				}
+			}
+		}
+
+		private void OnCameraImageCaptured(BiometricResultEventArgs resultEventArgs, ReusableCameraUserControlViewModel ctrl, List<ComplianceValue> compliance)
+		{
+			if (IsAwaitingForInput || bvG2xhNkGa != null)
+			{
+				ctrl.SetResult(isSuccessful: true);
+				return;
+			}
+			if (!IsAwaitingForInput)
+			{
+				try
+				{
+					string registeredId = ((ICaptureDevice)ctrl.CurrentCamera.Camera).HardwareId;
+					Peripheral peripheral = PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.OTHER).ToList().Where(delegate(Peripheral p)
+					{
+						if (p.PeripheralType == PeripheralType.CAMERA || p.PeripheralType == PeripheralType.OTHER)
+						{
+							return p.PeripheralCode == registeredId;
+						}
+						return false;
+					}).FirstOrDefault();
+					List<ComplianceValue> compliance2 = compliance?.Where((ComplianceValue c) => c.UpdateType != 0).ToList();
+					if (resultEventArgs.Result == BiometricResult.NON_COMPLIANT || compliance2?.Count > 0)
+					{
+						if (resultEventArgs.Result == BiometricResult.NON_COMPLIANT && !compliance2.Any((ComplianceValue c) => c.ComplianceValueType == ComplianceValueType.COMPLIANCE_FLAGS))
+						{
+							compliance2.Add(new ComplianceValue(ComplianceValueType.COMPLIANCE_FLAGS, 0, 0, FacePropertyDetectionModes.NONE));
+						}
+						PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+						Dictionary<string, object> collection = new Dictionary<string, object>
+						{
+							{ "time", DateTime.Now },
+							{ "timeZone", (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds },
+							{ "address", preferedDeviceLocation.Address },
+							{ "lat", preferedDeviceLocation.Latitude },
+							{ "lon", preferedDeviceLocation.Longitude },
+							{
+								"unidentifiedtype",
+								ErrorEventType.INCOMPATIBLE_COMPLIANCE
+							}
+						};
+						TalreRelDataServicePayload unknowneventIdDataPayload = new TalreRelDataServicePayload
+						{
+							ParameterMap = collection,
+							Operation = TalreRelOperation.RegisterUnIDEvent,
+							Request = new List<UnIdentifiedIdData>
+							{
+								new UnIdentifiedIdData
+								{
+									RawData = ((resultEventArgs.EventIdData.Count > 0) ? resultEventArgs.EventIdData[0].RawData : null),
+									Peripheral = peripheral,
+									TemplateData = resultEventArgs.EventIdData[0].TemplateData,
+									ComplianceValues = compliance2,
+									IdDataSubType = PeripheralType.FACE,
+									EventIdReference = 0
+								}
+							}
+						};
+						qKJSENc0p7.Info("Publish payload to data service to register Unidentified event");
+						lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
+						ctrl.SetResult(isSuccessful: true);
+					}
+					else
+					{
+						RegisterEventData registerEventInfo = new RegisterEventData
+						{
+							Time = DateTime.Now,
+							TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+							RegisterEventIdData = new List<EventIdData>
+							{
+								new EventIdData
+								{
+									RawData = ((resultEventArgs.EventIdData.Count > 0) ? resultEventArgs.EventIdData[0].RawData : null),
+									PeripheralType = PeripheralType.FACE,
+									Peripheral = peripheral,
+									TemplateData = resultEventArgs.EventIdData[0].TemplateData,
+									ComplianceValues = compliance
+								}
+							},
+							NonCompliance = ((compliance != null) ? (from c in compliance
+								where c.UpdateType != 0
+								select c.ComplianceValueType).ToList() : null)
+						};
+						if (ManualEventData != null)
+						{
+							registerEventInfo.EventType = ManualEventData.EventType;
+						}
+						if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+						{
+							List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
+							if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
+							{
+								ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+								ctrl.SetResult(isSuccessful: true);
+								return;
+							}
+							PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+							if (!Domain.Util.CheckInsideRestrictedArea(preferedDeviceLocation.Latitude, preferedDeviceLocation.Longitude, restrictedLocations))
+							{
+								foreach (RestrictedLocation item in restrictedLocations)
+								{
+									if (item.AllowBypass)
+									{
+										ShowLocationBypassConfirmation(ctrl, registerEventInfo);
+										return;
+									}
+								}
+							}
+						}
+						Task.Run(delegate
+						{
+							lOvSeadm3e.GetEvent<RegisterEventTrigger>().Publish(registerEventInfo);
+							ctrl.EventStatusMessage = null;
+						});
+					}
+				}
+				catch (Exception ex)
+				{
+					qKJSENc0p7.Error(ex);
+					ctrl.SetResult(isSuccessful: false);
+				}
+			}
+		}
+
+		private void OnCameraBarcodeCaptured(string s, ReusableCameraUserControlViewModel ctrl)
+		{
+			if (IsAwaitingForInput)
+			{
+				ctrl.SetResult(isSuccessful: true);
+				return;
+			}
+			if (!IsAwaitingForInput)
+			{
+				try
+				{
+					ctrl.Peripheral.TryGetValue(PeripheralType.BARCODE, out var value);
+					if (value == null)
+					{
+						qKJSENc0p7.Info("Peripheral may either disabled or not registered");
+						PeripheralGroupMessage = TalreRel.Core.Resources.Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
+						return;
+					}
+					RegisterEventData registerEventInfo = new RegisterEventData
+					{
+						Time = DateTime.Now,
+						TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+						RegisterEventIdData = new List<EventIdData>
+						{
+							new EventIdData
+							{
+								TemplateData = Encoding.UTF8.GetBytes(s),
+								PeripheralType = value.PeripheralType,
+								Peripheral = new Peripheral
+								{
+									PeripheralID = value.PeripheralID,
+									PeripheralType = value.PeripheralType,
+									PeripheralCode = value.PeripheralCode,
+									PeripheralName = value.PeripheralName
+								},
+								RawData = Encoding.UTF8.GetBytes(s)
+							}
+						}
+					};
+					if (ManualEventData != null)
+					{
+						registerEventInfo.EventType = ManualEventData.EventType;
+					}
+					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+					{
+						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
+						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
+						{
+							ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+							ctrl.SetResult(isSuccessful: true);
+							return;
+						}
+						PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+						if (!Domain.Util.CheckInsideRestrictedArea(preferedDeviceLocation.Latitude, preferedDeviceLocation.Longitude, restrictedLocations))
+						{
+							foreach (RestrictedLocation item in restrictedLocations)
+							{
+								if (item.AllowBypass)
+								{
+									ShowLocationBypassConfirmation(ctrl, registerEventInfo);
+									return;
+								}
+							}
+						}
+					}
+					Task.Run(delegate
+					{
+						lOvSeadm3e.GetEvent<RegisterEventTrigger>().Publish(registerEventInfo);
+						ctrl.EventStatusMessage = null;
+					});
+				}
+				catch (Exception ex)
+				{
+					qKJSENc0p7.Error(ex);
+					ctrl.SetResult(isSuccessful: false);
+				}
+			}
+		}
+	}
+}

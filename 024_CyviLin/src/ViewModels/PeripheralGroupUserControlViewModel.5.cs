@@ -1,0 +1,599 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Prism.Mvvm;
+using Common.UI;
+using Common.UI.Domain;
+using Common.UI.ViewModels;
+using Common.UI.WindowService;
+using Common.UI.WisdomControl;
+using Microsoft.Win32;
+using NCheck.Core.API;
+using NCheck.Core.API.Peripherals;
+using NCheck.Core.Event;
+using NCheck.Core.Factory;
+using NCheck.Core.Infrastructure;
+using NCheck.Core.Model;
+using NCheck.Core.Model.Input;
+using NCheck.Core.Model.Output;
+using NCheck.Core.Resources;
+using NCheck.Core.Service;
+using NCheck.Core.Util;
+using NCheck.Core.Util.URLUtils;
+using NCheck.DataModel.F50;
+using NCheck.YD;
+using NCheckDatabase;
+using NCheckResources;
+using NCheckStandalone.Domain;
+using CyviLin.Domain;
+using CyviLin.Views.FormRegistration;
+using System;
+using System.Collections.Generic;
+using System.Device.Location;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+using System.Timers;
+using System.Windows;
+using CyviLin.Views.Message;
+using System.Windows.Controls;
+
+namespace CyviLin.ViewModels
+{
+    public partial class PeripheralGroupUserControlViewModel : BindableBase
+    {
+        private void OnIrisImageCaptured(BiometricResultEventArgs a, ReusableIrisUserControlViewModel sender)
+        {
+            try
+            {
+                if (IsAwaitingForInput)
+                {
+                    sender.SetResult(true, true);
+                    return;
+                }
+
+                var id = sender.CurrentIris?.HardwareId;
+                
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.Iris).FirstOrDefault();
+                if (peripheral == null)
+                {
+                    logger.Error("Peripheral is not found.");
+                    sender.SetResult(true, true);
+                    return;
+                }
+                List<EventIdData> eventIdData = new List<EventIdData>();
+
+                foreach (var data in a.EventIdData)
+                {
+                    eventIdData.Add(new EventIdData
+                    {
+                        TemplateData = data.TemplateData,
+                        PeripheralType = PeripheralType.Iris,
+                        RawData = data.RawData,
+                        Peripheral = new Peripheral() { PeripheralID = peripheral.PeripheralID, PeripheralType = PeripheralType.Iris, PeripheralCode = peripheral.PeripheralCode }
+                    });
+                }
+                RegisterEventData registerEventInfo = new RegisterEventData()
+                {
+                    Time = DateTime.Now,
+                    TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+                    RegisterEventIdData = eventIdData
+                };
+                if (ManualEventData != null)
+                {
+                    registerEventInfo.EventType = ManualEventData.EventType;
+                }
+                if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+                {
+                    List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                    if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
+                    {
+                        sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
+                        sender.SetResult(true, true);
+                        return;
+                    }
+                    var deviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+                    var insideRestrictedArea = Util.CheckInsideRestrictedArea(deviceLocation.Latitude, deviceLocation.Longitude, restrictedLocations);
+                    if (!insideRestrictedArea)
+                    {
+                        foreach (var location in restrictedLocations)
+                        {
+                            if (location.AllowBypass)
+                            {
+                                BypassCaptureConfirmation(sender, registerEventInfo);
+                                return;
+                            }
+                        }
+                        if (restrictedLocations.Count > 0)
+                        {
+                            sender.EventStatusMessage = Resource.RestrictedLocationMessage_Str;
+                            sender.SetResult(true, true);
+                            return;
+                        }
+                    }
+                }
+                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+                sender.SetResult(false, true);
+            }
+        }
+
+        private void OnPasswordSubmit(string password, ReusablePasswordUserControlViewModel sender)
+        {
+            try
+            {
+                if (!PasswordExpiryUtil.CheckCurrentPasswordIsExpired())
+                {
+                    return;
+                }
+
+                var id = sender.CurrentPasswordScanner.HardwareId;
+
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).ToList().Where(p => p.PeripheralType == PeripheralType.Password).FirstOrDefault();
+                
+                RegisterEventData registerEventInfo = new RegisterEventData()
+                {
+                    Time = DateTime.Now,
+                    TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+                    RegisterEventIdData = new List<EventIdData>()
+                    {
+                        new EventIdData
+                        {
+                            TemplateData = Encoding.UTF8.GetBytes(password),
+                            Peripheral = new Peripheral()
+                            {
+                                PeripheralID = peripheral.PeripheralID,
+                                PeripheralType = PeripheralType.Password,
+                                PeripheralCode = peripheral.PeripheralCode
+                            },
+                            RawData = Encoding.UTF8.GetBytes(password)
+                        }
+                    }
+                };
+                if (ManualEventData != null)
+                {
+                    registerEventInfo.EventType = ManualEventData.EventType;
+                }
+                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+            }
+        }
+
+        private void OnUserIdSubmit(KeyboardInputWrapper wrapper, ReusableKeyboardUserControlViewModel sender)
+        {
+            try
+            {
+                if (IsAwaitingForInput)
+                {
+                    return;
+                }
+                if (wrapper.Peripheral == null)
+                {
+                    logger.Info("Peripheral may either disabled or not registered");
+                    PeripheralGroupMessage = Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
+                }
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == wrapper.Peripheral.PeripheralCode).Where(p=>p.PeripheralType == wrapper.Peripheral.PeripheralType).FirstOrDefault();
+                
+                if (peripheral == null)
+                {
+                    logger.Info("Peripheral may either disabled or not registered");
+                    PeripheralGroupMessage = Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
+                    return;
+                }
+                var registerEventInfo = new RegisterEventData()
+                {
+                    Time = DateTime.Now,
+                    TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+                    RegisterEventIdData = new List<EventIdData>()
+                    {
+                        new EventIdData
+                        {
+                            TemplateData = Encoding.UTF8.GetBytes(wrapper.Value),
+                            PeripheralType = peripheral.PeripheralType,
+                            Peripheral = new Peripheral()
+                            {
+                                PeripheralID = peripheral.PeripheralID,
+                                PeripheralType = peripheral.PeripheralType,
+                                PeripheralCode = peripheral.PeripheralCode,
+                                PeripheralName = peripheral.PeripheralName
+                            },
+                            RawData = null
+                        }
+                    }
+                };
+                if (ManualEventData != null)
+                {
+                    registerEventInfo.EventType = ManualEventData.EventType;
+                }
+                if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+                {
+                    List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                    if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
+                    {
+                        sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
+                        return;
+                    }
+                    var deviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+                    var insideRestrictedArea = Util.CheckInsideRestrictedArea(deviceLocation.Latitude, deviceLocation.Longitude, restrictedLocations);
+                    if (!insideRestrictedArea)
+                    {
+                        foreach (var location in restrictedLocations)
+                        {
+                            if (location.AllowBypass)
+                            {
+                                BypassCaptureConfirmation(sender, registerEventInfo);
+                                return;
+                            }
+                        }
+                        if (restrictedLocations.Count > 0)
+                        {
+                            sender.EventStatusMessage = Resource.RestrictedLocationMessage_Str;
+                            return;
+                        }
+                    }
+                }
+                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+            }
+        }
+        private void OnExternalImageCaptured(BiometricResultEventArgs a, ReusableExternalPeripheralUserControlViewModel sender)
+        {
+            try
+            {
+                if (IsAwaitingForInput)
+                {
+                    sender.SetResult(true, true);
+                    return;
+                }
+
+                if (!PasswordExpiryUtil.CheckCurrentPasswordIsExpired())
+                {
+                    sender.SetResult(false, true);
+                    return;
+                }
+
+                var id = sender.CurrentScanner.HardwareId;
+                
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.External).FirstOrDefault();
+                
+                RegisterEventData registerEventInfo = new RegisterEventData()
+                {
+                    Time = DateTime.Now,
+                    TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds
+                };
+                if (ManualEventData != null)
+                {
+                    registerEventInfo.EventType = ManualEventData.EventType;
+                }
+                foreach (var e in a.EventIdData)
+                {
+                    if (registerEventInfo.RegisterEventIdData == null)
+                    {
+                        registerEventInfo.RegisterEventIdData = new List<EventIdData>();
+                    }
+                    var eventData = new EventIdData()
+                    {
+                        TemplateData = e?.TemplateData,
+                        PeripheralType = e.PeripheralType,
+                        RawData = e.RawData,
+                        Peripheral = new Peripheral()
+                        {
+                            PeripheralID = peripheral.PeripheralID,
+                            PeripheralType = peripheral.PeripheralType,
+                            PeripheralCode = peripheral.PeripheralCode
+                        }
+                    };
+                    registerEventInfo.RegisterEventIdData.Add(eventData);
+                }
+                if (a.customData != null)
+                {
+                    var customData = Encoding.UTF8.GetBytes(a.customData);
+                    registerEventInfo.CustomData = Convert.ToBase64String(customData);
+                }
+                if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+                {
+                    List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                    if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
+                    {
+                        sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
+                        sender.SetResult(true, true);
+                        return;
+                    }
+                    var deviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+                    var insideRestrictedArea = Util.CheckInsideRestrictedArea(deviceLocation.Latitude, deviceLocation.Longitude, restrictedLocations);
+                    if (!insideRestrictedArea)
+                    {
+                        foreach (var location in restrictedLocations)
+                        {
+                            if (location.AllowBypass)
+                            {
+                                BypassCaptureConfirmation(sender, registerEventInfo);
+                                return;
+                            }
+                        }
+                        if (restrictedLocations.Count > 0)
+                        {
+                            sender.EventStatusMessage = Resource.RestrictedLocationMessage_Str;
+                            sender.SetResult(true, true);
+                            return;
+                        }
+                    }
+                }
+                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+                sender.SetResult(false, true);
+            }
+        }
+        private async void OnFpFingerImageCaptured(BiometricResultEventArgs a, ReusableFingerUserControlViewModel sender)
+        {
+            if (IsAwaitingForInput)
+            {
+                sender.SetResult(true, true);
+                return;
+            }
+
+            if (!PasswordExpiryUtil.CheckCurrentPasswordIsExpired())
+            {
+                sender.SetResult(false, true);
+                return;
+            }
+
+            if (ReusableUserIdScannerCollection.Count != 0)
+            {
+                logger.Info($"{CANCEL_TEXT_INPUT}in Peripheral Group");
+                ReusableUserIdScannerCollection[0].Cancel();
+            }
+
+            var id = sender.CurrentScanner.CurrentFpDevice.HardwareId;
+            
+            var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.FPFinger).FirstOrDefault();
+
+            var registerEventInfo = new RegisterEventData()
+            {
+                Time = DateTime.Now,
+                TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+                RegisterEventIdData = new List<EventIdData>()
+            };
+            if (ManualEventData != null)
+            {
+                registerEventInfo.EventType = ManualEventData.EventType;
+            }
+            foreach (var e in a.EventIdData)
+            {
+                if (registerEventInfo.RegisterEventIdData == null)
+                {
+                    registerEventInfo.RegisterEventIdData = new List<EventIdData>();
+                }
+                var eventData = new EventIdData()
+                {
+                    TemplateData = e.TemplateData,
+                    PeripheralType = e.PeripheralType,
+                    RawData = e.RawData,
+                    Peripheral = new Peripheral()
+                    {
+                        PeripheralID = peripheral.PeripheralID,
+                        PeripheralType = peripheral.PeripheralType,
+                        PeripheralCode = peripheral.PeripheralCode
+                    }
+                };
+                registerEventInfo.RegisterEventIdData.Add(eventData);
+                RegisteredUserTemplates.Add(eventData);
+                
+                sender.CurrentTemplate = e.RawData;
+            }
+
+            if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+            {
+                List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                if (restrictedLocations.Count > 0)
+                {
+                    if (GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
+                    {
+                        sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
+                        sender.SetResult(true, true);
+                        return;
+                    }
+                    else
+                    {
+                        var deviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
+                        var insideRestrictedArea = Util.CheckInsideRestrictedArea(deviceLocation.Latitude, deviceLocation.Longitude, restrictedLocations);
+                        if (!insideRestrictedArea)
+                        {
+                            foreach (var location in restrictedLocations)
+                            {
+                                if (!location.AllowBypass)
+                                {
+                                    sender.EventStatusMessage = Resource.RestrictedLocationMessage_Str;
+                                    sender.SetResult(true, true);
+                                    return;
+                                }
+                                else
+                                {
+                                    BypassCaptureConfirmation(sender, registerEventInfo);
+                                    return;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            sender.EventStatusMessage = Resource.NotInsideRestrictedArea_Str;
+                        }
+
+                    }
+                }
+            }
+            RegisterAllEventsToSO();
+
+            Task.Run(() => RegisterEvent(sender, registerEventInfo));
+        }
+
+        public void StopRemovedPeripheralsOnPeripheralUpdate()
+        {
+            StopScannersOnPeripheralUpdate();
+            StopFpFingerScannersOnPeripheralUpdate();
+            StopIrisScannersOnPeripheralUpdate();
+            StopKeyboardScannersOnPeripheralUpdate();
+            StopExternalScannersOnPeripheralUpdate();
+        }
+
+        private void StopPasswordScannersOnPeripheralUpdate()
+        {
+            var updatedPasswordsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Password).ToList();
+            var removedPasswords = (from item in ReusablePasswordScannerCollection where !updatedPasswordsForGroup!.Exists(o => item.CurrentPasswordScanner.FinalHardwareId == o.HardwareInfo.Id) select item).ToList();
+            foreach (var item in removedPasswords)
+            {
+                item.OnPasswordSubmitEvent -= OnPasswordSubmit;
+                ReusablePasswordScannerCollection.Remove(item);
+            }
+        }
+
+        private void StopKeyboardScannersOnPeripheralUpdate()
+        {
+            var updatedKeyboardsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Keyboard).ToList();
+            if (updatedKeyboardsForGroup.Count < 1)
+            {
+                foreach (var item in ReusableUserIdScannerCollection.ToList())
+                {
+                    item.OnUserIdSubmitEvent -= OnUserIdSubmit;
+                    item.StopCapturing();
+                    ReusableUserIdScannerCollection.Remove(item);
+                }
+                ReusableUserIdScannerCollection.Clear();
+            }
+
+            else
+            {
+                if (ReusableUserIdScannerCollection.Count == 0)
+                {
+                    var codeString = Resource.Code_Str;
+                    var item = new ReusableKeyboardUserControlViewModel(FormFactorStackPanel, ControlPanelWindow)
+                    {
+                        CodeString = codeString
+                    };
+                    item.OnUserIdSubmitEvent += OnUserIdSubmit;
+                    item.Peripherals = new List<Peripheral>();
+                    foreach (var prr in updatedKeyboardsForGroup)
+                    {
+                        item.Peripherals.Add(prr);
+                    }
+                    item.StartWndProcHandler();
+                    ReusableUserIdScannerCollection.Add(item);
+                }
+                else
+                {
+                    ReusableUserIdScannerCollection[0].Peripherals.Clear();
+                    foreach (var p in updatedKeyboardsForGroup)
+                    {
+                        ReusableUserIdScannerCollection[0].Peripherals.Add(p);
+                    }
+                }
+            }
+        }
+
+        private void StopIrisScannersOnPeripheralUpdate()
+        {
+            var updatedIrisesForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Iris).ToList();
+            var removedIrisScanners = (from item in ReusableIrisCollection where !updatedIrisesForGroup!.Exists(o => item.CurrentIris.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            foreach (var item in removedIrisScanners)
+            {
+                item.OnImageCapturedEvent -= OnIrisImageCaptured;
+                item.StopCapturing();
+                ReusableIrisCollection.Remove(item);
+            }
+        }
+
+        private void StopExternalScannersOnPeripheralUpdate()
+        {
+            var updatedExternalsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.External).ToList();
+            var removedExternalScanners = (from item in ReusableExternalScannerCollection where !updatedExternalsForGroup!.Exists(o => item.CurrentScanner.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            foreach (var item in removedExternalScanners)
+            {
+                item.OnImageCapturedEvent -= OnExternalImageCaptured;
+                item.StopCapturing();
+                ReusableExternalScannerCollection.Remove(item);
+            }
+        }
+
+        private void StopFpFingerScannersOnPeripheralUpdate()
+        {
+            var updatedFpsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.FPFinger).ToList();
+            var removedFpScanners = (from item in ReusableFingerCollection where !updatedFpsForGroup!.Exists(o => item.CurrentScanner.CurrentFpDevice.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            foreach (var item in removedFpScanners)
+            {
+                item.OnImageCapturedEvent -= OnFpFingerImageCaptured;
+                item.StopCapturing();
+                ReusableFingerCollection.Remove(item);
+            }
+            FpScannerCount = ReusableFingerCollection.Count();
+        }
+
+        private void StopScannersOnPeripheralUpdate()
+        {
+            logger.Info("Stop cameras on peripheral update");
+            lock (_object)
+            {
+                var peripheralCameraIDs = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Camera).ToList();
+                var peripheralBarcodeIDs = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Barcode).ToList();
+                foreach (var item in ReusableCameraCollection)
+                {
+                    Peripheral? p = null;
+                    item.Peripheral.TryGetValue(PeripheralType.Camera, out p);
+                    if (p != null && !peripheralCameraIDs.Any(pr => item.CurrentScanner.UniqueId == pr.HardwareInfo.Id))
+                    {
+                        item.EnableCameraCapture = false;
+                        item.EnableDetectFaces = false;
+                        item.Peripheral.Remove(PeripheralType.Camera);
+                        item.UpdateGuidanceMeessage();
+                    }
+                    p = null;
+                    item.Peripheral.TryGetValue(PeripheralType.Barcode, out p);
+                    if (p != null && !peripheralBarcodeIDs.Any(pr => item.CurrentScanner.UniqueId == pr.HardwareInfo.Id))
+                    {
+                        item.EnableBarcodeCapture = false;
+                        item.EnableDetectBarcode = false;
+                        item.Peripheral.Remove(PeripheralType.Barcode);
+                    }
+                }
+
+                //Process Removed camera and barcodes
+                var toBeRemoved = ReusableCameraCollection.Where(h => h.IsCapturing).ToList();
+                foreach (var item in toBeRemoved.ToList())
+                {
+                    item.OnImageCapturedEvent -= OnMultiCameraPeripheralImageCaptured;
+                    item.OnBarcodeCapturedEvent -= OnBarcodePeripheralCaptured;
+                    item.OnCaptureSettingsChangedEvent -= OnCaptureSettingsChanged;
+                    item.StopCapturing();
+                    ReusableCameraCollection.Remove(item);
+                }
+            }
+            logger.Info("End stop cameras on peripheral update");
+        }
+
+        public void StartPeripheralsOnPeripheralUpdate()
+        {
+            logger.Info("Start peripherals on peripheral update");
+            StartPasswordPeripheralsOnPeripheralUpdate();
+            StartKeyboardPeripheralsOnPeripheralUpdate();
+            StartIrisPeripheralsOnPeripheralUpdate();
+            StartExternalPeripheralsOnPeripheralUpdate();
+            StartFpFingerPeripheralsOnPeripheralUpdate();
+            StartDevicesOnPeripheralUpdate();
+        }
+
+ 
+    }
+}

@@ -1,0 +1,209 @@
+using CefSharp.Wpf;
+using Common.UI.ViewModels;
+using Common.UI.Views;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheck.Core.Service.Biometric;
+using NCheck.Core.Service.Bluetooth;
+using NCheck.Core.Service.Camera;
+using NCheck.Core.Service.Database;
+using NCheck.Core.Service.Image;
+using NCheck.Core.Service.RestApi;
+using NCheck.Core.Service.Scanner;
+using NCheck.Core.Service.Speak;
+using NCheck.Database;
+using NCheckStandalone.Utils;
+using CyviLin.ViewModels;
+using Newtonsoft.Json;
+using PeripheralSDK;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Mvvm;
+using Prism.Regions;
+using System;
+using System.Collections.Generic;
+using System.Device.Location;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Timers;
+using System.Windows.Media.Imaging;
+using TransactionEventData = NCheck.Database.TransactionEventData;
+
+namespace CyviLin.ViewModels
+{
+    public partial class PeripheralGroupUserControlViewModel : BindableBase
+    {
+        ~PeripheralGroupUserControlViewModel()
+        {
+            if (hR3SbMPxHG != null)
+            {
+                hR3SbMPxHG.Elapsed -= FaceExistedTimerElapsed;
+            }
+
+            if (T8CSI3Qbjw != null)
+            {
+                T8CSI3Qbjw.Elapsed -= CaptureIdFirstTimerElapsed;
+            }
+        }
+
+        #region Private methods
+        private void OnCaptureSettingsChanged(ReusableCameraUserControlViewModel camera)
+        {
+            qKJSENc0p7.Info($"Restart camera on capture settings changed");
+            lock (_object)
+            {
+                try
+                {
+                    if (!ReusableCameraCollection.Contains(camera))
+                    {
+                        qKJSENc0p7.Error($"Can not find reusable camera view model");
+                        return;
+                    }
+
+                    var hardwareId = ((ICaptureDevice)camera.CurrentCamera).HardwareId;
+
+                    var peripheral = camera.Peripheral;
+                    var enableCameraCapture = camera.EnableCameraCapture;
+                    var enableBarcodeCapture = camera.EnableBarcodeCapture;
+
+                    var cameraService = ContainerLocator.Container.Resolve<ICameraService>();
+                    cameraService.RefreshSources();
+
+                    var source = cameraService.GetSources().Where(a => ((ICaptureDevice)a).HardwareId == hardwareId).FirstOrDefault();
+                    if (source == null)
+                    {
+                        qKJSENc0p7.Error($"Can not find camera device. May be it is unpluged.");
+                        return;
+                    }
+
+                    var deviceBack = CaptureDeviceList.Where(a => a.HardwareId == hardwareId).FirstOrDefault();
+                    CaptureDeviceList.Remove(deviceBack);
+
+                    camera.OnImageCapturedEvent -= HandleImageCaptured;
+                    camera.OnBarcodeCapturedEvent -= HandleBarcodeCaptured;
+                    camera.OnCaptureSettingsChangedEvent -= OnCaptureSettingsChanged;
+
+                    camera.StopCapturing();
+                    ReusableCameraCollection.Remove(camera);
+                    CaptureDeviceList.Add((ICaptureDevice)source);
+
+                    var newCamera = new ReusableCameraUserControlViewModel(SFeSkwL27q, lOvSeadm3e, true);
+
+                    if (NmuSaHODvp.IsFree())
+                    {
+                        newCamera.AllowManualCapture = true;
+                        newCamera.IsMultiFaceEnabled = phwSrArxDa.IsMultifaceEnabled;
+                    }
+
+                    newCamera.EnableCameraCapture = enableCameraCapture;
+                    newCamera.EnableBarcodeCapture = enableBarcodeCapture;
+
+                    newCamera.EnableDetectFaces = CameraCapturingFaceMode();
+                    newCamera.EnableDetectBarcode = CameraScanningBarcodeMode();
+
+                    newCamera.OnImageCapturedEvent += HandleImageCaptured;
+                    newCamera.OnBarcodeCapturedEvent += HandleBarcodeCaptured;
+                    newCamera.OnCaptureSettingsChangedEvent += OnCaptureSettingsChanged;
+
+                    newCamera.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(a => a.HardwareId == hardwareId).FirstOrDefault();
+
+                    newCamera.Peripheral = peripheral;
+
+                    newCamera.StartCapturing();
+                    ReusableCameraCollection.Add(newCamera);
+                }
+                catch(Exception ex)
+                {
+                    qKJSENc0p7.Error(ex);
+                }
+            }
+            qKJSENc0p7.Info($"End restart camera on capture settings changed");
+        }
+
+        private BitmapImage ConvertWsqToBmp(byte[] data)
+        {
+            try
+            {
+                MemoryStream ms = new MemoryStream();
+                ms.Write(data, 0, data.Length);
+                ms.Position = 0;
+                Image bmpImage = Image.FromStream(ms);
+
+                var bitmap = new BitmapImage();
+                bitmap.BeginInit();
+                MemoryStream memoryStream = new MemoryStream();
+                bmpImage.Save(memoryStream, ImageFormat.Bmp);
+                memoryStream.Seek(0, SeekOrigin.Begin);
+                bitmap.StreamSource = memoryStream;
+                bitmap.EndInit();
+
+                return bitmap;
+            }
+            catch(Exception ex)
+            {
+                throw ex;
+            }
+        }
+        #endregion
+
+        static PeripheralGroupUserControlViewModel()
+        {
+            qKJSENc0p7 = LoggerManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        }
+
+        #region Camera
+        private bool CameraCapturingIdMode(Peripheral a) => !IsPeripheralFiltered(a) && ((a.PeripheralType == PeripheralType.CAMERA) || (a.PeripheralType == PeripheralType.BARCODESCANNER && a.PeripheralCode.Contains("BARCODE_EXT")));
+
+        private bool CameraCapturingFaceMode(Peripheral a) => !IsPeripheralFiltered(a) && (a.PeripheralType == PeripheralType.IRISCAMERA);
+
+        private bool CameraCapturingCaptureMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINTCONTROLLER) && !IsPeripheralFiltered(a);
+
+        private bool CameraScanningBarcodeMode(Peripheral a) => (a.PeripheralType == PeripheralType.CAMERA) && !IsPeripheralFiltered(a);
+        private bool CameraNotScanningBarcodeMode(Peripheral a) => IsPeripheralFiltered(a);
+        #endregion
+
+        #region Fp
+        private bool FpCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINT || a.PeripheralType == PeripheralType.FINGERPRINTAUTHENTICATOR || (a.PeripheralType == PeripheralType.BARCODESCANNER && !a.PeripheralCode.Contains("BARCODE_EXT"))) && !IsPeripheralFiltered(a);
+
+        private bool FpNotAdded(Peripheral selected)
+        {
+            return !ReusableFingerCollection.Any(a => a.Peripheral == selected);
+        }
+
+        private void FFcontrollerDeviceListHasChanged()
+        {
+            TryToInitViewModels();
+        }
+
+        private bool FpControllerCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINTCONTROLLER) && !IsPeripheralFiltered(a);
+        #endregion
+
+        #region Iris
+        private bool IrisCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.IRISCAMERA) && !IsPeripheralFiltered(a);
+
+        private bool IrisNotCapturingMode(Peripheral a) => IsPeripheralFiltered(a);
+
+        private bool IrisNotAdded(Peripheral selected)
+        {
+            return !ReusableIrisCollection.Any(a => a.Peripheral == selected);
+        }
+
+        #endregion
+
+        #region External scanners
+        private bool ExernalScanningQr(Peripheral selected)
+        {
+            return selected.PeripheralType == PeripheralType.BARCODESCANNER && selected.PeripheralCode.Contains("BARCODE_EXT") && !IsPeripheralFiltered(selected);
+        }
+        #endregion
+
+        private bool ExternalScannerNotAdded(Peripheral selected)
+        {
+            return !ReusableExternalScannerCollection.Any(a => a.Peripheral == selected);
+        }
+    }
+}

@@ -1,0 +1,446 @@
+using CefSharp;
+using Common.UI.Domain;
+using Common.UI.EventAggregators;
+using Common.UI.Factories;
+using Common.UI.Helpers;
+using Common.UI.Managers;
+using Common.UI.Message.Business;
+using Common.UI.Message.Database;
+using Common.UI.Message.Employee;
+using Common.UI.Message.Security;
+using Common.UI.Models;
+using Common.UI.Models.Employee;
+using Common.UI.ViewModels;
+using Common.UI.Views;
+using MaterialDesignThemes.Wpf;
+using NCheck.Core;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheck.Core.Peripheral;
+using NCheck.Core.Peripheral.Specification;
+using NCheck.Core.Resources;
+using NCheck.Core.Service;
+using NCheck.Core.Service.Camera;
+using NCheck.Core.Util;
+using NCheck.Database.Common.Entities;
+using NCheckStandalone;
+using CyviLin.Controls;
+using CyviLin.Domain;
+using CyviLin.Views;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Mvvm;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Media;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Timers;
+using System.Windows;
+using static Common.UI.EventAggregators.ExtensionMethods;
+
+namespace CyviLin.ViewModels
+{
+    public partial class PeripheralGroupUserControlViewModel : BindableBase
+    {
+        /// <summary>
+        /// Handle response received from the API
+        /// </summary>
+        private async void OnApiResponseReceived(NCheckDataServicePayload payload)
+        {
+            logger.Info($"API Call Response Received");
+
+            if ((payload.Operation == NCheckOperation.SaveEvent || payload.Operation == NCheckOperation.RegisterEvent) && viewIDToViewModel.ContainsKey(payload))
+            {
+                logger.Info($"API Call Response Received: {NCheckOperation.SaveEvent}");
+
+                var viewModel = viewIDToViewModel[payload];
+
+                // common section
+                NCheckResponse<EventReport> response = null;
+                if (payload.Response != null)
+                {
+                    response = payload.Response as NCheckResponse<EventReport>;
+                }
+
+                // common seciton
+                if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue != null)
+                {
+                    logger.Info("API Call Response: Register event Status success");
+                }
+                else
+                {
+                    logger.Info("API Call Response: Register event not success");
+                }
+
+                if (response.StatusCode == NCheckResponseStatus.QuotaExceed)
+                {
+                    logger.Error(response.StatusDescription);
+                    viewIDToViewModel.Remove(payload);
+                    PeripheralGroupInfo.IsDataReady = false;
+                    NotifyScanFinished();
+                    PeripheralGroupInfo.Results.Clear();
+                    logger.Info($"Identify visitor event process finished.");
+                    logger.Info($"Register event process finished.");
+
+                    return;
+                }
+
+
+                var data = payload.Request as RegisterEventData;
+
+                var identityTypes = new List<PeripheralType>()
+                {
+                    PeripheralType.IDCardCapture,
+                    PeripheralType.PassportCapture,
+                    PeripheralType.DriverLicenseCapture
+                };
+                var idRegisterEventIdData = data.RegisterEventIdData.Where(x => identityTypes.Contains(x.Peripheral.Code.PeripheralType)).ToList();
+
+                var peripheral = data.RegisterEventIdData.First().Peripheral;
+                if (data.RegisterEventIdData.Count > 1)
+                    peripheral = data.RegisterEventIdData[1].Peripheral;
+
+
+                if (response.ReturnValue != null)
+                {
+                    if (response.ReturnValue.EventImage==null && idRegisterEventIdData.Count>0)
+                        response.ReturnValue.EventImage = idRegisterEventIdData[0].RawData;
+                    if (response.ReturnValue.EventLog != null && response.ReturnValue.EventLog.EventLogData == null)
+                        response.ReturnValue.EventLog.EventLogData = data.RegisterEventIdData;
+
+                    if (response.ReturnValue.UnidentifiedEventLogView != null && response.ReturnValue.UnidentifiedEventLogView.EventLogData == null)
+                        response.ReturnValue.UnidentifiedEventLogView.EventLogData = data.RegisterEventIdData;
+
+
+
+                        if (response.ReturnValue.ErrorEventId != null && response.ReturnValue.ErrorEventId > 0 && idRegisterEventIdData != null && idRegisterEventIdData.Count > 0)
+                    {
+                        ShowWatchListEvent(response, peripheral, idRegisterEventIdData);
+                    }
+
+                }
+
+
+                if (response.StatusCode == NCheckResponseStatus.EventPendingForApproval)
+                {
+                    PeripheralGroupInfo.IsDataReady = false;
+
+                    var identificationEvent = idRegisterEventIdData.FirstOrDefault(x => x.Peripheral.Code.PeripheralType == PeripheralType.FaceCapture);
+                    if (IsSelfEnrollmentAllowed() && identificationEvent != null)
+                    {
+
+                        var selfEnroll = new SelfEnrollClientUserControl();
+                        var vm = (selfEnroll.DataContext as SelfEnrollClientUserControlViewModel);
+                        vm.State = SelfEnrollClientUserControlViewModel.SEState.SESTART;
+                        vm.Image = CreateImage(identificationEvent.RawData);
+                        vm.ImageData = identificationEvent.RawData;
+
+                        if (!DialogHost.IsDialogOpen("RootDialog"))
+                            await DialogHost.Show(selfEnroll, "RootDialog",
+                                                 (sender, args) =>
+                                                 {
+                                                     
+                                                 });
+
+                        return;
+                    }
+                }
+
+                if (response.StatusCode == NCheckResponseStatus.UnAuthorizedLocation && !currentRequestQueue.IsFree() && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.Identify)
+                {
+                    logger.Info($"Start verification on duplicate identification");
+                    // this is where we need some special handling. We have to ask verification of the same visitor
+                    if (PeripheralGroupInfo.PeripheralList.Any(x => x.Code.PeripheralType == PeripheralType.FaceCapture || x.Code.PeripheralType == PeripheralType.FingerprintCapture))
+                    {
+                        if (PeripheralGroupInfo.Results != null && PeripheralGroupInfo.Results.Count > 0 && PeripheralGroupInfo.Results[0].RegisterEventIdData != null && !(PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FaceCapture) && PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FingerprintCapture)))
+                        {
+                            // we need id
+                            PeripheralGroupInfo.IsDataReady = false;
+                            PeripheralGroupInfo.NeedVerification = true;
+                            viewIDToViewModel.Remove(payload);
+                            StartOnlyVersificationProcess();
+                            WriteRealtimeLogForDuplicateVersification(viewModel, null);
+                            return;
+                        }
+
+                    }
+                    else
+                    {
+                        logger.Info($"No ID capture devices. Verify on identification failed need ID capture devices.");
+                    }
+
+                }
+
+                if (!currentRequestQueue.IsFree())
+                {
+                    Task.Factory.StartNew(() =>
+                    {
+                       
+                        logger.Info($"Started capture id document with barcode.");
+                        StartIDCaptureWithBarcode();
+                        logger.Info($"Finished capture id document with barcode.");
+                    });
+                }
+
+
+                if (response.StatusCode == NCheckResponseStatus.Success)
+                {
+                    WriteRealtimeLogForIdentification(response, peripheral, data);
+                    CanStartCaptureProcess(0);
+
+                    if (!currentRequestQueue.IsFree())
+                        ShowUnauthorizedCaptureEvent(response, peripheral, data);
+
+                    
+                    
+                }
+                else
+                {
+                    CanStartCaptureProcess(2);
+                }
+                
+                WriteRealtimeLogForIdentification(response, peripheral, viewModel, data);
+
+                viewIDToViewModel.Remove(payload);
+                
+                logger.Info($"Register event process finished.");
+                logger.Info($"Register event process finished.");
+
+            }
+
+            if (payload.Operation == NCheckOperation.UpdateIdentifiedEvent && viewIDToUpdateFreeEvent.Contains(payload))
+            {
+                logger.Info($"API Call Response Received: {NCheckOperation.UpdateIdentifiedEvent}");
+
+                try
+                {
+                    NCheckResponse<object> response = null;
+
+
+                    if (payload.Response != null)
+                    {
+                        response = payload.Response as NCheckResponse<object>;
+                    }
+
+                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    {
+                        logger.Info("API Call Response: Update identified event data Status success");
+
+
+
+                        var uploadIDsAfterUpdate = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.UploadActivitiesAfterUpdate, false);
+                        Task.Run(() => { ValidateDocuments(); });
+
+                    }
+                    else
+                    {
+                        logger.Error("Failed to update identified event");
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    logger.Error("Failed to update identified event");
+                    logger.Error(ex);
+                }
+                finally
+                {
+                    if (viewIDToUpdateFreeEvent.Contains(payload))
+                        viewIDToUpdateFreeEvent.Remove(payload);
+                }
+
+            }
+
+            if (payload.Operation == NCheckOperation.UpdateUnidentifiedEvent && viewIDToUpdateUnidentifiedFreeEvent.Contains(payload))
+            {
+                logger.Info($"API Call Response Received: {NCheckOperation.UpdateUnidentifiedEvent}");
+
+                try
+                {
+                    NCheckResponse<object> response = null;
+
+
+                    if (payload.Response != null)
+                    {
+                        response = payload.Response as NCheckResponse<object>;
+                    }
+
+                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    {
+                        logger.Info("API Call Response: Update un identified event data Status success");
+                        var uploadIDsAfterUpdate = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.UploadActivitiesAfterUpdate, false);
+                        if (string.Compare(userInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.WebClient)) == 0 && peripheralViewModel.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone && uploadIDsAfterUpdate && NCheck.Core.Util.ConnectionUtils.ConnectionStatus == NCheck.Core.Util.ConnectionStatus.Connected)
+                        {
+                            eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SendDBActivities | SyncOption.DownloadUpdates | SyncOption.UploadDocuments);
+                        }
+                        logger.Info("Finished updating unidentified event data");
+
+
+                    }
+                    else
+                    {
+                        logger.Error("Failed to update unidentified event");
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    logger.Error("Failed to update unidentified event");
+                    logger.Error(ex);
+                }
+                finally
+                {
+                    if (viewIDToUpdateUnidentifiedFreeEvent.Contains(payload))
+                    {
+                        logger.Info("Finished update unidentified event");
+                        viewIDToUpdateUnidentifiedFreeEvent.Remove(payload);
+                    }
+                }
+                
+            }
+
+            if (payload.Operation == NCheckOperation.SelfEnroll)
+            {
+                try
+                {
+                    NCheckResponse<AuthenticationError> response = null;
+
+                    if (payload.Response != null)
+                    {
+                        response = payload.Response as NCheckResponse<AuthenticationError>;
+                    }
+
+
+                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    {
+                        if (response.ReturnValue == AuthenticationError.Success)
+                        {
+                            PeripheralGroupMessage = Resource.SuccessfullyEnrolled_Str;
+                        }
+                        else if (response.ReturnValue == AuthenticationError.CloselyMatched)
+                        {
+                            PeripheralGroupMessage = Resource.ImageIsCloselyMatchineWithAnotherUser_Str;
+                        }
+                        else if (response.ReturnValue == AuthenticationError.InadequateLightning)
+                        {
+                            PeripheralGroupMessage = Resource.FailedToIdentifyCaptureWithEnoughLighting_Str;
+                        }
+                        else
+                        {
+                            PeripheralGroupMessage = Resource.FailedToEnroll_Str;
+                        }
+                        logger.Info($"SELF ENROLL: {response.ReturnValue.ToString()} ");
+                    }
+                    else
+                    {
+                        PeripheralGroupMessage = Resource.FailedToEnroll_Str;
+                        logger.Error($"SELF ENROLL: Failed to enroll");
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    logger.Error($"SELF ENROLL: Failed to enroll");
+                    logger.Error(ex);
+                }
+
+            }
+
+            if (payload.Operation == NCheckOperation.CancelSaveEvent && viewIDToEventReportVD.ContainsKey(payload))
+            {
+                logger.Info($"Cancel event API response received");
+                EventReportViewData eventReportVD = viewIDToEventReportVD[payload];
+                try
+                {
+                    NCheckResponse<long> response = null;
+
+
+                    if (payload.Response != null)
+                    {
+                        response = payload.Response as NCheckResponse<long>;
+                    }
+
+                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    {
+                        DeleteInitiatedNCheckEvent();
+                    }
+
+                    if (response.StatusCode == NCheckResponseStatus.CannotCloseIDDocumentEventInProgress)
+                    {
+                        logger.Error(response.StatusDescription);
+                        eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CloseNCheckComponent);
+                    }
+                    else if (response.StatusCode == NCheckResponseStatus.CannotDeleteEvent)
+                    {
+                        logger.Error(response.StatusDescription);
+                    }
+
+
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex);
+                }
+                finally
+                {
+                    eventReportVD.IsBusy = false;
+                    viewIDToEventReportVD.Remove(payload);
+                }
+            }
+
+            if (payload.Operation == NCheckOperation.GetUser && viewIDToEventReportVD.ContainsKey(payload))
+            {
+                logger.Info($"Get user API response received");
+                EventReportViewData eventReportVD = viewIDToEventReportVD[payload];
+                try
+                {
+                    NCheckResponse<byte[]> response = null;
+                    response = payload.Response as NCheckResponse<byte[]>;
+                    if (response != null)
+                    {
+                        if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.Success)
+                        {
+                            if (eventReportVD.Equals(eventReportVD))
+                            {
+                                try
+                                {
+                                    using (var memoryStream = new MemoryStream(response.ReturnValue))
+                                    {
+                                        eventReportVD.UserImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(memoryStream));
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    logger.Error(ex);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            logger.Error($"Get user image return value null");
+                        }
+                    }
+                    else
+                    {
+                        logger.Error($"Get user image response null");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex);
+                }
+                finally
+                {
+                    viewIDToEventReportVD.Remove(payload);
+                }
+            }
+        }
+    }
+}

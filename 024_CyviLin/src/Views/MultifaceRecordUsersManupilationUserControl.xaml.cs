@@ -1,0 +1,17 @@
+using BiometricSupport.BiometricFactory;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CyviLin.Views
+{
+    /// <summary>
+    /// Interaction logic for MultifaceRecordUsersManupilationUserControl.xaml
+    /// </summary>
+    public partial class MultifaceRecordUsersManupilationUserControl : UserControl
+    {
+        public MultifaceRecordUsersManupilationUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Microsoft.EntityFrameworkCore;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheckDatabase.Utils;
+
+namespace NCheckDatabase
+{
+    public partial class NCheckStandaloneAdminService : INCheckAdminService
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public NCheckResponse<List<EventReportWrapper>> GetEventReportsBefore(DateTime beforeTime, EventReportFilterType filterType)
+        {
+            jZgPkUnFQs.Info("Getting Event Reports");
+            try
+            {
+                List<EventReportWrapper> eventReports = new List<EventReportWrapper>();                
+                if (filterType==EventReportFilterType.All)
+                {
+                    jZgPkUnFQs.Info("Getting All Event Reports");
+                    eventReports.AddRange(GetAcceptedEventReports(beforeTime));
+                    eventReports.AddRange(GetRejectedEventReports(beforeTime));
+                    eventReports.AddRange(GetSuspiciousEventReports(beforeTime));                    
+                    eventReports.AddRange(GetMultiMatchEventReports(beforeTime));
+                    
+                }
+                else if (filterType == EventReportFilterType.LogStatusAccepted)
+                {
+                    eventReports.AddRange(GetAcceptedEventReports(beforeTime));
+                }
+                else if (filterType == EventReportFilterType.LogStatusRejected)
+                {
+                    eventReports.AddRange(GetRejectedEventReports(beforeTime));
+                }
+                else if (filterType == EventReportFilterType.SuspiciousEvent)
+                {
+                    eventReports.AddRange(GetSuspiciousEventReports(beforeTime));
+                }
+                else if (filterType == EventReportFilterType.MultiMatchEvent)
+                {
+                    eventReports.AddRange(GetMultiMatchEventReports(beforeTime));
+                }
+                eventReports = eventReports.OrderByDescending(e => e.EventTime).Take(50).ToList();
+                return new NCheckResponse<List<EventReportWrapper>>()
+                {
+                    StatusCode = NCheckResponseStatus.Success,
+                    ReturnValue = eventReports,
+                    StatusDescription = "Event logs data successfully retrieved."
+                };
+            }
+            catch (Exception exception)
+            {
+                jZgPkUnFQs.Error(exception);
+                return new NCheckResponse<List<EventReportWrapper>>()
+                {
+                    StatusCode = NCheckResponseStatus.Failure,
+                    ReturnValue = null,
+                    StatusDescription = "Failed to retrive event logs"
+                };
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private List<EventReportWrapper> GetMultiMatchEventReports(DateTime beforeTime)
+        {
+            jZgPkUnFQs.Info("Getting Multi Match Event Reports");
+            List<EventReportWrapper> eventReports = new List<EventReportWrapper>();
+            try
+            {
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application, null))
+                {
+                    List<UnIdentifiedEventLog> unidentifiedEventLogs = localDbContext.UnidentifiedEventLogs.Include(nameof(Person))
+                        .Include(p => p.CloseMatchData).ThenInclude(cm => cm.Person)
+                        .Where(x => x.ErrorEventType == (int)ErrorEventType.MULTI_MATCH_EVENT && x.IsDeleted != true && x.timeLocal <= beforeTime)
+                        .OrderByDescending(s => s.timeLocal).Take(50).ToList();
+                    foreach (var item in unidentifiedEventLogs)
+                    {
+                        UnIdentifiedIdData idData = localDbContext.UnIdentifiedIdData.FirstOrDefault(x => x.UnIdentifiedEventLogID == item.UnIdentifiedEventLogID);
+                        byte[] imageData = null;
+                        if (idData != null)
+                        {
+                            imageData = idData.RawData;
+                        }
+                        List<CloseMatch> closeMatchData = item.CloseMatchData.Where(c => c.FinalScore >= 48).ToList();                        
+                        int maxFinalScore = closeMatchData.Max(c => c.FinalScore);
+                        Person person = closeMatchData.Where(x => x.FinalScore == maxFinalScore).First().Person;
+                        EventReport eventReport = new EventReport()
+                        {
+                            ErrorEventId = item.UnIdentifiedEventLogID,
+                            EventImage = imageData,
+                            UnidentifiedEventLogView = new UnidentifiedEventLogView()
+                            {
+                                ErrorEventType = ErrorEventType.MULTI_MATCH_EVENT,
+                                EventTime = DateTime.SpecifyKind(item.timeLocal.ToUniversalTime(), DateTimeKind.Local),
+                                EventTimezone = item.TimeZone,
+                                CloseMatchingConut = closeMatchData.Count,
+                                MaximumScore = maxFinalScore,
+                                Person = person
+                            }
+                        };
+                        eventReports.Add(new EventReportWrapper()
+                        {
+                            EventReport = eventReport,
+                            EventTime = item.timeLocal
+                        });
+                    }
+                    return eventReports;
+                }
+            }
+            catch (Exception exception)
+            {
+                jZgPkUnFQs.Error(exception);
+                return eventReports;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private List<EventReportWrapper> GetSuspiciousEventReports(DateTime beforeTime)
+        {
+            jZgPkUnFQs.Info("Getting Unidentified Event Reports");
+            List<EventReportWrapper> eventReports = new List<EventReportWrapper>();
+            try
+            {
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application, null))
+                {
+                    List<UnIdentifiedEventLog> unidentifiedEventLogs = localDbContext.UnidentifiedEventLogs.Include(nameof(Person))
+                        .Where(x => x.ErrorEventType == (int)ErrorEventType.UNIDENTIFIED_EVENT && x.IsDeleted != true && x.timeLocal <= beforeTime)
+                        .OrderByDescending(s => s.timeLocal).Take(50).ToList();
+                    foreach (var item in unidentifiedEventLogs)
+                    {
+                        UnIdentifiedIdData idData = localDbContext.UnIdentifiedIdData.FirstOrDefault(x => x.UnIdentifiedEventLogID == item.UnIdentifiedEventLogID);
+                        byte[] imageData = null;
+                        if (idData != null)
+                        {
+                            imageData = idData.RawData;
+                        }
+                        EventReport eventReport = new EventReport()
+                        {
+                            ErrorEventId = item.UnIdentifiedEventLogID,
+                            EventImage = imageData,
+                            UnidentifiedEventLogView = new UnidentifiedEventLogView()
+                            {
+                                ErrorEventType = ErrorEventType.UNIDENTIFIED_EVENT,
+                                EventTime = DateTime.SpecifyKind(item.timeLocal.ToUniversalTime(), DateTimeKind.Local),
+                                EventTimezone = item.TimeZone,
+                            }
+                        };
+                        eventReports.Add(new EventReportWrapper()
+                        {
+                            EventReport = eventReport,
+                            EventTime = item.timeLocal
+                        });
+                    }
+                    return eventReports;
+                }
+            }
+            catch (Exception exception)
+            {
+                jZgPkUnFQs.Error(exception);
+                return eventReports;
+            }
+        }
+    }
+}

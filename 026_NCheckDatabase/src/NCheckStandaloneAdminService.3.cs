@@ -1,0 +1,364 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json;
+using BCrypt.Net;
+using System.IO;
+using Neurotec.Biometrics;
+using System.Text;
+using CsvHelper.Configuration;
+using System.Collections;
+using CsvHelper;
+using NCheck.Core.Service;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheckDatabase.Utils;
+
+namespace NCheckDatabase
+{
+    public partial class NCheckStandaloneAdminService : INCheckAdminService
+    {
+        private ClientInfo clientInfo;
+        private Settings Settings;
+        static readonly ILogger _log;
+
+        List<EventReportWrapper> GetBlackListEventReports(DateTime beforeTime)
+        {
+            _log.Info("Getting Black List Event Reports");
+
+            var eventReports = new List<EventReportWrapper>();
+            try
+            {
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                {
+                    var _unIdentifiedEventLog = new List<UnIdentifiedEventLog>();
+                    _unIdentifiedEventLog = dbContext.UnidentifiedEventLogs
+                        .Include("Person")
+                        .Where(x => x.ErrorEventType == (int)ErrorEventType.Blacklist
+                                    && !x.IsDeleted
+                                    && x.timeLocal <= beforeTime
+                                    && !x.Person.IsDeleted
+                        )
+                        .OrderByDescending(x => x.timeLocal)
+                        .Take(50)
+                        .ToList();
+
+                    foreach (var item in _unIdentifiedEventLog)
+                    {
+
+                        var _unIdentifiedIdData = dbContext.UnIdentifiedIdData.Where
+                                    (x => x.UnIdentifiedEventLogID == item.UnIdentifiedEventLogID)
+                            .FirstOrDefault();
+                        byte[] image = null;
+                        if (_unIdentifiedIdData != null)
+                        {
+                            image = _unIdentifiedIdData.RawData;
+
+                        }
+
+                        EventReport eventReport = new EventReport()
+                        {
+                            ErrorEventId = item.UnIdentifiedEventLogID,
+                            EventImage = image,
+                            UnidentifiedEventLogView = new UnidentifiedEventLogView()
+                            {
+                                ErrorEventType = ErrorEventType.Blacklist,
+                                EventTime = DateTime.SpecifyKind(item.timeLocal.ToUniversalTime(), DateTimeKind.Local),
+                                EventTimezone = item.TimeZone,
+                                Person = item.Person
+                            },
+                        };
+                        eventReports.Add(new EventReportWrapper() { EventReport = eventReport, EventTime = item.timeLocal });
+                    };
+
+                    return eventReports;
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+                return eventReports;
+            }
+        }
+
+        List<EventReportWrapper> GetWhiteListEventReports(DateTime beforeTime)
+        {
+            _log.Info("Getting White List Event Reports");
+
+            var eventReports = new List<EventReportWrapper>();
+            try
+            {
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                {
+                    var _readyEventLog = new List<EventLog>();
+                    _readyEventLog = dbContext.EventLogs
+                        .Include("Person")
+                        .Where(x => x.EventTimeLocal <= beforeTime
+                                    && !x.IsDeleted
+                                    && !x.Person.IsDeleted
+                        )
+                        .OrderByDescending(x => x.EventTimeLocal)
+                        .Take(50)
+                        .ToList();
+                    foreach (var item in _readyEventLog)
+                    {
+
+                        var _eventIdData = dbContext.EventIdData.Where
+                                    (x => x.EventLogID == item.EventLogID)
+                            .FirstOrDefault();
+                        byte[] image = null;
+                        if (_eventIdData != null)
+                        {
+                            image = _eventIdData.RawData;
+                        }
+
+                        EventReport eventReport = new EventReport()
+                        {
+                            EventLog = item,
+                            EventImage = image,
+                            WorkHourSummary = null
+                        };
+                        eventReports.Add(new EventReportWrapper() { EventReport = eventReport, EventTime = item.EventTimeLocal });
+                    }
+                    return eventReports;
+
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+                return eventReports;
+            }
+        }
+
+        public NCheckResponse<UnIdentifiedIdData> RemoveUnidentifiedIdData(UnIdentifiedIdData data)
+        {
+            try
+            {
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                {
+                    var foundData = dbContext.UnIdentifiedIdData
+                        .Where(x => x.UnidentifiedIdDataID == data.UnidentifiedIdDataID)
+                        .FirstOrDefault();
+                    if (foundData != null)
+                    {
+                        dbContext.UnIdentifiedIdData.Remove(foundData);
+                        dbContext.SaveChanges();
+                    }
+
+
+                    return new NCheckResponse<UnIdentifiedIdData>()
+                    {
+                        StatusCode = NCheckResponseStatus.Success,
+                        ReturnValue = foundData,
+                        StatusDescription = "Un identified data successfully removed."
+                    };
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+                return new NCheckResponse<UnIdentifiedIdData>()
+                {
+                    StatusCode = NCheckResponseStatus.Failure,
+                    ReturnValue = null,
+                    StatusDescription = "Failed to remove un identified data"
+                };
+
+            }
+        }
+
+        public NCheckResponse<bool> BackUpDataBase(string path)
+        {
+            try
+            {
+                List<string> failedData = new List<string>();
+                if (ExportPeople(path) == false)
+                {
+                    _log.Error("Error while backing up person");
+                    failedData.Add("People");
+                }
+
+                if (ExportAuthenticationData(path) == false)
+                {
+                    _log.Error("Error while backing up authentication data");
+                    failedData.Add("Biometric data");
+                }
+
+                if (ExportEventlogs(path) == false)
+                {
+                    _log.Error("Error while backing up event logs");
+                    failedData.Add("Eventlogs");
+                }
+
+                if (ExportSettings(path) == false)
+                {
+                    _log.Error("Error while backing up settings");
+                    failedData.Add("Settings");
+                }
+
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = failedData.Count == 0 ? NCheckResponseStatus.Success : NCheckResponseStatus.Failure,
+                    ReturnValue = true,
+                    StatusDescription = failedData.Count == 0 ? "Database backed up successfully." : "Failed backing up " + string.Join(",", failedData),
+                };
+            }
+            catch (Exception ex)
+            {
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = NCheckResponseStatus.Failure,
+                    ReturnValue = false,
+                    StatusDescription = "Error occurred while backing up database."
+                };
+            }
+        }
+
+        private bool ExportSettings(string path)
+        {
+            try
+            {
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                {
+                    var settings = dbContext.ServiceSettings.ToArray();
+                    if (settings.Length > 0)
+                    {
+                        var jsonData = JsonConvert.SerializeObject(settings);
+                        File.WriteAllText(Path.Combine(path, "settings.json"), jsonData);
+                    }
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+                return false;
+            }
+        }
+
+        public NCheckResponse<bool> ExportData(string path, bool shouldExportPerson, bool shouldExportAuthentication, bool shouldExportEventLogs)
+        {
+            if (shouldExportPerson == true && ExportPersonData(path) == false)
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = NCheckResponseStatus.Failure,
+                    ReturnValue = false,
+                    StatusDescription = "Error occurred while exporting person"
+                };
+
+            if (shouldExportEventLogs == true && ExportEventlogData(path) == false)
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = NCheckResponseStatus.Failure,
+                    ReturnValue = false,
+                    StatusDescription = "Error occurred while exporting eventlogs"
+                };
+
+            return new NCheckResponse<bool>()
+            {
+                StatusCode = NCheckResponseStatus.Success,
+                ReturnValue = true,
+                StatusDescription = "Data exported successfully."
+            };
+
+        }
+
+        public NCheckResponse<bool> ImportData(string path, bool shouldImportPerson, bool shouldImportAuthentication, bool shouldImportEventLogs)
+        {
+            try
+            {
+                try
+                {
+                    if (shouldImportPerson == true && ImportPeople(path) == false)
+                        _log.Error("Error occurred while importing persons");
+
+                    if (shouldImportEventLogs == true && ImportEventlogs(path) == false)
+                        _log.Error("Error occurred while importing eventlogs");
+                }
+                catch (Exception ex)
+                {
+                    return new NCheckResponse<bool>()
+                    {
+                        StatusCode = NCheckResponseStatus.Failure,
+                        ReturnValue = false,
+                        StatusDescription = "Error occured while importing."
+                    };
+                }
+
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = NCheckResponseStatus.Success,
+                    ReturnValue = false,
+                    StatusDescription = "Data imported successfully."
+                };
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = NCheckResponseStatus.Failure,
+                    ReturnValue = false,
+                    StatusDescription = "Error occured while restoring."
+                };
+
+            }
+        }
+
+        private bool ImportEventlogs(string path)
+        {
+            var result = true;
+
+            try
+            {
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                {
+                    var eventlog = dbContext.EventLogs
+                           .Include("Person")
+                           .ToList();
+                    if (eventlog != null)
+                    {
+                        IList<EventLogPairView> eventlogPairViews = new List<EventLogPairView>();
+                        if (File.Exists(Path.Combine(path, "EventLogData.csv")))
+                        {
+
+                            using (StreamReader reader = new StreamReader(Path.Combine(path, "EventLogData.csv"), Encoding.UTF8))
+                            using (CsvReader csvReader = new CsvReader(reader))
+                            {
+                                csvReader.Configuration.RegisterClassMap<EventLogMap>();
+                                eventlogPairViews = csvReader.GetRecords<EventLogPairView>().ToList();
+                            }
+
+                            if (eventlogPairViews != null)
+                            {
+
+                                foreach (var el in eventlogPairViews)
+                                {
+                                    ConvertToDBEventLog(dbContext, el);
+                                }
+
+                            }
+                            else
+                                return false;
+                        }
+
+                    }
+                    else
+                        return false;
+
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+                result = false;
+            }
+
+            return result;
+        }
+    }
+}

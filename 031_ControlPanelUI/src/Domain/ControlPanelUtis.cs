@@ -1,0 +1,7 @@
+namespace ControlPanelUI.Domain
+{
+    public static class ControlPanelUtis
+    {
+        public static string SETTINGSSTR = "";
+    }
+}
