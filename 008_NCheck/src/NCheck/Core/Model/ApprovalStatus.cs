@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace NCheck.Core.Model
 {
-    [JsonConverter(typeof(eZ9luw3vhRagJV3XYI.zqFyZZ8HEADxZebLoR<ApprovalStatus>), ApprovalStatus.NONE, "ApprovalStatus")]
+    [JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<ApprovalStatus>), ApprovalStatus.NONE, "ApprovalStatus")]
     public enum ApprovalStatus
     {
         APPROVED = 0,

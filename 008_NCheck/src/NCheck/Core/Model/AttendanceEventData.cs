@@ -6,10 +6,10 @@ namespace NCheck.Core.Model
     public class AttendanceEventData
     {
         [JsonProperty("eventTime")]
-        [JsonConverter(typeof(Utility.ConverterHelper.NCheckDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
 
         public DateTime EventTime { get; set; }
-        [JsonConverter(typeof(Utility.ConverterHelper.NCheckDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("clientEventTime")]
         public DateTime ClientEventTime { get; set; }
         [JsonProperty("eventTimeZone")]

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace NCheck.Core.Model
 {
-    [JsonConverter(typeof(eZ9luw3vhRagJV3XYI.zqFyZZ8HEADxZebLoR<AuthenticationDataStatus>), AuthenticationDataStatus.PENDING_ENROLLMENT, "AuthenticationDataStatus") ]
+    [JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<AuthenticationDataStatus>), AuthenticationDataStatus.PENDING_ENROLLMENT, "AuthenticationDataStatus") ]
     public enum AuthenticationDataStatus
     {
         PENDING_ENROLLMENT,

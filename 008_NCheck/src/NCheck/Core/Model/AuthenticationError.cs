@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<AuthenticationError>), AuthenticationError.UNKNOWN, "AuthenticationError")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<AuthenticationError>), AuthenticationError.UNKNOWN, "AuthenticationError")]
     public enum AuthenticationError
     {
         UNKNOWN = 0,

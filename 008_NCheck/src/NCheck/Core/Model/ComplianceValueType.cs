@@ -1,4 +1,3 @@
-using NCheck.Core.Json;
 using System;
 
 namespace NCheck.Core.Model
@@ -8,7 +7,7 @@ namespace NCheck.Core.Model
     /// Hence enum values are set to optimal value power of 2
     /// </summary>
     [Flags]
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<ComplianceValueType>), ComplianceValueType.NONE, "ComplianceValueType")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<ComplianceValueType>), ComplianceValueType.NONE, "ComplianceValueType")]
     public enum ComplianceValueType
     {
         /// <summary>

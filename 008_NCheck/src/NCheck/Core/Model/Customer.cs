@@ -95,11 +95,11 @@ namespace NCheck.Core.Model
         public byte[] Thumbnail { get => _thumbnail; set => _thumbnail = value; }
 
         [JsonProperty("createdAt")]
-        [JsonConverter(typeof(CustomDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get => _createdAt; set => _createdAt = value; }
 
         [JsonProperty("modifiedAt")]
-        [JsonConverter(typeof(CustomDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ModifiedAt { get => _modifiedAt; set => _modifiedAt = value; }
         public List<UserGroup> UserGroups { get => _userGroups; set => _userGroups = value; }
         public long OAuth2UserID { get => _oAuth2UserID; set => _oAuth2UserID = value; }

@@ -1,4 +1,3 @@
-using NCheck.Core.View;
 
 namespace NCheck.Core.Model
 {
@@ -9,7 +8,6 @@ namespace NCheck.Core.Model
     using System.Configuration;
     using Newtonsoft.Json;
     using NCheck.Core.Util;
-    using NCheck.Core.Constants;
     using Prism.Mvvm;
     using System.Windows.Threading;
 
@@ -354,7 +352,7 @@ namespace NCheck.Core.Model
         public IdentificationPersonType IdentifyPersonTypes
         {
             get =>
-                (this._identifyPersonTypes == IdentificationPersonType.UNKNOWN) ?
+                (this._identifyPersonTypes == IdentificationPersonType.Default) ?
                     IdentificationPersonType.VISITOR | IdentificationPersonType.EMPLOYEE :
                     this._identifyPersonTypes;
             set => this._identifyPersonTypes = value;

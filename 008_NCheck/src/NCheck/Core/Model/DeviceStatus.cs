@@ -1,10 +1,9 @@
-using NCheck.Core.Json;
 using Newtonsoft.Json;
 using Prism.Mvvm;
 
 namespace NCheck.Core.Model
 {
-    [JsonConverter(typeof(TolerantEnumConverter<DeviceStatus>), NOTREGISTERED, "DeviceStatus")]
+    [JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<DeviceStatus>), NOTREGISTERED, "DeviceStatus")]
     public enum DeviceStatus
     {
         NOTREGISTERED,

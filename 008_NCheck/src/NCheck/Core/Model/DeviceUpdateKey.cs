@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<DeviceUpdateKey>), UNKNOWN, "DeviceUpdateKey")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<DeviceUpdateKey>), UNKNOWN, "DeviceUpdateKey")]
     public enum DeviceUpdateKey
     {
         UNKNOWN,

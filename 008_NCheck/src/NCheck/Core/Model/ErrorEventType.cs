@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<ErrorEventType>), ERROR, "ErrorEventType")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<ErrorEventType>), ERROR, "ErrorEventType")]
     public enum ErrorEventType
     {
         OFFLINE,

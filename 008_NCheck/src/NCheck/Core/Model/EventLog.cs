@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using NCheck.Core.Jsonformatter;
 
 namespace NCheck.Core.Model
 {
@@ -65,7 +64,7 @@ namespace NCheck.Core.Model
         public string JobCode { get; set; }
 
         [JsonProperty("shiftStart", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(UTC_DateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ShiftStart { get; set; }
 
         [JsonProperty("shiftSpanSeconds", NullValueHandling = NullValueHandling.Ignore)]
@@ -102,11 +101,11 @@ namespace NCheck.Core.Model
         public string Address { get; set; }
 
         [JsonProperty("createdAt", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(UTC_DateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get; set; }
 
         [JsonProperty("modifiedAt", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(UTC_DateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ModifiedAt { get; set; }
 
         [JsonProperty("eventlogStatus", NullValueHandling = NullValueHandling.Ignore)]

@@ -9,7 +9,7 @@ namespace NCheck.Core.Model
         [JsonProperty("checkinId")]
         public long? CheckinId { get; set; }
 
-        [JsonProperty("checkinTime"), JsonConverter(typeof(DateTimeJsonConverter))]
+        [JsonProperty("checkinTime"), JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime? CheckinTime { get; set; }
 
         [JsonProperty("checkinTimezone")]
@@ -33,7 +33,7 @@ namespace NCheck.Core.Model
         [JsonProperty("checkoutId")]
         public long? CheckoutId { get; set; }
 
-        [JsonProperty("checkoutTime"), JsonConverter(typeof(DateTimeJsonConverter))]
+        [JsonProperty("checkoutTime"), JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime? CheckoutTime { get; set; }
 
         [JsonProperty("checkoutTimezone")]
@@ -66,7 +66,7 @@ namespace NCheck.Core.Model
         [JsonProperty("taskSystemId")]
         public string TaskSystemId { get; set; }
 
-        [JsonProperty("shiftStart"), JsonConverter(typeof(DateTimeJsonConverter))]
+        [JsonProperty("shiftStart"), JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime? ShiftStart { get; set; }
 
         [JsonProperty("shiftSpanSeconds")]
@@ -79,7 +79,7 @@ namespace NCheck.Core.Model
         [JsonProperty("isOtEnabled")]
         public bool IsOtEnabled { get; set; }
 
-        [JsonProperty("otStart"), JsonConverter(typeof(DateTimeJsonConverter))]
+        [JsonProperty("otStart"), JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime? OtStart { get; set; }
         
         [JsonProperty("otSpanSeconds")]

@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<EventOrigin>), ONLINE, "EventOrigin")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<EventOrigin>), ONLINE, "EventOrigin")]
     public enum EventOrigin
     {
         ONLINE,

@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<EventType>), NOTKNOWN, "EventType")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<EventType>), NOTKNOWN, "EventType")]
     public enum EventType
     {
          CHECKIN=0, 

@@ -3,7 +3,7 @@ namespace NCheck.Core.Model
     /// <summary>
     /// Event status based on event occurrence 
     /// </summary>
-    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Json.TolerantEnumConverter<EventlogStatus>), VALID, "EventlogStatus")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<EventlogStatus>), VALID, "EventlogStatus")]
     public enum EventlogStatus
     {
         VALID = 0,

@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<LeavePolicy>), NONE, "LeavePolicy")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<LeavePolicy>), NONE, "LeavePolicy")]
     public enum LeavePolicy
     {
         NONE,

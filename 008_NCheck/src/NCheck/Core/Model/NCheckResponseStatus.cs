@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<NCheckResponseStatus>), UNKNOWN_ERROR, "NCheckResponseStatus")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<NCheckResponseStatus>), UNKNOWN_ERROR, "NCheckResponseStatus")]
     public enum NCheckResponseStatus
     {
         UNKNOWN_ERROR = -1,

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using NCheck.Core.Model.Util;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
@@ -27,15 +26,15 @@ namespace NCheck.Core.Model
         [JsonProperty("passIdData")]
         public List<PassIdData> PassIdData { get; set; }
 
-        [JsonConverter(typeof(MyUnifiedFormat))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("deletedAt",NullValueHandling = NullValueHandling.Ignore)]
         public DateTime? DeletedAt { get; set; }
 
-        [JsonConverter(typeof(MyUnifiedFormat))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("createdAt",NullValueHandling = NullValueHandling.Ignore)]
         public DateTime CreatedAt { get; set; }
 
-        [JsonConverter(typeof(MyUnifiedFormat))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("modifiedAt", NullValueHandling = NullValueHandling.Ignore)]
         public DateTime? ModifiedAt { get; set; }
 

@@ -51,7 +51,7 @@ public class PassAssignment : BindableBase
 		get; set;
 	}
 
-	[JsonConverter(typeof(ISO8601DateTimeConverter))]
+	[JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
 	[JsonProperty("validFrom", NullValueHandling = NullValueHandling.Ignore)]
 	public DateTime ValidFrom
 	{
@@ -59,27 +59,27 @@ public class PassAssignment : BindableBase
 	}
 
 	[JsonProperty("validTo", NullValueHandling = NullValueHandling.Ignore)]
-	[JsonConverter(typeof(ISO8601DateTimeConverter))]
+	[JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
 	public DateTime? ValidTo
 	{
 		get; set;
 	}
 
-	[JsonConverter(typeof(ISO8601DateTimeConverter))]
+	[JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
 	[JsonProperty("deletedAt", NullValueHandling = NullValueHandling.Ignore)]
 	public DateTime? DeletedAt
 	{
 		get; set;
 	}
 
-	[JsonConverter(typeof(ISO8601DateTimeConverter))]
+	[JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
 	[JsonProperty("createdAt", NullValueHandling = NullValueHandling.Ignore)]
 	public DateTime CreatedAt
 	{
 		get; set;
 	}
 
-	[JsonConverter(typeof(ISO8601DateTimeConverter))]
+	[JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
 	[JsonProperty("modifiedAt", NullValueHandling = NullValueHandling.Ignore)]
 	public DateTime? ModifiedAt
 	{

@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<PeripheralConfigMode>), NONE, "PeripheralConfigMode")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<PeripheralConfigMode>), NONE, "PeripheralConfigMode")]
     public enum PeripheralConfigMode
     {
         IDENTIFICATION,

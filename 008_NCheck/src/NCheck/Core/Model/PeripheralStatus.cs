@@ -1,4 +1,3 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {

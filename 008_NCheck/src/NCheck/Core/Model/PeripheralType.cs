@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<PeripheralType>), UNKNOWN, "PeripheralType")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<PeripheralType>), UNKNOWN, "PeripheralType")]
     public enum PeripheralType
     {
         USER_ID,

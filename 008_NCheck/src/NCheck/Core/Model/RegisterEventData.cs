@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using NCheck.Core.Converter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +13,7 @@ namespace NCheck.Core.Model
         /// <summary>
         /// The date and time of the actual event
         /// </summary>
-        [JsonProperty("time"), JsonConverter(typeof(NCheckDateTimeConverter))]
+        [JsonProperty("time"), JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime Time { get; set; }
 
         /// <summary>
@@ -26,7 +25,7 @@ namespace NCheck.Core.Model
         /// <summary>
         /// The date and time of when the event was registered inn nCheck
         /// </summary>
-        [JsonProperty("recordTime"), JsonConverter(typeof(NCheckDateTimeConverter))]
+        [JsonProperty("recordTime"), JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime? RecordTime { get; set; }
 
         /// <summary>

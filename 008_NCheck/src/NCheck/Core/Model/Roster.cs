@@ -21,11 +21,11 @@ namespace NCheck.Core.Model
         public string RosterCreator { get; set; }
 
         [Newtonsoft.Json.JsonProperty("startDate")]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime StartDate { get; set; }
 
         [Newtonsoft.Json.JsonProperty("endDate")]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public Nullable<DateTime> EndDate { get; set; }
 
         public Customer Customer { get; set; }
@@ -44,15 +44,15 @@ namespace NCheck.Core.Model
         public int Repetition { get; set; }
 
         [Newtonsoft.Json.JsonProperty("createdAt")]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get; set; }
 
         [Newtonsoft.Json.JsonProperty("modifiedAt")]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ModifiedAt { get; set; }
 
         [Newtonsoft.Json.JsonProperty("deletedDate")]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public Nullable<DateTime> DeletedDate { get; set; }
 
         [Newtonsoft.Json.JsonProperty("systemId")]

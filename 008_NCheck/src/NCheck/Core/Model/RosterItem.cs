@@ -38,15 +38,15 @@ namespace NCheck.Core.Model
         public int DayNumber { get; set; }
 
         [Newtonsoft.Json.JsonProperty("createdAt", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get; set; }
 
         [Newtonsoft.Json.JsonProperty("modifiedAt", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ModifiedAt { get; set; }
 
         [Newtonsoft.Json.JsonProperty("deletedDate", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(NCheckDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public Nullable<DateTime> DeletedDate { get; set; }
 
         [Newtonsoft.Json.JsonProperty("systemId")]

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using NCheck.Core.Model.Enums;
 
 namespace NCheck.Core.Model
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using NCheck.Core.Model.Enums;
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +8,7 @@ namespace NCheck.Core.Model
     {
         [JsonProperty("eventId")]public long? EventlogID { get; set; }
 
-        [JsonConverter(typeof(CustomJsonDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("eventTime", NullValueHandling = NullValueHandling.Ignore)]
         public DateTime EventTime { get; set; }
 
@@ -56,7 +55,7 @@ namespace NCheck.Core.Model
         [JsonProperty("taskName", NullValueHandling = NullValueHandling.Ignore)] 
         public string TaskName { get; set; }
 
-        [JsonConverter(typeof(CustomJsonDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("shiftStart")] 
         public DateTime ShiftStart { get; set; }
 
@@ -69,7 +68,7 @@ namespace NCheck.Core.Model
         [JsonProperty("isOtEnabled")] 
         public bool IsOTEnabled { get; set; }
 
-        [JsonConverter(typeof(CustomJsonDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("otStart", NullValueHandling = NullValueHandling.Ignore)] 
         public DateTime? OtStart { get; set; }
 
@@ -88,7 +87,7 @@ namespace NCheck.Core.Model
         [JsonProperty("pairedEventId", NullValueHandling = NullValueHandling.Ignore)] 
         public long? PairedEventId { get; set; }
 
-        [JsonConverter(typeof(CustomJsonDateConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("pairedEventTime", NullValueHandling = NullValueHandling.Ignore)] 
         public DateTime? PairedEventTime { get; set; }
 

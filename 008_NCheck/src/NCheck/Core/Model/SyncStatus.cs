@@ -1,8 +1,7 @@
-using NCheck.Core.Json;
 
 namespace NCheck.Core.Model
 {
-    [Newtonsoft.Json.JsonConverter(typeof(TolerantEnumConverter<SyncStatus>), PENDING, "SyncStatus")]
+    [Newtonsoft.Json.JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<SyncStatus>), PENDING, "SyncStatus")]
     public enum SyncStatus
     {
         SUCCESS,

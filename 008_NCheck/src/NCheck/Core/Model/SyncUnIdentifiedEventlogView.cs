@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using NCheck.Core.Model.Enums;
 using System.Collections.Generic;
 
 namespace NCheck.Core.Model

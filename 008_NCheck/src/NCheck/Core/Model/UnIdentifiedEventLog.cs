@@ -1,5 +1,4 @@
 using log4net;
-using NCheck.Enum;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 using Newtonsoft.Json;
 
-using NCheck.Core.Common.Helpers;
 
 namespace NCheck.Core.Model
 {
@@ -28,15 +27,15 @@ namespace NCheck.Core.Model
         [JsonProperty("groupCode")]
         public string GroupCode { get; set; }
         [JsonProperty("createdAt")]
-        [JsonConverter(typeof(JSONDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get; set; }
 
-        [JsonConverter(typeof(JSONDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [JsonProperty("modifiedAt")]
         public DateTime ModifiedAt { get; set; }
 
         [JsonProperty("deletedDate", NullValueHandling =  NullValueHandling.Ignore)]
-        [JsonConverter(typeof(JSONDateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         [NotMapped]
         public DateTime? DeletedDate { get; set; }
 

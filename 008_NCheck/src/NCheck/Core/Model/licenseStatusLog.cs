@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using NCheck.Core.Model.Util;
 using System;
 
 namespace NCheck.Core.Model
@@ -14,7 +13,7 @@ namespace NCheck.Core.Model
         public LicenseStatus Status { get; set; }
 
         [JsonProperty("statusTime")]
-        [JsonConverter(typeof(MyUnifiedFormat))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime StatusTime { get; set; }
 
         [JsonProperty("message")]

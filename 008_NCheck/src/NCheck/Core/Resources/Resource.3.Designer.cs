@@ -17,7 +17,7 @@ namespace NCheck.Core.Resources {
         public static string EnterAPassword_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterAPassword_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EnterAPassword_Str", resourceCulture);
             }
         }
         
@@ -27,7 +27,7 @@ namespace NCheck.Core.Resources {
         public static string EnterEmployeeCode_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterEmployeeCode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EnterEmployeeCode_Str", resourceCulture);
             }
         }
         
@@ -37,7 +37,7 @@ namespace NCheck.Core.Resources {
         public static string EnterKioskMode_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterKioskMode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EnterKioskMode_Str", resourceCulture);
             }
         }
         
@@ -47,7 +47,7 @@ namespace NCheck.Core.Resources {
         public static string EnterKioskModeExitCode_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterKioskModeExitCode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EnterKioskModeExitCode_Str", resourceCulture);
             }
         }
         
@@ -57,7 +57,7 @@ namespace NCheck.Core.Resources {
         public static string EnterPassowrd_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterPassowrd_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EnterPassowrd_Str", resourceCulture);
             }
         }
         
@@ -67,7 +67,7 @@ namespace NCheck.Core.Resources {
         public static string ErorOccurredWhenIdentifyingUsersInGroup_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErorOccurredWhenIdentifyingUsersInGroup_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErorOccurredWhenIdentifyingUsersInGroup_Str", resourceCulture);
             }
         }
         
@@ -77,7 +77,7 @@ namespace NCheck.Core.Resources {
         public static string Error_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Error_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Error_Str", resourceCulture);
             }
         }
         
@@ -87,7 +87,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorConnectingTheServer_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorConnectingTheServer_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorConnectingTheServer_Str", resourceCulture);
             }
         }
         
@@ -97,7 +97,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorGeneratingDiagnosticInformation_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorGeneratingDiagnosticInformation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorGeneratingDiagnosticInformation_Str", resourceCulture);
             }
         }
         
@@ -107,7 +107,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorInRecordingEvent_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorInRecordingEvent_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorInRecordingEvent_Str", resourceCulture);
             }
         }
         
@@ -117,7 +117,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorInRestoreBackupConfiguration_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorInRestoreBackupConfiguration_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorInRestoreBackupConfiguration_Str", resourceCulture);
             }
         }
         
@@ -127,7 +127,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccuredWhileRestoring_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccuredWhileRestoring_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccuredWhileRestoring_Str", resourceCulture);
             }
         }
         
@@ -137,7 +137,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccurredWhileBackingUp_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurredWhileBackingUp_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccurredWhileBackingUp_Str", resourceCulture);
             }
         }
         
@@ -147,7 +147,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccurredWhileChangingPassword_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurredWhileChangingPassword_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccurredWhileChangingPassword_Str", resourceCulture);
             }
         }
         
@@ -157,7 +157,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccurredWhileEnrollingUnIdentifiedData_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurredWhileEnrollingUnIdentifiedData_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccurredWhileEnrollingUnIdentifiedData_Str", resourceCulture);
             }
         }
         
@@ -167,7 +167,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccurredWhileExporting_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurredWhileExporting_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccurredWhileExporting_Str", resourceCulture);
             }
         }
         
@@ -177,7 +177,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccurredWhileRestoring_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurredWhileRestoring_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccurredWhileRestoring_Str", resourceCulture);
             }
         }
         
@@ -187,7 +187,7 @@ namespace NCheck.Core.Resources {
         public static string ErrorOccurredWhileUpdatingUser_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurredWhileUpdatingUser_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ErrorOccurredWhileUpdatingUser_Str", resourceCulture);
             }
         }
         
@@ -197,7 +197,7 @@ namespace NCheck.Core.Resources {
         public static string EventDate_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventDate_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EventDate_Str", resourceCulture);
             }
         }
         
@@ -207,7 +207,7 @@ namespace NCheck.Core.Resources {
         public static string EventLogImageSize_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventLogImageSize_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EventLogImageSize_Str", resourceCulture);
             }
         }
         
@@ -217,7 +217,7 @@ namespace NCheck.Core.Resources {
         public static string EventLogs_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventLogs_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EventLogs_Str", resourceCulture);
             }
         }
         
@@ -227,7 +227,7 @@ namespace NCheck.Core.Resources {
         public static string EventLogsTab_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventLogsTab_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EventLogsTab_Str", resourceCulture);
             }
         }
         
@@ -237,7 +237,7 @@ namespace NCheck.Core.Resources {
         public static string Events_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Events_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Events_Str", resourceCulture);
             }
         }
         
@@ -247,7 +247,7 @@ namespace NCheck.Core.Resources {
         public static string EventTime_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventTime_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EventTime_Str", resourceCulture);
             }
         }
         
@@ -257,7 +257,7 @@ namespace NCheck.Core.Resources {
         public static string EventType_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventType_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EventType_Str", resourceCulture);
             }
         }
         
@@ -267,7 +267,7 @@ namespace NCheck.Core.Resources {
         public static string ExecutablePathCannotBeEmpty_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExecutablePathCannotBeEmpty_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExecutablePathCannotBeEmpty_Str", resourceCulture);
             }
         }
         
@@ -277,7 +277,7 @@ namespace NCheck.Core.Resources {
         public static string ExistingDatabaseEncryptionPasswordError_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExistingDatabaseEncryptionPasswordError_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExistingDatabaseEncryptionPasswordError_Str", resourceCulture);
             }
         }
         
@@ -287,7 +287,7 @@ namespace NCheck.Core.Resources {
         public static string Exit_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Exit_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Exit_Str", resourceCulture);
             }
         }
         
@@ -297,7 +297,7 @@ namespace NCheck.Core.Resources {
         public static string ExitCode_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExitCode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExitCode_Str", resourceCulture);
             }
         }
         
@@ -307,7 +307,7 @@ namespace NCheck.Core.Resources {
         public static string ExitKioskMode_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExitKioskMode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExitKioskMode_Str", resourceCulture);
             }
         }
         
@@ -317,7 +317,7 @@ namespace NCheck.Core.Resources {
         public static string EXPORT_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EXPORT_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EXPORT_Str", resourceCulture);
             }
         }
         
@@ -327,7 +327,7 @@ namespace NCheck.Core.Resources {
         public static string ExportLowerCase_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExportLowerCase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExportLowerCase_Str", resourceCulture);
             }
         }
         
@@ -337,7 +337,7 @@ namespace NCheck.Core.Resources {
         public static string ExportOperationDoneSuccessfully_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExportOperationDoneSuccessfully_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExportOperationDoneSuccessfully_Str", resourceCulture);
             }
         }
         
@@ -347,7 +347,7 @@ namespace NCheck.Core.Resources {
         public static string EXPORTPERSONDATA_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EXPORTPERSONDATA_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EXPORTPERSONDATA_Str", resourceCulture);
             }
         }
         
@@ -357,7 +357,7 @@ namespace NCheck.Core.Resources {
         public static string ExternalExecutablePath_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExternalExecutablePath_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExternalExecutablePath_Str", resourceCulture);
             }
         }
         
@@ -367,7 +367,7 @@ namespace NCheck.Core.Resources {
         public static string ExternalExecutables_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExternalExecutables_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExternalExecutables_Str", resourceCulture);
             }
         }
         
@@ -377,7 +377,7 @@ namespace NCheck.Core.Resources {
         public static string ExternalScanners_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExternalScanners_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ExternalScanners_Str", resourceCulture);
             }
         }
         
@@ -387,7 +387,7 @@ namespace NCheck.Core.Resources {
         public static string EyeCaptured_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EyeCaptured_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("EyeCaptured_Str", resourceCulture);
             }
         }
         
@@ -397,7 +397,7 @@ namespace NCheck.Core.Resources {
         public static string FaceCaptured_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceCaptured_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceCaptured_Str", resourceCulture);
             }
         }
         
@@ -407,7 +407,7 @@ namespace NCheck.Core.Resources {
         public static string FaceConfidenceThreshold_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceConfidenceThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceConfidenceThreshold_Str", resourceCulture);
             }
         }
         
@@ -417,7 +417,7 @@ namespace NCheck.Core.Resources {
         public static string FaceEnrollImportantDescription1 {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceEnrollImportantDescription1", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceEnrollImportantDescription1", resourceCulture);
             }
         }
         
@@ -428,7 +428,7 @@ namespace NCheck.Core.Resources {
         public static string FaceEnrollImportantDescription2 {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceEnrollImportantDescription2", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceEnrollImportantDescription2", resourceCulture);
             }
         }
         
@@ -438,7 +438,7 @@ namespace NCheck.Core.Resources {
         public static string FaceLivenessMode_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceLivenessMode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceLivenessMode_Str", resourceCulture);
             }
         }
         
@@ -448,7 +448,7 @@ namespace NCheck.Core.Resources {
         public static string FaceQualityThreshold_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceQualityThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceQualityThreshold_Str", resourceCulture);
             }
         }
         
@@ -458,7 +458,7 @@ namespace NCheck.Core.Resources {
         public static string FaceQualityThresholdDetectWithMask_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceQualityThresholdDetectWithMask_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceQualityThresholdDetectWithMask_Str", resourceCulture);
             }
         }
         
@@ -468,7 +468,7 @@ namespace NCheck.Core.Resources {
         public static string FaceRejectedDuplicateFound_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceRejectedDuplicateFound_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceRejectedDuplicateFound_Str", resourceCulture);
             }
         }
         
@@ -478,7 +478,7 @@ namespace NCheck.Core.Resources {
         public static string Faces_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Faces_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Faces_Str", resourceCulture);
             }
         }
         
@@ -488,7 +488,7 @@ namespace NCheck.Core.Resources {
         public static string FaceTemplateSize_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceTemplateSize_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FaceTemplateSize_Str", resourceCulture);
             }
         }
         
@@ -498,7 +498,7 @@ namespace NCheck.Core.Resources {
         public static string failed_retrieve_data_retry {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("failed_retrieve_data_retry", o2AxSiIBjP);
+                return ResourceManager.GetString("failed_retrieve_data_retry", resourceCulture);
             }
         }
         
@@ -508,7 +508,7 @@ namespace NCheck.Core.Resources {
         public static string FAILED_TO_EXTRACT_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FAILED_TO_EXTRACT_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FAILED_TO_EXTRACT_Str", resourceCulture);
             }
         }
         
@@ -518,7 +518,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToEnroll_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToEnroll_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToEnroll_Str", resourceCulture);
             }
         }
         
@@ -528,7 +528,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToExportData_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToExportData_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToExportData_Str", resourceCulture);
             }
         }
         
@@ -538,7 +538,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToIdentify_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToIdentify_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToIdentify_Str", resourceCulture);
             }
         }
         
@@ -548,7 +548,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToIdentifyCaptureWithEnoughLighting_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToIdentifyCaptureWithEnoughLighting_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToIdentifyCaptureWithEnoughLighting_Str", resourceCulture);
             }
         }
         
@@ -558,7 +558,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToIdentifyTryAgain_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToIdentifyTryAgain_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToIdentifyTryAgain_Str", resourceCulture);
             }
         }
         
@@ -568,7 +568,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToIdentifyTryWithDifferentLighting_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToIdentifyTryWithDifferentLighting_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToIdentifyTryWithDifferentLighting_Str", resourceCulture);
             }
         }
         
@@ -578,7 +578,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToIdentifyUsersAssignedToGroup_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToIdentifyUsersAssignedToGroup_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToIdentifyUsersAssignedToGroup_Str", resourceCulture);
             }
         }
         
@@ -588,7 +588,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToImportData_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToImportData_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToImportData_Str", resourceCulture);
             }
         }
         
@@ -598,7 +598,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToRetrieveUsersAssignedToGroup_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToRetrieveUsersAssignedToGroup_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToRetrieveUsersAssignedToGroup_Str", resourceCulture);
             }
         }
         
@@ -608,7 +608,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToSaveTheFileAccessDeniedToSelectedPath_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToSaveTheFileAccessDeniedToSelectedPath_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToSaveTheFileAccessDeniedToSelectedPath_Str", resourceCulture);
             }
         }
         
@@ -618,7 +618,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToSaveTheFileFilePathTooLongTryAShorterFilePath_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToSaveTheFileFilePathTooLongTryAShorterFilePath_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToSaveTheFileFilePathTooLongTryAShorterFilePath_Str", resourceCulture);
             }
         }
         
@@ -628,7 +628,7 @@ namespace NCheck.Core.Resources {
         public static string FailedToSaveTheFileTryADifferentLocation_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToSaveTheFileTryADifferentLocation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FailedToSaveTheFileTryADifferentLocation_Str", resourceCulture);
             }
         }
         
@@ -638,7 +638,7 @@ namespace NCheck.Core.Resources {
         public static string FalseMatch_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FalseMatch_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FalseMatch_Str", resourceCulture);
             }
         }
         
@@ -648,7 +648,7 @@ namespace NCheck.Core.Resources {
         public static string FileName_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FileName_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FileName_Str", resourceCulture);
             }
         }
         
@@ -658,7 +658,7 @@ namespace NCheck.Core.Resources {
         public static string FileSuccessfullySaved_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FileSuccessfullySaved_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FileSuccessfullySaved_Str", resourceCulture);
             }
         }
         
@@ -668,7 +668,7 @@ namespace NCheck.Core.Resources {
         public static string FILTERBY_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FILTERBY_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FILTERBY_Str", resourceCulture);
             }
         }
         
@@ -680,7 +680,7 @@ namespace NCheck.Core.Resources {
         public static string FingerEnrollImportantDescription1 {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerEnrollImportantDescription1", o2AxSiIBjP);
+                return ResourceManager.GetString("FingerEnrollImportantDescription1", resourceCulture);
             }
         }
         
@@ -694,7 +694,7 @@ namespace NCheck.Core.Resources {
         public static string FingerEnrollImportantDescription2 {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerEnrollImportantDescription2", o2AxSiIBjP);
+                return ResourceManager.GetString("FingerEnrollImportantDescription2", resourceCulture);
             }
         }
         
@@ -704,7 +704,7 @@ namespace NCheck.Core.Resources {
         public static string FingerQualityThreshold_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerQualityThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FingerQualityThreshold_Str", resourceCulture);
             }
         }
         
@@ -714,7 +714,7 @@ namespace NCheck.Core.Resources {
         public static string FingerRejectedDuplicateFound {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerRejectedDuplicateFound", o2AxSiIBjP);
+                return ResourceManager.GetString("FingerRejectedDuplicateFound", resourceCulture);
             }
         }
         
@@ -724,7 +724,7 @@ namespace NCheck.Core.Resources {
         public static string Fingers_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Fingers_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Fingers_Str", resourceCulture);
             }
         }
         
@@ -734,7 +734,7 @@ namespace NCheck.Core.Resources {
         public static string FingerScannerNotDetecting_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerScannerNotDetecting_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FingerScannerNotDetecting_Str", resourceCulture);
             }
         }
         
@@ -744,7 +744,7 @@ namespace NCheck.Core.Resources {
         public static string Finish_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Finish_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Finish_Str", resourceCulture);
             }
         }
         
@@ -754,7 +754,7 @@ namespace NCheck.Core.Resources {
         public static string FINISHED_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FINISHED_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FINISHED_Str", resourceCulture);
             }
         }
         
@@ -764,7 +764,7 @@ namespace NCheck.Core.Resources {
         public static string FINISHUpperCase_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FINISHUpperCase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FINISHUpperCase_Str", resourceCulture);
             }
         }
         
@@ -774,7 +774,7 @@ namespace NCheck.Core.Resources {
         public static string first_check_in {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("first_check_in", o2AxSiIBjP);
+                return ResourceManager.GetString("first_check_in", resourceCulture);
             }
         }
         
@@ -784,7 +784,7 @@ namespace NCheck.Core.Resources {
         public static string FirstName_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FirstName_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FirstName_Str", resourceCulture);
             }
         }
         
@@ -794,7 +794,7 @@ namespace NCheck.Core.Resources {
         public static string FirstNameIsEmpty_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FirstNameIsEmpty_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FirstNameIsEmpty_Str", resourceCulture);
             }
         }
         
@@ -804,7 +804,7 @@ namespace NCheck.Core.Resources {
         public static string FlipImageHorizontally_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FlipImageHorizontally_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FlipImageHorizontally_Str", resourceCulture);
             }
         }
         
@@ -814,7 +814,7 @@ namespace NCheck.Core.Resources {
         public static string FlipImageVertically_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FlipImageVertically_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("FlipImageVertically_Str", resourceCulture);
             }
         }
         
@@ -824,7 +824,7 @@ namespace NCheck.Core.Resources {
         public static string ForceDeactivation_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ForceDeactivation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ForceDeactivation_Str", resourceCulture);
             }
         }
         
@@ -834,7 +834,7 @@ namespace NCheck.Core.Resources {
         public static string From_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("From_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("From_Str", resourceCulture);
             }
         }
         
@@ -844,7 +844,7 @@ namespace NCheck.Core.Resources {
         public static string GENERAL_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GENERAL_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("GENERAL_Str", resourceCulture);
             }
         }
         
@@ -854,7 +854,7 @@ namespace NCheck.Core.Resources {
         public static string Generate_Dignostic_Data_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Generate_Dignostic_Data_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Generate_Dignostic_Data_Str", resourceCulture);
             }
         }
         
@@ -864,7 +864,7 @@ namespace NCheck.Core.Resources {
         public static string Generate_Dignostic_Description_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Generate_Dignostic_Description_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Generate_Dignostic_Description_Str", resourceCulture);
             }
         }
         
@@ -874,7 +874,7 @@ namespace NCheck.Core.Resources {
         public static string Generate_Dignostic_IncludeDB_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Generate_Dignostic_IncludeDB_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Generate_Dignostic_IncludeDB_Str", resourceCulture);
             }
         }
         
@@ -884,7 +884,7 @@ namespace NCheck.Core.Resources {
         public static string GENERATEDIAGNOSTICINFO_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GENERATEDIAGNOSTICINFO_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("GENERATEDIAGNOSTICINFO_Str", resourceCulture);
             }
         }
         
@@ -894,7 +894,7 @@ namespace NCheck.Core.Resources {
         public static string GenerateDiagnosticInfoLowerCase_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GenerateDiagnosticInfoLowerCase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("GenerateDiagnosticInfoLowerCase_Str", resourceCulture);
             }
         }
         
@@ -904,7 +904,7 @@ namespace NCheck.Core.Resources {
         public static string GeneratingDeactivationIdFailedReason_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GeneratingDeactivationIdFailedReason_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("GeneratingDeactivationIdFailedReason_Str", resourceCulture);
             }
         }
         
@@ -914,7 +914,7 @@ namespace NCheck.Core.Resources {
         public static string Goodbye_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Goodbye_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Goodbye_Str", resourceCulture);
             }
         }
         
@@ -924,7 +924,7 @@ namespace NCheck.Core.Resources {
         public static string GPU_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GPU_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("GPU_Str", resourceCulture);
             }
         }
         
@@ -934,7 +934,7 @@ namespace NCheck.Core.Resources {
         public static string GuidanceMessage_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GuidanceMessage_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("GuidanceMessage_Str", resourceCulture);
             }
         }
         
@@ -944,7 +944,7 @@ namespace NCheck.Core.Resources {
         public static string HatDetectionThreshold_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("HatDetectionThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("HatDetectionThreshold_Str", resourceCulture);
             }
         }
         
@@ -954,7 +954,7 @@ namespace NCheck.Core.Resources {
         public static string High_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("High_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("High_Str", resourceCulture);
             }
         }
         
@@ -964,7 +964,7 @@ namespace NCheck.Core.Resources {
         public static string HighSpeedFaceDetection_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("HighSpeedFaceDetection_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("HighSpeedFaceDetection_Str", resourceCulture);
             }
         }
         
@@ -974,7 +974,7 @@ namespace NCheck.Core.Resources {
         public static string Host_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Host_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Host_Str", resourceCulture);
             }
         }
         
@@ -984,7 +984,7 @@ namespace NCheck.Core.Resources {
         public static string Identification_AllowIDOnly_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Identification_AllowIDOnly_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Identification_AllowIDOnly_Str", resourceCulture);
             }
         }
         
@@ -994,7 +994,7 @@ namespace NCheck.Core.Resources {
         public static string Identification_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Identification_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Identification_Str", resourceCulture);
             }
         }
         
@@ -1004,7 +1004,7 @@ namespace NCheck.Core.Resources {
         public static string Identification_VerifyUnknown_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Identification_VerifyUnknown_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Identification_VerifyUnknown_Str", resourceCulture);
             }
         }
         
@@ -1014,7 +1014,7 @@ namespace NCheck.Core.Resources {
         public static string IdentificationOrPass_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IdentificationOrPass_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IdentificationOrPass_Str", resourceCulture);
             }
         }
         
@@ -1024,7 +1024,7 @@ namespace NCheck.Core.Resources {
         public static string IdentifiedImage_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IdentifiedImage_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IdentifiedImage_Str", resourceCulture);
             }
         }
         
@@ -1034,7 +1034,7 @@ namespace NCheck.Core.Resources {
         public static string IGNOREANDCONTINUE_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IGNOREANDCONTINUE_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IGNOREANDCONTINUE_Str", resourceCulture);
             }
         }
         
@@ -1044,7 +1044,7 @@ namespace NCheck.Core.Resources {
         public static string ImageIsCloselyMatchineWithAnotherUser_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ImageIsCloselyMatchineWithAnotherUser_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ImageIsCloselyMatchineWithAnotherUser_Str", resourceCulture);
             }
         }
         
@@ -1054,7 +1054,7 @@ namespace NCheck.Core.Resources {
         public static string IMPORT_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IMPORT_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IMPORT_Str", resourceCulture);
             }
         }
         
@@ -1064,7 +1064,7 @@ namespace NCheck.Core.Resources {
         public static string Important_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Important_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Important_Str", resourceCulture);
             }
         }
         
@@ -1074,7 +1074,7 @@ namespace NCheck.Core.Resources {
         public static string ImportDataFromPreviousVersion_Str {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ImportDataFromPreviousVersion_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ImportDataFromPreviousVersion_Str", resourceCulture);
             }
         }
         
@@ -1082,9 +1082,9 @@ namespace NCheck.Core.Resources {
         ///   Looks up a localized string similar to Import From.
         /// </summary>
         public static string ImportFrom_Str {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImpl.NoInlining)]
+            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ImportFrom_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ImportFrom_Str", resourceCulture);
             }
         }
     }

@@ -6,7 +6,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string ImportLowerCase_Str {
             get {
-                return ResourceManager.GetString("ImportLowerCase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ImportLowerCase_Str", resourceCulture);
             }
         }
         
@@ -15,7 +15,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IMPORTPERSONDATA_Str {
             get {
-                return ResourceManager.GetString("IMPORTPERSONDATA_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IMPORTPERSONDATA_Str", resourceCulture);
             }
         }
         
@@ -24,7 +24,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IncorrectExitCode_Str {
             get {
-                return ResourceManager.GetString("IncorrectExitCode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IncorrectExitCode_Str", resourceCulture);
             }
         }
         
@@ -33,7 +33,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Initializing_Str {
             get {
-                return ResourceManager.GetString("Initializing_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Initializing_Str", resourceCulture);
             }
         }
         
@@ -42,7 +42,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InitializingMatchingServer_Str {
             get {
-                return ResourceManager.GetString("InitializingMatchingServer_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InitializingMatchingServer_Str", resourceCulture);
             }
         }
         
@@ -51,7 +51,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string INPROGRESS_Str {
             get {
-                return ResourceManager.GetString("INPROGRESS_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("INPROGRESS_Str", resourceCulture);
             }
         }
         
@@ -60,7 +60,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IntegrateThridpartyScanner_Str {
             get {
-                return ResourceManager.GetString("IntegrateThridpartyScanner_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IntegrateThridpartyScanner_Str", resourceCulture);
             }
         }
         
@@ -69,7 +69,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IntervalBetweenConsecutiveFaceScans_Str {
             get {
-                return ResourceManager.GetString("IntervalBetweenConsecutiveFaceScans_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IntervalBetweenConsecutiveFaceScans_Str", resourceCulture);
             }
         }
         
@@ -78,7 +78,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string INVALID_CLIENT_TIME_Str {
             get {
-                return ResourceManager.GetString("INVALID_CLIENT_TIME_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("INVALID_CLIENT_TIME_Str", resourceCulture);
             }
         }
         
@@ -87,7 +87,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidBackupFilePassword_Str {
             get {
-                return ResourceManager.GetString("InvalidBackupFilePassword_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidBackupFilePassword_Str", resourceCulture);
             }
         }
         
@@ -96,7 +96,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidData_Str {
             get {
-                return ResourceManager.GetString("InvalidData_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidData_Str", resourceCulture);
             }
         }
         
@@ -105,7 +105,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidDatabaseFile_Str {
             get {
-                return ResourceManager.GetString("InvalidDatabaseFile_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidDatabaseFile_Str", resourceCulture);
             }
         }
         
@@ -114,7 +114,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidDatabaseSchemaName_Str {
             get {
-                return ResourceManager.GetString("InvalidDatabaseSchemaName_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidDatabaseSchemaName_Str", resourceCulture);
             }
         }
         
@@ -123,7 +123,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidDatabaseServer_Str {
             get {
-                return ResourceManager.GetString("InvalidDatabaseServer_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidDatabaseServer_Str", resourceCulture);
             }
         }
         
@@ -132,7 +132,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidDatabaseServerPort_Str {
             get {
-                return ResourceManager.GetString("InvalidDatabaseServerPort_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidDatabaseServerPort_Str", resourceCulture);
             }
         }
         
@@ -141,7 +141,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidDatabaseUserName_Str {
             get {
-                return ResourceManager.GetString("InvalidDatabaseUserName_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidDatabaseUserName_Str", resourceCulture);
             }
         }
         
@@ -150,7 +150,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidEmailUserName_Str {
             get {
-                return ResourceManager.GetString("InvalidEmailUserName_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidEmailUserName_Str", resourceCulture);
             }
         }
         
@@ -159,7 +159,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidFilePath_Str {
             get {
-                return ResourceManager.GetString("InvalidFilePath_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidFilePath_Str", resourceCulture);
             }
         }
         
@@ -168,7 +168,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidPassword_Str {
             get {
-                return ResourceManager.GetString("InvalidPassword_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidPassword_Str", resourceCulture);
             }
         }
         
@@ -177,7 +177,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidServerPort_Str {
             get {
-                return ResourceManager.GetString("InvalidServerPort_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidServerPort_Str", resourceCulture);
             }
         }
         
@@ -186,7 +186,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidServerUrl_Str {
             get {
-                return ResourceManager.GetString("InvalidServerUrl_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidServerUrl_Str", resourceCulture);
             }
         }
         
@@ -195,7 +195,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string InvalidToken_Str {
             get {
-                return ResourceManager.GetString("InvalidToken_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("InvalidToken_Str", resourceCulture);
             }
         }
         
@@ -204,7 +204,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisEnrollImportantDescription1 {
             get {
-                return ResourceManager.GetString("IrisEnrollImportantDescription1", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisEnrollImportantDescription1", resourceCulture);
             }
         }
         
@@ -213,7 +213,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisEnrollImportantDescription2 {
             get {
-                return ResourceManager.GetString("IrisEnrollImportantDescription2", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisEnrollImportantDescription2", resourceCulture);
             }
         }
         
@@ -222,7 +222,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Irises_Str {
             get {
-                return ResourceManager.GetString("Irises_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Irises_Str", resourceCulture);
             }
         }
         
@@ -231,7 +231,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisPositionBoth_str {
             get {
-                return ResourceManager.GetString("IrisPositionBoth_str", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisPositionBoth_str", resourceCulture);
             }
         }
         
@@ -240,7 +240,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisPositionLeft_str {
             get {
-                return ResourceManager.GetString("IrisPositionLeft_str", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisPositionLeft_str", resourceCulture);
             }
         }
         
@@ -249,7 +249,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisPositionRight_str {
             get {
-                return ResourceManager.GetString("IrisPositionRight_str", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisPositionRight_str", resourceCulture);
             }
         }
         
@@ -258,7 +258,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisPositionUnknown_str {
             get {
-                return ResourceManager.GetString("IrisPositionUnknown_str", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisPositionUnknown_str", resourceCulture);
             }
         }
         
@@ -267,7 +267,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisQualityThreshold_Str {
             get {
-                return ResourceManager.GetString("IrisQualityThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisQualityThreshold_Str", resourceCulture);
             }
         }
         
@@ -277,7 +277,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisRejectedDuplicateFound {
             get {
-                return ResourceManager.GetString("IrisRejectedDuplicateFound", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisRejectedDuplicateFound", resourceCulture);
             }
         }
         
@@ -286,7 +286,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IrisScannerNotDetecting_Str {
             get {
-                return ResourceManager.GetString("IrisScannerNotDetecting_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IrisScannerNotDetecting_Str", resourceCulture);
             }
         }
         
@@ -295,7 +295,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string IssuesWithLicenseActivation_Str {
             get {
-                return ResourceManager.GetString("IssuesWithLicenseActivation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("IssuesWithLicenseActivation_Str", resourceCulture);
             }
         }
         
@@ -304,7 +304,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KeepContactingEye_Str {
             get {
-                return ResourceManager.GetString("KeepContactingEye_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KeepContactingEye_Str", resourceCulture);
             }
         }
         
@@ -313,7 +313,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KeepStill_Str {
             get {
-                return ResourceManager.GetString("KeepStill_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KeepStill_Str", resourceCulture);
             }
         }
         
@@ -322,7 +322,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KeepTurningFaceFromSideToSide_Str {
             get {
-                return ResourceManager.GetString("KeepTurningFaceFromSideToSide_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KeepTurningFaceFromSideToSide_Str", resourceCulture);
             }
         }
         
@@ -331,7 +331,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Key_Str {
             get {
-                return ResourceManager.GetString("Key_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Key_Str", resourceCulture);
             }
         }
         
@@ -341,7 +341,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KeyboardIDGuidanceMessage_Str {
             get {
-                return ResourceManager.GetString("KeyboardIDGuidanceMessage_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KeyboardIDGuidanceMessage_Str", resourceCulture);
             }
         }
         
@@ -350,7 +350,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KeyStoreFile_Str {
             get {
-                return ResourceManager.GetString("KeyStoreFile_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KeyStoreFile_Str", resourceCulture);
             }
         }
         
@@ -359,7 +359,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KeyStorePassword_Str {
             get {
-                return ResourceManager.GetString("KeyStorePassword_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KeyStorePassword_Str", resourceCulture);
             }
         }
         
@@ -368,7 +368,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KIOSKMODEEXIT_Str {
             get {
-                return ResourceManager.GetString("KIOSKMODEEXIT_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KIOSKMODEEXIT_Str", resourceCulture);
             }
         }
         
@@ -377,7 +377,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string KioskModeExitCode_Str {
             get {
-                return ResourceManager.GetString("KioskModeExitCode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("KioskModeExitCode_Str", resourceCulture);
             }
         }
         
@@ -386,7 +386,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Language_Str {
             get {
-                return ResourceManager.GetString("Language_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Language_Str", resourceCulture);
             }
         }
         
@@ -395,7 +395,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Large_Str {
             get {
-                return ResourceManager.GetString("Large_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Large_Str", resourceCulture);
             }
         }
         
@@ -404,7 +404,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string last_check_out {
             get {
-                return ResourceManager.GetString("last_check_out", o2AxSiIBjP);
+                return ResourceManager.GetString("last_check_out", resourceCulture);
             }
         }
         
@@ -413,7 +413,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LastName_Str {
             get {
-                return ResourceManager.GetString("LastName_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LastName_Str", resourceCulture);
             }
         }
         
@@ -422,7 +422,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LastNameIsEmpty_Str {
             get {
-                return ResourceManager.GetString("LastNameIsEmpty_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LastNameIsEmpty_Str", resourceCulture);
             }
         }
         
@@ -431,7 +431,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseActivated_Str {
             get {
-                return ResourceManager.GetString("LicenseActivated_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseActivated_Str", resourceCulture);
             }
         }
         
@@ -440,7 +440,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseConfigurationsChangeAlert_Str {
             get {
-                return ResourceManager.GetString("LicenseConfigurationsChangeAlert_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseConfigurationsChangeAlert_Str", resourceCulture);
             }
         }
         
@@ -449,7 +449,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseEnabled_Str {
             get {
-                return ResourceManager.GetString("LicenseEnabled_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseEnabled_Str", resourceCulture);
             }
         }
         
@@ -458,7 +458,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFailed_Str {
             get {
-                return ResourceManager.GetString("LicenseFailed_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFailed_Str", resourceCulture);
             }
         }
         
@@ -467,7 +467,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFailedQuestionContactUs_Str {
             get {
-                return ResourceManager.GetString("LicenseFailedQuestionContactUs_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFailedQuestionContactUs_Str", resourceCulture);
             }
         }
         
@@ -476,7 +476,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFailedReason1_Str {
             get {
-                return ResourceManager.GetString("LicenseFailedReason1_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFailedReason1_Str", resourceCulture);
             }
         }
         
@@ -485,7 +485,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFailedReason2_Str {
             get {
-                return ResourceManager.GetString("LicenseFailedReason2_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFailedReason2_Str", resourceCulture);
             }
         }
         
@@ -494,7 +494,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFailedReason3_Str {
             get {
-                return ResourceManager.GetString("LicenseFailedReason3_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFailedReason3_Str", resourceCulture);
             }
         }
         
@@ -503,7 +503,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFailedReasons_Str {
             get {
-                return ResourceManager.GetString("LicenseFailedReasons_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFailedReasons_Str", resourceCulture);
             }
         }
         
@@ -512,7 +512,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFile_Str {
             get {
-                return ResourceManager.GetString("LicenseFile_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFile_Str", resourceCulture);
             }
         }
         
@@ -521,7 +521,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFileAtCannotBeUsed_Str {
             get {
-                return ResourceManager.GetString("LicenseFileAtCannotBeUsed_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFileAtCannotBeUsed_Str", resourceCulture);
             }
         }
         
@@ -530,7 +530,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseFileLocation_Str {
             get {
-                return ResourceManager.GetString("LicenseFileLocation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseFileLocation_Str", resourceCulture);
             }
         }
         
@@ -539,7 +539,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseManager_Str {
             get {
-                return ResourceManager.GetString("LicenseManager_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseManager_Str", resourceCulture);
             }
         }
         
@@ -548,7 +548,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseNotEnabled_Str {
             get {
-                return ResourceManager.GetString("LicenseNotEnabled_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseNotEnabled_Str", resourceCulture);
             }
         }
         
@@ -557,7 +557,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseNumber_Str {
             get {
-                return ResourceManager.GetString("LicenseNumber_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseNumber_Str", resourceCulture);
             }
         }
         
@@ -566,7 +566,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseObtainingFailed_Str {
             get {
-                return ResourceManager.GetString("LicenseObtainingFailed_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseObtainingFailed_Str", resourceCulture);
             }
         }
         
@@ -575,7 +575,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicensesAreObtained_Str {
             get {
-                return ResourceManager.GetString("LicensesAreObtained_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicensesAreObtained_Str", resourceCulture);
             }
         }
         
@@ -584,7 +584,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicensesWereNotObtained_Str {
             get {
-                return ResourceManager.GetString("LicensesWereNotObtained_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicensesWereNotObtained_Str", resourceCulture);
             }
         }
         
@@ -593,7 +593,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseText_Str {
             get {
-                return ResourceManager.GetString("LicenseText_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseText_Str", resourceCulture);
             }
         }
         
@@ -602,7 +602,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LicenseType_Str {
             get {
-                return ResourceManager.GetString("LicenseType_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LicenseType_Str", resourceCulture);
             }
         }
         
@@ -611,7 +611,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LimitFramesPerSecond_Str {
             get {
-                return ResourceManager.GetString("LimitFramesPerSecond_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LimitFramesPerSecond_Str", resourceCulture);
             }
         }
         
@@ -620,7 +620,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Lite_Str {
             get {
-                return ResourceManager.GetString("Lite_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Lite_Str", resourceCulture);
             }
         }
         
@@ -629,7 +629,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LivenessThreshold_Str {
             get {
-                return ResourceManager.GetString("LivenessThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LivenessThreshold_Str", resourceCulture);
             }
         }
         
@@ -638,7 +638,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LivenessTimeout_Str {
             get {
-                return ResourceManager.GetString("LivenessTimeout_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LivenessTimeout_Str", resourceCulture);
             }
         }
         
@@ -647,7 +647,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LOADDEFAULT_Str {
             get {
-                return ResourceManager.GetString("LOADDEFAULT_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LOADDEFAULT_Str", resourceCulture);
             }
         }
         
@@ -656,7 +656,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LOCATION_RESTRICTED_Str {
             get {
-                return ResourceManager.GetString("LOCATION_RESTRICTED_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LOCATION_RESTRICTED_Str", resourceCulture);
             }
         }
         
@@ -665,7 +665,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LocationIsRestricted_Str {
             get {
-                return ResourceManager.GetString("LocationIsRestricted_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LocationIsRestricted_Str", resourceCulture);
             }
         }
         
@@ -674,7 +674,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LocationPermissionsDeniedForApplication_Str {
             get {
-                return ResourceManager.GetString("LocationPermissionsDeniedForApplication_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LocationPermissionsDeniedForApplication_Str", resourceCulture);
             }
         }
         
@@ -683,7 +683,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LOGFILES_Str {
             get {
-                return ResourceManager.GetString("LOGFILES_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LOGFILES_Str", resourceCulture);
             }
         }
         
@@ -692,7 +692,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LogIn_Str {
             get {
-                return ResourceManager.GetString("LogIn_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LogIn_Str", resourceCulture);
             }
         }
         
@@ -701,7 +701,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LogOut_Str {
             get {
-                return ResourceManager.GetString("LogOut_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LogOut_Str", resourceCulture);
             }
         }
         
@@ -710,7 +710,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string LOGOUTUpperCase_Str {
             get {
-                return ResourceManager.GetString("LOGOUTUpperCase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("LOGOUTUpperCase_Str", resourceCulture);
             }
         }
         
@@ -719,7 +719,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Low_Str {
             get {
-                return ResourceManager.GetString("Low_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Low_Str", resourceCulture);
             }
         }
         
@@ -728,7 +728,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Mail_Str {
             get {
-                return ResourceManager.GetString("Mail_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Mail_Str", resourceCulture);
             }
         }
         
@@ -737,7 +737,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string ManualActivation_Str {
             get {
-                return ResourceManager.GetString("ManualActivation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ManualActivation_Str", resourceCulture);
             }
         }
         
@@ -746,7 +746,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MANUALACTIVATIONUpperCase_Str {
             get {
-                return ResourceManager.GetString("MANUALACTIVATIONUpperCase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MANUALACTIVATIONUpperCase_Str", resourceCulture);
             }
         }
         
@@ -755,7 +755,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string ManualCaptureOptions_Str {
             get {
-                return ResourceManager.GetString("ManualCaptureOptions_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ManualCaptureOptions_Str", resourceCulture);
             }
         }
         
@@ -764,7 +764,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string ManualCaptureStart_Str {
             get {
-                return ResourceManager.GetString("ManualCaptureStart_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ManualCaptureStart_Str", resourceCulture);
             }
         }
         
@@ -773,7 +773,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string ManualFaceSelection_Str {
             get {
-                return ResourceManager.GetString("ManualFaceSelection_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ManualFaceSelection_Str", resourceCulture);
             }
         }
         
@@ -782,7 +782,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string ManuallyObtainLicenseInfo_Str {
             get {
-                return ResourceManager.GetString("ManuallyObtainLicenseInfo_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ManuallyObtainLicenseInfo_Str", resourceCulture);
             }
         }
         
@@ -791,7 +791,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MarkForRecording_Str {
             get {
-                return ResourceManager.GetString("MarkForRecording_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MarkForRecording_Str", resourceCulture);
             }
         }
         
@@ -800,7 +800,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MaskDetectionMode_Str {
             get {
-                return ResourceManager.GetString("MaskDetectionMode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MaskDetectionMode_Str", resourceCulture);
             }
         }
         
@@ -809,7 +809,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MaskDetectionThreshold_Str {
             get {
-                return ResourceManager.GetString("MaskDetectionThreshold_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MaskDetectionThreshold_Str", resourceCulture);
             }
         }
         
@@ -818,7 +818,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MatchedImage_Str {
             get {
-                return ResourceManager.GetString("MatchedImage_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MatchedImage_Str", resourceCulture);
             }
         }
         
@@ -827,7 +827,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MATCHING_SERVER_ERROR_Str {
             get {
-                return ResourceManager.GetString("MATCHING_SERVER_ERROR_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MATCHING_SERVER_ERROR_Str", resourceCulture);
             }
         }
         
@@ -836,7 +836,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MatchingServerIsInitialized {
             get {
-                return ResourceManager.GetString("MatchingServerIsInitialized", o2AxSiIBjP);
+                return ResourceManager.GetString("MatchingServerIsInitialized", resourceCulture);
             }
         }
         
@@ -845,7 +845,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MatchingServerIsNotInitialized_Str {
             get {
-                return ResourceManager.GetString("MatchingServerIsNotInitialized_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MatchingServerIsNotInitialized_Str", resourceCulture);
             }
         }
         
@@ -854,7 +854,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MaximumFaceYaw_Str {
             get {
-                return ResourceManager.GetString("MaximumFaceYaw_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MaximumFaceYaw_Str", resourceCulture);
             }
         }
         
@@ -863,7 +863,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Medium_Str {
             get {
-                return ResourceManager.GetString("Medium_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Medium_Str", resourceCulture);
             }
         }
         
@@ -872,7 +872,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MigratingOldDatabase_Str {
             get {
-                return ResourceManager.GetString("MigratingOldDatabase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MigratingOldDatabase_Str", resourceCulture);
             }
         }
         
@@ -881,7 +881,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Mirror_Str {
             get {
-                return ResourceManager.GetString("Mirror_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Mirror_Str", resourceCulture);
             }
         }
         
@@ -890,7 +890,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string missing_event {
             get {
-                return ResourceManager.GetString("missing_event", o2AxSiIBjP);
+                return ResourceManager.GetString("missing_event", resourceCulture);
             }
         }
         
@@ -899,7 +899,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MissingFaceData_Str {
             get {
-                return ResourceManager.GetString("MissingFaceData_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MissingFaceData_Str", resourceCulture);
             }
         }
         
@@ -908,7 +908,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Month_Str {
             get {
-                return ResourceManager.GetString("Month_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Month_Str", resourceCulture);
             }
         }
         
@@ -917,7 +917,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MoveBack_Str {
             get {
-                return ResourceManager.GetString("MoveBack_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MoveBack_Str", resourceCulture);
             }
         }
         
@@ -926,7 +926,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MoveCloser_Str {
             get {
-                return ResourceManager.GetString("MoveCloser_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MoveCloser_Str", resourceCulture);
             }
         }
         
@@ -935,7 +935,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string MULTIFACECAPTURERESULTS_Str {
             get {
-                return ResourceManager.GetString("MULTIFACECAPTURERESULTS_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("MULTIFACECAPTURERESULTS_Str", resourceCulture);
             }
         }
         
@@ -944,7 +944,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string Name_Str {
             get {
-                return ResourceManager.GetString("Name_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Name_Str", resourceCulture);
             }
         }
         
@@ -953,7 +953,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string NameCannotBeEmpty_Str {
             get {
-                return ResourceManager.GetString("NameCannotBeEmpty_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NameCannotBeEmpty_Str", resourceCulture);
             }
         }
         
@@ -962,7 +962,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string NCheckBioAttendance_Str {
             get {
-                return ResourceManager.GetString("NCheckBioAttendance_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NCheckBioAttendance_Str", resourceCulture);
             }
         }
         
@@ -971,7 +971,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string NCheckBioAttendanceClientControlPanel_Str {
             get {
-                return ResourceManager.GetString("NCheckBioAttendanceClientControlPanel_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NCheckBioAttendanceClientControlPanel_Str", resourceCulture);
             }
         }
         
@@ -980,7 +980,7 @@ namespace NCheck.Core.Resources {
         /// </summary>
         public static string NCheckBioAttendanceLite_Str {
             get {
-                return ResourceManager.GetString("NCheckBioAttendanceLite_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NCheckBioAttendanceLite_Str", resourceCulture);
             }
         }
     }

@@ -5,7 +5,6 @@ using Refit;
 using System.Net.Http.Headers;
 using System.Net.Security;
 using Newtonsoft.Json;
-using NCheck.Core.Service.Http;
 using System.Security.Authentication;
 
 namespace NCheck.Core.Service

@@ -1,9 +1,9 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
-    [JsonConverter(typeof(GenericEnumConverter<PeripheralConfiMode>), PeripheralConfiMode.NONE, "PeripheralConfiMode")]
+    [JsonConverter(typeof(NCheck.Core.Util.JsonEnumConverter<PeripheralConfiMode>), PeripheralConfiMode.NONE, "PeripheralConfiMode")]
     public enum PeripheralConfiMode
     {
         IDENTIFICATION = 0, VERIFICATION = 1, NONE = 2

@@ -4,7 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Newtonsoft.Json;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
     [Serializable]
     [Table("person")]
@@ -61,11 +61,11 @@ namespace TalreRel.Core.Model
         public Boolean Blocked { get; set; }
         
         [JsonProperty("createdAt", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(ISO8601DateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get; set; }
         
         [JsonProperty("modifiedAt", NullValueHandling = NullValueHandling.Ignore)]
-        [JsonConverter(typeof(ISO8601DateTimeConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ModifiedAt { get; set; }
 
         [JsonProperty("primaryTelephone")]

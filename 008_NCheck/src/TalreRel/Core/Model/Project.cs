@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
     public class Project
     {

@@ -2,7 +2,7 @@ using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
     [Serializable]
     public class RegistrationInfo : BindableBase

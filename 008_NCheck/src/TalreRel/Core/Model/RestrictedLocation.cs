@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
     [Serializable]
     public class RestrictedLocation
@@ -51,10 +51,10 @@ namespace TalreRel.Core.Model
         public long? UserGroupID { get; set; }
 
         [JsonProperty("createdAt")]
-        [JsonConverter(typeof(Converters.DateTimeJsonConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime CreatedAt { get; set; }
         [JsonProperty("modifiedAt")]
-        [JsonConverter(typeof(Converters.DateTimeJsonConverter))]
+        [JsonConverter(typeof(NCheck.Core.Util.JsonDateTimeConverter))]
         public DateTime ModifiedAt { get; set; }
         [JsonProperty("physicalLocation")]
         [NotMapped]

@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
     [Serializable]
     public class RosterItemPersonGroup

@@ -1,6 +1,6 @@
 using System;
 
-namespace TalreRel.Core.Model
+namespace NCheck.Core.Model
 {
   public class RosterItemQry
   {

@@ -1,7 +1,7 @@
 using System;
-using TalreRel.Core.Models;
+using NCheck.Core.Model;
 
-namespace TalreRel.Core.Reports
+namespace NCheck.Core.Reports
 {
     public class AttendanceReportView
     {

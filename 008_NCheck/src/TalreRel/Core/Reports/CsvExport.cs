@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Markup;
 
-namespace TalreRel.Core.Reports
+namespace NCheck.Core.Reports
 {
 	public class CsvExport<T>
 		where T : class

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 
-namespace TalreRel.Core.Reports
+namespace NCheck.Core.Reports
 {
     public class TimespanToToTimeRangeConverter : IValueConverter
 	{

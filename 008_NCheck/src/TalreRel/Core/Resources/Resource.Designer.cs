@@ -1,4 +1,4 @@
-namespace TalreRel.Core.Resources {
+namespace NCheck.Core.Resources {
     public partial class Resource {
         
         /// <summary>
@@ -6,7 +6,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelBioAttendanceLiteClientControlPanel_Str {
             get {
-                return ResourceManager.GetString("TalreRelBioAttendanceLiteClientControlPanel_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelBioAttendanceLiteClientControlPanel_Str", resourceCulture);
             }
         }
         
@@ -15,7 +15,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelBioAttendanceServerIsStopped_Str {
             get {
-                return ResourceManager.GetString("TalreRelBioAttendanceServerIsStopped_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelBioAttendanceServerIsStopped_Str", resourceCulture);
             }
         }
         
@@ -24,7 +24,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelBioAttendanceServiceIsStarted_Str {
             get {
-                return ResourceManager.GetString("TalreRelBioAttendanceServiceIsStarted_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelBioAttendanceServiceIsStarted_Str", resourceCulture);
             }
         }
         
@@ -33,7 +33,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelClientRegistration_Str {
             get {
-                return ResourceManager.GetString("TalreRelClientRegistration_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelClientRegistration_Str", resourceCulture);
             }
         }
         
@@ -42,7 +42,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelLicenseIsActivated_Str {
             get {
-                return ResourceManager.GetString("TalreRelLicenseIsActivated_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelLicenseIsActivated_Str", resourceCulture);
             }
         }
         
@@ -51,7 +51,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelLicensing_Str {
             get {
-                return ResourceManager.GetString("TalreRelLicensing_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelLicensing_Str", resourceCulture);
             }
         }
         
@@ -60,7 +60,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelLite_Str {
             get {
-                return ResourceManager.GetString("TalreRelLite_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelLite_Str", resourceCulture);
             }
         }
         
@@ -69,7 +69,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServer_Str {
             get {
-                return ResourceManager.GetString("TalreRelServer_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServer_Str", resourceCulture);
             }
         }
         
@@ -78,7 +78,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServerContextIsInitialized_Str {
             get {
-                return ResourceManager.GetString("TalreRelServerContextIsInitialized_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServerContextIsInitialized_Str", resourceCulture);
             }
         }
         
@@ -87,7 +87,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServerContextWasClosed_Str {
             get {
-                return ResourceManager.GetString("TalreRelServerContextWasClosed_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServerContextWasClosed_Str", resourceCulture);
             }
         }
         
@@ -96,7 +96,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServerEnvironmentIsPrepared_Str {
             get {
-                return ResourceManager.GetString("TalreRelServerEnvironmentIsPrepared_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServerEnvironmentIsPrepared_Str", resourceCulture);
             }
         }
         
@@ -105,7 +105,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServerInitializingIsStarted_Str {
             get {
-                return ResourceManager.GetString("TalreRelServerInitializingIsStarted_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServerInitializingIsStarted_Str", resourceCulture);
             }
         }
         
@@ -114,7 +114,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServerInitializingWasFailed_Str {
             get {
-                return ResourceManager.GetString("TalreRelServerInitializingWasFailed_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServerInitializingWasFailed_Str", resourceCulture);
             }
         }
         
@@ -123,7 +123,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelServerIsReady_Str {
             get {
-                return ResourceManager.GetString("TalreRelServerIsReady_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelServerIsReady_Str", resourceCulture);
             }
         }
         
@@ -132,7 +132,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelService_Str {
             get {
-                return ResourceManager.GetString("TalreRelService_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelService_Str", resourceCulture);
             }
         }
         
@@ -141,7 +141,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelStandard_Str {
             get {
-                return ResourceManager.GetString("TalreRelStandard_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelStandard_Str", resourceCulture);
             }
         }
         
@@ -150,7 +150,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelSurveillanceStandard_Str {
             get {
-                return ResourceManager.GetString("TalreRelSurveillanceStandard_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelSurveillanceStandard_Str", resourceCulture);
             }
         }
         
@@ -159,7 +159,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelV4DatabaseMigrationInfo_Str {
             get {
-                return ResourceManager.GetString("TalreRelV4DatabaseMigrationInfo_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelV4DatabaseMigrationInfo_Str", resourceCulture);
             }
         }
         
@@ -168,7 +168,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelVisitorManagement_Str {
             get {
-                return ResourceManager.GetString("TalreRelVisitorManagement_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelVisitorManagement_Str", resourceCulture);
             }
         }
         
@@ -177,7 +177,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelVisitorManagementServer_Str {
             get {
-                return ResourceManager.GetString("TalreRelVisitorManagementServer_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelVisitorManagementServer_Str", resourceCulture);
             }
         }
         
@@ -186,7 +186,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string TalreRelWindowsServiceConfiguration_Str {
             get {
-                return ResourceManager.GetString("TalreRelWindowsServiceConfiguration_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("TalreRelWindowsServiceConfiguration_Str", resourceCulture);
             }
         }
         
@@ -195,7 +195,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NextLocation_Str {
             get {
-                return ResourceManager.GetString("NextLocation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NextLocation_Str", resourceCulture);
             }
         }
         
@@ -204,7 +204,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string No_Str {
             get {
-                return ResourceManager.GetString("No_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("No_Str", resourceCulture);
             }
         }
         
@@ -214,7 +214,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NO_TEMPLATES_AVAILABLE_Str {
             get {
-                return ResourceManager.GetString("NO_TEMPLATES_AVAILABLE_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NO_TEMPLATES_AVAILABLE_Str", resourceCulture);
             }
         }
         
@@ -223,7 +223,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoDataAvailable_Str {
             get {
-                return ResourceManager.GetString("NoDataAvailable_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoDataAvailable_Str", resourceCulture);
             }
         }
         
@@ -232,7 +232,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoEventsDataAvailable_Str {
             get {
-                return ResourceManager.GetString("NoEventsDataAvailable_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoEventsDataAvailable_Str", resourceCulture);
             }
         }
         
@@ -241,7 +241,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoFacesAvailable_Str {
             get {
-                return ResourceManager.GetString("NoFacesAvailable_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoFacesAvailable_Str", resourceCulture);
             }
         }
         
@@ -250,7 +250,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoFingerScannersDetected_Str {
             get {
-                return ResourceManager.GetString("NoFingerScannersDetected_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoFingerScannersDetected_Str", resourceCulture);
             }
         }
         
@@ -259,7 +259,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoInternet_Str {
             get {
-                return ResourceManager.GetString("NoInternet_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoInternet_Str", resourceCulture);
             }
         }
         
@@ -268,7 +268,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoLicenseFileFoundInTheCurrentDirectory_Str {
             get {
-                return ResourceManager.GetString("NoLicenseFileFoundInTheCurrentDirectory_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoLicenseFileFoundInTheCurrentDirectory_Str", resourceCulture);
             }
         }
         
@@ -277,7 +277,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoMaskDetected_Str {
             get {
-                return ResourceManager.GetString("NoMaskDetected_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoMaskDetected_Str", resourceCulture);
             }
         }
         
@@ -286,7 +286,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoMatch_Str {
             get {
-                return ResourceManager.GetString("NoMatch_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoMatch_Str", resourceCulture);
             }
         }
         
@@ -295,7 +295,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoMembersCheckedInYet_Str {
             get {
-                return ResourceManager.GetString("NoMembersCheckedInYet_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoMembersCheckedInYet_Str", resourceCulture);
             }
         }
         
@@ -304,7 +304,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string None_Str {
             get {
-                return ResourceManager.GetString("None_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("None_Str", resourceCulture);
             }
         }
         
@@ -313,7 +313,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NonTrial_Str {
             get {
-                return ResourceManager.GetString("NonTrial_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NonTrial_Str", resourceCulture);
             }
         }
         
@@ -322,7 +322,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoPeripheralConfigurationFoundForSomePeripherals_Str {
             get {
-                return ResourceManager.GetString("NoPeripheralConfigurationFoundForSomePeripherals_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoPeripheralConfigurationFoundForSomePeripherals_Str", resourceCulture);
             }
         }
         
@@ -331,7 +331,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoSafetyHatDetected_Str {
             get {
-                return ResourceManager.GetString("NoSafetyHatDetected_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoSafetyHatDetected_Str", resourceCulture);
             }
         }
         
@@ -340,7 +340,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NOTSTARTED_Str {
             get {
-                return ResourceManager.GetString("NOTSTARTED_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NOTSTARTED_Str", resourceCulture);
             }
         }
         
@@ -349,7 +349,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoUnidentifiedBiometricsFound_Str {
             get {
-                return ResourceManager.GetString("NoUnidentifiedBiometricsFound_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoUnidentifiedBiometricsFound_Str", resourceCulture);
             }
         }
         
@@ -358,7 +358,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoUserFound_Str {
             get {
-                return ResourceManager.GetString("NoUserFound_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoUserFound_Str", resourceCulture);
             }
         }
         
@@ -367,7 +367,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NoValidVisitFound_Str {
             get {
-                return ResourceManager.GetString("NoValidVisitFound_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NoValidVisitFound_Str", resourceCulture);
             }
         }
         
@@ -376,7 +376,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string NumberOfPersonsInDatabaseExceededTheLicenseLimit_Str {
             get {
-                return ResourceManager.GetString("NumberOfPersonsInDatabaseExceededTheLicenseLimit_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("NumberOfPersonsInDatabaseExceededTheLicenseLimit_Str", resourceCulture);
             }
         }
         
@@ -385,7 +385,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string ObtainingLicenses_Str {
             get {
-                return ResourceManager.GetString("ObtainingLicenses_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ObtainingLicenses_Str", resourceCulture);
             }
         }
         
@@ -394,7 +394,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string ObtainingLicensesTray_Str {
             get {
-                return ResourceManager.GetString("ObtainingLicensesTray_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("ObtainingLicensesTray_Str", resourceCulture);
             }
         }
         
@@ -403,7 +403,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Offline_Str {
             get {
-                return ResourceManager.GetString("Offline_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Offline_Str", resourceCulture);
             }
         }
         
@@ -412,7 +412,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OfflineOperationDisabled_Str {
             get {
-                return ResourceManager.GetString("OfflineOperationDisabled_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OfflineOperationDisabled_Str", resourceCulture);
             }
         }
         
@@ -421,7 +421,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OfflineOperationEnabled_Str {
             get {
-                return ResourceManager.GetString("OfflineOperationEnabled_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OfflineOperationEnabled_Str", resourceCulture);
             }
         }
         
@@ -430,7 +430,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OK_Str {
             get {
-                return ResourceManager.GetString("OK_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OK_Str", resourceCulture);
             }
         }
         
@@ -439,7 +439,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Online_Str {
             get {
-                return ResourceManager.GetString("Online_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Online_Str", resourceCulture);
             }
         }
         
@@ -448,7 +448,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OnlineActivationFailed_Str {
             get {
-                return ResourceManager.GetString("OnlineActivationFailed_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OnlineActivationFailed_Str", resourceCulture);
             }
         }
         
@@ -457,7 +457,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OnlineDeactivationFailedReason_Str {
             get {
-                return ResourceManager.GetString("OnlineDeactivationFailedReason_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OnlineDeactivationFailedReason_Str", resourceCulture);
             }
         }
         
@@ -466,7 +466,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OnlineDeactivationSucceeded_Str {
             get {
-                return ResourceManager.GetString("OnlineDeactivationSucceeded_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OnlineDeactivationSucceeded_Str", resourceCulture);
             }
         }
         
@@ -475,7 +475,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OnPremises_Str {
             get {
-                return ResourceManager.GetString("OnPremises_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OnPremises_Str", resourceCulture);
             }
         }
         
@@ -485,7 +485,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OnPremisesDescription_Str {
             get {
-                return ResourceManager.GetString("OnPremisesDescription_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OnPremisesDescription_Str", resourceCulture);
             }
         }
         
@@ -494,7 +494,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OperatingSystem_Str {
             get {
-                return ResourceManager.GetString("OperatingSystem_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OperatingSystem_Str", resourceCulture);
             }
         }
         
@@ -503,7 +503,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Or_Str {
             get {
-                return ResourceManager.GetString("Or_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Or_Str", resourceCulture);
             }
         }
         
@@ -512,7 +512,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Original_Str {
             get {
-                return ResourceManager.GetString("Original_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Original_Str", resourceCulture);
             }
         }
         
@@ -521,7 +521,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string OSVersion_Str {
             get {
-                return ResourceManager.GetString("OSVersion_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("OSVersion_Str", resourceCulture);
             }
         }
         
@@ -530,7 +530,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string out_of_hours {
             get {
-                return ResourceManager.GetString("out_of_hours", o2AxSiIBjP);
+                return ResourceManager.GetString("out_of_hours", resourceCulture);
             }
         }
         
@@ -539,7 +539,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Parameters_Str {
             get {
-                return ResourceManager.GetString("Parameters_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Parameters_Str", resourceCulture);
             }
         }
         
@@ -548,7 +548,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Passes_Str {
             get {
-                return ResourceManager.GetString("Passes_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Passes_Str", resourceCulture);
             }
         }
         
@@ -557,7 +557,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Passive_Str {
             get {
-                return ResourceManager.GetString("Passive_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Passive_Str", resourceCulture);
             }
         }
         
@@ -566,7 +566,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PassiveAndActive_Str {
             get {
-                return ResourceManager.GetString("PassiveAndActive_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PassiveAndActive_Str", resourceCulture);
             }
         }
         
@@ -575,7 +575,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Password_Str {
             get {
-                return ResourceManager.GetString("Password_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Password_Str", resourceCulture);
             }
         }
         
@@ -584,7 +584,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordCannotBeEmpty_Str {
             get {
-                return ResourceManager.GetString("PasswordCannotBeEmpty_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordCannotBeEmpty_Str", resourceCulture);
             }
         }
         
@@ -593,7 +593,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordChangedSuccessfully_Str {
             get {
-                return ResourceManager.GetString("PasswordChangedSuccessfully_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordChangedSuccessfully_Str", resourceCulture);
             }
         }
         
@@ -602,7 +602,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordDescription_Str {
             get {
-                return ResourceManager.GetString("PasswordDescription_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordDescription_Str", resourceCulture);
             }
         }
         
@@ -611,7 +611,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordIsNotStrongEnough_Str {
             get {
-                return ResourceManager.GetString("PasswordIsNotStrongEnough_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordIsNotStrongEnough_Str", resourceCulture);
             }
         }
         
@@ -620,7 +620,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordMustHaveAtleastEightCharacters_Str {
             get {
-                return ResourceManager.GetString("PasswordMustHaveAtleastEightCharacters_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordMustHaveAtleastEightCharacters_Str", resourceCulture);
             }
         }
         
@@ -629,7 +629,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordMustHaveAtleastThreeCharacters_Str {
             get {
-                return ResourceManager.GetString("PasswordMustHaveAtleastThreeCharacters_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordMustHaveAtleastThreeCharacters_Str", resourceCulture);
             }
         }
         
@@ -638,7 +638,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PasswordPolicy_Str {
             get {
-                return ResourceManager.GetString("PasswordPolicy_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PasswordPolicy_Str", resourceCulture);
             }
         }
 
@@ -647,7 +647,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PathCannotBeEmpty_Str {
             get {
-                return ResourceManager.GetString("PathCannotBeEmpty_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PathCannotBeEmpty_Str", resourceCulture);
             }
         }
 
@@ -656,7 +656,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PathIsNotValid_Str {
             get {
-                return ResourceManager.GetString("PathIsNotValid_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PathIsNotValid_Str", resourceCulture);
             }
         }
         
@@ -665,7 +665,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PathToBackup_Str {
             get {
-                return ResourceManager.GetString("PathToBackup_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PathToBackup_Str", resourceCulture);
             }
         }
         
@@ -674,7 +674,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PathToExport_Str {
             get {
-                return ResourceManager.GetString("PathToExport_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PathToExport_Str", resourceCulture);
             }
         }
         
@@ -683,7 +683,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PathToImport_Str {
             get {
-                return ResourceManager.GetString("PathToImport_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PathToImport_Str", resourceCulture);
             }
         }
         
@@ -692,7 +692,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PdfExport_Str {
             get {
-                return ResourceManager.GetString("PdfExport_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PdfExport_Str", resourceCulture);
             }
         }
         
@@ -701,7 +701,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PeripheralCode_Str {
             get {
-                return ResourceManager.GetString("PeripheralCode_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PeripheralCode_Str", resourceCulture);
             }
         }
         
@@ -710,7 +710,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PERIPHERALCONFIGURATION_Str {
             get {
-                return ResourceManager.GetString("PERIPHERALCONFIGURATION_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PERIPHERALCONFIGURATION_Str", resourceCulture);
             }
         }
         
@@ -719,7 +719,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PeripheralMayEitherDisabledOrNotRegistered_Str {
             get {
-                return ResourceManager.GetString("PeripheralMayEitherDisabledOrNotRegistered_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PeripheralMayEitherDisabledOrNotRegistered_Str", resourceCulture);
             }
         }
         
@@ -728,7 +728,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PeripheralNotReady_Str {
             get {
-                return ResourceManager.GetString("PeripheralNotReady_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PeripheralNotReady_Str", resourceCulture);
             }
         }
         
@@ -737,7 +737,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PERIPHERALS_Str {
             get {
-                return ResourceManager.GetString("PERIPHERALS_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PERIPHERALS_Str", resourceCulture);
             }
         }
         
@@ -746,7 +746,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PeripheralsTab_Str {
             get {
-                return ResourceManager.GetString("PeripheralsTab_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PeripheralsTab_Str", resourceCulture);
             }
         }
         
@@ -755,7 +755,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PersonDataRestoredSuccessfully_Str {
             get {
-                return ResourceManager.GetString("PersonDataRestoredSuccessfully_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PersonDataRestoredSuccessfully_Str", resourceCulture);
             }
         }
         
@@ -764,7 +764,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PersonNotFound_Str {
             get {
-                return ResourceManager.GetString("PersonNotFound_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PersonNotFound_Str", resourceCulture);
             }
         }
         
@@ -773,7 +773,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Phone_Str {
             get {
-                return ResourceManager.GetString("Phone_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Phone_Str", resourceCulture);
             }
         }
         
@@ -782,7 +782,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PleaseBlink_Str {
             get {
-                return ResourceManager.GetString("PleaseBlink_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PleaseBlink_Str", resourceCulture);
             }
         }
         
@@ -791,7 +791,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PleaseConfirmPassword_Str {
             get {
-                return ResourceManager.GetString("PleaseConfirmPassword_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PleaseConfirmPassword_Str", resourceCulture);
             }
         }
         
@@ -800,7 +800,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PleaseEnterAValidServerAddressAndPort_Str {
             get {
-                return ResourceManager.GetString("PleaseEnterAValidServerAddressAndPort_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PleaseEnterAValidServerAddressAndPort_Str", resourceCulture);
             }
         }
         
@@ -809,7 +809,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PleaseKeepStill_Str {
             get {
-                return ResourceManager.GetString("PleaseKeepStill_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PleaseKeepStill_Str", resourceCulture);
             }
         }
         
@@ -818,7 +818,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PleaseScanTheBarcodeYouReceivedWithYourVisitApproval_Str {
             get {
-                return ResourceManager.GetString("PleaseScanTheBarcodeYouReceivedWithYourVisitApproval_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PleaseScanTheBarcodeYouReceivedWithYourVisitApproval_Str", resourceCulture);
             }
         }
         
@@ -827,7 +827,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PleaseSelectBiometricsToEnroll_Str {
             get {
-                return ResourceManager.GetString("PleaseSelectBiometricsToEnroll_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PleaseSelectBiometricsToEnroll_Str", resourceCulture);
             }
         }
         
@@ -836,7 +836,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PoorQualityFaceImageOrCheckLighting_Str {
             get {
-                return ResourceManager.GetString("PoorQualityFaceImageOrCheckLighting_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PoorQualityFaceImageOrCheckLighting_Str", resourceCulture);
             }
         }
 
@@ -845,7 +845,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Port_Str {
             get {
-                return ResourceManager.GetString("Port_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Port_Str", resourceCulture);
             }
         }
 
@@ -854,7 +854,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Position_Str {
             get {
-                return ResourceManager.GetString("Position_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Position_Str", resourceCulture);
             }
         }
         
@@ -863,7 +863,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceAddNetworkCamera_Str {
             get {
-                return ResourceManager.GetString("PreferenceAddNetworkCamera_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceAddNetworkCamera_Str", resourceCulture);
             }
         }
         
@@ -872,7 +872,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceAddSerialScanner_Str {
             get {
-                return ResourceManager.GetString("PreferenceAddSerialScanner_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceAddSerialScanner_Str", resourceCulture);
             }
         }
         
@@ -881,7 +881,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceEditNetworkCamera_Str {
             get {
-                return ResourceManager.GetString("PreferenceEditNetworkCamera_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceEditNetworkCamera_Str", resourceCulture);
             }
         }
         
@@ -890,7 +890,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceEditSerialScanner_Str {
             get {
-                return ResourceManager.GetString("PreferenceEditSerialScanner_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceEditSerialScanner_Str", resourceCulture);
             }
         }
         
@@ -899,7 +899,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceMaximumCharacterCountShouldBe25_Str {
             get {
-                return ResourceManager.GetString("PreferenceMaximumCharacterCountShouldBe25_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceMaximumCharacterCountShouldBe25_Str", resourceCulture);
             }
         }
         
@@ -908,7 +908,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceNetworkCameraCamerasAreConfigured_Str {
             get {
-                return ResourceManager.GetString("PreferenceNetworkCameraCamerasAreConfigured_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceNetworkCameraCamerasAreConfigured_Str", resourceCulture);
             }
         }
         
@@ -917,7 +917,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string Preferences_Str {
             get {
-                return ResourceManager.GetString("Preferences_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("Preferences_Str", resourceCulture);
             }
         }
         
@@ -926,7 +926,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreferenceSerialScannerScannersAreConfigured_Str {
             get {
-                return ResourceManager.GetString("PreferenceSerialScannerScannersAreConfigured_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreferenceSerialScannerScannersAreConfigured_Str", resourceCulture);
             }
         }
         
@@ -935,7 +935,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreparingDatabase_Str {
             get {
-                return ResourceManager.GetString("PreparingDatabase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreparingDatabase_Str", resourceCulture);
             }
         }
         
@@ -944,7 +944,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreparingOldDatabase_Str {
             get {
-                return ResourceManager.GetString("PreparingOldDatabase_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreparingOldDatabase_Str", resourceCulture);
             }
         }
         
@@ -953,7 +953,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PreviousLocation_Str {
             get {
-                return ResourceManager.GetString("PreviousLocation_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PreviousLocation_Str", resourceCulture);
             }
         }
         
@@ -962,7 +962,7 @@ namespace TalreRel.Core.Resources {
         /// </summary>
         public static string PrintReport_Str {
             get {
-                return ResourceManager.GetString("PrintReport_Str", o2AxSiIBjP);
+                return ResourceManager.GetString("PrintReport_Str", resourceCulture);
             }
         }
     }

@@ -1,7 +1,7 @@
 using Spring.Rest.Client;
 using Spring.Social;
 
-namespace TalreRel.Core.Service
+namespace NCheck.Core.Service
 {
     public interface INCheckServiceOAuth2 : INCheckService, IApiBinding
     {

@@ -1,0 +1,14 @@
+namespace NCheck.Core.Reports
+{
+    public class EventLogView
+    {
+    }
+
+    public class DeviceReportSummary
+    {
+    }
+
+    public class WorkHourReportView
+    {
+    }
+}
