@@ -16,6 +16,10 @@ namespace NCheck.Core.Model
         /// The object [property] is not required in the face image. 
         /// If detected, it may have a negative impact on the face quality.
         /// </summary>
-        DO_NOT_DETECT
+        DO_NOT_DETECT,
+        /// <summary>
+        /// The object [property] is not checked.
+        /// </summary>
+        NONE
     }
 }
