@@ -48,6 +48,13 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DistanceBetweenParisAndLondonIsAbout344Kilometres()
+        {
+            double distance = LocationUtils.CalculateDistance(48.8566, 51.5074, 2.3522, -0.1278);
+            Assert.InRange(distance, 343000, 344500);
+        }
+
+        [Fact]
         public void ProbeFindsLoopbackBeacon()
         {
             using (var beacon = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))

@@ -464,7 +464,7 @@ namespace CyviLin.Domain
             OperationProgress = 95;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.DailyShiftSchedule)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.ROSTER_ITEM)
                 .FirstOrDefault();
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
             {
@@ -489,7 +489,7 @@ namespace CyviLin.Domain
             OperationProgress = 65;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.PersonInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.PERSON)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
@@ -515,7 +515,7 @@ namespace CyviLin.Domain
             OperationProgress = 65;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.UserGroupInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.GROUPS)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
@@ -539,7 +539,7 @@ namespace CyviLin.Domain
             OperationProgress = 65;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.UserGroupMembershipInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.GROUP_MEMBERSHIPS)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
@@ -563,7 +563,7 @@ namespace CyviLin.Domain
             OperationProgress = 85;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.DeviceInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.DEVICE)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
