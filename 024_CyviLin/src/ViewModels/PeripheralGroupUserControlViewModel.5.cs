@@ -453,7 +453,7 @@ namespace CyviLin.ViewModels
         private void StopPasswordScannersOnPeripheralUpdate()
         {
             var updatedPasswordsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Password).ToList();
-            var removedPasswords = (from item in ReusablePasswordScannerCollection where !updatedPasswordsForGroup!.Exists(o => item.CurrentPasswordScanner.FinalHardwareId == o.HardwareInfo.Id) select item).ToList();
+            var removedPasswords = (from item in ReusablePasswordScannerCollection where !updatedPasswordsForGroup!.Exists(o => item.CurrentPasswordScanner.HardwareId == o.HardwareInfo.Id) select item).ToList();
             foreach (var item in removedPasswords)
             {
                 item.OnPasswordSubmitEvent -= OnPasswordSubmit;
