@@ -26,7 +26,7 @@ namespace NCheckDatabase
         ILicensingService _LicensingService;
         IBiometricService _BiometricService;
 
-        private static readonly ILogger _logger = LoggerUtil.GetLogger();
+        private static readonly ILogger _logger = LoggerManager.GetLogger(typeof(NCheckStandaloneAdminService));
         public NCheckStandaloneAdminService()
         {
             var container = ContainerLocator.Container;

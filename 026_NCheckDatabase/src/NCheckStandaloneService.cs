@@ -21,7 +21,7 @@ namespace NCheckDatabase
 
         #region private variable
 
-        private static readonly ILogger log = NCheck.Core.LoggerUtil.LogManager.GetLogger();
+        private static readonly ILogger log = LoggerManager.GetLogger(typeof(NCheckStandaloneService));
         #endregion
 
         public NCheckResponse<Device> GetDevice()

@@ -29,7 +29,7 @@ namespace CyviLin.Domain
             {
                 return false;
             }
-            NCheckLogger.Info("Synchronizing persons from server to client");
+            logger.Info("Synchronizing persons from server to client");
             bool serverSyncSucess = true;
             try
             {
@@ -43,13 +43,13 @@ namespace CyviLin.Domain
                     response = oNCheckRemoteService.GetUpdatedPersons(requestEndIterval, 20, page, pagenum);
                     if (response.StatusCode != NCheckResponseStatus.Succeed)
                     {
-                        NCheckLogger.Error(response.StatusDescription);
+                        logger.Error(response.StatusDescription);
                         serverSyncSucess = false;
                         break;
                     }
                     if (response.ReturnValue != null)
                     {
-                        NCheckLogger.Info("Get person updates from server");
+                        logger.Info("Get person updates from server");
                         Dictionary<string, List<AuthenticationData>> authenticationDataAll = new Dictionary<string, List<AuthenticationData>>();
                         Dictionary<string, List<RosterItem>> rosterItemsAll = new Dictionary<string, List<RosterItem>>();
                         Dictionary<string, List<RestrictedLocation>> restricedLocationsAll = new Dictionary<string, List<RestrictedLocation>>();
@@ -87,7 +87,7 @@ namespace CyviLin.Domain
                                     }
                                     else
                                     {
-                                        NCheckLogger.Error("Biometric extractor service is not available");
+                                        logger.Error("Biometric extractor service is not available");
                                     }
                                 }
 
@@ -138,9 +138,9 @@ namespace CyviLin.Domain
                             }
                         }
 
-                        NCheckLogger.Info("Get person updates from server finished");
+                        logger.Info("Get person updates from server finished");
 
-                        NCheckLogger.Info("Write person updates to databse");
+                        logger.Info("Write person updates to databse");
                         List<Person> modifiedPersons = new List<Person>();
                         oSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                         foreach (var serverPerson in response.ReturnValue.Data)
@@ -415,15 +415,15 @@ namespace CyviLin.Domain
                                     {
                                         serverSyncSucess = false;
                                         transaction.Rollback();
-                                        NCheckLogger.Error("Offline update person failed");
-                                        NCheckLogger.Error(excep);
+                                        logger.Error("Offline update person failed");
+                                        logger.Error(excep);
                                         break;
                                     }
                                 }
                             }                                                        
                         }
 
-                        NCheckLogger.Info("Write person updates to databse finished");
+                        logger.Info("Write person updates to databse finished");
 
                         using (var localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(ApplicationUtils, oSettings), ApplicationUtils.Application))
                         {
@@ -458,7 +458,7 @@ namespace CyviLin.Domain
                         page++;
                         if (!serverSyncSucess)
                         {
-                            NCheckLogger.Info("returning from person update due to update fail");
+                            logger.Info("returning from person update due to update fail");
                             oSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson = requestEndDate;
                             oSettings.OfflineSyncStatus.LastUpdatedPersonId = requestStartId;
                             ContainerLocator.Container.Resolve<INCheckSettings>().Settings = oSettings;
@@ -467,7 +467,7 @@ namespace CyviLin.Domain
 
                         if (PublishPropertiesChagedEvent || IsTimeOut)
                         {                            
-                            NCheckLogger.Info("returning from person update due to pending sync or sync time out");
+                            logger.Info("returning from person update due to pending sync or sync time out");
                             oSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson = requestEndDate;
                             oSettings.OfflineSyncStatus.LastUpdatedPersonId = requestStartId;
                             ContainerLocator.Container.Resolve<INCheckSettings>().Settings = oSettings;
@@ -484,9 +484,9 @@ namespace CyviLin.Domain
             catch (Exception e)
             {
                 serverSyncSucess = false;
-                NCheckLogger.Error(e);
+                logger.Error(e);
             }
-            NCheckLogger.Info("Synchronizing persons from server to client finished");
+            logger.Info("Synchronizing persons from server to client finished");
 
             return serverSyncSucess;
         }

@@ -30,7 +30,7 @@ namespace CyviLin.Domain
         static readonly object syncclientStateObject = new object();
         static readonly object syncReqObject = new object();
         private DateTime startTileForHeartbeat;
-        private static readonly ILogger logger = LogManagerWrapper.GetCurrentClassLogger();
+        private static readonly ILogger logger = LoggerManager.GetLogger(typeof(DataSyncService));
         private readonly IEventAggregator eventAggregator;
         private readonly INCheckAdminService localAdminService;
         private Device latestHeartbeat;

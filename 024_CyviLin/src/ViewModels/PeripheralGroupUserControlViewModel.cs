@@ -30,7 +30,7 @@ namespace CyviLin.ViewModels
     public partial class PeripheralGroupUserControlViewModel : BindableBase
     {
         private static readonly ILogger logger =
-            LoggerFactory.getLogger(typeof(PeripheralGroupUserControlViewModel));
+            LoggerManager.GetLogger(typeof(PeripheralGroupUserControlViewModel));
         private readonly IRegionManager regionManager;
         private IEventAggregator _eventAggregator;
         private ClientInfo _clientInfo;
