@@ -182,7 +182,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         private WorkHourSummary GetWorkHourSummary(Person person)
         {
-            var showWorkHourSummaryDashboard = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.showWorkHourSummaryDashboard, true);
+            var showWorkHourSummaryDashboard = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.SHOW_WORK_HOURS_CLIENT, true);
             WorkHourSummary summary = null;
             if (showWorkHourSummaryDashboard)
             {

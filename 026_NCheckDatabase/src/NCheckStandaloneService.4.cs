@@ -347,7 +347,7 @@ namespace NCheckDatabase
             if (eventLog != null)
             {
                 if (eventLog.EventTime.AddSeconds(eventData.TimeZone)
-                    .AddSeconds(DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AttendanceTimeout, 3)) > eventData.Time
+                    .AddSeconds(DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT, 3)) > eventData.Time
                     && String.Compare(standalonePacket.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.Desktop)) != 0)
                 {
                     log.Error("Not allowed to make attendance before timeout");

@@ -55,7 +55,7 @@ namespace NCheckDatabase
 
             var rosterList = rawItems.ToList();
 
-            if (DeviceSettingsUtils.GetValueAndCovertFor<AllowDefaultShift>(ServiceSettingKey.AllowDefaultShift, AllowDefaultShift.YES) != AllowDefaultShift.NO)
+            if (DeviceSettingsUtils.GetValueAndCovertFor<AllowDefaultShift>(ServiceSettingKey.DEFAULT_WITH_OTHER_SHIFTS, AllowDefaultShift.YES) != AllowDefaultShift.NO)
             {
                 for (int i = -7; i <= 7; i++)
                 {

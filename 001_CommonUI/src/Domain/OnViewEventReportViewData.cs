@@ -63,7 +63,7 @@ namespace Common.UI.Domain
                 AllowCancel = true;
                 // Overwrites the assignment just above. The setting's value decides the result,
                 // and true is passed as the second argument.
-                AllowCancel = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ResultAllowUserCancelTheScanEventViewNCheckClient, true);                   
+                AllowCancel = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ALLOW_CANCEL_EVENT, true);                   
             }
 
             // Stays true until HideWorkedHours clears it after the delay.
@@ -449,7 +449,7 @@ namespace Common.UI.Domain
             {
                 // Delay comes from a device setting, with 5 as the second argument. A non-positive
                 // value falls back to 5 seconds: 0 gives 5000 ms and 8 gives 8000 ms.
-                int autoCloseDelay = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.ResultAutoCloseDelay, 5);
+                int autoCloseDelay = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.RESULT_DIALOG_TIMEOUT, 5);
                 await Task.Delay((autoCloseDelay > 0 ? autoCloseDelay : 5) * 1000);
                 // Only these four display flags and the message are cleared; the report data
                 // stays. This runs on a thread-pool thread, so the change notifications are raised

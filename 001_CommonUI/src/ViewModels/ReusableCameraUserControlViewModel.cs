@@ -1100,12 +1100,12 @@ namespace Common.UI.ViewModels
 
         private static (FacePropertyDetectionModes, byte) GetLivenessSettings()
         {
-            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.LivenessCheckMode, FacePropertyDetectionModes.NotAvailable);
-            var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LivenessCheckThreshold, (byte)50);
-            if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.LivenessCheckMode).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.LivenessCheck).Value != null)
+            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NotAvailable);
+            var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_CONFIDENCE_THRESHOLD, (byte)50);
+            if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE).Value != null)
             {
-                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LivenessCheck, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NotAvailable : FacePropertyDetectionModes.Required;
-                livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LivenessThreshold, (byte)50);
+                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NotAvailable : FacePropertyDetectionModes.Required;
+                livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, (byte)50);
             }
 
             return (livenessDetectionMode, livenessThreshold);

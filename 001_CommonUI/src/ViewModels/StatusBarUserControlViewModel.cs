@@ -366,7 +366,7 @@ namespace Common.UI.ViewModels
                         this.Mode = _settings.RegistrationInfo.ServiceInfo.ServiceType;
 
                         //is Offline Oprn enabled
-                        this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_OPERATION_ENABLED, false);
+                        this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
                     }
 

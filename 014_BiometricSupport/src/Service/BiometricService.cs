@@ -31,22 +31,22 @@ namespace BiometricSupport.Service
 
         private void InitParams(NBiometricClient client, bool isExtractForEnroll)
         {
-            client.FacesConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FaceConfidenceThreshold, 40);
-            client.FacesQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.EnrollFaceThreshold : ServiceSettingKey.FaceThreshold, (byte)40);
-            client.FingersQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.EnrollFingerThreshold : ServiceSettingKey.FingerThreshold, (byte)40);
-            client.IrisesQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.EnrollIrisThreshold : ServiceSettingKey.IrisThreshold, (byte)40);
-            var size = DeviceSettingsUtils.GetValueAndCovertFor<FaceTemplateSize>(ServiceSettingKey.FaceTemplateSize, FaceTemplateSize.Default);
+            client.FacesConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_CONFIDENCE, 40);
+            client.FacesQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.ENROLLMENT_FACE_QUALITY : ServiceSettingKey.FACE_QUALITY, (byte)40);
+            client.FingersQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.ENROLLMENT_FINGER_QUALITY : ServiceSettingKey.FINGER_QUALITY, (byte)40);
+            client.IrisesQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.ENROLLMENT_IRIS_QUALITY : ServiceSettingKey.IRIS_QUALITY, (byte)40);
+            var size = DeviceSettingsUtils.GetValueAndCovertFor<FaceTemplateSize>(ServiceSettingKey.FACE_TEMPLATE_SIZE, FaceTemplateSize.Default);
 
             client.FacesTemplateSize = size == FaceTemplateSize.Large ? NTemplateSize.Large : NTemplateSize.Medium;
-            client.FacesMaximalYaw = DeviceSettingsUtils.GetValueAndCovertFor<float>(ServiceSettingKey.FaceMaxYaw, 30f);
+            client.FacesMaximalYaw = DeviceSettingsUtils.GetValueAndCovertFor<float>(ServiceSettingKey.MAX_FACE_YAW, 30f);
             client.FacesMaximalRoll = 15f;
             _client.FacesDetectLiveness = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.AntiSpoofingCheck, false);
             _client.SetProperty("Faces.ImageLivenessOutputType", 1);
             _client.SetProperty("Faces.ImageLivenessInputType", 262143);
 
-            _client.FacesLivenessConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.AntiSpoofingConfidenceThreshold, (byte)50);
+            _client.FacesLivenessConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LIVENESS_CONFIDENCE_THRESHOLD, (byte)50);
 
-            _client.FacesLivenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.AntiSpoofingScore, (byte)50);
+            _client.FacesLivenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, (byte)50);
 
             client.FacesExtractionScenario = NExtractionScenario.Verification;
         }

@@ -55,7 +55,7 @@ namespace NCheckStandalone.ViewModels
 
 
 			ReExtractTemplatesCommand = new DelegateCommand<Object>(CallReExtractTemplatesView);
-			IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OfflineEnabled);
+			IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED);
 			if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone)
 			{
 				IsOfflineEnabled = false;

@@ -283,78 +283,78 @@ namespace NCheckStandalone.ViewModels
 
         private void OnSliderValueChanged(string settingKey)
         {
-            if (settingKey == ServiceSettingKey.Hat_Detection_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.HAT_DETECTION_THRESHOLD.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Hat_Detection_Threshold.ToString(),
+                    Key = ServiceSettingKey.HAT_DETECTION_THRESHOLD.ToString(),
                     Value = HatDetectionThreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Iris_Quality_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.IRIS_QUALITY.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Iris_Quality_Threshold.ToString(),
+                    Key = ServiceSettingKey.IRIS_QUALITY.ToString(),
                     Value = IrisQualityThreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Finger_Quality_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.FINGER_QUALITY.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Finger_Quality_Threshold.ToString(),
+                    Key = ServiceSettingKey.FINGER_QUALITY.ToString(),
                     Value = FingerQualityThreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Face_Quality_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.FACE_QUALITY.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Face_Quality_Threshold.ToString(),
+                    Key = ServiceSettingKey.FACE_QUALITY.ToString(),
                     Value = FaceQualityThreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Face_Confidence_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.FACE_CONFIDENCE.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Face_Confidence_Threshold.ToString(),
+                    Key = ServiceSettingKey.FACE_CONFIDENCE.ToString(),
                     Value = FaceConfidenceThreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Recognition_Accuracy_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.ENROLLMENT_ACCURACY.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Recognition_Accuracy_Threshold.ToString(),
+                    Key = ServiceSettingKey.ENROLLMENT_ACCURACY.ToString(),
                     Value = EnrollmentAccuracy.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Matching_Accuracy_Threshold_Verification.ToString())
+            if (settingKey == ServiceSettingKey.VERIFICATION_ACCURACY.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Matching_Accuracy_Threshold_Verification.ToString(),
+                    Key = ServiceSettingKey.VERIFICATION_ACCURACY.ToString(),
                     Value = VerificationAccuracy.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Matching_Accuracy_Threshold_Identification.ToString())
+            if (settingKey == ServiceSettingKey.RECOGNITION_ACCURACY.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Matching_Accuracy_Threshold_Identification.ToString(),
+                    Key = ServiceSettingKey.RECOGNITION_ACCURACY.ToString(),
                     Value = RecognitionAccuracy.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Liveness_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.FACE_LIVENESS_THRESHOLD.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Liveness_Threshold.ToString(),
+                    Key = ServiceSettingKey.FACE_LIVENESS_THRESHOLD.ToString(),
                     Value = LivenessTreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Mask_Detection_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.MASK_DETECTION_THRESHOLD.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Mask_Detection_Threshold.ToString(),
+                    Key = ServiceSettingKey.MASK_DETECTION_THRESHOLD.ToString(),
                     Value = MaskDetectionThreshold.ToString()
                 });
-            if (settingKey == ServiceSettingKey.Face_Yaw_Angle_Threshold.ToString())
+            if (settingKey == ServiceSettingKey.MAX_FACE_YAW.ToString())
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Face_Yaw_Angle_Threshold.ToString(),
+                    Key = ServiceSettingKey.MAX_FACE_YAW.ToString(),
                     Value = MaximumFaceYaw.ToString()
                 });
-            if (settingKey == ServiceSettingKey.DuplicateEventTimeout.ToString())
+            if (settingKey == ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT.ToString())
             {
                 Settings.RegistrationInfo.DuplicateEventTimeout = InOutTimeInterval;
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.DuplicateEventTimeout.ToString(),
+                    Key = ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT.ToString(),
                     Value = InOutTimeInterval.ToString()
                 });
             }
@@ -385,7 +385,7 @@ namespace NCheckStandalone.ViewModels
                             {
                                 List<ServiceSetting> settings = response.ReturnValue;
                                 ServiceSetting allowWithoutBiometricsSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.AllowWithoutBiometrics.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.ALLOW_WITHOUT_BIOMETRIC.ToString())
                                     .FirstOrDefault();
                                 bool result = default;
                                 if (allowWithoutBiometricsSetting != null)
@@ -395,11 +395,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.AllowWithoutBiometrics), out result);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.ALLOW_WITHOUT_BIOMETRIC), out result);
                                     AllowWithoutBiometrics = result;
                                 }
                                 ServiceSetting licenseSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.IsLicenseEnabled.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.LICENSE_ENABLED.ToString())
                                     .FirstOrDefault();
                                 bool isLicenseEnabled = false;
                                 if (licenseSetting != null)
@@ -409,11 +409,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.IsLicenseEnabled), out isLicenseEnabled);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.LICENSE_ENABLED), out isLicenseEnabled);
                                     IsLicenseEnabled = isLicenseEnabled;
                                 }
                                 ServiceSetting resultDialogTimeoutSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.ResultDialogTimeout.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.RESULT_DIALOG_TIMEOUT.ToString())
                                     .FirstOrDefault();
                                 if (resultDialogTimeoutSetting != null)
                                 {
@@ -421,10 +421,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    ResultDialogTimeout = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.ResultDialogTimeout);
+                                    ResultDialogTimeout = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.RESULT_DIALOG_TIMEOUT);
                                 }
                                 ServiceSetting livenessModeSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.LivenessMode.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.FACE_LIVENESS_MODE.ToString())
                                     .FirstOrDefault();
                                 LivenessMode livenessMode = LivenessMode.None;
                                 if (livenessModeSetting != null)
@@ -434,11 +434,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    System.Enum.TryParse<LivenessMode>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.LivenessMode), out livenessMode);
+                                    System.Enum.TryParse<LivenessMode>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FACE_LIVENESS_MODE), out livenessMode);
                                     LivenessMode = livenessMode;
                                 }
                                 ServiceSetting livenessThresholdSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Liveness_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.FACE_LIVENESS_THRESHOLD.ToString())
                                     .FirstOrDefault();
                                 if (livenessThresholdSetting != null)
                                 {
@@ -446,10 +446,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    LivenessTreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Liveness_Threshold);
+                                    LivenessTreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD);
                                 }
                                 ServiceSetting maskThresholdSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Mask_Detection_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.MASK_DETECTION_THRESHOLD.ToString())
                                     .FirstOrDefault();
                                 if (maskThresholdSetting != null)
                                 {
@@ -457,18 +457,18 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    MaskDetectionThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Mask_Detection_Threshold);
+                                    MaskDetectionThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MASK_DETECTION_THRESHOLD);
                                 }
-                                ServiceSetting faceYawSetting = settings.Where(x => x.Key == ServiceSettingKey.Face_Yaw_Angle_Threshold.ToString()).FirstOrDefault();
+                                ServiceSetting faceYawSetting = settings.Where(x => x.Key == ServiceSettingKey.MAX_FACE_YAW.ToString()).FirstOrDefault();
                                 if (faceYawSetting != null)
                                 {
                                     MaximumFaceYaw = faceYawSetting.Value;
                                 }
                                 else
                                 {
-                                    MaximumFaceYaw = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Face_Yaw_Angle_Threshold);
+                                    MaximumFaceYaw = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MAX_FACE_YAW);
                                 }
-                                ServiceSetting maskModeSetting = settings.Where(x => x.Key == ServiceSettingKey.MaskDetectionMode.ToString()).FirstOrDefault();
+                                ServiceSetting maskModeSetting = settings.Where(x => x.Key == ServiceSettingKey.MASK_DETECTION_MODE.ToString()).FirstOrDefault();
                                 FacePropertyDetectionModes maskMode = FacePropertyDetectionModes.DoNotDetect;
                                 if (maskModeSetting != null)
                                 {
@@ -476,10 +476,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    if (Enum.TryParse<FacePropertyDetectionModes>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MaskDetectionMode), out maskMode)) MaskDetectionMode = maskMode;
+                                    if (Enum.TryParse<FacePropertyDetectionModes>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MASK_DETECTION_MODE), out maskMode)) MaskDetectionMode = maskMode;
                                 }
                                 ServiceSetting templateSizeSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.FaceTemplateSize.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.FACE_TEMPLATE_SIZE.ToString())
                                     .FirstOrDefault();
                                 FaceTemplateSize templateSize = FaceTemplateSize.Medium;
                                 if (templateSizeSetting != null)
@@ -488,10 +488,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    if (Enum.TryParse<FaceTemplateSize>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FaceTemplateSize), out templateSize)) FaceTemplateSize = templateSize;
+                                    if (Enum.TryParse<FaceTemplateSize>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FACE_TEMPLATE_SIZE), out templateSize)) FaceTemplateSize = templateSize;
                                 }
                                 ServiceSetting identificationSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Matching_Accuracy_Threshold_Identification.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.RECOGNITION_ACCURACY.ToString())
                                     .FirstOrDefault();
                                 if (identificationSetting != null)
                                 {
@@ -499,10 +499,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    RecognitionAccuracy = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Matching_Accuracy_Threshold_Identification);
+                                    RecognitionAccuracy = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.RECOGNITION_ACCURACY);
                                 }
                                 ServiceSetting verificationSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Matching_Accuracy_Threshold_Verification.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.VERIFICATION_ACCURACY.ToString())
                                     .FirstOrDefault();
                                 if (verificationSetting != null)
                                 {
@@ -510,10 +510,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    VerificationAccuracy = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Matching_Accuracy_Threshold_Verification);
+                                    VerificationAccuracy = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.VERIFICATION_ACCURACY);
                                 }
                                 ServiceSetting enrollmentSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Recognition_Accuracy_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.ENROLLMENT_ACCURACY.ToString())
                                     .FirstOrDefault();
                                 if (enrollmentSetting != null)
                                 {
@@ -521,10 +521,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    EnrollmentAccuracy = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Recognition_Accuracy_Threshold);
+                                    EnrollmentAccuracy = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.ENROLLMENT_ACCURACY);
                                 }
                                 ServiceSetting faceConfidenceSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Face_Confidence_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.FACE_CONFIDENCE.ToString())
                                     .FirstOrDefault();
                                 if (faceConfidenceSetting != null)
                                 {
@@ -532,16 +532,16 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    FaceConfidenceThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Face_Confidence_Threshold);
+                                    FaceConfidenceThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FACE_CONFIDENCE);
                                 }
                                 ServiceSetting faceQualitySetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Face_Quality_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.FACE_QUALITY.ToString())
                                     .FirstOrDefault();
                                 int faceQuality = 0;
-                                int.TryParse(faceQualitySetting != null ? faceQualitySetting.Value : DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Face_Quality_Threshold), out faceQuality);
+                                int.TryParse(faceQualitySetting != null ? faceQualitySetting.Value : DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FACE_QUALITY), out faceQuality);
                                 FaceQualityThreshold = faceQuality;
                                 ServiceSetting hatDetectionSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.EnableHatDetection.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.ENABLE_HAT_DETECTION.ToString())
                                     .FirstOrDefault();
                                 bool enableHatDetection = false;
                                 if (hatDetectionSetting != null)
@@ -551,11 +551,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.EnableHatDetection), out enableHatDetection);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.ENABLE_HAT_DETECTION), out enableHatDetection);
                                     EnableHatDetection = enableHatDetection;
                                 }
                                 ServiceSetting hatThresholdSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Hat_Detection_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.HAT_DETECTION_THRESHOLD.ToString())
                                     .FirstOrDefault();
                                 if (hatThresholdSetting != null)
                                 {
@@ -563,10 +563,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    HatDetectionThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Hat_Detection_Threshold);
+                                    HatDetectionThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.HAT_DETECTION_THRESHOLD);
                                 }
                                 ServiceSetting hideRecentEventsSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.HideRecentEventList.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.HIDE_USERLIST.ToString())
                                     .FirstOrDefault();
                                 bool hideRecentEventList = false;
                                 if (hideRecentEventsSetting != null)
@@ -576,11 +576,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.HideRecentEventList), out hideRecentEventList);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.HIDE_USERLIST), out hideRecentEventList);
                                     HideRecentEventList = hideRecentEventList;
                                 }
                                 ServiceSetting manualCaptureSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.ManualCaptureStart.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.MANUAL_CAPTURE_START.ToString())
                                     .FirstOrDefault();
                                 bool manualCaptureStart = false;
                                 if (manualCaptureSetting != null)
@@ -590,11 +590,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.ManualCaptureStart), out manualCaptureStart);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MANUAL_CAPTURE_START), out manualCaptureStart);
                                     ManualCaptureStart = manualCaptureStart;
                                 }
                                 ServiceSetting manualCaptureOptionSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.ManualCaptureStartOption.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.MANUAL_CAPTURE_START_TYPE.ToString())
                                     .FirstOrDefault();
                                 ManualCaptureStartTypes manualCaptureOption = ManualCaptureStartTypes.CheckInCheckOut;
                                 if (manualCaptureOptionSetting != null)
@@ -603,10 +603,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    if (Enum.TryParse<ManualCaptureStartTypes>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.ManualCaptureStartOption), out manualCaptureOption)) ManalCaptureStartOption = manualCaptureOption;
+                                    if (Enum.TryParse<ManualCaptureStartTypes>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE), out manualCaptureOption)) ManalCaptureStartOption = manualCaptureOption;
                                 }
                                 ServiceSetting fingerQualitySetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Finger_Quality_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.FINGER_QUALITY.ToString())
                                     .FirstOrDefault();
                                 if (fingerQualitySetting != null)
                                 {
@@ -614,10 +614,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    FingerQualityThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Finger_Quality_Threshold);
+                                    FingerQualityThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FINGER_QUALITY);
                                 }
                                 ServiceSetting irisQualitySetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.Iris_Quality_Threshold.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.IRIS_QUALITY.ToString())
                                     .FirstOrDefault();
                                 if (irisQualitySetting != null)
                                 {
@@ -625,9 +625,9 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    IrisQualityThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Iris_Quality_Threshold);
+                                    IrisQualityThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.IRIS_QUALITY);
                                 }
-                                ServiceSetting thumbnailSizeSetting = settings.Where(x => x.Key == ServiceSettingKey.EventlogDatabaseSize.ToString()).FirstOrDefault();
+                                ServiceSetting thumbnailSizeSetting = settings.Where(x => x.Key == ServiceSettingKey.EVENTLOG_IMAGE_SIZE.ToString()).FirstOrDefault();
                                 EventlogThumbnailSize thumbnailSize = EventlogThumbnailSize.Small;
                                 if (thumbnailSizeSetting != null)
                                 {
@@ -635,10 +635,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    if (Enum.TryParse<EventlogThumbnailSize>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.EventlogDatabaseSize), out thumbnailSize)) EventlogThumbnailSize = thumbnailSize;
+                                    if (Enum.TryParse<EventlogThumbnailSize>(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.EVENTLOG_IMAGE_SIZE), out thumbnailSize)) EventlogThumbnailSize = thumbnailSize;
                                 }
                                 ServiceSetting highSpeedSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.IsHighSpeedFaceDetectionEnabled.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.HIGH_SPEED_FACE_DETECTION.ToString())
                                     .FirstOrDefault();
                                 bool isHighSpeed = false;
                                 if (highSpeedSetting != null)
@@ -648,11 +648,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.IsHighSpeedFaceDetectionEnabled), out isHighSpeed);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.HIGH_SPEED_FACE_DETECTION), out isHighSpeed);
                                     IsHighSpeedFaceDetectionEnabled = isHighSpeed;
                                 }
                                 ServiceSetting kioskModeSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.IsKioskModeEnabled.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.KIOSK_MODE_ENABLED.ToString())
                                     .FirstOrDefault();
                                 bool isKioskModeEnabled = false;
                                 if (kioskModeSetting != null)
@@ -662,11 +662,11 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.IsKioskModeEnabled), out isKioskModeEnabled);
+                                    bool.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.KIOSK_MODE_ENABLED), out isKioskModeEnabled);
                                     IsKioskModeEnabled = isKioskModeEnabled;
                                 }
                                 ServiceSetting kioskExitCodeSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.KioskModeExitCode.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.KIOSK_MODE_EXIT_CODE.ToString())
                                     .FirstOrDefault();
                                 if (kioskExitCodeSetting != null)
                                 {
@@ -674,10 +674,10 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    KioskModeExitCode = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.KioskModeExitCode);
+                                    KioskModeExitCode = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.KIOSK_MODE_EXIT_CODE);
                                 }
                                 ServiceSetting duplicateTimeoutSetting = settings
-                                    .Where(x => x.Key == ServiceSettingKey.DuplicateEventTimeout.ToString())
+                                    .Where(x => x.Key == ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT.ToString())
                                     .FirstOrDefault();
                                 int duplicateTimeout = 3;
                                 if (duplicateTimeoutSetting != null)
@@ -687,7 +687,7 @@ namespace NCheckStandalone.ViewModels
                                 }
                                 else
                                 {
-                                    int.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.DuplicateEventTimeout), out duplicateTimeout);
+                                    int.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT), out duplicateTimeout);
                                     InOutTimeInterval = duplicateTimeout;
                                 }
                             }
@@ -708,7 +708,7 @@ namespace NCheckStandalone.ViewModels
                                 if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Controller)) == 0)
                                 {
                                     List<ServiceSetting> serviceSettings = Settings.RegistrationInfo.ServiceSettings;
-                                    var storedSetting = serviceSettings.Where(x => x.Key == ServiceSettingKey.IsKioskModeEnabled.ToString()).FirstOrDefault();
+                                    var storedSetting = serviceSettings.Where(x => x.Key == ServiceSettingKey.KIOSK_MODE_ENABLED.ToString()).FirstOrDefault();
                                     if (storedSetting != null)
                                     {
                                         storedSetting.Value = response.ReturnValue.Value;
@@ -985,7 +985,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<FaceTemplateSize>(ref _faceTemplateSize, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.FaceTemplateSize.ToString(),
+                    Key = ServiceSettingKey.FACE_TEMPLATE_SIZE.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1001,7 +1001,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<FacePropertyDetectionModes>(ref _maskDetectionMode, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.MaskDetectionMode.ToString(),
+                    Key = ServiceSettingKey.MASK_DETECTION_MODE.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1017,7 +1017,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<EventlogThumbnailSize>(ref _eventlogThumbnailSize, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.EventlogDatabaseSize.ToString(),
+                    Key = ServiceSettingKey.EVENTLOG_IMAGE_SIZE.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1092,7 +1092,7 @@ namespace NCheckStandalone.ViewModels
             {
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Face_Quality_Threshold.ToString(),
+                    Key = ServiceSettingKey.FACE_QUALITY.ToString(),
                     Value = value.ToString()
                 });
                 _detectWithMask = value == 0;
@@ -1110,11 +1110,11 @@ namespace NCheckStandalone.ViewModels
             set
             {
                 int defaultFaceQuality;
-                int.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.Face_Quality_Threshold), out defaultFaceQuality);
+                int.TryParse(DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.FACE_QUALITY), out defaultFaceQuality);
                 _faceQualityThreshold = value ? 0 : defaultFaceQuality;
                 UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.Face_Quality_Threshold.ToString(),
+                    Key = ServiceSettingKey.FACE_QUALITY.ToString(),
                     Value = _faceQualityThreshold.ToString()
                 });
                 SetProperty<bool>(ref _detectWithMask, value, OnDetectWithMaskChanged);
@@ -1132,7 +1132,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<bool>(ref _enableHatDetection, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.EnableHatDetection.ToString(),
+                    Key = ServiceSettingKey.ENABLE_HAT_DETECTION.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1150,7 +1150,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<bool>(ref _hideRecentEventList, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.HideRecentEventList.ToString(),
+                    Key = ServiceSettingKey.HIDE_USERLIST.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1168,7 +1168,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<bool>(ref _manualCaptureStart, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.ManualCaptureStart.ToString(),
+                    Key = ServiceSettingKey.MANUAL_CAPTURE_START.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1185,7 +1185,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<ManualCaptureStartTypes>(ref _manualCaptureStartOption, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.ManualCaptureStartOption.ToString(),
+                    Key = ServiceSettingKey.MANUAL_CAPTURE_START_TYPE.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1241,7 +1241,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<bool>(ref _isLicenseEnabled, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.IsLicenseEnabled.ToString(),
+                    Key = ServiceSettingKey.LICENSE_ENABLED.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1259,7 +1259,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<bool>(ref _isHighSpeedFaceDetectionEnabled, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.IsHighSpeedFaceDetectionEnabled.ToString(),
+                    Key = ServiceSettingKey.HIGH_SPEED_FACE_DETECTION.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1279,7 +1279,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     UpdateServiceSetting(new ServiceSetting()
                     {
-                        Key = ServiceSettingKey.IsKioskModeEnabled.ToString(),
+                        Key = ServiceSettingKey.KIOSK_MODE_ENABLED.ToString(),
                         Value = value.ToString()
                     });
                 }
@@ -1287,7 +1287,7 @@ namespace NCheckStandalone.ViewModels
         }
         private void PublishKioskModeChange(ServiceSetting setting)
         {
-            if (setting.Key == ServiceSettingKey.IsKioskModeEnabled.ToString())
+            if (setting.Key == ServiceSettingKey.KIOSK_MODE_ENABLED.ToString())
             {
                 bool kioskModeEnabled;
                 if (bool.TryParse(setting.Value, out kioskModeEnabled))
@@ -1312,7 +1312,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<string>(ref _resultDialogTimeout, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.ResultDialogTimeout.ToString(),
+                    Key = ServiceSettingKey.RESULT_DIALOG_TIMEOUT.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1330,7 +1330,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<string>(ref _kioskModeExitCode, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.KioskModeExitCode.ToString(),
+                    Key = ServiceSettingKey.KIOSK_MODE_EXIT_CODE.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1359,7 +1359,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<bool>(ref _allowWithoutBiometrics, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.AllowWithoutBiometrics.ToString(),
+                    Key = ServiceSettingKey.ALLOW_WITHOUT_BIOMETRIC.ToString(),
                     Value = value.ToString()
                 });
             }
@@ -1377,7 +1377,7 @@ namespace NCheckStandalone.ViewModels
                 SetProperty<LivenessMode>(ref _livenessMode, value);
                 if (!_isInitializing) UpdateServiceSetting(new ServiceSetting()
                 {
-                    Key = ServiceSettingKey.LivenessMode.ToString(),
+                    Key = ServiceSettingKey.FACE_LIVENESS_MODE.ToString(),
                     Value = value.ToString()
                 });
             }

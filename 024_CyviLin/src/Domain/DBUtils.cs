@@ -53,8 +53,8 @@ namespace CyviLin.Domain
                     return false;
                 }
                 var device = context.Devices.FirstOrDefault();
-                var databaseVersionSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DatabaseVersion.ToString());
-                idSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == nameof(ServiceSettingKey.DatabaseId));
+                var databaseVersionSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_VERSION.ToString());
+                idSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == nameof(ServiceSettingKey.DATABASEID));
             }
             if (idSetting == null || idSetting.Value != settings.RegistrationInfo.DatabaseId)
             {
@@ -76,8 +76,8 @@ namespace CyviLin.Domain
                     });
                     var customer = context.Add(new Customer() { Company = "Default Company", Name = "Default Account", OAuth2User = oauth.Entity });
                     var addDv = context.Add(new Device() { DeviceCode = settings.RegistrationInfo.DeviceInfo.DeviceCode, HardwareId = settings.RegistrationInfo.DeviceInfo.HardwareId, Customer = customer.Entity });
-                    context.Add(new ServiceSetting() { Key = ServiceSettingKey.DatabaseId.ToString(), Value = settings.RegistrationInfo.DatabaseId });
-                    context.Add(new ServiceSetting() { Key = ServiceSettingKey.DatabaseVersion.ToString(), Value = settings.RegistrationInfo.ServerVersion });
+                    context.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = settings.RegistrationInfo.DatabaseId });
+                    context.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_VERSION.ToString(), Value = settings.RegistrationInfo.ServerVersion });
                     context.SaveChanges();
                 }
             }
@@ -167,7 +167,7 @@ namespace CyviLin.Domain
                     logger.Error($"Migration Error:{ex}");
                     return false;
                 }
-                idSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == nameof(ServiceSettingKey.DatabaseId));
+                idSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == nameof(ServiceSettingKey.DATABASEID));
             }
 
             if (idSetting == null || idSetting.Value != settings.RegistrationInfo.DatabaseId)
@@ -184,7 +184,7 @@ namespace CyviLin.Domain
                         logger.Error($"Migration Error:{ex}");
                         return false;
                     }
-                    context.Add(new ServiceSetting() { Key = ServiceSettingKey.DatabaseId.ToString(), Value = settings.RegistrationInfo.DatabaseId });
+                    context.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = settings.RegistrationInfo.DatabaseId });
                     var oauth = context.Add(new OAuth2User() { UserName = settings.RegistrationInfo.DeviceUsername, Password = settings.RegistrationInfo.DevicePassword });
                     var customer = context.Add(new Customer() { Company = "Default Comapany", Name = "Default", OAuth2User = oauth.Entity }).Entity;
                     context.Add(new Device() { DeviceCode = settings.RegistrationInfo.DeviceInfo.DeviceCode, HardwareId = settings.RegistrationInfo.DeviceInfo.HardwareId, Customer = customer });

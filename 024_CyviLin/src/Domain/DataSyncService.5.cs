@@ -123,7 +123,7 @@ namespace CyviLin.Domain
         private int GetSyncCount()
         {
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            var syncInterval = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SyncInterval, 5);
+            var syncInterval = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
             if (syncInterval <= 0)
                 syncInterval = 5;
             var eventTill = DateTime.Now.AddSeconds(syncInterval);

@@ -74,14 +74,14 @@ namespace CyviLin.Domain
         {
             var settings = Container.Resolve<INCheckSettings>().Settings;
             if (settings.RegistrationInfo == null) return;
-            settings.DefaultShift.StartTimeSeconds = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DefaultShiftStartTime, 0);
-            settings.DefaultShift.EndTimeSeconds = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DefaultShiftEndTime, 86400);
-            settings.DefaultShift.RestrictCheckin = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DefaultShiftRestrictCheckin, false);
-            settings.DefaultShift.CheckinStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DefaultShiftCheckinStart, 0);
-            settings.DefaultShift.CheckinEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DefaultShiftCheckinEnd, 0);
-            settings.DefaultShift.RestrictCheckout = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DefaultShiftRestrictCheckout, false);
-            settings.DefaultShift.СheckoutStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DefaultShiftCheckoutStart, 0);
-            settings.DefaultShift.СheckoutEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DefaultShiftCheckoutEnd, 0);
+            settings.DefaultShift.StartTimeSeconds = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SHIFT_START_TIME, 0);
+            settings.DefaultShift.EndTimeSeconds = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SHIFT_END_TIME, 86400);
+            settings.DefaultShift.RestrictCheckin = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.RESTRICT_CHECKIN, false);
+            settings.DefaultShift.CheckinStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKIN_START, 0);
+            settings.DefaultShift.CheckinEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKIN_END, 0);
+            settings.DefaultShift.RestrictCheckout = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.RESTRICT_CHECKOUT, false);
+            settings.DefaultShift.СheckoutStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKOUT_START, 0);
+            settings.DefaultShift.СheckoutEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKOUT_END, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

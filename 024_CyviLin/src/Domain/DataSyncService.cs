@@ -248,7 +248,7 @@ namespace CyviLin.Domain
                 if (settings.RegistrationInfo != null &&
                     settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Local)
                 {
-                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                 }
                 logger.Info("Syncing interval " + defaultSyncTime + " mins");
 
@@ -272,7 +272,7 @@ namespace CyviLin.Domain
                     {
 
                     }
-                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                     logger.Info("Set sync time out to false");
                     isSyncTimeout = false;
                     syncTimeout.Interval = syncMinutes * 60 * 1000;

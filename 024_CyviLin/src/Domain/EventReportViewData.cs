@@ -168,7 +168,7 @@ namespace CyviLin.Domain
         {
             var summary = EventReport.WorkHourSummary;
             AllowCancel = _clientInfo?.CurrentRole != null || DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DisableSelfServiceManualCheckoutForEmployees, false);
-            ShowWorkedHours = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.EnableEmployeeHourEntryAndWorkHours, false);
+            ShowWorkedHours = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.SHOW_WORK_HOURS_CLIENT, false);
             if (ShowWorkedHours && summary != null && string.IsNullOrWhiteSpace(TodayWorkedHours))
             {
                 TodayWorkedHours = string.Format("{0:D2}:{1:D2}", (int)summary.WorkedSecondsOfTheDay.TotalHours, summary.WorkedSecondsOfTheDay.Minutes, summary.WorkedSecondsOfTheDay.Seconds);

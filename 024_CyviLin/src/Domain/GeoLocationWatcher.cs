@@ -102,7 +102,7 @@ namespace CyviLin.Domain
             {
                 try
                 {
-                    location = JsonConvert.DeserializeObject<PhysicalLocation>(DeviceSettingsUtils.GetValueAndCovertFor(NCheck.Core.Model.ServiceSettingKey.PredefinedLocation, string.Empty));
+                    location = JsonConvert.DeserializeObject<PhysicalLocation>(DeviceSettingsUtils.GetValueAndCovertFor(NCheck.Core.Model.ServiceSettingKey.PREDEFINED_LOCATION, string.Empty));
                 }
                 catch (Exception ex)
                 {

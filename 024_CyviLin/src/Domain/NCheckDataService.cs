@@ -59,7 +59,7 @@ namespace CyviLin.Domain
                 if (_licensingService.IsFree() == false)
                 {
                     if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.DIRECT_NCHECK_SERVER ||
-                        DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_OFFLINE_MODE, false))
+                        DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false))
                     {
                         return ContainerLocator.Container.Resolve<INCheckStanaloneService>();
                     }
@@ -77,7 +77,7 @@ namespace CyviLin.Domain
             {
                 if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.DIRECT_NCHECK_SERVER ||
                     string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.ADMIN)) == 0 ||
-                    DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_OFFLINE_MODE, false))
+                    DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false))
                 {
                     return ContainerLocator.Container.Resolve<INCheckAdminService>();
                 }
@@ -817,7 +817,7 @@ namespace CyviLin.Domain
             var result = new NCheckResponse<object>();
 
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_OFFLINE_MODE, false);
+            var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
             if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
             {
@@ -855,7 +855,7 @@ namespace CyviLin.Domain
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
             {
-                var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_OFFLINE_MODE, false);
+                var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
                 if (_licensingService.IsFree() == false)
                 {
@@ -888,7 +888,7 @@ namespace CyviLin.Domain
             if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
             {
 
-                var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_OFFLINE_MODE, false);
+                var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
                 if (_licensingService.IsFree() == false)
                 {
@@ -1007,15 +1007,15 @@ namespace CyviLin.Domain
         private void UpdateSystemShiftSettings(List<ServiceSetting> serviceSettings)
         {
             Settings settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            settings.DefaultShift.EndTimeSeconds = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.NEXT_DAY_WRAP_UP_TIME_BOUND, 86400);
-            settings.DefaultShift.RestrictCheckin = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.CHECKIN_TIME_CONSTARINT_ENABLED, false);
+            settings.DefaultShift.EndTimeSeconds = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SHIFT_END_TIME, 86400);
+            settings.DefaultShift.RestrictCheckin = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.RESTRICT_CHECKIN, false);
 
-            settings.DefaultShift.CheckinStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.ENTRANCE_TIME_START, 0);
-            settings.DefaultShift.CheckinEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.ENTRANCE_TIME_END, 0);
-            settings.DefaultShift.RestrictCheckout = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.CHECKOUT_TIME_CONSTARINT_ENABLED, false);
+            settings.DefaultShift.CheckinStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKIN_START, 0);
+            settings.DefaultShift.CheckinEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKIN_END, 0);
+            settings.DefaultShift.RestrictCheckout = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.RESTRICT_CHECKOUT, false);
 
-            settings.DefaultShift.СheckoutStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.EXIT_TIME_START, 0);
-            settings.DefaultShift.СheckoutEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.EXIT_TIME_END, 0);
+            settings.DefaultShift.СheckoutStart = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKOUT_START, 0);
+            settings.DefaultShift.СheckoutEnd = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CHECKOUT_END, 0);
         }
 
         private NCheckResponse<long> CancelLastEvent()
@@ -1071,7 +1071,7 @@ namespace CyviLin.Domain
                 {
                     try
                     {
-                        var eventlogPhotoSize = DeviceSettingsUtils.GetValueAndCovertFor<EventlogThumbnailSize>(ServiceSettingKey.PERSON_THUMBNAIL_SIZE, EventlogThumbnailSize.LARGE_THUMBNAIL);
+                        var eventlogPhotoSize = DeviceSettingsUtils.GetValueAndCovertFor<EventlogThumbnailSize>(ServiceSettingKey.EVENTLOG_IMAGE_SIZE, EventlogThumbnailSize.LARGE_THUMBNAIL);
 
                         using (MemoryStream memStream = new MemoryStream(finger.RawData))
                         {

@@ -325,7 +325,7 @@ namespace CyviLin.ViewModels
                 GroupPersonList.Clear();
             }
 
-            ManualFaceSelection = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ManualFaceSelection,true);
+            ManualFaceSelection = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.MANUAL_FACE_SELECTION,true);
             InitializeList();
         }
 

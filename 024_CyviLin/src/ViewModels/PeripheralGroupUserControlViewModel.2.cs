@@ -404,7 +404,7 @@ namespace CyviLin.ViewModels
 
                 System.Threading.Thread.Sleep(sleepTimeComingFromSetting * 1000);
 
-                bool detectAntiSpoofing = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DetectAntiSpoofing, false);
+                bool detectAntiSpoofing = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.AntiSpoofingCheck, false);
 
                 var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.Primary : false;
 

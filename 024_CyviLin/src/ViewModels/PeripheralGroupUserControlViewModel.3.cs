@@ -138,7 +138,7 @@ namespace CyviLin.ViewModels
             var captureIdFirst = _peripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst;
             var isIdSelectionDefault = !captureIdFirst.HasValue || captureIdFirst.Value;
 
-            var captureAfterClickBtn = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.CaptureWhenPressButton, false);
+            var captureAfterClickBtn = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.MANUAL_CAPTURE_START, false);
             if (!_ncheckDataService.IsFree())
             {
                 if (!captureAfterClickBtn)
@@ -154,7 +154,7 @@ namespace CyviLin.ViewModels
                     // Disable detection for all peripherals
                     DisableDetectionOfAllPeripherals();
 
-                    var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.CapturePressButtonType, ManualCaptureStartTypes.Show);
+                    var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.Show);
                     if (captueType == ManualCaptureStartTypes.Show)
                     {
                         ManualEventData = new ManualEventData()
@@ -174,7 +174,7 @@ namespace CyviLin.ViewModels
             }
             else
             {
-                var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.CapturePressButtonType, ManualCaptureStartTypes.Show);
+                var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.Show);
                 if (captueType == ManualCaptureStartTypes.Show)
                 {
                     ManualEventData = new ManualEventData()
@@ -272,7 +272,7 @@ namespace CyviLin.ViewModels
                 }
                 _timerForPeripheralCaptureStatus.Elapsed -= CaptureStatus_Elapsed;
 
-                var captureAfterClickBtn = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.CaptureWhenPressButton, false);
+                var captureAfterClickBtn = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.MANUAL_CAPTURE_START, false);
                 if (!captureAfterClickBtn)
                 {
                     var isDetectionEnabled = IsDetectFacesEnabled();
@@ -658,7 +658,7 @@ namespace CyviLin.ViewModels
                     {
                         // 30703464 - A Local time is not aligned to Local time zone started
                         string lastEventTime = eventReportRes.ReturnValue.EventLog.EventTimeLocal.ToString("HH:mm:ss");
-                        int waitPeriod = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.CheckDuplicateWaitTime, 3);
+                        int waitPeriod = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT, 3);
                         _logger.Info($"Update Register Event Status: {NCheckResponseStatus.CheckINWaitPeriodNotElapsed}");
                         // 30703464 - A Local time is not aligned to Local time zone ended
                         if (lastEventTime != null)

@@ -165,7 +165,7 @@ namespace CyviLin.ViewModels
                 IsBusy = true;
 
                 var forceShowOffline = DeviceSettingsUtils.GetValueAndCovertFor(
-                    ServiceSettingKey.OFFLINE_MODE, false);
+                    ServiceSettingKey.OFFLINE_ENABLED, false);
 
                 INCheckService nCheckService;
                 if (!_licensingService.IsFree() &&

@@ -328,7 +328,7 @@ namespace CyviLin.ViewModels
                         if (_Settings.RegistrationInfo.ServiceInfo != null)
                         {
                             this.Mode = _Settings.RegistrationInfo.ServiceInfo.ServiceType;
-                            this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_OPERATION_STATUS);
+                            this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED);
                         }
                         if (_Settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                         {

@@ -53,7 +53,7 @@ namespace NCheckDatabase.Utils
 
                 var device = ctx.Devices.FirstOrDefault();
                 var row = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_VERSION.ToString());
-                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_ID.ToString());
+                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASEID.ToString());
 
             }
 
@@ -93,7 +93,7 @@ namespace NCheckDatabase.Utils
                         Customer = customer.Entity
                     });
 
-                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_ID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
+                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
                     ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_VERSION.ToString(), Value = appsettings.RegistrationInfo.ServerVersion });
 
                     ctx.SaveChanges();
@@ -182,7 +182,7 @@ namespace NCheckDatabase.Utils
                     return false;
                 }
 
-                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_ID.ToString());
+                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASEID.ToString());
 
 
             }
@@ -201,7 +201,7 @@ namespace NCheckDatabase.Utils
                         return false;
                     }
 
-                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_ID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
+                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
                     var oauth2User = ctx.Add(new OAuth2User()
                     {
                         UserName = appsettings.RegistrationInfo.DeviceUsername,

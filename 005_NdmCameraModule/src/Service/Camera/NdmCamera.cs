@@ -238,9 +238,9 @@ namespace NdmCameraModule.Service.Camera
             {
                 if (!_isExtracting && enable)
                 {
-                    bool CLsettind = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.FaceLivenessMode, FacePropertyDetectionModes.NONE).Equals(FacePropertyDetectionModes.NONE);
-                    bool CLVendorLiveness = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FaceLivenessMode).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.VendorLivenessMode).Value != null;
-                    bool VendorLActive = CLVendorLiveness && DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.VendorLivenessMode, "NONE").Equals("NONE");
+                    bool CLsettind = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE).Equals(FacePropertyDetectionModes.NONE);
+                    bool CLVendorLiveness = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE).Value != null;
+                    bool VendorLActive = CLVendorLiveness && DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE");
 
                     _isExtracting = true;
                 }
@@ -681,7 +681,7 @@ namespace NdmCameraModule.Service.Camera
 
                 client.SetProperty("Faces.TokenFaceBackgroundPercentage", 80);
 
-                byte minTemplateQuality = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.MinTemplateQuality, (byte)50);
+                byte minTemplateQuality = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_QUALITY, (byte)50);
 
                 client.SetProperty("Faces.QualityThreshold", minTemplateQuality);
 

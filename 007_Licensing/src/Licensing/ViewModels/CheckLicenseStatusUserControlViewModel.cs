@@ -261,7 +261,7 @@ namespace Licensing.ViewModels
 
 
                 bool isLicenseUpdated = (licenseConfig.File != null && activatedLicense?.File != null && activatedLicense.File.SequenceEqual(licenseConfig.File)) || (licenseConfig.License != null && activatedLicense?.ClientActivatedLicense != null && activatedLicense.ClientActivatedLicense.SequenceEqual(licenseConfig.License));
-                bool isLicenseEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.LicensingEnabled);
+                bool isLicenseEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.LICENSE_ENABLED);
                 if (isLicenseUpdated)
                 {
                     if (activatedLicense?.ExpiredAt != null && activatedLicense.ExpiredAt < DateTime.Now)

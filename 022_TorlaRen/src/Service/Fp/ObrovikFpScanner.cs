@@ -80,7 +80,7 @@ namespace TorlaRen.Service.Fp
             if (_client != null)
             {
                 byte score = 50;
-                var scoreVal = DeviceSettingsUtils.GetValueFor(isCaptureForEnroll ? ServiceSettingKey.FingerPrintQualityEnroll : ServiceSettingKey.FingerPrintQualityVerify);
+                var scoreVal = DeviceSettingsUtils.GetValueFor(isCaptureForEnroll ? ServiceSettingKey.ENROLLMENT_FINGER_QUALITY : ServiceSettingKey.FINGER_QUALITY);
                 if (scoreVal != null)
                 {
                     byte.TryParse(scoreVal.Value, out score);

@@ -329,7 +329,7 @@ namespace MelreTor.Service.Camera
                                     }
                                 }
                             }
-                            int hReshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.HatThreshold, 50);
+                            int hReshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.HAT_DETECTION_THRESHOLD, 50);
                             int headWarmth = face.Objects[0].GetAttributeValue(NBiometricAttributeId.HeadwearConfidence);
                             if (headWarmth < 254 && headWarmth >= hReshold)
                             {
@@ -485,11 +485,11 @@ namespace MelreTor.Service.Camera
                         if (_isExtracting && _isDetected)
                         {
                             face.HasMoreSamples = false;
-                            _client.FacesDetectLiveness = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.EnableLiveness, false);
+                            _client.FacesDetectLiveness = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.AntiSpoofingCheck, false);
                             _client.SetProperty("Faces.ImageLivenessOutputType", 1);
                             _client.SetProperty("Faces.ImageLivenessInputType", 262143);
-                            _client.FacesLivenessConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.LivenessConfidenceThreshold, 50);
-                            _client.FacesLivenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.LivenessThreshold, 50);
+                            _client.FacesLivenessConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.LIVENESS_CONFIDENCE_THRESHOLD, 50);
+                            _client.FacesLivenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, 50);
                             return _client.CreateTemplate(subject);
                         }
                     }
@@ -655,14 +655,14 @@ namespace MelreTor.Service.Camera
             int ioDistance = CalcIod(0, 0);
             client.FacesMinimalInterOcularDistance = ioDistance;
             Log.Info(string.Format("Biometric service FacesMinimalInterOcularDistance: {0}", client.FacesMinimalInterOcularDistance));
-            var faceConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FacesConfidenceThreshold, 40);
+            var faceConfidenceThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_CONFIDENCE, 40);
             client.FacesConfidenceThreshold = faceConfidenceThreshold;
             Log.Info(string.Format("Biometric service FacesConfidenceThreshold: {0}", client.FacesConfidenceThreshold));
-            int quality = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isCaptureForEnroll ? ServiceSettingKey.CheckRalsabexSDKFaceThresholdEnrollment : ServiceSettingKey.CheckRalsabexSDKFaceThreshold, 40);
+            int quality = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isCaptureForEnroll ? ServiceSettingKey.ENROLLMENT_FACE_QUALITY : ServiceSettingKey.FACE_QUALITY, 40);
             client.FacesQualityThreshold = (byte)quality;
             Log.Info(string.Format("Biometric service FacesQualityThreshold: {0}", client.FacesQualityThreshold));
             NTemplateSize templateSizeLocal = NTemplateSize.Medium;
-            var templateSizeValue = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.RalsabexSDKFaceTemplateSize);
+            var templateSizeValue = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_TEMPLATE_SIZE);
 
             if (templateSizeValue != null && templateSizeValue.Value != null)
             {
@@ -675,7 +675,7 @@ namespace MelreTor.Service.Camera
             client.FacesTemplateSize = templateSizeLocal;
             Log.Info(string.Format("Biometric service FacesTemplateSize: {0}", templateSizeLocal));
 
-            client.FacesMaximalYaw = DeviceSettingsUtils.GetValueAndCovertFor<float>(ServiceSettingKey.EnrolYawAngle, 30);
+            client.FacesMaximalYaw = DeviceSettingsUtils.GetValueAndCovertFor<float>(ServiceSettingKey.MAX_FACE_YAW, 30);
             Log.Info(string.Format("Biometric service FacesMaximalYaw: {0}", client.FacesMaximalYaw));
 
             client.FacesMaximalRoll = 15F;
@@ -684,15 +684,15 @@ namespace MelreTor.Service.Camera
             client.FacesLivenessMode = GetLivenessModeFrom();
             Log.Info(string.Format("Biometric service FacesLivenessMode: {0}", client.FacesLivenessMode.ToString()));
 
-            client.FacesLivenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.LivenessThreshold, 50);
+            client.FacesLivenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, 50);
             Log.Info(string.Format("Biometric service FacesLivenessThreshold: {0}", client.FacesLivenessThreshold));
 
-            client.FacesPassiveLivenessSensitivityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FacesPassiveLivenessSensitivityThreshold, 60);
+            client.FacesPassiveLivenessSensitivityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_PASSIVE_LIVENESS_QUALITY_TRESHOLD, 60);
             Log.Info(string.Format("Biometric service FacesPassiveLivenessSensitivityThreshold: {0}", client.FacesPassiveLivenessSensitivityThreshold));
 
 
-            bool enableHat = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.Hatdetection, false);
-            int hatThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.HatThreshold, 50);
+            bool enableHat = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_HAT_DETECTION, false);
+            int hatThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.HAT_DETECTION_THRESHOLD, 50);
             Log.Info(string.Format("Hat Detection: {0}, Threshold: {1}", enableHat, hatThreshold));
 
             if (enableHat)
@@ -729,7 +729,7 @@ namespace MelreTor.Service.Camera
                 return NLivenessMode.None;
             }
             var livenessLocal = NLivenessMode.None;
-            var livenessSetting = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.LivenessMode);
+            var livenessSetting = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE);
 
             if (string.Equals(livenessSetting.Value, "ACTIVE", StringComparison.OrdinalIgnoreCase))
             {

@@ -35,6 +35,7 @@ namespace NCheck.Core.Util
             { ServiceSettingKey.MANUAL_CAPTURE_START, "False" },
             { ServiceSettingKey.EVENTLOG_IMAGE_SIZE, EventlogThumbnailSize.MEDIUM.ToString() },
             { ServiceSettingKey.HIGH_SPEED_FACE_DETECTION, "False" },
+            { ServiceSettingKey.HIDE_USERLIST, "False" },
             { ServiceSettingKey.KIOSK_MODE_ENABLED, "False" },
             { ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT, "3" }
         };
@@ -114,10 +115,8 @@ namespace NCheck.Core.Util
                 case ComplianceValueType.HAT:
                     return GetComplianceThreshold(ServiceSettingKey.ENABLE_HAT_DETECTION, ServiceSettingKey.HAT_DETECTION_MODE, ServiceSettingKey.HAT_DETECTION_THRESHOLD, defaultThreshold);
                 case ComplianceValueType.LIVENESS:
-                    var livenessMode = GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, LivenessMode.None);
-                    if (livenessMode == LivenessMode.None)
-                        return (FacePropertyDetectionModes.NONE, defaultThreshold);
-                    return (FacePropertyDetectionModes.REQUIRED, GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, defaultThreshold));
+                    return (GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE),
+                        GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_CONFIDENCE_THRESHOLD, defaultThreshold));
                 default:
                     return (FacePropertyDetectionModes.NONE, defaultThreshold);
             }
