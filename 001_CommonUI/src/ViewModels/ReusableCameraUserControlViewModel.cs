@@ -746,14 +746,14 @@ namespace Common.UI.ViewModels
                                 if (AutomaticCapture)
                                 {
                                     var listAttr = faceEvent.Attribute.Item2 as List<(ComplianceValueType, FacePropertyDetectionModes, byte, byte)>;
-                                    var failedResults = listAttr.Where(x => x.Item2 == FacePropertyDetectionModes.Required && x.Item4 < x.Item3).ToList();
+                                    var failedResults = listAttr.Where(x => x.Item2 == FacePropertyDetectionModes.REQUIRED && x.Item4 < x.Item3).ToList();
                                     if (failedResults != null && failedResults.Count > 0)
                                     {
                                         EventStatusMessage = failedResults.Select(x =>
                                         {
-                                            return x.Item1 == ComplianceValueType.Spoof ?
+                                            return x.Item1 == ComplianceValueType.LIVENESS ?
                                                 Resource.SpoofDetected_Str :
-                                                x.Item1 == ComplianceValueType.Mask ? Resource.NoMaskDetected_Str : Resource.NoSafetyHatDetected_Str;
+                                                x.Item1 == ComplianceValueType.MASK ? Resource.NoMaskDetected_Str : Resource.NoSafetyHatDetected_Str;
                                         }).Aggregate((x, y) => { return x + "\n" + y; });
                                     }
 
@@ -829,8 +829,8 @@ namespace Common.UI.ViewModels
                                         trackedFace.UpdateWarnings(attr.Item2 as List<string>);
                                         break;
                                     case "FaceMask":
-                                        var maskThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.Mask, 50);
-                                        if (maskThreshold.Item1 != FacePropertyDetectionModes.NotAvailable)
+                                        var maskThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.MASK, 50);
+                                        if (maskThreshold.Item1 != FacePropertyDetectionModes.NONE)
                                         {
                                             ShowFaceMaskDetection = true;
                                             byte maskConfidence = (byte)attr.Item2;
@@ -842,8 +842,8 @@ namespace Common.UI.ViewModels
                                         }
                                         break;
                                     case "HeadCovering":
-                                        var hatThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.SafetyHat, 50);
-                                        if (hatThreshold.Item1 != FacePropertyDetectionModes.NotAvailable)
+                                        var hatThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.HAT, 50);
+                                        if (hatThreshold.Item1 != FacePropertyDetectionModes.NONE)
                                         {
                                             ShowHatDetection = true;
                                             byte hatConfidence = (byte)attr.Item2;
@@ -917,13 +917,13 @@ namespace Common.UI.ViewModels
         private int UpdateMaskStatus(byte confidence, FacePropertyDetectionModes maskDetectionMode, byte threshold)
         {
             int level = -1;
-            if (maskDetectionMode != FacePropertyDetectionModes.NotAvailable)
+            if (maskDetectionMode != FacePropertyDetectionModes.NONE)
             {
                 if (confidence == 254)
                 {
                     level = -1;
                 }
-                else if (maskDetectionMode == FacePropertyDetectionModes.Optional)
+                else if (maskDetectionMode == FacePropertyDetectionModes.DETECT)
                 {
                     if (threshold < confidence)
                     {
@@ -1036,7 +1036,7 @@ namespace Common.UI.ViewModels
             var livenessSettings = GetLivenessSettings();
             var livenessDetectionMode = livenessSettings.Item1;
             this.IsExtractWithICAO = Array.FindAll(Environment.GetCommandLineArgs(), x => x.StartsWith("icao")).Any();
-            ShowOvel = !(IsExtractWithICAO || livenessDetectionMode == FacePropertyDetectionModes.NotAvailable);
+            ShowOvel = !(IsExtractWithICAO || livenessDetectionMode == FacePropertyDetectionModes.NONE);
             Log.Info("Start capturing");
             try
             {
@@ -1100,11 +1100,11 @@ namespace Common.UI.ViewModels
 
         private static (FacePropertyDetectionModes, byte) GetLivenessSettings()
         {
-            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NotAvailable);
+            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE);
             var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_CONFIDENCE_THRESHOLD, (byte)50);
             if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE).Value != null)
             {
-                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NotAvailable : FacePropertyDetectionModes.Required;
+                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NONE : FacePropertyDetectionModes.REQUIRED;
                 livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, (byte)50);
             }
 

@@ -81,9 +81,9 @@ namespace NCheckStandalone.ViewModels
             {
                 return new List<KeyValuePair<FacePropertyDetectionModes, string>>
                 {
-                    new KeyValuePair<FacePropertyDetectionModes, string>(FacePropertyDetectionModes.Required, Resource.Required_Str),
-                    new KeyValuePair<FacePropertyDetectionModes, string>(FacePropertyDetectionModes.Detect, Resource.Detect_Str),
-                    new KeyValuePair<FacePropertyDetectionModes, string>(FacePropertyDetectionModes.DoNotDetect, Resource.DoNotDetect_Str),
+                    new KeyValuePair<FacePropertyDetectionModes, string>(FacePropertyDetectionModes.REQUIRED, Resource.Required_Str),
+                    new KeyValuePair<FacePropertyDetectionModes, string>(FacePropertyDetectionModes.DETECT, Resource.Detect_Str),
+                    new KeyValuePair<FacePropertyDetectionModes, string>(FacePropertyDetectionModes.DO_NOT_DETECT, Resource.DoNotDetect_Str),
                 };
             }
         }
@@ -469,7 +469,7 @@ namespace NCheckStandalone.ViewModels
                                     MaximumFaceYaw = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.MAX_FACE_YAW);
                                 }
                                 ServiceSetting maskModeSetting = settings.Where(x => x.Key == ServiceSettingKey.MASK_DETECTION_MODE.ToString()).FirstOrDefault();
-                                FacePropertyDetectionModes maskMode = FacePropertyDetectionModes.DoNotDetect;
+                                FacePropertyDetectionModes maskMode = FacePropertyDetectionModes.DO_NOT_DETECT;
                                 if (maskModeSetting != null)
                                 {
                                     if (Enum.TryParse<FacePropertyDetectionModes>(maskModeSetting.Value, out maskMode)) MaskDetectionMode = maskMode;

@@ -234,8 +234,8 @@ namespace CyviLin.Domain
                 dbEvent.FaceMaskConfidence = syncEventlogView.FaceMaskConfidence;
                 dbEvent.SyncStatus = SyncStatus.Synced;
                 dbEvent.NonCompliance = syncEventlogView.NonCompliance == null || syncEventlogView.NonCompliance.Count == 0
-                    ? ComplianceValueType.None
-                    : syncEventlogView.NonCompliance.Aggregate(ComplianceValueType.None, (current, value) => current | value);
+                    ? ComplianceValueType.NONE
+                    : syncEventlogView.NonCompliance.Aggregate(ComplianceValueType.NONE, (current, value) => current | value);
                 if (pairedEvent != null)
                 {
                     if (dbEvent.EventType == EventType.In && pairedEvent.EventType != EventType.In)

@@ -494,10 +494,10 @@ namespace NdmCameraModule.Service.Camera
             List<(ComplianceValueType type, FacePropertyDetectionModes mode, byte threshold, byte confidence)> attributes =
                 new List<(ComplianceValueType type, FacePropertyDetectionModes mode, byte threshold, byte confidence)>();
 
-            (FacePropertyDetectionModes mode, byte threshold) livNHlevel = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.LivNH, 0);
+            (FacePropertyDetectionModes mode, byte threshold) livNHlevel = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.LIVENESS, 0);
             if (livNHlevel.mode != FacePropertyDetectionModes.NONE)
             {
-                attributes.Add(GetAttributeConfidence(ComplianceValueType.LivNH, livNHlevel.mode, livNHlevel.threshold));
+                attributes.Add(GetAttributeConfidence(ComplianceValueType.LIVENESS, livNHlevel.mode, livNHlevel.threshold));
             }
 
             if (!isCaptureForEnroll)
@@ -531,7 +531,7 @@ namespace NdmCameraModule.Service.Camera
             {
                 nBiometricAttributeId = NBiometricAttributeId.FaceQuality;
             }
-            else if (type == ComplianceValueType.LivNH)
+            else if (type == ComplianceValueType.LIVENESS)
             {
                 nBiometricAttributeId = NBiometricAttributeId.Liveness;
             }
