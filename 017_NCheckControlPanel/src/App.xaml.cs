@@ -86,6 +86,7 @@ namespace NCheckControlPanel
             containerRegistry.RegisterInstance<IFpScannerService>(new NdmModuleFpScannerService());
             containerRegistry.RegisterInstance<IIrisService>(new NdmModuleIrisScannerService());
             containerRegistry.RegisterInstance<IUserIdScannerService>(new UserIdScannerService());
+            containerRegistry.RegisterInstance<IPasswordScannerService>(new PasswordCaptureSupport.Service.PasswordScanner.PasswordScannerService());
 
         }
 

@@ -51,7 +51,7 @@ namespace Prism.Modularity
         {
             var modules = new List<IModule>();
             foreach (var type in _catalog.Modules)
-                modules.Add((IModule)Activator.CreateInstance(type));
+                modules.Add((IModule)_container.Resolve(type));
             foreach (var module in modules)
                 module.RegisterTypes(_container);
             foreach (var module in modules)

@@ -13,7 +13,7 @@ namespace UserIdCaptureSupport.Service.UserIdScanner
         public string UserIdScannerId { get; set; }
         public string HardwareId => UserIdScannerId;
 
-        public PeripheralType PeripheralType => PeripheralType.Scanner;
+        public PeripheralType PeripheralType => PeripheralType.USER_ID;
        
         public BindableBase ViewModel { get; set; }
         public void Dispose()

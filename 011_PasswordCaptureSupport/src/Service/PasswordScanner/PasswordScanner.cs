@@ -28,7 +28,7 @@ namespace PasswordCaptureSupport.Service.PasswordScanner
         public void Dispose()
         {
         }
-        public PeripheralType PeripheralType { get; } = PeripheralType.PasswordScanner;
+        public PeripheralType PeripheralType { get; } = PeripheralType.SECRET;
     }
 
     public class PasswordScannerService : IPasswordScannerService
@@ -49,12 +49,13 @@ namespace PasswordCaptureSupport.Service.PasswordScanner
         {
             List<IKeyboardScanner> sources = new List<IKeyboardScanner>();
 
-            // A null or empty UID means none is stored yet. The first call writes a new GUID into
-            // the shared settings object, so later calls return a scanner with that same ID.
+            // A null or empty UID means none is stored yet. The first call saves a new GUID in
+            // the settings, so later calls and later runs return a scanner with that same ID.
             if (string.IsNullOrEmpty(_settings.PasswordScannerUID))
             {
                 string newUid = Guid.NewGuid().ToString();
                 _settings.PasswordScannerUID = newUid;
+                ContainerLocator.Container.Resolve<INCheckSettings>().Settings = _settings;
                 sources.Add(new PasswordScanner() { PasswordScannerId = newUid });
                 return sources;
             }
