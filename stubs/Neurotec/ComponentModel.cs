@@ -13,7 +13,7 @@ namespace Neurotec.ComponentModel
             Name = name;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
     }
 
     public sealed class NPropertyBag

@@ -193,7 +193,7 @@ namespace Neurotec.Devices
             Name = name;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
     }
 
     public sealed class NPluginManager

@@ -17,7 +17,7 @@ namespace Neurotec.Biometrics
             Operations = operations;
         }
 
-        public NBiometricOperations Operations { get; }
+        internal NBiometricOperations Operations { get; }
 
         public NCollection<NSubject> Subjects { get; } = new NCollection<NSubject>();
 
