@@ -9,7 +9,7 @@ namespace LicenseActivator
     {
         static int Main(string[] args)
         {
-            LicenseExecutionResultFlag __result = LicenseExecutionResultFlag.None;
+            LicenseExecutionResultFlag __result = LicenseExecutionResultFlag.Error;
             try
             {
                 if (args != null && args.Length > 1)
@@ -23,16 +23,16 @@ namespace LicenseActivator
                         Directory.CreateDirectory(_licenseFolderPath);
                     }
 
-                    LicenseActivationRequestFlag _requestFlag = LicenseActivationRequestFlag.None;
+                    LicenseActivationRequestFlag _requestFlag = LicenseActivationRequestFlag.Unknown;
                     Enum.TryParse(args[0], out _requestFlag);
 
                     switch (_requestFlag)
                     {
-                        case LicenseActivationRequestFlag.Ntl:
+                        case LicenseActivationRequestFlag.LicenseFile:
                             string _ntlPaths = string.Empty;
                             for (int i = 1; i < args.Length; i++)
                             {
-                                _ntlPaths += string.Format(format: " {0}", arg0: args[i]);
+                                _ntlPaths += string.Format(format: i > 1 ? " {0}" : "{0}", arg0: args[i]);
                             }
 
                             string _destNTLFile = Path.Combine(_licenseFolderPath, Path.GetFileName(_ntlPaths));
@@ -46,11 +46,11 @@ namespace LicenseActivator
 
                             __result = LicenseExecutionResultFlag.Success;
                             break;
-                        case LicenseActivationRequestFlag.ProjectIdAndSerialKey:
+                        case LicenseActivationRequestFlag.SerialNumber:
                             string _serialProjectId = string.Empty;
                             for (int i = 1; i < args.Length; i++)
                             {
-                                _serialProjectId += string.Format(format: "{0} ", arg0: args[i]);
+                                _serialProjectId += string.Format(format: i < args.Length - 1 ? "{0} " : "{0}", arg0: args[i]);
                             }
                             string _destLicenseFile = Path.Combine(_licenseFolderPath, "NTLicense.lic");
 

@@ -16,7 +16,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
-using Utility;
 using Timer = System.Timers.Timer;
 
 namespace Common.UI.ViewModels

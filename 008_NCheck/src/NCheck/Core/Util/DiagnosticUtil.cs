@@ -316,9 +316,14 @@ namespace NCheck.Core.Util
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AddLogFiles(string appName, ZipArchive zipArchive)
         {
-            string dbLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appName, "log", "Client");
+            string dbLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appName, "log", "client");
 
             zipArchive.CreateEntry("log/");
+            if (!Directory.Exists(dbLocation))
+            {
+                return;
+            }
+
             var dbFiles = Directory.GetFiles(dbLocation);
             foreach (var dbFile in dbFiles)
             {
