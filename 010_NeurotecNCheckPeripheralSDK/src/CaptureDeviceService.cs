@@ -59,10 +59,7 @@ namespace Neurotec.NCheck.PeripheralSDK
 
         public void statusChanged(CaptureDeviceStatus status)
         {
-            if (status != 0)
-            {
-                this.setStatus(status);
-            }
+            this.setStatus(status);
             this.sendStatus();
         }
 

@@ -25,10 +25,26 @@ namespace Neurotec.NCheck.PeripheralSDK
             this.mModuleFileName = moduleFileName;
         }
 
+        public CaptureDeviceService Service
+        {
+            get { return mService; }
+            set { mService = value; }
+        }
+
         public static CaptureDeviceService GetDeviceInstance(String fileName)
         {
-            foreach (Type myType in Assembly.LoadFrom(fileName).GetTypes().Where(myType =>
-                            myType.IsClass && !myType.IsAbstract &&
+            Assembly assembly = Assembly.LoadFrom(fileName);
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types;
+            }
+            foreach (Type myType in types.Where(myType =>
+                            myType != null && myType.IsClass && !myType.IsAbstract &&
                             myType.IsSubclassOf(typeof(CaptureDeviceService))))
             {
                 return (CaptureDeviceService)Activator.CreateInstance(myType);
@@ -40,7 +56,14 @@ namespace Neurotec.NCheck.PeripheralSDK
         {
             if (!mReady)
             {
-                mService = GetDeviceInstance(mModuleFileName);
+                if (mService == null)
+                {
+                    mService = GetDeviceInstance(mModuleFileName);
+                    if (mService == null)
+                    {
+                        throw new NCheckCaptureServieException();
+                    }
+                }
                 mService.SetDeviceRef(mDeviceRef);
                 mService.SetCaptureDeviceListener(mCaptureDeviceListener);
                 mService.Connect();
@@ -71,7 +94,7 @@ namespace Neurotec.NCheck.PeripheralSDK
         {
             if (mCapturing)
             {
-                mService.CancelCapture(CaptureDataType.DEFAULT);
+                mService.CancelCapture(dataType);
                 mCapturing = false;
             }
         }

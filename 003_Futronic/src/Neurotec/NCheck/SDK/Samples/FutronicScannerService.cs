@@ -147,7 +147,7 @@ namespace Neurotec.NCheck.SDK.Samples
                         mConectionRetryTimer.Dispose();
                         if (mCaptureEnabled)
                         {
-                            statusChanged(CaptureDeviceStatus.CAPTURE);
+                            statusChanged(CaptureDeviceStatus.CAPTURING);
                         }
                         else
                         {
@@ -176,7 +176,7 @@ namespace Neurotec.NCheck.SDK.Samples
             {
                 if (mConectionRetryTimer == null)
                 {
-                    statusChanged(CaptureDeviceStatus.BUSY);
+                    statusChanged(CaptureDeviceStatus.NOT_READY);
                     TryConnect();
                 }
             }
@@ -197,7 +197,7 @@ namespace Neurotec.NCheck.SDK.Samples
                         byte[] buffer = new byte[w * h];
                         if (ftrScanGetFrame(mDeviceHandle, buffer, out fpar))
                         {
-                            sendCapturedData(CaptureDataType.FINGERPRINT, buffer, null, null);
+                            sendCapturedData(CaptureDataType.FINGERPRINT, EncodeImage(buffer, w, h), null, null);
                         }
                     }
                 }
@@ -207,10 +207,35 @@ namespace Neurotec.NCheck.SDK.Samples
                     {
                         //The device is unplugged
                         CloseConnection();
-                        statusChanged(CaptureDeviceStatus.BUSY);
+                        statusChanged(CaptureDeviceStatus.NOT_READY);
                         TryConnect();
                     }
 
+                }
+            }
+        }
+
+        private static byte[] EncodeImage(byte[] pixels, int width, int height)
+        {
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            {
+                System.Drawing.Imaging.ColorPalette palette = bitmap.Palette;
+                for (int i = 0; i < 256; i++)
+                {
+                    palette.Entries[i] = System.Drawing.Color.FromArgb(i, i, i);
+                }
+                bitmap.Palette = palette;
+                System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
+                    System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                for (int y = 0; y < height; y++)
+                {
+                    Marshal.Copy(pixels, y * width, data.Scan0 + y * data.Stride, width);
+                }
+                bitmap.UnlockBits(data);
+                using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+                {
+                    bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                    return stream.ToArray();
                 }
             }
         }
@@ -225,7 +250,7 @@ namespace Neurotec.NCheck.SDK.Samples
                     mCaptureEnabled = true;
                     if (mFingerRetryTimer != null)
                     {
-                        statusChanged(CaptureDeviceStatus.CAPTURE);
+                        statusChanged(CaptureDeviceStatus.CAPTURING);
                     }
 
                 }
@@ -270,7 +295,7 @@ namespace Neurotec.NCheck.SDK.Samples
                     mConectionRetryTimer.Dispose();
                     mConectionRetryTimer = null;
                     mCaptureEnabled = false;
-                    statusChanged(CaptureDeviceStatus.NOT_INITIALIZED);
+                    statusChanged(CaptureDeviceStatus.DISCONECTED);
                 }
 
             }
