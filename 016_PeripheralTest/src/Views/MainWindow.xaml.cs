@@ -50,7 +50,7 @@ namespace PeripheralTest.Views
             {
                 if (!string.IsNullOrWhiteSpace(fileName))
                 {
-                    ExternalCaptureDevice extCaptureDevice = ExternalCaptureDevice.GetDeviceInstance(fileName);
+                    CaptureDeviceService extCaptureDevice = ExternalCaptureDevice.GetDeviceInstance(fileName);
                     extCaptureDevice.Configure(null);
                 } 
             }
@@ -155,7 +155,7 @@ namespace PeripheralTest.Views
             {
                 try
                 {
-                mExternalDevice.CancelCapture(CaptureDataType.IMAGE);
+                mExternalDevice.CancelCapture(CaptureDataType.DEFAULT);
                 }
                 catch (Exception exception)
                 {
@@ -213,7 +213,7 @@ namespace PeripheralTest.Views
 
                 try
                 {
-                    mExternalDevice.ShowMessage(DisplayMessageType.INFORMATION, "NCheck Bio Attendance");
+                    mExternalDevice.ShowMessage(DisplayMessageType.INFO, "NCheck Bio Attendance");
                 }
                 catch (Exception exception)
                 {
@@ -262,7 +262,7 @@ namespace PeripheralTest.Views
         {
             try
             {
-                if (dataType == CaptureDataType.ATTENDANCE && strData != null)
+                if (dataType == CaptureDataType.JSON && strData != null)
                 {
                     JObject jsonData = JsonConvert.DeserializeObject<JObject>(strData);
                     if (jsonData != null)
@@ -325,7 +325,7 @@ namespace PeripheralTest.Views
                             }
                             image.Freeze();
 
-                            if (dataType == CaptureDataType.TEXT)
+                            if (dataType == CaptureDataType.PREVIEW)
                             {
                                 Dispatcher.Invoke(new Action(delegate
                                 {

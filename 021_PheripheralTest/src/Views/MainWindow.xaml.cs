@@ -106,7 +106,7 @@ namespace PheripheralTest.Views
             {
                 try
                 {
-                    this.mExternalDevice.CancelCapture(CaptureDataType.Face);
+                    this.mExternalDevice.CancelCapture(CaptureDataType.FACE);
                 }
                 catch (Exception ex)
                 {
@@ -148,7 +148,7 @@ namespace PheripheralTest.Views
             {
                 try
                 {
-                    this.mExternalDevice.ShowMessage(DisplayMessageType.Info, "NCheck Bio Attendance");
+                    this.mExternalDevice.ShowMessage(DisplayMessageType.INFO, "NCheck Bio Attendance");
                 }
                 catch (Exception ex)
                 {
@@ -186,7 +186,7 @@ namespace PheripheralTest.Views
         {
             try
             {             
-                if (dataType == CaptureDataType.AuthData && strData != null)
+                if (dataType == CaptureDataType.JSON && strData != null)
                 {
                     var json = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(strData);
                     if (null != json)
@@ -237,7 +237,7 @@ namespace PheripheralTest.Views
                             image.EndInit();
                         };
                         image.Freeze();                
-                        if (dataType == CaptureDataType.Image)
+                        if (dataType == CaptureDataType.PREVIEW)
                         {
                             Dispatcher.Invoke(() =>
                             {
@@ -257,7 +257,7 @@ namespace PheripheralTest.Views
                     }
                     if (!String.IsNullOrWhiteSpace(strData))
                     {
-                        if (dataType == CaptureDataType.Error)
+                        if (dataType == CaptureDataType.ERROR)
                         {
                             Dispatcher.Invoke(() =>
                             {
