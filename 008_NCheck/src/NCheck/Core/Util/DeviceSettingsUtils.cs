@@ -73,6 +73,8 @@ namespace NCheck.Core.Util
             try
             {
                 Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+                if (type == typeof(string))
+                    return (T)(object)value;
                 if (type.IsEnum)
                     return (T)Enum.Parse(type, value.Trim(), true);
                 return (T)Convert.ChangeType(value.Trim(), type, CultureInfo.InvariantCulture);
