@@ -239,7 +239,7 @@ namespace NdmCameraModule.Service.Camera
                 if (!_isExtracting && enable)
                 {
                     bool CLsettind = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE).Equals(FacePropertyDetectionModes.NONE);
-                    bool CLVendorLiveness = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE).Value != null;
+                    bool CLVendorLiveness = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE)?.Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE)?.Value != null;
                     bool VendorLActive = CLVendorLiveness && DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE");
 
                     _isExtracting = true;

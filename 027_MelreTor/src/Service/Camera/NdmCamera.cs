@@ -729,7 +729,7 @@ namespace MelreTor.Service.Camera
                 return NLivenessMode.None;
             }
             var livenessLocal = NLivenessMode.None;
-            var livenessSetting = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE);
+            var livenessSetting = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE) ?? new ServiceSetting();
 
             if (string.Equals(livenessSetting.Value, "ACTIVE", StringComparison.OrdinalIgnoreCase))
             {
