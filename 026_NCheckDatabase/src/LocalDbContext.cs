@@ -1,7 +1,7 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using NCheck.Core.Model;
-using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using NCheckDatabase.Utils;
 using System;
 
@@ -83,7 +83,7 @@ namespace NCheckDatabase
             connection.Open();
 
             string dbName = "DatabaseKey";
-            if (String.Compare(appName, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.CAMERA)) == 0)
+            if (String.Compare(appName, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.SURVEILLANCE)) == 0)
             {
                 dbName = "SurveillanceDatabaseKey";
             }

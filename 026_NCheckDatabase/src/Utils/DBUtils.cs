@@ -52,8 +52,8 @@ namespace NCheckDatabase.Utils
                 }
 
                 var device = ctx.Devices.FirstOrDefault();
-                var row = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_VERSION.ToString());
-                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_ID.ToString());
+                var row = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.SERVER_VERSION.ToString());
+                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASEID.ToString());
 
             }
 
@@ -93,8 +93,8 @@ namespace NCheckDatabase.Utils
                         Customer = customer.Entity
                     });
 
-                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_ID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
-                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_VERSION.ToString(), Value = appsettings.RegistrationInfo.ServerVersion });
+                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
+                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.SERVER_VERSION.ToString(), Value = appsettings.RegistrationInfo.ServerVersion });
 
                     ctx.SaveChanges();
 
@@ -113,7 +113,7 @@ namespace NCheckDatabase.Utils
             {
 
                 logger.Info("Deleting temp db files");
-                TryDeleteTempDbFilesIfExists(string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.ENGINE)) == 0 ? ApplicationConfig.APPLICATION_NAME : ApplicationConfig.APPLICATION_NAME, dbPath);
+                TryDeleteTempDbFilesIfExists(string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0 ? ApplicationConfig.APPLICATION_NAME : ApplicationConfig.APPLICATION_NAME, dbPath);
             }
             IsTriedDeleteTempDbFiles = true;
         }
@@ -182,7 +182,7 @@ namespace NCheckDatabase.Utils
                     return false;
                 }
 
-                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_ID.ToString());
+                dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASEID.ToString());
 
 
             }
@@ -201,7 +201,7 @@ namespace NCheckDatabase.Utils
                         return false;
                     }
 
-                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_ID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
+                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
                     var oauth2User = ctx.Add(new OAuth2User()
                     {
                         UserName = appsettings.RegistrationInfo.DeviceUsername,

@@ -8,7 +8,7 @@ namespace NCheckDatabase.Utils
         public static string GetCurrentDbPath(ClientInfo _clientInfo, Settings _settings)
         {
             var path = GetStandaloneDbPath(_clientInfo, _settings);
-            if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnlineClient)
+            if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                 path = GetOfflineDbPath(_clientInfo, _settings);
             return path;
         }

@@ -98,7 +98,7 @@ namespace NCheckDatabase.Utils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if (ApplicationConfig.CLIENT_TYPE == ClientType.ENGINE)
+                if (ApplicationConfig.CLIENT_TYPE == ClientType.SURVEILLANCE)
                 {
                     return "SurveillanceDatabaseKey";
                 }
@@ -110,7 +110,7 @@ namespace NCheckDatabase.Utils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if (ApplicationConfig.CLIENT_TYPE == ClientType.ENGINE)
+                if (ApplicationConfig.CLIENT_TYPE == ClientType.SURVEILLANCE)
                 {
                     return "SurveillanceIsUserChangedDbPassword";
                 }
