@@ -64,6 +64,12 @@ namespace NCheckDatabase
             optionsBuilder.UseSqlite(connection, x => x.MigrationsAssembly(URLUtils.ApplicationConfig.DB_MIGRATION_ASSEMBLY));
         }
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            connection?.Dispose();
+        }
+
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {           
             modelBuilder.Entity<RosterItemQry>().HasNoKey().ToView(null);

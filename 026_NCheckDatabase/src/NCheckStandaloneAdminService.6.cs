@@ -320,7 +320,7 @@ namespace NCheckDatabase
                         StatusDescription = "Error occurred while changing password"
                     };
                 }
-                else if (EncryptUtils.ReadRegistryData(EncryptUtils.UserChangedDbPasswordKey) == "true" && String.Compare(EncryptUtils.DecryptString(EncryptUtils.ReadRegistryData(EncryptUtils.DbKey)), currentPassword) != 0)
+                else if (EncryptUtils.ReadRegistryData(EncryptUtils.UserChangedDbPasswordKey) == bool.TrueString && String.Compare(EncryptUtils.DecryptString(EncryptUtils.ReadRegistryData(EncryptUtils.DbKey)), currentPassword) != 0)
                 {
                     return new NCheckResponse<bool>()
                     {
@@ -339,7 +339,7 @@ namespace NCheckDatabase
                     {
                         connection = new SqliteConnection($"Data Source={database}");
                         connection.Open();
-                        string oldKey = EncryptUtils.ReadRegistryData(EncryptUtils.UserChangedDbPasswordKey) == "true" ? currentPassword : "123456";
+                        string oldKey = EncryptUtils.ReadRegistryData(EncryptUtils.UserChangedDbPasswordKey) == bool.TrueString ? currentPassword : "123456";
                         using (var command = connection.CreateCommand())
                         {
                             command.CommandText = $"SELECT quote($password);";

@@ -342,7 +342,7 @@ namespace NCheckDatabase.Utils
                             logger.Error("Invalid database current password.");
                             return false;
                         }
-                        ctx.Database.ExecuteSqlRaw($"PRAGMA rekey='{newPwd?.Replace("'", "''")}'");
+                        ctx.Database.ExecuteSqlRaw($"PRAGMA rekey='{newPwd?.Replace("'", "''").Replace("{", "{{").Replace("}", "}}")}'");
                         //test new password
                         ctx.People.FirstOrDefault();
                         logger.Info("Database password changed");
