@@ -52,7 +52,7 @@ namespace NCheckDatabase.Utils
                 }
 
                 var device = ctx.Devices.FirstOrDefault();
-                var row = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.SERVER_VERSION.ToString());
+                var row = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_VERSION.ToString());
                 dbSetting = ctx.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASEID.ToString());
 
             }
@@ -94,7 +94,7 @@ namespace NCheckDatabase.Utils
                     });
 
                     ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASEID.ToString(), Value = appsettings.RegistrationInfo.DatabaseId });
-                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.SERVER_VERSION.ToString(), Value = appsettings.RegistrationInfo.ServerVersion });
+                    ctx.Add(new ServiceSetting() { Key = ServiceSettingKey.DATABASE_VERSION.ToString(), Value = appsettings.RegistrationInfo.ServerVersion });
 
                     ctx.SaveChanges();
 
