@@ -6,7 +6,6 @@ using Neurotec.Biometrics;
 using Newtonsoft.Json;
 using NCheck.Core.Service;
 using NCheck.Core.Model;
-using NCheckDatabase.Converters;
 using NCheckDatabase.Utils;
 using System;
 using System.Collections;

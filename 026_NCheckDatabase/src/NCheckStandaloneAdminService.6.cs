@@ -4,7 +4,6 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using Newtonsoft.Json;
-using NCheckDatabase.Converters;
 using NCheckDatabase.Utils;
 using Prism.Ioc;
 using System;

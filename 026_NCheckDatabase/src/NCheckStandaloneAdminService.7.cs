@@ -6,7 +6,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheckDatabase.Utils;
 using Newtonsoft.Json;
-using NCheckDatabase.Converters;
 
 
 namespace NCheckDatabase

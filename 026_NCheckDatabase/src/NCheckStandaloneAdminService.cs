@@ -7,13 +7,10 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
-using NCheckDatabase.Converters;
-using NCheckDatabase.Entities;
 using NCheckDatabase.Utils;
 using Prism.Ioc;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using NCheck.Core.Service.Telemetry;
 using Newtonsoft.Json.Linq;
 
 namespace NCheckDatabase

@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using NCheck.Core.BioMetrics;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;

@@ -3,8 +3,6 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Reports;
 using NCheck.Core.Service;
-using NCheckDatabase.Models;
-using NCheckDatabase.Sync;
 using NCheckDatabase.Utils;
 using System;
 using System.Collections.Generic;

@@ -7,13 +7,12 @@ using NCheck.Core;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using NCheck.Core.Utils;
 using NCheckDatabase.Utils;
 using Prism.Ioc;
 
 namespace NCheckDatabase
 {
-    public class NCheckStandaloneService : NCheckStandaloneAdminService, INCheckStanaloneService
+    public partial class NCheckStandaloneService : NCheckStandaloneAdminService, INCheckStanaloneService
     {
         private readonly ClientInfo clientInfo;
         private readonly Settings settings;
