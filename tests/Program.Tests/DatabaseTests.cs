@@ -15,6 +15,8 @@ using Xunit;
 namespace Program.Tests
 {
     // The local database on real SQLCipher files under Mono, reached through DBUtils as the start-up screen does.
+    // Classes that set ContainerLocator share one collection, so they do not run at the same time.
+    [Collection("ContainerLocator")]
     public class DatabaseTests : IDisposable
     {
         private readonly string app = "DatabaseTests" + Guid.NewGuid().ToString("N");

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Program.Tests
 {
+    [Collection("ContainerLocator")]
     public class KeyboardScannerTests
     {
         private static IKeyboardScanner SourceInNewRun(string app, Func<IKeyboardScannerService> service)

@@ -15,6 +15,7 @@ using Xunit;
 
 namespace Program.Tests
 {
+    [Collection("ContainerLocator")]
     public class SharedTypesTests
     {
         [Fact]
