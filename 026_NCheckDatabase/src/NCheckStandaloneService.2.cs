@@ -14,6 +14,7 @@ using NCheck.Core.Service;
 using NCheck.Core.Util;
 using Neurotec.Biometrics;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO.Compression;
 using System.Linq;
@@ -28,10 +29,10 @@ namespace NCheckDatabase
     {
         // The method that records the event
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private EventReport RecordEvent(LocalDbContext _localDbContext, RegisterEventData registerEventData, EventType eventType, Peripheral peripheral, Person person, Shift currentShift, DateTime shiftStart, string jobCode = null, EventOrigin eventOrigin = EventOrigin.Webportal, EventLog previousEventLog = null)
+        private EventReport RecordEvent(LocalDbContext _localDbContext, RegisterEventData registerEventData, EventType eventType, Peripheral peripheral, Person person, Shift currentShift, DateTime shiftStart, string jobCode = null, EventOrigin eventOrigin = EventOrigin.ADMIN, EventLog previousEventLog = null)
         {
-            NCkPix0pjA.Info("Start Recording Event");
-            var activeShift = currentShift ?? uLkPvUDrsd.DefaultShift;
+            log.Info("Start Recording Event");
+            var activeShift = currentShift ?? settings.DefaultShift;
             long? taskId = null;
             if (currentShift != null)
             {
@@ -42,7 +43,7 @@ namespace NCheckDatabase
             {
                 otStartDate = DateTime.Now.AddSeconds(activeShift.OTStart.Value);
             }
-            NCkPix0pjA.Info("Recording Event");
+            log.Info("Recording Event");
             EntityEntry<EventLog> eventLog = _localDbContext.EventLogs.Add(new EventLog
             {
                 DeviceID = peripheral.Device.DeviceID,
@@ -63,29 +64,29 @@ namespace NCheckDatabase
                 WorkHours = activeShift.WorkHours,
                 IsLimitOT = activeShift.RestrictOT,
                 MaxOT = activeShift.MaxOT,
-                IsOtEnabled = uLkPvUDrsd.RegistrationInfo.OTEnabled,
+                IsOtEnabled = settings.RegistrationInfo.OTEnabled,
                 EventOrigin = eventOrigin,
                 EventTime = DateTime.SpecifyKind(registerEventData.Time.AddTicks(-registerEventData.Time.Ticks % TimeSpan.TicksPerSecond).ToUniversalTime(), DateTimeKind.Local),
                 OtStart = otStartDate,
                 OtSpanSeconds = activeShift.MaxOT,
                 FaceMaskConfidence = registerEventData.FaceMaskConfidence,
                 ShiftStart = shiftStart.AddSeconds(activeShift.StartTimeSeconds),
-                SyncStatus = SyncStatus.RECORDED,
+                SyncStatus = SyncStatus.PENDING,
                 PreviousEventID =  previousEventLog == null ? (long?) null : previousEventLog.EventLogID,
-                NonCompliance = registerEventData.RegisterEventIdData.Aggregate(ComplianceValueType.Uncalculated, (current, identifyInfo) => current | identifyInfo.NonComplainedValue)
+                NonCompliance = (registerEventData.NonCompliance ?? new List<ComplianceValueType>()).Aggregate(ComplianceValueType.NONE, (current, value) => current | value)
             });
-            NCkPix0pjA.Info("NCheckStandaloneService: Saving event log");
+            log.Info("NCheckStandaloneService: Saving event log");
             _localDbContext.SaveChanges();
-            NCkPix0pjA.Info("NCheckStandaloneService: Saved event log");
+            log.Info("NCheckStandaloneService: Saved event log");
             if (previousEventLog != null)
             {
                 previousEventLog.NextEventID = eventLog.Entity.EventLogID;
             }
             foreach (EventIdData identifyInfo in registerEventData.RegisterEventIdData)
             {
-                if (identifyInfo.Peripheral.PeripheralType == PeripheralType.Fingerprint ||
-                    identifyInfo.Peripheral.PeripheralType == PeripheralType.Face ||
-                    identifyInfo.Peripheral.PeripheralType == PeripheralType.Iris)
+                if (identifyInfo.Peripheral.PeripheralType == PeripheralType.FINGER ||
+                    identifyInfo.Peripheral.PeripheralType == PeripheralType.FACE ||
+                    identifyInfo.Peripheral.PeripheralType == PeripheralType.IRIS)
                 {
                     Peripheral pharealityperipheral = _localDbContext.Peripherals.Where(x => x.PeripheralCode == identifyInfo.Peripheral.PeripheralCode).FirstOrDefault();
                     if (pharealityperipheral != null)
@@ -102,16 +103,16 @@ namespace NCheckDatabase
                     }
                 }
             }
-            NCkPix0pjA.Info("NCheckStandaloneService: Saving id data");
+            log.Info("NCheckStandaloneService: Saving id data");
             _localDbContext.SaveChanges();
-            NCkPix0pjA.Info("NCheckStandaloneService: Saved id data");
+            log.Info("NCheckStandaloneService: Saved id data");
             WorkHourSummary workHourSummary = GetWorkHourSummary(person);
             long attendanceEventId = eventLog.Entity.EventLogID;
             EventLog attendanceEvent = _localDbContext.EventLogs.Include("Task").Where(x => x.EventLogID == attendanceEventId).First();
-            NCkPix0pjA.Info("Finished recording event");
+            log.Info("Finished recording event");
             try
             {
-                if (eventType == EventType.Time_In || eventType == EventType.Time_Out)
+                if (eventType == EventType.CHECKIN || eventType == EventType.CHECKOUT)
                 {
                     if (registerEventData.MatchingDetails != null)
                     {
@@ -162,7 +163,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                NCkPix0pjA.Error(ex);
+                log.Error(ex);
             }
 
 
@@ -184,10 +185,10 @@ namespace NCheckDatabase
             WorkHourSummary summary = null;
             if (showWorkHourSummaryDashboard)
             {
-                NCkPix0pjA.Info("Calculating work hours");
+                log.Info("Calculating work hours");
                 summary = new WorkHourSummary();
                 var workHourReportDataToday = GetWorkHourReportData(person, DateTime.Now.Date, DateTime.Now.Date);
-                if (workHourReportDataToday != null && workHourReportDataToday.StatusCode == NCheckResponseStatus.Success && workHourReportDataToday.ReturnValue != null && workHourReportDataToday.ReturnValue.Count > 0)
+                if (workHourReportDataToday != null && workHourReportDataToday.StatusCode == NCheckResponseStatus.SUCCESS && workHourReportDataToday.ReturnValue != null && workHourReportDataToday.ReturnValue.Count > 0)
                 {
                     summary.WorkedSecondsOfTheDay = workHourReportDataToday.ReturnValue[0].ProductiveWorkHours;
                 }
@@ -203,7 +204,7 @@ namespace NCheckDatabase
                     weekDate = DateTime.Now.AddDays((int)DateTime.Now.DayOfWeek - weekStart);
                 }
                 var workHourReportDataThisWeek = GetWorkHourReportData(person, weekDate, DateTime.Now.Date.AddDays(1));
-                if (workHourReportDataThisWeek != null && workHourReportDataThisWeek.StatusCode == NCheckResponseStatus.Success && workHourReportDataThisWeek.ReturnValue != null && workHourReportDataThisWeek.ReturnValue.Count > 0)
+                if (workHourReportDataThisWeek != null && workHourReportDataThisWeek.StatusCode == NCheckResponseStatus.SUCCESS && workHourReportDataThisWeek.ReturnValue != null && workHourReportDataThisWeek.ReturnValue.Count > 0)
                 {
                     summary.WorkedSecondsOfTheWeek = workHourReportDataThisWeek.ReturnValue[0].ProductiveWorkHours;
                 }
@@ -211,7 +212,7 @@ namespace NCheckDatabase
                 DateTime monthStartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                 DateTime monthEndDate = monthStartDate.AddMonths(1).AddDays(-1);
                 var workHourReportData = GetWorkHourReportData(person, monthStartDate, monthEndDate);
-                if (workHourReportData != null && workHourReportData.StatusCode == NCheckResponseStatus.Success && workHourReportData.ReturnValue != null && workHourReportData.ReturnValue.Count > 0)
+                if (workHourReportData != null && workHourReportData.StatusCode == NCheckResponseStatus.SUCCESS && workHourReportData.ReturnValue != null && workHourReportData.ReturnValue.Count > 0)
                 {
                     summary.WorkedSecondsOfTheMonth = workHourReportData.ReturnValue[0].ProductiveWorkHours;
                 }

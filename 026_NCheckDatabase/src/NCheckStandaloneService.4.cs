@@ -26,26 +26,26 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.InvalidData,
+                    StatusCode = NCheckResponseStatus.INVALID_PARAMETERS,
                     StatusDescription = "Empty identification data"
                 };
             }
             Person person = null;
-            LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(standalonePacket, dataDBProvider), standalonePacket.Application, null);
-            if ((eventData.Origin == EventOrigin.Software && eventData.ValidEventId > 0) || eventData.ErrorEventId > 0)
+            LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application, null);
+            if ((eventData.Origin == EventOrigin.GUARD && eventData.ValidEventId > 0) || eventData.ErrorEventId > 0)
             {
                 log.Info("Recording guard event");
                 if (eventData.EventType != null)
                 {
                     log.Info("Recording valid event by guard");
-                    var reportLog = Record(dbContext, eventData);
+                    var reportLog = ManualEvent(dbContext, eventData);
                     if (reportLog.ErrorEventId == null)
                     {
                         log.Info("Recording valid event Success");
                         return new NCheckResponse<EventReport>
                         {
                             ReturnValue = reportLog,
-                            StatusCode = NCheckResponseStatus.Success,
+                            StatusCode = NCheckResponseStatus.SUCCESS,
                             StatusDescription = "manual event added successfully"
                         };
                     }
@@ -55,7 +55,7 @@ namespace NCheckDatabase
                         return new NCheckResponse<EventReport>
                         {
                             ReturnValue = reportLog,
-                            StatusCode = NCheckResponseStatus.Failed,
+                            StatusCode = NCheckResponseStatus.ERROR,
                             StatusDescription = "failed to add manual event"
                         };
                     }
@@ -65,8 +65,8 @@ namespace NCheckDatabase
                     log.Info("Recording unidentified event Success");
                     return new NCheckResponse<EventReport>
                     {
-                        ReturnValue = EditUnidentifiedEvent(dbContext, eventData),
-                        StatusCode = NCheckResponseStatus.Success,
+                        ReturnValue = SaveErrorEventInValidOffNetwork(dbContext, eventData),
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         StatusDescription = "modified unidenified event"
                     };
                 }
@@ -74,11 +74,11 @@ namespace NCheckDatabase
             if (eventData.RegisterEventIdData == null || eventData.RegisterEventIdData.Count == 0)
             {
                 log.Error("Invalid identification data");
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                       dbContext, eventData, ErrorEventType.EventWithErrorDetails, null, null);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                       dbContext, eventData, ErrorEventType.ERROR, null, null);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.InvalidData,
+                    StatusCode = NCheckResponseStatus.INVALID_PARAMETERS,
                     StatusDescription = "Invalid identification data",
                     ReturnValue = new EventReport()
                     {
@@ -95,11 +95,11 @@ namespace NCheckDatabase
             if (peripheral == null)
             {
                 log.Error("peripheral not found");
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                       dbContext, eventData, ErrorEventType.EventWithErrorDetails, null, null);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                       dbContext, eventData, ErrorEventType.ERROR, null, null);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.DeviceNotFound,
+                    StatusCode = NCheckResponseStatus.DEVICE_NOT_AVAILABLE,
                     StatusDescription = "Device not found",
                     ReturnValue = new EventReport()
                     {
@@ -108,14 +108,14 @@ namespace NCheckDatabase
                     }
                 };
             }
-            if (peripheral.Status == PeripheralStatus.Disabled)
+            if (peripheral.Status == PeripheralStatus.DISABLED)
             {
                 log.Error("peripheral disabled");
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                      dbContext, eventData, ErrorEventType.EventWithErrorDetails, null, null);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                      dbContext, eventData, ErrorEventType.ERROR, null, null);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.DeviceNotFound,
+                    StatusCode = NCheckResponseStatus.DEVICE_NOT_AVAILABLE,
                     StatusDescription = "Peripheral is disabled",
                     ReturnValue = new EventReport()
                     {
@@ -138,11 +138,11 @@ namespace NCheckDatabase
             if (eventData.ErrorEventType != null)
             {
                 log.Error("Register error event");
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                   dbContext, eventData, eventData.ErrorEventType ?? ErrorEventType.EventWithErrorDetails, peripheral, person);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                   dbContext, eventData, eventData.ErrorEventType ?? ErrorEventType.ERROR, peripheral, person);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "Register error event is successful",
                     ReturnValue = new EventReport()
                     {
@@ -161,12 +161,12 @@ namespace NCheckDatabase
                     var tempCode = dbContext.People.Where(x => x.PersonID == pId).First();
                 }
 
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                   dbContext, eventData, eventData.MatchingDetails.Count == 0 ? ErrorEventType.InvalidCredentials : ErrorEventType.MultipleCredentials,
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                   dbContext, eventData, eventData.MatchingDetails.Count == 0 ? ErrorEventType.UNIDENTIFIED : ErrorEventType.MULTIPLE_MATCHING,
                   peripheral, person);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.UserNotFound,
+                    StatusCode = NCheckResponseStatus.NO_MATCH_FOUND,
                     StatusDescription = "User not found",
                     ReturnValue = new EventReport()
                     {
@@ -176,18 +176,18 @@ namespace NCheckDatabase
                     }
                 };
             }
-            else if (person == null && eventData.RegisterEventIdData != null && bioMetricService != null)
+            else if (person == null && eventData.RegisterEventIdData != null && bioMatchingService != null)
             {
-                var currentMode = standalonePacket.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode;
-                var idIdTypes = new List<PeripheralType>() { PeripheralType.Smartcard, PeripheralType.Prox, PeripheralType.MiFare, PeripheralType.Finger6S };
+                var currentMode = settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode;
+                var idIdTypes = new List<PeripheralType>() { PeripheralType.USER_ID, PeripheralType.RFID, PeripheralType.BARCODE, PeripheralType.SECRET };
                 var smartCardData = eventData.RegisterEventIdData.FirstOrDefault(r => idIdTypes.Contains(r.Peripheral.PeripheralType));
-                var biometricIdTypes = new List<PeripheralType>() { PeripheralType.FaceIdentifier, PeripheralType.FingerPrintSensor, PeripheralType.IrisIdentifier };
+                var biometricIdTypes = new List<PeripheralType>() { PeripheralType.FACE, PeripheralType.FINGER, PeripheralType.IRIS };
                 var templateIdData = eventData.RegisterEventIdData.FirstOrDefault(r => biometricIdTypes.Contains(r.Peripheral.PeripheralType));
-                if (currentMode == PeripheralConfigMode.Identification || currentMode == PeripheralConfigMode.Both)
+                if (currentMode == PeripheralConfigMode.IDENTIFICATION || currentMode == PeripheralConfigMode.BIOMETRIC_OR_ID)
                 {
                     if (smartCardData != null)
                     {
-                        var matchPersons = GetMatchedPersons(smartCardData, dbContext);
+                        var matchPersons = GetPeopleFromToImageEventIdData(smartCardData, dbContext);
                         if (matchPersons != null && matchPersons.Count == 1)
                         {
                             person = matchPersons[0];
@@ -195,26 +195,26 @@ namespace NCheckDatabase
                         else
                             return new NCheckResponse<EventReport>
                             {
-                                StatusCode = (matchPersons == null || matchPersons.Count == 0) ? NCheckResponseStatus.UserNotFound : NCheckResponseStatus.MultiMatchedData,
+                                StatusCode = (matchPersons == null || matchPersons.Count == 0) ? NCheckResponseStatus.NO_MATCH_FOUND : NCheckResponseStatus.MULTIPLE_MATCHING,
                                 StatusDescription = (matchPersons == null || matchPersons.Count == 0) ? "Match not found" : "Multiple matching data found"
                             };
                     }
                 }
-                if (currentMode == PeripheralConfigMode.Smartcard || currentMode == PeripheralConfigMode.Both)
+                if (currentMode == PeripheralConfigMode.NONE || currentMode == PeripheralConfigMode.BIOMETRIC_OR_ID)
                 {
                     if (templateIdData != null && person == null)
                     {
-                        var pIds = bioMetricService.Identify(templateIdData.TemplateData);
+                        var pIds = bioMatchingService.Identify(templateIdData.TemplateData);
                         if (pIds != null && pIds.Count == 1)
                         {
                             person = dbContext.People.Where(x => x.PersonID == pIds.First()).FirstOrDefault();
                         }
                         if (pIds != null && pIds.Count > 1)
                         {
-                            var val = RecordErrorEventWithNULL(dbContext, eventData, ErrorEventType.InvalidCredentials, peripheral, null);
+                            var val = HandleUnregisterEventLog(dbContext, eventData, ErrorEventType.UNIDENTIFIED, peripheral, null);
                             return new NCheckResponse<EventReport>
                             {
-                                StatusCode = NCheckResponseStatus.MultiMatchedData,
+                                StatusCode = NCheckResponseStatus.MULTIPLE_MATCHING,
                                 StatusDescription = "multiple matching results",
                                 ReturnValue = new EventReport()
                                 {
@@ -226,10 +226,10 @@ namespace NCheckDatabase
                         }
                     }
                 }
-                if (currentMode == PeripheralConfigMode.Verification && templateIdData != null && smartCardData != null)
+                if (currentMode == PeripheralConfigMode.VERIFICATION && templateIdData != null && smartCardData != null)
                 {
                     log.Info("verification mode");
-                    var tmpPerson = GetMatchedPersons(smartCardData, dbContext);
+                    var tmpPerson = GetPeopleFromToImageEventIdData(smartCardData, dbContext);
                     if (tmpPerson != null && tmpPerson.Count == 1)
                     {
                         var biometricType = EnumUtils.GetBiometricTypeFromPeripheral(templateIdData.Peripheral.PeripheralType);
@@ -243,13 +243,13 @@ namespace NCheckDatabase
                             {
                                 switch (authenticate.Modality)
                                 {
-                                    case BiometricType.Face:
+                                    case BiometricType.FACE:
                                         BiometricSupport.util.MatchingHelper.CopyFaceRecord(ref verificationTemplate, authenticate.Template);
                                         break;
-                                    case BiometricType.Finger:
+                                    case BiometricType.FINGER:
                                         BiometricSupport.util.MatchingHelper.CopyFingerRecord(ref verificationTemplate, authenticate.Template);
                                         break;
-                                    case BiometricType.Iris:
+                                    case BiometricType.IRIS:
                                         BiometricSupport.util.MatchingHelper.CopyIrisRecord(ref verificationTemplate, authenticate.Template);
                                         break;
                                 }
@@ -259,7 +259,7 @@ namespace NCheckDatabase
                         {
                             using (var templateBuffer = verificationTemplate.Save())
                             {
-                                if (bioMetricService.Verify(templateIdData.TemplateData, templateBuffer.ToArray()))
+                                if (bioMatchingService.Verify(templateIdData.TemplateData, templateBuffer.ToArray()))
                                 {
                                     person = tmpPerson[0];
                                 }
@@ -273,11 +273,11 @@ namespace NCheckDatabase
             if (person == null)
             {
                 log.Info("Recording Unidentified event");
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                     dbContext, eventData, ErrorEventType.InvalidCredentials, peripheral, null);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                     dbContext, eventData, ErrorEventType.UNIDENTIFIED, peripheral, null);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.UserNotFound,
+                    StatusCode = NCheckResponseStatus.NO_MATCH_FOUND,
                     StatusDescription = "User not found",
                     ReturnValue = new EventReport()
                     {
@@ -290,11 +290,11 @@ namespace NCheckDatabase
             if (person.Blocked == true)
             {
                 log.Info("Recording person Block event");
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                dbContext, eventData, ErrorEventType.PersonBlocked, peripheral, person);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                dbContext, eventData, ErrorEventType.BLACKLIST, peripheral, person);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.PersonBlocked,
+                    StatusCode = NCheckResponseStatus.PERSON_BLOCKED,
                     StatusDescription = "User is blocked",
                     ReturnValue = new EventReport()
                     {
@@ -306,14 +306,14 @@ namespace NCheckDatabase
             }
 
             if (dbContext.LeaveAndMissions.Where(
-                     x => x.LeavePolicy == LeavePolicy.RestrictAllAccess && x.PersonID == person.PersonID)
+                     x => x.LeavePolicy == LeavePolicy.RESTRICTED && x.PersonID == person.PersonID)
                     .Any(x => DateTime.Now.Date >= x.StartDate.Date && DateTime.Now.Date <= x.EndDate.Date))
             {
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                     dbContext, eventData, ErrorEventType.UserOnLeave, peripheral, person);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                     dbContext, eventData, ErrorEventType.RESTRICTED_LEAVE, peripheral, person);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.UserOnLeave,
+                    StatusCode = NCheckResponseStatus.IS_ON_RESTRICTED_LEAVE,
                     StatusDescription = "User is on restricted leave",
                     ReturnValue = new EventReport()
                     {
@@ -323,12 +323,12 @@ namespace NCheckDatabase
                     }
                 };
             }
-            var rosterItems = GetRosterItems(
+            var rosterItems = CreateRostersList(
                     dbContext,
                     eventData,
                     person,
-                    standalonePacket.RegistrationInfo?.DeviceInfo?.UserGroup,
-                    standalonePacket?.RegistrationInfo?.DeviceInfo?.Location);
+                    settings.RegistrationInfo?.DeviceInfo?.UserGroup,
+                    settings?.RegistrationInfo?.DeviceInfo?.Location);
 
 
             var previousLogs = dbContext.EventLogs.FromSqlRaw(@"SELECT E.* from EventLogs E  WHERE E.EventlogID IN
@@ -347,14 +347,14 @@ namespace NCheckDatabase
             {
                 if (eventLog.EventTime.AddSeconds(eventData.TimeZone)
                     .AddSeconds(DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT, 3)) > eventData.Time
-                    && String.Compare(standalonePacket.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.Desktop)) != 0)
+                    && String.Compare(clientInfo.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) != 0)
                 {
                     log.Error("Not allowed to make attendance before timeout");
-                    (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                     dbContext, eventData, ErrorEventType.EventWithErrorDetails, peripheral, person);
+                    (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                     dbContext, eventData, ErrorEventType.ERROR, peripheral, person);
                     return new NCheckResponse<EventReport>
                     {
-                        StatusCode = NCheckResponseStatus.AttatchmentTimeOut,
+                        StatusCode = NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED,
                         StatusDescription = "Not allowed to make attendance before timeout",
                         ReturnValue = new EventReport()
                         {
@@ -366,8 +366,8 @@ namespace NCheckDatabase
                 }
 
             }
-            if (String.Compare(standalonePacket.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.APP_LITE_NAME) == 0
-                || String.Compare(standalonePacket.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.Mobile)) == 0)
+            if (String.Compare(clientInfo.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.APP_LITE_NAME) == 0
+                || String.Compare(clientInfo.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.Mobile)) == 0)
             {
                 var personRestricedLocation = dbContext.RestrictedLocation.Where(x => x.PersonID == person.PersonID || (x.PersonID == null && x.UserGroupID == null)).ToList();
                 var groupRestictedLocation = dbContext.RestrictedLocation.Join(dbContext.UserGroupPeople
@@ -399,12 +399,12 @@ namespace NCheckDatabase
                         if (!anyBypass || String.IsNullOrEmpty(eventData.Bypass))
                         {
                             (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) =
-                                !anyBypass ? RecordErrorEventWithNULL(
-                                  dbContext, eventData, ErrorEventType.EventWithErrorDetails, null, null)
+                                !anyBypass ? HandleUnregisterEventLog(
+                                  dbContext, eventData, ErrorEventType.ERROR, null, null)
                                   : (null, null);
                             return new NCheckResponse<EventReport>
                             {
-                                StatusCode = !anyBypass ? NCheckResponseStatus.LocationRestricted : NCheckResponseStatus.BypassLocationRestriction,
+                                StatusCode = !anyBypass ? NCheckResponseStatus.LOCATION_RESTRICTED_NO_BYPASS : NCheckResponseStatus.LOCATION_RESTRICTED,
                                 StatusDescription = anyBypass ? "Location Restricted" : "Location Restricted and can not by pass with a reason",
                                 ReturnValue = unidentifiedEventLogView != null || evetntLogId != null ?
                                 new EventReport()
@@ -429,9 +429,9 @@ namespace NCheckDatabase
                ).ToList();
             EventLog previousInLog = null;
 
-            EventType? eventType = EventType.Unknown;
-            var config = standalonePacket.RegistrationInfo.DeviceInfo.DefaultConfiguration.Events;
-            EventOrigin eventOrigin = EventOrigin.Device;
+            EventType? eventType = EventType.ACCESS;
+            var config = settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Events;
+            EventOrigin eventOrigin = EventOrigin.OFFLINE;
             if (eventData.EventType != null)
             {
                 eventType = eventData.EventType;
@@ -440,35 +440,35 @@ namespace NCheckDatabase
             {
                 switch (config)
                 {
-                    case PeripheralConfigEvent.Check_IN:
-                        eventType = EventType.CheckIn;
+                    case PeripheralConfigEvent.CHECKIN:
+                        eventType = EventType.CHECKIN;
                         break;
-                    case PeripheralConfigEvent.Check_OUT:
-                        eventType = EventType.CheckOut;
+                    case PeripheralConfigEvent.CHECKOUT:
+                        eventType = EventType.CHECKOUT;
                         break;
-                    case PeripheralConfigEvent.Both:
-                        eventType = EventType.Auto;
+                    case PeripheralConfigEvent.ANY:
+                        eventType = EventType.NOTKNOWN;
                         break;
                 }
             }
-            if (eventType == EventType.Auto)
+            if (eventType == EventType.NOTKNOWN)
             {
-                eventOrigin = EventOrigin.Server;
+                eventOrigin = EventOrigin.ONLINE;
             }
             RosterItemQry eventRosteritem = null;
-            if (eventType == EventType.Auto || eventType == EventType.CheckOut)
+            if (eventType == EventType.NOTKNOWN || eventType == EventType.CHECKOUT)
             {
                 previousInLog = rosterItems.previousCheckIn.Select(r => r.EventLog).FirstOrDefault(x => x != null);
                 if (previousInLog != null)
                 {
                     eventRosteritem = rosterItems.previousCheckIn.FirstOrDefault(x => x.EventLog == previousInLog);
                 }
-                if (eventRosteritem != null && eventOrigin == EventOrigin.Server)
+                if (eventRosteritem != null && eventOrigin == EventOrigin.ONLINE)
                 {
-                    eventType = EventType.CheckOut;
+                    eventType = EventType.CHECKOUT;
                 }
             }
-            if (eventType == EventType.Auto || eventType == EventType.CheckIn)
+            if (eventType == EventType.NOTKNOWN || eventType == EventType.CHECKIN)
             {
                 eventRosteritem = rosterItems.today.FirstOrDefault();
                 if (eventRosteritem != null)
@@ -478,34 +478,34 @@ namespace NCheckDatabase
                 }
                 if (eventRosteritem != null && previousInLog == null)
                 {
-                    eventType = EventType.CheckIn;
+                    eventType = EventType.CHECKIN;
                 }
             }
-            if (eventType == EventType.Auto)
+            if (eventType == EventType.NOTKNOWN)
             {
                 eventRosteritem = rosterItems.tomorrow.FirstOrDefault();
                 if (eventRosteritem != null)
                 {
-                    eventType = EventType.CheckOut;
+                    eventType = EventType.CHECKOUT;
                 }
             }
-            if (eventOrigin == EventOrigin.Server)
+            if (eventOrigin == EventOrigin.ONLINE)
             {
-                if (eventType == EventType.CheckIn || eventType == EventType.CheckOut)
+                if (eventType == EventType.CHECKIN || eventType == EventType.CHECKOUT)
                 {
-                    if (!isValidEventType(eventType))
+                    if (!HasRequireEvents(eventType))
                     {
-                        eventType = EventType.CheckOut;
+                        eventType = EventType.CHECKOUT;
                     }
                 }
             }
-            if (eventType == EventType.Auto || !isValidEventType(eventType))
+            if (eventType == EventType.NOTKNOWN || !HasRequireEvents(eventType))
             {
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                         dbContext, eventData, ErrorEventType.EventTypeIsDead, peripheral, person);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                         dbContext, eventData, ErrorEventType.TASK_NOT_AVAILABLE, peripheral, person);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.EventNotAllowed,
+                    StatusCode = NCheckResponseStatus.OPERATION_NOT_ALLOWED,
                     StatusDescription = "Event type is not allowed from device",
                     ReturnValue = new EventReport()
                     {
@@ -516,11 +516,11 @@ namespace NCheckDatabase
             }
             else if (eventRosteritem == null)
             {
-                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                        dbContext, eventData, ErrorEventType.EventTypeIsDead, peripheral, person);
+                (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                        dbContext, eventData, ErrorEventType.TASK_NOT_AVAILABLE, peripheral, person);
                 return new NCheckResponse<EventReport>
                 {
-                    StatusCode = NCheckResponseStatus.NoShift,
+                    StatusCode = NCheckResponseStatus.TASK_NOT_AVAILABLE,
                     StatusDescription = "No shift available",
                     ReturnValue = new EventReport()
                     {
@@ -529,15 +529,15 @@ namespace NCheckDatabase
                     }
                 };
             }
-            else if (eventOrigin == EventOrigin.Server)
+            else if (eventOrigin == EventOrigin.ONLINE)
             {
-                if ((eventType == EventType.CheckOut) && (previousInLog == null))
+                if ((eventType == EventType.CHECKOUT) && (previousInLog == null))
                 {
-                    (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                         dbContext, eventData, ErrorEventType.EventTypeIsDead, peripheral, person);
+                    (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                         dbContext, eventData, ErrorEventType.TASK_NOT_AVAILABLE, peripheral, person);
                     return new NCheckResponse<EventReport>
                     {
-                        StatusCode = NCheckResponseStatus.AlreadyCheckedOut,
+                        StatusCode = NCheckResponseStatus.ALREADY_CHECKOUT,
                         StatusDescription = "User is already checked out",
                         ReturnValue = new EventReport()
                         {
@@ -546,13 +546,13 @@ namespace NCheckDatabase
                         }
                     };
                 }
-                if (eventType == EventType.CheckIn && previousInLog != null)
+                if (eventType == EventType.CHECKIN && previousInLog != null)
                 {
-                    (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = RecordErrorEventWithNULL(
-                         dbContext, eventData, ErrorEventType.EventTypeIsDead, peripheral, person);
+                    (UnidentifiedEventLogView unidentifiedEventLogView, long? evetntLogId) = HandleUnregisterEventLog(
+                         dbContext, eventData, ErrorEventType.TASK_NOT_AVAILABLE, peripheral, person);
                     return new NCheckResponse<EventReport>
                     {
-                        StatusCode = NCheckResponseStatus.AlreadyCheckedIn,
+                        StatusCode = NCheckResponseStatus.ALREADY_CHECKIN,
                         StatusDescription = "User is already checked in",
                         ReturnValue = new EventReport()
                         {
@@ -566,8 +566,8 @@ namespace NCheckDatabase
             return new NCheckResponse<EventReport>()
             {
 
-                ReturnValue = RecordEvent(dbContext, eventData, (EventType)eventType, peripheral, person, eventRosteritem.Task, eventRosteritem.RosterDate, eventRosteritem.Roster?.RosterCreator, eventOrigin, eventType == EventType.CheckOut ? previousInLog : null),
-                StatusCode = NCheckResponseStatus.Success,
+                ReturnValue = RecordEvent(dbContext, eventData, (EventType)eventType, peripheral, person, eventRosteritem.Task, eventRosteritem.RosterDate, eventRosteritem.Roster?.RosterCreator, eventOrigin, eventType == EventType.CHECKOUT ? previousInLog : null),
+                StatusCode = NCheckResponseStatus.SUCCESS,
                 StatusDescription = "Record event is performed"
             };
         }

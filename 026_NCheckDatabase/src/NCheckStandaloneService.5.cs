@@ -20,16 +20,16 @@ namespace NCheckDatabase
                 .DefaultConfiguration.Events;
             if (cfgEvent == 0)
             {
-                cfgEvent = PeripheralConfigEvent.ValidId |
-                           PeripheralConfigEvent.InvalidId |
-                           PeripheralConfigEvent.Violation;
+                cfgEvent = PeripheralConfigEvent.CHECKIN |
+                           PeripheralConfigEvent.CHECKOUT |
+                           PeripheralConfigEvent.ACCESS;
             }
 
-            if ((eventType == EventType.CheckIn && (cfgEvent & PeripheralConfigEvent.ValidId) == PeripheralConfigEvent.ValidId)
-                || (eventType == EventType.CheckOut &&
-                    (cfgEvent & PeripheralConfigEvent.InvalidId) == PeripheralConfigEvent.InvalidId)
-                || (eventType == EventType.Unknown &&
-                    (cfgEvent & PeripheralConfigEvent.Violation) == PeripheralConfigEvent.Violation))
+            if ((eventType == EventType.CHECKIN && (cfgEvent & PeripheralConfigEvent.CHECKIN) == PeripheralConfigEvent.CHECKIN)
+                || (eventType == EventType.CHECKOUT &&
+                    (cfgEvent & PeripheralConfigEvent.CHECKOUT) == PeripheralConfigEvent.CHECKOUT)
+                || (eventType == EventType.ACCESS &&
+                    (cfgEvent & PeripheralConfigEvent.ACCESS) == PeripheralConfigEvent.ACCESS))
             {
                 return true;
             }
@@ -70,12 +70,12 @@ namespace NCheckDatabase
                     });
                 }
 
-                var (er, eventId) = RecordCheckIn(_Db, eventData, eventData.ErrorEventType.Value, p, person);
+                var (er, eventId) = HandleUnregisterEventLog(_Db, eventData, eventData.ErrorEventType.Value, p, person);
 
                 if (er != null)
                 {
                     unidentifiedEvent.IsDeleted = true;
-                    unidentifiedEvent.SyncStatus = SyncStatus.Synced;
+                    unidentifiedEvent.SyncStatus = SyncStatus.SUCCESS;
                     _Db.SaveChanges();
                     return new EventReport { ErrorEventId = eventId, UnidentifiedEventLogView = er };
                 }
@@ -103,7 +103,7 @@ namespace NCheckDatabase
                     }
                 }
 
-                erv = RecordCheckIn(_Db, eventData, eventData.ErrorEventType.Value, peripheral, person);
+                erv = HandleUnregisterEventLog(_Db, eventData, eventData.ErrorEventType.Value, peripheral, person);
 
                 if (erv.eventId > 0)
                 {
@@ -121,7 +121,7 @@ namespace NCheckDatabase
                     validEvent.PreviousEventID = null;
                     validEvent.IsDeleted = true;
 
-                    validEvent.SyncStatus = SyncStatus.Synced;
+                    validEvent.SyncStatus = SyncStatus.SUCCESS;
                     _Db.SaveChanges();
                     return new EventReport { ErrorEventId = erv.eventId, UnidentifiedEventLogView = erv.er };
                 }
@@ -176,7 +176,7 @@ namespace NCheckDatabase
                 }
             }
 
-            var data = GetRosters(_Db,
+            var data = CreateRostersList(_Db,
                 eventData,
                 person,
                 settings.RegistrationInfo?.DeviceInfo?.UserGroup, settings.RegistrationInfo?.DeviceInfo?.Location);
@@ -184,33 +184,33 @@ namespace NCheckDatabase
 
             switch (eventData.EventType)
             {
-                case EventType.CheckIn:
-                    item = data.checkIn.FirstOrDefault();
+                case EventType.CHECKIN:
+                    item = data.today.FirstOrDefault();
                     break;
-                case EventType.CheckOut:
-                    item = data.checkOut.FirstOrDefault();
+                case EventType.CHECKOUT:
+                    item = data.previousCheckIn.FirstOrDefault();
                     break;
-                case EventType.Unknown:
-                    item = data.defaultshift.FirstOrDefault();
+                case EventType.ACCESS:
+                    item = data.tomorrow.FirstOrDefault();
                     break;
             }
 
             if (item == null)
             {
-                Log.Error("Not allowed to use default shift");
+                log.Error("Not allowed to use default shift");
                 return new EventReport { ErrorEventId = unidentifiedEvent?.UnIdentifiedEventLogID };
             }
 
-            Log.Info("Recording manual event");
+            log.Info("Recording manual event");
 
-            var report = RecordCheckIn(_Db, eventData, eventData.EventType.Value, p, person, item.Task, item.RosterDate, item.Roster?.RosterCreator, EventOrigin.PersonManual, null);
+            var report = RecordEvent(_Db, eventData, eventData.EventType.Value, p, person, item.Task, item.RosterDate, item.Roster?.RosterCreator, EventOrigin.GUARD, null);
 
             if (report.EventLog != null)
             {
                 if (unidentifiedEvent != null)
                 {
                     unidentifiedEvent.IsDeleted = true;
-                    unidentifiedEvent.SyncStatus = SyncStatus.Synced;
+                    unidentifiedEvent.SyncStatus = SyncStatus.SUCCESS;
                 }
                 else if (eventLog != null)
                 {
@@ -228,14 +228,14 @@ namespace NCheckDatabase
                     eventLog.PreviousEventID = null;
                     eventLog.IsDeleted = true;
 
-                    eventLog.SyncStatus = SyncStatus.Synced;
+                    eventLog.SyncStatus = SyncStatus.SUCCESS;
                 }
 
                 _Db.SaveChanges();
             }
             else
             {
-                Log.Error("Error in recording Check In event by guard");
+                log.Error("Error in recording Check In event by guard");
             }
 
             return report;

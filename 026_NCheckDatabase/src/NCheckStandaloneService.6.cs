@@ -21,7 +21,7 @@ namespace NCheckDatabase
         #region private
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private (List<RosterItemQry>, List<RosterItemQry>, List<RosterItemQry>) CreateRostersList(LocalDbContext context, RegisterEventData eventData, Person person, UserGroup group, PhysicalLocation deviceLocation)
+        private (List<RosterItemQry> today, List<RosterItemQry> previousCheckIn, List<RosterItemQry> tomorrow) CreateRostersList(LocalDbContext context, RegisterEventData eventData, Person person, UserGroup group, PhysicalLocation deviceLocation)
         {
 
             var rawItems = context.RosterItemQrys
@@ -55,14 +55,14 @@ namespace NCheckDatabase
 
             var rosterList = rawItems.ToList();
 
-            if (DeviceSettingsUtils.GetValueAndCovertFor<AllowDefaultShift>(ServiceSettingKey.DEFAULT_WITH_OTHER_SHIFTS, AllowDefaultShift.YES) != AllowDefaultShift.NO)
+            if (DeviceSettingsUtils.GetValueAndCovertFor<AllowDefaultShift>(ServiceSettingKey.DEFAULT_WITH_OTHER_SHIFTS, AllowDefaultShift.ALLOW_WHEN_SHIFT) != AllowDefaultShift.DONT_ALLOW)
             {
                 for (int i = -7; i <= 7; i++)
                 {
-                    rosterList.Add(new RosterItemQry() { Task = uLkPvUDrsd.DefaultShift, RosterDate = DateTime.Today.AddDays(i) });
+                    rosterList.Add(new RosterItemQry() { Task = settings.DefaultShift, RosterDate = DateTime.Today.AddDays(i) });
                 }
             }
-            var deviceType = uLkPvUDrsd.RegistrationInfo.DeviceInfo.IdentifyPersonTypes;
+            var deviceType = settings.RegistrationInfo.DeviceInfo.IdentifyPersonTypes;
             var todayRecords = rosterList.Where(r => !(r.RosterDate < r.RosterItemWorkStartTime && r.RosterItemWorkStartTime < eventData.Time || r.RosterDate > r.RosterItemWorkEndTime && r.RosterItemWorkEndTime > eventData.Time))
               .OrderBy(r => Math.Round(Math.Min(Math.Abs((eventData.Time - r.RosterItemWorkStartTime).TotalSeconds), Math.Abs((eventData.Time - r.RosterDate).TotalSeconds)))).ThenByDescending(r => (r.JobLocationCode == deviceLocation?.LocationCode ? 2 : 0) + (r.PersonTypes == deviceType ? 1 : 0))
               .ToList(); // active in next/prev 24 hours
@@ -163,13 +163,13 @@ namespace NCheckDatabase
             var modality = BiometricType.FACE;
             switch (ptype)
             {
-                case (PeripheralType.Camera):
+                case (PeripheralType.FACE):
                     modality = BiometricType.FACE;
                     break;
-                case (PeripheralType.FingerprintScanner):
-                    modality = BiometricType.FINGERPRINT;
+                case (PeripheralType.FINGER):
+                    modality = BiometricType.FINGER;
                     break;
-                case (PeripheralType.IrisScanner):
+                case (PeripheralType.IRIS):
                     modality = BiometricType.IRIS;
                     break;
                 default: break;
@@ -187,7 +187,7 @@ namespace NCheckDatabase
 
             try
             {
-                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(eHZPNBkAIp, uLkPvUDrsd), eHZPNBkAIp.Application))
+                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     var lastEvent = context.EventLogs.OrderByDescending(x => x.EventTime).FirstOrDefault();
 
@@ -223,7 +223,7 @@ namespace NCheckDatabase
                         nextEventLogForLink.PreviousEventID = previouEventLogForLink.EventLogID;
                     }
 
-                    if (uLkPvUDrsd.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.VIRTUAL_SOLO_NC_DEVICE || lastEvent.SyncStatus == SyncStatus.NOT_SYNCED)
+                    if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone || lastEvent.SyncStatus == SyncStatus.PENDING)
                     {
                         context.EventLogs.Remove(lastEvent);
                     }
@@ -235,7 +235,7 @@ namespace NCheckDatabase
 
                     response = new NCheckResponse<long>()
                     {
-                        StatusCode = NCheckResponseStatus.OK,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         ReturnValue = lastEvent.EventLogID,
                         StatusDescription = "Event log is deleted."
                     };
@@ -260,7 +260,7 @@ namespace NCheckDatabase
             NCheckResponse<LicenseView> response = new NCheckResponse<LicenseView>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.LICENSE_NOT_ALLOWED,
+                StatusCode = NCheckResponseStatus.NOT_ALLOWED_IN_STANDALONE,
                 StatusDescription = "License generation is not allowed"
             };
 
@@ -270,7 +270,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<object> UpdateEventData(long eventId, EventIdData data)
         {
-            using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(eHZPNBkAIp, uLkPvUDrsd), eHZPNBkAIp.Application))
+            using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
             {
                 if (data.EventIdReference > 0)
                 {
@@ -304,7 +304,7 @@ namespace NCheckDatabase
                 NCheckResponse<object> response = new NCheckResponse<object>()
                 {
                     ReturnValue = null,
-                    StatusCode = NCheckResponseStatus.OK,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "Save event image is ok."
                 };
                 return response;
@@ -314,7 +314,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<object> UpdateUnIdentifiedEventData(long eventId, UnIdentifiedIdData data)
         {
-            using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(eHZPNBkAIp, uLkPvUDrsd), eHZPNBkAIp.Application))
+            using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
             {
                 var unIdentifiedEventLog = context.UnidentifiedEventLogs.FirstOrDefault(x => x.UnIdentifiedEventLogID == eventId);
                 var peripheral = context.Peripherals.FirstOrDefault(x => x.PeripheralCode == data.Peripheral.PeripheralCode);
@@ -348,7 +348,7 @@ namespace NCheckDatabase
             NCheckResponse<object> response = new NCheckResponse<object>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.OK,
+                StatusCode = NCheckResponseStatus.SUCCESS,
                 StatusDescription = "Save unidentified data is ok."
             };
             return response;
@@ -357,7 +357,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<PageData<Person>> GetUpdatedPersons(DateTime updatedAfter, int pageSize, int currentPage, long personID)
         {
-            NCkPix0pjA.Error("Not implemented: GetUpdatedPersons");
+            log.Error("Not implemented: GetUpdatedPersons");
 
             NCheckResponse<PageData<Person>> response = new NCheckResponse<PageData<Person>>()
             {
@@ -371,7 +371,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<UserGroup>> GetUpdatedGroups(DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetUpdatedGroups");
+            log.Error("Not implemented: GetUpdatedGroups");
 
             NCheckResponse<List<UserGroup>> response = new NCheckResponse<List<UserGroup>>()
             {
@@ -385,7 +385,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<SyncMembershipView>> GetUpdatedMemberships(DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetUpdatedMemberships");
+            log.Error("Not implemented: GetUpdatedMemberships");
 
             NCheckResponse<List<SyncMembershipView>> response = new NCheckResponse<List<SyncMembershipView>>()
             {
@@ -399,7 +399,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<string> GetPersonThumbnail(string systemId)
         {
-            NCkPix0pjA.Error("Not implemented: GetPersonThumbnail");
+            log.Error("Not implemented: GetPersonThumbnail");
 
             NCheckResponse<string> response = new NCheckResponse<string>()
             {
@@ -413,7 +413,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<PersonUpdateData> GetPersonUpdates(string systemId, bool includeImage, bool includeTemplate)
         {
-            NCkPix0pjA.Error("Not implemented: GetPersonUpdates");
+            log.Error("Not implemented: GetPersonUpdates");
 
             NCheckResponse<PersonUpdateData> response = new NCheckResponse<PersonUpdateData>()
             {
@@ -427,7 +427,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<string> GetAuthImage(string systemId, long? AuthId)
         {
-            using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(eHZPNBkAIp, uLkPvUDrsd), eHZPNBkAIp.Application))
+            using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
             {
                 var dbdata = context.AuthenticationData.FirstOrDefault(x => x.SystemId == systemId || x.AuthenticationDataID == (AuthId ?? -1));
                 string image = null;
@@ -440,7 +440,7 @@ namespace NCheckDatabase
                 }
                 NCheckResponse<string> response = new NCheckResponse<string>()
                 {
-                    StatusCode = image != null ? NCheckResponseStatus.OK : NCheckResponseStatus.ERROR,
+                    StatusCode = image != null ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.ERROR,
                     ReturnValue = image,
                     StatusDescription = image != null ? "get image is successfull" : "get image is failed"
                 };

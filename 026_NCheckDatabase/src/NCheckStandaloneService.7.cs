@@ -16,12 +16,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<List<Shift>> GetUpdatedTasks(DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetUpdatedTasks");
+            log.Error("Not implemented: GetUpdatedTasks");
 
             return new NCheckResponse<List<Shift>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -29,12 +29,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<List<RosterItem>> GetUpdatedRosterItems(DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetUpdatedRosterItems");
+            log.Error("Not implemented: GetUpdatedRosterItems");
 
             return new NCheckResponse<List<RosterItem>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -42,12 +42,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<List<Roster>> GetUpdatedRosters(DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetUpdatedRosters");
+            log.Error("Not implemented: GetUpdatedRosters");
 
             return new NCheckResponse<List<Roster>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -55,12 +55,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<Person> UpdatePersonToServer(Person person)
         {
-            NCkPix0pjA.Error("Not implemented: UpdatePersonToServer");
+            log.Error("Not implemented: UpdatePersonToServer");
 
             return new NCheckResponse<Person>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -69,12 +69,12 @@ namespace NCheckDatabase
         public NCheckResponse<AuthenticationData> UpdateAuthDataToServer(AuthenticationData authData, string systemId,
             bool deleted)
         {
-            NCkPix0pjA.Error("Not implemented: UpdateAuthDataToServer");
+            log.Error("Not implemented: UpdateAuthDataToServer");
 
             return new NCheckResponse<AuthenticationData>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -83,12 +83,12 @@ namespace NCheckDatabase
         public NCheckResponse<EventLogPairView> UpdateEventLogToServer(EventLogPairView eventLog,
             bool shouldDelete = false)
         {
-            NCkPix0pjA.Error("Not implemented: UpdateEventLogToServer");
+            log.Error("Not implemented: UpdateEventLogToServer");
 
             return new NCheckResponse<EventLogPairView>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -96,12 +96,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<object> UpdateUnidentifiedEventlog(SyncUnIdentifiedEventlogView unidentifiedData)
         {
-            NCkPix0pjA.Error("Not implemented: UpdateUnidentifiedEventlog");
+            log.Error("Not implemented: UpdateUnidentifiedEventlog");
 
             return new NCheckResponse<object>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -109,12 +109,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<List<IdentifiedPersonView>> GetIdentifyUsersInGroup(string path)
         {
-            NCkPix0pjA.Error("Not implemented: GetIdentifyUsersInGroup");
+            log.Error("Not implemented: GetIdentifyUsersInGroup");
 
             return new NCheckResponse<List<IdentifiedPersonView>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -124,12 +124,12 @@ namespace NCheckDatabase
             long personId, int timeZone, DateTime time, double lon, double lat,
             string bypass)
         {
-            NCkPix0pjA.Error("Not implemented: RecordMultifaceEvent");
+            log.Error("Not implemented: RecordMultifaceEvent");
 
             return new NCheckResponse<EventReport>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -144,9 +144,9 @@ namespace NCheckDatabase
                 long personId = 0;
                 if (unIdentifiedIdData != null && unIdentifiedIdData.Count > 0)
                 {
-                    if (unIdentifiedIdData[0].TemplateData != null && fVZPXpnyLq!=null)
+                    if (unIdentifiedIdData[0].TemplateData != null && bioMatchingService!=null)
                     {
-                        var ids = fVZPXpnyLq.Identify(unIdentifiedIdData[0].TemplateData);
+                        var ids = bioMatchingService.Identify(unIdentifiedIdData[0].TemplateData);
                         if (ids != null && ids.Count == 1)
                         {
                             personId = ids.First();
@@ -154,8 +154,8 @@ namespace NCheckDatabase
                     }
                 }
                 // Create new entry in the database
-                using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(this.eHZPNBkAIp, uLkPvUDrsd),
-                           eHZPNBkAIp.Application))
+                using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(this.clientInfo, settings),
+                           clientInfo.Application))
                 {
                     var customer = db.Customers.FirstOrDefault();
                     var device = db.Devices.FirstOrDefault();
@@ -167,7 +167,7 @@ namespace NCheckDatabase
                     {
                         CustomerID = db.Customers.FirstOrDefault().CustomerID,
                         DeviceID = device.DeviceID,
-                        UserGroupID = uLkPvUDrsd.RegistrationInfo.DeviceInfo.UserGroupID,
+                        UserGroupID = settings.RegistrationInfo.DeviceInfo.UserGroupID,
                         ErrorEventType = errorEventType,
                         timeLocal = time,
                         ServerTime = DateTime.SpecifyKind(time.AddTicks(-time.Ticks % TimeSpan.TicksPerSecond).ToUniversalTime(), DateTimeKind.Local),
@@ -178,7 +178,7 @@ namespace NCheckDatabase
                         address = address,
 
                         // Set default value indicating that the event is ready to be synchronized
-                        SyncStatus = SyncStatus.Ready,
+                        SyncStatus = SyncStatus.PENDING,
                         IsDeleted = false,
                         Person = person,
                         PersonID = personId
@@ -190,9 +190,9 @@ namespace NCheckDatabase
                         foreach (var ad in unIdentifiedIdData)
                         {
                             // Add only fingerprint, face or iris data, ignore other auth methods since they are not saved by person
-                            if (ad.Peripheral.PeripheralType == PeripheralType.Fingerprint ||
-                                ad.Peripheral.PeripheralType == PeripheralType.Face ||
-                                ad.Peripheral.PeripheralType == PeripheralType.Iris)
+                            if (ad.Peripheral.PeripheralType == PeripheralType.FINGER ||
+                                ad.Peripheral.PeripheralType == PeripheralType.FACE ||
+                                ad.Peripheral.PeripheralType == PeripheralType.IRIS)
                             {
                                 // Get device peripheral
                                 var peripheral = db.Peripherals.Where(x =>
@@ -220,7 +220,7 @@ namespace NCheckDatabase
                     return new NCheckResponse<object>
                     {
                         ReturnValue = null,
-                        StatusCode = NCheckResponseStatus.Success,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         StatusDescription = "Operation succeeded"
                     };
                 }
@@ -228,11 +228,11 @@ namespace NCheckDatabase
             }
             catch (Exception e)
             {
-                NCkPix0pjA.Error(e);
+                log.Error(e);
                 return new NCheckResponse<object>
                 {
                     ReturnValue = null,
-                    StatusCode = NCheckResponseStatus.InternalError,
+                    StatusCode = NCheckResponseStatus.SYSTEM_ERROR,
                     StatusDescription = "Operation failed."
                 };
             }
@@ -241,12 +241,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<AuthenticationError> SelfEnroll(long unidentifiedId)
         {
-            NCkPix0pjA.Error("Not implemented: SelfEnroll");
+            log.Error("Not implemented: SelfEnroll");
 
             return new NCheckResponse<AuthenticationError>
             {
-                ReturnValue = AuthenticationError.InvalidCredentials,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                ReturnValue = AuthenticationError.NO_MATCHING,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -254,12 +254,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<List<RestrictedLocation>> GetLocationRestrictions()
         {
-            NCkPix0pjA.Error("Not implemented: GetLocationRestrictions");
+            log.Error("Not implemented: GetLocationRestrictions");
 
             return new NCheckResponse<List<RestrictedLocation>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -267,12 +267,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<List<ServiceSetting>> GetSettings()
         {
-            NCkPix0pjA.Error("Not implemented: GetSettings");
+            log.Error("Not implemented: GetSettings");
 
             return new NCheckResponse<List<ServiceSetting>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -280,12 +280,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<PingView> Ping(int pendingEventCount)
         {
-            NCkPix0pjA.Error("Not implemented: Ping");
+            log.Error("Not implemented: Ping");
 
             return new NCheckResponse<PingView>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -294,12 +294,12 @@ namespace NCheckDatabase
         public NCheckResponse<SyncUpdatedEventlogsView> GetPersonEventlogUpdates(
             DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetPersonEventlogUpdates");
+            log.Error("Not implemented: GetPersonEventlogUpdates");
 
             return new NCheckResponse<SyncUpdatedEventlogsView>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -307,11 +307,11 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<object> Health()
         {
-            NCkPix0pjA.Error("Not implemented: Health");
+            log.Error("Not implemented: Health");
             return new NCheckResponse<object>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -325,11 +325,11 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<object> ExecuteAPI(string path, string method, string requestBody, bool authorize)
         {
-            NCkPix0pjA.Error("Not implemented: ExecuteAPI");
+            log.Error("Not implemented: ExecuteAPI");
             return new NCheckResponse<object>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -338,12 +338,12 @@ namespace NCheckDatabase
         NCheckResponse<List<SyncEventlogView>> INCheckService.GetPersonEventlogViewUpdates(
             DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetPersonEventlogViewUpdates");
+            log.Error("Not implemented: GetPersonEventlogViewUpdates");
 
             return new NCheckResponse<List<SyncEventlogView>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -351,12 +351,12 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         NCheckResponse<List<Pass>> INCheckService.GetPassUpdates(DateTime updatedAfter)
         {
-            NCkPix0pjA.Error("Not implemented: GetPassUpdates");
+            log.Error("Not implemented: GetPassUpdates");
 
             return new NCheckResponse<List<Pass>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -365,12 +365,12 @@ namespace NCheckDatabase
         NCheckResponse<List<SyncEventlogResponseView>> INCheckService.UpdateEventLogsToServer(
             List<SyncEventlogView> eventLogs)
         {
-            NCkPix0pjA.Error("Not implemented: UpdateEventLogsToServer");
+            log.Error("Not implemented: UpdateEventLogsToServer");
 
             return new NCheckResponse<List<SyncEventlogResponseView>>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UnknownError,
+                StatusCode = NCheckResponseStatus.UNKNOWN_ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -378,8 +378,8 @@ namespace NCheckDatabase
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckResponse<PageData<Person>> GetGroupUsers(int pageNumber, int pageSize, string searchTerm)
         {
-            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(this.eHZPNBkAIp, uLkPvUDrsd),
-                       eHZPNBkAIp.Application))
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(this.clientInfo, settings),
+                       clientInfo.Application))
             {
                 var page= db.People.Where(x => x.EmployeeCode.Contains(searchTerm) || x.FirstName.Contains(searchTerm) || x.LastName.Contains(searchTerm));
                 int totalPages = -1;
@@ -400,7 +400,7 @@ namespace NCheckDatabase
                         PageSize = pageSize,
                         TotalPages = totalPages
                     },
-                    StatusCode = NCheckResponseStatus.Success
+                    StatusCode = NCheckResponseStatus.SUCCESS
                 };
                 
             }

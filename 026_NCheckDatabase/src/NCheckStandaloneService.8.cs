@@ -22,7 +22,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(eHZPNBkAIp, uLkPvUDrsd), eHZPNBkAIp.Application))
+                using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     List<string> errors = new List<string>();
                     EventLog eventLog = null;
@@ -73,7 +73,7 @@ namespace NCheckDatabase
                     {
                         return new NCheckResponse<EventReport>()
                         {
-                            StatusCode = NCheckResponseStatus.AERR_GENERAL,
+                            StatusCode = NCheckResponseStatus.ERROR,
                             ReturnValue = null,
                             StatusDescription = string.Join(",", errors.ToArray())
                         };
@@ -86,12 +86,12 @@ namespace NCheckDatabase
                             eventLog.Person = person;
                             eventLog.EventType = event_type;
                             eventLog.ModifiedAt = DateTime.Now;
-                            eventLog.SyncStatus = SyncStatus.Synced;
+                            eventLog.SyncStatus = SyncStatus.SUCCESS;
                             dbContext.SaveChanges();
 
                             return new NCheckResponse<EventReport>()
                             {
-                                StatusCode = NCheckResponseStatus.NO_ERROR,
+                                StatusCode = NCheckResponseStatus.SUCCESS,
                                 ReturnValue = new EventReport
                                 {
                                     EventLog = eventLog,
@@ -104,7 +104,7 @@ namespace NCheckDatabase
                             eventLog.IsDeleted = true;
                             eventLog.Description = (eventLog.Description ?? string.Empty) + "Guard moved this to unidentified";
                             eventLog.ModifiedAt = DateTime.Now;
-                            eventLog.SyncStatus = SyncStatus.Synced;
+                            eventLog.SyncStatus = SyncStatus.SUCCESS;
                             dbContext.SaveChanges();
 
                             (UnidentifiedEventLogView, long?) returnvalue = (null, null);
@@ -125,18 +125,18 @@ namespace NCheckDatabase
                                             PeripheralType = e.PeripheralType,
                                             Peripheral = e.Peripheral,
                                             RawData = e.RawData,
-                                            Reference = $"{++idDataRef}",
+                                            EventIdReference = ++idDataRef,
                                             ComplianceValues = e.ComplianceValues,
                                         })
                                         .ToList()
                                 };
 
-                                returnvalue = RegisterUnidentifiedEvent(dbContext, data, ErrorEventType.Unknown, peripheral, person);
+                                returnvalue = HandleUnregisterEventLog(dbContext, data, ErrorEventType.UNIDENTIFIED, peripheral, person);
                             }
 
                             return new NCheckResponse<EventReport>
                             {
-                                StatusCode = NCheckResponseStatus.NO_ERROR,
+                                StatusCode = NCheckResponseStatus.SUCCESS,
                                 StatusDescription = "Success",
                                 ReturnValue = new EventReport
                                 {
@@ -170,7 +170,7 @@ namespace NCheckDatabase
                                 RegisterEventIdData = unidentifiedEventlog.UnIdentifiedIdData?.Select(data => new EventIdData
                                 {
                                     TemplateData = data.TemplateData,
-                                    PeripheralType = data.Peripheral?.PeripheralType ?? PeripheralType.Unidentified,
+                                    PeripheralType = data.Peripheral?.PeripheralType ?? PeripheralType.UNKNOWN,
                                     Peripheral = data.Peripheral,
                                     RawData = data.RawData,
                                     ComplianceValues = data.ComplianceValues
@@ -190,7 +190,7 @@ namespace NCheckDatabase
                             return new NCheckResponse<EventReport>()
                             {
                                 ReturnValue = null,
-                                StatusCode = NCheckResponseStatus.AERR_GENERAL,
+                                StatusCode = NCheckResponseStatus.ERROR,
                                 StatusDescription = "Not implemented."
                             };
                         }
@@ -206,11 +206,11 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                NCkPix0pjA.Error(ex);
+                log.Error(ex);
                 return new NCheckResponse<EventReport>()
                 {
                     ReturnValue = null,
-                    StatusCode = NCheckResponseStatus.AERR_RUNTIME_ERROR,
+                    StatusCode = NCheckResponseStatus.SYSTEM_ERROR,
                     StatusDescription = ex.Message
                 };
             }
@@ -219,14 +219,14 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<Person>> IdentifyByIdIdData(EventIdData idIdData)
         {
-            using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(eHZPNBkAIp, uLkPvUDrsd), eHZPNBkAIp.Application))
+            using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
             {
-                List<Person> matchedPersons = FindPersonsBySpassNo(idIdData, dbContext);
-                NCheckResponseStatus statusCode = NCheckResponseStatus.AERR_USER_NOT_FOUND;
+                List<Person> matchedPersons = GetPeopleFromToImageEventIdData(idIdData, dbContext);
+                NCheckResponseStatus statusCode = NCheckResponseStatus.NO_MATCH_FOUND;
                 string statusDescription = "Match not found.";
                 if (matchedPersons != null && matchedPersons.Count > 0)
                 {
-                    statusCode = matchedPersons.Count == 1 ? NCheckResponseStatus.NO_ERROR : NCheckResponseStatus.ERR_BMATCH_MULTIPLE_MATCHES;
+                    statusCode = matchedPersons.Count == 1 ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.MULTIPLE_MATCHING;
                     statusDescription = matchedPersons.Count == 1 ? "Matching user found" : "Multiple matching found";
                 }
                 return new NCheckResponse<List<Person>>()
@@ -241,11 +241,11 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<Device> UnregisterDevice()
         {
-            NCkPix0pjA.Error("Not implemented: unRegisterDevice");
+            log.Error("Not implemented: unRegisterDevice");
             return new NCheckResponse<Device>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.ERR_GENERAL,
+                StatusCode = NCheckResponseStatus.ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -253,11 +253,11 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<AuthenticationError> SelfEnroll(PeripheralType modality, byte[] image, byte[] template)
         {
-            NCkPix0pjA.Error("Not implemented: selfEnroll");
+            log.Error("Not implemented: selfEnroll");
             return new NCheckResponse<AuthenticationError>()
             {
                 ReturnValue = default(AuthenticationError),
-                StatusCode = NCheckResponseStatus.ERR_GENERAL,
+                StatusCode = NCheckResponseStatus.ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -265,11 +265,11 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<PageData<EventLogView>> GetDevicePersonEvents(long personId, DateTime from, DateTime to, int pageNumber, int pageSize)
         {
-            NCkPix0pjA.Error("Not implemented: findDevicePersonEvents");
+            log.Error("Not implemented: findDevicePersonEvents");
             return new NCheckResponse<PageData<EventLogView>>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.ERR_GENERAL,
+                StatusCode = NCheckResponseStatus.ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -277,11 +277,11 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<PageData<ReportView>> GetPersonalWorkedHourReport(DateTime from, DateTime to, string group_type, int group_type_multiply, long shift_id, int pageNumber, int pageSize)
         {
-            NCkPix0pjA.Error("Not implemented: GetPersonalWorkedHourReport");
+            log.Error("Not implemented: GetPersonalWorkedHourReport");
             return new NCheckResponse<PageData<ReportView>>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.ERR_GENERAL,
+                StatusCode = NCheckResponseStatus.ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -289,11 +289,11 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<DeviceReportSummary> GetWorkedHourSummary(int timezone = 0)
         {
-            NCkPix0pjA.Error("Not implemented: GetWorkedHourSummary");
+            log.Error("Not implemented: GetWorkedHourSummary");
             return new NCheckResponse<DeviceReportSummary>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.ERR_GENERAL,
+                StatusCode = NCheckResponseStatus.ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -304,7 +304,7 @@ namespace NCheckDatabase
             return new NCheckResponse<LicenseContent>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UNAUTHORIZED__DO_NOT_HAVE_PERMISSON,
+                StatusCode = NCheckResponseStatus.NOT_ALLOWED_IN_STANDALONE,
                 StatusDescription = "License generation is not allowed"
             };
         }
@@ -315,7 +315,7 @@ namespace NCheckDatabase
             return new NCheckResponse<LicenseView>
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.UNAUTHORIZED__DO_NOT_HAVE_PERMISSON,
+                StatusCode = NCheckResponseStatus.NOT_ALLOWED_IN_STANDALONE,
                 StatusDescription = "License generation is not allowed"
             };
         }

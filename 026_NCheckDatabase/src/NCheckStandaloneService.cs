@@ -34,8 +34,8 @@ namespace NCheckDatabase
             return new NCheckResponse<Device>()
             {
                 ReturnValue = device,
-                StatusCode = device == null ? NCheckResponseStatus.DEVICE_NOT_FOUND : NCheckResponseStatus.SUCCESS,
-                StatusDescription = device == null ? NCheckResponseStatus.DEVICE_NOT_FOUND.ToString() : NCheckResponseStatus.SUCCESS.ToString()
+                StatusCode = device == null ? NCheckResponseStatus.DEVICE_NOT_REGISTERED : NCheckResponseStatus.SUCCESS,
+                StatusDescription = device == null ? NCheckResponseStatus.DEVICE_NOT_REGISTERED.ToString() : NCheckResponseStatus.SUCCESS.ToString()
             };
         }
 
@@ -94,7 +94,7 @@ namespace NCheckDatabase
                 return new NCheckResponse<byte[]>()
                 {
                     ReturnValue = null,
-                    StatusCode = NCheckResponseStatus.USER_NOT_FOUND,
+                    StatusCode = NCheckResponseStatus.USER_NOT_AVAILABLE,
                     StatusDescription = "User not found"
                 };
             }
@@ -117,7 +117,7 @@ namespace NCheckDatabase
                 latitude = data.Lat.ToString(),
                 longitude = data.Lon.ToString(),
                 address = data.Address,
-                SyncStatus = SyncStatus.UnSynced,
+                SyncStatus = SyncStatus.PENDING,
                 IsDeleted = false
             });
             if (data.RegisterEventIdData != null)
@@ -125,7 +125,7 @@ namespace NCheckDatabase
                 foreach (EventIdData eventIdData in data.RegisterEventIdData)
                 {
 
-                    if (eventIdData.Peripheral.PeripheralType == PeripheralType.FACE || eventIdData.Peripheral.PeripheralType == PeripheralType.IRIS || eventIdData.Peripheral.PeripheralType == PeripheralType.FINGERPRINT)
+                    if (eventIdData.Peripheral.PeripheralType == PeripheralType.FACE || eventIdData.Peripheral.PeripheralType == PeripheralType.IRIS || eventIdData.Peripheral.PeripheralType == PeripheralType.FINGER)
                     {
                         var registeredSensor = context.Peripherals.Where(x => x.PeripheralCode == eventIdData.Peripheral.PeripheralCode)
                             .FirstOrDefault();
@@ -147,9 +147,9 @@ namespace NCheckDatabase
             context.SaveChanges();
             try
             {
-                if (errorEventType == ErrorEventType.FAKE_TEMPLATE ||
-                    errorEventType == ErrorEventType.VERIFICATION_FAILED_OTP_USED ||
-                    errorEventType == ErrorEventType.VERIFICATION_FAILED_SUSPENDED
+                if (errorEventType == ErrorEventType.SPOOF_DETECTED ||
+                    errorEventType == ErrorEventType.UNIDENTIFIED ||
+                    errorEventType == ErrorEventType.MULTIPLE_MATCHING
                     )
                 {
                     if (data.MatchingDetails != null)

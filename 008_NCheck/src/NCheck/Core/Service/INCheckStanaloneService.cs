@@ -1,0 +1,6 @@
+namespace NCheck.Core.Service
+{
+    public interface INCheckStanaloneService : INCheckService
+    {
+    }
+}
