@@ -19,11 +19,11 @@ namespace NCheckDatabase
     {
         public NCheckResponse<DeviceReportSummary> GetWorkedHourSummary(int timezone = 0)
         {
-            _LOGGER.Error("Not implemented: GetWorkedHourSummary");
+            _logger.Error("Not implemented: GetWorkedHourSummary");
             return new NCheckResponse<DeviceReportSummary>()
             {
                 ReturnValue = null,
-                StatusCode = NCheckResponseStatus.FAILED,
+                StatusCode = NCheckResponseStatus.ERROR,
                 StatusDescription = "Not implemented."
             };
         }
@@ -31,7 +31,7 @@ namespace NCheckDatabase
         private ClientResponseCode InternalExportTimeStamps(string dbPath, string destinationFolder, ref List<EventLogPairView> globalList, List<Person> personList)
         {
             SqliteConnection destinationConnection = null;
-            ClientResponseCode result = ClientResponseCode.INFO_SUCCESS;
+            ClientResponseCode result = ClientResponseCode.SUCCESS;
             try
             {
                 string destConnectionString = "Data Source=" + dbPath + ";";
@@ -129,7 +129,7 @@ namespace NCheckDatabase
                             Person person = personList.Where(x => x.PersonID == pID).FirstOrDefault();
                             if (person == null)
                             {
-                                _LOGGER.Error("No for person for id: " + pID.ToString());
+                                _logger.Error("No for person for id: " + pID.ToString());
                                 continue;
                             }
 
@@ -171,8 +171,8 @@ namespace NCheckDatabase
                         }
                         catch (Exception e)
                         {
-                            _LOGGER.Error(e);
-                            result = ClientResponseCode.INFO_UNDEFINED_ERROR;
+                            _logger.Error(e);
+                            result = ClientResponseCode.ERROR;
                         }
                     }
 
@@ -182,36 +182,36 @@ namespace NCheckDatabase
             }
             catch (SqliteException sqlitEx)
             {
-                _LOGGER.Error(sqlitEx);
+                _logger.Error(sqlitEx);
                 if (sqlitEx.SqliteErrorCode == 5)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_BUSY;
+                    result = ClientResponseCode.DATABASE_IN_USED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 6)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_LOCK;
+                    result = ClientResponseCode.DATABASE_LOCKED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 11)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_CORRUPT;
+                    result = ClientResponseCode.DATABASE_CORRUPTED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 26)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_NOT_FOUND;
+                    result = ClientResponseCode.DATABASE_NOT_FOUND;
                 }
                 else if (sqlitEx.SqliteErrorCode == 787)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_FOREIGNKEY_CONSTRAINT;
+                    result = ClientResponseCode.DATABASE_WRITE_ERROR;
                 }
                 else
                 {
-                    result = ClientResponseCode.INFO_UNDEFINED_ERROR;
+                    result = ClientResponseCode.ERROR;
                 }
             }
             catch (Exception e)
             {
-                result = ClientResponseCode.INFO_UNDEFINED_ERROR;
-                _LOGGER.Error(e);
+                result = ClientResponseCode.ERROR;
+                _logger.Error(e);
             }
             finally
             {
@@ -225,7 +225,7 @@ namespace NCheckDatabase
         private ClientResponseCode InternalExportAuthData(string dbPath, string destinationFolder, ref List<AuthenticationData> globalList, List<Person> personList)
         {
             SqliteConnection destinationConnection = null;
-            ClientResponseCode result = ClientResponseCode.INFO_SUCCESS;
+            ClientResponseCode result = ClientResponseCode.SUCCESS;
             try
             {
                 string destConnectionString = "Data Source=" + dbPath + ";";
@@ -304,36 +304,36 @@ namespace NCheckDatabase
             }
             catch (SqliteException sqlitEx)
             {
-                _LOGGER.Error(sqlitEx);
+                _logger.Error(sqlitEx);
                 if (sqlitEx.SqliteErrorCode == 5)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_BUSY;
+                    result = ClientResponseCode.DATABASE_IN_USED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 6)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_LOCK;
+                    result = ClientResponseCode.DATABASE_LOCKED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 11)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_CORRUPT;
+                    result = ClientResponseCode.DATABASE_CORRUPTED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 26)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_NOT_FOUND;
+                    result = ClientResponseCode.DATABASE_NOT_FOUND;
                 }
                 else if (sqlitEx.SqliteErrorCode == 787)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_FOREIGNKEY_CONSTRAINT;
+                    result = ClientResponseCode.DATABASE_WRITE_ERROR;
                 }
                 else
                 {
-                    result = ClientResponseCode.INFO_UNDEFINED_ERROR;
+                    result = ClientResponseCode.ERROR;
                 }
             }
             catch (Exception e)
             {
-                result = ClientResponseCode.INFO_UNDEFINED_ERROR;
-                _LOGGER.Error(e);
+                result = ClientResponseCode.ERROR;
+                _logger.Error(e);
             }
             finally
             {
@@ -350,7 +350,7 @@ namespace NCheckDatabase
             switch (type)
             {
                 case 1:
-                    response = BiometricType.FINGERPRINT;
+                    response = BiometricType.FINGER;
                     break;
                 case 2:
                     response = BiometricType.FACE;
@@ -365,7 +365,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     using (var transaction = context.Database.BeginTransaction())
                     {
@@ -390,13 +390,13 @@ namespace NCheckDatabase
                             var localCustomer = context.Customers.FirstOrDefault();
                             if(tmpPersonList !=null && localCustomer != null)
                             {
-                                InternalAdd(context, tmpPersonList);
+                                ProcessSyncPerson(context, tmpPersonList);
                             }
                         }
                         catch (Exception)
                         {
                             transaction.Rollback();
-                            return ClientResponseCode.INFO_UNDEFINED_ERROR;
+                            return ClientResponseCode.ERROR;
                         }
 
                         try
@@ -405,13 +405,13 @@ namespace NCheckDatabase
                             var localCustomer = context.Customers.FirstOrDefault();
                             if (tmpAuthenticationdataList != null && localCustomer != null)
                             {
-                                InternalAddFromMap(context, tmpAuthenticationdataList);
+                                InsertAuthDataRecords(context, tmpAuthenticationdataList);
                             }
                         }
                         catch (Exception)
                         {
                             transaction.Rollback();
-                            return ClientResponseCode.INFO_UNDEFINED_ERROR;
+                            return ClientResponseCode.ERROR;
                         }
 
                         try
@@ -419,24 +419,24 @@ namespace NCheckDatabase
                             var tmpAuthenticationdataList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EventLogPairView>>(System.IO.File.ReadAllText(System.IO.Path.Combine(sourcePath, "eventlogpairviews.json")));
                             if (tmpAuthenticationdataList != null)
                             {
-                                InternalAddEventViews(context, tmpAuthenticationdataList);
+                                SaveOEBulk(context, tmpAuthenticationdataList);
                             }
                         }
                         catch (Exception)
                         {
                             transaction.Rollback();
-                            return ClientResponseCode.INFO_UNDEFINED_ERROR;
+                            return ClientResponseCode.ERROR;
                         }
                         transaction.Commit();
-                        return ClientResponseCode.INFO_SUCCESS;
+                        return ClientResponseCode.SUCCESS;
                     }
                 }
 
             }
             catch (Exception e)
             {
-                _LOGGER.Error(e);
-                return ClientResponseCode.INFO_UNDEFINED_ERROR;
+                _logger.Error(e);
+                return ClientResponseCode.ERROR;
             }
         }
 
@@ -444,7 +444,7 @@ namespace NCheckDatabase
         {
 
             SqliteConnection destinationConnection = null;
-            ClientResponseCode result = ClientResponseCode.INFO_SUCCESS;
+            ClientResponseCode result = ClientResponseCode.SUCCESS;
             try
             {
                 string destConnectionString = "Data Source=" + dbPath + ";";
@@ -504,36 +504,36 @@ namespace NCheckDatabase
             }
             catch (SqliteException sqlitEx)
             {
-                _LOGGER.Error(sqlitEx);
+                _logger.Error(sqlitEx);
                 if (sqlitEx.SqliteErrorCode == 5)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_BUSY;
+                    result = ClientResponseCode.DATABASE_IN_USED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 6)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_LOCK;
+                    result = ClientResponseCode.DATABASE_LOCKED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 11)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_CORRUPT;
+                    result = ClientResponseCode.DATABASE_CORRUPTED;
                 }
                 else if (sqlitEx.SqliteErrorCode == 26)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_NOT_FOUND;
+                    result = ClientResponseCode.DATABASE_NOT_FOUND;
                 }
                 else if (sqlitEx.SqliteErrorCode == 787)
                 {
-                    result = ClientResponseCode.INFO_DATABASE_FOREIGNKEY_CONSTRAINT;
+                    result = ClientResponseCode.DATABASE_WRITE_ERROR;
                 }
                 else
                 {
-                    result = ClientResponseCode.INFO_UNDEFINED_ERROR;
+                    result = ClientResponseCode.ERROR;
                 }
             }
             catch (Exception e) 
             {
-                result = ClientResponseCode.INFO_UNDEFINED_ERROR;
-                _LOGGER.Error(e);
+                result = ClientResponseCode.ERROR;
+                _logger.Error(e);
             }
             finally
             {

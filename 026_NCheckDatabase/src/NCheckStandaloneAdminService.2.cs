@@ -14,49 +14,49 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<EventReportWrapper>> GetEventReportsBefore(DateTime beforeTime, EventReportFilterType filterType)
         {
-            jZgPkUnFQs.Info("Getting Event Reports");
+            _logger.Info("Getting Event Reports");
             try
             {
                 List<EventReportWrapper> eventReports = new List<EventReportWrapper>();                
-                if (filterType==EventReportFilterType.All)
+                if (filterType==EventReportFilterType.Any)
                 {
-                    jZgPkUnFQs.Info("Getting All Event Reports");
-                    eventReports.AddRange(GetAcceptedEventReports(beforeTime));
-                    eventReports.AddRange(GetRejectedEventReports(beforeTime));
+                    _logger.Info("Getting All Event Reports");
+                    eventReports.AddRange(GetWhiteListEventReports(beforeTime));
+                    eventReports.AddRange(GetBlackListEventReports(beforeTime));
                     eventReports.AddRange(GetSuspiciousEventReports(beforeTime));                    
                     eventReports.AddRange(GetMultiMatchEventReports(beforeTime));
                     
                 }
-                else if (filterType == EventReportFilterType.LogStatusAccepted)
+                else if (filterType == EventReportFilterType.WhiteList)
                 {
-                    eventReports.AddRange(GetAcceptedEventReports(beforeTime));
+                    eventReports.AddRange(GetWhiteListEventReports(beforeTime));
                 }
-                else if (filterType == EventReportFilterType.LogStatusRejected)
+                else if (filterType == EventReportFilterType.BlackList)
                 {
-                    eventReports.AddRange(GetRejectedEventReports(beforeTime));
+                    eventReports.AddRange(GetBlackListEventReports(beforeTime));
                 }
-                else if (filterType == EventReportFilterType.SuspiciousEvent)
+                else if (filterType == EventReportFilterType.Unidentified)
                 {
                     eventReports.AddRange(GetSuspiciousEventReports(beforeTime));
                 }
-                else if (filterType == EventReportFilterType.MultiMatchEvent)
+                else if (filterType == EventReportFilterType.CloseMatch)
                 {
                     eventReports.AddRange(GetMultiMatchEventReports(beforeTime));
                 }
                 eventReports = eventReports.OrderByDescending(e => e.EventTime).Take(50).ToList();
                 return new NCheckResponse<List<EventReportWrapper>>()
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = eventReports,
                     StatusDescription = "Event logs data successfully retrieved."
                 };
             }
             catch (Exception exception)
             {
-                jZgPkUnFQs.Error(exception);
+                _logger.Error(exception);
                 return new NCheckResponse<List<EventReportWrapper>>()
                 {
-                    StatusCode = NCheckResponseStatus.Failure,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Failed to retrive event logs"
                 };
@@ -66,15 +66,15 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<EventReportWrapper> GetMultiMatchEventReports(DateTime beforeTime)
         {
-            jZgPkUnFQs.Info("Getting Multi Match Event Reports");
+            _logger.Info("Getting Multi Match Event Reports");
             List<EventReportWrapper> eventReports = new List<EventReportWrapper>();
             try
             {
-                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application, null))
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     List<UnIdentifiedEventLog> unidentifiedEventLogs = localDbContext.UnidentifiedEventLogs.Include(nameof(Person))
                         .Include(p => p.CloseMatchData).ThenInclude(cm => cm.Person)
-                        .Where(x => x.ErrorEventType == (int)ErrorEventType.MULTI_MATCH_EVENT && x.IsDeleted != true && x.timeLocal <= beforeTime)
+                        .Where(x => x.ErrorEventType == ErrorEventType.MULTIPLE_MATCHING && x.IsDeleted != true && x.timeLocal <= beforeTime)
                         .OrderByDescending(s => s.timeLocal).Take(50).ToList();
                     foreach (var item in unidentifiedEventLogs)
                     {
@@ -84,16 +84,16 @@ namespace NCheckDatabase
                         {
                             imageData = idData.RawData;
                         }
-                        List<CloseMatch> closeMatchData = item.CloseMatchData.Where(c => c.FinalScore >= 48).ToList();                        
-                        int maxFinalScore = closeMatchData.Max(c => c.FinalScore);
-                        Person person = closeMatchData.Where(x => x.FinalScore == maxFinalScore).First().Person;
+                        List<CloseMatch> closeMatchData = item.CloseMatchData.Where(c => c.Score >= 48).ToList();                        
+                        int maxFinalScore = closeMatchData.Max(c => c.Score);
+                        Person person = closeMatchData.Where(x => x.Score == maxFinalScore).First().Person;
                         EventReport eventReport = new EventReport()
                         {
                             ErrorEventId = item.UnIdentifiedEventLogID,
                             EventImage = imageData,
                             UnidentifiedEventLogView = new UnidentifiedEventLogView()
                             {
-                                ErrorEventType = ErrorEventType.MULTI_MATCH_EVENT,
+                                ErrorEventType = ErrorEventType.MULTIPLE_MATCHING,
                                 EventTime = DateTime.SpecifyKind(item.timeLocal.ToUniversalTime(), DateTimeKind.Local),
                                 EventTimezone = item.TimeZone,
                                 CloseMatchingConut = closeMatchData.Count,
@@ -112,7 +112,7 @@ namespace NCheckDatabase
             }
             catch (Exception exception)
             {
-                jZgPkUnFQs.Error(exception);
+                _logger.Error(exception);
                 return eventReports;
             }
         }
@@ -120,14 +120,14 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<EventReportWrapper> GetSuspiciousEventReports(DateTime beforeTime)
         {
-            jZgPkUnFQs.Info("Getting Unidentified Event Reports");
+            _logger.Info("Getting Unidentified Event Reports");
             List<EventReportWrapper> eventReports = new List<EventReportWrapper>();
             try
             {
-                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application, null))
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     List<UnIdentifiedEventLog> unidentifiedEventLogs = localDbContext.UnidentifiedEventLogs.Include(nameof(Person))
-                        .Where(x => x.ErrorEventType == (int)ErrorEventType.UNIDENTIFIED_EVENT && x.IsDeleted != true && x.timeLocal <= beforeTime)
+                        .Where(x => x.ErrorEventType == ErrorEventType.UNIDENTIFIED && x.IsDeleted != true && x.timeLocal <= beforeTime)
                         .OrderByDescending(s => s.timeLocal).Take(50).ToList();
                     foreach (var item in unidentifiedEventLogs)
                     {
@@ -143,7 +143,7 @@ namespace NCheckDatabase
                             EventImage = imageData,
                             UnidentifiedEventLogView = new UnidentifiedEventLogView()
                             {
-                                ErrorEventType = ErrorEventType.UNIDENTIFIED_EVENT,
+                                ErrorEventType = ErrorEventType.UNIDENTIFIED,
                                 EventTime = DateTime.SpecifyKind(item.timeLocal.ToUniversalTime(), DateTimeKind.Local),
                                 EventTimezone = item.TimeZone,
                             }
@@ -159,7 +159,7 @@ namespace NCheckDatabase
             }
             catch (Exception exception)
             {
-                jZgPkUnFQs.Error(exception);
+                _logger.Error(exception);
                 return eventReports;
             }
         }

@@ -19,23 +19,19 @@ namespace NCheckDatabase
 {
     public partial class NCheckStandaloneAdminService : INCheckAdminService
     {
-        private ClientInfo clientInfo;
-        private Settings Settings;
-        static readonly ILogger _log;
-
         List<EventReportWrapper> GetBlackListEventReports(DateTime beforeTime)
         {
-            _log.Info("Getting Black List Event Reports");
+            _logger.Info("Getting Black List Event Reports");
 
             var eventReports = new List<EventReportWrapper>();
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
                 {
                     var _unIdentifiedEventLog = new List<UnIdentifiedEventLog>();
                     _unIdentifiedEventLog = dbContext.UnidentifiedEventLogs
                         .Include("Person")
-                        .Where(x => x.ErrorEventType == (int)ErrorEventType.Blacklist
+                        .Where(x => x.ErrorEventType == ErrorEventType.BLACKLIST
                                     && !x.IsDeleted
                                     && x.timeLocal <= beforeTime
                                     && !x.Person.IsDeleted
@@ -63,7 +59,7 @@ namespace NCheckDatabase
                             EventImage = image,
                             UnidentifiedEventLogView = new UnidentifiedEventLogView()
                             {
-                                ErrorEventType = ErrorEventType.Blacklist,
+                                ErrorEventType = ErrorEventType.BLACKLIST,
                                 EventTime = DateTime.SpecifyKind(item.timeLocal.ToUniversalTime(), DateTimeKind.Local),
                                 EventTimezone = item.TimeZone,
                                 Person = item.Person
@@ -77,19 +73,19 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                _log.Error(ex);
+                _logger.Error(ex);
                 return eventReports;
             }
         }
 
         List<EventReportWrapper> GetWhiteListEventReports(DateTime beforeTime)
         {
-            _log.Info("Getting White List Event Reports");
+            _logger.Info("Getting White List Event Reports");
 
             var eventReports = new List<EventReportWrapper>();
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
                 {
                     var _readyEventLog = new List<EventLog>();
                     _readyEventLog = dbContext.EventLogs
@@ -127,7 +123,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                _log.Error(ex);
+                _logger.Error(ex);
                 return eventReports;
             }
         }
@@ -136,7 +132,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
                 {
                     var foundData = dbContext.UnIdentifiedIdData
                         .Where(x => x.UnidentifiedIdDataID == data.UnidentifiedIdDataID)
@@ -150,7 +146,7 @@ namespace NCheckDatabase
 
                     return new NCheckResponse<UnIdentifiedIdData>()
                     {
-                        StatusCode = NCheckResponseStatus.Success,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         ReturnValue = foundData,
                         StatusDescription = "Un identified data successfully removed."
                     };
@@ -158,10 +154,10 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                _log.Error(ex);
+                _logger.Error(ex);
                 return new NCheckResponse<UnIdentifiedIdData>()
                 {
-                    StatusCode = NCheckResponseStatus.Failure,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Failed to remove un identified data"
                 };
@@ -174,33 +170,33 @@ namespace NCheckDatabase
             try
             {
                 List<string> failedData = new List<string>();
-                if (ExportPeople(path) == false)
+                if (SyncPerson(path) == false)
                 {
-                    _log.Error("Error while backing up person");
+                    _logger.Error("Error while backing up person");
                     failedData.Add("People");
                 }
 
-                if (ExportAuthenticationData(path) == false)
+                if (BackupAuthenticationData(path) == false)
                 {
-                    _log.Error("Error while backing up authentication data");
+                    _logger.Error("Error while backing up authentication data");
                     failedData.Add("Biometric data");
                 }
 
-                if (ExportEventlogs(path) == false)
+                if (BackupEventLogs(path) == false)
                 {
-                    _log.Error("Error while backing up event logs");
+                    _logger.Error("Error while backing up event logs");
                     failedData.Add("Eventlogs");
                 }
 
                 if (ExportSettings(path) == false)
                 {
-                    _log.Error("Error while backing up settings");
+                    _logger.Error("Error while backing up settings");
                     failedData.Add("Settings");
                 }
 
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = failedData.Count == 0 ? NCheckResponseStatus.Success : NCheckResponseStatus.Failure,
+                    StatusCode = failedData.Count == 0 ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.ERROR,
                     ReturnValue = true,
                     StatusDescription = failedData.Count == 0 ? "Database backed up successfully." : "Failed backing up " + string.Join(",", failedData),
                 };
@@ -209,7 +205,7 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.Failure,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occurred while backing up database."
                 };
@@ -220,7 +216,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
                 {
                     var settings = dbContext.ServiceSettings.ToArray();
                     if (settings.Length > 0)
@@ -233,32 +229,32 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                _log.Error(ex);
+                _logger.Error(ex);
                 return false;
             }
         }
 
         public NCheckResponse<bool> ExportData(string path, bool shouldExportPerson, bool shouldExportAuthentication, bool shouldExportEventLogs)
         {
-            if (shouldExportPerson == true && ExportPersonData(path) == false)
+            if (shouldExportPerson == true && BackupPersonData(path) == false)
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.Failure,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occurred while exporting person"
                 };
 
-            if (shouldExportEventLogs == true && ExportEventlogData(path) == false)
+            if (shouldExportEventLogs == true && ExportData(path) == false)
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.Failure,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occurred while exporting eventlogs"
                 };
 
             return new NCheckResponse<bool>()
             {
-                StatusCode = NCheckResponseStatus.Success,
+                StatusCode = NCheckResponseStatus.SUCCESS,
                 ReturnValue = true,
                 StatusDescription = "Data exported successfully."
             };
@@ -271,17 +267,17 @@ namespace NCheckDatabase
             {
                 try
                 {
-                    if (shouldImportPerson == true && ImportPeople(path) == false)
-                        _log.Error("Error occurred while importing persons");
+                    if (shouldImportPerson == true && ExecuteCSVCommand(path) == false)
+                        _logger.Error("Error occurred while importing persons");
 
                     if (shouldImportEventLogs == true && ImportEventlogs(path) == false)
-                        _log.Error("Error occurred while importing eventlogs");
+                        _logger.Error("Error occurred while importing eventlogs");
                 }
                 catch (Exception ex)
                 {
                     return new NCheckResponse<bool>()
                     {
-                        StatusCode = NCheckResponseStatus.Failure,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = false,
                         StatusDescription = "Error occured while importing."
                     };
@@ -289,17 +285,17 @@ namespace NCheckDatabase
 
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = false,
                     StatusDescription = "Data imported successfully."
                 };
             }
             catch (Exception ex)
             {
-                _log.Error(ex);
+                _logger.Error(ex);
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.Failure,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occured while restoring."
                 };
@@ -313,7 +309,7 @@ namespace NCheckDatabase
 
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, Settings), clientInfo.Application))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
                 {
                     var eventlog = dbContext.EventLogs
                            .Include("Person")
@@ -336,7 +332,7 @@ namespace NCheckDatabase
 
                                 foreach (var el in eventlogPairViews)
                                 {
-                                    ConvertToDBEventLog(dbContext, el);
+                                    SaveOE(dbContext, el);
                                 }
 
                             }
@@ -354,7 +350,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                _log.Error(ex);
+                _logger.Error(ex);
                 result = false;
             }
 

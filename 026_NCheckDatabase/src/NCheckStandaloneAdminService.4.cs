@@ -27,13 +27,13 @@ namespace NCheckDatabase
                 return;
             }
 
-            var shift = this.NNIPe2J1qe.DefaultShift;
+            var shift = this._Settings.DefaultShift;
 
             var person = dbContext.People.Where(x => x.EmployeeCode == eventLogpairView.PersonEmployeeCode).FirstOrDefault();
 
             if (person == null)
             {
-                jZgPkUnFQs.Error("Event log is ignored since no Person found by employee code: " + eventLogpairView.PersonEmployeeCode);
+                _logger.Error("Event log is ignored since no Person found by employee code: " + eventLogpairView.PersonEmployeeCode);
                 return;
             }
             var eventLogs = dbContext.EventLogs.Include("Person").ToList();
@@ -48,7 +48,7 @@ namespace NCheckDatabase
                     checkInEvent = eventLogs.Where(
                         x => x.EventTime == eventLogpairView.CheckinTime && x.ShiftSpanSeconds == eventLogpairView.ShiftSpanSeconds &&
                              x.WorkHours == eventLogpairView.WorkHours && x.PersonID == person.PersonID &&
-                             x.EventType == EventType.CheckIn && x.Person.EmployeeCode == eventLogpairView.PersonEmployeeCode
+                             x.EventType == EventType.CHECKIN && x.Person.EmployeeCode == eventLogpairView.PersonEmployeeCode
                     ).FirstOrDefault();
                     var dCheckInLat = 0.0;
                     var dCheckInLong = 0.0;
@@ -66,7 +66,7 @@ namespace NCheckDatabase
                                 EventTimeZone = (long)eventLogpairView.CheckinTimezone,
                                 TaskID = null,
                                 IsDeleted = false,
-                                EventType = EventType.CheckIn,
+                                EventType = EventType.CHECKIN,
                                 CreatedAt = DateTime.UtcNow,
                                 ModifiedAt = DateTime.UtcNow,
 
@@ -77,7 +77,7 @@ namespace NCheckDatabase
                                 MaxOT = eventLogpairView.MaxOT,
                                 IsOtEnabled = eventLogpairView.IsOtEnabled,
 
-                                EventOrigin = EventOrigin.Card,
+                                EventOrigin = EventOrigin.CARD,
                                 EventTime = (DateTime)eventLogpairView.CheckinTime,
 
                                 OtStart = eventLogpairView.OtStart,
@@ -123,7 +123,7 @@ namespace NCheckDatabase
                     checkOutEvent = eventLogs.Where(
                         x => x.EventTime == eventLogpairView.CheckoutTime && x.ShiftSpanSeconds == eventLogpairView.ShiftSpanSeconds &&
                              x.WorkHours == eventLogpairView.WorkHours && x.PersonID == person.PersonID &&
-                             x.EventType == EventType.CheckOut && x.Person.EmployeeCode == eventLogpairView.PersonEmployeeCode)
+                             x.EventType == EventType.CHECKOUT && x.Person.EmployeeCode == eventLogpairView.PersonEmployeeCode)
                         .FirstOrDefault();
 
                     double dCheckOutLat = 0;
@@ -142,7 +142,7 @@ namespace NCheckDatabase
                                 EventTimeZone = (long)eventLogpairView.CheckoutTimezone,
                                 TaskID = null,
                                 IsDeleted = false,
-                                EventType = EventType.CheckOut,
+                                EventType = EventType.CHECKOUT,
                                 CreatedAt = DateTime.UtcNow,
                                 ModifiedAt = DateTime.UtcNow,
 
@@ -153,7 +153,7 @@ namespace NCheckDatabase
                                 MaxOT = eventLogpairView.MaxOT,
                                 IsOtEnabled = eventLogpairView.IsOtEnabled,
 
-                                EventOrigin = EventOrigin.Card,
+                                EventOrigin = EventOrigin.CARD,
                                 EventTime = (DateTime)eventLogpairView.CheckoutTime,
 
                                 OtStart = eventLogpairView.OtStart,
@@ -221,7 +221,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
             }
         }
 
@@ -233,7 +233,7 @@ namespace NCheckDatabase
                 return;
             }
 
-            var shift = this.NNIPe2J1qe.DefaultShift;
+            var shift = this._Settings.DefaultShift;
 
             var peoples = dbContext.People.ToList();
 
@@ -250,7 +250,7 @@ namespace NCheckDatabase
 
                 if (person == null)
                 {
-                    jZgPkUnFQs.Error("Event log is ignored since no Person found by employee code: " + eventLogpairView.PersonEmployeeCode);
+                    _logger.Error("Event log is ignored since no Person found by employee code: " + eventLogpairView.PersonEmployeeCode);
                     continue;
                 }
 
@@ -276,7 +276,7 @@ namespace NCheckDatabase
                                 EventTimeZone = (long)eventLogpairView.CheckinTimezone,
                                 TaskID = null,
                                 IsDeleted = false,
-                                EventType = EventType.CheckIn,
+                                EventType = EventType.CHECKIN,
                                 CreatedAt = DateTime.UtcNow,
                                 ModifiedAt = DateTime.UtcNow,
 
@@ -287,7 +287,7 @@ namespace NCheckDatabase
                                 MaxOT = eventLogpairView.MaxOT,
                                 IsOtEnabled = eventLogpairView.IsOtEnabled,
 
-                                EventOrigin = EventOrigin.Card,
+                                EventOrigin = EventOrigin.CARD,
                                 EventTime = (DateTime)eventLogpairView.CheckinTime,
 
                                 OtStart = eventLogpairView.OtStart,
@@ -323,7 +323,7 @@ namespace NCheckDatabase
                                 EventTimeZone = (long)eventLogpairView.CheckoutTimezone,
                                 TaskID = null,
                                 IsDeleted = false,
-                                EventType = EventType.CheckOut,
+                                EventType = EventType.CHECKOUT,
                                 CreatedAt = DateTime.UtcNow,
                                 ModifiedAt = DateTime.UtcNow,
 
@@ -334,7 +334,7 @@ namespace NCheckDatabase
                                 MaxOT = eventLogpairView.MaxOT,
                                 IsOtEnabled = eventLogpairView.IsOtEnabled,
 
-                                EventOrigin = EventOrigin.Card,
+                                EventOrigin = EventOrigin.CARD,
                                 EventTime = (DateTime)eventLogpairView.CheckoutTime,
 
                                 OtStart = eventLogpairView.OtStart,
@@ -375,7 +375,7 @@ namespace NCheckDatabase
                 }
                 catch (Exception ex)
                 {
-                    jZgPkUnFQs.Error(ex);
+                    _logger.Error(ex);
                 }
             }
 
@@ -397,7 +397,7 @@ namespace NCheckDatabase
             try
             {
                 
-                using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application, null))
+                using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     if (File.Exists(Path.Combine(path, "PersonData.csv")))
                     {
@@ -417,7 +417,7 @@ namespace NCheckDatabase
                             {
                                 foreach (var p in people)
                                 {
-                                    InsertOrUpdateCSVPerson(dbContext, p, customer);
+                                    RestorePersonData(dbContext, p, customer);
                                 }
                             }
                         }
@@ -431,7 +431,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
                 success = false;
             }
 
@@ -442,7 +442,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application, null))
+                using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     var dataPath = "EventLogData.csv";
                     path = Path.Combine(path, dataPath);
@@ -452,10 +452,10 @@ namespace NCheckDatabase
                     {
                         var eventLogPairView = new List<EventLogPairView>();
                         // Normal
-                        List<EventLogPairView> checkInCheckoutPairs = GetNormalCheckInCheckoutPair();
+                        List<EventLogPairView> checkInCheckoutPairs = GetCheckinCheckoutEventLogs();
 
                         // Irregular
-                        List<EventLogPairView> irregularCheckInCheckOutPairs = GetIrregularCheckInCheckoutPair();
+                        List<EventLogPairView> irregularCheckInCheckOutPairs = GetCheckinOnlyEventLogs();
 
                         eventLogPairView.AddRange(checkInCheckoutPairs);
                         eventLogPairView.AddRange(irregularCheckInCheckOutPairs);

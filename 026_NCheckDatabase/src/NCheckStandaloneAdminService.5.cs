@@ -27,7 +27,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     var objectName = "PersonData.csv";
                     folderPath = System.IO.Path.Combine(folderPath, objectName);
@@ -57,7 +57,7 @@ namespace NCheckDatabase
             bool status = true;
             try
             {
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     int eventLogsCount = ctx.EventLogs.ToArray().Count();
                     if (eventLogsCount > 0)
@@ -77,7 +77,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
                 status = false;
             }
             return status;
@@ -86,7 +86,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<EventLogPairView> GetCheckinOnlyEventLogs()
         {
-            LocalDbContext localDb = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application);
+            LocalDbContext localDb = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application);
             var query = @"SELECT BASE.*,
 					CIN.EventTime AS checkinTime,
 					CIN.EventTimeZone AS checkinTimezone,
@@ -150,7 +150,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<EventLogPairView> GetCheckinCheckoutEventLogs()
         {
-            LocalDbContext localDb = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application);
+            LocalDbContext localDb = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application);
             var query = @"SELECT BASE.*, COUT.EventTime AS checkoutTime,
                    COUT.EventTimeZone AS checkoutTimezone,
                    COUT.Latitude AS checkoutLatitude,
@@ -210,7 +210,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     var records = ctx.AuthenticationData.Include(x => x.Person).ToArray();
                     if (records.Length > 0)
@@ -228,7 +228,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
                 return false;
             }
         }
@@ -240,7 +240,7 @@ namespace NCheckDatabase
             {
                 try
                 {
-                    using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                    using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                     {
                         var results = ctx.People.ToList();
 
@@ -263,46 +263,46 @@ namespace NCheckDatabase
 
                     if (!RestorePeople(path))
                     {
-                        jZgPkUnFQs.Error("Error occurred while restoring person data.");
+                        _logger.Error("Error occurred while restoring person data.");
                     }
 
                     if (!RestoreAuthenticationData(path))
                     {
-                        jZgPkUnFQs.Error("Error occurred while restoring authentication data.");
+                        _logger.Error("Error occurred while restoring authentication data.");
                     }
 
                     if (!RestoreEventLogs(path))
                     {
-                        jZgPkUnFQs.Error("Error occurred while restoring event logs data.");
+                        _logger.Error("Error occurred while restoring event logs data.");
                     }
 
                     if (!RestoreSettings(path))
                     {
-                        jZgPkUnFQs.Error("Error occurred while restoring settings.");
+                        _logger.Error("Error occurred while restoring settings.");
                     }
                 }
                 catch (Exception)
                 {
                     return new NCheckResponse<bool>
                     {
-                        StatusCode = NCheckResponseStatus.Alert,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = false,
                         StatusDescription = "Error occured while restoring."
                     };
                 }
                 return new NCheckResponse<bool>
                 {
-                    StatusCode = NCheckResponseStatus.OK,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = false,
                     StatusDescription = "Database restored successfully."
                 };
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
                 return new NCheckResponse<bool>
                 {
-                    StatusCode = NCheckResponseStatus.Alert,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occured while restoring."
                 };
@@ -315,7 +315,7 @@ namespace NCheckDatabase
             bool status = true;
             try
             {
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     if (File.Exists(Path.Combine(folderPath, "settings.json")))
                     {
@@ -329,13 +329,13 @@ namespace NCheckDatabase
                     }
                     else
                     {
-                        jZgPkUnFQs.Info("No settings found when restoring database");
+                        _logger.Info("No settings found when restoring database");
                     }
                 }
             }
             catch (Exception)
             {
-                jZgPkUnFQs.Error("ex");
+                _logger.Error("ex");
                 status = false;
             }
             return status;
@@ -347,7 +347,7 @@ namespace NCheckDatabase
             bool status = true;
             try
             {
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     if (File.Exists(Path.Combine(folderPath, "authetication.json")))
                     {
@@ -362,13 +362,13 @@ namespace NCheckDatabase
                     }
                     else
                     {
-                        jZgPkUnFQs.Info("No authentication details found when restoring database");
+                        _logger.Info("No authentication details found when restoring database");
                     }
                 }
             }
             catch (Exception)
             {
-                jZgPkUnFQs.Error("ex");
+                _logger.Error("ex");
                 status = false;
             }
             return status;
@@ -382,7 +382,7 @@ namespace NCheckDatabase
                 var person = ctx.People.Where(x => x.EmployeeCode == authData.Person.EmployeeCode).ToList().FirstOrDefault();
                 if (person == null)
                 {
-                    jZgPkUnFQs.Error("Authentication data is ignored since no Person found by employee code: " + authData.Person.EmployeeCode);
+                    _logger.Error("Authentication data is ignored since no Person found by employee code: " + authData.Person.EmployeeCode);
                 }
                 else
                 {
@@ -401,7 +401,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
             }
         }
 
@@ -420,7 +420,7 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
-                jZgPkUnFQs.Error(ex);
+                _logger.Error(ex);
             }
         }
 
@@ -430,23 +430,23 @@ namespace NCheckDatabase
             bool status = true;
             try
             {
-                var shift = this.NNIPe2J1qe.DefaultShift;
+                var shift = this._Settings.DefaultShift;
 
                 if (shift.OTStart != null)
                 {
                     DateTime otStart = DateTime.Now;
                     otStart.AddSeconds(shift.OTStart.Value);
                 }
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     if (File.Exists(Path.Combine(backupPath, "eventlogpairviews.json")))
                     {
                         var result = JsonConvert.DeserializeObject<List<EventLogPairView>>(File.ReadAllText(Path.Combine(backupPath, "eventlogpairviews.json")));
-                        CreateCheckinOuts(ctx, result);
+                        SaveOEBulk(ctx, result);
                     }
                     else
                     {
-                        jZgPkUnFQs.Info("No event logs found when restoring database");
+                        _logger.Info("No event logs found when restoring database");
                     }
                 }
             }
@@ -463,7 +463,7 @@ namespace NCheckDatabase
             bool status = true;
             try
             {
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this.YonPqCDGqL, this.NNIPe2J1qe), this.YonPqCDGqL.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
                 {
                     if (File.Exists(Path.Combine(folderPath, "person.json")))
                     {
@@ -482,13 +482,13 @@ namespace NCheckDatabase
                     }
                     else
                     {
-                        jZgPkUnFQs.Info("No person details found when restoring database");
+                        _logger.Info("No person details found when restoring database");
                     }
                 }
             }
             catch (Exception)
             {
-                jZgPkUnFQs.Error("ex");
+                _logger.Error("ex");
                 status = false;
             }
             return status;
@@ -550,7 +550,7 @@ namespace NCheckDatabase
             }
             catch (Exception)
             {
-                jZgPkUnFQs.Error("Error occurred while restoring person - Employee code " + person.EmployeeCode);
+                _logger.Error("Error occurred while restoring person - Employee code " + person.EmployeeCode);
             }
         }
     }

@@ -43,8 +43,8 @@ namespace NCheckDatabase
         {
             try
             {
-                var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-                using (var dbContext = new LocalDbContext(dbPath, _ClientInfo.Application))
+                var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+                using (var dbContext = new LocalDbContext(dbPath, _clientInfo.Application))
                 {
                     var people = dbContext.People.ToArray();
                     if (people.Length > 0)
@@ -69,19 +69,19 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<Person>()
                 {
-                    StatusCode = NCheckResponseStatus.Error_InvalidData,
+                    StatusCode = NCheckResponseStatus.INVALID_PARAMETERS,
                     StatusDescription = "Invalid data"
                 };
             }
-            var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-            using (var dbContext = new LocalDbContext(dbPath, _ClientInfo.Application))
+            var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+            using (var dbContext = new LocalDbContext(dbPath, _clientInfo.Application))
             {
                 var person = dbContext.People.FirstOrDefault(x => x.PersonID == personId);
                 if (person == null)
                 {
                     return new NCheckResponse<Person>()
                     {
-                        StatusCode = NCheckResponseStatus.Error_NotFoundPerson,
+                        StatusCode = NCheckResponseStatus.USER_NOT_AVAILABLE,
                         StatusDescription = "person not found"
                     };
                 }
@@ -95,7 +95,7 @@ namespace NCheckDatabase
                 dbContext.Entry(person).State = EntityState.Unchanged;
                 return new NCheckResponse<Person>
                 {
-                    StatusCode = NCheckResponseStatus.OK,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "Biometric updated",
                     ReturnValue = person
                 };
@@ -104,8 +104,8 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<Person> DeleteBiometrics(long authenticationDataId)
         {
-            var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-            using (var dbContext = new LocalDbContext(dbPath, _ClientInfo.Application))
+            var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+            using (var dbContext = new LocalDbContext(dbPath, _clientInfo.Application))
             {
                 var dbAuthenticationData = dbContext.AuthenticationData.FirstOrDefault(x => x.AuthenticationDataID == authenticationDataId);
                 if (dbAuthenticationData != null)
@@ -123,14 +123,14 @@ namespace NCheckDatabase
                     dbContext.Entry(person).State = EntityState.Unchanged;
                     return new NCheckResponse<Person>
                     {
-                        StatusCode = NCheckResponseStatus.OK,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         StatusDescription = "Biometric deleted",
                         ReturnValue = person
                     };
                 }
                 return new NCheckResponse<Person>
                 {
-                    StatusCode = NCheckResponseStatus.Error_InvalidData,
+                    StatusCode = NCheckResponseStatus.INVALID_PARAMETERS,
                     StatusDescription = "Invalid Data",
                     ReturnValue = null
                 };
@@ -144,12 +144,12 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<Pass>
                 {
-                    StatusCode = NCheckResponseStatus.Error_InvalidData,
+                    StatusCode = NCheckResponseStatus.INVALID_PARAMETERS,
                     StatusDescription = "Invalid data"
                 };
             }
-            var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-            using (var dbContext = new LocalDbContext(dbPath, _ClientInfo.Application))
+            var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+            using (var dbContext = new LocalDbContext(dbPath, _clientInfo.Application))
             {
                 Pass dbPass = null;
                 if (pass.PassId > 0)
@@ -160,7 +160,7 @@ namespace NCheckDatabase
                     {
                         return new NCheckResponse<Pass>()
                         {
-                            StatusCode = NCheckResponseStatus.Error_PassNotFound,
+                            StatusCode = NCheckResponseStatus.PASS_NOT_AVAILABLE,
                             StatusDescription = "Pass not found"
                         };
                     }
@@ -174,7 +174,7 @@ namespace NCheckDatabase
                         {
                             return new NCheckResponse<Pass>
                             {
-                                StatusCode = NCheckResponseStatus.Error_DuplicateIdData,
+                                StatusCode = NCheckResponseStatus.DUPLICATE_ID_DATA,
                                 StatusDescription = "Duplicate id data"
                             };
                         }
@@ -208,7 +208,7 @@ namespace NCheckDatabase
                 dbContext.SaveChanges();
                 return new NCheckResponse<Pass>
                 {
-                    StatusCode = NCheckResponseStatus.OK,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "Pass is updated",
                     ReturnValue = dbPass
                 };
@@ -227,12 +227,12 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<PassAssignment>
                 {
-                    StatusCode = NCheckResponseStatus.Error_InvalidData,
+                    StatusCode = NCheckResponseStatus.INVALID_PARAMETERS,
                     StatusDescription = "Invalid data"
                 };
             }
-            var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-            using (var dbContext = new LocalDbContext(dbPath, _ClientInfo.Application))
+            var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+            using (var dbContext = new LocalDbContext(dbPath, _clientInfo.Application))
             {
                 PassAssignment dbPassAssignment = null;
                 if (passAssignment.PassAssignmentId > 0)
@@ -244,7 +244,7 @@ namespace NCheckDatabase
                     {
                         return new NCheckResponse<PassAssignment>
                         {
-                            StatusCode = NCheckResponseStatus.Error_PassAssignmentNotFound,
+                            StatusCode = NCheckResponseStatus.PASS_ASSIGNMENT_NOT_AVAILABLE,
                             StatusDescription = "Pass Assignment is not found"
                         };
                     }
@@ -281,7 +281,7 @@ namespace NCheckDatabase
                                                                      .FirstOrDefault(x => x.PassAssignmentId == dbPassAssignment.PassAssignmentId);
                 return new NCheckResponse<PassAssignment>
                 {
-                    StatusCode = NCheckResponseStatus.OK,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "Pass assignment is updated",
                     ReturnValue = dbPassAssignment
                 };
@@ -290,11 +290,11 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<PassAssignment>> GetPassAssignments(long personId)
         {
-            var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-            using (var dbContext = new LocalDbContext(dbPath, _ClientInfo.Application))
+            var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+            using (var dbContext = new LocalDbContext(dbPath, _clientInfo.Application))
             {
                 NCheckResponse<List<PassAssignment>> response = new NCheckResponse<List<PassAssignment>>();
-                response.StatusCode = NCheckResponseStatus.OK;
+                response.StatusCode = NCheckResponseStatus.SUCCESS;
                 response.ReturnValue = dbContext.PassAssignments.Include("Pass.PassIdData").Where(x => x.PersonId == personId && (x.ValidTo == null || x.ValidTo > DateTime.Now)).ToList();
                 response.StatusDescription = "Get pass assignments is successfull";
                 return response;
@@ -306,15 +306,15 @@ namespace NCheckDatabase
         {
             try
             {
-                var dbPath = DbHelper.GetCurrentDbPath(_ClientInfo, _Settings);
-                LocalDbContext dbContext = new LocalDbContext(dbPath, _ClientInfo.Application);
+                var dbPath = DbHelper.GetCurrentDbPath(_clientInfo, _Settings);
+                LocalDbContext dbContext = new LocalDbContext(dbPath, _clientInfo.Application);
                 var user = dbContext.OAuth2Users.FirstOrDefault();
 
                 if (user == null)
                 {
                     return new NCheckResponse<bool>()
                     {
-                        StatusCode = NCheckResponseStatus.Error_ChangingDbPassword,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = false,
                         StatusDescription = "Error occurred while changing password"
                     };
@@ -323,14 +323,14 @@ namespace NCheckDatabase
                 {
                     return new NCheckResponse<bool>()
                     {
-                        StatusCode = NCheckResponseStatus.Error_WrongPassword,
+                        StatusCode = NCheckResponseStatus.INCORRECT_PASSWORD,
                         ReturnValue = false,
                         StatusDescription = "Invalid password"
                     };
                 }
                 SqliteConnection connection = null;
                 bool isChanged = true;
-                var databaseList = Directory.GetFiles(Path.GetDirectoryName(DbHelper.GetCurrentDbPath(_ClientInfo, _Settings)), "*.db", SearchOption.AllDirectories).ToList();
+                var databaseList = Directory.GetFiles(Path.GetDirectoryName(DbHelper.GetCurrentDbPath(_clientInfo, _Settings)), "*.db", SearchOption.AllDirectories).ToList();
                 List<string> failedDatabases = new List<string>();
                 foreach (var database in databaseList)
                 {
@@ -384,7 +384,7 @@ namespace NCheckDatabase
                     : "Change password success.";
                 return new NCheckResponse<bool>
                 {
-                    StatusCode = NCheckResponseStatus.OK,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = true,
                     StatusDescription = message
                 };
@@ -394,7 +394,7 @@ namespace NCheckDatabase
                 _logger.Error(ex);
                 return new NCheckResponse<bool>
                 {
-                    StatusCode = NCheckResponseStatus.Error_ChangingDbPassword,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occurred while changing password"
                 };

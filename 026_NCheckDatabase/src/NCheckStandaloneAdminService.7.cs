@@ -22,23 +22,23 @@ namespace NCheckDatabase
         {
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     List<BiometricType> biometricModalities = new List<BiometricType>
                     {
-                        BiometricType.None, BiometricType.Iris, BiometricType.Face
+                        BiometricType.FINGER, BiometricType.IRIS, BiometricType.FACE
                     };
                     foreach (var pId in dbContext.People.Select(x => x.PersonID).ToList())
                     {
                         List<AuthenticationData> selectedData = dbContext.AuthenticationData.Where(x => x.PersonID == pId && biometricModalities.Contains(x.Modality)).ToList();
-                        biometricService.Extract(selectedData);
+                        _BiometricService.Extract(selectedData);
                         dbContext.SaveChanges();
                     }
                 }
 
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = true,
                     StatusDescription = "Reextraction successfull"
                 };
@@ -48,7 +48,7 @@ namespace NCheckDatabase
                 _logger.Error("Error occurred while exracting");
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.GeneralError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occurred while exracting"
                 };
@@ -69,7 +69,7 @@ namespace NCheckDatabase
                 AuditAction action = default(AuditAction);
                 var fAction = auditAction == null || !Enum.TryParse(auditAction, out action);
 
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     if (fAction)
                     {
@@ -85,7 +85,7 @@ namespace NCheckDatabase
 
                 return new NCheckResponse<List<AuditLog>>()
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = auditLogs,
                     StatusDescription = "Retireved audit logs successfully"
                 };
@@ -95,7 +95,7 @@ namespace NCheckDatabase
                 _logger.Error("Error occurred while exracting");
                 return new NCheckResponse<List<AuditLog>>()
                 {
-                    StatusCode = NCheckResponseStatus.GeneralError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Error occurred while getting audit logs"
                 };
@@ -111,14 +111,14 @@ namespace NCheckDatabase
         {
             try
             {
-                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+                using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
 
                     var persons = dbContext.People.Include("AuthenticationData").Include("PassAssignments").ToList();
 
                     return new NCheckResponse<List<Person>>()
                     {
-                        StatusCode = NCheckResponseStatus.Success,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         StatusDescription = "Auth data retrieved successfully",
                         ReturnValue = persons
                     };
@@ -129,7 +129,7 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<List<Person>>()
                 {
-                    StatusCode = NCheckResponseStatus.GeneralError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     StatusDescription = $"Failed to get Auth data ",
                     ReturnValue = null
                 };
@@ -146,7 +146,7 @@ namespace NCheckDatabase
         {
             try
             {
-                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     var serviceSetting = localDbContext.ServiceSettings.Where(x => x.Key == config.Key).FirstOrDefault();
                     if (serviceSetting != null)
@@ -164,7 +164,7 @@ namespace NCheckDatabase
                     localDbContext.SaveChanges();
                     return new NCheckResponse<ServiceSetting>()
                     {
-                        StatusCode = NCheckResponseStatus.Success,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         ReturnValue = config,
                         StatusDescription = "Updated device configuration"
 
@@ -176,7 +176,7 @@ namespace NCheckDatabase
                 _logger.Error("Error occurred while updating device configuration");
                 return new NCheckResponse<ServiceSetting>()
                 {
-                    StatusCode = NCheckResponseStatus.GeneralError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Error occurred while updating device configuration"
                 };
@@ -192,14 +192,14 @@ namespace NCheckDatabase
         {
             try
             {
-                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
                 {
                     var serviceSettings = localDbContext.ServiceSettings.ToList();
                     if (serviceSettings != null)
                     {
                         return new NCheckResponse<List<ServiceSetting>>()
                         {
-                            StatusCode = NCheckResponseStatus.Success,
+                            StatusCode = NCheckResponseStatus.SUCCESS,
                             ReturnValue = serviceSettings,
                             StatusDescription = "Successfully retrieved device configurations"
                         };
@@ -207,7 +207,7 @@ namespace NCheckDatabase
                     _logger.Error("Error occurred while getting device configurations");
                     return new NCheckResponse<List<ServiceSetting>>()
                     {
-                        StatusCode = NCheckResponseStatus.GeneralError,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = null,
                         StatusDescription = "Error occurred while getting device configurations"
                     };
@@ -219,7 +219,7 @@ namespace NCheckDatabase
                 _logger.Error("Error occurred while getting device configurations");
                 return new NCheckResponse<List<ServiceSetting>>()
                 {
-                    StatusCode = NCheckResponseStatus.GeneralError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Error occurred while getting device configurations"
                 };
@@ -238,7 +238,7 @@ namespace NCheckDatabase
         protected NCheckResponse<DeviceView> UpdateDevice(Device device, bool update)
         {
 
-            LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null);
+            LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null);
             localDbContext.Database.OpenConnection();
             localDbContext.Database.EnsureCreated();
             var serviceSettings = localDbContext.ServiceSettings.ToList();
@@ -302,7 +302,7 @@ namespace NCheckDatabase
                 }).FirstOrDefault();
                 if (deviceInfo.DefaultConfiguration == null)
                 {
-                    deviceInfo.DefaultConfiguration = _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration;
+                    deviceInfo.DefaultConfiguration = _Settings.RegistrationInfo.DeviceInfo.DefaultConfiguration;
                 }
                 return new NCheckResponse<DeviceView>()
                 {
@@ -313,7 +313,7 @@ namespace NCheckDatabase
                         ServiceSettings = serviceSettings,
                         RestrictedLocation = restrictedLocation
                     },
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "SUCCESS"
                    
                 };
@@ -327,7 +327,7 @@ namespace NCheckDatabase
                         Device = dbDevice,
                         ServiceSettings = serviceSettings
                     },
-                    StatusCode = NCheckResponseStatus.GeneralError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     StatusDescription = "Customer data is not avilable in the database"
                 };
             }
@@ -399,7 +399,7 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<Person>
                 {
-                    StatusCode = NCheckResponseStatus.PersonFirstNameEmpty,
+                    StatusCode = NCheckResponseStatus.FIRST_NAME_EMPTY,
                     ReturnValue = null,
                     StatusDescription = "First name is empty."
                 };
@@ -408,7 +408,7 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<Person>
                 {
-                    StatusCode = NCheckResponseStatus.PersonLastNameEmpty,
+                    StatusCode = NCheckResponseStatus.LAST_NAME_EMPTY,
                     ReturnValue = null,
                     StatusDescription = "Last name is empty."
                 };
@@ -417,12 +417,12 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<Person>
                 {
-                    StatusCode = NCheckResponseStatus.PersonEmployeeCodeEmpty,
+                    StatusCode = NCheckResponseStatus.INVALID_EMPCODE,
                     ReturnValue = null,
                     StatusDescription = "Empty employee codes are not allowed."
                 };
             }
-            using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _settings), _clientInfo.Application, null))
+            using (LocalDbContext dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null))
             {
                 var personByEmpCode = dbContext.People.Where(x => x.EmployeeCode == person.EmployeeCode && x.PersonID != person.PersonID).FirstOrDefault();
 
@@ -430,7 +430,7 @@ namespace NCheckDatabase
                 {
                     return new NCheckResponse<Person>
                     {
-                        StatusCode = NCheckResponseStatus.PersonEmployeeCodeEmpty,
+                        StatusCode = NCheckResponseStatus.INVALID_EMPCODE,
                         ReturnValue = null,
                         StatusDescription = "Employee code already assigned."
                     };
@@ -448,7 +448,7 @@ namespace NCheckDatabase
                     {
                         return new NCheckResponse<Person>
                         {
-                            StatusCode = NCheckResponseStatus.EMailExist,
+                            StatusCode = NCheckResponseStatus.EMAIL_ALREADY_TAKEN,
                             ReturnValue = null,
                             StatusDescription = "EMail already assigned."
                         };
@@ -480,17 +480,17 @@ namespace NCheckDatabase
                                     {
                                         new PassIdData
                                         {
-                                            PassIdType = PeripheralType.Card,
+                                            PassIdType = PeripheralType.RFID,
                                             Data = person.EmployeeCode
                                         },
                                         new PassIdData
                                         {
-                                            PassIdType = PeripheralType.Fingerprint,
+                                            PassIdType = PeripheralType.FINGER,
                                             Data = person.EmployeeCode
                                         },
                                         new PassIdData
                                         {
-                                            PassIdType = PeripheralType.Face,
+                                            PassIdType = PeripheralType.FACE,
                                             Data = person.EmployeeCode
                                         }
                                     }
@@ -499,7 +499,7 @@ namespace NCheckDatabase
                         }
 
                     }).Entity;
-                    auditLog.AuditAction = AuditAction.AddUser;
+                    auditLog.AuditAction = AuditAction.ADD_PERSON;
                     auditLog.Description = "Added person";
 
                 }
@@ -516,7 +516,7 @@ namespace NCheckDatabase
                         _logger.Error(es);
                     }
 
-                    auditLog.AuditAction = AuditAction.ModifyUser;
+                    auditLog.AuditAction = AuditAction.MODIFY_PERSON;
                     auditLog.Description = "Modified person";
                 }
 
@@ -534,7 +534,7 @@ namespace NCheckDatabase
                 dbPerson.State = person.State;
                 dbPerson.ZipCode = person.ZipCode;
                 dbPerson.ModifiedAt = DateTime.UtcNow;
-                dbPerson.SyncStatus = SyncStatus.ToSync;
+                dbPerson.SyncStatus = SyncStatus.PENDING;
                 dbContext.SaveChanges();
                 try
                 {
@@ -550,7 +550,7 @@ namespace NCheckDatabase
                 dbContext.SaveChanges();
                 return new NCheckResponse<Person>
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = dbPerson,
                     StatusDescription = "User is updated."
                 };

@@ -19,7 +19,7 @@ namespace NCheckDatabase
         {
             try
             {
-                LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
+                LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
 
 
                 bool allUsers = selectedPerson == null;
@@ -51,7 +51,7 @@ namespace NCheckDatabase
 
                 NCheckResponse<List<NCheck.Core.Reports.WorkHourReportView>> response = new NCheckResponse<List<NCheck.Core.Reports.WorkHourReportView>>
                 {
-                    StatusCode = NCheckResponseStatus.NCheckSuccess,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "",
                     ReturnValue = workHourReports1
                 };
@@ -62,7 +62,7 @@ namespace NCheckDatabase
             {
                 NCheckResponse<List<NCheck.Core.Reports.WorkHourReportView>> response = new NCheckResponse<List<NCheck.Core.Reports.WorkHourReportView>>
                 {
-                    StatusCode = NCheckResponseStatus.NCheckError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     StatusDescription = "",
                     ReturnValue = null
                 };
@@ -76,7 +76,7 @@ namespace NCheckDatabase
         {
             try
             {
-                LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
+                LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
                 bool allUsers = selectedPerson == null;
                 long personId = selectedPerson == null ? -1 : selectedPerson.PersonID;
 
@@ -110,7 +110,7 @@ namespace NCheckDatabase
 
                 NCheckResponse<List<NCheck.Core.Reports.AttendanceReportView>> response = new NCheckResponse<List<NCheck.Core.Reports.AttendanceReportView>>
                 {
-                    StatusCode = NCheckResponseStatus.NCheckSuccess,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     StatusDescription = "",
                     ReturnValue = attendanceReports
                 };
@@ -121,7 +121,7 @@ namespace NCheckDatabase
             {
                 NCheckResponse<List<NCheck.Core.Reports.AttendanceReportView>> response = new NCheckResponse<List<NCheck.Core.Reports.AttendanceReportView>>
                 {
-                    StatusCode = NCheckResponseStatus.NCheckError,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     StatusDescription = "",
                     ReturnValue = null
                 };
@@ -133,7 +133,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<EventLog>> GetEventLogs(Person selectedPerson, DateTime startDate)
         {
-            LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
+            LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
 
             bool allUsers = selectedPerson == null;
             long personId = selectedPerson == null ? -1 : selectedPerson.PersonID;
@@ -142,7 +142,7 @@ namespace NCheckDatabase
 
             return new NCheckResponse<List<EventLog>>
             {
-                StatusCode = NCheckResponseStatus.NCheckSuccess,
+                StatusCode = NCheckResponseStatus.SUCCESS,
                 ReturnValue = eventLogs,
                 StatusDescription = "Event logs retrieved"
             };
@@ -151,7 +151,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<bool> ReEvaluateEventLogs(DateTime shiftStart)
         {
-            using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application))
+            using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
             {
                 try
                 {
@@ -195,10 +195,10 @@ namespace NCheckDatabase
                 }
                 catch (Exception e)
                 {
-                    jZgPkUnFQs.Error(e);
+                    _logger.Error(e);
                     return new NCheckResponse<bool>
                     {
-                        StatusCode = NCheckResponseStatus.NCheckError,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = false,
                         StatusDescription = "Re evaluate eventlogs failed"
                     };
@@ -206,7 +206,7 @@ namespace NCheckDatabase
             }
             return new NCheckResponse<bool>
             {
-                StatusCode = NCheckResponseStatus.NCheckSuccess,
+                StatusCode = NCheckResponseStatus.SUCCESS,
                 ReturnValue = true,
                 StatusDescription = "Re evaluate eventlogs successfully"
             };
@@ -215,24 +215,24 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<List<Shift>> GetAllShifts()
         {
-            using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application))
+            using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
             {
                 try
                 {
                     var allShifts = db.Tasks.ToList();
                     return new NCheckResponse<List<Shift>>
                     {
-                        StatusCode = NCheckResponseStatus.NCheckSuccess,
+                        StatusCode = NCheckResponseStatus.SUCCESS,
                         ReturnValue = allShifts,
                         StatusDescription = "Get all shifts success"
                     };
                 }
                 catch (Exception e)
                 {
-                    jZgPkUnFQs.Error(e);
+                    _logger.Error(e);
                     return new NCheckResponse<List<Shift>>
                     {
-                        StatusCode = NCheckResponseStatus.NCheckError,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = null,
                         StatusDescription = "Get all shifts failed"
                     };
@@ -245,7 +245,7 @@ namespace NCheckDatabase
         {
             EventLog newLastEvent = null;
             EventLog existingEvent = null;
-            using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application))
+            using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
             {
                 existingEvent = db.EventLogs.FirstOrDefault(x => x.EventLogID == eventLogId);
                 if (existingEvent != null)
@@ -272,9 +272,9 @@ namespace NCheckDatabase
                     }
                     catch (Exception e)
                     {
-                        jZgPkUnFQs.Error(e);
+                        _logger.Error(e);
                     }
-                    db.AuditLogs.Add(new AuditLog(AuditAction.DELETED, "Deleted event log", "Admin", auditMessage));
+                    db.AuditLogs.Add(new AuditLog(AuditAction.DELETE_EVENTLOG, "Deleted event log", "Admin", auditMessage, null));
 
                     db.SaveChanges();
 
@@ -284,12 +284,12 @@ namespace NCheckDatabase
 
             if (newLastEvent != null)
             {
-                ReEvaluateShift(newLastEvent);
+                FixEventLifeCycle(newLastEvent);
             }
 
             return new NCheckResponse<EventLog>
             {
-                StatusCode = NCheckResponseStatus.NCheckSuccess,
+                StatusCode = NCheckResponseStatus.SUCCESS,
                 ReturnValue = existingEvent,
                 StatusDescription = "Event log is deleted."
             };

@@ -18,15 +18,15 @@ namespace NCheckDatabase
             try
             {
                 EventLog existingEvent = null;
-                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application))
+                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
                 {
                     Person selectedPerson = eventLog.Person;
                     if (selectedPerson == null)
                     {
-                        jZgPkUnFQs.Error("Failed to update event log");
+                        _logger.Error("Failed to update event log");
                         return new NCheckResponse<EventLog>()
                         {
-                            StatusCode = NCheckResponseStatus.Failed,
+                            StatusCode = NCheckResponseStatus.ERROR,
                             ReturnValue = eventLog,
                             StatusDescription = "Failed to update event log"
                         };
@@ -34,10 +34,10 @@ namespace NCheckDatabase
                     Person person = context.People.Where(x => x.PersonID == selectedPerson.PersonID).FirstOrDefault();
                     if (person == null)
                     {
-                        jZgPkUnFQs.Error("Failed to update event log");
+                        _logger.Error("Failed to update event log");
                         return new NCheckResponse<EventLog>()
                         {
-                            StatusCode = NCheckResponseStatus.Failed,
+                            StatusCode = NCheckResponseStatus.ERROR,
                             ReturnValue = eventLog,
                             StatusDescription = "Failed to update event log"
                         };
@@ -45,15 +45,15 @@ namespace NCheckDatabase
                     Device thisDevice = context.Devices.FirstOrDefault();
                     if (thisDevice == null)
                     {
-                        jZgPkUnFQs.Error("Failed to update event log");
+                        _logger.Error("Failed to update event log");
                         return new NCheckResponse<EventLog>()
                         {
-                            StatusCode = NCheckResponseStatus.Failed,
+                            StatusCode = NCheckResponseStatus.ERROR,
                             ReturnValue = eventLog,
                             StatusDescription = "Failed to update event log"
                         };
                     }
-                    Shift selectedTask = task == null ? NNIPe2J1qe.DefaultShift : task;
+                    Shift selectedTask = task == null ? _Settings.DefaultShift : task;
                     DateTime? otStart = null;
                     if (selectedTask.OTStart != null)
                     {
@@ -82,8 +82,8 @@ namespace NCheckDatabase
                             WorkHours = selectedTask.WorkHours,
                             IsLimitOT = selectedTask.RestrictOT,
                             MaxOT = selectedTask.MaxOT,
-                            IsOtEnabled = NNIPe2J1qe.RegistrationInfo.OTEnabled,
-                            EventOrigin = EventOrigin.Manual,
+                            IsOtEnabled = _Settings.RegistrationInfo.OTEnabled,
+                            EventOrigin = EventOrigin.ADMIN,
 
                             EventTime = DateTime.SpecifyKind(eventLog.EventTimeLocal.ToUniversalTime(), DateTimeKind.Local),
 
@@ -91,7 +91,7 @@ namespace NCheckDatabase
                             OtSpanSeconds = selectedTask.MaxOT,
 
                             ShiftStart = eventLog.EventTimeLocal.Date.AddSeconds((long)selectedTask.StartTimeSeconds),
-                            SyncStatus = SyncStatus.InSync,
+                            SyncStatus = SyncStatus.SUCCESS,
 
                         }).Entity;
                     }
@@ -103,7 +103,7 @@ namespace NCheckDatabase
                         }
                         catch (Exception e)
                         {
-                            jZgPkUnFQs.Error(e);
+                            _logger.Error(e);
                         }
                         existingEvent.PersonID = eventLog.Person.PersonID;
                         existingEvent.EventTimeLocal = eventLog.EventTimeLocal;
@@ -111,18 +111,18 @@ namespace NCheckDatabase
 
                         existingEvent.EventType = eventLog.EventType;
 
-                        existingEvent.SyncStatus = SyncStatus.InSync;
+                        existingEvent.SyncStatus = SyncStatus.SUCCESS;
 
                         existingEvent.ShiftStart = eventLog.EventTimeLocal.Date.AddSeconds((long)selectedTask.StartTimeSeconds);
                         if (existingEvent.NextEventID != null)
                         {
                             EventLog nextEvent = context.EventLogs.Where(x => x.EventLogID == existingEvent.NextEventID).FirstOrDefault();
-                            SwapEventLog(existingEvent, nextEvent);
+                            MakeNeighboursFree(existingEvent, nextEvent);
                         }
                         if (existingEvent.PreviousEventID != null)
                         {
                             EventLog previousEvent = context.EventLogs.Where(x => x.EventLogID == existingEvent.PreviousEventID).FirstOrDefault();
-                            SwapEventLog(existingEvent, previousEvent);
+                            MakeNeighboursFree(existingEvent, previousEvent);
                         }
                     }
 
@@ -132,9 +132,9 @@ namespace NCheckDatabase
                     }
                     catch (Exception e2)
                     {
-                        jZgPkUnFQs.Error(e2);
+                        _logger.Error(e2);
                     }
-                    context.AuditLogs.Add(new AuditLog(AuditAction.Update, "Update eventlog", "Admin", preEvent, postEvent));
+                    context.AuditLogs.Add(new AuditLog(AuditAction.MODIFY_EVENTLOG, "Update eventlog", "Admin", preEvent, postEvent));
 
                     context.SaveChanges();
 
@@ -142,17 +142,17 @@ namespace NCheckDatabase
                 FixEventLifeCycle(existingEvent);
                 return new NCheckResponse<EventLog>()
                 {
-                    StatusCode = NCheckResponseStatus.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
                     ReturnValue = existingEvent,
                     StatusDescription = "Event is updated."
                 };
             }
             catch (Exception e)
             {
-                jZgPkUnFQs.Error("Error occured while updateing event");
+                _logger.Error("Error occured while updateing event");
                 return new NCheckResponse<EventLog>()
                 {
-                    StatusCode = NCheckResponseStatus.Failed,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Error occured while updateing event"
                 };
@@ -165,21 +165,21 @@ namespace NCheckDatabase
         {
             try
             {
-                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
+                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
                 var peripheral = context.Peripherals.Where(x => x.PeripheralCode == id)?.FirstOrDefault();
                 return new NCheck.Core.Model.NCheckResponse<Peripheral>()
                 {
-                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.Success,
+                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.SUCCESS,
                     ReturnValue = peripheral,
                     StatusDescription = "peripheral retrieved"
                 };
             }
             catch (Exception e)
             {
-                jZgPkUnFQs.Error(e);
+                _logger.Error(e);
                 return new NCheck.Core.Model.NCheckResponse<Peripheral>()
                 {
-                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.Failed,
+                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "peripheral retrieving failed"
                 };
@@ -190,21 +190,21 @@ namespace NCheckDatabase
         {
             try
             {
-                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
-                var peripheral = context.Peripherals.Where(x => x.CommInterface == CommInterface.Com && x.CurrentMediaFormatId == port)?.FirstOrDefault();
+                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
+                var peripheral = context.Peripherals.Where(x => x.CommInterface == CommunicationType.Serial && x.CurrentMediaFormatId == port)?.FirstOrDefault();
                 return new NCheck.Core.Model.NCheckResponse<Peripheral>()
                 {
-                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.Success,
+                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.SUCCESS,
                     ReturnValue = peripheral,
                     StatusDescription = "peripheral retrieved"
                 };
             }
             catch (Exception e)
             {
-                jZgPkUnFQs.Error(e);
+                _logger.Error(e);
                 return new NCheck.Core.Model.NCheckResponse<Peripheral>()
                 {
-                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.Failed,
+                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "peripheral retrieving failed"
                 };
@@ -215,13 +215,13 @@ namespace NCheckDatabase
         {
             try
             {
-                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
+                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
 
                 var user = context.OAuth2Users.FirstOrDefault();
                
                 if (user == null)
                 {
-                    return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.Failed, ReturnValue = false, StatusDescription = "Error occurred while changing password" };
+                    return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.ERROR, ReturnValue = false, StatusDescription = "Error occurred while changing password" };
                 }
               
 
@@ -230,16 +230,16 @@ namespace NCheckDatabase
                     : PasswordHelper.ValidatePassword(currentPassword, user.Password);
                 if (!currentPasswordValid)
                 {
-                    return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.InvalidPassword, ReturnValue = false, StatusDescription = "Invalid password" };
+                    return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.INCORRECT_PASSWORD, ReturnValue = false, StatusDescription = "Invalid password" };
                 }
                 user.Password = PasswordHelper.HashPassword(newpassword);
                 context.SaveChanges();
-                return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.Success, ReturnValue = true, StatusDescription = "Change password success." };
+                return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.SUCCESS, ReturnValue = true, StatusDescription = "Change password success." };
             }
             catch (Exception e)
             {
-                jZgPkUnFQs.Error(e);
-                return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.Failed, ReturnValue = false, StatusDescription = "Error occurred while changing password" };
+                _logger.Error(e);
+                return new NCheckResponse<bool>() { StatusCode = NCheckResponseStatus.ERROR, ReturnValue = false, StatusDescription = "Error occurred while changing password" };
             }
         }
 
@@ -247,7 +247,7 @@ namespace NCheckDatabase
         {
             try
             {
-                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application);
+                var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application);
                 var existing = context.Peripherals.Where(x => x.PeripheralCode == peripheral.PeripheralCode).FirstOrDefault();
                 var thisDevice = context.Devices.FirstOrDefault();
                 if (thisDevice != null)
@@ -256,7 +256,7 @@ namespace NCheckDatabase
                     {
                         return new NCheckResponse<Peripheral>()
                         {
-                            StatusCode = NCheck.Core.Model.NCheckResponseStatus.Failed,
+                            StatusCode = NCheck.Core.Model.NCheckResponseStatus.ERROR,
                             ReturnValue = null,
                             StatusDescription = "peripheral already exist"
                         };
@@ -266,24 +266,24 @@ namespace NCheckDatabase
                     context.SaveChanges();
                     return new NCheckResponse<Peripheral>()
                     {
-                        StatusCode = NCheck.Core.Model.NCheckResponseStatus.Success,
+                        StatusCode = NCheck.Core.Model.NCheckResponseStatus.SUCCESS,
                         ReturnValue = existing,
                         StatusDescription = "peripheral added"
                     };
                 }
                 return new NCheckResponse<Peripheral>()
                 {
-                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.Failed,
+                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "device not found"
                 };
             }
             catch (Exception e)
             {
-                jZgPkUnFQs.Error(e);
+                _logger.Error(e);
                 return new NCheckResponse<Peripheral>()
                 {
-                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.Failed,
+                    StatusCode = NCheck.Core.Model.NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "peripheral add failed"
                 };
@@ -301,44 +301,44 @@ namespace NCheckDatabase
                     Directory.CreateDirectory(tempDirectory);
                 }
                 var persons = new List<Person>();
-                var personResult = MigratePersons(filePath, tempDirectory, ref persons);
-                if (personResult != ClientResponseCode.Success)
+                var personResult = ExportPersonTable(filePath, tempDirectory, ref persons);
+                if (personResult != ClientResponseCode.SUCCESS)
                 {
                     return new NCheckResponse<ClientResponseCode>()
                     {
-                        StatusCode = NCheckResponseStatus.Failed,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = personResult,
                         StatusDescription = "failed to migrate person"
                     };
                 }
                 var authDatas = new List<AuthenticationData>();
-                var authResult = MigrateAuthDatas(filePath, tempDirectory, ref authDatas, persons);
-                if (authResult != ClientResponseCode.Success)
+                var authResult = InternalExportAuthData(filePath, tempDirectory, ref authDatas, persons);
+                if (authResult != ClientResponseCode.SUCCESS)
                 {
                     return new NCheckResponse<ClientResponseCode>()
                     {
-                        StatusCode = NCheckResponseStatus.Failed,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = authResult,
                         StatusDescription = "failed to migrate auth data"
                     };
                 }
                 var eventLogs = new List<EventLogPairView>();
-                var eventResult = MigrateEventLogs(filePath, tempDirectory, ref eventLogs, persons);
-                if (eventResult != ClientResponseCode.Success)
+                var eventResult = InternalExportTimeStamps(filePath, tempDirectory, ref eventLogs, persons);
+                if (eventResult != ClientResponseCode.SUCCESS)
                 {
                     return new NCheckResponse<ClientResponseCode>()
                     {
-                        StatusCode = NCheckResponseStatus.Failed,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = eventResult,
                         StatusDescription = "failed to migrate event logs"
                     };
                 }
-               var existingDbResult=MigrateExistingDatabase(tempDirectory);
-                if(existingDbResult != ClientResponseCode.Success)
+               var existingDbResult=Import(tempDirectory);
+                if(existingDbResult != ClientResponseCode.SUCCESS)
                 {
                     return new NCheckResponse<ClientResponseCode>()
                     {
-                        StatusCode = NCheckResponseStatus.Failed,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = existingDbResult,
                         StatusDescription = "failed to migrate"
                     };
@@ -346,8 +346,8 @@ namespace NCheckDatabase
 
                 return new NCheckResponse<ClientResponseCode>()
                 {
-                    StatusCode = NCheckResponseStatus.Success,
-                    ReturnValue = ClientResponseCode.Success,
+                    StatusCode = NCheckResponseStatus.SUCCESS,
+                    ReturnValue = ClientResponseCode.SUCCESS,
                     StatusDescription = "successfully migrated"
                 };
             }
@@ -355,8 +355,8 @@ namespace NCheckDatabase
             {
                 return new NCheckResponse<ClientResponseCode>()
                 {
-                    StatusCode = NCheckResponseStatus.Failed,
-                    ReturnValue = ClientResponseCode.Error,
+                    StatusCode = NCheckResponseStatus.ERROR,
+                    ReturnValue = ClientResponseCode.ERROR,
                     StatusDescription = "failed to migrate"
                 };
             }
@@ -380,7 +380,7 @@ namespace NCheckDatabase
         private void FixEventLifeCycle(EventLog eventLog)
         {
 
-            using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(YonPqCDGqL, NNIPe2J1qe), YonPqCDGqL.Application))
+            using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
             {
                 var _allEvents = context.EventLogs.Where(x => x.PersonID == eventLog.PersonID &&
                                                        x.ShiftStart == eventLog.ShiftStart &&
@@ -389,42 +389,42 @@ namespace NCheckDatabase
                 var existingEvent = _allEvents.FirstOrDefault(x => x.EventLogID == eventLog.EventLogID);
                 if (existingEvent != null)
                 {
-                    if (existingEvent.EventType == EventType.Out)
+                    if (existingEvent.EventType == EventType.CHECKOUT)
                     {
                         var priviousEvent = _allEvents.Where(x => x.EventTime < existingEvent.EventTime).LastOrDefault();
-                        if (priviousEvent != null && priviousEvent.EventType == EventType.In)
+                        if (priviousEvent != null && priviousEvent.EventType == EventType.CHECKIN)
                         {
                          
                             //previous event 
                             if (priviousEvent.NextEventID != null)
                             {
                                 var previousEventNextElement = _allEvents.FirstOrDefault(x => x.EventLogID == priviousEvent.NextEventID);
-                                SwapEventLog(priviousEvent, previousEventNextElement);
+                                MakeNeighboursFree(priviousEvent, previousEventNextElement);
                             }
                             if (priviousEvent.PreviousEventID != null)
                             {
                                 var previousEventPreElement = _allEvents.FirstOrDefault(x => x.EventLogID == priviousEvent.PreviousEventID);
-                                SwapEventLog(priviousEvent, previousEventPreElement);
+                                MakeNeighboursFree(priviousEvent, previousEventPreElement);
                             }
                             priviousEvent.NextEventID = existingEvent.EventLogID;
                             existingEvent.PreviousEventID = priviousEvent.EventLogID;
 
                         }
                     }
-                    if (existingEvent.EventType == EventType.In)
+                    if (existingEvent.EventType == EventType.CHECKIN)
                     {
                         var nextEvent = _allEvents.Where(x => x.EventTime > existingEvent.EventTime)?.FirstOrDefault();
-                        if (nextEvent != null && nextEvent.EventType == EventType.Out)
+                        if (nextEvent != null && nextEvent.EventType == EventType.CHECKOUT)
                         {
                             if (nextEvent.NextEventID != null)
                             {
                                 var nextEventNextElement = _allEvents.FirstOrDefault(x => x.EventLogID == nextEvent.NextEventID);
-                                SwapEventLog(nextEvent, nextEventNextElement);
+                                MakeNeighboursFree(nextEvent, nextEventNextElement);
                             }
                             if (nextEvent.PreviousEventID != null)
                             {
                                 var nextEventPreElement = _allEvents.FirstOrDefault(x => x.EventLogID == nextEvent.PreviousEventID);
-                                SwapEventLog(nextEvent, nextEventPreElement);
+                                MakeNeighboursFree(nextEvent, nextEventPreElement);
                             }
                             nextEvent.PreviousEventID = existingEvent.EventLogID;
                             existingEvent.NextEventID = nextEvent.EventLogID;

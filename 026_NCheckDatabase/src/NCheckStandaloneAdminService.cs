@@ -57,12 +57,12 @@ namespace NCheckDatabase
                 var person = dbContext.People.FirstOrDefault(x => x.PersonID == personId);
                 if (person != null)
                 {
-                    if (_Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Client ||
-                _Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Sync)
+                    if (_Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud ||
+                _Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises)
                     {
                         person.IsDeleted = true;
                         person.ModifiedAt = DateTime.UtcNow;
-                        person.SyncStatus = SyncStatus.Update;
+                        person.SyncStatus = SyncStatus.PENDING;
                     }
                     else
                     {
@@ -75,7 +75,7 @@ namespace NCheckDatabase
                 if (person != null)
                 {
                     var auditLog = new AuditLog();
-                    auditLog.AuditAction = AuditAction.DELETE_USER;
+                    auditLog.AuditAction = AuditAction.DELETE_PERSON;
                     auditLog.CreatedAt = DateTime.Now;
                     auditLog.ModifiedAt = DateTime.Now;
                     auditLog.Description = "Deleted person";
@@ -139,7 +139,7 @@ namespace NCheckDatabase
                 {
                     return new NCheckResponse<UnIdentifiedEventLog>()
                     {
-                        StatusCode = NCheckResponseStatus.FAILED,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         ReturnValue = null,
                         StatusDescription = "get unidentified event log is failed",
                     };
@@ -181,7 +181,7 @@ namespace NCheckDatabase
                     {
                         return new NCheckResponse<EventLog>()
                         {
-                            StatusCode = NCheckResponseStatus.FAILED,
+                            StatusCode = NCheckResponseStatus.ERROR,
                             ReturnValue = null,
                             StatusDescription = "get event log is failed",
                         };
@@ -207,7 +207,7 @@ namespace NCheckDatabase
 
                 return new NCheckResponse<EventLog>()
                 {
-                    StatusCode = NCheckResponseStatus.FAILED,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "get event log is failed",
                 };
@@ -299,7 +299,7 @@ namespace NCheckDatabase
                             {
 
                                 ReturnValue = false,
-                                StatusCode = NCheckResponseStatus.FAILED,
+                                StatusCode = NCheckResponseStatus.ERROR,
                                 StatusDescription = "Log in failed",
                             };
                         }
@@ -307,8 +307,8 @@ namespace NCheckDatabase
                     }
 
                 }
-                else if (_Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Client ||
-                   _Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Sync)
+                else if (_Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud ||
+                   _Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises)
 
                 {
                     using (var dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application))
@@ -378,7 +378,7 @@ namespace NCheckDatabase
                     {
 
                         ReturnValue = false,
-                        StatusCode = NCheckResponseStatus.FAILED,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         StatusDescription = "Log in failed",
                     };
 
@@ -389,7 +389,7 @@ namespace NCheckDatabase
                     {
 
                         ReturnValue = false,
-                        StatusCode = NCheckResponseStatus.FAILED,
+                        StatusCode = NCheckResponseStatus.ERROR,
                         StatusDescription = "Log in failed",
                     };
                 }
@@ -401,7 +401,7 @@ namespace NCheckDatabase
                 {
 
                     ReturnValue = false,
-                    StatusCode = NCheckResponseStatus.FAILED,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     StatusDescription = "Log in failed",
                 };
             }
@@ -442,7 +442,7 @@ namespace NCheckDatabase
                 _logger.Error(e);
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.FAILED,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = false,
                     StatusDescription = "Error occurred while logging out",
                 };
@@ -556,7 +556,7 @@ namespace NCheckDatabase
                 _logger.Error(e);
                 return new NCheckResponse<List<UnIdentifiedIdData>>()
                 {
-                    StatusCode = NCheckResponseStatus.FAILED,
+                    StatusCode = NCheckResponseStatus.ERROR,
                     ReturnValue = null,
                     StatusDescription = "Failed to retrive un identified data",
                 };

@@ -8,7 +8,8 @@ namespace NCheck.Core.Model
         DATABASE_IN_USED,
         DATABASE_ACCESS_DENIED,
         DATABASE_CORRUPTED,
-        DATABASE_WRITE_ERROR
+        DATABASE_WRITE_ERROR,
+        DATABASE_NOT_FOUND
 
     }
 }

@@ -35,5 +35,8 @@ namespace NCheck.Core.Model
 
         [JsonProperty(PropertyName = "authenticationImage")]
         public byte[] MatchingImage { get; set; }
+
+        [NotMapped, JsonIgnore]
+        public bool Accepted => Threshold == null || Score >= Threshold;
     }
 }

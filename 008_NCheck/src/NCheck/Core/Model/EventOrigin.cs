@@ -7,6 +7,7 @@ namespace NCheck.Core.Model
         ONLINE,
         OFFLINE,
         ADMIN,
-        GUARD
+        GUARD,
+        CARD
     }
 }
