@@ -3,8 +3,6 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using AlraTo.Client;
-using LibUsbDotNet;
-using LibUsbDotNet.Main;
 
 namespace AlraTo.Client
 {

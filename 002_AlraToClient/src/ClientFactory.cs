@@ -12,7 +12,7 @@ namespace AlraTo.Client
         {
             switch (type)
             {
-                case ClientType.UMX_C:
+                case ClientType.UMX_Native:
                     return new UMXClient();
                 case ClientType.UMX_C_Wrapper:
                     return new UMXClient_C();

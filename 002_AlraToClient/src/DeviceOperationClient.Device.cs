@@ -12,7 +12,6 @@ using System.Security.Cryptography.X509Certificates;
 namespace AlraTo.Client
 {
     using AlraTo.Client.Networks;
-    using AlraTo.Client.Utility;
 
     public abstract class ServerBase
     {

@@ -1,6 +1,5 @@
 using System.Net.Sockets;
 
-using AlraTo.Client.Glue;
 using AlraTo.Client.Operators;
 using AlraTo.Client.Packets;
 using AlraTo.Client.Entities;

@@ -6,20 +6,13 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Drawing;
-using AlraTo.Client.Callback;
 using AlraTo.Client.Entities;
 using AlraTo.Client.Events;
 using AlraTo.Client.Enums;
-using AlraTo.Client.Messages;
-using AlraTo.Client.WebAPI;
-using AlraTo.Client.Responses;
-using AlraTo.Client.Properties;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using LibUsbDotNet;
-using LibUsbDotNet.Main;
 
 namespace AlraTo.Client
 {

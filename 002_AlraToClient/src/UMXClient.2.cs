@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using AlraTo.Client.Glue;
 using AlraTo.Client.Operators;
 using AlraTo.Client.Packets;
 using AlraTo.Client.Enums;
 using AlraTo.Client.Entities;
 
-using DispatcherLib;
+using static AlraTo.Client.DispatcherLib;
 
 namespace AlraTo.Client
 {

@@ -830,26 +830,26 @@ namespace AlraTo.Client
 		public bool Connect(string ipAddress, string serialNumber, bool checkSNEnabled, bool matchMonitor = true, bool doorMonitor = true, bool heartBeat = false, int timeout = -1, bool usbMode = false, bool ssl = false, string id = "", string pwd = "")
 		{
 			lock (prevLock)
-				return Connect(false, ipAddress, serialNumber, checkSNEnabled, matchMonitor, -1, doorMonitor, -1, doorMonitor, -1, heartBeat, -1, timeout, usbMode, ssl, id, pwd);
+				return Connect(false, ipAddress, serialNumber, checkSNEnabled, matchMonitor, -1, doorMonitor, -1, _deviceMonitor, _deviceMonitorInterval, heartBeat, -1, timeout, usbMode, ssl, id, pwd);
 		}
 
 		public bool Connect(string ipAddress, string serialNumber, bool checkSNEnabled, bool matchMonitor, int matchMonitorInterval, bool doorMonitor, int doorMonitorInterval, bool heartBeat, int heartBeatInterval, int timeout = -1, bool usbMode = false, bool ssl = false, string id = "", string pwd = "")
 		{
 			lock (prevLock)
-				return Connect(false, ipAddress, serialNumber, checkSNEnabled, matchMonitor, matchMonitorInterval, doorMonitor, doorMonitorInterval, doorMonitor, doorMonitorInterval,
+				return Connect(false, ipAddress, serialNumber, checkSNEnabled, matchMonitor, matchMonitorInterval, doorMonitor, doorMonitorInterval, _deviceMonitor, _deviceMonitorInterval,
 					heartBeat, heartBeatInterval, timeout, usbMode, ssl, id, pwd);
 		}
 
 		public bool StealConnect(string ipAddress, string serialNumber, bool checkSNEnabled, bool matchMonitor = true, bool doorMonitor = true, bool heartBeat = false, int timeout = -1, Boolean usbMode = false, bool ssl = false, string id = "", string pwd = "")
 		{
 			lock (prevLock)
-				return Connect(true, ipAddress, serialNumber, checkSNEnabled, matchMonitor, -1, doorMonitor, -1, doorMonitor, -1, heartBeat, -1, timeout, usbMode, ssl, id, pwd);
+				return Connect(true, ipAddress, serialNumber, checkSNEnabled, matchMonitor, -1, doorMonitor, -1, _deviceMonitor, _deviceMonitorInterval, heartBeat, -1, timeout, usbMode, ssl, id, pwd);
 		}
 
 		public bool StealConnect(string ipAddress, string serialNumber, bool checkSNEnabled, bool matchMonitor, int matchMonitorInterval, bool doorMonitor, int doorMonitorInterval, bool heartBeat, int heartBeatInterval, int timeout = -1, bool usbMode = false, bool ssl = false, string id = "", string pwd = "")
 		{
 			lock (prevLock)
-				return Connect(true, ipAddress, serialNumber, checkSNEnabled, matchMonitor, matchMonitorInterval, doorMonitor, doorMonitorInterval, doorMonitor, doorMonitorInterval,
+				return Connect(true, ipAddress, serialNumber, checkSNEnabled, matchMonitor, matchMonitorInterval, doorMonitor, doorMonitorInterval, _deviceMonitor, _deviceMonitorInterval,
 					heartBeat, heartBeatInterval, timeout, usbMode, ssl, id, pwd);
 		}
 
@@ -1129,6 +1129,33 @@ namespace AlraTo.Client
 		{
 			UserOperator _userOperator = new UserOperator(_lockingConnection);
 			_userOperator.AddUser(usr);
+		}
+
+		public void AddUsers(List<User> usrs)
+		{
+			UserOperator _userOperator = new UserOperator(_lockingConnection);
+			foreach (User usr in usrs)
+				_userOperator.AddUser(usr);
+		}
+
+		public User GetUser(string uuid)
+		{
+			throw new DeviceNotSupportedException(IPAddress);
+		}
+
+		public List<User> GetUsers(List<string> data)
+		{
+			throw new DeviceNotSupportedException(IPAddress);
+		}
+
+		public List<User> GetUsers(int page, int pageSize)
+		{
+			throw new DeviceNotSupportedException(IPAddress);
+		}
+
+		public List<User> GetAllUsers()
+		{
+			throw new DeviceNotSupportedException(IPAddress);
 		}
 
 		public void DeleteUser(string uuid)

@@ -1,5 +1,3 @@
-using LibUsbDotNet;
-using AlraTo.UMXClient.Entities;
 using AlraTo.Client.Events;
 using AlraTo.Client.Exceptions;
 using System;
@@ -179,7 +177,7 @@ namespace AlraTo.Client.CLib_Operators
             int result = UMXPrevLib.umxc_setTCPPreviewMode(PrevHandle, on);
 
             if (result != 1)
-                throw new AlraTo.Client.Exceptions.DeviceInvalidOperationException("Failed to set TCP mode");
+                throw new AlraTo.Client.DeviceInvalidOperationException("Failed to set TCP mode");
         }
 
         /// <summary>
@@ -208,11 +206,11 @@ namespace AlraTo.Client.CLib_Operators
             // A failed reply whose status matches none of these strings is ignored without
             // throwing.
             if (!matchingCameraResponse.success && status_msg == "Not launcher mode")
-                throw new Client.Exceptions.DeviceInvalidOperationException("Error match template. Not launcher mode.");
+                throw new Client.DeviceInvalidOperationException("Error match template. Not launcher mode.");
             else if (!matchingCameraResponse.success && status_msg == "blah blah")
-                throw new Client.Exceptions.DeviceInvalidOperationException("Error match template. blah blah.");
+                throw new Client.DeviceInvalidOperationException("Error match template. blah blah.");
             else if (!matchingCameraResponse.success && status_msg == "blah blah 2")
-                throw new Client.Exceptions.DeviceInvalidOperationException("Error match template. blah blah 2.");
+                throw new Client.DeviceInvalidOperationException("Error match template. blah blah 2.");
         }
 
         /// <summary>

@@ -20,11 +20,11 @@ namespace AlraTo.Client.Entities
         /// <summary>
         /// 0:ｵﾌ,1:ｵﾝ,-1:ｴﾗｰ
         /// </summary>
-        public int DoorSensor { get; set; }
+        public Enums.DoorSensorStatus DoorSensor { get; set; }
         /// <summary>
         /// 0:ｵﾌ,1:ｵﾝ,-1:ｴﾗｰ
         /// </summary>
-        public int Relay { get; set; }
+        public Enums.RelayStatus Relay { get; set; }
         /// <summary>
         /// 0:ｵﾌ,1:ｵﾝ,-1:ｴﾗｰ
         /// </summary>

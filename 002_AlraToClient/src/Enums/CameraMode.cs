@@ -9,5 +9,6 @@ namespace AlraTo.Client.Enums
         Slave,
         Menu,
         Unknown,
+        Both,
     }
 }

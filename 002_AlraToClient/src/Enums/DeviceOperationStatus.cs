@@ -19,5 +19,10 @@ namespace AlraTo.Client.Enums
         /// UI 상에서 표시는 Operation
         /// </summary>
         TemporaryOpen = 3,      
+
+        /// <summary>
+        /// No status read yet.
+        /// </summary>
+        Idle = -1,
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AlraTo.Client.Entities;
-using AlraTo.Client.Transports;
+using AlraTo.Client.Packets.Schedule;
 using AlraTo.Client.Packets;
 using AlraTo.Client.Exceptions;
 

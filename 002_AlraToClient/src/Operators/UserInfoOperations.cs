@@ -6,7 +6,6 @@ using AlraTo.Client.Entities;
 using AlraTo.Client.Packets;
 using System.ServiceModel;
 using AlraTo.Client.Exceptions;
-using AlraTo.Client.Main;
 
 namespace AlraTo.Client.Operators {
     /// <summary>

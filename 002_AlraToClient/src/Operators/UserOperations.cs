@@ -4,7 +4,6 @@ using System;
 using AlraTo.Client.Packets;
 using System.Collections.Generic;
 using AlraTo.Client.Exceptions;
-using AlraTo.Client.ExceptionMessages;
 using System.ServiceModel;
 
 namespace AlraTo.Client.Operators
