@@ -54,7 +54,7 @@ namespace AlraTo.Client
             }
 
             // Create the HTTP binding.
-            _ipAddress += _port > 0 ? string.Format(":{0}", _port) : ":9980";
+            string address = _ipAddress + (_port > 0 ? string.Format(":{0}", _port) : ":9980");
             
             EndpointAddress endpointAddress;
 
@@ -70,11 +70,11 @@ namespace AlraTo.Client
                 httpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
                 httpBinding.Security.Mode = WebHttpSecurityMode.Transport;
 
-                endpointAddress = new EndpointAddress("https://" + _ipAddress);                
+                endpointAddress = new EndpointAddress("https://" + address);                
             }
             else
             {
-                endpointAddress = new EndpointAddress("http://" + _ipAddress);
+                endpointAddress = new EndpointAddress("http://" + address);
             }
 
             // Create the WebChannelFactory.

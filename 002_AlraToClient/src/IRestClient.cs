@@ -44,7 +44,7 @@ namespace AlraTo.Client {
         /// There is no response format, so the call is one-way in content: success is only the HTTP
         /// status.
         /// </summary>
-        [WebInvoke(Method = "PUT", UriTemplate = "/1.0/lock/chpasswd", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/lock/chpasswd", RequestFormat = WebMessageFormat.Json)]
         void ChangeLockPassword(LockAccountData data);
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/control/manual?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         ManualOperationData GetManualOperationStatus(string lockUID);
 
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/control/operation?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/control/operation?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         void SetDeviceOperationMode(string lockUID, DeviceOperationMode operationModeData);
 
         /// <summary>
@@ -339,13 +339,13 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/faces/is-exist/template?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         DupUUIDResponseData IsExistFaceTemplate(string lockUID, FaceData subjectData);
 
-        [WebGet(UriTemplate = "/1.0/cards/{uuid}?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebGet(UriTemplate = "/1.0/cards/{uuid}?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         UserCardDatas GetUserCards(string lockUID, string uuid);
 
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/cards?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/cards?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         void AddUserCards(string lockUID, UserCardDatas data);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/cards/{uuid}?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/cards/{uuid}?lock_uid={lockUID}")]
         void DeleteUserCards(string lockUID, string uuid);
 
         /// <summary>
@@ -391,10 +391,10 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/subjects/{id}?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void UpdateSubject(string lockUID, string id, SubjectData subjectData);
 
-        [WebGet(UriTemplate = "/1.0/subjects/count?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebGet(UriTemplate = "/1.0/subjects/count?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         UserCountData GetSubjectCount(string lockUID);
         
-        [WebGet(UriTemplate = "/1.0/user/{uuid}?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebGet(UriTemplate = "/1.0/user/{uuid}?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         UserData GetUser(string lockUID, string uuid);
         
         /// <summary>
@@ -407,23 +407,23 @@ namespace AlraTo.Client {
         /// <summary>
         /// POST is used so the ID list can travel as a JSON body instead of the query.
         /// </summary>
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/user/get-users?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/user/get-users?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         UsersData GetUsers(string lockUID, UserIDsData data);
 
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/user?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/user?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void AddUser(string lockUID, UserData data);
 
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/user/add-users?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/user/add-users?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void AddUsers(string lockUID, UsersData data);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/user/{uuid}?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/user/{uuid}?lock_uid={lockUID}")]
         void DeleteUser(string lockUID, string uuid);
 
         /// <summary>
         /// This is a bulk delete by PUT with an ID list body. A DELETE to "/1.0/user/{uuid}"
         /// removes a single user.
         /// </summary>
-        [WebInvoke(Method = "PUT", UriTemplate = "/1.0/user/delete-users?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/user/delete-users?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void DeleteUsers(string lockUID, UserIDsData data);
 
         /// <summary>
@@ -536,21 +536,21 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/{id}?lock_uid={lockUID}")]
         void DeleteLogByID(string lockUID, string id);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/fromto/{fromDate}/{toDate}?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/fromto/{fromDate}/{toDate}?lock_uid={lockUID}")]
         void DeleteLogFromToDate(string lockUID, string fromDate, string toDate);
 
         /// <summary>
         /// The type comes first in the path but third in the parameter list. Values bind by
         /// template name, not position, so the argument order here must still match the names.
         /// </summary>
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/fromto/{type}/{fromDate}/{toDate}?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/fromto/{type}/{fromDate}/{toDate}?lock_uid={lockUID}")]
         void DeleteLogFromToDateType(string lockUID, string fromDate, string toDate, string type);
 
         /// <summary>
         /// The path "/1.0/logs/fromto/{type}" has a single segment. It deletes every log of that
         /// type.
         /// </summary>
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/fromto/{type}?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/fromto/{type}?lock_uid={lockUID}")]
         void DeleteLogType(string lockUID, string type);
 
         [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/logs/db?lock_uid={lockUID}")]
@@ -630,17 +630,17 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void UpdateScheduleType(string lockUID, ScheduleTypeData data);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleTypes(string lockUID);
 
         /// <summary>
         /// A DELETE with no st_idx removes all types. Adding st_idx removes one type, and adding
         /// sti_idx as well removes a single entry.
         /// </summary>
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleTypeByID(string lockUID, int st_idx);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}&sti_idx={sti_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}&sti_idx={sti_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleTypeByIdx(string lockUID, int st_idx, int sti_idx);
 
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
@@ -661,13 +661,13 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void UpdateScheduleInfo(string lockUID, ScheduleInfoData data);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleInfos(string lockUID);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleInfoByID(string lockUID, int sc_idx);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleInfoByIdx(string lockUID, int sc_idx, int si_idx);
 
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
@@ -710,16 +710,16 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&sti_idx={sti_idx}", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         CommonCollectionResponseData<ScheduleTypeData> GetScheduleType_Demo(string lockUID, int sti_idx);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&sti_idx={sti_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&sti_idx={sti_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleType_Demo(string lockUID, int sti_idx);
 
         /// <summary>
         /// This URI is the same as DeleteScheduleInfoByID's, so both send the same request.
         /// </summary>
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleInfo_Demo(string lockUID, int sc_idx);
 
-        [WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}", RequestFormat = WebMessageFormat.Json)]
         void DeleteScheduleInfoByIdx_Demo(string lockUID, int sc_idx, int si_idx);
 
         [OperationContract, WebGet(UriTemplate = "/1.0/database/size?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
@@ -752,7 +752,7 @@ namespace AlraTo.Client {
         /// The EyeLockFull and EyeLockPart uploads add a final path segment and otherwise repeat
         /// the plain database sequence.
         /// </summary>
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/database/start/EyeLockFull?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/database/start/EyeLockFull?lock_uid={lockUID}")]
         void StartUpdateEyeLockFullDB(string lockUID);
 
         [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/database/continuos/{size}/EyeLockFull?lock_uid={lockUID}")]
@@ -761,7 +761,7 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/database/done/{size}/{totalSize}/EyeLockFull?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         FileData SendLastDataForUpdateEyeLockFullDB(string lockUID, string size, string totalSize, Stream data);
 
-        [WebInvoke(Method = "POST", UriTemplate = "/1.0/database/start/EyeLockPart?lock_uid={lockUID}")]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/database/start/EyeLockPart?lock_uid={lockUID}")]
         void StartUpdateEyeLockPartDB(string lockUID);
 
         [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/database/continuos/{size}/EyeLockPart?lock_uid={lockUID}")]

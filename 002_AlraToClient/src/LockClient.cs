@@ -16,7 +16,7 @@ namespace AlraTo.Client
         public UMXLockingConnection(string ipAddress, HttpClientCredentialType credentialType = HttpClientCredentialType.None)
         {
 
-            if (ipAddress[ipAddress.Length - 5] != ':')
+            if (ipAddress.IndexOf(':') < 0)
             {
                 this.IPAddress = ipAddress;
                 this.Port = 9980;

@@ -522,7 +522,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] far_off_face_8bit = new byte[bioData.farOffFace_raw_size];
                     Marshal.Copy(bioData.farOffFace_raw, far_off_face_8bit, 0, bioData.farOffFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref far_off_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref far_off_face_8bit);
@@ -540,7 +540,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] far_on_face_8bit = new byte[bioData.farOnFace_raw_size];
                     Marshal.Copy(bioData.farOnFace_raw, far_on_face_8bit, 0, bioData.farOnFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref far_on_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref far_on_face_8bit);
@@ -558,7 +558,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] near_off_face_8bit = new byte[bioData.nearOffFace_raw_size];
                     Marshal.Copy(bioData.nearOffFace_raw, near_off_face_8bit, 0, bioData.nearOffFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref near_off_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref near_off_face_8bit);
@@ -576,7 +576,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] near_on_face_8bit = new byte[bioData.nearOnFace_raw_size];
                     Marshal.Copy(bioData.nearOnFace_raw, near_on_face_8bit, 0, bioData.nearOnFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref near_on_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref near_on_face_8bit);
