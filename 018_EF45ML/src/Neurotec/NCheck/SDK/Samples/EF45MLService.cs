@@ -49,8 +49,8 @@ namespace Neurotec.NCheck.SDK.Samples
         {
             CaptureDataType[] myTypes = new CaptureDataType[]
             {
-                CaptureDataType.CAPTURE_DATA_IRIS,
-                CaptureDataType.CAPTURE_DATA_FACE_CROPPED
+                CaptureDataType.IRIS,
+                CaptureDataType.FACE
             };
             return myTypes;
         }
@@ -100,7 +100,7 @@ namespace Neurotec.NCheck.SDK.Samples
                 using (MemoryStream faceStream = new MemoryStream())
                 {
                     targetImage.Save(faceStream, drawImage.RawFormat);
-                    sendCapturedData(CaptureDataType.CAPTURE_DATA_FACE, faceStream.ToArray(), null, null);
+                    sendCapturedData(CaptureDataType.PREVIEW, faceStream.ToArray(), null, null);
                 }
             }
         }
@@ -109,11 +109,11 @@ namespace Neurotec.NCheck.SDK.Samples
         {
             if (isConnected)
             {
-                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_DETACHED);
+                statusChanged(CaptureDeviceStatus.DISCONECTED);
             }
             else
             {
-                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_NONE);
+                statusChanged(CaptureDeviceStatus.NOT_READY);
             }
         }
 
@@ -179,7 +179,7 @@ namespace Neurotec.NCheck.SDK.Samples
                         leftImage = Image.FromStream(imgLeftEye);
                     }
                 }
-                if (leftImage != null && currentCaptureType != CaptureDataType.CAPTURE_DATA_FACE_CROPPED)
+                if (leftImage != null && currentCaptureType != CaptureDataType.FACE)
                 {
                     var leftIrisBitmap = new Bitmap(leftImage.Width, leftImage.Height, PixelFormat.Format24bppRgb);
                     Graphics graphic = Graphics.FromImage(leftIrisBitmap);
@@ -211,7 +211,7 @@ namespace Neurotec.NCheck.SDK.Samples
                         rightImage = Image.FromStream(imgRightEye);
                     }
                 }
-                if (rightImage != null && currentCaptureType != CaptureDataType.CAPTURE_DATA_FACE_CROPPED)
+                if (rightImage != null && currentCaptureType != CaptureDataType.FACE)
                 {
 
                     var rightIrisBitmap = new Bitmap(rightImage.Width, rightImage.Height, PixelFormat.Format24bppRgb);
@@ -234,7 +234,7 @@ namespace Neurotec.NCheck.SDK.Samples
                 // Parse iris off face picture.
                 if (captureCompletedEventArgs.CaptureData.IrisOffFace24bitBmpByteArray != null)
                 {
-                    if (currentCaptureType != CaptureDataType.CAPTURE_DATA_IRIS)
+                    if (currentCaptureType != CaptureDataType.IRIS)
                     {
                         JObject jFace = new JObject();
                         jFace.Add("image", captureCompletedEventArgs.CaptureData.IrisOffFace24bitBmpByteArray);
@@ -280,7 +280,7 @@ namespace Neurotec.NCheck.SDK.Samples
                 jRequest.Add("customdata", jCustomData);
 
                 _isWaitingForResult = true;
-                sendCapturedData(CaptureDataType.CAPTURE_DATA_ARBITRARY, null, jRequest.ToString(), null);
+                sendCapturedData(CaptureDataType.JSON, null, jRequest.ToString(), null);
             }
             catch (Exception ex)
             {
@@ -324,12 +324,12 @@ namespace Neurotec.NCheck.SDK.Samples
                         try
                         {
                             var config = EF45MLConfig.ReadConfig();
-                            _umxClient.StealConnect(config.EF45ML_IP);
+                            _umxClient.StealConnect(config.EF45ML_IP, "", false);
                             if (_umxClient.IsConnected())
                             {
                                 DoingAfterConnect();
                                 sendInfo();
-                                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_READY);
+                                statusChanged(CaptureDeviceStatus.READY);
                             }
                         }
                         catch (Exception)
@@ -346,12 +346,12 @@ namespace Neurotec.NCheck.SDK.Samples
                             if (isCapturing && !_umxClient.IsCaptureStarted())
                             {
                                 StartCapture();
-                                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_BUSY);
+                                statusChanged(CaptureDeviceStatus.CAPTURING);
                             }
                             if (!isCapturing && _umxClient.IsCaptureStarted())
                             {
                                 _umxClient.StopCapture();
-                                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_READY);
+                                statusChanged(CaptureDeviceStatus.READY);
                             }
                         }
                         catch (Exception e)
@@ -359,7 +359,7 @@ namespace Neurotec.NCheck.SDK.Samples
                             try
                             {
                                 _umxClient.Disconnect();
-                                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_DETACHED);
+                                statusChanged(CaptureDeviceStatus.DISCONECTED);
                             }
                             catch (Exception e1)
                             {
@@ -401,14 +401,14 @@ namespace Neurotec.NCheck.SDK.Samples
             try
             {
                 _umxClient.StartCapture(false, false, true, false, true, false);
-                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_BUSY);
+                statusChanged(CaptureDeviceStatus.CAPTURING);
             }
             catch (AlraTo.Client.DeviceInvalidOperationException e)
             {
                 _umxClient.StopCapture();
                 System.Threading.Thread.Sleep(10);
                 _umxClient.StartCapture(false, false, true, false, true, false);
-                statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_BUSY);
+                statusChanged(CaptureDeviceStatus.CAPTURING);
             }
         }
 
@@ -425,15 +425,15 @@ namespace Neurotec.NCheck.SDK.Samples
             {
                 if (_umxClient != null && _umxClient.IsCaptureStarted())
                 {
-                    statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_BUSY);
+                    statusChanged(CaptureDeviceStatus.CAPTURING);
                 }
                 else if (_umxClient != null && _umxClient.IsConnected())
                 {
-                    statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_READY);
+                    statusChanged(CaptureDeviceStatus.READY);
                 }
                 else if (_umxClient != null && !_umxClient.IsConnected())
                 {
-                    statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_DETACHED);
+                    statusChanged(CaptureDeviceStatus.DISCONECTED);
                 }
             }
         }
@@ -442,21 +442,21 @@ namespace Neurotec.NCheck.SDK.Samples
         {
             await Task.Run(() =>
             {
-                sendCapturedData(CaptureDataType.CAPTURE_DATA_ERROR, null, msg, null);
+                sendCapturedData(CaptureDataType.ERROR, null, msg, null);
             });
             await Task.Run(() =>
             {
                 if (_umxClient != null && _umxClient.IsConnected())
                 {
-                    statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_READY);
+                    statusChanged(CaptureDeviceStatus.READY);
                 }
                 else if (_umxClient != null && !_umxClient.IsConnected())
                 {
-                    statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_DETACHED);
+                    statusChanged(CaptureDeviceStatus.DISCONECTED);
                 }
                 else if (_umxClient == null)
                 {
-                    statusChanged(CaptureDeviceStatus.CAPTURE_DEV_STATUS_NONE);
+                    statusChanged(CaptureDeviceStatus.NOT_READY);
                 }
             });
         }
