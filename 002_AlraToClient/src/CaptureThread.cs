@@ -323,7 +323,7 @@ namespace AlraTo.Client
 
             try
             {
-                using (var memoryStream = new MemoryStream(arr))
+                var memoryStream = new MemoryStream(arr);
                 {
                     var image = Image.FromStream(memoryStream);
                     return image;

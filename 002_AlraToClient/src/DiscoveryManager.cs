@@ -133,8 +133,6 @@ namespace AlraTo.Client
                         }
                     }
 
-                    //Start listening again.
-                    StartListening();
                 }
             }
             catch (SocketException se)
@@ -144,6 +142,17 @@ namespace AlraTo.Client
             catch (Exception e)
             {
                 Trace.WriteLine(string.Format("Exception : {0}", e.Message));
+            }
+
+            //Start listening again, after a bad message as after a good one.
+            try
+            {
+                if (udp != null)
+                    StartListening();
+            }
+            catch (ObjectDisposedException)
+            {
+                // Stop closed the socket meanwhile.
             }
         }
 

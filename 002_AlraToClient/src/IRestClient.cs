@@ -37,7 +37,7 @@ namespace AlraTo.Client {
         /// The lock UID is a path segment here, while every other call sends it as the lock_uid
         /// query value. A UID that holds '/' or '?' would change which resource is addressed.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/lock/{lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/lock/{lockUID}", ResponseFormat = WebMessageFormat.Json)]
         void Unlock(string lockUID);
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace AlraTo.Client {
         /// text, for example "forced=true&amp;duration=5". No body is sent even though a request
         /// format is set.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/config/relay?lock_uid={lockUID}&forced={forced}&duration={duration}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/config/relay?lock_uid={lockUID}&forced={forced}&duration={duration}")]
         void Relay(string lockUID, bool forced, int duration);
 
         /// <summary>
@@ -167,17 +167,17 @@ namespace AlraTo.Client {
         [OperationContract(Name = "MatchTemplate"), WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/start/matchtemplate/{seqUID}?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         CameraControlResponseData MatchTemplate(string lockUID, string seqUID, SubjectData subjectData);
 
-        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/poweroff?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/poweroff?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         void PowerOff(string lockUID);
 
-        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/reboot?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/reboot?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         void Reboot(string lockUID);
 
         /// <summary>
         /// The date is a path segment, so its text must not contain '/'. A value such as
         /// "2020/01/01" would add segments and miss the template.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/setDeviceTime/{date}?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/setDeviceTime/{date}?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         void SetDeviceTime(string lockUID, string date);
 
         [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/camera/control/wide?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
@@ -367,7 +367,7 @@ namespace AlraTo.Client {
         /// <summary>
         /// Vacuum is a POST with no body parameter. Only lock_uid is sent.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/subjects/vacuum?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/subjects/vacuum?lock_uid={lockUID}")]
         void VacuumService(string lockUID);
 
         [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/subjects?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
@@ -524,7 +524,7 @@ namespace AlraTo.Client {
         [OperationContract, WebGet(UriTemplate = "/1.0/logs/count/{dataType}/{fromDate}/{toDate}?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
         LogCountData GetLogCountByTypeFromToDate(string lockUID, string dataType, string fromDate, string toDate);
         
-        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/logs/vacuum?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/logs/vacuum?lock_uid={lockUID}")]
         void VacuumServiceLog(string lockUID);
 
         /// <summary>
@@ -630,17 +630,17 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void UpdateScheduleType(string lockUID, ScheduleTypeData data);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}")]
         void DeleteScheduleTypes(string lockUID);
 
         /// <summary>
         /// A DELETE with no st_idx removes all types. Adding st_idx removes one type, and adding
         /// sti_idx as well removes a single entry.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}")]
         void DeleteScheduleTypeByID(string lockUID, int st_idx);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}&sti_idx={sti_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&st_idx={st_idx}&sti_idx={sti_idx}")]
         void DeleteScheduleTypeByIdx(string lockUID, int st_idx, int sti_idx);
 
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
@@ -661,13 +661,13 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void UpdateScheduleInfo(string lockUID, ScheduleInfoData data);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}")]
         void DeleteScheduleInfos(string lockUID);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}")]
         void DeleteScheduleInfoByID(string lockUID, int sc_idx);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}")]
         void DeleteScheduleInfoByIdx(string lockUID, int sc_idx, int si_idx);
 
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]
@@ -688,16 +688,16 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "PUT", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}", RequestFormat = WebMessageFormat.Json)]
         void UpdateSpecialDay(string lockUID, SpecialDayData data);
         
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}&sd_type={sd_type}&uuid={uuid}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}&sd_type={sd_type}&uuid={uuid}")]
         void DeleteSpecialDay(string lockUID, string sd_type, string uuid);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}&sd_type={sd_type}&uuid={uuid}&sd_date={sd_date}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/specialday-info?lock_uid={lockUID}&sd_type={sd_type}&uuid={uuid}&sd_date={sd_date}")]
         void DeleteSpecialDayByDate(string lockUID, string sd_type, string uuid, string sd_date);
 
         /// <summary>
         /// sc_idx picks which schedule the device applies. The request has no body.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/schedule/device-schedule?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "POST", UriTemplate = "/1.0/schedule/device-schedule?lock_uid={lockUID}&sc_idx={sc_idx}")]
         void UpdateDeviceSchedule(string lockUID, int sc_idx);
 
         [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/all?lock_uid={lockUID}")]
@@ -710,16 +710,16 @@ namespace AlraTo.Client {
         [OperationContract, WebInvoke(Method = "GET", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&sti_idx={sti_idx}", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         CommonCollectionResponseData<ScheduleTypeData> GetScheduleType_Demo(string lockUID, int sti_idx);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&sti_idx={sti_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/type-info?lock_uid={lockUID}&sti_idx={sti_idx}")]
         void DeleteScheduleType_Demo(string lockUID, int sti_idx);
 
         /// <summary>
         /// This URI is the same as DeleteScheduleInfoByID's, so both send the same request.
         /// </summary>
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}")]
         void DeleteScheduleInfo_Demo(string lockUID, int sc_idx);
 
-        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}", RequestFormat = WebMessageFormat.Json)]
+        [OperationContract, WebInvoke(Method = "DELETE", UriTemplate = "/1.0/schedule/schedule-info?lock_uid={lockUID}&sc_idx={sc_idx}&si_idx={si_idx}")]
         void DeleteScheduleInfoByIdx_Demo(string lockUID, int sc_idx, int si_idx);
 
         [OperationContract, WebGet(UriTemplate = "/1.0/database/size?lock_uid={lockUID}", ResponseFormat = WebMessageFormat.Json)]

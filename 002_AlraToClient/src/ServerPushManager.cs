@@ -100,12 +100,12 @@ namespace AlraTo.Client
                         }
                         string recieveContents = Encoding.Default.GetString(bytes, 0, recieveSize);
                         content += recieveContents;
-                        if ((content.IndexOf("{")) > 0 && (content.IndexOf("}") > 0))
+                        if ((content.IndexOf("{")) > 0 && content.Count(c => c == '{') == content.Count(c => c == '}'))
                             break;
                     }
                     if (!closed)
                     {
-                        int jsonendpos = content.IndexOf("}");
+                        int jsonendpos = content.LastIndexOf("}");
                         if (content.Length > jsonendpos + 1)
                         {
                             content = content.Remove(jsonendpos + 1);

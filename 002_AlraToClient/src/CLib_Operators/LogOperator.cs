@@ -588,7 +588,7 @@ namespace AlraTo.Client.CLib_Operators
             if (data.imageData != null && data.imageData.Length > 0)
             {
                 byte[] byte_image = Convert.FromBase64String(data.imageData);
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(byte_image))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(byte_image);
                 {
                     log.MatchedFaceImage = System.Drawing.Image.FromStream(mStream);
                 }

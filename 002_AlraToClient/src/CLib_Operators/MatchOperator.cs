@@ -89,7 +89,7 @@ namespace AlraTo.Client.CLib_Operators
             if (!string.IsNullOrEmpty(leftEye))
             {
                 e.LeftEye8bitBmpByteArray = Convert.FromBase64String(leftEye);
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.LeftEye8bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.LeftEye8bitBmpByteArray);
                 {
                     e.LeftEye = System.Drawing.Image.FromStream(mStream);
                 }
@@ -107,7 +107,7 @@ namespace AlraTo.Client.CLib_Operators
             if (!string.IsNullOrEmpty(rightEye))
             {
                 e.RightEye8bitBmpByteArray = Convert.FromBase64String(rightEye);
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.RightEye8bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.RightEye8bitBmpByteArray);
                 {
                     e.RightEye = System.Drawing.Image.FromStream(mStream);
                 }
@@ -132,7 +132,7 @@ namespace AlraTo.Client.CLib_Operators
             if (!string.IsNullOrEmpty(faceOffIris))
             {
                 e.IrisOffFace24bitBmpByteArray = Convert.FromBase64String(faceOffIris);
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.IrisOffFace24bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.IrisOffFace24bitBmpByteArray);
                 {
                     e.IrisOffFace = System.Drawing.Image.FromStream(mStream);
                 }
@@ -143,7 +143,7 @@ namespace AlraTo.Client.CLib_Operators
             if (!string.IsNullOrEmpty(farOffImage))
             {
                 e.FarOffFace24bitBmpByteArray = Convert.FromBase64String(farOffImage);
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.FarOffFace24bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.FarOffFace24bitBmpByteArray);
                 {
                     e.FarOffFace = System.Drawing.Image.FromStream(mStream);
                 }
@@ -172,7 +172,7 @@ namespace AlraTo.Client.CLib_Operators
             {
                 e.FarOnFace8bitBmpByteArray = Convert.FromBase64String(farOnImage);
 
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.FarOnFace8bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.FarOnFace8bitBmpByteArray);
                 {
                     e.FarOnFace = System.Drawing.Image.FromStream(mStream);
                 }
@@ -198,7 +198,7 @@ namespace AlraTo.Client.CLib_Operators
             {
                 e.NearOffFace24bitBmpByteArray = Convert.FromBase64String(nearOffImage);
 
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.NearOffFace24bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.NearOffFace24bitBmpByteArray);
                 {
                     e.NearOffFace = System.Drawing.Image.FromStream(mStream);
                 }
@@ -224,7 +224,7 @@ namespace AlraTo.Client.CLib_Operators
             {
                 e.NearOnFace8bitBmpByteArray = Convert.FromBase64String(nearOnImage);
 
-                using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.NearOnFace8bitBmpByteArray))
+                System.IO.MemoryStream mStream = new System.IO.MemoryStream(e.NearOnFace8bitBmpByteArray);
                 {
                     e.NearOnFace = System.Drawing.Image.FromStream(mStream);
                 }

@@ -317,14 +317,14 @@ namespace AlraTo.Client.Operators
                     // A null image string throws on .Length; an empty string skips that image.
                     if (@ref.LeftEye.Length != 0)
                     {
-                        using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(@ref.LeftEye)))
+                        MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(@ref.LeftEye));
                         {
                             resp.LeftEye = Image.FromStream(memoryStream);
                         }
                     }
                     if (@ref.RightEye.Length != 0)
                     {
-                        using (MemoryStream memoryStream2 = new MemoryStream(Convert.FromBase64String(@ref.RightEye)))
+                        MemoryStream memoryStream2 = new MemoryStream(Convert.FromBase64String(@ref.RightEye));
                         {
                             resp.RightEye = Image.FromStream(memoryStream2);
                         }
@@ -333,7 +333,7 @@ namespace AlraTo.Client.Operators
                     {
                         // The face image is kept both as Base64 and as a decoded Image.
                         resp.FaceImageBase64 = @ref.FaceImage;
-                        using (MemoryStream memoryStream2 = new MemoryStream(Convert.FromBase64String(@ref.FaceImage)))
+                        MemoryStream memoryStream2 = new MemoryStream(Convert.FromBase64String(@ref.FaceImage));
                         {
                             resp.FaceImage = Image.FromStream(memoryStream2);
                         }
@@ -396,14 +396,14 @@ namespace AlraTo.Client.Operators
                         // The decoded bytes are kept along with the Image, so the Base64 text is
                         // decoded twice.
                         resp.FaceOff24bitBmpByteArray = Convert.FromBase64String(rsp.FaceOff);
-                        using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(rsp.FaceOff)))
+                        MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(rsp.FaceOff));
                         {
                             resp.FaceOff = Image.FromStream(memoryStream);
                         }
                     }
                     if (rsp.FaceOn.Length != 0)
                     {
-                        using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(rsp.FaceOn)))
+                        MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(rsp.FaceOn));
                         {
                             resp.FaceOn = Image.FromStream(memoryStream);
                         }
