@@ -179,9 +179,14 @@ namespace Program.Tests
             DiscoveryMessage message = null;
             client.onDiscoveryResult += (ip, msg) => { message = msg; found.Set(); };
 
-            client.StartSearchDevice("127.0.0.1");
+            // A search nobody answers starts the listener; a malformed datagram must not stop it.
+            client.StartSearchDevice("127.0.0.2");
             try
             {
+                using (UdpClient stray = new UdpClient())
+                    stray.Send(new byte[] { 1, 2, 3 }, 3, "127.0.0.1", TerminalServer.DiscoveryReplyPort);
+                Thread.Sleep(300);
+                client.StartSearchDevice("127.0.0.1");
                 Assert.True(found.WaitOne(5000));
             }
             finally
