@@ -160,14 +160,6 @@ namespace AlraTo.Client
     }
   }
 
-  /// <summary>
-  /// Status values the operators compare replies against.
-  /// </summary>
-  public class UMXConst
-  {
-    public const int HTTP_OK = UMXResult.UMXC_HTTP_RESP_OK;
-  }
-
   public class UMXSize
   {
     /// <summary>

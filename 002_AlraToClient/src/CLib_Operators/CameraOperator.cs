@@ -295,7 +295,7 @@ namespace AlraTo.Client.CLib_Operators
 
             // If the status is not OK or the collection is empty, the event is still raised. In
             // that case CaptureData is left unset and _isBusy is cleared.
-            if (bioDatas.StatusCode == UMXConst.HTTP_OK && bioDatas.Count != 0)
+            if (bioDatas.StatusCode == UMXResult.UMXC_HTTP_RESP_OK && bioDatas.Count != 0)
             {
                 BIOMETRIC_DATA_VER1 bioData = bioDatas.bio_datas[0];
                 
@@ -460,7 +460,7 @@ namespace AlraTo.Client.CLib_Operators
             CaptureCompletedEventArgs args = new CaptureCompletedEventArgs();
             var captureResult = new Client.Entities.CaptureCompleted();
 
-            if (bioDatas.StatusCode == UMXConst.HTTP_OK && bioDatas.Count != 0)
+            if (bioDatas.StatusCode == UMXResult.UMXC_HTTP_RESP_OK && bioDatas.Count != 0)
             {
                 BIOMETRIC_DATA_VER2 bioData = bioDatas.bio_datas[0];
 
@@ -625,7 +625,7 @@ namespace AlraTo.Client.CLib_Operators
             CaptureCompletedEventArgs args = new CaptureCompletedEventArgs();
             var captureResult = new Client.Entities.CaptureCompleted();
 
-            if (bioDatas.StatusCode == UMXConst.HTTP_OK && bioDatas.Count != 0)
+            if (bioDatas.StatusCode == UMXResult.UMXC_HTTP_RESP_OK && bioDatas.Count != 0)
             {
                 BIOMETRIC_DATA_VER3 bioData = bioDatas.bio_datas[0];
 
