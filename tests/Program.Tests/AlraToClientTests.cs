@@ -239,5 +239,44 @@ namespace Program.Tests
             Assert.Equal("K123", data.SerialNo);
             Assert.Equal(new byte[] { 2 }, data.FeatureData.RightFeature);
         }
+            [Fact]
+        public void TerminalServerAcknowledgesAConnectingTerminal()
+        {
+            int port = FreePort();
+            UMXServer server = new UMXServer();
+            ManualResetEvent connected = new ManualResetEvent(false);
+            ClientInfo device = null;
+            server.DeviceConnected += info => { device = info; connected.Set(); };
+            server.Start(port);
+            try
+            {
+                using (TcpClient terminal = new TcpClient("127.0.0.1", port))
+                {
+                    byte[] body = Encoding.UTF8.GetBytes("{\"model\":\"EF-45ML\",\"name\":\"gate\",\"serial_number\":\"K1\"}");
+                    byte[] packet = new byte[12 + body.Length];
+                    packet[0] = 0; // connect request
+                    BitConverter.GetBytes(body.Length).CopyTo(packet, 6);
+                    body.CopyTo(packet, 12);
+                    // Sent in two pieces: the server must join them into one packet.
+                    terminal.GetStream().Write(packet, 0, 7);
+                    Thread.Sleep(100);
+                    terminal.GetStream().Write(packet, 7, packet.Length - 7);
+
+                    byte[] reply = new byte[14];
+                    int read = 0;
+                    while (read < reply.Length)
+                        read += terminal.GetStream().Read(reply, read, reply.Length - read);
+
+                    Assert.True(connected.WaitOne(5000));
+                    Assert.Equal(1, reply[0]); // connect acknowledgement
+                    Assert.Equal("Ok", Encoding.UTF8.GetString(reply, 12, 2));
+                    Assert.Equal("K1", device.SerialNumber);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }
