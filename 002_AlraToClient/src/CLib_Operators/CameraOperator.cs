@@ -1,5 +1,3 @@
-using LibUsbDotNet;
-using AlraTo.UMXClient.Entities;
 using AlraTo.Client.Events;
 using AlraTo.Client.Exceptions;
 using System;
@@ -179,7 +177,7 @@ namespace AlraTo.Client.CLib_Operators
             int result = UMXPrevLib.umxc_setTCPPreviewMode(PrevHandle, on);
 
             if (result != 1)
-                throw new AlraTo.Client.Exceptions.DeviceInvalidOperationException("Failed to set TCP mode");
+                throw new AlraTo.Client.DeviceInvalidOperationException("Failed to set TCP mode");
         }
 
         /// <summary>
@@ -208,11 +206,11 @@ namespace AlraTo.Client.CLib_Operators
             // A failed reply whose status matches none of these strings is ignored without
             // throwing.
             if (!matchingCameraResponse.success && status_msg == "Not launcher mode")
-                throw new Client.Exceptions.DeviceInvalidOperationException("Error match template. Not launcher mode.");
+                throw new Client.DeviceInvalidOperationException("Error match template. Not launcher mode.");
             else if (!matchingCameraResponse.success && status_msg == "blah blah")
-                throw new Client.Exceptions.DeviceInvalidOperationException("Error match template. blah blah.");
+                throw new Client.DeviceInvalidOperationException("Error match template. blah blah.");
             else if (!matchingCameraResponse.success && status_msg == "blah blah 2")
-                throw new Client.Exceptions.DeviceInvalidOperationException("Error match template. blah blah 2.");
+                throw new Client.DeviceInvalidOperationException("Error match template. blah blah 2.");
         }
 
         /// <summary>
@@ -297,7 +295,7 @@ namespace AlraTo.Client.CLib_Operators
 
             // If the status is not OK or the collection is empty, the event is still raised. In
             // that case CaptureData is left unset and _isBusy is cleared.
-            if (bioDatas.StatusCode == UMXConst.HTTP_OK && bioDatas.Count != 0)
+            if (bioDatas.StatusCode == UMXResult.UMXC_HTTP_RESP_OK && bioDatas.Count != 0)
             {
                 BIOMETRIC_DATA_VER1 bioData = bioDatas.bio_datas[0];
                 
@@ -462,7 +460,7 @@ namespace AlraTo.Client.CLib_Operators
             CaptureCompletedEventArgs args = new CaptureCompletedEventArgs();
             var captureResult = new Client.Entities.CaptureCompleted();
 
-            if (bioDatas.StatusCode == UMXConst.HTTP_OK && bioDatas.Count != 0)
+            if (bioDatas.StatusCode == UMXResult.UMXC_HTTP_RESP_OK && bioDatas.Count != 0)
             {
                 BIOMETRIC_DATA_VER2 bioData = bioDatas.bio_datas[0];
 
@@ -524,7 +522,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] far_off_face_8bit = new byte[bioData.farOffFace_raw_size];
                     Marshal.Copy(bioData.farOffFace_raw, far_off_face_8bit, 0, bioData.farOffFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref far_off_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref far_off_face_8bit);
@@ -542,7 +540,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] far_on_face_8bit = new byte[bioData.farOnFace_raw_size];
                     Marshal.Copy(bioData.farOnFace_raw, far_on_face_8bit, 0, bioData.farOnFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref far_on_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref far_on_face_8bit);
@@ -560,7 +558,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] near_off_face_8bit = new byte[bioData.nearOffFace_raw_size];
                     Marshal.Copy(bioData.nearOffFace_raw, near_off_face_8bit, 0, bioData.nearOffFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref near_off_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref near_off_face_8bit);
@@ -578,7 +576,7 @@ namespace AlraTo.Client.CLib_Operators
                 {
                     byte[] near_on_face_8bit = new byte[bioData.nearOnFace_raw_size];
                     Marshal.Copy(bioData.nearOnFace_raw, near_on_face_8bit, 0, bioData.nearOnFace_raw_size);
-                    if (YUVSub2Mode)
+                    if (FaceYUVSub2Mode)
                         CALTANORConverter.CheckYUVSub2AndGenerateBmp(ref near_on_face_8bit);
                     if (this.VerticalFlip)
                         CALTANORConverter.VerticalFlip(ref near_on_face_8bit);
@@ -627,7 +625,7 @@ namespace AlraTo.Client.CLib_Operators
             CaptureCompletedEventArgs args = new CaptureCompletedEventArgs();
             var captureResult = new Client.Entities.CaptureCompleted();
 
-            if (bioDatas.StatusCode == UMXConst.HTTP_OK && bioDatas.Count != 0)
+            if (bioDatas.StatusCode == UMXResult.UMXC_HTTP_RESP_OK && bioDatas.Count != 0)
             {
                 BIOMETRIC_DATA_VER3 bioData = bioDatas.bio_datas[0];
 
