@@ -1,3 +1,4 @@
+using NCheck.Core.Service;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
@@ -19,6 +20,7 @@ namespace NCheckDatabase
 
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            containerRegistry.Register<INCheckAdminService, NCheckStandaloneAdminService>();
         }
     }
 }
