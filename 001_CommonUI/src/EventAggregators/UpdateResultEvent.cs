@@ -1,4 +1,3 @@
-using Common.UI.Helpers;
 using NCheck.Core.Model;
 using Prism.Events;
 using System;

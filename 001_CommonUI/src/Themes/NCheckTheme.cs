@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
-using MaterialDesignColors;
-using MaterialDesignColors.Recommended;
 using MaterialDesignThemes.Wpf;
 
 namespace Common.UI.Themes

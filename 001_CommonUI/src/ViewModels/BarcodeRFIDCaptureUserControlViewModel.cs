@@ -21,9 +21,7 @@ using NCheck.Core.Service.Camera;
 using NCheck.Core.Service.Keyboard;
 using Common.UI.Domain;
 using System.Windows.Threading;
-using Biometrics.Extensions;
 using Common.UI.Views;
-using NCheck.Core.Sample.TechincalInfo;
 using System.Collections.Specialized;
 
 namespace Common.UI.ViewModels

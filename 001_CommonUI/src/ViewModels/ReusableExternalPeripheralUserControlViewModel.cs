@@ -20,7 +20,6 @@ using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
-using Prism.Services.Dialogs;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Prism.Events;

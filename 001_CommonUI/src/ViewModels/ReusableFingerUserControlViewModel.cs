@@ -14,7 +14,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
-using Prism.Services.Dialogs;
 
 namespace Common.UI.ViewModels
 {

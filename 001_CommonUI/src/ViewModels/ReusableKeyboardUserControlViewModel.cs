@@ -222,7 +222,7 @@ namespace Common.UI.ViewModels
                     .ToList()
                     .Any(x => x.PeripheralCode == id);
 
-                if (EnableEnter && e.KeyPressState == RawKeyPressState.Down)
+                if (EnableEnter && e.KeyPressState == KeyPressState.Down)
                     if (e.Key == Key.Return || e.Key == Key.LeftShift)
                     {
                         if (data.TryGetValue(e.Device.Name, out var dataValue))

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Common.UI.Domain;
-using NCheck.Core.Exceptions;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Service.Keyboard;

@@ -7,16 +7,13 @@ using System.Timers;
 using Common.UI.EventAggregators;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
-using NCheck.Core.Model.Exceptions;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.Service.Response;
 using NCheck.Core.Util;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
-using Utility;
 using Timer = System.Timers.Timer;
 
 namespace Common.UI.ViewModels

@@ -1,5 +1,4 @@
 using NCheck.Core.Service;
-using NCheck.Core.Service.Common;
 using Prism.Events;
 using Prism.Ioc;
 using System;
