@@ -15,7 +15,7 @@ namespace Common.UI.Domain
             {
                 foreach (Peripheral peripheral in peripheralList)
                 {
-                    if ((peripheral.CommInterface == CommunicationType.SERIAL) && (peripheral.CurrentMediaFormatId == port))
+                    if ((peripheral.CommInterface == CommunicationType.Serial) && (peripheral.CurrentMediaFormatId == port))
                     {
                         foundPeripheral = peripheral;
                         break;

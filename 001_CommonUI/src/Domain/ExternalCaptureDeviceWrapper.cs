@@ -40,7 +40,7 @@ namespace Common.UI.Domain
             Name = Path.GetFileNameWithoutExtension(StrUri);
             HardwareId = Name;
 
-            PeripheralType = PeripheralType.External;
+            PeripheralType = PeripheralType.UNKNOWN;
         }
 
         public ExternalCaptureDeviceWrapper(Uri uri, ExternalScannerConfig config) : base(uri.AbsolutePath)
@@ -63,14 +63,27 @@ namespace Common.UI.Domain
 
         public ExecutableConfig Config { get; set; }
 
-        private static PeripheralType FromCaptureType(CaptureDataType ct)
+        internal static PeripheralType FromCaptureType(CaptureDataType ct)
         {
             PeripheralType ptype;
+            if (ct == CaptureDataType.FINGERPRINT) return PeripheralType.FINGER;
+            if (ct == CaptureDataType.USERNAME) return PeripheralType.USER_ID;
+            if (ct == CaptureDataType.PASSWORD || ct == CaptureDataType.PIN) return PeripheralType.SECRET;
             if (Enum.TryParse(ct.ToString(), out ptype))
                 return ptype;
             else
                 Log.Error("Unknown capture type : " + ct.ToString());
-            return PeripheralType.Unknown;
+            return PeripheralType.UNKNOWN;
+        }
+
+        internal static CaptureDataType ToCaptureType(PeripheralType pType)
+        {
+            CaptureDataType ct;
+            if (pType == PeripheralType.FINGER) return CaptureDataType.FINGERPRINT;
+            if (pType == PeripheralType.USER_ID) return CaptureDataType.USERNAME;
+            if (pType == PeripheralType.SECRET) return CaptureDataType.PASSWORD;
+            Enum.TryParse(pType.ToString(), out ct);
+            return ct;
         }
 
         public static List<ExternalCaptureDeviceWrapper> GetDeviceInstances(string path)
@@ -105,7 +118,7 @@ namespace Common.UI.Domain
             {
                 if (ExternalExecutableUtil.IsValidUri(path, out strUri))
                 {
-                    configList.Add(new ExternalScannerConfig() { url = path, peripheralType = PeripheralType.Unknown });
+                    configList.Add(new ExternalScannerConfig() { url = path, peripheralType = PeripheralType.UNKNOWN });
                 }
                 else
                 {
@@ -196,9 +209,7 @@ namespace Common.UI.Domain
         {
             this._uri = uri;
             this._perpheraltype = pType;
-            CaptureDataType ct;
-            Enum.TryParse(pType.ToString(), out ct);
-            this._captureDataType = ct;
+            this._captureDataType = ExternalCaptureDeviceWrapper.ToCaptureType(pType);
         }
        
         public override string GetName()
@@ -230,7 +241,7 @@ namespace Common.UI.Domain
         {
             this._deviceRef = base.GetDeviceRef();
             this.CancelCapture(this._captureDataType);
-            this.statusChanged(CaptureDeviceStatus.Connected);
+            this.statusChanged(CaptureDeviceStatus.READY);
             this.GetInfo();
         }
         private void MqttServer_MessageReceived(object sender, MQTTServer.MsgRcvdArgs args)
@@ -241,19 +252,18 @@ namespace Common.UI.Domain
             }
             switch (this._captureDataType)
             {
-                case CaptureDataType.Fingerprint:
-                case CaptureDataType.Robbie:
-                case CaptureDataType.Iris:
+                case CaptureDataType.FINGERPRINT:
+                case CaptureDataType.FACE:
+                case CaptureDataType.IRIS:
                     {
                         // image type input
                         this.sendCapturedData(this._captureDataType, args.Data, null,null);
                     }
                     break;
-                case CaptureDataType.Barcode:
-                case CaptureDataType.Numeric:
-                case CaptureDataType.MagCard:
-                case CaptureDataType.Weight:
-                case CaptureDataType.Alphanumeric:
+                case CaptureDataType.BARCODE:
+                case CaptureDataType.PIN:
+                case CaptureDataType.RFID:
+                case CaptureDataType.USERNAME:
                 default:
                     {
                         //this is a simple string conversion
@@ -277,7 +287,7 @@ namespace Common.UI.Domain
                 if (localMQTTServer != null)
                 {
                     localMQTTServer.MessageReceived += this.MqttServer_MessageReceived;
-                    this.statusChanged(CaptureDeviceStatus.Listening);
+                    this.statusChanged(CaptureDeviceStatus.CAPTURING);
                 }
             }
             else
@@ -287,7 +297,7 @@ namespace Common.UI.Domain
 
                 _broketClient = new MQTTClient();
                 _broketClient.MessageReceived += this.MqttServer_MessageReceived;
-                this.statusChanged(CaptureDeviceStatus.Listening);
+                this.statusChanged(CaptureDeviceStatus.CAPTURING);
                 _broketClient.Subscribe(this._uri);
                
             }
@@ -306,14 +316,14 @@ namespace Common.UI.Domain
                 if (_broketClient != null)
                     _broketClient.Disconnect();
             }
-            this.statusChanged(CaptureDeviceStatus.Connected);
+            this.statusChanged(CaptureDeviceStatus.READY);
             this._isCapturing = false;
         }
 
         public override void Disconnect()
         {
-            this.CancelCapture(CaptureDataType.Fingerprint);
-            this.statusChanged(CaptureDeviceStatus.Disconnected);
+            this.CancelCapture(CaptureDataType.FINGERPRINT);
+            this.statusChanged(CaptureDeviceStatus.DISCONECTED);
         }
 
         public override void Configure(string devRef)
@@ -336,9 +346,7 @@ namespace Common.UI.Domain
         {
             this._uri = uri;
             this._name = uri.PathAndQuery;
-            CaptureDataType ct;
-            Enum.TryParse(pType.ToString(), out ct);
-            this._captureDataType = ct;
+            this._captureDataType = ExternalCaptureDeviceWrapper.ToCaptureType(pType);
         }
       
 
@@ -370,26 +378,25 @@ namespace Common.UI.Domain
         public override void Connect()
         {
             this.CancelCapture(this._captureDataType);
-            this.statusChanged(CaptureDeviceStatus.Connected);
+            this.statusChanged(CaptureDeviceStatus.READY);
             this.GetInfo();
         }
         private void MessageReceived(byte[] data)
         {
             switch (this._captureDataType)
             {
-                case CaptureDataType.Fingerprint:
-                case CaptureDataType.Robbie:
-                case CaptureDataType.Iris:
+                case CaptureDataType.FINGERPRINT:
+                case CaptureDataType.FACE:
+                case CaptureDataType.IRIS:
                     {
                         // image type input
                         this.sendCapturedData(this._captureDataType,  data,null,null);
                     }
                     break;
-                case CaptureDataType.Barcode:
-                case CaptureDataType.Numeric:
-                case CaptureDataType.MagCard:
-                case CaptureDataType.Weight:
-                case CaptureDataType.Alphanumeric:
+                case CaptureDataType.BARCODE:
+                case CaptureDataType.PIN:
+                case CaptureDataType.RFID:
+                case CaptureDataType.USERNAME:
                 default:
                     {
                         //this is a simple string conversion
@@ -485,7 +492,7 @@ namespace Common.UI.Domain
                     // Connect as client
                     Task.Run(() => this.ConnectClient(dataType, resolution,_cancelSource));
                 }
-                this.statusChanged(CaptureDeviceStatus.Listening);
+                this.statusChanged(CaptureDeviceStatus.CAPTURING);
             }
             catch (Exception e)
             {
@@ -550,14 +557,14 @@ namespace Common.UI.Domain
                 if (this._cancelSource != null && !this._cancelSource.IsCancellationRequested)
                     this._cancelSource.Cancel();
             }
-            this.statusChanged(CaptureDeviceStatus.Connected);
+            this.statusChanged(CaptureDeviceStatus.READY);
             this._isCapturing = false;
         }
 
         public override void Disconnect()
         {
             this.CancelCapture(this._captureDataType);
-            this.statusChanged(CaptureDeviceStatus.Disconnected);
+            this.statusChanged(CaptureDeviceStatus.DISCONECTED);
         }
 
         public override void Configure(string devRef)

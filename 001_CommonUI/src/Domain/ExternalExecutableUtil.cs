@@ -43,9 +43,9 @@ namespace Common.UI.Domain
         {
             var peripherals = new List<Peripheral>();
 
-            if (mode == PeripheralConfigMode.ONE_PERIPHERAL || mode == PeripheralConfigMode.FIRST_MATCH)
+            if (mode == PeripheralConfigMode.IDENTIFICATION || mode == PeripheralConfigMode.BIOMETRIC_OR_ID)
                 peripherals.Add(registerEventIdData.FirstOrDefault().Peripheral);
-            else if (mode == PeripheralConfigMode.ALL_MATCH)
+            else if (mode == PeripheralConfigMode.VERIFICATION)
             {
                 foreach (var ed in registerEventIdData)
                 {
@@ -53,7 +53,7 @@ namespace Common.UI.Domain
                 }
             }
 
-            EventType eventType = EventType.USER_UNKNOWN;
+            EventType eventType = EventType.UNIDENTIFIED;
             if (eventReport != null && eventReport.EventLog != null)
                 eventType = eventReport.EventLog.EventType;
 
@@ -87,15 +87,15 @@ namespace Common.UI.Domain
 
             if (externalExecutableList != null)
             {
-                if (eventType == EventType.AUTHENTICATED)
-                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & ExternalExecutableTrigger.AUTHENTICATED) == ExternalExecutableTrigger.AUTHENTICATED)));
-                else if (eventType == EventType.AUTHENTICATION_ERROR)
-                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & ExternalExecutableTrigger.AUTHENTICATION_FAILED) == ExternalExecutableTrigger.AUTHENTICATION_FAILED)));
+                if (eventType == EventType.CHECKIN)
+                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & TriggerOnEvent.CHECK_IN) == TriggerOnEvent.CHECK_IN)));
+                else if (eventType == EventType.CHECKOUT)
+                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & TriggerOnEvent.CHECK_OUT) == TriggerOnEvent.CHECK_OUT)));
                 else if (eventType == EventType.ACCESS)
-                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & ExternalExecutableTrigger.ACCESS) == ExternalExecutableTrigger.ACCESS)));
+                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & TriggerOnEvent.ACCESS) == TriggerOnEvent.ACCESS)));
 
-                if (eventType == EventType.USER_UNKNOWN)
-                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & ExternalExecutableTrigger.USER_UNKNOWN) == ExternalExecutableTrigger.USER_UNKNOWN)));
+                if (eventType == EventType.UNIDENTIFIED)
+                    matchedExtExecutables.AddRange(externalExecutableList.Where(x => ((x.TriggerOn & TriggerOnEvent.UNIDENTIFIED) == TriggerOnEvent.UNIDENTIFIED)));
             }
             return matchedExtExecutables;
         }
@@ -156,7 +156,7 @@ namespace Common.UI.Domain
                     var jsonData = JsonConvert.DeserializeObject<List<CustomizedExternalExecutableParameter>>(Encoding.UTF8.GetString(cParameters));
                     var obj = JObject.Parse(JsonConvert.SerializeObject(eventReport));
                     List<CustomizedExternalExecutableParameter> parameters = new List<CustomizedExternalExecutableParameter>();
-                    if(string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STATION)) == 0)
+                    if(string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                         parameters = jsonData.Where(x => x.Type == "EMPLOYEE" || x.Type == "COMMON").ToList();                 
 
                     foreach (var param in parameters)

@@ -56,14 +56,14 @@ namespace Common.UI.Domain
             EventReport = Report;
             ShowWorkedHours = true;
 
-            // For any application other than the ClientType.NCheckClient name, cancelling comes
+            // For any application other than the ClientType.STANDARD name, cancelling comes
             // from a device setting. For that client AllowCancel keeps its default of false.
-            if(string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckClient)) != 0)
+            if(string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) != 0)
             {
                 AllowCancel = true;
                 // Overwrites the assignment just above. The setting's value decides the result,
                 // and true is passed as the second argument.
-                AllowCancel = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ResultAllowUserCancelTheScanEventViewNCheckClient, true);                   
+                AllowCancel = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ALLOW_CANCEL_EVENT, true);                   
             }
 
             // Stays true until HideWorkedHours clears it after the delay.
@@ -118,13 +118,13 @@ namespace Common.UI.Domain
             try
             {
                 // A warning is shown only when every condition holds: the application is not
-                // ClientType.NCheckClient, the service is not FREE, a limit view exists and the
+                // ClientType.STANDARD, the service is not FREE, a limit view exists and the
                 // event is a check-in. In every other case the message is cleared.
-                if ((string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckClient)) != 0) &&
+                if ((string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) != 0) &&
                     _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.FREE &&
                     EventReport.CheckInLimitView != null &&
                     EventReport.EventLog != null &&
-                    EventReport.EventLog.EventType == EventType.CHECK_IN)
+                    EventReport.EventLog.EventType == EventType.CHECKIN)
                 {
 
                     // A count equal to the limit still gets the formatted message with count and
@@ -174,7 +174,7 @@ namespace Common.UI.Domain
         }
 
         /// <summary>
-        /// Both flags default to true. They are hidden for ClientType.NCheckClient with a non-FREE
+        /// Both flags default to true. They are hidden for ClientType.STANDARD with a non-FREE
         /// service, or for other applications when licensing is not free, the service is not FREE
         /// and summary mode is on.
         /// </summary>
@@ -183,7 +183,7 @@ namespace Common.UI.Domain
             ShowMonthlyWorkHours = true;
             ShowWeeklyWorkHours = true;
 
-            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckClient)) == 0)
+            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
             {
                 if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.FREE)
                 {
@@ -260,7 +260,7 @@ namespace Common.UI.Domain
                     // The All filter reads the person from EventLog; other filter types read the
                     // unidentified view's person when one exists. Any failure, including bad image
                     // bytes, is logged and leaves UserImage unchanged.
-                    if(EventReportFilterType == EventReportFilterType.All)
+                    if(EventReportFilterType == EventReportFilterType.Any)
                     {
                         thumbNail = EventReport.EventLog.Person.thumbnail;
                     }
@@ -303,16 +303,16 @@ namespace Common.UI.Domain
                 CloseMatchingCount = 0;
             }
 
-            // Editing is enabled only for the ClientType.NCheckClient application with a non-FREE
+            // Editing is enabled only for the ClientType.STANDARD application with a non-FREE
             // service, and only for the listed filter types.
-            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckClient)) == 0)
+            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
             {
                 if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.FREE)
                 {
                     IsEditEnable = (EventReportFilterType == EventReportFilterType.VerificationFailed ||
-                                    EventReportFilterType == EventReportFilterType.BlackListed ||
-                                    EventReportFilterType == EventReportFilterType.All ||
-                                    EventReportFilterType == EventReportFilterType.CloseMatching);
+                                    EventReportFilterType == EventReportFilterType.BlackList ||
+                                    EventReportFilterType == EventReportFilterType.Any ||
+                                    EventReportFilterType == EventReportFilterType.CloseMatch);
                 }
                 else
                 {
@@ -331,15 +331,15 @@ namespace Common.UI.Domain
             // Starts from All. An EventLog takes precedence over any unidentified view. After that
             // the error type decides, and an unlisted error type, or no logs at all, leaves the
             // filter at All.
-            EventReportFilterType = EventReportFilterType.All;
+            EventReportFilterType = EventReportFilterType.Any;
             if (EventReport.EventLog != null)
             {
-                EventReportFilterType = EventReportFilterType.All;
+                EventReportFilterType = EventReportFilterType.Any;
             }
             else if (EventReport.UnidentifiedEventLogView != null &&
-                EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BlackListed)
+                EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST)
             {
-                EventReportFilterType = EventReportFilterType.BlackListed;
+                EventReportFilterType = EventReportFilterType.BlackList;
             }
             else if (EventReport.UnidentifiedEventLogView != null &&
                 EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.VerificationFailed)
@@ -349,7 +349,7 @@ namespace Common.UI.Domain
             else if (EventReport.UnidentifiedEventLogView != null &&
                 EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.CloseMatching)
             {
-                EventReportFilterType = EventReportFilterType.CloseMatching;
+                EventReportFilterType = EventReportFilterType.CloseMatch;
             }
         }
 
@@ -367,12 +367,12 @@ namespace Common.UI.Domain
             }
             else
             {
-                if(EventReportFilterType == EventReportFilterType.BlackListed && EventReport.UnidentifiedEventLogView != null)
+                if(EventReportFilterType == EventReportFilterType.BlackList && EventReport.UnidentifiedEventLogView != null)
                 {
                     Person = EventReport.UnidentifiedEventLogView.Person;
                     FullName = Person.FullName;
                 }
-                else if(EventReportFilterType == EventReportFilterType.CloseMatching && EventReport.UnidentifiedEventLogView != null)
+                else if(EventReportFilterType == EventReportFilterType.CloseMatch && EventReport.UnidentifiedEventLogView != null)
                 {
                     Person = EventReport.UnidentifiedEventLogView.Person;
                 }
@@ -385,12 +385,12 @@ namespace Common.UI.Domain
             // and direction as they were.
             if(EventReport.EventLog != null)
             {
-                if(EventReport.EventLog.EventType == EventType.CHECK_IN)
+                if(EventReport.EventLog.EventType == EventType.CHECKIN)
                 {
                     EventColor = Brushes.SeaGreen;
                     InOutDirection = Resource.CheckedIn_Str;
                 }
-                else if(EventReport.EventLog.EventType == EventType.CHECK_OUT)
+                else if(EventReport.EventLog.EventType == EventType.CHECKOUT)
                 {
                     EventColor = Brushes.IndianRed;
                     InOutDirection = Resource.CheckedOut_Str;
@@ -407,13 +407,13 @@ namespace Common.UI.Domain
                 // BlackListed, VerificationFailed or CloseMatching; any other filter keeps the
                 // previous colour.
                 InOutDirection = Resource.UnIdentifiedDirection_Str;
-                if(EventReportFilterType == EventReportFilterType.BlackListed)
+                if(EventReportFilterType == EventReportFilterType.BlackList)
                 {
                     EventColor = Brushes.Gray;
                     InOutDirection = Resource.BlackListedDirection_Str;
                 }
                 else if(EventReportFilterType == EventReportFilterType.VerificationFailed ||
-                        EventReportFilterType == EventReportFilterType.CloseMatching)
+                        EventReportFilterType == EventReportFilterType.CloseMatch)
                 {
                     EventColor = Brushes.Orange;
                     InOutDirection = Resource.UnIdentifiedDirection_Str;
@@ -449,7 +449,7 @@ namespace Common.UI.Domain
             {
                 // Delay comes from a device setting, with 5 as the second argument. A non-positive
                 // value falls back to 5 seconds: 0 gives 5000 ms and 8 gives 8000 ms.
-                int autoCloseDelay = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.ResultAutoCloseDelay, 5);
+                int autoCloseDelay = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.RESULT_DIALOG_TIMEOUT, 5);
                 await Task.Delay((autoCloseDelay > 0 ? autoCloseDelay : 5) * 1000);
                 // Only these four display flags and the message are cleared; the report data
                 // stays. This runs on a thread-pool thread, so the change notifications are raised
@@ -717,7 +717,7 @@ namespace Common.UI.Domain
 
         /// <summary>
         /// Returns false only when the service is not FREE, the application is not
-        /// ClientType.NCheckClient, licensing is not free and summary mode is on; every other
+        /// ClientType.STANDARD, licensing is not free and summary mode is on; every other
         /// combination returns true.
         /// </summary>
         private bool CanAssignShowWorkedHours()
@@ -725,7 +725,7 @@ namespace Common.UI.Domain
             bool canAssign = false;
 
             if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.FREE && 
-                (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckClient)) != 0))
+                (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) != 0))
             {
                 bool summaryMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.SummaryModeEnabled, false);
                 if (!_licensingService.IsFree())

@@ -164,8 +164,8 @@ namespace Common.UI.Domain
             if(eventLog != null)
             {
                 // Any event type other than CHECK_IN or CHECK_OUT sets both flags to false.
-                IsCheckIn = eventLog.EventType == EventType.CHECK_IN;
-                IsCheckOut = eventLog.EventType == EventType.CHECK_OUT;
+                IsCheckIn = eventLog.EventType == EventType.CHECKIN;
+                IsCheckOut = eventLog.EventType == EventType.CHECKOUT;
               
                 // EventTimeZone is added as a number of seconds, so a value of 3600 moves the time
                 // forward one hour before it is formatted.

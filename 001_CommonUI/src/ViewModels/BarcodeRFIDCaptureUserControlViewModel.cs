@@ -188,7 +188,7 @@ namespace Common.UI.ViewModels
                 {
                     if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                     {
-                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENROLLED).ToList();
+                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
 
                 }
@@ -196,7 +196,7 @@ namespace Common.UI.ViewModels
                 {
                     if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                     {
-                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENROLLED).ToList();
+                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
 
                 }
@@ -232,11 +232,11 @@ namespace Common.UI.ViewModels
             Peripheral peripheral = null;
             if (_isBarcodeCapture)
             {
-                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENROLLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
+                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENABLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
             }
             else
             {
-                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENROLLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
+                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENABLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
             }
 
             if (peripheral == null)
@@ -281,7 +281,7 @@ namespace Common.UI.ViewModels
             {
                 if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                 {
-                    peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENROLLED).ToList();
+                    peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
                 
             }

@@ -233,7 +233,7 @@ namespace Common.UI.ViewModels
             if (SelectedReusablePeipheralVMData != null)
             {
 
-                if (SelectedReusablePeipheralVMData.Peripheral.PeripheralType == PeripheralType.WEBCAM)
+                if (SelectedReusablePeipheralVMData.Peripheral.PeripheralType == PeripheralType.FACE)
                 {
                     if (!SelectedReusablePeipheralVMData.IsExternal)
                     {
@@ -261,7 +261,7 @@ namespace Common.UI.ViewModels
                     }
                 }
 
-                if (SelectedReusablePeipheralVMData.Peripheral.PeripheralType == PeripheralType.FPSCANNER)
+                if (SelectedReusablePeipheralVMData.Peripheral.PeripheralType == PeripheralType.FINGER)
                 {
                     if (!SelectedReusablePeipheralVMData.IsExternal)
                     {
@@ -287,7 +287,7 @@ namespace Common.UI.ViewModels
                     }
                 }
 
-                if (SelectedReusablePeipheralVMData.Peripheral.PeripheralType == PeripheralType.IRISSCANNER)
+                if (SelectedReusablePeipheralVMData.Peripheral.PeripheralType == PeripheralType.IRIS)
                 {
                     if (!SelectedReusablePeipheralVMData.IsExternal)
                     {
@@ -321,7 +321,7 @@ namespace Common.UI.ViewModels
         {
             if (SelectedReusablePeipheralVMData != null)
             {
-                if (EnrollType == BiometricType.Face)
+                if (EnrollType == BiometricType.FACE)
                 {
                     if (!SelectedReusablePeipheralVMData.IsExternal)
                     {
@@ -340,7 +340,7 @@ namespace Common.UI.ViewModels
                         ctrlModel.EnableDetectFaces = true;
                         ctrlModel.IsMultiFaceEnabled = false;
 
-                        ctrlModel.Peripheral.Add(PeripheralType.WEBCAM, SelectedReusablePeipheralVMData.Peripheral);
+                        ctrlModel.Peripheral.Add(PeripheralType.FACE, SelectedReusablePeipheralVMData.Peripheral);
                         ctrlModel.OnImageCapturedEvent += AddCapturedFaceImage;
                         ctrlModel.OnCaptureSettingsChangedEvent += RestartCameraOnCaptureSettingsChanged;
 
@@ -361,7 +361,7 @@ namespace Common.UI.ViewModels
                     }
 
                 }
-                else if (EnrollType == BiometricType.Finger)
+                else if (EnrollType == BiometricType.FINGER)
                 {
                     if (!SelectedReusablePeipheralVMData.IsExternal)
                     {
@@ -393,7 +393,7 @@ namespace Common.UI.ViewModels
                         ExternalScannerSelected(SelectedReusablePeipheralVMData.Peripheral);
                     }
                 }
-                else if (EnrollType == BiometricType.Iris)
+                else if (EnrollType == BiometricType.IRIS)
                 {
 
                     if (!SelectedReusablePeipheralVMData.IsExternal)
@@ -755,15 +755,15 @@ namespace Common.UI.ViewModels
 
             try
             {
-                if (EnrollType == BiometricType.Face)
+                if (EnrollType == BiometricType.FACE)
                 {
                     UpdateReusablePeipheralVMDataWithCameraScanners();
                 }
-                else if (EnrollType == BiometricType.Finger)
+                else if (EnrollType == BiometricType.FINGER)
                 {
                     UpdateReusablePeipheralVMDataWithFingerScanners();
                 }
-                else if (EnrollType == BiometricType.Iris)
+                else if (EnrollType == BiometricType.IRIS)
                 {
                     UpdateReusablePeipheralVMDataWithIrisScanners();
                 }
@@ -792,7 +792,7 @@ namespace Common.UI.ViewModels
                     IsExternal = false,
                     Peripheral = new Peripheral
                     {
-                        PeripheralType = PeripheralType.IRISSCANNER,
+                        PeripheralType = PeripheralType.IRIS,
                         PeripheralName = scanner.Name,
                         PeripheralCode = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(scanner.HardwareId))
                     }
@@ -800,7 +800,7 @@ namespace Common.UI.ViewModels
                 ReusablePeipheralVMDataCollection.Add(reusablePeipheralVMData);
             }
 
-            UpdateExternalSources(PeripheralType.IRISSCANNER);
+            UpdateExternalSources(PeripheralType.IRIS);
 
             if (ReusablePeipheralVMDataCollection.Count > 0)
             {
@@ -846,7 +846,7 @@ namespace Common.UI.ViewModels
                     IsExternal = false,
                     Peripheral = new Peripheral
                     {
-                        PeripheralType = PeripheralType.FPSCANNER,
+                        PeripheralType = PeripheralType.FINGER,
                         PeripheralName = scanner.Name,
                         PeripheralCode = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(scanner.HardwareId))
                     }
@@ -855,7 +855,7 @@ namespace Common.UI.ViewModels
                 ReusablePeipheralVMDataCollection.Add(reusablePeipheralVMData);
             }
 
-            UpdateExternalSources(PeripheralType.FPSCANNER);
+            UpdateExternalSources(PeripheralType.FINGER);
 
             if (ReusablePeipheralVMDataCollection.Count > 0)
             {
@@ -882,7 +882,7 @@ namespace Common.UI.ViewModels
             {
                 if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                 {
-                    cameraAssociatedWithPeripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.WEBCAM).ToList();
+                    cameraAssociatedWithPeripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE).ToList();
                 }
             }
             catch (Exception e)
@@ -905,7 +905,7 @@ namespace Common.UI.ViewModels
                     peripheral = new Peripheral
                     {
                         PeripheralName = cam.Camera.Name,
-                        PeripheralType = PeripheralType.WEBCAM,
+                        PeripheralType = PeripheralType.FACE,
                         PeripheralCode = cam.Camera.HardwareId
                     };
                 }
@@ -918,7 +918,7 @@ namespace Common.UI.ViewModels
                 ReusablePeipheralVMDataCollection.Add(reusablePeipheralVMData);
             }
 
-            UpdateExternalSources(PeripheralType.WEBCAM);
+            UpdateExternalSources(PeripheralType.FACE);
 
             if (ReusablePeipheralVMDataCollection.Count > 0)
             {
@@ -938,7 +938,7 @@ namespace Common.UI.ViewModels
         {
             if (navigationContext != null && navigationContext.Parameters.Count() > 0 && navigationContext.Parameters["enrollType"] != null)
             {
-                BiometricType biometricType = BiometricType.Face;
+                BiometricType biometricType = BiometricType.FACE;
                 Enum.TryParse(navigationContext.Parameters["enrollType"] as String, out biometricType);
                 EnrollType = biometricType;
             }

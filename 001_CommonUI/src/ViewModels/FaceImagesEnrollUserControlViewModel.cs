@@ -367,10 +367,10 @@ namespace Common.UI.ViewModels
                 {
                     Image = eventArgs.EventIdData[0].RawData,
                     Template = eventArgs.EventIdData[0].TemplateData,
-                    Modality = BiometricType.Face,
+                    Modality = BiometricType.FACE,
                     Person = null, //no access to person, not needed either
                     PersonID = PersonID,
-                    Status = AuthenticationDataStatus.Enroll
+                    Status = AuthenticationDataStatus.PENDING_ENROLLMENT
                 };
 
                 //In case of visitor registrtion, no need to authenticate.
@@ -479,7 +479,7 @@ namespace Common.UI.ViewModels
                 var addList = sourceList.Where(x => !CameraList.Any(y => x.HardwareId == y.HardwareId)).ToList();
                 var remList = CameraList.Where(x => !sourceList.Any(y => y.HardwareId == x.HardwareId)).ToList();
 
-                var cameras = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.Camera).ToList();
+                var cameras = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE).ToList();
 
 
                 foreach (var src in addList)
@@ -533,7 +533,7 @@ namespace Common.UI.ViewModels
                         returnCtr.EnableCameraCapture = true;
                         returnCtr.IsMultiFaceEnabled = false;
 
-                        returnCtr.Peripheral.Add(PeripheralType.Camera, peripheralFrameSource);
+                        returnCtr.Peripheral.Add(PeripheralType.FACE, peripheralFrameSource);
 
                         returnCtr.OnImageCapturedEvent += AddCapturedImage;
                         returnCtr.OnCaptureSettingsChangedEvent += RestartCameraOnCaptureSettingsChanged;

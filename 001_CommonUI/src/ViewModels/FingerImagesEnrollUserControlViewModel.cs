@@ -351,7 +351,7 @@ namespace Common.UI.ViewModels
                 var added = sourceList.Where(x => !FpList.Any(y => x.HardwareId == y.HardwareId)).ToList();
                 var removed = FpList.Where(x => !sourceList.Any(y => y.HardwareId == x.HardwareId)).ToList();
 
-                var peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.Fingerprint).ToList();
+                var peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER).ToList();
 
                 foreach (var fp in added)
                 {
@@ -431,10 +431,10 @@ namespace Common.UI.ViewModels
                 {
                     Image = eventArgs.EventIdData[0].RawData,
                     Template = eventArgs.EventIdData[0].TemplateData,
-                    Modality = BiometricType.Finger,
+                    Modality = BiometricType.FINGER,
                     Person = null,
                     PersonID = PersonID,
-                    Status = AuthenticationDataStatus.Active
+                    Status = AuthenticationDataStatus.PENDING_ENROLLMENT
                 };
                 var approved = true;
                 if (!IsVisitorRegistration)

@@ -321,7 +321,7 @@ namespace Common.UI.ViewModels
                 List<IIrisScanner> addedIris = sourceList.Where(x => !IrisList.Any(y => x.HardwareId == y.HardwareId)).ToList();
                 List<IIrisScanner> remIris = IrisList.Where(x => !sourceList.Any(y => y.HardwareId == x.HardwareId)).ToList();
 
-                List<Peripheral> irisPeripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.IrisScanner).ToList();
+                List<Peripheral> irisPeripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS).ToList();
                 foreach (IIrisScanner iris in addedIris)
                 {
                     IrisList.Add(iris);
@@ -425,10 +425,10 @@ namespace Common.UI.ViewModels
                     {
                         Image = irisImage,
                         Template = iristemplate,
-                        Modality = BiometricType.IrisFace,
+                        Modality = BiometricType.IRIS,
                         Person = null,
                         PersonID = PersonID,
-                        Status = AuthenticationDataStatus.Uninitiated,
+                        Status = AuthenticationDataStatus.PENDING_ENROLLMENT,
                     };
                     bool canAssign = true;
                     if (!IsVisitorRegistration)

@@ -65,7 +65,7 @@ namespace Common.UI.ViewModels
         {
             try
             {
-                ServiceSetting deviceNoPing = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CONSOLE_EXIT_CODE);
+                ServiceSetting deviceNoPing = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.KIOSK_MODE_EXIT_CODE);
                 if (deviceNoPing == null)
                     return true;
 

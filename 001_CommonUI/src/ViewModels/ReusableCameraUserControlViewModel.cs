@@ -484,7 +484,7 @@ namespace Common.UI.ViewModels
             {
                 string pName = "";
                 Peripheral p = null;
-                Peripheral.TryGetValue(PeripheralType.Camera, out p);
+                Peripheral.TryGetValue(PeripheralType.FACE, out p);
                 if (p != null)
                 {
                     pName = p.PeripheralName;
@@ -492,11 +492,11 @@ namespace Common.UI.ViewModels
                 else
                 {
                     p = null;
-                    Peripheral.TryGetValue(PeripheralType.BarcodeScanner, out p);
+                    Peripheral.TryGetValue(PeripheralType.BARCODE, out p);
                     if (p != null)
                     {
                         p = _settings.RegistrationInfo.DeviceInfo.Peripherals
-                            .Where(x => x.PeripheralType == PeripheralType.Camera && x.PeripheralCode + "BARCODE_EXT" == p.PeripheralCode)
+                            .Where(x => x.PeripheralType == PeripheralType.FACE && x.PeripheralCode + "BARCODE_EXT" == p.PeripheralCode)
                             .FirstOrDefault();
                         if (p != null)
                         {
@@ -739,21 +739,21 @@ namespace Common.UI.ViewModels
                             }));
                         }
 
-                        if (faceEvent.Result == BiometricResult.LivenessCheckSucceeded || faceEvent.Result == BiometricResult.SpoofDetected)
+                        if (faceEvent.Result == BiometricResult.Extracted || faceEvent.Result == BiometricResult.SpoofDetected)
                         {
                             try
                             {
                                 if (AutomaticCapture)
                                 {
                                     var listAttr = faceEvent.Attribute.Item2 as List<(ComplianceValueType, FacePropertyDetectionModes, byte, byte)>;
-                                    var failedResults = listAttr.Where(x => x.Item2 == FacePropertyDetectionModes.Required && x.Item4 < x.Item3).ToList();
+                                    var failedResults = listAttr.Where(x => x.Item2 == FacePropertyDetectionModes.REQUIRED && x.Item4 < x.Item3).ToList();
                                     if (failedResults != null && failedResults.Count > 0)
                                     {
                                         EventStatusMessage = failedResults.Select(x =>
                                         {
-                                            return x.Item1 == ComplianceValueType.Spoof ?
+                                            return x.Item1 == ComplianceValueType.LIVENESS ?
                                                 Resource.SpoofDetected_Str :
-                                                x.Item1 == ComplianceValueType.Mask ? Resource.NoMaskDetected_Str : Resource.NoSafetyHatDetected_Str;
+                                                x.Item1 == ComplianceValueType.MASK ? Resource.NoMaskDetected_Str : Resource.NoSafetyHatDetected_Str;
                                         }).Aggregate((x, y) => { return x + "\n" + y; });
                                     }
 
@@ -785,15 +785,15 @@ namespace Common.UI.ViewModels
                             {
                                 EventStatusMessage = Resource.SpoofDetected_Str;
                             }
-                            else if (faceEvent.Result == BiometricResult.LivenessTimeout)
+                            else if (faceEvent.Result == BiometricResult.Timeout)
                             {
                                 EventStatusMessage = Resource.LivenessTimeout_Str;
                             }
-                            else if (faceEvent.Result == BiometricResult.FaceNotCaptured)
+                            else if (faceEvent.Result == BiometricResult.NotExtracted)
                             {
                                 EventStatusMessage = Resource.PoorQualityFaceImageOrCheckLighting_Str;
                             }
-                            else if (faceEvent.Result == BiometricResult.NoFacesDetected)
+                            else if (faceEvent.Result == BiometricResult.NotDetected)
                             {
                                 EventStatusMessage = Resource.NoFacesAvailable_Str;
                             }
@@ -829,8 +829,8 @@ namespace Common.UI.ViewModels
                                         trackedFace.UpdateWarnings(attr.Item2 as List<string>);
                                         break;
                                     case "FaceMask":
-                                        var maskThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.Mask, 50);
-                                        if (maskThreshold.Item1 != FacePropertyDetectionModes.NotAvailable)
+                                        var maskThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.MASK, 50);
+                                        if (maskThreshold.Item1 != FacePropertyDetectionModes.NONE)
                                         {
                                             ShowFaceMaskDetection = true;
                                             byte maskConfidence = (byte)attr.Item2;
@@ -842,8 +842,8 @@ namespace Common.UI.ViewModels
                                         }
                                         break;
                                     case "HeadCovering":
-                                        var hatThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.SafetyHat, 50);
-                                        if (hatThreshold.Item1 != FacePropertyDetectionModes.NotAvailable)
+                                        var hatThreshold = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.HAT, 50);
+                                        if (hatThreshold.Item1 != FacePropertyDetectionModes.NONE)
                                         {
                                             ShowHatDetection = true;
                                             byte hatConfidence = (byte)attr.Item2;
@@ -917,13 +917,13 @@ namespace Common.UI.ViewModels
         private int UpdateMaskStatus(byte confidence, FacePropertyDetectionModes maskDetectionMode, byte threshold)
         {
             int level = -1;
-            if (maskDetectionMode != FacePropertyDetectionModes.NotAvailable)
+            if (maskDetectionMode != FacePropertyDetectionModes.NONE)
             {
                 if (confidence == 254)
                 {
                     level = -1;
                 }
-                else if (maskDetectionMode == FacePropertyDetectionModes.Optional)
+                else if (maskDetectionMode == FacePropertyDetectionModes.DETECT)
                 {
                     if (threshold < confidence)
                     {
@@ -1036,7 +1036,7 @@ namespace Common.UI.ViewModels
             var livenessSettings = GetLivenessSettings();
             var livenessDetectionMode = livenessSettings.Item1;
             this.IsExtractWithICAO = Array.FindAll(Environment.GetCommandLineArgs(), x => x.StartsWith("icao")).Any();
-            ShowOvel = !(IsExtractWithICAO || livenessDetectionMode == FacePropertyDetectionModes.NotAvailable);
+            ShowOvel = !(IsExtractWithICAO || livenessDetectionMode == FacePropertyDetectionModes.NONE);
             Log.Info("Start capturing");
             try
             {
@@ -1100,12 +1100,12 @@ namespace Common.UI.ViewModels
 
         private static (FacePropertyDetectionModes, byte) GetLivenessSettings()
         {
-            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.LivenessCheckMode, FacePropertyDetectionModes.NotAvailable);
-            var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LivenessCheckThreshold, (byte)50);
-            if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.LivenessCheckMode).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.LivenessCheck).Value != null)
+            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE);
+            var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, (byte)50);
+            if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE)?.Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE)?.Value != null)
             {
-                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LivenessCheck, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NotAvailable : FacePropertyDetectionModes.Required;
-                livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.LivenessThreshold, (byte)50);
+                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NONE : FacePropertyDetectionModes.REQUIRED;
+                livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_CONFIDENCE_THRESHOLD, (byte)50);
             }
 
             return (livenessDetectionMode, livenessThreshold);
@@ -1225,13 +1225,13 @@ namespace Common.UI.ViewModels
                                 }
                                 var eventData = new EventIdData()
                                 {
-                                    PeripheralType = PeripheralType.Camera,
+                                    PeripheralType = PeripheralType.FACE,
                                     RawData = sendingData
                                 };
                                 OnImageCapturedEvent?.Invoke(new BiometricResultEventArgs()
                                 {
                                     EventIdData = new List<EventIdData>() { eventData },
-                                    Result = BiometricResult.LivenessCheckSucceeded
+                                    Result = BiometricResult.Extracted
                                 }, this, null);
                             }
                         }
@@ -1258,7 +1258,7 @@ namespace Common.UI.ViewModels
             {
                 var ncheckService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
                 var groupUserList = ncheckService?.GetGroupUsers(-1, -1);
-                if (groupUserList != null && groupUserList.StatusCode == NCheckResponseStatus.Success && groupUserList.ReturnValue != null && groupUserList.ReturnValue.Data != null)
+                if (groupUserList != null && groupUserList.StatusCode == NCheckResponseStatus.SUCCESS && groupUserList.ReturnValue != null && groupUserList.ReturnValue.Data != null)
                 {
                     MultifaceCaptureHelper.Peripheral = Peripheral.ElementAt(0).Value;
                     MultifaceCaptureHelper.GroupPersonList.Clear();
@@ -1277,7 +1277,7 @@ namespace Common.UI.ViewModels
                         clonedBm.Save(path, ImageFormat.Jpeg);
 
                         var identifiedUserList = ncheckService?.GetIdentifyUsersInGroup(path);
-                        if (identifiedUserList.StatusCode == NCheckResponseStatus.Success && identifiedUserList.ReturnValue != null)
+                        if (identifiedUserList.StatusCode == NCheckResponseStatus.SUCCESS && identifiedUserList.ReturnValue != null)
                         {
                             MultifaceCaptureHelper.IdentifiedPersonList.Clear();
                             MultifaceCaptureHelper.UnIdentifiedPersonList = null;

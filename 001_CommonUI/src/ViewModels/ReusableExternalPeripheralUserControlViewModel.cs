@@ -214,22 +214,22 @@ namespace Common.UI.ViewModels
 
       var modalityEvent = new BiometricResultEventArgs()
       {
-        Result = BiometricResult.ExtractionFailed, EventIdData = new List<EventIdData>()
+        Result = BiometricResult.NotExtracted, EventIdData = new List<EventIdData>()
       };
 
       if (data != null) {
 
-          var imageData = data.Where(x => x.PeripheralType != PeripheralType.FP && x.PeripheralType != PeripheralType.IRIS && x.PeripheralType != PeripheralType.WSQ).ToList();
+          var imageData = data.Where(x => x.PeripheralType != PeripheralType.FINGER && x.PeripheralType != PeripheralType.IRIS).ToList();
           if (imageData.Count > 0) {
             modalityEvent = new BiometricResultEventArgs()
             {
-              Result = BiometricResult.ExtractionSuccessful,
+              Result = BiometricResult.Extracted,
               EventIdData = imageData,
             };
-            modalityEvent.Result = BiometricResult.ExtractionSuccessful;
+            modalityEvent.Result = BiometricResult.Extracted;
           }
 
-          List<EventIdData> biometricData = data.Where(x => x.PeripheralType == PeripheralType.FP || x.PeripheralType == PeripheralType.IRIS || x.PeripheralType == PeripheralType.WSQ).ToList();
+          List<EventIdData> biometricData = data.Where(x => x.PeripheralType == PeripheralType.FINGER || x.PeripheralType == PeripheralType.IRIS).ToList();
           if (biometricData.Count > 0) {
 
             await Task.Run(() => {
@@ -242,10 +242,10 @@ namespace Common.UI.ViewModels
 
             if (biometricData.Where(x => x.TemplateData != null).Count() > 0) {
               modalityEvent.EventIdData.AddRange(biometricData.Where(x => x.TemplateData != null));
-              modalityEvent.Result = BiometricResult.ExtractionSuccessful;
+              modalityEvent.Result = BiometricResult.Extracted;
             }
             else {
-              modalityEvent.Result = BiometricResult.ExtractionFailed;
+              modalityEvent.Result = BiometricResult.NotExtracted;
             }
           }
       }
@@ -263,7 +263,7 @@ namespace Common.UI.ViewModels
         try
         {
 
-          if (modalityEvent.Result == BiometricResult.ExtractionSuccessful)
+          if (modalityEvent.Result == BiometricResult.Extracted)
           {
             try
             {
@@ -327,7 +327,7 @@ namespace Common.UI.ViewModels
             CurrentScanner.Service = new BTSPPExternalDeviceService(CurrentScanner.Uri, CurrentScanner.PeripheralType);
           }
           CurrentScanner.Connect();
-          CurrentScanner.Capture(CaptureDataType.IMAGE, new Point(500, 500));
+          CurrentScanner.Capture(CaptureDataType.DEFAULT, new Point(500, 500));
           _timer.Elapsed += timer_Tick;
           _timer.Interval = 4000;
         }
@@ -436,7 +436,7 @@ namespace Common.UI.ViewModels
         {
           if (CurrentScanner != null)
           {
-            CurrentScanner.CancelCapture(CaptureDataType.IMAGE);
+            CurrentScanner.CancelCapture(CaptureDataType.DEFAULT);
             CurrentScanner.Disconnect();
             CurrentScanner = null;
           }
@@ -482,12 +482,12 @@ namespace Common.UI.ViewModels
 
     public void onDeviceStatusReceived(CaptureDeviceStatus status)
     {
-      if (status == CaptureDeviceStatus.CONNECTING)
+      if (status == CaptureDeviceStatus.NOT_READY)
       {
         IsReady = false;
       }
 
-      if (status == CaptureDeviceStatus.CONNECTED)
+      if (status == CaptureDeviceStatus.READY)
       {
         IsReady = true;
       }
@@ -497,7 +497,7 @@ namespace Common.UI.ViewModels
         IsCapturing = true;
       }
 
-      if (status == CaptureDeviceStatus.DISCONNECTED)
+      if (status == CaptureDeviceStatus.DISCONECTED)
       {
         IsCapturing = false;
         IsReady = false;
@@ -509,7 +509,7 @@ namespace Common.UI.ViewModels
       try
       {
         var itemList = new List<EventIdData>();
-        if (dataType == CaptureDataType.ALL && strData != null)
+        if (dataType == CaptureDataType.JSON && strData != null)
         {
 
           JObject payload = JsonConvert.DeserializeObject<JObject>(strData);
@@ -555,7 +555,7 @@ namespace Common.UI.ViewModels
               itemList.Add(new EventIdData()
               {
                 RawData = imageData, 
-                PeripheralType = (PeripheralType)Enum.Parse(typeof(PeripheralType), dataType.ToString())
+                PeripheralType = ExternalCaptureDeviceWrapper.FromCaptureType(dataType)
               });
             }
 
@@ -574,7 +574,7 @@ namespace Common.UI.ViewModels
               {
                 itemList.Add(new EventIdData() {
                   TemplateData = System.Text.Encoding.UTF8.GetBytes(strData),
-                  PeripheralType = (PeripheralType)Enum.Parse(typeof(PeripheralType), dataType.ToString())
+                  PeripheralType = ExternalCaptureDeviceWrapper.FromCaptureType(dataType)
                 });
               } 
             }

@@ -107,7 +107,7 @@ namespace Common.UI.ViewModels
       {
         try
         {
-          if (fpEvent.Result == BiometricResult.ExtractionSuccessful)
+          if (fpEvent.Result == BiometricResult.Extracted)
           {
             try
             {

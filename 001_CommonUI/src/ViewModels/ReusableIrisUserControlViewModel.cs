@@ -208,7 +208,7 @@ namespace Common.UI.ViewModels
             {
                 try
                 {
-                    if (irisEvent.Result == BiometricResult.Success)
+                    if (irisEvent.Result == BiometricResult.Extracted)
                     {
                         try
                         {
@@ -225,7 +225,7 @@ namespace Common.UI.ViewModels
                             Log.Error(ex);
                         }
                     }
-                    else if (irisEvent.Result == BiometricResult.Failure)
+                    else if (irisEvent.Result == BiometricResult.NotExtracted)
                     {
                         EventStatusMessage = "Iris capture failed.";
                     }
@@ -449,8 +449,8 @@ namespace Common.UI.ViewModels
                                 imageByte = ms.ToArray();
                             }
 
-                            var data = new EventIdData() { PeripheralType = PeripheralType.Camera, RawData = imageByte };
-                            OnImageCapturedEvent?.Invoke(new BiometricResultEventArgs() { EventIdData = new List<EventIdData>() { data }, Result = BiometricResult.Success }, this);
+                            var data = new EventIdData() { PeripheralType = PeripheralType.IRIS, RawData = imageByte };
+                            OnImageCapturedEvent?.Invoke(new BiometricResultEventArgs() { EventIdData = new List<EventIdData>() { data }, Result = BiometricResult.Extracted }, this);
                         }
                     }
                 }

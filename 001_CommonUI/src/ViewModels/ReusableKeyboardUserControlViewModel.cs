@@ -217,8 +217,8 @@ namespace Common.UI.ViewModels
 
                 //Collect value until valid Enter is found;
                 var canHandle = Peripherals.Where(x =>
-                        x.PeripheralType == PeripheralType.Keypad ||
-                        x.PeripheralType == PeripheralType.QRCodeCardAuth)
+                        x.PeripheralType == PeripheralType.RFID ||
+                        x.PeripheralType == PeripheralType.BARCODE)
                     .ToList()
                     .Any(x => x.PeripheralCode == id);
 
@@ -270,7 +270,7 @@ namespace Common.UI.ViewModels
                 if (_inputPeripheral == null)
                     return true;
 
-                if (_inputPeripheral!.PeripheralType == PeripheralType.UserId)
+                if (_inputPeripheral!.PeripheralType == PeripheralType.USER_ID)
                 {
                     KeyboardInputWrapper = new KeyboardInputWrapper()
                     {
@@ -282,7 +282,7 @@ namespace Common.UI.ViewModels
                 {
                     switch (_inputPeripheral.PeripheralType)
                     {
-                        case PeripheralType.Keypad:
+                        case PeripheralType.RFID:
                             KeyboardInputWrapper = new KeyboardInputWrapper()
                             {
                                 Peripheral = _inputPeripheral,
@@ -293,7 +293,7 @@ namespace Common.UI.ViewModels
                             IsTextBoxFocused = true;
 
                             break;
-                        case PeripheralType.QRCodeCardAuth:
+                        case PeripheralType.BARCODE:
                             KeyboardInputWrapper = new KeyboardInputWrapper()
                             {
                                 Peripheral = _inputPeripheral,
@@ -323,7 +323,7 @@ namespace Common.UI.ViewModels
             {
                 if (_inputPeripheral == null)
                 {
-                    _inputPeripheral = Peripherals.Where(x => x.PeripheralType == PeripheralType.UserId)
+                    _inputPeripheral = Peripherals.Where(x => x.PeripheralType == PeripheralType.USER_ID)
                         .ToList()
                         .FirstOrDefault();
                 }

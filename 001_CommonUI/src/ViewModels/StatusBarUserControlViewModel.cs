@@ -29,7 +29,7 @@ namespace Common.UI.ViewModels
         private Timer _timer;
 
         //Service Type
-        private ServiceType _mode = ServiceType.CLOUD;
+        private ServiceType _mode = ServiceType.Cloud;
         public ServiceType Mode { get => _mode; set => SetProperty(ref _mode, value); }
 
         //Server
@@ -190,7 +190,7 @@ namespace Common.UI.ViewModels
                     return;
                 }
 
-                if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.ServiceInfo != null && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.STANDALONE)
+                if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.ServiceInfo != null && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                 {
                     var userCount = (long)_settings.RegistrationInfo.ServiceInfo.UserCount;
                     if (userCount > 0)
@@ -246,7 +246,7 @@ namespace Common.UI.ViewModels
 
         private void UpdateOnSyncDataStatusChanged(SyncDataStatus syncStatus)
         {
-            if (syncStatus == SyncDataStatus.SYNC_START)
+            if (syncStatus == SyncDataStatus.SYNC_STARTED)
             {
                 this.IsSyncing = true;
             }
@@ -363,28 +363,28 @@ namespace Common.UI.ViewModels
                         this.Mode = _settings.RegistrationInfo.ServiceInfo.ServiceType;
 
                         //is Offline Oprn enabled
-                        this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_OPERATION_ENABLED, false);
+                        this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
                     }
 
-                    if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.STANDALONE)
+                    if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                     {
                         //Set Server
                         this.Server = _settings.RegistrationInfo.ServerUrl;
 
                         //Check server connectivity
                         var healthCheck = _service.GetDevice();
-                        if (healthCheck.StatusCode == NCheckResponseStatus.CONNECTION_ERROR
+                        if (healthCheck.StatusCode == NCheckResponseStatus.SOCKET_TIMEOUT
                             || healthCheck.StatusCode == NCheckResponseStatus.PAGE_NOT_FOUND
-                            || healthCheck.StatusCode == NCheckResponseStatus.INVALID_DEVICE)
+                            || healthCheck.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED)
                         {
                             //Set flag to deactivate from Syncing if it's on.
-                            ConnectionUtils.ConnectionStatus = ConnectionStatus.Deactivate;
+                            ConnectionUtils.ConnectionStatus = ConnectionStatus.NOT_CONNECTED;
 
                             ServerConnectivity = false;
 
                             //Check if device is not registered.
-                            if (healthCheck.StatusCode == NCheckResponseStatus.INVALID_DEVICE || healthCheck.StatusCode == NCheckResponseStatus.PAGE_NOT_FOUND)
+                            if (healthCheck.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || healthCheck.StatusCode == NCheckResponseStatus.PAGE_NOT_FOUND)
                             {
                                 ServiceModeToolTip = GetServiceTypeString() + "(" + NCheck.Core.Resources.Resource.DEVICE_NOT_REGISTERED_Str + ")";
                             }
@@ -402,7 +402,7 @@ namespace Common.UI.ViewModels
                         else
                         {
                             //Set flag to activate Syncing.
-                            ConnectionUtils.ConnectionStatus = ConnectionStatus.Activate;
+                            ConnectionUtils.ConnectionStatus = ConnectionStatus.CONNECTED;
 
                             ServerConnectivity = true;
                             ServiceModeToolTip = GetServiceTypeString() + "(" + NCheck.Core.Resources.Resource.Connected_Str + ")";
@@ -437,10 +437,10 @@ namespace Common.UI.ViewModels
                     }
 
                     //Set Is Standalone
-                    IsStandalone = _settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.STANDALONE;
+                    IsStandalone = _settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone;
 
                     //Set Should Show Port
-                    ShouldShowPort = _settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.ONPREMISES;
+                    ShouldShowPort = _settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises;
                 }
                 
                 IsLicenseEnabled = _licensingService.IsLicenseEnabled;
@@ -459,7 +459,7 @@ namespace Common.UI.ViewModels
         private void UpdateVisibilityOfStatusbarIcons()
         {
             //Set Should ShowInternetAvailability
-            if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.CLOUD)//cloud
+            if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud)//cloud
             {
                 if (_licensingService.IsFree())
                 {
@@ -474,7 +474,7 @@ namespace Common.UI.ViewModels
                     ShouldShowOfflineStatus = ServerConnectivity || IsOfflineEnabled;
                 }
             }
-            else if(_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.ONPREMISES)//onpremise
+            else if(_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises)//onpremise
             {
                 if (_licensingService.IsFree())
                 {
@@ -511,7 +511,7 @@ namespace Common.UI.ViewModels
             try
             {
                 var response = _service?.Health();
-                if(response.StatusCode != NCheckResponseStatus.CONNECTION_ERROR)
+                if(response.StatusCode != NCheckResponseStatus.SOCKET_TIMEOUT)
                 {
                     return true;
                 }
@@ -527,11 +527,11 @@ namespace Common.UI.ViewModels
             string serviceTypeString = "";
             if (_settings.RegistrationInfo?.ServiceInfo != null)
             {
-                if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.CLOUD)
+                if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud)
                 {
                     serviceTypeString = NCheck.Core.Resources.Resource.Cloud_Str;
                 }
-                else if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.STANDALONE)
+                else if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone)
                 {
                     serviceTypeString = NCheck.Core.Resources.Resource.Standalone_Str;
                 }

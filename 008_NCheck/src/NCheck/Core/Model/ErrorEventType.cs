@@ -26,6 +26,8 @@ namespace NCheck.Core.Model
         OCCLUSION ,
         BAD_POSE ,
         BIOMETRIC_MATCHER_ERROR,
-        OBJECT_NOT_FOUND 
+        OBJECT_NOT_FOUND,
+        CloseMatching,
+        VerificationFailed
     }
 }

@@ -7,5 +7,6 @@ namespace NCheck.Core.Model
         BlackList,
         CloseMatch,
         Unidentified,
+        VerificationFailed,
     }
 }

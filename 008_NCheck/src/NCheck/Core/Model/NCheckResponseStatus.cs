@@ -107,6 +107,7 @@ namespace NCheck.Core.Model
         NO_VALID_VISIT_FOUND,
         SPOOF_DETECTED,
         PASS_NOT_AVAILABLE,
-        LOCATION_RESTRICTED_NO_BYPASS
+        LOCATION_RESTRICTED_NO_BYPASS,
+        PAGE_NOT_FOUND
     }
 }

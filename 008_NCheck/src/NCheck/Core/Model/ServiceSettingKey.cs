@@ -66,6 +66,8 @@ namespace NCheck.Core.Model
         MONTH_START_DATE,
         DAY_START_TIME,
         PREDEFINED_LOCATION, 
-        VISITOR_REGISTRATION_CAMERA_INDEX
+        VISITOR_REGISTRATION_CAMERA_INDEX,
+        SummaryModeEnabled,
+        CurrentFaceCameraIndex
     }
 }

@@ -7,6 +7,7 @@ namespace NCheck.Core.Model
     {
         Cloud,
         OnPremises,
-        Standalone
+        Standalone,
+        FREE
     }
 }
