@@ -25,11 +25,11 @@ namespace MaterialDesignThemes.Wpf
 
     public class CustomColorTheme : ResourceDictionary
     {
-        private BaseTheme? _baseTheme;
+        private BaseTheme _baseTheme;
         private Color? _primaryColor;
         private Color? _secondaryColor;
 
-        public BaseTheme? BaseTheme
+        public BaseTheme BaseTheme
         {
             get => _baseTheme;
             set { _baseTheme = value; SetTheme(); }
@@ -49,7 +49,7 @@ namespace MaterialDesignThemes.Wpf
 
         private void SetTheme()
         {
-            if (_baseTheme is BaseTheme && _primaryColor is Color primary && _secondaryColor is Color secondary)
+            if (_primaryColor is Color primary && _secondaryColor is Color secondary)
                 ApplyTheme(new Theme { PrimaryMid = primary, SecondaryMid = secondary });
         }
 

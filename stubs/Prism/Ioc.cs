@@ -46,7 +46,7 @@ namespace Prism.Ioc
         public static void ResetContainer() => _current = null;
     }
 
-    public static class ContainerProviderExtensions
+    public static class IContainerProviderExtensions
     {
         public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
 

@@ -28,6 +28,7 @@ namespace Prism.Unity
             var registry = ContainerLocator.Current;
             registry.RegisterInstance(typeof(IEventAggregator), new EventAggregator());
             registry.RegisterInstance(typeof(IRegionManager), new RegionManager(registry));
+            Prism.Mvvm.ViewModelLocationProvider.Factory = type => ContainerLocator.Container.Resolve(type);
             RegisterTypes(registry);
             var catalog = CreateModuleCatalog();
             ConfigureModuleCatalog(catalog);

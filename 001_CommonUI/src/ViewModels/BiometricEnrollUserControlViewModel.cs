@@ -939,7 +939,7 @@ namespace Common.UI.ViewModels
             if (navigationContext != null && navigationContext.Parameters.Count() > 0 && navigationContext.Parameters["enrollType"] != null)
             {
                 BiometricType biometricType = BiometricType.FACE;
-                Enum.TryParse(navigationContext.Parameters["enrollType"] as String, out biometricType);
+                Enum.TryParse(navigationContext.Parameters["enrollType"] as String, true, out biometricType);
                 EnrollType = biometricType;
             }
 

@@ -1257,7 +1257,7 @@ namespace Common.UI.ViewModels
             await Task.Run(() =>
             {
                 var ncheckService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
-                var groupUserList = ncheckService?.GetGroupUsers(-1, -1);
+                var groupUserList = ncheckService?.GetGroupUsers(-1, -1, null);
                 if (groupUserList != null && groupUserList.StatusCode == NCheckResponseStatus.SUCCESS && groupUserList.ReturnValue != null && groupUserList.ReturnValue.Data != null)
                 {
                     MultifaceCaptureHelper.Peripheral = Peripheral.ElementAt(0).Value;
