@@ -1100,21 +1100,12 @@ namespace Common.UI.ViewModels
 
         private static (FacePropertyDetectionModes, byte) GetLivenessSettings()
         {
-<<<<<<< HEAD
             var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE);
             var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_CONFIDENCE_THRESHOLD, (byte)50);
             if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE)?.Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE)?.Value != null)
             {
                 livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NONE : FacePropertyDetectionModes.REQUIRED;
                 livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, (byte)50);
-=======
-            var livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE);
-            var livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_THRESHOLD, (byte)50);
-            if (DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE)?.Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE)?.Value != null)
-            {
-                livenessDetectionMode = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, "NONE").Equals("NONE") ? FacePropertyDetectionModes.NONE : FacePropertyDetectionModes.REQUIRED;
-                livenessThreshold = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_CONFIDENCE_THRESHOLD, (byte)50);
->>>>>>> commonui
             }
 
             return (livenessDetectionMode, livenessThreshold);
