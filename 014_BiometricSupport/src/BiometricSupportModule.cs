@@ -1,3 +1,5 @@
+using BiometricSupport.Service;
+using NCheck.Core.Service;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
@@ -21,7 +23,8 @@ namespace BiometricSupport
 
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-
+            containerRegistry.RegisterSingleton<IBiometricMatchingService, BiometricMatchingService>("BiometricMatchingService");
+            containerRegistry.Register<IBiometricService, BiometricService>();
         }
     }
 }

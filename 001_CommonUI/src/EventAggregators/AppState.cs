@@ -20,7 +20,8 @@ namespace Common.UI.EventAggregators
         CONTINUE_ATTENDANCE,
         DATA_SYNC,
         CONNECTION_FAILED,
-        CONTROL_PANEL_LOGIN
+        CONTROL_PANEL_LOGIN,
+        Logging
     }
 
     public enum NCheckMultifaceState
@@ -122,7 +123,12 @@ namespace Common.UI.EventAggregators
         GET_AUTHDATA_IMAGE,
         GUARD_RECORD_EVENTLOG,
         GET_PERSONAL_ATTENDANCE_REPORT_DATA,
-        GET_PERSONAL_WORK_HOUR_REPORT_DATA
+        GET_PERSONAL_WORK_HOUR_REPORT_DATA,
+        GetAllPersons,
+        CreateUpdateSelfServicePerson,
+        AddAutoIdentification,
+        DeleteAutoIdentification,
+        TerminalLogin
         
     }
 

@@ -46,7 +46,7 @@ namespace BiometricSupport.Service
                 {
                     NCheckResponse<List<Person>> ncr = payload.Response as NCheckResponse<List<Person>>;
 
-                    if (ncr.StatusCode == NCheckResponseStatus.OK && ncr.ReturnValue != null)
+                    if (ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
                     {
                         foreach (Person p in ncr.ReturnValue)
                         {
@@ -54,22 +54,27 @@ namespace BiometricSupport.Service
                         }
                     }
                 }
-                else if (payload.Operation == NCheckOperation.GetPerson)
+                else if (payload.Operation == NCheckOperation.GET_PERSON)
                 {
                     NCheckResponse<Person> ncr = payload.Response as NCheckResponse<Person>;
 
-                    if (ncr.StatusCode == NCheckResponseStatus.OK && ncr.ReturnValue != null)
+                    if (ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
                     {
                         Person p = ncr.ReturnValue;
 
                         RemoveTemplateInMatcher(p.PersonID);
+
+                        if (p.AuthenticationData != null && p.AuthenticationData.Count > 0)
+                        {
+                            AddTemplateToMatcher(p, p.AuthenticationData.Where(x => !x.IsDeleted).ToList());
+                        }
                     }
                 }
-                else if (payload.Operation == NCheckOperation.CreatePerson || payload.Operation == NCheckOperation.CreateUpdateSelfServicePerson)
+                else if (payload.Operation == NCheckOperation.ADD_USER || payload.Operation == NCheckOperation.CreateUpdateSelfServicePerson)
                 {
                     NCheckResponse<Person> ncr = payload.Response as NCheckResponse<Person>;
 
-                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.OK && ncr.ReturnValue != null)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
                     {
                         RemoveTemplateInMatcher(ncr.ReturnValue.PersonID);
 
@@ -79,11 +84,11 @@ namespace BiometricSupport.Service
                         }
                     }
                 }
-                else if (payload.Operation == NCheckOperation.UpdatePerson)
+                else if (payload.Operation == NCheckOperation.EDIT_USER)
                 {
                     NCheckResponse<List<Person>> ncr = payload.Response as NCheckResponse<List<Person>>;
 
-                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.OK && ncr.ReturnValue != null)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
                     {
                         foreach (Person p in ncr.ReturnValue)
                         {
@@ -100,7 +105,7 @@ namespace BiometricSupport.Service
                 {
                     NCheckResponse<bool> ncr = payload.Response as NCheckResponse<bool>;
 
-                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.OK)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         InitMatcher();
                         NCheckDataServicePayload requestPayload = new NCheckDataServicePayload
@@ -115,7 +120,7 @@ namespace BiometricSupport.Service
                 {
                     NCheckResponse<bool> ncr = payload.Response as NCheckResponse<bool>;
 
-                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.OK)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         InitMatcher();
                         NCheckDataServicePayload requestPayload = new NCheckDataServicePayload
@@ -130,7 +135,7 @@ namespace BiometricSupport.Service
                 {
                     NCheckResponse<ClientResponseCode> ncr = payload.Response as NCheckResponse<ClientResponseCode>;
 
-                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.OK)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         InitMatcher();
                         NCheckDataServicePayload requestPayload = new NCheckDataServicePayload
@@ -209,7 +214,7 @@ namespace BiometricSupport.Service
                     return;
                 }
 
-                BiometricType[] biometricModalities = new BiometricType[] { BiometricType.Face, BiometricType.Finger, BiometricType.Iris };
+                BiometricType[] biometricModalities = new BiometricType[] { BiometricType.FACE, BiometricType.FINGER, BiometricType.IRIS };
 
                 IEnumerable<AuthenticationData> biometric = authenticationData.Where(x => biometricModalities.Contains(x.Modality) && x.Template != null);
 
@@ -243,15 +248,15 @@ namespace BiometricSupport.Service
                         {
                             switch (authData.Modality)
                             {
-                                case BiometricType.Face:
+                                case BiometricType.FACE:
                                     MatchingHelper.CopyFaceRecord(ref ntemplate, authData.Template, -1, -1);
                                     break;
 
-                                case BiometricType.Iris:
+                                case BiometricType.IRIS:
                                     MatchingHelper.CopyIrisRecord(ref ntemplate, authData.Template, -1, -1);
                                     break;
 
-                                case BiometricType.Finger:
+                                case BiometricType.FINGER:
                                     MatchingHelper.CopyFingerRecord(ref ntemplate, authData.Template, -1, -1);
                                     break;
 

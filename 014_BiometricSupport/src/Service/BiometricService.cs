@@ -35,9 +35,9 @@ namespace BiometricSupport.Service
             client.FacesQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.ENROLLMENT_FACE_QUALITY : ServiceSettingKey.FACE_QUALITY, (byte)40);
             client.FingersQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.ENROLLMENT_FINGER_QUALITY : ServiceSettingKey.FINGER_QUALITY, (byte)40);
             client.IrisesQualityThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(isExtractForEnroll ? ServiceSettingKey.ENROLLMENT_IRIS_QUALITY : ServiceSettingKey.IRIS_QUALITY, (byte)40);
-            var size = DeviceSettingsUtils.GetValueAndCovertFor<FaceTemplateSize>(ServiceSettingKey.FACE_TEMPLATE_SIZE, FaceTemplateSize.Default);
+            var size = DeviceSettingsUtils.GetValueAndCovertFor<FaceTemplateSize>(ServiceSettingKey.FACE_TEMPLATE_SIZE, FaceTemplateSize.MEDIUM);
 
-            client.FacesTemplateSize = size == FaceTemplateSize.Large ? NTemplateSize.Large : NTemplateSize.Medium;
+            client.FacesTemplateSize = size == FaceTemplateSize.LARGE ? NTemplateSize.Large : NTemplateSize.Medium;
             client.FacesMaximalYaw = DeviceSettingsUtils.GetValueAndCovertFor<float>(ServiceSettingKey.MAX_FACE_YAW, 30f);
             client.FacesMaximalRoll = 15f;
             _client.FacesDetectLiveness = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.AntiSpoofingCheck, false);
@@ -62,9 +62,9 @@ namespace BiometricSupport.Service
         private void CalcIod(uint width, uint height)
         {
             uint wh = width * height;
-            if (width * height <= 2073600) _iod = 80;
-            if (wh <= 480000) _iod = 50;
-            if (wh <= 307200) _iod = 40;
+            _iod = 40;
+            if (wh >= 480000) _iod = 50;
+            if (wh >= 2073600) _iod = 80;
         }
 
         public void Extract(List<AuthenticationData> data)
@@ -88,20 +88,20 @@ namespace BiometricSupport.Service
                 using (var subject = new NSubject())
                 {
                     NBiometricStatus status = NBiometricStatus.None;
-                    if (modality == BiometricType.Face)
+                    if (modality == BiometricType.FACE)
                     {
                         using (var face = new NFace() { HasMoreSamples = false })
                         {
                             face.Image = NImage.FromMemory(image);
                             subject.Faces.Add(face);
                             CalcIod(face.Image.Width, face.Image.Height);
-                            status = ExtractSubject(subject, BiometricType.Face);
+                            status = ExtractSubject(subject, BiometricType.FACE);
                             if (status == NBiometricStatus.Ok)
                                 return subject.Faces[0].Objects[0].Template.Save().ToArray();
                         }
                     }
 
-                    if (modality == BiometricType.Finger)
+                    if (modality == BiometricType.FINGER)
                     {
                         using (var finger = new NFinger() { HasMoreSamples = false })
                         {
@@ -115,7 +115,7 @@ namespace BiometricSupport.Service
                                 return subject.Fingers[0].Objects[0].Template.Save().ToArray();
                         }
                     }
-                    if (modality == BiometricType.Iris)
+                    if (modality == BiometricType.IRIS)
                     {
                         using (var iris = new NIris() { HasMoreSamples = false })
                         {
@@ -140,7 +140,7 @@ namespace BiometricSupport.Service
         private NBiometricStatus ExtractSubject(NSubject subject, BiometricType? bType = null)
         {
             var createTask = _client.CreateTask(NBiometricOperations.CreateTemplate, subject);
-            if (bType == BiometricType.Face) createTask.SetProperty("Faces.MinimalInterOcularDistance", _iod);
+            if (bType == BiometricType.FACE) createTask.SetProperty("Faces.MinimalInterOcularDistance", _iod);
             _client.PerformTask(createTask);
             return createTask.Status;
         }
@@ -150,8 +150,8 @@ namespace BiometricSupport.Service
             InitParams(_client, bForErrol);
             foreach (var modality in biometricData)
             {
-                var biometricType = modality.PeripheralType.Equals(PeripheralType.Camera) ? BiometricType.Face
-                                  : modality.PeripheralType.Equals(PeripheralType.FingerScanner) ? BiometricType.Finger : BiometricType.Iris;
+                var biometricType = modality.PeripheralType.Equals(PeripheralType.FACE) ? BiometricType.FACE
+                                  : modality.PeripheralType.Equals(PeripheralType.FINGER) ? BiometricType.FINGER : BiometricType.IRIS;
                 modality.TemplateData = ExtractFromImage(modality.RawData, biometricType);
             }
         }

@@ -70,6 +70,7 @@ namespace BiometricSupport.util
             try
             {
                 var subject = NSubject.FromMemory(template);
+                _engine.MatchingThreshold = far;
                 NBiometricStatus retCode = _engine.Identify(subject);
                 if (retCode != NBiometricStatus.Ok)
                 {
