@@ -14,7 +14,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
-using Prism.Services.Dialogs;
 
 namespace Common.UI.ViewModels
 {
@@ -108,7 +107,7 @@ namespace Common.UI.ViewModels
       {
         try
         {
-          if (fpEvent.Result == BiometricResult.ExtractionSuccessful)
+          if (fpEvent.Result == BiometricResult.Extracted)
           {
             try
             {
