@@ -21,9 +21,7 @@ using NCheck.Core.Service.Camera;
 using NCheck.Core.Service.Keyboard;
 using Common.UI.Domain;
 using System.Windows.Threading;
-using Biometrics.Extensions;
 using Common.UI.Views;
-using NCheck.Core.Sample.TechincalInfo;
 using System.Collections.Specialized;
 
 namespace Common.UI.ViewModels
@@ -190,7 +188,7 @@ namespace Common.UI.ViewModels
                 {
                     if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                     {
-                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENROLLED).ToList();
+                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
 
                 }
@@ -198,7 +196,7 @@ namespace Common.UI.ViewModels
                 {
                     if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                     {
-                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENROLLED).ToList();
+                        peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
 
                 }
@@ -234,11 +232,11 @@ namespace Common.UI.ViewModels
             Peripheral peripheral = null;
             if (_isBarcodeCapture)
             {
-                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENROLLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
+                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENABLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
             }
             else
             {
-                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENROLLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
+                peripheral = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENABLED).ToList().Where(y => y.PeripheralCode == wrapper.Peripheral.PeripheralCode).FirstOrDefault();
             }
 
             if (peripheral == null)
@@ -283,7 +281,7 @@ namespace Common.UI.ViewModels
             {
                 if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                 {
-                    peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENROLLED).ToList();
+                    peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.PeripheralCode.Contains("BARCODE_EXT") && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
                 
             }
