@@ -21,6 +21,7 @@ namespace NCheckDatabase
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.Register<INCheckAdminService, NCheckStandaloneAdminService>();
+            containerRegistry.Register<INCheckStanaloneService, NCheckStandaloneService>();
         }
     }
 }

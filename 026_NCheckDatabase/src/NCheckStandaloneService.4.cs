@@ -183,7 +183,7 @@ namespace NCheckDatabase
                 var smartCardData = eventData.RegisterEventIdData.FirstOrDefault(r => idIdTypes.Contains(r.Peripheral.PeripheralType));
                 var biometricIdTypes = new List<PeripheralType>() { PeripheralType.FACE, PeripheralType.FINGER, PeripheralType.IRIS };
                 var templateIdData = eventData.RegisterEventIdData.FirstOrDefault(r => biometricIdTypes.Contains(r.Peripheral.PeripheralType));
-                if (currentMode == PeripheralConfigMode.IDENTIFICATION || currentMode == PeripheralConfigMode.BIOMETRIC_OR_ID)
+                if (currentMode == PeripheralConfigMode.NONE || currentMode == PeripheralConfigMode.BIOMETRIC_OR_ID)
                 {
                     if (smartCardData != null)
                     {
@@ -200,7 +200,7 @@ namespace NCheckDatabase
                             };
                     }
                 }
-                if (currentMode == PeripheralConfigMode.NONE || currentMode == PeripheralConfigMode.BIOMETRIC_OR_ID)
+                if (currentMode == PeripheralConfigMode.IDENTIFICATION || currentMode == PeripheralConfigMode.BIOMETRIC_OR_ID)
                 {
                     if (templateIdData != null && person == null)
                     {

@@ -255,9 +255,9 @@ namespace NCheckDatabase
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public NCheckResponse<LicenseView> RequestLicense()
+        public NCheckResponse<LicenseContent> RequestLicense()
         {
-            NCheckResponse<LicenseView> response = new NCheckResponse<LicenseView>()
+            NCheckResponse<LicenseContent> response = new NCheckResponse<LicenseContent>()
             {
                 ReturnValue = null,
                 StatusCode = NCheckResponseStatus.NOT_ALLOWED_IN_STANDALONE,

@@ -299,17 +299,6 @@ namespace NCheckDatabase
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        NCheckResponse<LicenseContent> INCheckService.RequestLicense()
-        {
-            return new NCheckResponse<LicenseContent>
-            {
-                ReturnValue = null,
-                StatusCode = NCheckResponseStatus.NOT_ALLOWED_IN_STANDALONE,
-                StatusDescription = "License generation is not allowed"
-            };
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<LicenseView> UpdateLicense(LicenseView licenseView)
         {
             return new NCheckResponse<LicenseView>

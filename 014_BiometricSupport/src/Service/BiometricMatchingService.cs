@@ -70,7 +70,7 @@ namespace BiometricSupport.Service
                         }
                     }
                 }
-                else if (payload.Operation == NCheckOperation.ADD_USER || payload.Operation == NCheckOperation.CreateUpdateSelfServicePerson)
+                else if (payload.Operation == NCheckOperation.ADD_USER || payload.Operation == NCheckOperation.UPDATE_BIOMETRICS || payload.Operation == NCheckOperation.CreateUpdateSelfServicePerson)
                 {
                     NCheckResponse<Person> ncr = payload.Response as NCheckResponse<Person>;
 

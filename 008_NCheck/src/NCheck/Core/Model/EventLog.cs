@@ -125,5 +125,8 @@ namespace NCheck.Core.Model
 
         [JsonIgnore]
         public ComplianceValueType NonCompliance { get; set; }
+
+        [JsonIgnore, NotMapped]
+        public RosterItem Item { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace NCheck.Core.Model
 {
@@ -33,5 +34,23 @@ namespace NCheck.Core.Model
 
     public DateTime? DeletedDate { get; set; }
     public DateTime RosterDate { get; set; }
+
+    [NotMapped]
+    public DateTime RosterItemWorkStartTime => RosterDate.AddSeconds(Task?.StartTimeSeconds ?? 0);
+
+    [NotMapped]
+    public DateTime RosterItemWorkEndTime => RosterDate.AddSeconds(Task?.EndTimeSeconds ?? 0);
+
+    [NotMapped]
+    public string JobLocationCode => JobLocation?.LocationCode;
+
+    [NotMapped]
+    public IdentificationPersonType PersonTypes { get; set; }
+
+    [NotMapped]
+    public RosterItem Item { get; set; }
+
+    [NotMapped]
+    public EventLog EventLog { get; set; }
   }
 }
