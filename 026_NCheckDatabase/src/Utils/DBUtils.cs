@@ -113,7 +113,7 @@ namespace NCheckDatabase.Utils
             {
 
                 logger.Info("Deleting temp db files");
-                TryDeleteTempDbFilesIfExists(string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.ENGINE)) == 0 ? ApplicationConfig.APPLICATION_NAME : ApplicationConfig.APPLICATION_NAME, dbPath);
+                TryDeleteTempDbFilesIfExists(string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0 ? ApplicationConfig.APPLICATION_NAME : ApplicationConfig.APPLICATION_NAME, dbPath);
             }
             IsTriedDeleteTempDbFiles = true;
         }
@@ -342,7 +342,7 @@ namespace NCheckDatabase.Utils
                             logger.Error("Invalid database current password.");
                             return false;
                         }
-                        ctx.Database.ExecuteSqlRaw($"PRAGMA rekey='{newPwd?.Replace("'", "''")}'");
+                        ctx.Database.ExecuteSqlRaw($"PRAGMA rekey='{newPwd?.Replace("'", "''").Replace("{", "{{").Replace("}", "}}")}'");
                         //test new password
                         ctx.People.FirstOrDefault();
                         logger.Info("Database password changed");
