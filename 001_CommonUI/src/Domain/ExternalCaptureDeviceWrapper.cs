@@ -409,7 +409,7 @@ namespace Common.UI.Domain
         {
 
             var client = new BluetoothClient();
-            BluetoothAddress addressToConnect = new BluetoothAddress( this._uri.Host.Split('.').Select(x=>Convert.ToByte(x)).ToArray());
+            BluetoothAddress addressToConnect = new BluetoothAddress( this._uri.Host.Split('.').Select(x=>Convert.ToByte(x, 16)).ToArray());
             while (!cancelSource.IsCancellationRequested)
             {
                 await client.ConnectAsync(addressToConnect, BluetoothService.SerialPort);

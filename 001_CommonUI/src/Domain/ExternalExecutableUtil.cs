@@ -485,7 +485,7 @@ namespace Common.UI.Domain
             {
                 StartInfo =
                 {
-                    FileName = "\"" + pathAndArgs.Key + "\""
+                    FileName = pathAndArgs.Key
                 }
             };
 

@@ -3,6 +3,7 @@ using MQTTnet.Client;
 using NCheck.Core.LoggerUtil;
 using System;
 using System.Net.Sockets;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -96,7 +97,7 @@ namespace Common.UI.Domain
 
         private Task Client_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs arg)
         {
-            MessageReceived.Invoke(this, new MQTTServer.MsgRcvdArgs() { Data = arg.ApplicationMessage.PayloadSegment.Array, Topic = arg.ApplicationMessage.Topic });
+            MessageReceived.Invoke(this, new MQTTServer.MsgRcvdArgs() { Data = arg.ApplicationMessage.PayloadSegment.ToArray(), Topic = arg.ApplicationMessage.Topic });
             return Task.CompletedTask;
         }
 

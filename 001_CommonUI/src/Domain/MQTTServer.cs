@@ -5,6 +5,7 @@ using MQTTnet.Server;
 using NCheck.Core.LoggerUtil;
 using Prism.Ioc;
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 
@@ -91,7 +92,7 @@ namespace Common.UI.Domain
                           // track client publish event 
                           mqttServer.InterceptingPublishAsync += args =>
                           {
-                              MessageReceived?.Invoke(this, new MsgRcvdArgs() { Data = args.ApplicationMessage.PayloadSegment.Array, Topic = args.ApplicationMessage.Topic });
+                              MessageReceived?.Invoke(this, new MsgRcvdArgs() { Data = args.ApplicationMessage.PayloadSegment.ToArray(), Topic = args.ApplicationMessage.Topic });
                               return CompletedTask.Instance;
                           };
 
