@@ -124,6 +124,13 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void ExternalFingerDeviceCapturesFingerprints()
+        {
+            var device = new MQTTExternalDeviceService(new Uri("mqtt://127.0.0.1/finger"), PeripheralType.FINGER);
+            Assert.Equal(Neurotec.NCheck.PeripheralSDK.CaptureDataType.FINGERPRINT, device.GetCaptureTypes().Single());
+        }
+
         private static X509Certificate2 SelfSignedCertificate()
         {
             var dir = Path.Combine(Path.GetTempPath(), "CommonUITests" + Guid.NewGuid().ToString("N"));
