@@ -127,6 +127,6 @@ namespace NCheck.Core.Model
         public ComplianceValueType NonCompliance { get; set; }
 
         [JsonIgnore, NotMapped]
-        public RosterItem Item { get; set; }
+        public DateTime? Item => ShiftStart;
     }
 }

@@ -48,7 +48,7 @@ namespace NCheck.Core.Model
     public IdentificationPersonType PersonTypes { get; set; }
 
     [NotMapped]
-    public RosterItem Item { get; set; }
+    public DateTime? Item => RosterItemWorkStartTime;
 
     [NotMapped]
     public EventLog EventLog { get; set; }
