@@ -120,6 +120,13 @@ namespace Program.Tests
             }
         }
 
+        private static byte[] FaceTemplate(bool squares = true)
+        {
+            var data = new List<AuthenticationData> { new AuthenticationData { Image = Picture(squares), Modality = BiometricType.FACE } };
+            ContainerLocator.Container.Resolve<IBiometricService>().Extract(data);
+            return data[0].Template;
+        }
+
         private Person AddPerson(string code)
         {
             var response = admin.UpdatePerson(new Person { FirstName = "First" + code, LastName = "Last", EmployeeCode = code, CustomerID = 1, thumbnail = new byte[] { 7, 7 } });
@@ -194,6 +201,53 @@ namespace Program.Tests
 
             var cancelled = service.CancelLastEvent();
             Assert.Equal(again.ReturnValue.EventLog.EventLogID, cancelled.ReturnValue);
+        }
+        [Fact]
+        public void AnUnidentifiedFaceIsIdentifiedByCardAndRecordedByTheGuard()
+        {
+            var person = AddPerson("E1");
+            var unknown = service.RegisterEvent(Event("CAM-1", PeripheralType.FACE, FaceTemplate(), DateTime.Now));
+            Assert.Equal(NCheckResponseStatus.NO_MATCH_FOUND, unknown.StatusCode);
+            var errorEventId = unknown.ReturnValue.ErrorEventId.Value;
+            Assert.Single(admin.GetUnidentifiedEvent(errorEventId).ReturnValue.UnIdentifiedIdData);
+
+            var identified = service.IdentifyByIdIdData(new EventIdData { PeripheralType = PeripheralType.RFID, TemplateData = Encoding.UTF8.GetBytes("E1") });
+            Assert.Equal(NCheckResponseStatus.SUCCESS, identified.StatusCode);
+            Assert.Equal(person.PersonID, identified.ReturnValue.Single().PersonID);
+
+            var manual = service.RegisterEvent(new RegisterEventData
+            {
+                RegisterEventIdData = new List<EventIdData>(),
+                ErrorEventId = errorEventId,
+                EmployeeCode = "E1",
+                PersonID = person.PersonID,
+                EventType = EventType.CHECKIN,
+                Origin = EventOrigin.GUARD
+            });
+            Assert.Equal(NCheckResponseStatus.SUCCESS, manual.StatusCode);
+            Assert.Equal(person.PersonID, manual.ReturnValue.EventLog.PersonID);
+            Assert.Equal(EventOrigin.GUARD, manual.ReturnValue.EventLog.EventOrigin);
+            Assert.True(admin.GetUnidentifiedEvent(errorEventId).ReturnValue.IsDeleted);
+        }
+
+        [Fact]
+        public void AnEventsDataIsUpdatedAndAPersonsThumbnailRead()
+        {
+            var person = AddPerson("E1");
+            var checkIn = service.RegisterEvent(Event("CARD-1", PeripheralType.RFID, Encoding.UTF8.GetBytes("E1"), DateTime.Now)).ReturnValue.EventLog;
+
+            var face = new EventIdData { EventIdReference = 1, Peripheral = new Peripheral { PeripheralCode = "CAM-1" }, PeripheralType = PeripheralType.FACE, RawData = new byte[] { 5, 6 } };
+            Assert.Equal(NCheckResponseStatus.SUCCESS, service.UpdateEventData(checkIn.EventLogID, face).StatusCode);
+            Assert.Equal(new byte[] { 5, 6 }, admin.GetEventLog(checkIn.EventLogID).ReturnValue.EventLogData.Single().RawData);
+
+            Assert.Equal(NCheckResponseStatus.USER_NOT_AVAILABLE, service.GetUserThumbnail("S-1").StatusCode);
+            person.SystemId = "S-1";
+            using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(ContainerLocator.Container.Resolve<ClientInfo>(), settings.Settings), app))
+            {
+                context.Update(person);
+                context.SaveChanges();
+            }
+            Assert.Equal(new byte[] { 7, 7 }, service.GetUserThumbnail("S-1").ReturnValue);
         }
     }
 }
