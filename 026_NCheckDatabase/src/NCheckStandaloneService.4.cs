@@ -333,7 +333,7 @@ namespace NCheckDatabase
 
             var previousLogs = dbContext.EventLogs.FromSqlRaw(@"SELECT E.* from EventLogs E  WHERE E.EventlogID IN
                 (SELECT (SELECT EL1.EventLogID FROM EventLogs AS EL1
-                     WHERE (EL.TaskID IS NULL AND EL1.TaskID IS NULL) OR EL.TaskID = EL1.TaskID
+                     WHERE ((EL.TaskID IS NULL AND EL1.TaskID IS NULL) OR EL.TaskID = EL1.TaskID) AND EL1.PersonID = EL.PersonID
                      ORDER BY EL1.EventTime DESC  LIMIT 1) AS EventLogID
                  FROM EventLogs AS EL
                  WHERE EL.PersonID = {0} AND EL.IsDeleted = 0
@@ -341,6 +341,8 @@ namespace NCheckDatabase
                  GROUP BY EL.TaskID)", person.PersonID, eventData.Time.AddTicks(-eventData.Time.Ticks % TimeSpan.TicksPerSecond).ToUniversalTime().ToLocalTime(),
                  eventData.Time.AddTicks(-eventData.Time.Ticks % TimeSpan.TicksPerSecond).ToUniversalTime().ToLocalTime().AddDays(-7)
                    ).ToList();
+            rosterItems.today.Concat(rosterItems.previousCheckIn).Concat(rosterItems.tomorrow).ToList()
+                .ForEach(r => r.EventLog = previousLogs.FirstOrDefault(x => x.Item == r.Item || (x.Task != null && x.Task == r.Task)));
 
             var eventLog = rosterItems.tomorrow.Select(r => r.EventLog).FirstOrDefault(x => x != null);
             if (eventLog != null)
@@ -419,7 +421,7 @@ namespace NCheckDatabase
             }
             var previousInLogs = dbContext.EventLogs.FromSqlRaw(@"SELECT E.* from EventLogs E  WHERE E.EventlogID IN
                 (SELECT (SELECT EL1.EventLogID FROM EventLogs AS EL1
-                     WHERE ((EL.TaskID IS NULL AND EL1.TaskID IS NULL) OR EL.TaskID = EL1.TaskID) AND EL1.EventType<2
+                     WHERE ((EL.TaskID IS NULL AND EL1.TaskID IS NULL) OR EL.TaskID = EL1.TaskID) AND EL1.EventType<2 AND EL1.PersonID = EL.PersonID
                      ORDER BY EL1.EventTime DESC  LIMIT 1) AS EventLogID
                  FROM EventLogs AS EL
                  WHERE EL.PersonID = {0} AND EL.IsDeleted = 0

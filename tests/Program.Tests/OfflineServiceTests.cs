@@ -198,9 +198,17 @@ namespace Program.Tests
             var again = service.RegisterEvent(Event("CARD-1", PeripheralType.RFID, Encoding.UTF8.GetBytes("E1"), now.AddMinutes(1)));
             Assert.Equal(NCheckResponseStatus.SUCCESS, again.StatusCode);
             Assert.Equal(EventType.CHECKOUT, again.ReturnValue.EventLog.EventType);
+            Assert.Equal(byCard.ReturnValue.EventLog.EventLogID, again.ReturnValue.EventLog.PreviousEventID);
 
             var cancelled = service.CancelLastEvent();
             Assert.Equal(again.ReturnValue.EventLog.EventLogID, cancelled.ReturnValue);
+
+            // A device that only checks out finds the check-in it closes.
+            settings.Settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Events = PeripheralConfigEvent.CHECKOUT;
+            var checkOut = service.RegisterEvent(Event("CAM-1", PeripheralType.FACE, face, now.AddMinutes(2)));
+            Assert.Equal(NCheckResponseStatus.SUCCESS, checkOut.StatusCode);
+            Assert.Equal(EventType.CHECKOUT, checkOut.ReturnValue.EventLog.EventType);
+            Assert.Equal(byFace.ReturnValue.EventLog.EventLogID, checkOut.ReturnValue.EventLog.PreviousEventID);
         }
         [Fact]
         public void AnUnidentifiedFaceIsIdentifiedByCardAndRecordedByTheGuard()
