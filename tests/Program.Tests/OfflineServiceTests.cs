@@ -189,10 +189,10 @@ namespace Program.Tests
             Assert.Equal(carded.PersonID, byCard.ReturnValue.EventLog.PersonID);
             Assert.Equal(EventType.CHECKIN, byCard.ReturnValue.EventLog.EventType);
 
-            var byUserId = service.RegisterEvent(Event("KEY-1", PeripheralType.USER_ID, Encoding.UTF8.GetBytes("U-2"), now));
+            var byUserId = service.RegisterEvent(Event("KEY-1", PeripheralType.USER_ID, Encoding.UTF8.GetBytes("U-2"), now.AddSeconds(10)));
             Assert.Equal(keyed.PersonID, byUserId.ReturnValue.EventLog.PersonID);
 
-            var byFace = service.RegisterEvent(Event("CAM-1", PeripheralType.FACE, face, now));
+            var byFace = service.RegisterEvent(Event("CAM-1", PeripheralType.FACE, face, now.AddSeconds(20)));
             Assert.Equal(faced.PersonID, byFace.ReturnValue.EventLog.PersonID);
 
             var again = service.RegisterEvent(Event("CARD-1", PeripheralType.RFID, Encoding.UTF8.GetBytes("E1"), now.AddMinutes(1)));
