@@ -218,6 +218,8 @@ namespace Program.Tests
             Assert.Equal(NCheckResponseStatus.NO_MATCH_FOUND, unknown.StatusCode);
             var errorEventId = unknown.ReturnValue.ErrorEventId.Value;
             Assert.Single(admin.GetUnidentifiedEvent(errorEventId).ReturnValue.UnIdentifiedIdData);
+            var idData = new UnIdentifiedIdData { Peripheral = new Peripheral { PeripheralCode = "CAM-1", PeripheralType = PeripheralType.FACE }, TemplateData = FaceTemplate(squares: false) };
+            Assert.Equal(NCheckResponseStatus.SUCCESS, service.RecordUnidentifiedEventlog(0, DateTime.Now, 0, 0, "gate", new List<UnIdentifiedIdData> { idData }, ErrorEventType.UNIDENTIFIED).StatusCode);
 
             var identified = service.IdentifyByIdIdData(new EventIdData { PeripheralType = PeripheralType.RFID, TemplateData = Encoding.UTF8.GetBytes("E1") });
             Assert.Equal(NCheckResponseStatus.SUCCESS, identified.StatusCode);
