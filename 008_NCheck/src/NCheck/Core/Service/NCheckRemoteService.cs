@@ -72,15 +72,12 @@ namespace NCheck.Core.Service
             {
                 var registrationInfo = ContainerLocator.Container.Resolve<INCheckSettings>().Settings.RegistrationInfo;
 
-                if (serviceProvider != null)
-                {
-                    string encodedHash = Convert.ToBase64String(sha256.ComputeHash(Encoding.UTF8.GetBytes(registrationInfo.ServerUrl + registrationInfo.DeviceUsername + registrationInfo.DevicePassword)));
+                string encodedHash = Convert.ToBase64String(sha256.ComputeHash(Encoding.UTF8.GetBytes(registrationInfo.ServerUrl + registrationInfo.DeviceUsername + registrationInfo.DevicePassword)));
 
-                    if (!encodedHash.Equals(lastEncodedHash))
-                    {
-                        serviceProvider = null;
-                        lastEncodedHash = encodedHash;
-                    }
+                if (!encodedHash.Equals(lastEncodedHash))
+                {
+                    serviceProvider = null;
+                    lastEncodedHash = encodedHash;
                 }
 
                 if (serviceProvider == null)
@@ -123,6 +120,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<byte[]>> res = serviceProvider.API.getUserThumbnail(systemId);
                 res.Wait();
                 return res.Result;
@@ -166,6 +164,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<string>> res = serviceProvider.API.getResource();
                 res.Wait();
                 return res.Result;
@@ -187,6 +186,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<object>> res = serviceProvider.API.getHealth();
                 res.Wait();
                 return res.Result;
@@ -208,6 +208,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<EventReport>> res = serviceProvider.API.registerEvent(eventData);
                 res.Wait();
                 return res.Result;
@@ -229,6 +230,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<AuthenticationError>> res = serviceProvider.API.enrollBiometricFromUnidentified(unidentifiedId);
                 res.Wait();
                 return res.Result;
@@ -250,6 +252,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<AuthenticationError>> res = serviceProvider.API.enrollbiometric(modality, image != null ? new ByteArrayPart(image, "imagefile", "image/jpeg") : null, template != null ? new ByteArrayPart(template, "template") : null);
                 res.Wait();
                 return res.Result;
@@ -272,6 +275,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<long>> res = serviceProvider.API.deleteLastEventlog();
                 res.Wait();
                 return res.Result;
@@ -293,6 +297,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<PageData<Person>>> res = serviceProvider.API.getGroupUsers(-1, -1, searchTerm);
                 res.Wait();
                 return res.Result;
@@ -314,6 +319,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<IdentifiedPersonView>>> res = serviceProvider.API.identifyUsersInGroup(new FileInfoPart(new FileInfo(path), "imagefile"));
                 res.Wait();
                 return res.Result;
@@ -335,7 +341,8 @@ namespace NCheck.Core.Service
         {
             try
             {
-                Task<NCheckResponse<EventReport>> res = serviceProvider.API.recordEventlog(eventIdData, personId, time, timeZone, lon, lat, bypass);
+                UpdateServiceProvider();
+                Task<NCheckResponse<EventReport>> res = serviceProvider.API.recordEventlog(eventIdData, personId, time, timeZone, lat, lon, bypass);
                 res.Wait();
                 return res.Result;
             }
@@ -356,6 +363,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<object>> res = serviceProvider.API.recordUnidentifiedEventlog(time, timeZone, lat, lon, address, unIdentifiedIdData, errorEventType);
                 res.Wait();
                 return res.Result;
@@ -421,6 +429,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<object>> res = serviceProvider.API.setEventlogIdData(eventId, data);
                 res.Wait();
                 return res.Result;
@@ -442,6 +451,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<object>> res = serviceProvider.API.setUnIdentifiedIdData(eventId, data);
                 res.Wait();
                 return res.Result;
@@ -463,6 +473,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<PageData<Person>>> res = serviceProvider.API.getUpdatedPersons(updatedAfter, personID, currentPage, pageSize);
                 res.Wait();
                 return res.Result;
@@ -484,6 +495,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<UserGroup>>> res = serviceProvider.API.getUpdatedGroups(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -505,6 +517,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<SyncMembershipView>>> res = serviceProvider.API.getUpdatedMemberships(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -526,6 +539,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<string>> res = serviceProvider.API.getPersonThumbnail(systemId);
                 res.Wait();
                 return res.Result;
@@ -547,6 +561,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<PersonUpdateData>> res = serviceProvider.API.getPersonUpdates(systemId, includeImage, includeTemplate);
                 res.Wait();
                 return res.Result;
@@ -568,6 +583,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<string>> res = serviceProvider.API.getAuthImage(systemId);
                 res.Wait();
                 return res.Result;
@@ -647,6 +663,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<Shift>>> res = serviceProvider.API.getUpdatedTasks(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -668,6 +685,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<RosterItem>>> res = serviceProvider.API.getUpdatedRosterItems(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -689,6 +707,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<Roster>>> res = serviceProvider.API.getUpdatedRosters(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -710,6 +729,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<Person>> res = serviceProvider.API.updatePerson(person);
                 res.Wait();
                 return res.Result;
@@ -731,6 +751,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<AuthenticationData>> res = serviceProvider.API.updateAuthData(deleted, systemId, authData);
                 res.Wait();
                 return res.Result;
@@ -752,6 +773,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<EventLogPairView>> res = serviceProvider.API.updateEventlog(shouldDelete, eventLog);
                 res.Wait();
                 return res.Result;
@@ -773,6 +795,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<SyncEventlogResponseView>>> res = serviceProvider.API.updateEventlogs(eventLogs);
                 res.Wait();
                 return res.Result;
@@ -794,6 +817,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<object>> res = serviceProvider.API.updateUnidentifiedEventlog(unidentifiedData);
                 res.Wait();
                 return res.Result;
@@ -815,6 +839,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<PingView>> res = serviceProvider.API.getDeviceUpdates(pendingEventCount);
                 res.Wait();
                 return res.Result;
@@ -836,6 +861,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<RestrictedLocation>>> res = serviceProvider.API.getDeviceRestrictedLocations();
                 res.Wait();
                 return res.Result;
@@ -857,6 +883,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<ServiceSetting>>> res = serviceProvider.API.getDeviceSettings();
                 res.Wait();
                 return res.Result;
@@ -878,6 +905,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<SyncUpdatedEventlogsView>> res = serviceProvider.API.getPersonEventlogUpdates(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -899,6 +927,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<SyncEventlogView>>> res = serviceProvider.API.getPersonEventlogViewUpdates(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -920,6 +949,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<List<Pass>>> res = serviceProvider.API.getPassUpdates(updatedAfter);
                 res.Wait();
                 return res.Result;
@@ -946,6 +976,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 if ("POST".Equals(method))
                 {
                     var res = serviceProvider.API.executeAPI(path, requestBody);
@@ -976,6 +1007,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<EventReport>> res = serviceProvider.API.guardRecordEventlog(event_id, error_event_id, person_id, event_type);
                 res.Wait();
                 return res.Result;
@@ -1003,6 +1035,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<Device>> res = serviceProvider.API.unRegisterUserDevice();
                 res.Wait();
                 return res.Result;
@@ -1024,6 +1057,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<PageData<EventLogView>>> res = serviceProvider.API.getEventViewUser(personId, from, to, pageNumber, pageSize, "DESC", "eventTime");
                 res.Wait();
                 return res.Result;
@@ -1045,6 +1079,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<DeviceReportSummary>> res = serviceProvider.API.getWorkedHourSummary(timezone);
                 res.Wait();
                 return res.Result;
@@ -1066,6 +1101,7 @@ namespace NCheck.Core.Service
         {
             try
             {
+                UpdateServiceProvider();
                 Task<NCheckResponse<PageData<ReportView>>> res = serviceProvider.API.getWorkedHourReport(from, to, group_type, group_type_multiply, shift_id, pageNumber, pageSize);
                 res.Wait();
                 return res.Result;

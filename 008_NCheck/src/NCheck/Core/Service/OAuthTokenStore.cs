@@ -62,7 +62,14 @@ namespace NCheck.Core.Service
 
                 if (_token != null && _token.refresh_token is not null && _token.issued_at.AddSeconds(_token.expires_in) <= DateTime.Now)
                 {
-                    return _token = RefreshToken();
+                    try
+                    {
+                        return _token = RefreshToken();
+                    }
+                    catch (AggregateException)
+                    {
+                        _token = null; // a refused refresh falls back to the password grant below
+                    }
                 }
 
                 var options = new Dictionary<string, string>() {
