@@ -7,13 +7,10 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
-using NCheckDatabase.Converters;
-using NCheckDatabase.Entities;
 using NCheckDatabase.Utils;
 using Prism.Ioc;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -26,7 +23,7 @@ namespace NCheckDatabase
         ILicensingService _LicensingService;
         IBiometricService _BiometricService;
 
-        private static readonly ILogger _logger = LoggerUtil.GetLogger();
+        private static readonly ILogger _logger = LoggerManager.GetLogger(typeof(NCheckStandaloneAdminService));
         public NCheckStandaloneAdminService()
         {
             var container = ContainerLocator.Container;

@@ -16,7 +16,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
-using Utility;
 using Timer = System.Timers.Timer;
 
 namespace Common.UI.ViewModels
@@ -366,7 +365,7 @@ namespace Common.UI.ViewModels
                         this.Mode = _settings.RegistrationInfo.ServiceInfo.ServiceType;
 
                         //is Offline Oprn enabled
-                        this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_OPERATION_ENABLED, false);
+                        this.IsOfflineEnabled = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
                     }
 
