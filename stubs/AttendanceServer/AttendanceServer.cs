@@ -4,7 +4,9 @@
 // /api/device/v5/... routes from what it was sent (device, persons, events, settings, ...) and keeps no files.
 // Data a device cannot send (groups, shifts, rosters, passes, settings, ...) is put in by POST /stub/{collection}
 // (a JSON object or array), standing in for the server's administration pages.
-// Start: mono AttendanceServer.exe <port> <device user> <device password> [access token lifetime in seconds]
+// It also answers the discovery probe of NCheck.Core.Networking.Probe: a UDP datagram holding the beacon type ("NCheck5")
+// sent to its discovery port on 127.0.0.1 is answered with "NCheck5:<http port>".
+// Start: mono AttendanceServer.exe <port> <device user> <device password> [access token lifetime in seconds] [discovery port, 35891]
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -13,6 +15,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -22,6 +25,7 @@ namespace AttendanceServer
     {
         private const string DeviceApi = "/api/device/v5";
         private const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
+        private const string BeaconType = "NCheck5";
 
         private class Stored
         {
@@ -38,9 +42,11 @@ namespace AttendanceServer
         private readonly List<JObject> eventLogs = new List<JObject>();
         private readonly string databaseId = Guid.NewGuid().ToString();
         private long nextId = 1;
+        private readonly UdpClient discovery;
         private Thread thread;
 
         public int Port { get; }
+        public int DiscoveryPort => ((IPEndPoint)discovery.Client.LocalEndPoint).Port;
         public string DeviceUser { get; }
         public string DevicePassword { get; }
         public int TokenLifetimeSeconds { get; set; } = 3600;
@@ -54,8 +60,10 @@ namespace AttendanceServer
         /// <summary>Biometric uploads: modality, part names with their bytes (base64), person id when known.</summary>
         public List<JObject> Enrolments { get; } = new List<JObject>();
 
-        public AttendanceServer(int port, string deviceUser, string devicePassword)
+        /// <param name="discoveryPort">UDP port for the discovery probe on 127.0.0.1; 0 takes a free one.</param>
+        public AttendanceServer(int port, string deviceUser, string devicePassword, int discoveryPort = 0)
         {
+            discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, discoveryPort));
             Port = port;
             DeviceUser = deviceUser;
             DevicePassword = devicePassword;
@@ -69,13 +77,13 @@ namespace AttendanceServer
                 Console.Error.WriteLine("usage: AttendanceServer.exe <port> <device user> <device password> [token lifetime seconds]");
                 Environment.Exit(2);
             }
-            var server = new AttendanceServer(int.Parse(args[0]), args[1], args[2]);
+            var server = new AttendanceServer(int.Parse(args[0]), args[1], args[2], args.Length > 4 ? int.Parse(args[4]) : 35891);
             if (args.Length > 3)
             {
                 server.TokenLifetimeSeconds = int.Parse(args[3]);
             }
             server.Start();
-            Console.WriteLine($"Attendance server stand-in listening on http://127.0.0.1:{server.Port}/");
+            Console.WriteLine($"Attendance server stand-in listening on http://127.0.0.1:{server.Port}/, discovery on udp 127.0.0.1:{server.DiscoveryPort}");
             Thread.Sleep(Timeout.Infinite);
         }
 
@@ -84,11 +92,13 @@ namespace AttendanceServer
             listener.Start();
             thread = new Thread(Listen) { IsBackground = true, Name = "AttendanceServer" };
             thread.Start();
+            new Thread(AnswerProbes) { IsBackground = true, Name = "AttendanceServer discovery" }.Start();
         }
 
         public void Dispose()
         {
             try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }
+            discovery.Close();
         }
 
         /// <summary>Stores items of a collection (persons, groups, shifts, ...) as the administration pages would.</summary>
@@ -130,6 +140,29 @@ namespace AttendanceServer
                     return;
                 }
                 ThreadPool.QueueUserWorkItem(_ => Serve(context));
+            }
+        }
+
+        private void AnswerProbes()
+        {
+            byte[] answer = Encoding.UTF8.GetBytes($"{BeaconType}:{Port}");
+            while (true)
+            {
+                try
+                {
+                    var remote = new IPEndPoint(IPAddress.Any, 0);
+                    if (Encoding.UTF8.GetString(discovery.Receive(ref remote)) == BeaconType)
+                    {
+                        discovery.Send(answer, answer.Length, remote);
+                    }
+                }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.ConnectionReset)
+                {
+                }
+                catch (Exception)
+                {
+                    return; // closed
+                }
             }
         }
 

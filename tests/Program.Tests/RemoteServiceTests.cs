@@ -6,6 +6,7 @@ using System.Net.Security;
 using System.Net.Sockets;
 using System.Threading;
 using NCheck.Core.Model;
+using NCheck.Core.Networking;
 using NCheck.Core.Service;
 using Newtonsoft.Json.Linq;
 using Prism.Ioc;
@@ -234,6 +235,23 @@ namespace Program.Tests
 
             Assert.Equal(NCheckResponseStatus.SUCCESS, afterRestart.StatusCode);
             Assert.Equal(new[] { "refresh_token:refused", "password" }, server.Grants);
+        }
+
+        [Fact]
+        public void ProbeFindsTheServerAndTheServiceTalksToIt()
+        {
+            var found = new List<BeaconLocation>();
+            var updated = new ManualResetEventSlim();
+            using (var probe = new Probe("NCheck5") { DiscoveryEndPoint = new IPEndPoint(IPAddress.Loopback, server.DiscoveryPort) })
+            {
+                probe.BeaconsUpdated += beacons => { found.AddRange(beacons); updated.Set(); };
+                probe.Start();
+                Assert.True(updated.Wait(TimeSpan.FromSeconds(10)));
+            }
+            ContainerLocator.Container.Resolve<INCheckSettings>().Settings.RegistrationInfo.ServerUrl = $"http://{found.Single().Address}/";
+
+            Assert.Equal(new IPEndPoint(IPAddress.Loopback, port), found.Single().Address);
+            Assert.Equal(NCheckResponseStatus.SUCCESS, service.Health().StatusCode);
         }
 
         [Fact]
