@@ -306,6 +306,25 @@ namespace AttendanceServer
                     return Response(null);
                 case "POST /identify/multi_face":
                     return IdentifyFaces(Multipart(request.ContentType, body));
+                case "GET /report/workhour/summary":
+                    return Response(new JObject
+                    {
+                        ["dailyReportSummary"] = Summary(DateTime.Today, DateTime.Today.AddDays(1)),
+                        ["monthlyReportSummary"] = Summary(DateTime.Today.AddDays(1 - DateTime.Today.Day), DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(1)),
+                        ["currentDayReport"] = Report(DateTime.Today, DateTime.Today.AddDays(1))
+                    });
+            }
+            if (method == "GET" && parts.Length == 4 && parts[0] == "report" && parts[1] == "workhour")
+            {
+                DateTime from = DateTime.ParseExact(parts[2], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                DateTime to = DateTime.ParseExact(parts[3], "yyyy-MM-dd", CultureInfo.InvariantCulture).AddDays(1);
+                int days = Math.Max(1, int.Parse(Value(query, "group_type_multiply") ?? "1")) * (Value(query, "group_type") == "WEEKLY" ? 7 : Value(query, "group_type") == "MONTHLY" ? 30 : 1);
+                var reports = new List<JObject>();
+                for (DateTime start = from; start < to; start = start.AddDays(days))
+                {
+                    reports.Add(Report(start, start.AddDays(days) < to ? start.AddDays(days) : to));
+                }
+                return Response(Page(reports, int.Parse(Value(query, "pagenumber") ?? "-1"), int.Parse(Value(query, "pagesize") ?? "-1")));
             }
 
             if (method == "POST" && parts.Length == 3 && parts[0] == "user" && parts[1] == "biometric")
@@ -570,6 +589,59 @@ namespace AttendanceServer
                 });
             }
             return views;
+        }
+
+        /// <summary>Check-in to check-out spans of the device's assigned person (of every person when none is assigned).</summary>
+        private List<Tuple<DateTime, DateTime>> WorkPeriods()
+        {
+            long? assigned = (long?)Device?["assignedUser"]?["personId"];
+            var periods = new List<Tuple<DateTime, DateTime>>();
+            foreach (var events in eventLogs.Where(e => assigned == null || (long)e["person"]["personId"] == assigned).GroupBy(e => (long)e["person"]["personId"]))
+            {
+                DateTime? checkIn = null;
+                foreach (var e in events.OrderBy(e => (string)e["eventTime"]))
+                {
+                    DateTime time = DateTime.ParseExact((string)e["eventTime"], TimeFormat, CultureInfo.InvariantCulture);
+                    if ((string)e["eventType"] == "CHECKIN")
+                    {
+                        checkIn = time;
+                    }
+                    else if ((string)e["eventType"] == "CHECKOUT" && checkIn != null)
+                    {
+                        periods.Add(Tuple.Create(checkIn.Value, time));
+                        checkIn = null;
+                    }
+                }
+            }
+            return periods;
+        }
+
+        /// <summary>Worked seconds between start and end.</summary>
+        private JObject Report(DateTime start, DateTime end)
+        {
+            var periods = WorkPeriods().Where(p => p.Item1 >= start && p.Item1 < end).ToList();
+            var report = new JObject
+            {
+                ["periodStart"] = start.ToString("s"),
+                ["periodEnd"] = end.ToString("s"),
+                ["totalWorkhours"] = (long)periods.Sum(p => (p.Item2 - p.Item1).TotalSeconds)
+            };
+            if (periods.Count > 0)
+            {
+                report["firstCheckin"] = periods.Min(p => p.Item1).ToString("s");
+                report["lastCheckout"] = periods.Max(p => p.Item2).ToString("s");
+            }
+            return report;
+        }
+
+        private JObject Summary(DateTime start, DateTime end)
+        {
+            var periods = WorkPeriods().Where(p => p.Item1 >= start && p.Item1 < end).ToList();
+            return new JObject
+            {
+                ["workHours"] = (long)periods.Sum(p => (p.Item2 - p.Item1).TotalSeconds),
+                ["workDays"] = periods.Select(p => p.Item1.Date).Distinct().Count()
+            };
         }
 
         private JToken UpdateLicense(JObject licenseView)

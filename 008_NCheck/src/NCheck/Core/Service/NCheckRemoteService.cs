@@ -65,7 +65,7 @@ namespace NCheck.Core.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
+        [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
         public void UpdateServiceProvider()
         {
             if (_isPreSettingsPhase)
