@@ -44,7 +44,7 @@ namespace TorlaRen.Service.Fp
 
         public string HardwareId => _client.FingerScanner.Id;
 
-        public PeripheralType PeripheralType => PeripheralType.FingerScanner;
+        public PeripheralType PeripheralType => PeripheralType.FINGER;
 
         public BindableBase ViewModel { get; set; }
 
@@ -80,10 +80,10 @@ namespace TorlaRen.Service.Fp
             if (_client != null)
             {
                 byte score = 50;
-                var scoreVal = DeviceSettingsUtils.GetValueFor(isCaptureForEnroll ? ServiceSettingKey.FingerPrintQualityEnroll : ServiceSettingKey.FingerPrintQualityVerify);
+                var scoreVal = DeviceSettingsUtils.GetValueFor(isCaptureForEnroll ? ServiceSettingKey.ENROLLMENT_FINGER_QUALITY : ServiceSettingKey.FINGER_QUALITY);
                 if (scoreVal != null)
                 {
-                    byte.TryParse(scoreVal.Value, out score);
+                    score = byte.TryParse(scoreVal.Value, out var parsed) ? parsed : score;
                 }
                 _client.FingersQualityThreshold = score;
             }
@@ -113,7 +113,7 @@ namespace TorlaRen.Service.Fp
                                 var args = new BiometricResultEventArgs()
                                 {
                                     EventIdData = new List<EventIdData>(),
-                                    Result = BiometricResult.ALONE
+                                    Result = BiometricResult.Extracted
                                 };
                                 foreach (NFinger fngr in subject.Fingers)
                                 {
@@ -131,7 +131,7 @@ namespace TorlaRen.Service.Fp
                                         }
                                     }
                                 }
-                                OnImageCaptured.BeginInvoke(this, args, null, null);
+                                System.Threading.Tasks.Task.Run(() => OnImageCaptured?.Invoke(this, args));
                             }
                             catch (Exception ex)
                             {

@@ -108,7 +108,8 @@ namespace NdmIrisModule.Service.Iris
 
                 if (OnCapturePreview != null)
                 {
-                    OnCapturePreview.BeginInvoke(this, irisBuffer.ToArray(), null, null);
+                    var preview = irisBuffer.ToArray();
+                    System.Threading.Tasks.Task.Run(() => OnCapturePreview?.Invoke(this, preview));
                 }
             }
             catch (Exception ex)
@@ -138,7 +139,7 @@ namespace NdmIrisModule.Service.Iris
 
         public string HardwareId => _client.IrisScanner.Id;
 
-        public PeripheralType PeripheralType => PeripheralType.IRIS_SCANNER;
+        public PeripheralType PeripheralType => PeripheralType.IRIS;
 
         public BindableBase ViewModel { get; set; }
 
@@ -181,7 +182,7 @@ namespace NdmIrisModule.Service.Iris
             if (_client != null)
             {
                 byte newThreshold = DeviceSettingsUtils.GetValueAndCovertFor<byte>(
-                    isCaptureForEnroll ? ServiceSettingKey.NDM_IRIS_SCAN_ENRL_MIN_RECORD_FFR : ServiceSettingKey.NDM_IRIS_SCAN_VERIFY_MIN_RECORD_FFR, (byte)0x30);
+                    isCaptureForEnroll ? ServiceSettingKey.ENROLLMENT_IRIS_QUALITY : ServiceSettingKey.IRIS_QUALITY, (byte)0x30);
                 _client.IrisesQualityThreshold = newThreshold;
                 _client.IrisesExtractionScenario = NExtractionScenario.Boosted;
             }
@@ -222,7 +223,7 @@ namespace NdmIrisModule.Service.Iris
                             var args = new BiometricResultEventArgs
                             {
                                 EventIdData = new List<EventIdData>(),
-                                Result = BiometricResult.PASS
+                                Result = BiometricResult.Extracted
                             };
 
                             foreach (var item in subject.Irises)
@@ -235,11 +236,11 @@ namespace NdmIrisModule.Service.Iris
                                     {
                                         RawData = irisBuffer.ToArray(),
                                         TemplateData = bufferTemplate.ToArray(),
-                                        PeripheralType = PeripheralType.IRIS_SCANNER,
+                                        PeripheralType = PeripheralType.IRIS,
                                     });
                                 }
                             }
-                            OnImageCaptured.BeginInvoke(this, args, null, null);
+                            System.Threading.Tasks.Task.Run(() => OnImageCaptured?.Invoke(this, args));
                         }
                         catch (Exception ex)
                         {
