@@ -99,6 +99,8 @@ namespace MelreTor.Service.Camera
 
         public string HardwareId => GetHardwareId();
 
+        public PeripheralType PeripheralType => PeripheralType.FACE;
+
         private string GetHardwareId()
         {
             string hardwareId = NCameraInstance.Id;
