@@ -30,7 +30,7 @@ namespace CyviLin.Domain
         static readonly object syncclientStateObject = new object();
         static readonly object syncReqObject = new object();
         private DateTime startTileForHeartbeat;
-        private static readonly ILogger logger = LogManagerWrapper.GetCurrentClassLogger();
+        private static readonly ILogger logger = LoggerManager.GetLogger(typeof(DataSyncService));
         private readonly IEventAggregator eventAggregator;
         private readonly INCheckAdminService localAdminService;
         private Device latestHeartbeat;
@@ -248,7 +248,7 @@ namespace CyviLin.Domain
                 if (settings.RegistrationInfo != null &&
                     settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Local)
                 {
-                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                 }
                 logger.Info("Syncing interval " + defaultSyncTime + " mins");
 
@@ -272,7 +272,7 @@ namespace CyviLin.Domain
                     {
 
                     }
-                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                     logger.Info("Set sync time out to false");
                     isSyncTimeout = false;
                     syncTimeout.Interval = syncMinutes * 60 * 1000;
