@@ -81,7 +81,8 @@ namespace MelreTor.Service.Camera
                     {
                         if (img != null)
                         {
-                            OnImagePreview.BeginInvoke(this, new CameraEventArgs(img.ToBitmap(), Fps), null, null);
+                            var previewArgs = new CameraEventArgs(img.ToBitmap(), Fps);
+                            System.Threading.Tasks.Task.Run(() => OnImagePreview?.Invoke(this, previewArgs));
                         }
                     }
                 }
@@ -188,6 +189,8 @@ namespace MelreTor.Service.Camera
         {
             if (!_worker.IsBusy)
             {
+                InitParams(_client);
+                _isFrameCapture = !_enableICAO && _client.FacesLivenessMode == NLivenessMode.None;
                 SetCameraFormat();
                 if (_isFrameCapture)
                 {
@@ -275,8 +278,8 @@ namespace MelreTor.Service.Camera
                             subject.Dispose();
                             GC.Collect();
 
-                            OnResultAvailable?.BeginInvoke(_faceAttributes,
-                            new BiometricResultEventArgs() { Result = BiometricResult.ChangeInSourceSchema }, null, null);
+                            System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(this,
+                            new BiometricResultEventArgs() { Result = BiometricResult.NotDetected }));
                         }
 
                         subject = new NSubject();
@@ -297,10 +300,10 @@ namespace MelreTor.Service.Camera
                             status = CaptureFromStream(face, subject);
                         }
 
-                        var resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.Capture_Error };
+                        var resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.NotExtracted };
                         if (status == NBiometricStatus.Ok)
                         {
-                            resultArgs.Result = BiometricResult.Entry_Started;
+                            resultArgs.Result = BiometricResult.Extracted;
                             resultArgs.EventIdData = new List<EventIdData>();
                             foreach (var f in subject.Faces)
                             {
@@ -319,7 +322,7 @@ namespace MelreTor.Service.Camera
                                                 {
                                                     RawData = rawData.ToArray(),
                                                     TemplateData = templateData.ToArray(),
-                                                    PeripheralType = PeripheralType.FaceCamera,
+                                                    PeripheralType = PeripheralType.FACE,
                                                 });
                                                 if (_icaoLogger.CanLog)
                                                 {
@@ -352,7 +355,7 @@ namespace MelreTor.Service.Camera
                         }
                         else if (status == NBiometricStatus.ObjectNotFound)
                         {
-                            resultArgs.Result = BiometricResult.Exit_Completed;
+                            resultArgs.Result = BiometricResult.NotDetected;
                             Log.Error("NBiometricStatus.ObjectNotFound");
                         }
                         else if (status == NBiometricStatus.InternalError)
@@ -362,7 +365,7 @@ namespace MelreTor.Service.Camera
                         }
                         else if (status == NBiometricStatus.SpoofDetected)
                         {
-                            resultArgs.Result = BiometricResult.Cancelled;
+                            resultArgs.Result = BiometricResult.SpoofDetected;
                             Log.Error("NBiometricStatus.SpoofDetected");
                         }
                         else if (status == NBiometricStatus.Timeout)
@@ -372,10 +375,10 @@ namespace MelreTor.Service.Camera
                         }
                         else
                         {
-                            resultArgs.Result = BiometricResult.Source_Error;
+                            resultArgs.Result = BiometricResult.Error;
                             Log.Error(string.Format("NBiometricStatus.{0}", status.ToString()));
                         }
-                        OnResultAvailable?.BeginInvoke(this, resultArgs, null, null);
+                        System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(this, resultArgs));
                     }
                     catch (Exception ex)
                     {
@@ -578,7 +581,7 @@ namespace MelreTor.Service.Camera
                 {
                     if (OnImagePreview != null && !_isFrameCapture)
                     {
-                        OnImagePreview.BeginInvoke(this, new CameraEventArgs(bitmap, Fps), null, null);
+                        OnImagePreview?.Invoke(this, new CameraEventArgs(bitmap, Fps));
                     }
                     if (status == NBiometricStatus.ObjectNotFound)
                     {
@@ -594,7 +597,7 @@ namespace MelreTor.Service.Camera
 
         private void FaceObjects_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.ChangeInSourceSchema };
+            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.NotDetected };
             if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
             {
                 foreach (var item in _faceAttributes)
@@ -628,13 +631,13 @@ namespace MelreTor.Service.Camera
                     }
                 }
             }
-            OnResultAvailable?.BeginInvoke(_faceAttributes, resultArgs, null, null);
+            System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(this, resultArgs));
         }
 
         private void FaceObject_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.ChangeInSourceSchema };
-            OnResultAvailable?.BeginInvoke(sender, resultArgs, null, null);
+            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.NotDetected };
+            System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(sender, resultArgs));
         }
 
         private int CalcIod(uint width, uint height)
@@ -731,7 +734,7 @@ namespace MelreTor.Service.Camera
                 return NLivenessMode.None;
             }
             var livenessLocal = NLivenessMode.None;
-            var livenessSetting = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE);
+            var livenessSetting = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE) ?? new ServiceSetting();
 
             if (string.Equals(livenessSetting.Value, "ACTIVE", StringComparison.OrdinalIgnoreCase))
             {

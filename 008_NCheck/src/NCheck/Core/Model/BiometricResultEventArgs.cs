@@ -17,6 +17,12 @@ namespace NCheck.Core.Model
 
         public (string, object) Attribute { get; set; }
 
+        public bool HatDetected { get; set; }
+
+        public bool MaskDetected { get; set; }
+
+        public int MaskConfidece { get; set; }
+
         #endregion
     }
 }
