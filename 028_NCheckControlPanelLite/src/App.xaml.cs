@@ -38,7 +38,7 @@ namespace NCheckControlPanelLite
 
             containerRegistry.RegisterInstance<INCheckService>(new NCheckRemoteService(Common.UI.utils.SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
 
-            containerRegistry.RegisterInstance<ICameraService>(new CameraModule.Camera.CameraService());
+            containerRegistry.RegisterInstance<ICameraService>(new DirectShowCameraCaptureSupport.Service.Camera.DirectShowCameraService());
         }
 
         protected override IModuleCatalog CreateModuleCatalog()

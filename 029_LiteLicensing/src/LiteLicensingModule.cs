@@ -1,6 +1,6 @@
 using NCheck.Core.Model;
 using NCheck.Core.Service.Camera;
-using CameraModule.Camera;
+using DirectShowCameraCaptureSupport.Service.Camera;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
@@ -24,7 +24,7 @@ namespace LiteLicensing
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterInstance(typeof(ILicensingService), new NCheckLiteLicensingService());
-            containerRegistry.RegisterInstance(typeof(ICameraService), new CameraService());
+            containerRegistry.RegisterInstance(typeof(ICameraService), new DirectShowCameraService());
         }
     }
 }
