@@ -581,7 +581,7 @@ namespace NdmCameraModule.Service.Camera
                     CaptureWidth = (int)videoFormat.Width;
                     CaptureHeight = (int)videoFormat.Height;
                     CaptureBitsPerPixel = videoFormat.MediaSubtype;
-                    Fps = (int) videoFormat.FrameRate.Numerator;
+                    Fps = (int) videoFormat.FrameRate.Numerator / (int) videoFormat.FrameRate.Denominator;
                 }
 
                 _client.FacesMinimalInterOcularDistance = CalcIod(((uint) CaptureWidth), (uint) CaptureHeight);
