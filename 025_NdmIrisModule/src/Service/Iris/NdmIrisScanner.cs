@@ -293,7 +293,7 @@ namespace NdmIrisModule.Service.Iris
             try
             {
                 _client.IrisScanner.CapturePreview -= CapturePreview;
-                Dispatcher.CurrentDispatcher.Invoke(() => _client.Cancel());
+                _client.Cancel();
                 _canContinueCapturing = false;
 
                 if (_worker.IsBusy)
