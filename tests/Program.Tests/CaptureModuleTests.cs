@@ -1,6 +1,9 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -63,6 +66,7 @@ namespace Program.Tests
                 var scanner = new ObrovikModuleFpScannerService().GetSources().Single(x => x.HardwareId == device.Id);
                 var captured = new BlockingCollection<BiometricResultEventArgs>();
                 scanner.OnImageCaptured += (sender, e) => captured.Add(e);
+                scanner.OnImageCaptured += (sender, e) => { };
                 Assert.True(scanner.StartCapture());
                 device.AddSample(Picture(90));
                 Assert.True(captured.TryTake(out var result, 10000));
@@ -141,6 +145,79 @@ namespace Program.Tests
             finally
             {
                 NDeviceManager.UnplugDevice(device);
+            }
+        }
+    
+        // A program that starts with the camera's loggers, logs one face image to each and lists the ICAO parameters.
+        private const string LoggerProgram = @"
+using System;
+using MelreTor.Service.Camera;
+using Neurotec.Images;
+
+public static class LoggerProgram
+{
+    public static void Main(string[] args)
+    {
+        var faceImageLogger = new FaceImageLogger(args[0]);
+        var icaoLogger = new ICAOLogger(args[0]);
+        var image = NImage.FromFile(args[1]);
+        faceImageLogger.EnqueImage(image.Save(NImageFormat.Jpeg));
+        faceImageLogger.SaveImageQueue(""camera-1"");
+        icaoLogger.EnqueImage(image.Save(NImageFormat.Jpeg));
+        icaoLogger.SaveImageQueue(""camera-1"");
+        foreach (var param in icaoLogger.GetParams())
+        {
+            Console.WriteLine(param.Key + ""="" + param.Value);
+        }
+    }
+}";
+
+        [Fact]
+        public void CameraLoggersSaveImagesWhenStartedWithTheirArguments()
+        {
+            var app = "CaptureModuleTests" + Guid.NewGuid().ToString("N");
+            var work = Path.Combine(Path.GetTempPath(), app);
+            var appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
+            Directory.CreateDirectory(appData);
+            File.WriteAllText(Path.Combine(appData, "icao.conf"), "Faces.IcaoSharpnessThreshold 30\n");
+            try
+            {
+                var output = Path.GetDirectoryName(typeof(NdmCamera).Assembly.Location);
+                var program = Path.Combine(output, app + ".exe");
+                var options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", Path.Combine(output, "NdmCameraModule.dll"), Path.Combine(output, "Neurotec.dll") }, program) { GenerateExecutable = true };
+                var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, LoggerProgram);
+                Assert.False(compiled.Errors.HasErrors);
+                var image = Path.Combine(appData, "face.jpg");
+                using (var picture = Picture(80))
+                {
+                    File.WriteAllBytes(image, picture.Save(NImageFormat.Jpeg).ToArray());
+                }
+
+                var start = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" \"enableFaceImageLogging={3}\" \"icao={4}\"", program, app, image, Path.Combine(work, "faces"), Path.Combine(work, "icao")))
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    WorkingDirectory = output,
+                };
+                string listed;
+                using (var process = Process.Start(start))
+                {
+                    listed = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                }
+                File.Delete(program);
+
+                Assert.Single(Directory.GetFiles(Path.Combine(work, "faces"), "*.jpg"));
+                Assert.Single(Directory.GetFiles(Path.Combine(work, "icao"), "*.jpg"));
+                Assert.Contains("Faces.IcaoSharpnessThreshold=30", listed);
+            }
+            finally
+            {
+                Directory.Delete(appData, true);
+                if (Directory.Exists(work))
+                {
+                    Directory.Delete(work, true);
+                }
             }
         }
     }
