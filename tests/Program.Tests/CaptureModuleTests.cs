@@ -193,7 +193,7 @@ public static class LoggerProgram
                     File.WriteAllBytes(image, picture.Save(NImageFormat.Jpeg).ToArray());
                 }
 
-                var start = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" \"enableFaceImageLogging={3}\" \"icao={4}\"", program, app, image, Path.Combine(work, "faces"), Path.Combine(work, "icao")))
+                var start = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" enableFaceImageLogging \"icao={3}\"", program, app, image, Path.Combine(work, "icao")))
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
@@ -207,7 +207,7 @@ public static class LoggerProgram
                 }
                 File.Delete(program);
 
-                Assert.Single(Directory.GetFiles(Path.Combine(work, "faces"), "*.jpg"));
+                Assert.Single(Directory.GetFiles(Path.Combine(appData, "ImageLog"), "*.jpg"));
                 Assert.Single(Directory.GetFiles(Path.Combine(work, "icao"), "*.jpg"));
                 Assert.Contains("Faces.IcaoSharpnessThreshold=30", listed);
             }
@@ -218,6 +218,33 @@ public static class LoggerProgram
                 {
                     Directory.Delete(work, true);
                 }
+            }
+        }
+    
+        [Fact]
+        public void DirectShowCameraServiceListsCameraAndDeliversFrames()
+        {
+            var camera = new CameraCaptureWrapper.Camera.Camera("USB camera", "moniker-" + Guid.NewGuid().ToString("N"), new CameraCaptureWrapper.Camera.Resolution(640, 480, 30));
+            CameraCaptureWrapper.Camera.CameraService.PlugCamera(camera);
+            try
+            {
+                var service = new DirectShowCameraCaptureSupport.Service.Camera.DirectShowCameraService();
+                service.RefreshSources();
+                var source = Assert.Single(service.GetSources());
+                Assert.Equal(camera.MonikerString, source.Camera.HardwareId);
+                Frame delivered = null;
+                source.NewFrame += (frameSource, frame, fps) => delivered = frame;
+                Assert.True(source.StartFrameCapture());
+                using (var bitmap = new Bitmap(16, 16))
+                {
+                    camera.AddFrame(bitmap);
+                }
+                source.StopFrameCapture();
+                Assert.Equal(16, delivered.OriginalImage.Width);
+            }
+            finally
+            {
+                CameraCaptureWrapper.Camera.CameraService.UnplugCamera(camera);
             }
         }
     }
