@@ -1,7 +1,7 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using NCheck.Core.Model;
-using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using NCheckDatabase.Utils;
 using System;
 
@@ -64,6 +64,12 @@ namespace NCheckDatabase
             optionsBuilder.UseSqlite(connection, x => x.MigrationsAssembly(URLUtils.ApplicationConfig.DB_MIGRATION_ASSEMBLY));
         }
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            connection?.Dispose();
+        }
+
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {           
             modelBuilder.Entity<RosterItemQry>().HasNoKey().ToView(null);
@@ -83,7 +89,7 @@ namespace NCheckDatabase
             connection.Open();
 
             string dbName = "DatabaseKey";
-            if (String.Compare(appName, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.CAMERA)) == 0)
+            if (String.Compare(appName, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.SURVEILLANCE)) == 0)
             {
                 dbName = "SurveillanceDatabaseKey";
             }
