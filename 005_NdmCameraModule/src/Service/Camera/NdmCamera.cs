@@ -86,7 +86,8 @@ namespace NdmCameraModule.Service.Camera
                     {
                         if (image != null)
                         {
-                            OnImagePreview.BeginInvoke(this, new CameraEventArgs(image.ToBitmap(), Fps), null, null);
+                            var previewArgs = new CameraEventArgs(image.ToBitmap(), Fps);
+                            System.Threading.Tasks.Task.Run(() => OnImagePreview?.Invoke(this, previewArgs));
                         }
                     }
                 }
