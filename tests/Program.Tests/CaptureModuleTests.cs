@@ -22,6 +22,7 @@ using Xunit;
 namespace Program.Tests
 {
     // The capture modules as 017 creates them, on the biometric SDK stand-in.
+    [Collection("ContainerLocator")]
     public class CaptureModuleTests
     {
         private static Settings StartProgram()
@@ -147,7 +148,7 @@ namespace Program.Tests
                 NDeviceManager.UnplugDevice(device);
             }
         }
-    
+
         // A program that starts with the camera's loggers, logs one face image to each and lists the ICAO parameters.
         private const string LoggerProgram = @"
 using System;
@@ -180,10 +181,10 @@ public static class LoggerProgram
             var appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
             Directory.CreateDirectory(appData);
             File.WriteAllText(Path.Combine(appData, "icao.conf"), "Faces.IcaoSharpnessThreshold 30\n");
+            var output = Path.GetDirectoryName(typeof(NdmCamera).Assembly.Location);
+            var program = Path.Combine(output, app + ".exe");
             try
             {
-                var output = Path.GetDirectoryName(typeof(NdmCamera).Assembly.Location);
-                var program = Path.Combine(output, app + ".exe");
                 var options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", Path.Combine(output, "NdmCameraModule.dll"), Path.Combine(output, "Neurotec.dll") }, program) { GenerateExecutable = true };
                 var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, LoggerProgram);
                 Assert.False(compiled.Errors.HasErrors);
@@ -205,7 +206,6 @@ public static class LoggerProgram
                     listed = process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                 }
-                File.Delete(program);
 
                 Assert.Single(Directory.GetFiles(Path.Combine(appData, "ImageLog"), "*.jpg"));
                 Assert.Single(Directory.GetFiles(Path.Combine(work, "icao"), "*.jpg"));
@@ -213,6 +213,7 @@ public static class LoggerProgram
             }
             finally
             {
+                File.Delete(program);
                 Directory.Delete(appData, true);
                 if (Directory.Exists(work))
                 {
@@ -220,7 +221,7 @@ public static class LoggerProgram
                 }
             }
         }
-    
+
         [Fact]
         public void DirectShowCameraServiceListsCameraAndDeliversFrames()
         {
