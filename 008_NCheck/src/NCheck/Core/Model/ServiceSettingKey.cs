@@ -89,8 +89,6 @@ namespace NCheck.Core.Model
         MANUAL_CAPTURE_START_TYPE,
         MATCHING_FACE_THRESHOLD,
         MATCHING_FP_THRESHOLD,
-        NDM_IRIS_SCAN_ENRL_MIN_RECORD_FFR,
-        NDM_IRIS_SCAN_VERIFY_MIN_RECORD_FFR,
         OfflineEnableSyncClientDeviceState,
         PASSWORD,
         PalmFoxEnrolmentEnabled,
