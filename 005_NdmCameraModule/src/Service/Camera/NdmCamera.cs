@@ -86,7 +86,8 @@ namespace NdmCameraModule.Service.Camera
                     {
                         if (image != null)
                         {
-                            OnImagePreview.BeginInvoke(this, new CameraEventArgs(image.ToBitmap(), Fps), null, null);
+                            var previewArgs = new CameraEventArgs(image.ToBitmap(), Fps);
+                            System.Threading.Tasks.Task.Run(() => OnImagePreview?.Invoke(this, previewArgs));
                         }
                     }
                 }
@@ -581,7 +582,7 @@ namespace NdmCameraModule.Service.Camera
                     CaptureWidth = (int)videoFormat.Width;
                     CaptureHeight = (int)videoFormat.Height;
                     CaptureBitsPerPixel = videoFormat.MediaSubtype;
-                    Fps = (int) videoFormat.FrameRate.Numerator;
+                    Fps = (int) videoFormat.FrameRate.Numerator / (int) videoFormat.FrameRate.Denominator;
                 }
 
                 _client.FacesMinimalInterOcularDistance = CalcIod(((uint) CaptureWidth), (uint) CaptureHeight);
