@@ -147,10 +147,7 @@ namespace AlraTo.Client
                     // Each image is decoded twice: once for the raw byte array and once for the
                     // stream handed to Image.FromStream.
                     foundMatchDataEventArgs.LeftEye8bitBmpByteArray = Convert.FromBase64String(matchData.LeftEye);
-                    // The stream is disposed right after FromStream. GDI+ images built from a
-                    // stream may need that stream to stay open for later pixel access, so the byte
-                    // array is the dependable copy of the data.
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.LeftEye)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.LeftEye));
                     {
                         foundMatchDataEventArgs.LeftEye = Image.FromStream(ms);
                     }    
@@ -161,7 +158,7 @@ namespace AlraTo.Client
                 if (matchData.RightEye != null && matchData.RightEye.Length > 0)
                 {
                     foundMatchDataEventArgs.RightEye8bitBmpByteArray = Convert.FromBase64String(matchData.RightEye);
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.RightEye)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.RightEye));
                     {
                         foundMatchDataEventArgs.RightEye = Image.FromStream(ms);
                     }
@@ -178,7 +175,7 @@ namespace AlraTo.Client
                     // Unlike the other images, the off-face bitmap byte array is always set to
                     // null here, and only the decoded Image is filled in.
                     foundMatchDataEventArgs.IrisOffFace24bitBmpByteArray = null;
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.IrisOffFace)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.IrisOffFace));
                     {
                         foundMatchDataEventArgs.IrisOffFace = Image.FromStream(ms);
                     }
@@ -188,7 +185,7 @@ namespace AlraTo.Client
                 if (matchData.FarOffFace != null && matchData.FarOffFace.Length > 0)
                 {
                     foundMatchDataEventArgs.FarOffFace24bitBmpByteArray = Convert.FromBase64String(matchData.FarOffFace);
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.FarOffFace)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.FarOffFace));
                     {
                         foundMatchDataEventArgs.FarOffFace = Image.FromStream(ms);
                     }
@@ -201,7 +198,7 @@ namespace AlraTo.Client
                 if (matchData.FarOnFace != null && matchData.FarOnFace.Length > 0)
                 {
                     foundMatchDataEventArgs.FarOnFace8bitBmpByteArray = Convert.FromBase64String(matchData.FarOnFace);
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.FarOnFace)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.FarOnFace));
                     {
                         foundMatchDataEventArgs.FarOnFace = Image.FromStream(ms);
                     }
@@ -214,7 +211,7 @@ namespace AlraTo.Client
                 if (matchData.NearOffFace != null && matchData.NearOffFace.Length > 0)
                 {
                     foundMatchDataEventArgs.NearOffFace24bitBmpByteArray = Convert.FromBase64String(matchData.NearOffFace);
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.NearOffFace)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.NearOffFace));
                     {
                         foundMatchDataEventArgs.NearOffFace = Image.FromStream(ms);
                     }
@@ -227,7 +224,7 @@ namespace AlraTo.Client
                 if (matchData.NearOnFace != null && matchData.NearOnFace.Length > 0)
                 {
                     foundMatchDataEventArgs.NearOnFace8bitBmpByteArray = Convert.FromBase64String(matchData.NearOnFace);
-                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.NearOnFace)))
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(matchData.NearOnFace));
                     {
                         foundMatchDataEventArgs.NearOnFace = Image.FromStream(ms);
                     }
