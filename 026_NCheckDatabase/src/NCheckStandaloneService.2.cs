@@ -7,10 +7,8 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using NCheck.Core;
-using NCheck.Core.Export;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
-using NCheck.Core.Provider;
 using NCheck.Core.Reports;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
@@ -182,7 +180,7 @@ namespace NCheckDatabase
         [MethodImpl(MethodImplOptions.NoInlining)]
         private WorkHourSummary GetWorkHourSummary(Person person)
         {
-            var showWorkHourSummaryDashboard = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.showWorkHourSummaryDashboard, true);
+            var showWorkHourSummaryDashboard = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.SHOW_WORK_HOURS_CLIENT, true);
             WorkHourSummary summary = null;
             if (showWorkHourSummaryDashboard)
             {

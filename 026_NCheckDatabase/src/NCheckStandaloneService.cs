@@ -7,13 +7,12 @@ using NCheck.Core;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using NCheck.Core.Utils;
 using NCheckDatabase.Utils;
 using Prism.Ioc;
 
 namespace NCheckDatabase
 {
-    public class NCheckStandaloneService : NCheckStandaloneAdminService, INCheckStanaloneService
+    public partial class NCheckStandaloneService : NCheckStandaloneAdminService, INCheckStanaloneService
     {
         private readonly ClientInfo clientInfo;
         private readonly Settings settings;
@@ -21,7 +20,7 @@ namespace NCheckDatabase
 
         #region private variable
 
-        private static readonly ILogger log = NCheck.Core.LoggerUtil.LogManager.GetLogger();
+        private static readonly ILogger log = LoggerManager.GetLogger(typeof(NCheckStandaloneService));
         #endregion
 
         public NCheckResponse<Device> GetDevice()

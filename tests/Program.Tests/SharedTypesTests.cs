@@ -15,6 +15,7 @@ using Xunit;
 
 namespace Program.Tests
 {
+    [Collection("ContainerLocator")]
     public class SharedTypesTests
     {
         [Fact]
@@ -45,6 +46,13 @@ namespace Program.Tests
             DeviceSettingsUtils.SetServiceSetting(new ServiceSetting { Key = ServiceSettingKey.FACE_QUALITY.ToString(), Value = "80" });
             Assert.Equal(80, DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_QUALITY, 0));
             Assert.Equal(4, settings.Settings.RegistrationInfo.ServiceSettings.Count);
+        }
+
+        [Fact]
+        public void DistanceBetweenParisAndLondonIsAbout344Kilometres()
+        {
+            double distance = LocationUtils.CalculateDistance(48.8566, 51.5074, 2.3522, -0.1278);
+            Assert.InRange(distance, 343000, 344500);
         }
 
         [Fact]
