@@ -28,10 +28,10 @@ namespace NCheckDatabase
                 var reportData = db.WorkHourItemQrys.FromSqlRaw(@"SELECT P.CustomerId, P.PersonId, P.Email, P.EmployeeCode, P.FirstName, P.LastName, P.OAuth2UserID, P.IsAdmin, P.thumbnail, P.IsDeleted, P.Blocked, DATETIME(W.workDay) workDay, W.totalWorkhours
                                                 FROM(SELECT PersonID, DATE(ShiftStart) AS workDay, SUM(workHours) totalWorkhours
                                                     FROM(SELECT P.PersonID, C_IN.EventTime AS checkInTime, C_IN.EventTimeZone AS checkInTimezone, C_OUT.EventTime AS checkoutTime, C_OUT.EventTimeZone AS checkoutTimezone, C_IN.ShiftStart,
-                                                    CAST((JULIANDAY(C_OUT.EventTime) - JULIANDAY(C_IN.EventTime)) * 24 * 60 * 60 AS INTEGER)AS workHours
+                                                    CAST(ROUND((JULIANDAY(C_OUT.EventTime) - JULIANDAY(C_IN.EventTime)) * 24 * 60 * 60) AS INTEGER)AS workHours
                                                     FROM EventLogs C_IN
                                                     INNER JOIN EventLogs C_OUT ON C_IN.NextEventId = C_OUT.EventLogID
-                                                    INNER JOIN person P ON C_IN.PersonID = P.PersonID AND P.IsDeleted=false
+                                                    INNER JOIN person P ON C_IN.PersonID = P.PersonID AND P.IsDeleted=0
                                                     WHERE
                                                     C_IN.ShiftStart BETWEEN {0} AND {1} AND({2} OR C_IN.PersonID ={3}))
                                                     GROUP BY PersonID, DATE(ShiftStart)) AS W
