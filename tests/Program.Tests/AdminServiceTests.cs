@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Ionic.Zip;
+using Microsoft.Data.Sqlite;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheckDatabase;
@@ -227,6 +228,39 @@ namespace Program.Tests
             var events = EventsOn(Day);
             Assert.Equal("CHECKIN,CHECKOUT", string.Join(",", events.Select(x => x.EventType)));
             Assert.Equal(Day.AddHours(17), events[1].EventTimeLocal);
+        }
+
+        [Fact]
+        public void APreviousVersionsDatabaseIsMigrated()
+        {
+            var oldDb = Path.Combine(TempFolder("old"), "previous.db");
+            using (var connection = new SqliteConnection("Data Source=" + oldDb))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = @"CREATE TABLE user (userid INTEGER PRIMARY KEY, customerid INTEGER, firstname TEXT, lastname TEXT, email TEXT, loginname TEXT, stringfield1 TEXT, photo BLOB);
+                        CREATE TABLE identificationrecord (identificationrecordid INTEGER PRIMARY KEY, userid INTEGER, identificationtype INTEGER, identificationvalue BLOB, image BLOB);
+                        CREATE TABLE task (taskid INTEGER PRIMARY KEY);
+                        CREATE TABLE eventlog (eventlogid INTEGER PRIMARY KEY, userid INTEGER, taskid INTEGER, eventid INTEGER, nextindex INTEGER, isdeleted INTEGER, timestamp TEXT,
+                            lat TEXT, lon TEXT, address TEXT, description TEXT, taskstart TEXT, taskspanseconds INTEGER, worktimeseconds INTEGER, otsartseconds INTEGER, otendseconds INTEGER);
+                        INSERT INTO user VALUES (1, 1, 'sys', 'admin', '', 'admin', NULL, x'00');
+                        INSERT INTO user VALUES (2, 1, 'Ada', 'Tester', 'ada@example.com', 'ada', 'E1', x'0102');
+                        INSERT INTO identificationrecord VALUES (1, 2, 2, x'0708', x'09');
+                        INSERT INTO eventlog VALUES (1, 2, NULL, 1, 2, 0, '2026-03-02 09:00:00', '1.5', '2.5', 'Gate', 'in', '2026-03-02 08:00:00', 32400, 28800, 0, 0);
+                        INSERT INTO eventlog VALUES (2, 2, NULL, 2, NULL, 0, '2026-03-02 17:00:00', '1.5', '2.5', 'Gate', 'out', '2026-03-02 08:00:00', 32400, 28800, 0, 0);";
+                    command.ExecuteNonQuery();
+                }
+            }
+
+            Assert.Equal(ClientResponseCode.SUCCESS, service.MigrateDbFromPreviousVersion(oldDb).ReturnValue);
+            var person = service.FindPersonByEmployeeCode("E1").ReturnValue;
+            Assert.Equal("Ada", person.FirstName);
+            Assert.Equal(BiometricType.FACE, person.AuthenticationData.Single().Modality);
+            var events = EventsOn(Day);
+            Assert.Equal(new[] { Day.AddHours(9), Day.AddHours(17) }, events.Select(x => x.EventTime));
+            Assert.Equal(events[1].EventLogID, events[0].NextEventID);
+            Assert.Equal("in", events[0].Description);
         }
 
         private class RefusingLicensing : ILicensingService
