@@ -108,6 +108,8 @@ namespace NCheck.Core.Model
         SPOOF_DETECTED,
         PASS_NOT_AVAILABLE,
         LOCATION_RESTRICTED_NO_BYPASS,
-        PAGE_NOT_FOUND
+        PAGE_NOT_FOUND,
+        PASS_ASSIGNMENT_NOT_AVAILABLE,
+        DUPLICATE_ID_DATA
     }
 }
