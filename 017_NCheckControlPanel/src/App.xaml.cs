@@ -86,6 +86,7 @@ namespace NCheckControlPanel
             containerRegistry.RegisterInstance<IFpScannerService>(new ObrovikModuleFpScannerService());
             containerRegistry.RegisterInstance<IIrisService>(new NdmModuleIrisScannerService());
             containerRegistry.RegisterInstance<IUserIdScannerService>(new UserIdScannerService());
+            containerRegistry.RegisterSingleton<Common.UI.Domain.MQTTServer>();
             containerRegistry.RegisterInstance<IPasswordScannerService>(new PasswordCaptureSupport.Service.PasswordScanner.PasswordScannerService());
 
         }

@@ -39,6 +39,7 @@ namespace NCheckControlPanelLite
             containerRegistry.RegisterInstance<INCheckService>(new NCheckRemoteService(Common.UI.utils.SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
 
             containerRegistry.RegisterInstance<ICameraService>(new DirectShowCameraCaptureSupport.Service.Camera.DirectShowCameraService());
+            containerRegistry.RegisterSingleton<Common.UI.Domain.MQTTServer>();
         }
 
         protected override IModuleCatalog CreateModuleCatalog()
