@@ -17,8 +17,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using NCheck.Core.Service.Fp;
-using NdmCameraModule.Service.Camera;
-using NdmFpModule.Service.Fp;
+using MelreTor.Service.Camera;
+using TorlaRen.Service.Fp;
 using NCheck.Core.LocaleHelper;
 using Common.UI.utils;
 using NCheck.Core;
@@ -83,9 +83,10 @@ namespace NCheckControlPanel
             containerRegistry.RegisterInstance<INCheckService>(new NCheckRemoteService(SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
             containerRegistry.Register<IBiometricService, BiometricService>();
             containerRegistry.RegisterInstance<ICameraService>(new NdmModuleCameraService());
-            containerRegistry.RegisterInstance<IFpScannerService>(new NdmModuleFpScannerService());
+            containerRegistry.RegisterInstance<IFpScannerService>(new ObrovikModuleFpScannerService());
             containerRegistry.RegisterInstance<IIrisService>(new NdmModuleIrisScannerService());
             containerRegistry.RegisterInstance<IUserIdScannerService>(new UserIdScannerService());
+            containerRegistry.RegisterSingleton<Common.UI.Domain.MQTTServer>();
             containerRegistry.RegisterInstance<IPasswordScannerService>(new PasswordCaptureSupport.Service.PasswordScanner.PasswordScannerService());
 
         }
