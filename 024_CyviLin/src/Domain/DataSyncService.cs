@@ -30,7 +30,7 @@ namespace CyviLin.Domain
         static readonly object syncclientStateObject = new object();
         static readonly object syncReqObject = new object();
         private DateTime startTileForHeartbeat;
-        private static readonly ILogger logger = LogManagerWrapper.GetCurrentClassLogger();
+        private static readonly ILogger logger = LoggerManager.GetLogger(typeof(DataSyncService));
         private readonly IEventAggregator eventAggregator;
         private readonly INCheckAdminService localAdminService;
         private Device latestHeartbeat;
@@ -248,7 +248,7 @@ namespace CyviLin.Domain
                 if (settings.RegistrationInfo != null &&
                     settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Local)
                 {
-                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                 }
                 logger.Info("Syncing interval " + defaultSyncTime + " mins");
 
@@ -272,7 +272,7 @@ namespace CyviLin.Domain
                     {
 
                     }
-                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SynctimeIntervalInMinutes, 5);
+                    var syncMinutes = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                     logger.Info("Set sync time out to false");
                     isSyncTimeout = false;
                     syncTimeout.Interval = syncMinutes * 60 * 1000;
@@ -464,7 +464,7 @@ namespace CyviLin.Domain
             OperationProgress = 95;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.DailyShiftSchedule)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.ROSTER_ITEM)
                 .FirstOrDefault();
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
             {
@@ -489,7 +489,7 @@ namespace CyviLin.Domain
             OperationProgress = 65;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.PersonInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.PERSON)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
@@ -515,7 +515,7 @@ namespace CyviLin.Domain
             OperationProgress = 65;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.UserGroupInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.GROUPS)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
@@ -539,7 +539,7 @@ namespace CyviLin.Domain
             OperationProgress = 65;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.UserGroupMembershipInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.GROUP_MEMBERSHIPS)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
@@ -563,7 +563,7 @@ namespace CyviLin.Domain
             OperationProgress = 85;
             UpdateProgessBarSync(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.type == ApplicationResourceType.DeviceInformation)
+                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.DEVICE)
                 .FirstOrDefault();
             var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)

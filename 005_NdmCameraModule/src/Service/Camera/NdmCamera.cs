@@ -238,9 +238,9 @@ namespace NdmCameraModule.Service.Camera
             {
                 if (!_isExtracting && enable)
                 {
-                    bool CLsettind = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.FaceLivenessMode, FacePropertyDetectionModes.NONE).Equals(FacePropertyDetectionModes.NONE);
-                    bool CLVendorLiveness = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FaceLivenessMode).Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.VendorLivenessMode).Value != null;
-                    bool VendorLActive = CLVendorLiveness && DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.VendorLivenessMode, "NONE").Equals("NONE");
+                    bool CLsettind = DeviceSettingsUtils.GetValueAndCovertFor<FacePropertyDetectionModes>(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE, FacePropertyDetectionModes.NONE).Equals(FacePropertyDetectionModes.NONE);
+                    bool CLVendorLiveness = DeviceSettingsUtils.GetValueFor(ServiceSettingKey.CLIENT_FACE_LIVENESS_MODE)?.Value == null && DeviceSettingsUtils.GetValueFor(ServiceSettingKey.FACE_LIVENESS_MODE)?.Value != null;
+                    bool VendorLActive = CLVendorLiveness && DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.FACE_LIVENESS_MODE, "NONE").Equals("NONE");
 
                     _isExtracting = true;
                 }
@@ -494,10 +494,10 @@ namespace NdmCameraModule.Service.Camera
             List<(ComplianceValueType type, FacePropertyDetectionModes mode, byte threshold, byte confidence)> attributes =
                 new List<(ComplianceValueType type, FacePropertyDetectionModes mode, byte threshold, byte confidence)>();
 
-            (FacePropertyDetectionModes mode, byte threshold) livNHlevel = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.LivNH, 0);
+            (FacePropertyDetectionModes mode, byte threshold) livNHlevel = DeviceSettingsUtils.GetComplianceThreshold(ComplianceValueType.LIVENESS, 0);
             if (livNHlevel.mode != FacePropertyDetectionModes.NONE)
             {
-                attributes.Add(GetAttributeConfidence(ComplianceValueType.LivNH, livNHlevel.mode, livNHlevel.threshold));
+                attributes.Add(GetAttributeConfidence(ComplianceValueType.LIVENESS, livNHlevel.mode, livNHlevel.threshold));
             }
 
             if (!isCaptureForEnroll)
@@ -531,7 +531,7 @@ namespace NdmCameraModule.Service.Camera
             {
                 nBiometricAttributeId = NBiometricAttributeId.FaceQuality;
             }
-            else if (type == ComplianceValueType.LivNH)
+            else if (type == ComplianceValueType.LIVENESS)
             {
                 nBiometricAttributeId = NBiometricAttributeId.Liveness;
             }
@@ -681,7 +681,7 @@ namespace NdmCameraModule.Service.Camera
 
                 client.SetProperty("Faces.TokenFaceBackgroundPercentage", 80);
 
-                byte minTemplateQuality = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.MinTemplateQuality, (byte)50);
+                byte minTemplateQuality = DeviceSettingsUtils.GetValueAndCovertFor<byte>(ServiceSettingKey.FACE_QUALITY, (byte)50);
 
                 client.SetProperty("Faces.QualityThreshold", minTemplateQuality);
 
