@@ -3,6 +3,9 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Mvvm;
 using Prism.Regions;
+using NCheck.Core.Model;
+using NCheck.Licensing.Service;
+using Licensing.Views;
 
 namespace Licensing
 {
@@ -21,6 +24,13 @@ namespace Licensing
         public void OnInitialized(IContainerProvider containerProvider)
         {
 
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<ILicensingService, LicensingServiceExt>();
+            containerRegistry.RegisterForNavigation<SelectLicenseUserControl>();
+            containerRegistry.RegisterForNavigation<CheckLicenseStatusUserControl>();
         }
     }
 }

@@ -84,7 +84,7 @@ public class MainWindowViewModel : BindableBase
             var errMessage = string.Empty;
 
             var start = DateTime.Now;
-            await Task.Run(() => licensingService.Deactivate(NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME, errMessage));
+            await Task.Run(() => licensingService.Deactivate(NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME, out errMessage));
 
             var elapsedTime = DateTime.Now - start;
             var minTime = TimeSpan.FromSeconds(5);
@@ -98,7 +98,7 @@ public class MainWindowViewModel : BindableBase
     {
         switch (state)
         {
-            case LicensingState.NotLicensed:
+            case LicensingState.OBTAIN_FAILED:
                 Application.Current.Shutdown();
                 break;
             case LicensingState.Active:

@@ -180,14 +180,14 @@ namespace NCheckControlPanel.ViewModels
         {
             switch (args)
             {
-                case LicensingState.UnLicensed:
+                case LicensingState.OBTAIN_FAILED:
                     Task.Delay(2000).ContinueWith(t =>
                     {
-                        _eventAggregator.GetEvent<CheckLicenseStatusEvent>().Publish(LicensingState.UnLicensed);
+                        _eventAggregator.GetEvent<CheckLicenseStatusEvent>().Publish(LicensingState.OBTAIN_FAILED);
                     });
                     break;
 
-                case LicensingState.Licensed:
+                case LicensingState.OBTAINED:
                     _eventAggregator.GetEvent<LicenseStateEvent>().Unsubscribe(_licensingSubscriptionToken);
                     NavigationParameters np = new NavigationParameters();
                     np.Add("navigateUrl", ControlPanelUtis.SETTINGSSTR);

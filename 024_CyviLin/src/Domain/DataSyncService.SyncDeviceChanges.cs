@@ -134,7 +134,7 @@ namespace CyviLin.Domain
                     DeviceUpdate dUpd = pResp.ReturnValue.DeviceUpdates?.Where(x => x.updateType == "all")?.FirstOrDefault();
                     bool dbNeedsUpdate = dUpd != null && (DateTime.Compare(dUpd.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeServerAssignedLicense) > 0)|| !(restrictCheckin == restrictCheckpointNew);
                     bool haveOfflineLogs = licenseConfig.LicenseStatusLogs != null && licenseConfig.LicenseStatusLogs.Count > 0;
-                    bool licenseModeChanged = restrictCheckpointNew && licenseConfig.LicenseMode == LicenseActivatioMode.Activation;
+                    bool licenseModeChanged = restrictCheckpointNew && licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL;
                     bool requestLicense = dbNeedsUpdate || licenseModeChanged;
                     if (requestLicense || haveOfflineLogs)
                     {

@@ -23,7 +23,7 @@ namespace LiteLicensing.Service
             return "Activation is not supported";
         }
 
-        public void Deactivate(string appName, string errorMessage)
+        public void Deactivate(string appName, out string errorMessage)
         {
             throw new NotSupportedException();
         }

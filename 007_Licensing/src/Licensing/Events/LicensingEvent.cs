@@ -15,5 +15,7 @@ namespace Licensing.Events
         UNKNOWN,
         OBTAIN_FAILED,
         OBTAINED,
+        Active,
+        Trial,
     }
 }

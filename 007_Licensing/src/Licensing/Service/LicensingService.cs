@@ -2,6 +2,7 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using Neurotec;
 using Neurotec.Licensing;
 using Prism.Events;
@@ -143,7 +144,7 @@ namespace Licensing.Service
             return false;
         }
 
-        public virtual void Deactivate(string appName, string errorMessage)
+        public virtual void Deactivate(string appName, out string errorMessage)
         {
             try
             {
@@ -156,7 +157,7 @@ namespace Licensing.Service
 
                 if (Directory.Exists(directory))
                 {
-                    if (config.LicenseMode == LicenseActivatioMode.SERIAL)
+                    if (config.LicenseMode == LicenseActivatioMode.LICENSE)
                     {
                         foreach (string filePath in Directory.EnumerateFiles(
                            directory, "*.lic"))
@@ -209,7 +210,7 @@ namespace Licensing.Service
             errorMessage = null;
 
 
-            if (activatioMode == LicenseActivatioMode.SERIAL)
+            if (activatioMode == LicenseActivatioMode.LICENSE)
             {
                 Log.Info("Activating license. LicenseActivatioMode is " + activatioMode.ToString());
 
@@ -287,7 +288,7 @@ namespace Licensing.Service
 
                 Directory.CreateDirectory(LicenseUtil.GetLicenseFolder(URLUtils.ApplicationConfig.APPLICATION_NAME));
 
-                if (activatioMode == LicenseActivatioMode.SERIAL )
+                if (activatioMode == LicenseActivatioMode.LICENSE )
                 {
                     File.WriteAllText(LicenseUtil.GetLicenseFilePath(URLUtils.ApplicationConfig.APPLICATION_NAME, sanitizedFileName), licenseTextToSave);
                     config.SaveConfig(URLUtils.ApplicationConfig.APPLICATION_NAME);
@@ -388,7 +389,7 @@ namespace Licensing.Service
                             var lastStatusLog = config.LicenseStatusLogs.LastOrDefault();
                             if(lastStatusLog != null)
                             {
-                                if (lastStatusLog.Status == LicenseStatus.LICENSE_DEACTIVATION_FAILED || lastStatusLog.Status == LicenseStatus.LICENSE_DEACTIVATED_SUCCESSFULLY)
+                                if (lastStatusLog.Status == LicenseStatus.DEACTIVATION_FAILED || lastStatusLog.Status == LicenseStatus.DEACTIVATED)
                                 {
                                     errorMessage = lastStatusLog.Message;
                                 }
@@ -402,7 +403,7 @@ namespace Licensing.Service
                     }
                     else
                     {
-                        Deactivate(URLUtils.ApplicationConfig.APPLICATION_NAME, errorMessage);
+                        Deactivate(URLUtils.ApplicationConfig.APPLICATION_NAME, out errorMessage);
 
                     }
                     Log.Info("Deactivation errors:\n" + errorMessage);

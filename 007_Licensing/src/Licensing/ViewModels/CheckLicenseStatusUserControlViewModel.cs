@@ -6,6 +6,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -92,11 +93,11 @@ namespace Licensing.ViewModels
 
                     var netlicensingConfigLicense = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
 
-                    if (licenseConfig.LicenseMode == LicenseActivatioMode.NOT_ACTIVATED)
+                    if (licenseConfig.LicenseMode == LicenseActivatioMode.NONE)
                     {
                         try
                         {
-                            licenseConfig.LicenseMode = LicenseActivatioMode.ACTIVATED_CLOUD;
+                            licenseConfig.LicenseMode = LicenseActivatioMode.TRIAL;
                             licenseConfig.SaveConfig(_clientInfo.Application);
                         }
                         catch (Exception e)
@@ -110,9 +111,9 @@ namespace Licensing.ViewModels
                     if (!isCloudActivationChanged)
                     {
                         licenseConfig = LicenseConfig.ReadConfig(_clientInfo.Application);
-                        if (licenseConfig.LicenseMode != LicenseActivatioMode.NOT_ACTIVATED)
+                        if (licenseConfig.LicenseMode != LicenseActivatioMode.NONE)
                         {
-                            isLicenseObtained = _licensingService.ObtainClientLicense(_clientInfo.Application, licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_CLOUD);
+                            isLicenseObtained = _licensingService.ObtainClientLicense(_clientInfo.Application, licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL);
 
                         }
                     }
@@ -194,12 +195,12 @@ namespace Licensing.ViewModels
 
             var licenseConfig = LicenseConfig.ReadConfig(_clientInfo.Application);
 
-            var licClient = licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_JAVA ? licenseConfig.License : null;
+            var licClient = licenseConfig.LicenseMode == LicenseActivatioMode.LICENSE ? licenseConfig.License : null;
             var lstatus = licenseConfig.LicenseStatusLogs;
 
             try
             {
-                if (licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_JAVA && licClient != null && licenseConfig.File == null)
+                if (licenseConfig.LicenseMode == LicenseActivatioMode.LICENSE && licClient != null && licenseConfig.File == null)
                 {
                     var version = licenseConfig.Parameters?.FirstOrDefault(x => x.Name.Equals("Version"))?.Value;
                     if (version == null)
@@ -231,7 +232,7 @@ namespace Licensing.ViewModels
                         License = new LicenseContent() { File = licenseConfig.File, ClientActivatedLicense = licClient },
                         LicenseStatus = lstatus != null && lstatus.Count > 0 ? lstatus : null
                     });
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Ok)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         if (lstatus != null && lstatus.Count > 0)
                         {
@@ -269,7 +270,7 @@ namespace Licensing.ViewModels
                         Log.Info($"Server license enabled {isLicenseEnabled}. Expiry time: {activatedLicense?.ExpiredAt}");
                         var response = await _licensingService.CheckNDeactivate();
                         licenseConfig = LicenseConfig.ReadConfig(_clientInfo.Application);
-                        if (licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_CLOUD)
+                        if (licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL)
                         {
                             Log.Info("Client license is deactivated \n" + response);
                             return true;
@@ -284,14 +285,14 @@ namespace Licensing.ViewModels
                 {
                     licenseConfig = LicenseConfig.ReadConfig(_clientInfo.Application);
                     if (isLicenseEnabled
-                        && licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_CLOUD
+                        && licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL
                         && activatedLicense?.File != null
                         && (activatedLicense == null || activatedLicense.ExpiredAt == null || activatedLicense.ExpiredAt > DateTime.Now))
                     {
                         string error = string.Empty;
-                        _licensingService.ActivateLicense(Encoding.ASCII.GetString(activatedLicense?.File), LicenseActivatioMode.ACTIVATED_JAVA, out error, true);
+                        _licensingService.ActivateLicense(Encoding.ASCII.GetString(activatedLicense?.File), LicenseActivatioMode.LICENSE, out error, true);
                         licenseConfig = LicenseConfig.ReadConfig(_clientInfo.Application);
-                        if (licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_JAVA)
+                        if (licenseConfig.LicenseMode == LicenseActivatioMode.LICENSE)
                         {
                             Log.Info("Server license is activated\n" + error + " ");
                             return true;
@@ -301,7 +302,7 @@ namespace Licensing.ViewModels
                             Log.Info("Server license activation failed\n" + error);
                         }
                     }
-                    else if (isLicenseEnabled && licenseConfig.LicenseMode == LicenseActivatioMode.ACTIVATED_CLOUD)
+                    else if (isLicenseEnabled && licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL)
                     {
                         Log.Info(
                             $"Cannot activate license, License is empty : {activatedLicense?.File != null} , License Mode: {licenseConfig.LicenseMode}, Server license Expiry {activatedLicense?.ExpiredAt}");

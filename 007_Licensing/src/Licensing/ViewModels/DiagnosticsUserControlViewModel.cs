@@ -3,6 +3,7 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;

@@ -276,7 +276,7 @@ namespace Licensing.ViewModels
             try
             {
                 string Log_path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SentiVeillance)) == 0)
+                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0)
                 {
                     Log_path = Path.Combine(Log_path, ApplicationConfig.APPLICATION_NAME);
                 }
@@ -371,7 +371,7 @@ namespace Licensing.ViewModels
             }
             else if (IsLicenseFile)
             {
-                ActivationFrom = LicenseActivatioMode.ONLINE;
+                ActivationFrom = LicenseActivatioMode.LICENSE;
             }
             else if (IsDongle)
             {
@@ -379,16 +379,16 @@ namespace Licensing.ViewModels
             }
             else
             {
-                ActivationFrom = LicenseActivatioMode.ONLINE;
+                ActivationFrom = LicenseActivatioMode.LICENSE;
             }
 
-            CanChangeCurrentMode = CurrentMode != LicenseActivatioMode.ONLINE && CurrentMode != LicenseActivatioMode.DONGLE;
+            CanChangeCurrentMode = CurrentMode != LicenseActivatioMode.LICENSE && CurrentMode != LicenseActivatioMode.DONGLE;
             IsActivatedDongle = CurrentMode == LicenseActivatioMode.DONGLE;
 
             IsActivationChanged = LicenseConfig.IsUpdated(_clientInfo.Application, _LicManStartTime);
 
             IsActivationError = !string.IsNullOrWhiteSpace(errorMessage);
-            return !IsBusy && ((ActivationFrom == LicenseActivatioMode.ONLINE && CurrentMode == LicenseActivatioMode.TRIAL && ((IsLicenseText && !string.IsNullOrWhiteSpace(_licenseText)) || (IsLicenseFile && !string.IsNullOrWhiteSpace(_licenseFilePath)))) || (ActivationFrom == LicenseActivatioMode.DONGLE && CurrentMode == LicenseActivatioMode.TRIAL));
+            return !IsBusy && ((ActivationFrom == LicenseActivatioMode.LICENSE && CurrentMode == LicenseActivatioMode.TRIAL && ((IsLicenseText && !string.IsNullOrWhiteSpace(_licenseText)) || (IsLicenseFile && !string.IsNullOrWhiteSpace(_licenseFilePath)))) || (ActivationFrom == LicenseActivatioMode.DONGLE && CurrentMode == LicenseActivatioMode.TRIAL));
         }
 
         private async void ContinueActivation()
@@ -407,7 +407,7 @@ namespace Licensing.ViewModels
 
                     Log.Info("Activating license. LicenseActivatioMode is " + ActivationFrom.ToString());
 
-                    if (ActivationFrom == LicenseActivatioMode.ONLINE)
+                    if (ActivationFrom == LicenseActivatioMode.LICENSE)
                     {
                         if (IsLicenseFile)
                         {
@@ -500,7 +500,7 @@ namespace Licensing.ViewModels
 
             switch (config.LicenseMode)
             {
-                case LicenseActivatioMode.ONLINE:
+                case LicenseActivatioMode.LICENSE:
                     IsLicenseText = !IsLicenseFile;
                     break;
                 case LicenseActivatioMode.DONGLE:
@@ -528,7 +528,7 @@ namespace Licensing.ViewModels
                 if (_licensingService.IsLicenseEnabled && !_licensingService.IsFree() && _licensingService.IsTrial())
                 {
                     string timeRemaining = string.Empty;
-                    var scope = string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SentiVeillance)) == 0 ? "SentiVeillance" : "NCheck";
+                    var scope = string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0 ? "SentiVeillance" : "NCheck";
                     int trialState = LicenseUtil.GetTrialTime(out timeRemaining, scope);
                     if (trialState == 0)
                     {

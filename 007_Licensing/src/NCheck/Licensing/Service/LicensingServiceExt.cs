@@ -1,7 +1,6 @@
 using Licensing.Util;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
-using NCheck.Core.Model.UpdateApplication;
 using NCheck.Core.Resources;
 using NCheck.Core.Util;
 using NCheck.Core.Util.URLUtils;
@@ -56,7 +55,7 @@ namespace NCheck.Licensing.Service
             {   
                 var licenseConfig = LicenseConfig.ReadConfig(_clientInfo.Application);
                 var cameraCount = licenseConfig?.Parameters?.FirstOrDefault(x => x.Name.Equals("CameraCount"));
-                if (licenseConfig.LicenseMode == LicenseActivatioMode.UnSpecified || !_isObtained || cameraCount == null)
+                if (licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL || !_isObtained || cameraCount == null)
                     return 10;
                 return (int)(cameraCount.Value);
                 
@@ -102,7 +101,7 @@ namespace NCheck.Licensing.Service
 
                 if (StartMode == false)
                 {
-                    if(licenseConfig.LicenseMode == LicenseActivatioMode.Float)
+                    if(licenseConfig.LicenseMode == LicenseActivatioMode.DONGLE)
                     {
                         if (licenseConfig.Port > 0)
                         {
@@ -201,9 +200,9 @@ namespace NCheck.Licensing.Service
             }
         }
 
-        public override void Deactivate(string appName, string errorMessage)
+        public override void Deactivate(string appName, out string errorMessage)
         {
-            var licenseStatus = LicenseStatus.Deactivation_Error;
+            var licenseStatus = LicenseStatus.DEACTIVATION_FAILED;
             errorMessage = string.Empty;
             string license = null;
             try
@@ -213,7 +212,7 @@ namespace NCheck.Licensing.Service
                 string licenseFile = LicenseUtil.GetLicenseFilePath(appName);
 
                 Log.Info("Check for file exist for deactivation");
-                if (config.LicenseMode == LicenseActivatioMode.FileOrText)
+                if (config.LicenseMode == LicenseActivatioMode.LICENSE)
                 {
                     if (System.IO.File.Exists(licenseFile))
                     {
@@ -251,7 +250,7 @@ namespace NCheck.Licensing.Service
                                 {
                                     foreach (var secondary in secondaries)
                                     {
-                                        OnlineDeactivateSerialLicense(secondary.Value, secondary.Key + "_" + licenseFile, errMessages);
+                                        OnlineDeactivateSerialLicense(secondary.Value, Path.Combine(Path.GetDirectoryName(licenseFile), secondary.Key + "_" + Path.GetFileName(licenseFile)), errMessages);
                                     }
 
                                 }
@@ -263,7 +262,7 @@ namespace NCheck.Licensing.Service
                             }
                             else
                             {
-                                licenseStatus = LicenseStatus.Deactivation_Success;
+                                licenseStatus = LicenseStatus.DEACTIVATED;
                             }
                         }
                     }
@@ -272,9 +271,9 @@ namespace NCheck.Licensing.Service
                         errorMessage = "License file is not found";
                     }
                 }
-                else if (config.LicenseMode == LicenseActivatioMode.Float)
+                else if (config.LicenseMode == LicenseActivatioMode.DONGLE)
                 {
-                    licenseStatus = LicenseStatus.Deactivation_Success;
+                    licenseStatus = LicenseStatus.DEACTIVATED;
                 }
             }
             catch (Exception ex)
@@ -288,9 +287,9 @@ namespace NCheck.Licensing.Service
                 var licensed = config.File != null ? config.File : (string.IsNullOrWhiteSpace(license) ? null : System.Text.Encoding.ASCII.GetBytes(license));
                 var code = licensed == null ? null : (BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(licensed)).Replace("-", "").ToLower());
 
-                if (licenseStatus == LicenseStatus.Deactivation_Success)
+                if (licenseStatus == LicenseStatus.DEACTIVATED)
                 {
-                    config.LicenseMode = LicenseActivatioMode.UnSpecified;
+                    config.LicenseMode = LicenseActivatioMode.TRIAL;
                     config.CloudLicense = false;
                     config.File = null;
 
@@ -369,13 +368,13 @@ namespace NCheck.Licensing.Service
             Log.Info("Check license type");
             if (string.IsNullOrWhiteSpace(licenseText))
             {
-                return LicenseFileType.Unknown;
+                return LicenseFileType.OTHER;
             }
             try
             {
                 var ser = (new global::Licensing.Service.NCheckSerialFile(licenseText, false));
                 if (ser != null)
-                    return LicenseFileType.NCheckSerial;
+                    return LicenseFileType.SERIAL_FILE;
              
                    
             }
@@ -403,19 +402,19 @@ namespace NCheck.Licensing.Service
                 {
                     Log.Error("Not a valid license.");
                     Log.Error(ex);
-                    return LicenseFileType.Unknown;
+                    return LicenseFileType.OTHER;
                 }
             }
 
             if (ret == (int)NLicenseInfoType.EVALUATION || ret == (int)NLicenseInfoType.TRIAL)
             {
-                return LicenseFileType.Serial;
+                return LicenseFileType.SERIAL_NUMBER;
             }
             if (ret == (int)NLicenseInfoType.NODE || ret == (int)NLicenseInfoType.FLOATINGADDITIONAL)
             {
-                return LicenseFileType.License;
+                return LicenseFileType.INTERNET_LICENSE;
             }
-            return LicenseFileType.Unknown;
+            return LicenseFileType.OTHER;
 
 
 
@@ -424,14 +423,14 @@ namespace NCheck.Licensing.Service
         {
             errorMessage = $"Activating license: {LicenseText} Mode: {activationFrom}";
             string generatedLicense = null;
-            var licenseStatus = LicenseStatus.Activation_Error;
+            var licenseStatus = LicenseStatus.ACTIVATION_FAILED;
 
 
-            if (activationFrom == LicenseActivatioMode.FileOrText)
+            if (activationFrom == LicenseActivatioMode.LICENSE)
             {
                 int cameraCount = 0;
                 var licensetype = GetLicenseFileType(LicenseText);
-                if (licensetype == LicenseFileType.Unknown)
+                if (licensetype == LicenseFileType.OTHER)
                 {
                     errorMessage += "\nInvalid license : " + LicenseText;
                 }
@@ -439,7 +438,7 @@ namespace NCheck.Licensing.Service
                 {
                     try
                     {                    
-                        if (licensetype == LicenseFileType.NCheckSerial)
+                        if (licensetype == LicenseFileType.SERIAL_FILE)
                         {
                             Log.Info("Serial number license");
                             var nsf = new global::Licensing.Service.NCheckSerialFile(LicenseText, false);
@@ -457,7 +456,7 @@ namespace NCheck.Licensing.Service
                                 ActivateSerailNCheckSerial(out errorMessage, out generatedLicense, out cameraCount, nsf);
                             }
                         }
-                        if (licensetype == LicenseFileType.Serial)
+                        if (licensetype == LicenseFileType.SERIAL_NUMBER)
                         {
                             Log.Info("Activating serial number license from license text");
                             if (ActivateSerialNumber(LicenseText, out generatedLicense, out errorMessage))
@@ -466,7 +465,7 @@ namespace NCheck.Licensing.Service
                             }
                         }
 
-                        if (licensetype == LicenseFileType.License)
+                        if (licensetype == LicenseFileType.INTERNET_LICENSE)
                         {
                             generatedLicense = LicenseText.ToUpper();
                             cameraCount = GetSurveillanceCameraCount(generatedLicense);
@@ -481,12 +480,12 @@ namespace NCheck.Licensing.Service
                             licenseConfig.CloudLicense = isServerAssigned;
                             licenseConfig.LicenseMode = activationFrom;
                             licenseConfig.File = System.Text.Encoding.ASCII.GetBytes(LicenseText);
-                            if (string.Compare(ApplicationConfig.APPLICATION_NAME, ApplicationConfig.GetApplicationNameFor(ClientType.Surveillance)) == 0)
+                            if (string.Compare(ApplicationConfig.APPLICATION_NAME, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0)
                             {
                                 licenseConfig.SetParameter("CameraCount", cameraCount);
                             }
                             licenseConfig.SaveConfig(ApplicationConfig.APPLICATION_NAME);
-                            licenseStatus = LicenseStatus.Activation_Success;
+                            licenseStatus = LicenseStatus.ACTIVATED;
                         }
 
                     }
@@ -505,12 +504,12 @@ namespace NCheck.Licensing.Service
                     licenseConfig.CloudLicense = isServerAssigned;
                     licenseConfig.File = null;
                     System.IO.File.Delete(LicenseUtil.GetLicenseFilePath(ApplicationConfig.APPLICATION_NAME));
-                    if (string.Compare(ApplicationConfig.APPLICATION_NAME, ApplicationConfig.GetApplicationNameFor(ClientType.Surveillance)) == 0)
+                    if (string.Compare(ApplicationConfig.APPLICATION_NAME, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0)
                     {
                         licenseConfig.SetParameter("CameraCount", GetSurveillanceCameraCount());
                     }
                     licenseConfig.SaveConfig(ApplicationConfig.APPLICATION_NAME);
-                    licenseStatus = LicenseStatus.Activation_Success;
+                    licenseStatus = LicenseStatus.ACTIVATED;
                 }
                 catch (Exception ex)
                 {

@@ -18,7 +18,7 @@ namespace NCheck.Core.Model
 
         Task<string> CheckNDeactivate();
 
-        void Deactivate(string appName, string errorMessage);
+        void Deactivate(string appName, out string errorMessage);
 
         void ActivateLicense(string LicenseText, LicenseActivatioMode activationFrom, out string errorMessage, bool isServerAssigned = false);
     }

@@ -8,5 +8,6 @@ namespace NCheck.Core.Model
         ACTIVATION_FAILED,
         DEACTIVATION_FAILED,
         RELEASED=5,
+        Expired,
     }
 }

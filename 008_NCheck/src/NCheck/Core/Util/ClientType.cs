@@ -5,7 +5,8 @@ namespace NCheck.Core.Util
         public enum ClientType
         {
             STANDARD,
-            SURVEILLANCE
+            SURVEILLANCE,
+            COMMAND_CENTER
 
         }
     }
