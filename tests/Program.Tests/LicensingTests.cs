@@ -21,6 +21,9 @@ using Prism.Ioc;
 using Prism.Unity;
 using Xunit;
 
+// Every test class here sets the one ContainerLocator, and these tests share the full edition's licence folder.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Program.Tests
 {
     // The full edition's licence service as LicensingModule registers it. Every licence check stays in force here:
@@ -47,6 +50,15 @@ namespace Program.Tests
             // What LicensingModule.RegisterTypes registers besides its two views (WPF types, which cannot load here).
             registry.RegisterSingleton<ILicensingService, LicensingServiceExt>();
             return ContainerLocator.Container.Resolve<ILicensingService>();
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private static void WriteLicenceFile(string app, string text)
@@ -138,6 +150,143 @@ namespace Program.Tests
             var log = after.LicenseStatusLogs.Last();
             Assert.Equal(LicenseStatus.DEACTIVATION_FAILED, log.Status);
             Assert.Equal(error, log.Message);
+        }
+
+        // CheckLicenseStatusUserControlViewModel's licence state check, in the full edition's own application folder
+        // (the view model and the service mix the client's name and APPLICATION_NAME, which are one in the program).
+        // UpdateCloudLicense is the logic below the screen; the method that calls it also shows message boxes and
+        // restarts the program, which need WPF.
+        private static bool CheckLicenseState(Settings settings, LicenseConfig config, string licenceFileText)
+        {
+            string app = ApplicationConfig.APPLICATION_NAME;
+            string folder = LicenseUtil.GetLicenseFolder(app);
+            string configFile = Path.Combine(folder, "config.xml");
+            string licenceFile = LicenseUtil.GetLicenseFilePath(app);
+            Directory.CreateDirectory(folder);
+            var saved = new[] { configFile, licenceFile }.Select(f => File.Exists(f) ? File.ReadAllBytes(f) : null).ToArray();
+            try
+            {
+                File.Delete(licenceFile);
+                if (licenceFileText != null)
+                {
+                    File.WriteAllText(licenceFile, licenceFileText);
+                }
+                config.SaveConfig(app);
+                StartProgram(app, settings);
+                ContainerLocator.Current.RegisterInstance<INCheckService>(new NCheckRemoteService(), "NCheckRemoteService");
+                var viewModel = new CheckLicenseStatusUserControlViewModel(null, ContainerLocator.Container.Resolve<IEventAggregator>());
+                var check = typeof(CheckLicenseStatusUserControlViewModel).GetMethod("UpdateCloudLicense", BindingFlags.NonPublic | BindingFlags.Instance);
+                return ((System.Threading.Tasks.Task<bool>)check.Invoke(viewModel, null)).Result;
+            }
+            finally
+            {
+                resultConfig = LicenseConfig.ReadConfig(app);
+                resultLicenceFile = File.Exists(licenceFile) ? File.ReadAllText(licenceFile) : null;
+                foreach (var (file, bytes) in new[] { configFile, licenceFile }.Zip(saved, (f, b) => (f, b)))
+                {
+                    if (bytes == null) File.Delete(file); else File.WriteAllBytes(file, bytes);
+                }
+            }
+        }
+
+        private static LicenseConfig resultConfig;
+        private static string resultLicenceFile;
+
+        private static Settings LicenceSettings(bool isLocalLicense, LicenseContent offlineLicense = null, int port = 0)
+        {
+            var settings = new NCheckSettings(NewApp()).Settings;
+            settings.RegistrationInfo = new RegistrationInfo();
+            settings.RegistrationInfo.ServerUrl = "http://127.0.0.1:" + port + "/";
+            settings.RegistrationInfo.DeviceUsername = "device";
+            settings.RegistrationInfo.DevicePassword = "secret";
+            settings.RegistrationInfo.OfflineNewServerLicense = offlineLicense;
+            settings.RegistrationInfo.ServiceSettings = new List<ServiceSetting>
+            {
+                new ServiceSetting { Key = ServiceSettingKey.IsLocalLicense.ToString(), Value = isLocalLicense.ToString() },
+                new ServiceSetting { Key = ServiceSettingKey.LICENSE_ENABLED.ToString(), Value = "True" },
+            };
+            return settings;
+        }
+
+        [Fact]
+        public void OfflineLicenceInSettingsIsRefusedAndTrialStays()
+        {
+            var offline = new LicenseContent { File = Encoding.ASCII.GetBytes("server licence") };
+            var config = new LicenseConfig { LicenseMode = LicenseActivatioMode.TRIAL };
+
+            Assert.False(CheckLicenseState(LicenceSettings(true, offline), config, null));
+
+            Assert.Equal(LicenseActivatioMode.TRIAL, resultConfig.LicenseMode);
+            Assert.Null(resultConfig.File);
+            Assert.Null(resultLicenceFile);
+        }
+
+        [Fact]
+        public void ExpiredLicenceIsDeactivatedAndTheRefusalIsLogged()
+        {
+            var file = Encoding.ASCII.GetBytes("server licence");
+            var expired = new LicenseContent { File = file, ExpiredAt = DateTime.Now.AddDays(-1) };
+            var config = new LicenseConfig { LicenseMode = LicenseActivatioMode.LICENSE, File = file };
+
+            Assert.False(CheckLicenseState(LicenceSettings(true, expired), config, "not a licence"));
+
+            // The SDK refuses the online deactivation: the licence and its mode stay, and the refusal is logged.
+            Assert.Equal(LicenseActivatioMode.LICENSE, resultConfig.LicenseMode);
+            Assert.Equal("not a licence", resultLicenceFile);
+            var log = resultConfig.LicenseStatusLogs.Last();
+            Assert.Equal(LicenseStatus.DEACTIVATION_FAILED, log.Status);
+            Assert.False(string.IsNullOrEmpty(log.Message));
+        }
+
+        [Fact]
+        public void ServerAnswerThroughUpdateLicenseTakesTheStatusLogs()
+        {
+            int port = FreePort();
+            using (var server = new AttendanceServer.AttendanceServer(port, "device", "secret"))
+            {
+                server.Start();
+                var config = new LicenseConfig { LicenseMode = LicenseActivatioMode.TRIAL };
+                config.LicenseStatusLogs.Add(new LicenseStatusLog { Status = LicenseStatus.DEACTIVATION_FAILED, Message = "refused", StatusTime = DateTime.UtcNow });
+                var settings = LicenceSettings(false, null, port);
+
+                Assert.False(CheckLicenseState(settings, config, null));
+
+                var uploaded = Assert.Single(server.LicenseStatusLogs);
+                Assert.Equal("DEACTIVATION_FAILED", (string)uploaded["status"]);
+                Assert.Equal("refused", (string)uploaded["message"]);
+                Assert.Empty(resultConfig.LicenseStatusLogs);
+                Assert.Equal(LicenseActivatioMode.TRIAL, resultConfig.LicenseMode);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticsReportIsBuilt()
+        {
+            StartProgram(NewApp());
+            var proxy = WebRequest.DefaultWebProxy;
+            // The report looks up the public address at a fixed outside site: here the look-up goes to a closed local port.
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+            try
+            {
+                var viewModel = new DiagnosticsUserControlViewModel(null);
+                viewModel.RefreshCommand.Execute(null);
+                for (int i = 0; i < 600 && (viewModel.IsBusy || string.IsNullOrEmpty(viewModel.DiagnosticText)); i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+
+                string report = viewModel.DiagnosticText;
+                Assert.StartsWith("#License: Commercial", report);
+                Assert.Contains("#Installation directory : " + AppDomain.CurrentDomain.BaseDirectory, report);
+                Assert.Contains("#IP address : Failed to detect public ip address", report);
+                // The .NET versions come from RegistryKey.OpenRemoteBaseKey, which Mono does not implement: the report ends there.
+                Assert.Contains("#.Net frameworks : ", report);
+                Assert.True(viewModel.SaveCommand.CanExecute(null));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
         }
     }
 }
