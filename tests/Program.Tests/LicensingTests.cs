@@ -156,7 +156,7 @@ namespace Program.Tests
         // (the view model and the service mix the client's name and APPLICATION_NAME, which are one in the program).
         // UpdateCloudLicense is the logic below the screen; the method that calls it also shows message boxes and
         // restarts the program, which need WPF.
-        private static bool CheckLicenseState(Settings settings, LicenseConfig config, string licenceFileText)
+        private static (bool changed, LicenseConfig config, string licenceFile) CheckLicenseState(Settings settings, LicenseConfig config, string licenceFileText)
         {
             string app = ApplicationConfig.APPLICATION_NAME;
             string folder = LicenseUtil.GetLicenseFolder(app);
@@ -176,21 +176,23 @@ namespace Program.Tests
                 ContainerLocator.Current.RegisterInstance<INCheckService>(new NCheckRemoteService(), "NCheckRemoteService");
                 var viewModel = new CheckLicenseStatusUserControlViewModel(null, ContainerLocator.Container.Resolve<IEventAggregator>());
                 var check = typeof(CheckLicenseStatusUserControlViewModel).GetMethod("UpdateCloudLicense", BindingFlags.NonPublic | BindingFlags.Instance);
-                return ((System.Threading.Tasks.Task<bool>)check.Invoke(viewModel, null)).Result;
+                bool changed = ((System.Threading.Tasks.Task<bool>)check.Invoke(viewModel, null)).Result;
+                return (changed, LicenseConfig.ReadConfig(app), File.Exists(licenceFile) ? File.ReadAllText(licenceFile) : null);
             }
             finally
             {
-                resultConfig = LicenseConfig.ReadConfig(app);
-                resultLicenceFile = File.Exists(licenceFile) ? File.ReadAllText(licenceFile) : null;
-                foreach (var (file, bytes) in new[] { configFile, licenceFile }.Zip(saved, (f, b) => (f, b)))
+                File.Delete(configFile);
+                File.Delete(licenceFile);
+                if (saved[0] != null)
                 {
-                    if (bytes == null) File.Delete(file); else File.WriteAllBytes(file, bytes);
+                    File.WriteAllBytes(configFile, saved[0]);
+                }
+                if (saved[1] != null)
+                {
+                    File.WriteAllBytes(licenceFile, saved[1]);
                 }
             }
         }
-
-        private static LicenseConfig resultConfig;
-        private static string resultLicenceFile;
 
         private static Settings LicenceSettings(bool isLocalLicense, LicenseContent offlineLicense = null, int port = 0)
         {
@@ -214,11 +216,13 @@ namespace Program.Tests
             var offline = new LicenseContent { File = Encoding.ASCII.GetBytes("server licence") };
             var config = new LicenseConfig { LicenseMode = LicenseActivatioMode.TRIAL };
 
-            Assert.False(CheckLicenseState(LicenceSettings(true, offline), config, null));
+            var (changed, result, licenceFile) = CheckLicenseState(LicenceSettings(true, offline), config, null);
 
-            Assert.Equal(LicenseActivatioMode.TRIAL, resultConfig.LicenseMode);
-            Assert.Null(resultConfig.File);
-            Assert.Null(resultLicenceFile);
+            // The licence the settings hold is refused (no native licence library answers): the trial stays.
+            Assert.False(changed);
+            Assert.Equal(LicenseActivatioMode.TRIAL, result.LicenseMode);
+            Assert.Null(result.File);
+            Assert.Null(licenceFile);
         }
 
         [Fact]
@@ -228,12 +232,13 @@ namespace Program.Tests
             var expired = new LicenseContent { File = file, ExpiredAt = DateTime.Now.AddDays(-1) };
             var config = new LicenseConfig { LicenseMode = LicenseActivatioMode.LICENSE, File = file };
 
-            Assert.False(CheckLicenseState(LicenceSettings(true, expired), config, "not a licence"));
+            var (changed, result, licenceFile) = CheckLicenseState(LicenceSettings(true, expired), config, "not a licence");
+            Assert.False(changed);
 
             // The SDK refuses the online deactivation: the licence and its mode stay, and the refusal is logged.
-            Assert.Equal(LicenseActivatioMode.LICENSE, resultConfig.LicenseMode);
-            Assert.Equal("not a licence", resultLicenceFile);
-            var log = resultConfig.LicenseStatusLogs.Last();
+            Assert.Equal(LicenseActivatioMode.LICENSE, result.LicenseMode);
+            Assert.Equal("not a licence", licenceFile);
+            var log = result.LicenseStatusLogs.Last();
             Assert.Equal(LicenseStatus.DEACTIVATION_FAILED, log.Status);
             Assert.False(string.IsNullOrEmpty(log.Message));
         }
@@ -249,13 +254,14 @@ namespace Program.Tests
                 config.LicenseStatusLogs.Add(new LicenseStatusLog { Status = LicenseStatus.DEACTIVATION_FAILED, Message = "refused", StatusTime = DateTime.UtcNow });
                 var settings = LicenceSettings(false, null, port);
 
-                Assert.False(CheckLicenseState(settings, config, null));
+                var (changed, result, _) = CheckLicenseState(settings, config, null);
+                Assert.False(changed);
 
                 var uploaded = Assert.Single(server.LicenseStatusLogs);
                 Assert.Equal("DEACTIVATION_FAILED", (string)uploaded["status"]);
                 Assert.Equal("refused", (string)uploaded["message"]);
-                Assert.Empty(resultConfig.LicenseStatusLogs);
-                Assert.Equal(LicenseActivatioMode.TRIAL, resultConfig.LicenseMode);
+                Assert.Empty(result.LicenseStatusLogs);
+                Assert.Equal(LicenseActivatioMode.TRIAL, result.LicenseMode);
             }
         }
 
