@@ -22,6 +22,7 @@ using Xunit;
 namespace Program.Tests
 {
     // The capture modules as 017 creates them, on the biometric SDK stand-in.
+    [Collection("ContainerLocator")]
     public class CaptureModuleTests
     {
         private static Settings StartProgram()
@@ -147,7 +148,7 @@ namespace Program.Tests
                 NDeviceManager.UnplugDevice(device);
             }
         }
-    
+
         // A program that starts with the camera's loggers, logs one face image to each and lists the ICAO parameters.
         private const string LoggerProgram = @"
 using System;
@@ -180,10 +181,10 @@ public static class LoggerProgram
             var appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
             Directory.CreateDirectory(appData);
             File.WriteAllText(Path.Combine(appData, "icao.conf"), "Faces.IcaoSharpnessThreshold 30\n");
+            var output = Path.GetDirectoryName(typeof(NdmCamera).Assembly.Location);
+            var program = Path.Combine(output, app + ".exe");
             try
             {
-                var output = Path.GetDirectoryName(typeof(NdmCamera).Assembly.Location);
-                var program = Path.Combine(output, app + ".exe");
                 var options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", Path.Combine(output, "NdmCameraModule.dll"), Path.Combine(output, "Neurotec.dll") }, program) { GenerateExecutable = true };
                 var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, LoggerProgram);
                 Assert.False(compiled.Errors.HasErrors);
@@ -193,7 +194,7 @@ public static class LoggerProgram
                     File.WriteAllBytes(image, picture.Save(NImageFormat.Jpeg).ToArray());
                 }
 
-                var start = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" \"enableFaceImageLogging={3}\" \"icao={4}\"", program, app, image, Path.Combine(work, "faces"), Path.Combine(work, "icao")))
+                var start = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" enableFaceImageLogging \"icao={3}\"", program, app, image, Path.Combine(work, "icao")))
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
@@ -205,19 +206,46 @@ public static class LoggerProgram
                     listed = process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                 }
-                File.Delete(program);
 
-                Assert.Single(Directory.GetFiles(Path.Combine(work, "faces"), "*.jpg"));
+                Assert.Single(Directory.GetFiles(Path.Combine(appData, "ImageLog"), "*.jpg"));
                 Assert.Single(Directory.GetFiles(Path.Combine(work, "icao"), "*.jpg"));
                 Assert.Contains("Faces.IcaoSharpnessThreshold=30", listed);
             }
             finally
             {
+                File.Delete(program);
                 Directory.Delete(appData, true);
                 if (Directory.Exists(work))
                 {
                     Directory.Delete(work, true);
                 }
+            }
+        }
+
+        [Fact]
+        public void DirectShowCameraServiceListsCameraAndDeliversFrames()
+        {
+            var camera = new CameraCaptureWrapper.Camera.Camera("USB camera", "moniker-" + Guid.NewGuid().ToString("N"), new CameraCaptureWrapper.Camera.Resolution(640, 480, 30));
+            CameraCaptureWrapper.Camera.CameraService.PlugCamera(camera);
+            try
+            {
+                var service = new DirectShowCameraCaptureSupport.Service.Camera.DirectShowCameraService();
+                service.RefreshSources();
+                var source = Assert.Single(service.GetSources());
+                Assert.Equal(camera.MonikerString, source.Camera.HardwareId);
+                Frame delivered = null;
+                source.NewFrame += (frameSource, frame, fps) => delivered = frame;
+                Assert.True(source.StartFrameCapture());
+                using (var bitmap = new Bitmap(16, 16))
+                {
+                    camera.AddFrame(bitmap);
+                }
+                source.StopFrameCapture();
+                Assert.Equal(16, delivered.OriginalImage.Width);
+            }
+            finally
+            {
+                CameraCaptureWrapper.Camera.CameraService.UnplugCamera(camera);
             }
         }
     }
