@@ -4,7 +4,9 @@
 // /api/device/v5/... routes from what it was sent (device, persons, events, settings, ...) and keeps no files.
 // Data a device cannot send (groups, shifts, rosters, passes, settings, ...) is put in by POST /stub/{collection}
 // (a JSON object or array), standing in for the server's administration pages.
-// Start: mono AttendanceServer.exe <port> <device user> <device password> [access token lifetime in seconds]
+// It also answers the discovery probe of NCheck.Core.Networking.Probe: a UDP datagram holding the beacon type ("NCheck5")
+// sent to its discovery port on 127.0.0.1 is answered with "NCheck5:<http port>".
+// Start: mono AttendanceServer.exe <port> <device user> <device password> [access token lifetime in seconds] [discovery port, 35891]
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -13,6 +15,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -22,6 +25,7 @@ namespace AttendanceServer
     {
         private const string DeviceApi = "/api/device/v5";
         private const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
+        private const string BeaconType = "NCheck5";
 
         private class Stored
         {
@@ -38,9 +42,11 @@ namespace AttendanceServer
         private readonly List<JObject> eventLogs = new List<JObject>();
         private readonly string databaseId = Guid.NewGuid().ToString();
         private long nextId = 1;
+        private readonly UdpClient discovery;
         private Thread thread;
 
         public int Port { get; }
+        public int DiscoveryPort => ((IPEndPoint)discovery.Client.LocalEndPoint).Port;
         public string DeviceUser { get; }
         public string DevicePassword { get; }
         public int TokenLifetimeSeconds { get; set; } = 3600;
@@ -54,8 +60,10 @@ namespace AttendanceServer
         /// <summary>Biometric uploads: modality, part names with their bytes (base64), person id when known.</summary>
         public List<JObject> Enrolments { get; } = new List<JObject>();
 
-        public AttendanceServer(int port, string deviceUser, string devicePassword)
+        /// <param name="discoveryPort">UDP port for the discovery probe on 127.0.0.1; 0 takes a free one.</param>
+        public AttendanceServer(int port, string deviceUser, string devicePassword, int discoveryPort = 0)
         {
+            discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, discoveryPort));
             Port = port;
             DeviceUser = deviceUser;
             DevicePassword = devicePassword;
@@ -69,13 +77,13 @@ namespace AttendanceServer
                 Console.Error.WriteLine("usage: AttendanceServer.exe <port> <device user> <device password> [token lifetime seconds]");
                 Environment.Exit(2);
             }
-            var server = new AttendanceServer(int.Parse(args[0]), args[1], args[2]);
+            var server = new AttendanceServer(int.Parse(args[0]), args[1], args[2], args.Length > 4 ? int.Parse(args[4]) : 35891);
             if (args.Length > 3)
             {
                 server.TokenLifetimeSeconds = int.Parse(args[3]);
             }
             server.Start();
-            Console.WriteLine($"Attendance server stand-in listening on http://127.0.0.1:{server.Port}/");
+            Console.WriteLine($"Attendance server stand-in listening on http://127.0.0.1:{server.Port}/, discovery on udp 127.0.0.1:{server.DiscoveryPort}");
             Thread.Sleep(Timeout.Infinite);
         }
 
@@ -84,11 +92,13 @@ namespace AttendanceServer
             listener.Start();
             thread = new Thread(Listen) { IsBackground = true, Name = "AttendanceServer" };
             thread.Start();
+            new Thread(AnswerProbes) { IsBackground = true, Name = "AttendanceServer discovery" }.Start();
         }
 
         public void Dispose()
         {
             try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }
+            discovery.Close();
         }
 
         /// <summary>Stores items of a collection (persons, groups, shifts, ...) as the administration pages would.</summary>
@@ -130,6 +140,29 @@ namespace AttendanceServer
                     return;
                 }
                 ThreadPool.QueueUserWorkItem(_ => Serve(context));
+            }
+        }
+
+        private void AnswerProbes()
+        {
+            byte[] answer = Encoding.UTF8.GetBytes($"{BeaconType}:{Port}");
+            while (true)
+            {
+                try
+                {
+                    var remote = new IPEndPoint(IPAddress.Any, 0);
+                    if (Encoding.UTF8.GetString(discovery.Receive(ref remote)) == BeaconType)
+                    {
+                        discovery.Send(answer, answer.Length, remote);
+                    }
+                }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.ConnectionReset)
+                {
+                }
+                catch (Exception)
+                {
+                    return; // closed
+                }
             }
         }
 
@@ -273,6 +306,25 @@ namespace AttendanceServer
                     return Response(null);
                 case "POST /identify/multi_face":
                     return IdentifyFaces(Multipart(request.ContentType, body));
+                case "GET /report/workhour/summary":
+                    return Response(new JObject
+                    {
+                        ["dailyReportSummary"] = Summary(DateTime.Today, DateTime.Today.AddDays(1)),
+                        ["monthlyReportSummary"] = Summary(DateTime.Today.AddDays(1 - DateTime.Today.Day), DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(1)),
+                        ["currentDayReport"] = Report(DateTime.Today, DateTime.Today.AddDays(1))
+                    });
+            }
+            if (method == "GET" && parts.Length == 4 && parts[0] == "report" && parts[1] == "workhour")
+            {
+                DateTime from = DateTime.ParseExact(parts[2], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                DateTime to = DateTime.ParseExact(parts[3], "yyyy-MM-dd", CultureInfo.InvariantCulture).AddDays(1);
+                int days = Math.Max(1, int.Parse(Value(query, "group_type_multiply") ?? "1")) * (Value(query, "group_type") == "WEEKLY" ? 7 : Value(query, "group_type") == "MONTHLY" ? 30 : 1);
+                var reports = new List<JObject>();
+                for (DateTime start = from; start < to; start = start.AddDays(days))
+                {
+                    reports.Add(Report(start, start.AddDays(days) < to ? start.AddDays(days) : to));
+                }
+                return Response(Page(reports, int.Parse(Value(query, "pagenumber") ?? "-1"), int.Parse(Value(query, "pagesize") ?? "-1")));
             }
 
             if (method == "POST" && parts.Length == 3 && parts[0] == "user" && parts[1] == "biometric")
@@ -537,6 +589,59 @@ namespace AttendanceServer
                 });
             }
             return views;
+        }
+
+        /// <summary>Check-in to check-out spans of the device's assigned person (of every person when none is assigned).</summary>
+        private List<Tuple<DateTime, DateTime>> WorkPeriods()
+        {
+            long? assigned = (long?)Device?["assignedUser"]?["personId"];
+            var periods = new List<Tuple<DateTime, DateTime>>();
+            foreach (var events in eventLogs.Where(e => assigned == null || (long)e["person"]["personId"] == assigned).GroupBy(e => (long)e["person"]["personId"]))
+            {
+                DateTime? checkIn = null;
+                foreach (var e in events.OrderBy(e => (string)e["eventTime"]))
+                {
+                    DateTime time = DateTime.ParseExact((string)e["eventTime"], TimeFormat, CultureInfo.InvariantCulture);
+                    if ((string)e["eventType"] == "CHECKIN")
+                    {
+                        checkIn = time;
+                    }
+                    else if ((string)e["eventType"] == "CHECKOUT" && checkIn != null)
+                    {
+                        periods.Add(Tuple.Create(checkIn.Value, time));
+                        checkIn = null;
+                    }
+                }
+            }
+            return periods;
+        }
+
+        /// <summary>Worked seconds between start and end.</summary>
+        private JObject Report(DateTime start, DateTime end)
+        {
+            var periods = WorkPeriods().Where(p => p.Item1 >= start && p.Item1 < end).ToList();
+            var report = new JObject
+            {
+                ["periodStart"] = start.ToString("s"),
+                ["periodEnd"] = end.ToString("s"),
+                ["totalWorkhours"] = (long)periods.Sum(p => (p.Item2 - p.Item1).TotalSeconds)
+            };
+            if (periods.Count > 0)
+            {
+                report["firstCheckin"] = periods.Min(p => p.Item1).ToString("s");
+                report["lastCheckout"] = periods.Max(p => p.Item2).ToString("s");
+            }
+            return report;
+        }
+
+        private JObject Summary(DateTime start, DateTime end)
+        {
+            var periods = WorkPeriods().Where(p => p.Item1 >= start && p.Item1 < end).ToList();
+            return new JObject
+            {
+                ["workHours"] = (long)periods.Sum(p => (p.Item2 - p.Item1).TotalSeconds),
+                ["workDays"] = periods.Select(p => p.Item1.Date).Distinct().Count()
+            };
         }
 
         private JToken UpdateLicense(JObject licenseView)
