@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,8 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using Licensing;
-using Licensing.Events;
 using Licensing.Service;
 using Licensing.Util;
 using Licensing.ViewModels;
@@ -21,13 +18,11 @@ using Prism.Ioc;
 using Prism.Unity;
 using Xunit;
 
-// Every test class here sets the one ContainerLocator, and these tests share the full edition's licence folder.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Program.Tests
 {
     // The full edition's licence service as LicensingModule registers it. Every licence check stays in force here:
     // the SDK stand-in refuses, the native LocalMatcher library is absent, and no key, certificate or licence exists.
+    [Collection("ContainerLocator")]
     public class LicensingTests
     {
         private static string NewApp()
