@@ -484,7 +484,7 @@ namespace Common.UI.ViewModels
             {
                 string pName = "";
                 Peripheral p = null;
-                Peripheral.TryGetValue(PeripheralType.Camera, out p);
+                Peripheral.TryGetValue(PeripheralType.FACE, out p);
                 if (p != null)
                 {
                     pName = p.PeripheralName;
@@ -492,11 +492,11 @@ namespace Common.UI.ViewModels
                 else
                 {
                     p = null;
-                    Peripheral.TryGetValue(PeripheralType.BarcodeScanner, out p);
+                    Peripheral.TryGetValue(PeripheralType.BARCODE, out p);
                     if (p != null)
                     {
                         p = _settings.RegistrationInfo.DeviceInfo.Peripherals
-                            .Where(x => x.PeripheralType == PeripheralType.Camera && x.PeripheralCode + "BARCODE_EXT" == p.PeripheralCode)
+                            .Where(x => x.PeripheralType == PeripheralType.FACE && x.PeripheralCode + "BARCODE_EXT" == p.PeripheralCode)
                             .FirstOrDefault();
                         if (p != null)
                         {
@@ -739,7 +739,7 @@ namespace Common.UI.ViewModels
                             }));
                         }
 
-                        if (faceEvent.Result == BiometricResult.LivenessCheckSucceeded || faceEvent.Result == BiometricResult.SpoofDetected)
+                        if (faceEvent.Result == BiometricResult.Extracted || faceEvent.Result == BiometricResult.SpoofDetected)
                         {
                             try
                             {
@@ -785,15 +785,15 @@ namespace Common.UI.ViewModels
                             {
                                 EventStatusMessage = Resource.SpoofDetected_Str;
                             }
-                            else if (faceEvent.Result == BiometricResult.LivenessTimeout)
+                            else if (faceEvent.Result == BiometricResult.Timeout)
                             {
                                 EventStatusMessage = Resource.LivenessTimeout_Str;
                             }
-                            else if (faceEvent.Result == BiometricResult.FaceNotCaptured)
+                            else if (faceEvent.Result == BiometricResult.NotExtracted)
                             {
                                 EventStatusMessage = Resource.PoorQualityFaceImageOrCheckLighting_Str;
                             }
-                            else if (faceEvent.Result == BiometricResult.NoFacesDetected)
+                            else if (faceEvent.Result == BiometricResult.NotDetected)
                             {
                                 EventStatusMessage = Resource.NoFacesAvailable_Str;
                             }
@@ -1225,13 +1225,13 @@ namespace Common.UI.ViewModels
                                 }
                                 var eventData = new EventIdData()
                                 {
-                                    PeripheralType = PeripheralType.Camera,
+                                    PeripheralType = PeripheralType.FACE,
                                     RawData = sendingData
                                 };
                                 OnImageCapturedEvent?.Invoke(new BiometricResultEventArgs()
                                 {
                                     EventIdData = new List<EventIdData>() { eventData },
-                                    Result = BiometricResult.LivenessCheckSucceeded
+                                    Result = BiometricResult.Extracted
                                 }, this, null);
                             }
                         }
@@ -1257,8 +1257,8 @@ namespace Common.UI.ViewModels
             await Task.Run(() =>
             {
                 var ncheckService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
-                var groupUserList = ncheckService?.GetGroupUsers(-1, -1);
-                if (groupUserList != null && groupUserList.StatusCode == NCheckResponseStatus.Success && groupUserList.ReturnValue != null && groupUserList.ReturnValue.Data != null)
+                var groupUserList = ncheckService?.GetGroupUsers(-1, -1, null);
+                if (groupUserList != null && groupUserList.StatusCode == NCheckResponseStatus.SUCCESS && groupUserList.ReturnValue != null && groupUserList.ReturnValue.Data != null)
                 {
                     MultifaceCaptureHelper.Peripheral = Peripheral.ElementAt(0).Value;
                     MultifaceCaptureHelper.GroupPersonList.Clear();
@@ -1277,7 +1277,7 @@ namespace Common.UI.ViewModels
                         clonedBm.Save(path, ImageFormat.Jpeg);
 
                         var identifiedUserList = ncheckService?.GetIdentifyUsersInGroup(path);
-                        if (identifiedUserList.StatusCode == NCheckResponseStatus.Success && identifiedUserList.ReturnValue != null)
+                        if (identifiedUserList.StatusCode == NCheckResponseStatus.SUCCESS && identifiedUserList.ReturnValue != null)
                         {
                             MultifaceCaptureHelper.IdentifiedPersonList.Clear();
                             MultifaceCaptureHelper.UnIdentifiedPersonList = null;
