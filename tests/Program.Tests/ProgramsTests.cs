@@ -58,6 +58,9 @@ namespace Program.Tests
         {
             string appName = "DiagnosticsTest" + Guid.NewGuid().ToString("N");
             string appFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appName);
+            var proxy = System.Net.WebRequest.DefaultWebProxy;
+            // The public-ip lookup names an outside host: send it to a closed local port instead.
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
             try
             {
                 string zipFile = DiagnosticUtil.GenrateDiagnosticsText(appName, true);
@@ -74,6 +77,7 @@ namespace Program.Tests
             }
             finally
             {
+                System.Net.WebRequest.DefaultWebProxy = proxy;
                 Directory.Delete(appFolder, true);
             }
         }
