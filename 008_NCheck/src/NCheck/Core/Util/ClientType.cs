@@ -6,6 +6,7 @@ namespace NCheck.Core.Util
         {
             STANDARD,
             SURVEILLANCE,
+            COMMAND_CENTER,
             Mobile
 
         }
