@@ -40,7 +40,7 @@ namespace Program.Tests
             public bool IsTrial() => false;
             public bool ObtainClientLicense(string appName = "NCheck", bool isTrial = false) => false;
             public Task<string> CheckNDeactivate() => Task.FromResult<string>(null);
-            public void Deactivate(string appName, string errorMessage) { }
+            public void Deactivate(string appName, out string errorMessage) => errorMessage = "refused";
             public void ActivateLicense(string LicenseText, LicenseActivatioMode activationFrom, out string errorMessage, bool isServerAssigned = false) => errorMessage = "refused";
         }
 
