@@ -287,18 +287,6 @@ namespace NCheckDatabase
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public NCheckResponse<DeviceReportSummary> GetWorkedHourSummary(int timezone = 0)
-        {
-            log.Error("Not implemented: GetWorkedHourSummary");
-            return new NCheckResponse<DeviceReportSummary>()
-            {
-                ReturnValue = null,
-                StatusCode = NCheckResponseStatus.ERROR,
-                StatusDescription = "Not implemented."
-            };
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckResponse<LicenseView> UpdateLicense(LicenseView licenseView)
         {
             return new NCheckResponse<LicenseView>
