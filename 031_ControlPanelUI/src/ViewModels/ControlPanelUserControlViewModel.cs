@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.Wpf;
 using Common.UI.Domain;
 using Common.UI.EventAggregators;
-using Common.UI.Events;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 using ControlPanelUI.Domain;
@@ -10,17 +9,13 @@ using log4net;
 using log4net.Core;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
-using NCheck.Core.EventAggregators;
 using NCheck.Core.LocaleHelper;
 using NCheck.Core.Model;
-using NCheck.Core.NCheckServices.Utils;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.SyncService;
 using NCheck.Core.Util;
 using NCheck.Core.Util.URLUtils;
 using Newtonsoft.Json;
-using Prism.Common;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
@@ -151,7 +146,7 @@ namespace ControlPanelUI.ViewModels
             }
             else
             {
-                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.FaceCaptureRequested });
+                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.START_FACE_ENROLL });
             }
         }
 
@@ -215,7 +210,7 @@ namespace ControlPanelUI.ViewModels
                 byte[] stringAsBytes = System.Convert.FromBase64String(base64ParamJson);
                 string param = System.Text.Encoding.UTF8.GetString(stringAsBytes);
                 var commandExecuteParameters = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(param);
-                ExternalExecutableUtil.ExecuteExternalExecutable(path, commandExecuteParameters);
+                Common.UI.Domain.ExternalExecutableUtil.ExecuteExternalExecutable(path, commandExecuteParameters);
             }
             catch (Exception ex)
             {
@@ -291,7 +286,7 @@ namespace ControlPanelUI.ViewModels
             }
             else
             {
-                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.FingerCaptureRequested });
+                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.START_FINGER_ENROLL });
             }
         }
 
@@ -356,7 +351,7 @@ namespace ControlPanelUI.ViewModels
             }
             else
             {
-                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.IrisCaptureRequested });
+                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.START_IRIS_ENROLL });
             }
         }
 
@@ -529,11 +524,11 @@ namespace ControlPanelUI.ViewModels
         private string GetBiometricTypeFromIdDataType(PeripheralType peripheralType)
         {
             string bioType = "face";
-            if (peripheralType == PeripheralType.FaceCamera)
+            if (peripheralType == PeripheralType.FACE)
                 bioType = "face";
-            else if (peripheralType == PeripheralType.Fingerprint)
+            else if (peripheralType == PeripheralType.FINGER)
                 bioType = "finger";
-            else if (peripheralType == PeripheralType.Iris)
+            else if (peripheralType == PeripheralType.IRIS)
                 bioType = "iris";
 
             return bioType;
@@ -709,7 +704,7 @@ namespace ControlPanelUI.ViewModels
                         _webBrowser.Dispose();
                     _webBrowser = null;
                 }
-                _eventAggregater.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.Ready);
+                _eventAggregater.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
                 _eventAggregater.GetEvent<NavigationRequestEvent>().Unsubscribe(DoNavigate);
             }
             catch (Exception ex)
@@ -720,7 +715,7 @@ namespace ControlPanelUI.ViewModels
 
         public void OnCaptureRequested()
         {
-            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.MainClient)) == 0 && _isVisitorRegistration)
+            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0 && _isVisitorRegistration)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -729,7 +724,7 @@ namespace ControlPanelUI.ViewModels
             }
             else
             {
-                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.FaceCaptureRequested });
+                _eventAggregater.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData() { State = NCheckWebControlPanelState.START_FACE_ENROLL });
             }
         }
 
@@ -742,7 +737,7 @@ namespace ControlPanelUI.ViewModels
                     CloseOpenedBiometricEnrollController();
                     await Task.Run(() => { System.Threading.Thread.Sleep(500); });
                 }
-                FaceImagesEnrollUserControlViewModel faceEnrollUserController = new FaceImagesEnrollUserControlViewModel(_regionManager, _eventAggregater, isPublishEveryCapture: true, hint) { PersonID = -1 };
+                FaceImagesEnrollUserControlViewModel faceEnrollUserController = new FaceImagesEnrollUserControlViewModel(_regionManager, _eventAggregater, isVisitorRegistration: true, hint) { PersonID = -1 };
                 _currentOpenedBiometricEnrollController = faceEnrollUserController;
 
                 FaceImagesEnrollUserControl view = new FaceImagesEnrollUserControl()
@@ -767,7 +762,7 @@ namespace ControlPanelUI.ViewModels
                     await Task.Run(() => { System.Threading.Thread.Sleep(500); });
                 }
 
-                FingerImagesEnrollUserControlViewModel fingerEnrollUserController = new FingerImagesEnrollUserControlViewModel(_regionManager, _eventAggregater, isPublishEveryCapture: true, hint) { PersonID = -1 };
+                FingerImagesEnrollUserControlViewModel fingerEnrollUserController = new FingerImagesEnrollUserControlViewModel(_regionManager, _eventAggregater, isVisitorRegistration: true, hint) { PersonID = -1 };
                 _currentOpenedBiometricEnrollController = fingerEnrollUserController;
                 FingerImagesEnrollUserControl view = new FingerImagesEnrollUserControl()
                 {
@@ -790,7 +785,7 @@ namespace ControlPanelUI.ViewModels
                     CloseOpenedBiometricEnrollController();
                     await Task.Run(() => { System.Threading.Thread.Sleep(500); });
                 }
-                IrisImagesEnrollUserControlViewModel irisEnrollUserController = new IrisImagesEnrollUserControlViewModel(_regionManager, _eventAggregater, isPublishEveryCapture: true, hint) { PersonID = -1 };
+                IrisImagesEnrollUserControlViewModel irisEnrollUserController = new IrisImagesEnrollUserControlViewModel(_regionManager, _eventAggregater, isVisitorRegistration: true, hint) { PersonID = -1 };
                 _currentOpenedBiometricEnrollController = irisEnrollUserController;
                 IrisImagesEnrollUserControl view = new IrisImagesEnrollUserControl()
                 {
@@ -896,9 +891,9 @@ namespace ControlPanelUI.ViewModels
         {
             try
             {
-                BarcodeQrCodeCaptureUserControl view = new BarcodeQrCodeCaptureUserControl()
+                Views.BarcodeQrCodeCaptureUserControl view = new Views.BarcodeQrCodeCaptureUserControl()
                 {
-                    DataContext = new BarcodeQrCodeCaptureUserControlViewModel(_regionManager, _eventAggregater, fromCP: true)
+                    DataContext = new BarcodeQrCodeCaptureUserControlViewModel(_regionManager, _eventAggregater, isDialog: true)
                 };
                 var result = await DialogHost.Show(view, "RootDialog", AddBarcodeClosingEventHandler);
             }

@@ -88,7 +88,7 @@ namespace ControlPanelUI.ViewModels
             {
                 _eventAggregator.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData()
                 {
-                    State = Common.UI.EventAggregators.NCheckWebControlPanelState.paused
+                    State = Common.UI.EventAggregators.NCheckWebControlPanelState.CHECK_LICENSE
                 });
             } catch(Exception e)
             {
