@@ -31,6 +31,7 @@ using NCheck.Core.Service.Keyboard;
 using ControlPanelUI;
 using NCheck.Core.Util;
 using ControlPanelUI.Domain;
+using URLUtils = NCheck.Core.Util.URLUtils;
 
 namespace NCheckControlPanel
 {

@@ -14,6 +14,7 @@ using System.IO;
 using NCheck.Core.Model;
 using ControlPanelUI.Domain;
 using Prism.Ioc;
+using URLUtils = NCheck.Core.Util.URLUtils;
 
 namespace NCheckControlPanel.ViewModels
 {
@@ -100,25 +101,25 @@ namespace NCheckControlPanel.ViewModels
             NavigationParameters navigationParameters = new NavigationParameters();
             switch (args.State)
             {
-                case NCheckWebControlPanelState.Init:
+                case NCheckWebControlPanelState.CHECK_LICENSE:
                     _licensingSubscriptionToken = _eventAggregator.GetEvent<LicenseStateEvent>().Subscribe(OnLicensingStateChange, ThreadOption.UIThread);
                     _regionManager.RequestNavigate("ContentRegion", "CheckLicenseStatusUserControl");
                     break;
-                case NCheckWebControlPanelState.FPEnrollmentEnabled:
-                    navigationParameters.Add("enrollType", BiometricType.FP.ToString());
+                case NCheckWebControlPanelState.START_FINGER_ENROLL:
+                    navigationParameters.Add("enrollType", BiometricType.FINGER.ToString());
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         _regionManager.RequestNavigate("ContentRegion", "BiometricEnrollUserControl", navigationParameters);
                     });
                     break;
-                case NCheckWebControlPanelState.IrisEnrollmentEnabled:
-                    navigationParameters.Add("enrollType", BiometricType.Iris.ToString());
+                case NCheckWebControlPanelState.START_IRIS_ENROLL:
+                    navigationParameters.Add("enrollType", BiometricType.IRIS.ToString());
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         _regionManager.RequestNavigate("ContentRegion", "BiometricEnrollUserControl", navigationParameters);
                     });
                     break;
-                case NCheckWebControlPanelState.FaceEnrollmentEnabled:
+                case NCheckWebControlPanelState.START_FACE_ENROLL:
                     navigationParameters.Add("enrollType", BiometricType.FACE.ToString());
                     Application.Current.Dispatcher.Invoke(() =>
                     {
@@ -134,7 +135,7 @@ namespace NCheckControlPanel.ViewModels
         {
             switch (args.EnrollState)
             {
-                case BarcodeRFIDEnrollState.Complete:
+                case BarcodeRFIDEnrollState.START_ENROLL:
                     NavigationParameters navigationParameters = args.Data as NavigationParameters;
                     navigationParameters.Add("navigateUrl", ControlPanelUtis.SETTINGSSTR);
                     Application.Current.Dispatcher.Invoke(() =>
@@ -144,7 +145,7 @@ namespace NCheckControlPanel.ViewModels
 
                     break;
 
-                case BarcodeRFIDEnrollState.Cancelled:
+                case BarcodeRFIDEnrollState.CANCEL_ENROLL:
                     NavigationParameters np = new NavigationParameters();
                     np.Add("navigateUrl", ControlPanelUtis.SETTINGSSTR);
 
@@ -161,13 +162,13 @@ namespace NCheckControlPanel.ViewModels
         {
             switch (args.EnrollState)
             {
-                case BiometircEnrollState.Complete:
+                case BiometircEnrollState.START_ENROLL:
                     NavigationParameters navigationParameters = args.Data as NavigationParameters;
                     navigationParameters.Add("navigateUrl", ControlPanelUtis.SETTINGSSTR);
                     _regionManager.RequestNavigate("ContentRegion", "ControlPanelUserControl", navigationParameters);
                     break;
 
-                case BiometircEnrollState.Cancelled:
+                case BiometircEnrollState.CANCEL_ENROLL:
                     NavigationParameters np = new NavigationParameters();
                     np.Add("navigateUrl", ControlPanelUtis.SETTINGSSTR);
                     _regionManager.RequestNavigate("ContentRegion", "ControlPanelUserControl", np);
