@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System;
 using System.IO;
 using NCheck.Core.Model;
+using NCheck.Core.Service;
 using ControlPanelUI.Domain;
 using Prism.Ioc;
 using URLUtils = NCheck.Core.Util.URLUtils;
@@ -50,6 +51,7 @@ namespace NCheckControlPanel.ViewModels
             _eventAggregator.GetEvent<NCheckWebControlPanelStateChangedEvent>().Subscribe(OnControlPanelWebAppStateChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Subscribe(OnBiometirEnrollmentAppStateChanged);
             _eventAggregator.GetEvent<NCheckBarcodeRFIDEnrollStateChangedEvent>().Subscribe(OnBarcodeRFIDEnrollmentAppStateChanged);
+            _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(OnServiceSSLValidationRequested);
 
             WindowClosedCommand = new DelegateCommand(() =>
             {
@@ -174,6 +176,20 @@ namespace NCheckControlPanel.ViewModels
                     _regionManager.RequestNavigate("ContentRegion", "ControlPanelUserControl", np);
 
                     break;
+            }
+        }
+
+        private void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
+        {
+            try
+            {
+                string message = string.Format("{0}\n{1}: {2}\n{3}", payload.Certificate.Subject, Resource.ServerSSLCertificateExpire_Str, payload.Certificate.GetExpirationDateString(), payload.PolicyErrors);
+                payload.Accepted = Application.Current.Dispatcher.Invoke(() =>
+                    MessageBox.Show(message, Resource.CertificateTrustConfirmation_Str, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes);
+            }
+            finally
+            {
+                payload.AnswerReadyEvent.Set();
             }
         }
 

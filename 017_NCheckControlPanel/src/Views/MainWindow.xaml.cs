@@ -19,6 +19,7 @@ namespace NCheckControlPanel.Views
 
 
             InitializeComponent();
+            Closed += (sender, e) => (DataContext as MainWindowViewModel)?.WindowClosedCommand.Execute(null);
         }
 
         [DebuggerNonUserCode()]
