@@ -17,6 +17,7 @@ using Xunit;
 
 namespace Program.Tests
 {
+    [Collection("ContainerLocator")]
     public class BiometricTests
     {
         private readonly UnityContainerExtension _container = new UnityContainerExtension();
