@@ -28,6 +28,7 @@ namespace ControlPanelUI
             containerRegistry.RegisterForNavigation<ControlPanelUserControl>();
             containerRegistry.RegisterForNavigation<BarcodeQrCodeCaptureUserControl>();
             containerRegistry.RegisterForNavigation<RequestServerUserControl>();
+            containerRegistry.RegisterForNavigation<ControlPanelConnectionFailedUserControl>();
             containerRegistry.RegisterForNavigation<Common.UI.Views.BiometricEnrollUserControl>();
             containerRegistry.RegisterForNavigation<Common.UI.Views.BarcodeRFIDCaptureUserControl>();
             _regionManager.RequestNavigate("ContentRegion", "InitializingUserControl");
