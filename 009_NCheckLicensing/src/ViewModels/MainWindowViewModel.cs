@@ -13,12 +13,8 @@ using System.Windows;
 using System.Windows.Input;
 using Licensing;
 using Licensing.Events;
-using DeviceInformation = NCheck.Core.Model.DeviceInformation;
-using EventManager = NCheck.Core.Util.EventManager;
 using ILicensingService = NCheck.Core.Model.ILicensingService;
 using NCheck.Core.Resources;
-using Prism.Common;
-using NCheck.Core.Enums;
 
 namespace NCheckLicensing.ViewModels;
 
@@ -58,7 +54,7 @@ public class MainWindowViewModel : BindableBase
         string applicationName = NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME;
         if (commandArgs != null && commandArgs.Length > 2)
             applicationName = commandArgs[2];
-        ContainerLocator.Container.RegisterInstance(new NCheck.Core.Model.ClientInfo(typeof(App).Assembly.GetName(), applicationName));
+        ContainerLocator.Current.RegisterInstance(new NCheck.Core.Model.ClientInfo(typeof(App).Assembly.GetName(), applicationName));
         _eventAggregator.GetEvent<LicenseStateEvent>().Subscribe(LicenseState, ThreadOption.UIThread);
         LoadedCommand = new DelegateCommand(async () => await Loaded());
 
