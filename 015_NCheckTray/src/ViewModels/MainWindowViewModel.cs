@@ -1,7 +1,6 @@
 using log4net;
 using MaterialDesignThemes.Wpf;
 using NCheck.Core.LoggerUtil;
-using NCheck.Core.Model.Server;
 using NCheck.Core.Resources;
 using NCheck.Core.Util;
 using NCheck.Core.Util.Server;
