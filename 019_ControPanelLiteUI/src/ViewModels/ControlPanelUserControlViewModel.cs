@@ -2,12 +2,12 @@ using CefSharp;
 using CefSharp.Wpf;
 using ControPanelLiteUI;
 using ControPanelLiteUI.Domain;
-using TalreRel.Core.LocaleHelper;
-using TalreRel.Core.LoggerUtil;
-using TalreRel.Core.Model;
-using TalreRel.Core.Resources;
-using TalreRel.Core.Util;
-using Prism.Common;
+using NCheck.Core.LocaleHelper;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheck.Core.Resources;
+using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
@@ -364,9 +364,9 @@ namespace ControPanelLiteUI.ViewModels
 
         public void OnCaptureRequested()
         {
-            _eventAggregater.GetEvent<Common.UI.EventAggregators.TalreRelWebControlPanelStateChangedEvent>().Publish(new Common.UI.EventAggregators.TalreRelWebControlPanelData()
+            _eventAggregater.GetEvent<Common.UI.EventAggregators.NCheckWebControlPanelStateChangedEvent>().Publish(new Common.UI.EventAggregators.NCheckWebControlPanelData()
             {
-                State = Common.UI.EventAggregators.TalreRelWebControlPanelState.CAPTURE
+                State = Common.UI.EventAggregators.NCheckWebControlPanelState.START_FACE_ENROLL
             });
 
         }

@@ -2,7 +2,6 @@ using CefSharp;
 using Common.UI;
 using Common.UI.Domain;
 using Common.UI.EventAggregators;
-using Common.UI.Resources;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 using NCheck.Core;
@@ -207,7 +206,7 @@ namespace ControPanelLiteUI.ViewModels
                     ctrl.EnableCameraCapture = true;
                     ctrl.AllowManualCapture = true;
                     ctrl.IsMultiFaceEnabled = false;
-                    ctrl.Peripheral.Add(PeripheralType.Camera, SelectedReusablePeipheralVMData.Peripheral);
+                    ctrl.Peripheral.Add(PeripheralType.FACE, SelectedReusablePeipheralVMData.Peripheral);
                     ctrl.OnImageCapturedEvent += AddCapturedImage;
                     ctrl.OnCaptureSettingsChangedEvent += RestartCameraOnCaptureSettingsChanged;
                     ctrl.CurrentCamera = cam;
@@ -346,7 +345,7 @@ namespace ControPanelLiteUI.ViewModels
             try
             {
                 StopAllCapturing();
-                _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Publish(new NCheckBiometricEnrollData() { EnrollState = BiometircEnrollState.Back });
+                _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Publish(new NCheckBiometricEnrollData() { EnrollState = BiometircEnrollState.CANCEL_ENROLL });
             }
             catch (Exception checkinEx)
             {
@@ -376,7 +375,7 @@ namespace ControPanelLiteUI.ViewModels
                 StopAllCapturing();
                 NavigationParameters parameters = new NavigationParameters();
                 parameters.Add("faceImages", CapturedImages.ToList());
-                _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Publish(new NCheckBiometricEnrollData() { EnrollState = BiometircEnrollState.Enroll, Data = parameters });
+                _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Publish(new NCheckBiometricEnrollData() { EnrollState = BiometircEnrollState.START_ENROLL, Data = parameters });
             }
             catch (Exception ex)
             {
@@ -473,7 +472,7 @@ namespace ControPanelLiteUI.ViewModels
                 {
                     if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null && _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
                     {
-                        peripheralMapList = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.Camera).ToList();
+                        peripheralMapList = _settings.RegistrationInfo.DeviceInfo.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -493,12 +492,12 @@ namespace ControPanelLiteUI.ViewModels
                         peripheral = peripheralMapList.Where(x => x.PeripheralCode == cam.Camera.HardwareId).FirstOrDefault();
                         if (peripheral == null)
                         {
-                            peripheral = new Peripheral() { PeripheralName = cam.Camera.Name, PeripheralType = PeripheralType.Camera, PeripheralCode = cam.Camera.HardwareId };
+                            peripheral = new Peripheral() { PeripheralName = cam.Camera.Name, PeripheralType = PeripheralType.FACE, PeripheralCode = cam.Camera.HardwareId };
                         }
                     }
                     else
                     {
-                        peripheral = new Peripheral() { PeripheralName = cam.Camera.Name, PeripheralType = PeripheralType.Camera, PeripheralCode = cam.Camera.HardwareId };
+                        peripheral = new Peripheral() { PeripheralName = cam.Camera.Name, PeripheralType = PeripheralType.FACE, PeripheralCode = cam.Camera.HardwareId };
                     }
                     ReusablePeipheralVMData vMData = new ReusablePeipheralVMData();
                     vMData.IsExternal = false;

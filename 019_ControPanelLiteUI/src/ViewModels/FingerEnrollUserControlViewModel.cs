@@ -1,4 +1,3 @@
-using Common.UI.Events;
 using Common.UI.EventAggregators;
 using Common.UI.ViewModels;
 using Prism.Commands;

@@ -67,7 +67,7 @@ namespace ControPanelLiteUI.ViewModels
             {
                 _eventAggregator.GetEvent<NCheckWebControlPanelStateChangedEvent>().Publish(new NCheckWebControlPanelData
                 {
-                    State = NCheckWebControlPanelState.Initializing
+                    State = NCheckWebControlPanelState.START_CONTROL_PANEL
                 });
 
             }

@@ -563,7 +563,7 @@ namespace ControPanelLiteUI.ViewModels
             finally
             {
                 IsProcessing = false;
-                ctrl?.SetResult(result: true); ;
+                ctrl?.SetResult(value: true); ;
             }
         }
 
