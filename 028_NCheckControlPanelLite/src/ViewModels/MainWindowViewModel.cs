@@ -1,6 +1,9 @@
 using Common.UI.EventAggregators;
+using Common.UI.ViewModels;
+using MaterialDesignThemes.Wpf;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
+using NCheck.Core.Service;
 using NCheck.Core.Util;
 using Prism.Events;
 using Prism.Ioc;
@@ -34,13 +37,28 @@ namespace NCheckControlPanelLite.ViewModels
             ((IContainerRegistry)ContainerLocator.Container).RegisterInstance<ClientInfo>(new ClientInfo(typeof(App).Assembly.GetName(), appName));
             _eventAggregator.GetEvent<NCheckWebControlPanelStateChangedEvent>().Subscribe(UpdateOnNCheckWebControlPanelStateChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Subscribe(UpdateOnEnrollStateChanged);
+            _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(UpdateOnSSLValidation, ThreadOption.UIThread);
+        }
+
+        private async void UpdateOnSSLValidation(NCheckServiceSSLValidationPayload payload)
+        {
+            try
+            {
+                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
+                var result = await DialogHost.Show(new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Title, expired), "RootDialog");
+                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
+            }
+            finally
+            {
+                payload.AnswerReadyEvent.Set();
+            }
         }
 
         private void UpdateOnNCheckWebControlPanelStateChanged(NCheckWebControlPanelData payLoad)
         {
             switch (payLoad.State)
             {
-                case NCheckWebControlPanelState.START_ENROLL_FACE:
+                case NCheckWebControlPanelState.START_CONTROL_PANEL:
                     {
                         Application.Current.Dispatcher.Invoke((Action)delegate
                         {
@@ -48,10 +66,11 @@ namespace NCheckControlPanelLite.ViewModels
                         });
                         break;
                     }
-                case NCheckWebControlPanelState.START_ENROLL_FINGERPRINT:
+                case NCheckWebControlPanelState.START_FACE_ENROLL:
+                case NCheckWebControlPanelState.START_FINGER_ENROLL:
                     {
                         NavigationParameters np = new NavigationParameters();
-                        np.Add("enrollType", BiometricType.FINGERPRINT.ToString());
+                        np.Add("enrollType", (payLoad.State == NCheckWebControlPanelState.START_FACE_ENROLL ? BiometricType.FACE : BiometricType.FINGER).ToString());
 
                         Application.Current.Dispatcher.Invoke((Action)delegate
                         {
@@ -66,11 +85,11 @@ namespace NCheckControlPanelLite.ViewModels
         {
             switch (data.EnrollState)
             {
-                case BiometircEnrollState.ENROLL_UPDATE:
+                case BiometircEnrollState.START_ENROLL:
                     NavigationParameters navigationParameters = data.Data as NavigationParameters;
                     _regionManager.RequestNavigate("ContentRegion", "ControlPanelUserControl", navigationParameters);
                     break;
-                case BiometircEnrollState.STOP_ENROLL:
+                case BiometircEnrollState.CANCEL_ENROLL:
                     _regionManager.RequestNavigate("ContentRegion", "ControlPanelUserControl");
                     break;
                 default:

@@ -10,7 +10,7 @@ using Prism.Commands;
 using Prism.Mvvm;
 
 
-namespace CyviLin.ViewModels
+namespace Common.UI.ViewModels
 {
     public class SSLCertficateValidationUserControlViewModel : BindableBase
     {
