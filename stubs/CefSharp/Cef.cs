@@ -30,6 +30,8 @@ namespace CefSharp
     public static class CefSharpSettings
     {
         public static bool WcfEnabled { get; set; }
+
+        public static bool LegacyJavascriptBindingEnabled { get; set; }
     }
 
     public static class Cef
@@ -45,9 +47,14 @@ namespace CefSharp
             return true;
         }
 
+        public static bool Initialize(CefSettingsBase settings)
+        {
+            return Initialize(settings, true, null);
+        }
+
         public static ResultCode GetExitCode() => ResultCode.NormalExit;
 
-        public static ICookieManager GetGlobalCookieManager(ICompletionCallback callback) => _globalCookieManager;
+        public static ICookieManager GetGlobalCookieManager(ICompletionCallback callback = null) => _globalCookieManager;
     }
 
     public class Cookie
