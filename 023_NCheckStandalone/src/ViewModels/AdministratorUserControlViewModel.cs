@@ -15,7 +15,6 @@ using System.Windows.Automation;
 using Common.UI.EventAggregators;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheckDatabase.Repositories;
 using System.Windows.Input;
 using System.Windows.Threading;
 using static NCheck.Core.Util.DeviceSettingsUtils;

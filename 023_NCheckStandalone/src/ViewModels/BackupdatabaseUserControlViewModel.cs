@@ -8,7 +8,6 @@ using Prism.Mvvm;
 using Prism.Regions;
 using System;
 using System.Windows.Input;
-using static NCheckStandalone.Common.NCheckStandaloneConstants;
 using Common.UI.EventAggregators;
 using System.Reflection;
 using Ionic.Zip;

@@ -7,7 +7,6 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using System.Windows.Input;
-using static NCheckStandalone.Common.NCheckStandaloneConstants;
 
 namespace NCheckStandalone.ViewModels
 {

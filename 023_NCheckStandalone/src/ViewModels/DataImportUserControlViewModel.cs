@@ -5,7 +5,6 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.Utility;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;

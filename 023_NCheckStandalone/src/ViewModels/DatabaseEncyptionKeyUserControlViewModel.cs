@@ -1,10 +1,8 @@
 using System.Reflection;
 using NCheck.Core.LoggerUtil;
-using NCheckStandalone.Util;
 using Prism.Regions;
 using System.Windows.Controls;
 using Common.UI;
-using NCheck.Core.Behaviors;
 using Prism.Mvvm;
 
 namespace NCheckStandalone.ViewModels {

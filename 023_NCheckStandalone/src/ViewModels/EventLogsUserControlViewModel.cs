@@ -1,6 +1,4 @@
-using Common.UI.Constants;
 using Common.UI.EventAggregators;
-using Common.UI.UsrControls;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 
@@ -13,7 +11,6 @@ using NCheck.Core.Reports;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
 
-using NCheckDatabase.Repository;
 
 using NCheckStandalone.Views;
 

@@ -7,7 +7,6 @@ using Prism.Events;
 using Prism.Mvvm;
 using System;
 using Common.UI.EventAggregators;
-using NCheck.Core.Model.Administration;
 using NCheck.Core.Resources;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using MaterialDesignThemes.Wpf;
 using NCheck.Core;
 using NCheck.Core.LoggerUtil;
-using NCheck.Core.Model.Administration;
 using NCheck.Core.Resources;
 using NCheck.Core.Util;
 using Prism.Commands;

@@ -1,6 +1,5 @@
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using NCheck.Core.ServiceFactory;
 using NCheckStandalone.Views;
 using Prism.Commands;
 using Prism.Events;

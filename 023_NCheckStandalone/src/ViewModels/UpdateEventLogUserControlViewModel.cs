@@ -5,7 +5,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Reports;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.ServiceFactory;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;

@@ -7,15 +7,9 @@ using MigraDoc.DocumentObjectModel;
 using MigraDoc.DocumentObjectModel.Shapes;
 using MigraDoc.Rendering;
 using NCheck.Core;
-using NCheck.Core.Base;
-using NCheck.Core.Base.Model;
-using NCheck.Core.Plugin;
 using NCheck.Core.Resources;
-using NCheckDatabase.DataAccess;
 using Common.UI;
-using System.Data.SQLite;
 using Prism.Regions;
-using NCheck.Core.Behaviors;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 
