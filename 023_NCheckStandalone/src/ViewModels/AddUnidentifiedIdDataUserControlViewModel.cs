@@ -278,18 +278,18 @@ namespace NCheckStandalone.ViewModels
                 {
                     // A successful enroll closes the hosting dialog and passes _activePerson as
                     // its result. Failures keep the dialog open and show an error.
-                    if (c.Operation == NCheckOperation.EnrollAdditionalAuthenticationData)
+                    if (c.Operation == NCheckOperation.UPDATE_BIOMETRICS)
                     {
                         //Get the response
                         NCheckResponse<Person> response = c.Response as NCheckResponse<Person>;
-                        if (response.StatusCode == NCheckResponseStatus.Success)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             HasError = false;
                             ErrorMessage = "";
                             //Close the dialog
                             DialogHost.CloseDialogCommand.Execute(_activePerson, null);
                         }
-                        else if(response.StatusCode == NCheckResponseStatus.InvalidPerson_NotFound)
+                        else if(response.StatusCode == NCheckResponseStatus.USER_NOT_AVAILABLE)
                         {
                             
                             HasError = true;
@@ -303,7 +303,7 @@ namespace NCheckStandalone.ViewModels
                             _logger.Error(response.StatusDescription);
                         }
                     }
-                    else if ((c.Operation == NCheckOperation.GetUnIdentifiedIdData))
+                    else if ((c.Operation == NCheckOperation.GET_UNIDENTIFIED_ID_DATA))
                     {
                         try
                         {
@@ -311,7 +311,7 @@ namespace NCheckStandalone.ViewModels
                             NCheckResponse<List<UnIdentifiedIdData>> response = c.Response as NCheckResponse<List<UnIdentifiedIdData>>;
 
                             //If the data is valid
-                            if (response.StatusCode == NCheckResponseStatus.Success)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                             { 
                                 // The old collection is emptied first. Row selections are not
                                 // carried over, because new wrappers are built for each load.
@@ -354,7 +354,7 @@ namespace NCheckStandalone.ViewModels
                             IsBusy = false;
                         }
                     }
-                    else if ((c.Operation == NCheckOperation.DeleteUnIdentifiedIdData))
+                    else if ((c.Operation == NCheckOperation.REMOVE_UNIDENTIFIED_ID_DATA))
                     {
                         try
                         {
@@ -366,7 +366,7 @@ namespace NCheckStandalone.ViewModels
                             var unidentifiedIdData = c.Request as UnIdentifiedIdData;
 
                             //If the data is valid
-                            if (response.StatusCode == NCheckResponseStatus.Success)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 // Matched by UnidentifiedIdDataID, not by reference. An ID no
                                 // longer shown leaves the list unchanged.
@@ -437,7 +437,7 @@ namespace NCheckStandalone.ViewModels
                     // Replaces payload, so the handler now accepts only this delete's reply.
                     payload = new NCheckDataServicePayload()
                     {
-                        Operation = NCheckOperation.DeleteUnIdentifiedIdData,
+                        Operation = NCheckOperation.REMOVE_UNIDENTIFIED_ID_DATA,
                         Request = unidentifiedIdData.UnIdentifiedIdData
                     };
                     IsBusy = true;
@@ -520,7 +520,7 @@ namespace NCheckStandalone.ViewModels
                 enrollmentData.Add("personId", _activePerson.PersonID);
                 payload = new NCheckDataServicePayload()
                 {
-                    Operation = NCheckOperation.EnrollAdditionalAuthenticationData,
+                    Operation = NCheckOperation.UPDATE_BIOMETRICS,
                     ParameterMap = enrollmentData,
                     Request = authenticationDataList
                 };
@@ -545,14 +545,14 @@ namespace NCheckStandalone.ViewModels
         {
             // Iris is the default. Every peripheral type other than FaceCamera and Voice maps to
             // Iris.
-            BiometricType modality = BiometricType.Iris;
-            if (c.UnIdentifiedIdData.Peripheral.PeripheralType == PeripheralType.FaceCamera)
+            BiometricType modality = BiometricType.IRIS;
+            if (c.UnIdentifiedIdData.Peripheral.PeripheralType == PeripheralType.FACE)
             {
-                modality = BiometricType.Face;
+                modality = BiometricType.FACE;
             }
-            else if (c.UnIdentifiedIdData.Peripheral.PeripheralType == PeripheralType.Voice)
+            else if (c.UnIdentifiedIdData.Peripheral.PeripheralType == PeripheralType.VOICE)
             {
-                modality = BiometricType.Voice;
+                modality = BiometricType.VOICE;
             }
             return modality;
         }
@@ -571,7 +571,7 @@ namespace NCheckStandalone.ViewModels
                 payload = new NCheckDataServicePayload()
                 {
                     ParameterMap =parameterMap,
-                    Operation = NCheckOperation.GetUnIdentifiedIdData
+                    Operation = NCheckOperation.GET_UNIDENTIFIED_ID_DATA
                 };
                 // Set before publishing. The load branch of the reply handler clears it in its
                 // finally block.

@@ -93,12 +93,12 @@ namespace NCheckStandalone.ViewModels
 			{
 				if (value.Equals(_payload))
 				{
-					if (value.Operation == NCheckOperation.GetAuditLogs)
+					if (value.Operation == NCheckOperation.GET_AUDIT_LOGS)
 					{
 						try
 						{
 							var response = value.Response as NCheckResponse<List<AuditLog>>;
-							if (response.StatusCode == NCheckResponseStatus.Success)
+							if (response.StatusCode == NCheckResponseStatus.SUCCESS)
 							{
 								AuditLogViews.Clear();
 								var auditLogs = response.ReturnValue;
@@ -186,7 +186,7 @@ namespace NCheckStandalone.ViewModels
 				_payload = new NCheckDataServicePayload
 				{
 					ParameterMap = keyValuePairs,
-					Operation = NCheckOperation.GetAuditLogs,
+					Operation = NCheckOperation.GET_AUDIT_LOGS,
 				};
 				RefreshingAuditLogs = true;
 
@@ -410,7 +410,7 @@ namespace NCheckStandalone.ViewModels
 
 				var nCheckResponse = _nCheckAdminSrv.ChangePassword(currentPasswordDb, newPasswordDb, isChangeDbPassword);
 				var messageUserControlViewModel = new MessageUserControlViewModel();
-				if (nCheckResponse.StatusCode == NCheckResponseStatus.Success)
+				if (nCheckResponse.StatusCode == NCheckResponseStatus.SUCCESS)
 				{
 					_settings.IsEmptyPasswordAllow = IsEmptyPasswordAllow;
 					ContainerLocator.Container.Resolve<INCheckSettings>().Settings = _settings;
@@ -420,7 +420,7 @@ namespace NCheckStandalone.ViewModels
 				else
 				{
 					_logger.Error(nCheckResponse.StatusDescription);
-					if (nCheckResponse.StatusCode == NCheckResponseStatus.SimilarPassword)
+					if (nCheckResponse.StatusCode == NCheckResponseStatus.INCORRECT_PASSWORD)
 						messageUserControlViewModel.Message = Resource.InvalidPassword_Str;
 					else
 						messageUserControlViewModel.Message = Resource.ErrorOccurredWhileChangingPassword_Str;

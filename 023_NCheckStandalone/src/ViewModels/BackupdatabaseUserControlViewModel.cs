@@ -100,12 +100,12 @@ namespace NCheckStandalone.ViewModels
             try
             {
                 //To Listen reponse and do relative operation
-                if (c.Operation == NCheckOperation.BACKUP_NCHECK_DATABASE && c.Equals(req))
+                if (c.Operation == NCheckOperation.BACKUP_DATABASE && c.Equals(req))
                 {
                     try
                     {
                         var response = c.Response as NCheckResponse<bool>;
-                        if (response.StatusCode == NCheckResponseStatus.OK)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             //zip file in directory c.Request fileName with provied password and save in BackUpPath 
                             using (var zip = new ZipFile())
@@ -172,7 +172,7 @@ namespace NCheckStandalone.ViewModels
 
                         req = new NCheckDataServicePayload()
                         {
-                            Operation = NCheckOperation.BACKUP_NCHECK_DATABASE,
+                            Operation = NCheckOperation.BACKUP_DATABASE,
                             Request = dbDir
                         };
 

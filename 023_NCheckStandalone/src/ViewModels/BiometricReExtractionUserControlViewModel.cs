@@ -62,7 +62,7 @@ namespace NCheckStandalone.ViewModels
         NCheckDataServicePayload req;
         private void AdminAPICallResponseReceived(NCheckDataServicePayload c)
         {
-            if (c.Operation == NCheckOperation.RE_ENROLL_TEMPLATES && c.Equals(req))
+            if (c.Operation == NCheckOperation.REEXTRACT_BIOMETRICS && c.Equals(req))
             {
                 var response = c.Response as NCheckResponse<bool>;
                 IsEnrolling = false;
@@ -88,7 +88,7 @@ namespace NCheckStandalone.ViewModels
             Status = Resource.INPROGRESS_Str;
             req = new NCheckDataServicePayload()
             {
-                Operation = NCheckOperation.RE_ENROLL_TEMPLATES
+                Operation = NCheckOperation.REEXTRACT_BIOMETRICS
             };
             _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(req);
         }

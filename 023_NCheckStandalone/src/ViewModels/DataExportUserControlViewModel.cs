@@ -223,12 +223,12 @@ namespace NCheckStandalone.ViewModels
         {
             try
             {
-                if (payload.Operation == NCheckOperation.ExportData && payload.Equals(mNCheckDataServicePayload))
+                if (payload.Operation == NCheckOperation.EXPORT_DATA && payload.Equals(mNCheckDataServicePayload))
                 {
                     try
                     {
                         NCheckResponse<bool> response = payload.Response as NCheckResponse<bool>;
-                        if (response.StatusCode == NCheckResponseStatus.AdminSuccess)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             //User data is saved as a zip in temp folder
                             using (ZipFile zip = new ZipFile())
@@ -317,7 +317,7 @@ namespace NCheckStandalone.ViewModels
                         mNCheckDataServicePayload = new NCheckDataServicePayload
                         {
                             ParameterMap = exportParams,
-                            Operation = NCheckOperation.ExportData,
+                            Operation = NCheckOperation.EXPORT_DATA,
                             Request = mUserDataPath
                         };
                         IsBusy = true;

@@ -95,14 +95,14 @@ namespace NCheckStandalone.ViewModels
             try
             {
 
-                if (c.Operation == NCheckOperation.ImportDataForArchivedUsers && c.Equals(payload))
+                if (c.Operation == NCheckOperation.IMPORT_DATA && c.Equals(payload))
                 {
                     try
                     {
 
 
                         var userInfoResponse = c.Response as NCheckResponse<bool>;
-                        if (userInfoResponse.StatusCode == NCheckResponseStatus.Success)
+                        if (userInfoResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             OperationStatusMsg = Resource.DataImportedSuccessfully_Str;
                             Application.Current.Dispatcher.Invoke(Clear);
@@ -171,7 +171,7 @@ namespace NCheckStandalone.ViewModels
                             payload = new NCheckDataServicePayload
                             {
                                 ParameterMap = ParameterMap,
-                                Operation = NCheckOperation.ImportDataForArchivedUsers,
+                                Operation = NCheckOperation.IMPORT_DATA,
                                 Request = extractPath
                             };
                             IsBusy = true;

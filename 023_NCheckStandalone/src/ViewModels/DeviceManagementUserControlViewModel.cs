@@ -82,7 +82,7 @@ namespace NCheckStandalone.ViewModels
             
             _settings = ncheckSettings.Settings;
 
-            if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.NCheckWebService)
+            if (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone)
             {
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>()
                     .Subscribe(AdminAPICallResponseReceived, ThreadOption.UIThread);
@@ -112,7 +112,7 @@ namespace NCheckStandalone.ViewModels
 
                 if (payiload.Equals(_deviceRegistrationRequestPayload))
                 {
-                    if (payiload.Operation == NCheckOperation.GetRegisteredDevice)
+                    if (payiload.Operation == NCheckOperation.UPDATE_DEVICE)
                     {
                         try
                         {
@@ -121,7 +121,7 @@ namespace NCheckStandalone.ViewModels
                             var ncheckSettings = ContainerLocator.Container.Resolve<INCheckSettings>();
                             ncheckSettings.Settings = Settings;
 
-                            if (response.StatusCode == NCheckResponseStatus.Success)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 FetchUpdatedperipheralList();
                             }
@@ -200,7 +200,7 @@ namespace NCheckStandalone.ViewModels
 
                             _deviceRegistrationRequestPayload = new NCheckDataServicePayload()
                             {
-                                Operation = NCheckOperation.GetRegisteredDevice,
+                                Operation = NCheckOperation.UPDATE_DEVICE,
                                 Request = Settings.RegistrationInfo.DeviceInfo,
                             };
 

@@ -192,7 +192,7 @@ namespace NCheckStandalone.ViewModels
             LoadedCommand = new DelegateCommand(Loaded);
             UnLoadedCommand = new DelegateCommand(UnLoaded);
 
-            IsStandalone = settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.StandAlone;
+            IsStandalone = settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone;
         }
 
         #endregion
@@ -210,7 +210,7 @@ namespace NCheckStandalone.ViewModels
                 if (obj.Equals(_requestTaskPayload))
                 {
                     //Check for response from get list of processed event logs from against shift start time and shift end time ignoring event logs which are added manually
-                    if (obj.Operation == NCheckOperation.GetEventLogsAgainstShiftTime)
+                    if (obj.Operation == NCheckOperation.GET_EVENT_LOGS)
                     {
                         try
                         {
@@ -249,13 +249,13 @@ namespace NCheckStandalone.ViewModels
                         }
                     }
                     //Check if the shifts are re evaluated and error does not occur
-                    else if (obj.Operation == NCheckOperation.ReEvalueteShifts)
+                    else if (obj.Operation == NCheckOperation.REEVALUATE_EVENT_LOGS)
                     {
                         try
                         {
                             var rsp = obj.Response as NCheckResponse<bool>;
 
-                            if (rsp != null && rsp.StatusCode == NCheckResponseStatus.Success)
+                            if (rsp != null && rsp.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 UpdateData();
                             }
@@ -271,13 +271,13 @@ namespace NCheckStandalone.ViewModels
                             logger.Error(ex);
                         }
                     }
-                    else if (obj.Operation == NCheckOperation.AddEventLog)
+                    else if (obj.Operation == NCheckOperation.UPDATE_EVENT_LOG)
                     {
                         try
                         {
                             var rsp = obj.Response as NCheckResponse<EventLog>;
 
-                            if (rsp != null && rsp.StatusCode == NCheckResponseStatus.Success)
+                            if (rsp != null && rsp.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 UpdateData();
                             }
@@ -293,13 +293,13 @@ namespace NCheckStandalone.ViewModels
                             logger.Error(ex);
                         }
                     }
-                    else if (obj.Operation == NCheckOperation.DeleteEventLog)
+                    else if (obj.Operation == NCheckOperation.DELETE_EVENT_LOG)
                     {
                         try
                         {
                             var rsp = obj.Response as NCheckResponse<EventLog>;
 
-                            if (rsp != null && rsp.StatusCode == NCheckResponseStatus.Success)
+                            if (rsp != null && rsp.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 UpdateData();
                             }
@@ -338,7 +338,7 @@ namespace NCheckStandalone.ViewModels
 
                 _requestTaskPayload = new NCheckDataServicePayload
                 {
-                    Operation = NCheckOperation.ReEvalueteShifts,
+                    Operation = NCheckOperation.REEVALUATE_EVENT_LOGS,
                     ParameterMap = param
                 };
 
@@ -370,7 +370,7 @@ namespace NCheckStandalone.ViewModels
                     ret = GetAdminData();
                 });
 
-                if (ret.StatusCode == NCheckResponseStatus.Success)
+                if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     PersonList = new ObservableCollection<Person>(ret.ReturnValue.Where(x => !x.IsDeleted).ToList());
                 }
@@ -407,7 +407,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     _requestTaskPayload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.DeleteEventLog,
+                        Operation = NCheckOperation.DELETE_EVENT_LOG,
                         Request = SelectedEventLog.EventLogId
                     };
 
@@ -432,7 +432,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     BackgroundWorker worker = new BackgroundWorker();
 
-                    worker.DoWork += (obj, ex) => ExportThread(ExportFormat.CSV, fileName, null);
+                    worker.DoWork += (obj, ex) => ExportThread(ExportFormat.CsvFormat, fileName, null);
                     worker.RunWorkerCompleted += CompleteExport;
                     worker.RunWorkerAsync();
                 }
@@ -452,10 +452,10 @@ namespace NCheckStandalone.ViewModels
         {
             try
             {
-                if (format == ExportFormat.PDF)
+                if (format == ExportFormat.PdfFormat)
                 {
                 }
-                else if (format == ExportFormat.CSV)
+                else if (format == ExportFormat.CsvFormat)
                 {
                     var byteCsvExport = EventLogToCsv();
                 
@@ -588,7 +588,7 @@ namespace NCheckStandalone.ViewModels
                         _requestTaskPayload = new NCheckDataServicePayload
                         {
                             ParameterMap = paramers,
-                            Operation = NCheckOperation.AddEventLog,
+                            Operation = NCheckOperation.UPDATE_EVENT_LOG,
                             Request = requestData,
                         };
 
@@ -644,7 +644,7 @@ namespace NCheckStandalone.ViewModels
                         _requestTaskPayload = new NCheckDataServicePayload
                         {
                             ParameterMap = paramers,
-                            Operation = NCheckOperation.AddEventLog,
+                            Operation = NCheckOperation.UPDATE_EVENT_LOG,
                             Request = requestData
                         };
 
@@ -676,7 +676,7 @@ namespace NCheckStandalone.ViewModels
                 _requestTaskPayload = new NCheckDataServicePayload
                 {
                     ParameterMap = param,
-                    Operation = NCheckOperation.GetEventLogsAgainstShiftTime,
+                    Operation = NCheckOperation.GET_EVENT_LOGS,
                     Request = SelectedPerson
                 };
 

@@ -103,7 +103,7 @@ namespace NCheckStandalone.ViewModels
                     serviceTask = new NCheckDataServicePayload()
                     {
                         ParameterMap = paramMap,
-                        Operation = NCheckOperation.AdminLogin
+                        Operation = NCheckOperation.STANDALONE_CONTROL_PANEL_LOGIN
                     };
                     _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(serviceTask);
                 }
@@ -127,17 +127,17 @@ namespace NCheckStandalone.ViewModels
             if (response.Equals(serviceTask))
             {
 
-                if (response.Operation == NCheckOperation.AdminLogin)
+                if (response.Operation == NCheckOperation.STANDALONE_CONTROL_PANEL_LOGIN)
                 {
                     NCheckResponse<Boolean> resp = response.Response as NCheckResponse<Boolean>;
 
                     try
                     {
-                        if (resp.StatusCode == NCheckResponseStatus.Success)
+                        if (resp.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             String folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
-                            folder = Path.Combine(folder, URLUtils.ApplicationConfig.APPLICATION_NAME);
+                            folder = Path.Combine(folder, NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME);
                             folder = Path.Combine(folder, "mmf");
                             InterProcessCommunicationUtil.WriteObjectToMMF(folder, new IPCPayLoad()
                             {
@@ -172,7 +172,7 @@ namespace NCheckStandalone.ViewModels
 
         private void CancelClicked()
         {
-            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.PROD_VIEW);
+            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONTINUE_ATTENDANCE);
         }                
 
         #region INavigationAware Methods

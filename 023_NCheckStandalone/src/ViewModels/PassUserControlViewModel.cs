@@ -69,7 +69,7 @@ namespace NCheckStandalone.ViewModels
                 try
                 {
                     ApplyPassRequest = new NCheckDataServicePayload();
-                    ApplyPassRequest.Operation = NCheckOperation.APPLY_PASS_STAGING;
+                    ApplyPassRequest.Operation = NCheckOperation.UPDATE_PASSASSIGNMENT;
                     ApplyPassRequest.Request = PassAssignment;
                     eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(ApplyPassRequest);
                 }
@@ -85,7 +85,7 @@ namespace NCheckStandalone.ViewModels
             {
                 if (nCheckDataservice.Equals(ApplyPassRequest))
                 {
-                    if (nCheckDataservice.Operation == NCheckOperation.APPLY_PASS_STAGING)
+                    if (nCheckDataservice.Operation == NCheckOperation.UPDATE_PASSASSIGNMENT)
                     {
                         NCheckResponse<PassAssignment> response = nCheckDataservice.Response as NCheckResponse<PassAssignment>;
                         if (response.StatusCode == NCheckResponseStatus.SUCCESS)

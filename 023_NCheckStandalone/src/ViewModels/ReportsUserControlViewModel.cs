@@ -28,6 +28,7 @@ namespace NCheckStandalone.ViewModels
     using Prism.Ioc;
     using Prism.Mvvm;
     using Prism.Regions;
+    using NCheckStandalone.Views;
     using Common.UI.EventAggregators;
 
     /// <summary>
@@ -43,8 +44,8 @@ namespace NCheckStandalone.ViewModels
             get
             {
                 ObservableCollection<KeyValuePair<ReportType, string>> reportTypes = new ObservableCollection<KeyValuePair<ReportType, string>>();
-                reportTypes.Add(new KeyValuePair<ReportType, string>(ReportType.Attendance, Resource.Attendance_Str));
-                reportTypes.Add(new KeyValuePair<ReportType, string>(ReportType.WorkHour, Resource.WorkHour_Str));
+                reportTypes.Add(new KeyValuePair<ReportType, string>(ReportType.AttendanceReport, Resource.Attendance_Str));
+                reportTypes.Add(new KeyValuePair<ReportType, string>(ReportType.WorkHourReport, Resource.WorkHour_Str));
                 return reportTypes;
             }
         }
@@ -204,12 +205,12 @@ namespace NCheckStandalone.ViewModels
         /// </summary>
         public void RefreshReports()
         {
-            if (this.SelectedReportType == ReportType.WorkHour)
+            if (this.SelectedReportType == ReportType.WorkHourReport)
             {
                 this.LoadWorkHourReportData();
             }
 
-            if (this.SelectedReportType == ReportType.Attendance)
+            if (this.SelectedReportType == ReportType.AttendanceReport)
             {
                 this.LoadAttendanceReportData();
             }
@@ -229,7 +230,7 @@ namespace NCheckStandalone.ViewModels
 
             try
             {
-                if (this.SelectedReportType == ReportType.WorkHour)
+                if (this.SelectedReportType == ReportType.WorkHourReport)
                 {
                     foreach (WorkHourReportView workHourReportView in this.WorkHourReportViews)
                     {
@@ -263,7 +264,7 @@ namespace NCheckStandalone.ViewModels
                         isFirstRow = false;
                     }
                 }
-                else if (this.SelectedReportType == ReportType.Attendance)
+                else if (this.SelectedReportType == ReportType.AttendanceReport)
                 {
                     foreach (AttendanceReportView attendanceReportView in this.AttendanceReportViews)
                     {
@@ -331,12 +332,12 @@ namespace NCheckStandalone.ViewModels
         {
             this.DataView = dataTable.DefaultView;
 
-            if (this.SelectedReportType == ReportType.WorkHour)
+            if (this.SelectedReportType == ReportType.WorkHourReport)
             {
                 this.DataGridVisibility = this.WorkHourReportViews.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
                 this.InformationPanelVisibility = this.WorkHourReportViews.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
             }
-            else if (this.SelectedReportType == ReportType.Attendance)
+            else if (this.SelectedReportType == ReportType.AttendanceReport)
             {
                 this.DataGridVisibility = this.AttendanceReportViews.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
                 this.InformationPanelVisibility = this.AttendanceReportViews.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
@@ -360,7 +361,7 @@ namespace NCheckStandalone.ViewModels
                 dictionary.Add("startDate", startDate);
                 dictionary.Add("endDate", endDate);
 
-                var payload = new NCheckDataServicePayload() { ParameterMap = dictionary, Operation = NCheckOperation.GetAttendanceReportData, Request = this.SelectedPerson };
+                var payload = new NCheckDataServicePayload() { ParameterMap = dictionary, Operation = NCheckOperation.GET_ATTENDANCE_REPORT_DATA, Request = this.SelectedPerson };
                 waitPayload = payload;
                 this.IsBusy = true;
                 this.eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
@@ -398,7 +399,7 @@ namespace NCheckStandalone.ViewModels
                 dictionary.Add("startDate", startDate);
                 dictionary.Add("endDate", endDate);
 
-                var payload = new NCheckDataServicePayload() { ParameterMap = dictionary, Operation = NCheckOperation.GetWorkHourReportData, Request = this.SelectedPerson };
+                var payload = new NCheckDataServicePayload() { ParameterMap = dictionary, Operation = NCheckOperation.GET_WORK_HOUR_REPORT_DATA, Request = this.SelectedPerson };
                 waitPayload = payload;
                 this.IsBusy = true;
                 this.eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
@@ -489,7 +490,7 @@ namespace NCheckStandalone.ViewModels
             IContainerProvider container = ContainerLocator.Container;
             this.adminService = container.Resolve<INCheckAdminService>();
             this.appSettings = container.Resolve<INCheckSettings>().Settings;
-            if (this.appSettings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Server)
+            if (this.appSettings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone)
             {
                 this.eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(this.AdminAPIDataResponseReceivedEvent, ThreadOption.UIThread);
                 this.isLoading = true;
@@ -497,7 +498,7 @@ namespace NCheckStandalone.ViewModels
                 this.AttendanceReportViews = new ObservableCollection<AttendanceReportView>();
                 this.InformationPanelVisibility = Visibility.Collapsed;
                 this.GetPersonListAsync();
-                this.SelectedReportType = ReportType.WorkHour;
+                this.SelectedReportType = ReportType.WorkHourReport;
                 this.StartDate = DateTime.Now.AddMonths(-1);
                 this.EndDate = DateTime.Now;
                 this.RefreshReportCommand = new DelegateCommand(this.RefreshReports);
@@ -527,12 +528,12 @@ namespace NCheckStandalone.ViewModels
             {
                 if (data.Equals(waitPayload))
                 {
-                    if (data.Operation == NCheckOperation.GetWorkHourReportData)
+                    if (data.Operation == NCheckOperation.GET_WORK_HOUR_REPORT_DATA)
                     {
                         try
                         {
                             var response = data.Response as NCheckResponse<List<WorkHourReportView>>;
-                            if (response.StatusCode == NCheckResponseStatus.Ok)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 this.WorkHourReportViews.Clear();
                                 foreach (WorkHourReportView workHourReportView in response.ReturnValue)
@@ -552,12 +553,12 @@ namespace NCheckStandalone.ViewModels
                             this.IsBusy = false;
                         }
                     }
-                    else if (data.Operation == NCheckOperation.GetAttendanceReportData)
+                    else if (data.Operation == NCheckOperation.GET_ATTENDANCE_REPORT_DATA)
                     {
                         try
                         {
                             var response = data.Response as NCheckResponse<List<AttendanceReportView>>;
-                            if (response != null && response.StatusCode == NCheckResponseStatus.Ok)
+                            if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 this.AttendanceReportViews.Clear();
                                 foreach (AttendanceReportView attendanceReportView in response.ReturnValue)
@@ -605,7 +606,7 @@ namespace NCheckStandalone.ViewModels
                 NCheckResponse<List<Person>> ret = new NCheckResponse<List<Person>>();
                 await Task.Run(() => ret = this.GetPersonList());
 
-                if (ret.StatusCode == NCheckResponseStatus.Ok)
+                if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     this.PersonList = new ObservableCollection<Person>((from x in ret.ReturnValue where !x.IsDeleted select x).ToList());
                 }
@@ -650,7 +651,7 @@ namespace NCheckStandalone.ViewModels
 
             string fileName = this.SaveFileDialogName("PDF files (*.pdf)|*.pdf");
             
-            string subHeaderTxt = this.SelectedReportType == ReportType.WorkHour ? "Work Hour Report" : "Attendance Report";
+            string subHeaderTxt = this.SelectedReportType == ReportType.WorkHourReport ? "Work Hour Report" : "Attendance Report";
             
             List<string> reportHeaderRows = this.GetHeaderRows();
             var colWidths = new List<double>();
@@ -928,7 +929,7 @@ namespace NCheckStandalone.ViewModels
                 return string.Empty;
             }
 
-            if (this.SelectedReportType == ReportType.WorkHour)
+            if (this.SelectedReportType == ReportType.WorkHourReport)
             {
                 if (obj is TimeSpan)
                 {
@@ -943,7 +944,7 @@ namespace NCheckStandalone.ViewModels
                     return obj.ToString();
                 }
             }
-            else if (this.SelectedReportType == ReportType.Attendance)
+            else if (this.SelectedReportType == ReportType.AttendanceReport)
             {
                 if (obj is TimeSpan)
                 {
@@ -1018,7 +1019,7 @@ namespace NCheckStandalone.ViewModels
                 if (!string.IsNullOrEmpty(fileName))
                 {
                     BackgroundWorker worker = new BackgroundWorker();
-                    worker.DoWork += new DoWorkEventHandler((obj, ex) => this.ExportData(ExportFormat.CSV, fileName, null));
+                    worker.DoWork += new DoWorkEventHandler((obj, ex) => this.ExportData(ExportFormat.CsvFormat, fileName, null));
                     worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BwTask_RunWorkerCompleted);
                     worker.RunWorkerAsync();
                 }
@@ -1049,10 +1050,10 @@ namespace NCheckStandalone.ViewModels
         {
             try
             {
-                if (exportFormat == ExportFormat.PDF)
+                if (exportFormat == ExportFormat.PdfFormat)
                 {
                 }
-                else if (exportFormat == ExportFormat.CSV)
+                else if (exportFormat == ExportFormat.CsvFormat)
                 {
                     byte[] textToExport = this.ExportCsv();
                     if (textToExport != null)
@@ -1082,10 +1083,10 @@ namespace NCheckStandalone.ViewModels
             {
                 switch (this.SelectedReportType)
                 {
-                    case ReportType.WorkHour:
+                    case ReportType.WorkHourReport:
                         var wCsvExport = new CsvExport<WorkHourReportView>(this.WorkHourReportViews.ToList());
                         return wCsvExport.ExportToBytes();
-                    case ReportType.Attendance:
+                    case ReportType.AttendanceReport:
                         var aCsvExport = new CsvExport<AttendanceReportView>(this.AttendanceReportViews.ToList());
                         return aCsvExport.ExportToBytes();
                     default:
@@ -1170,11 +1171,11 @@ namespace NCheckStandalone.ViewModels
         /// <returns>Path with report name.</returns>
         private string ReportFileDialogName()
         {
-            if (this.SelectedReportType == ReportType.WorkHour)
+            if (this.SelectedReportType == ReportType.WorkHourReport)
             {
                 return "Work_hour_report_from_" + this.StartDate.ToString("dd_MM_yy") + "_to_" + this.EndDate.ToString("dd_MM_yy");
             }
-            else if (this.SelectedReportType == ReportType.Attendance)
+            else if (this.SelectedReportType == ReportType.AttendanceReport)
             {
                 return "Attendance_report_from_" + this.StartDate.ToString("dd_MM_yy") + "_to_" + this.EndDate.ToString("dd_MM_yy");
             }
@@ -1200,8 +1201,8 @@ namespace NCheckStandalone.ViewModels
             if (dataGrid != null)
             {
                 List<string> reportHeaderRows = this.GetHeaderRows();
-                string reportName = this.SelectedReportType == ReportType.WorkHour ? "Work Hour Report" : "Attendance Report";
-                PrintPreview previewWindow = new PrintPreview(dataGrid, URLUtils.ApplicationConfig.APPLICATION_NAME, reportName, reportHeaderRows, this.SelectedReportType);
+                string reportName = this.SelectedReportType == ReportType.WorkHourReport ? "Work Hour Report" : "Attendance Report";
+                PrintPreview previewWindow = new PrintPreview(dataGrid, NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME, reportName, reportHeaderRows, this.SelectedReportType);
                 previewWindow.ShowDialog();
             }
         }

@@ -115,14 +115,14 @@ namespace NCheckStandalone.ViewModels
         private void OnResponseReceived(NCheckDataServicePayload c)
         {
 
-            if (c.Operation == NCheckOperation.DatabaseRestoreRequest)
+            if (c.Operation == NCheckOperation.RESTORE_DATABASE)
             {
                 if (c.Equals(_backupDataServicePayload))
                 {
                     try
                     {
                         var obj = c.Response as NCheck.Core.Model.NCheckResponse<bool>;
-                        if (obj != null && obj.StatusCode == NCheck.Core.Model.NCheckResponseStatus.Success)
+                        if (obj != null && obj.StatusCode == NCheck.Core.Model.NCheckResponseStatus.SUCCESS)
                         {
                             OperationStatusMsg = Resource.DatabaseRestoredSuccessfully_Str;
 							Application.Current.Dispatcher.Invoke(delegate
@@ -192,7 +192,7 @@ namespace NCheckStandalone.ViewModels
                             zip.ExtractAll(extractDirectoryPath, ExtractExistingFileAction.OverwriteSilently);
                             var payload = new NCheckDataServicePayload
                             {
-                                Operation = NCheckOperation.DatabaseRestoreRequest,
+                                Operation = NCheckOperation.RESTORE_DATABASE,
                                 Request = extractDirectoryPath
                             };
                             _backupDataServicePayload = payload;

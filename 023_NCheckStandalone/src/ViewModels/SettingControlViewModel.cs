@@ -70,8 +70,8 @@ namespace NCheckStandalone.ViewModels
             {
                 return new List<KeyValuePair<ManualCaptureStartTypes, string>>
                 {
-                    new KeyValuePair<ManualCaptureStartTypes, string>(ManualCaptureStartTypes.CheckInCheckOut, Resource.CheckInCheckOutSelection_Str),
-                    new KeyValuePair<ManualCaptureStartTypes, string>(ManualCaptureStartTypes.Start, Resource.SelectStartButton_Str)
+                    new KeyValuePair<ManualCaptureStartTypes, string>(ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION, Resource.CheckInCheckOutSelection_Str),
+                    new KeyValuePair<ManualCaptureStartTypes, string>(ManualCaptureStartTypes.SELECT_START_BUTTON, Resource.SelectStartButton_Str)
                 };
             }
         }
@@ -93,10 +93,10 @@ namespace NCheckStandalone.ViewModels
             {
                 return new List<KeyValuePair<PeripheralConfigMode, string>>
                 {
-                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.Identification, Resource.Identification_Str),
-                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.Verification, Resource.Verification_Str),
-                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.None, Resource.None_Str),
-                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.IdentificationOrPass, Resource.IdentificationOrPass_Str)
+                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.IDENTIFICATION, Resource.Identification_Str),
+                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.VERIFICATION, Resource.Verification_Str),
+                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.NONE, Resource.None_Str),
+                    new KeyValuePair<PeripheralConfigMode, string>(PeripheralConfigMode.BIOMETRIC_OR_ID, Resource.IdentificationOrPass_Str)
                 };
             }
         }
@@ -106,9 +106,9 @@ namespace NCheckStandalone.ViewModels
             {
                 return new List<KeyValuePair<PeripheralConfigEvent, string>>
                 {
-                    new KeyValuePair<PeripheralConfigEvent, string>(PeripheralConfigEvent.Any, Resource.Any_Str),
-                    new KeyValuePair<PeripheralConfigEvent, string>(PeripheralConfigEvent.CheckIn, Resource.CheckIn_Str),
-                    new KeyValuePair<PeripheralConfigEvent, string>(PeripheralConfigEvent.CheckOut, Resource.CheckOut_Str)
+                    new KeyValuePair<PeripheralConfigEvent, string>(PeripheralConfigEvent.ANY, Resource.Any_Str),
+                    new KeyValuePair<PeripheralConfigEvent, string>(PeripheralConfigEvent.CHECKIN, Resource.CheckIn_Str),
+                    new KeyValuePair<PeripheralConfigEvent, string>(PeripheralConfigEvent.CHECKOUT, Resource.CheckOut_Str)
                 };
             }
         }
@@ -133,8 +133,8 @@ namespace NCheckStandalone.ViewModels
             {
                 return new List<KeyValuePair<FaceTemplateSize, string>>
                 {
-                    new KeyValuePair<FaceTemplateSize, string>(FaceTemplateSize.Medium, Resource.Medium_Str),
-                    new KeyValuePair<FaceTemplateSize, string>(FaceTemplateSize.Large, Resource.Large_Str),
+                    new KeyValuePair<FaceTemplateSize, string>(FaceTemplateSize.MEDIUM, Resource.Medium_Str),
+                    new KeyValuePair<FaceTemplateSize, string>(FaceTemplateSize.LARGE, Resource.Large_Str),
                 };
             }
         }
@@ -144,9 +144,9 @@ namespace NCheckStandalone.ViewModels
             {
                 return new List<KeyValuePair<EventlogThumbnailSize, string>>
                 {
-                    new KeyValuePair<EventlogThumbnailSize, string>(EventlogThumbnailSize.Small, Resource.Small_Str),
-                    new KeyValuePair<EventlogThumbnailSize, string>(EventlogThumbnailSize.Medium, Resource.Medium_Str),
-                    new KeyValuePair<EventlogThumbnailSize, string>(EventlogThumbnailSize.Original, Resource.Original_Str),
+                    new KeyValuePair<EventlogThumbnailSize, string>(EventlogThumbnailSize.SMALL, Resource.Small_Str),
+                    new KeyValuePair<EventlogThumbnailSize, string>(EventlogThumbnailSize.MEDIUM, Resource.Medium_Str),
+                    new KeyValuePair<EventlogThumbnailSize, string>(EventlogThumbnailSize.ORIGINAL, Resource.Original_Str),
                 };
             }
         }
@@ -238,7 +238,7 @@ namespace NCheckStandalone.ViewModels
             _clientInfo = container.Resolve<ClientInfo>();
             _adminService = container.Resolve<INCheckAdminService>();
             Settings = container.Resolve<INCheckSettings>().Settings;
-            if (Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Controller)
+            if (Settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone)
             {
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(OnDataServiceResponse, ThreadOption.UIThread);
                 _isInitializing = true;
@@ -376,12 +376,12 @@ namespace NCheckStandalone.ViewModels
             {
                 if (payload.Equals(_currentRequest))
                 {
-                    if (payload.Operation == NCheckOperation.ReadServiceSettings)
+                    if (payload.Operation == NCheckOperation.LOAD_DEVICE_CONFIGURATIONS)
                     {
                         try
                         {
                             NCheckResponse<List<ServiceSetting>> response = payload.Response as NCheckResponse<List<ServiceSetting>>;
-                            if (response.StatusCode == NCheckResponseStatus.Success)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 List<ServiceSetting> settings = response.ReturnValue;
                                 ServiceSetting allowWithoutBiometricsSetting = settings
@@ -481,7 +481,7 @@ namespace NCheckStandalone.ViewModels
                                 ServiceSetting templateSizeSetting = settings
                                     .Where(x => x.Key == ServiceSettingKey.FACE_TEMPLATE_SIZE.ToString())
                                     .FirstOrDefault();
-                                FaceTemplateSize templateSize = FaceTemplateSize.Medium;
+                                FaceTemplateSize templateSize = FaceTemplateSize.MEDIUM;
                                 if (templateSizeSetting != null)
                                 {
                                     if (Enum.TryParse<FaceTemplateSize>(templateSizeSetting.Value, out templateSize)) FaceTemplateSize = templateSize;
@@ -596,7 +596,7 @@ namespace NCheckStandalone.ViewModels
                                 ServiceSetting manualCaptureOptionSetting = settings
                                     .Where(x => x.Key == ServiceSettingKey.MANUAL_CAPTURE_START_TYPE.ToString())
                                     .FirstOrDefault();
-                                ManualCaptureStartTypes manualCaptureOption = ManualCaptureStartTypes.CheckInCheckOut;
+                                ManualCaptureStartTypes manualCaptureOption = ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION;
                                 if (manualCaptureOptionSetting != null)
                                 {
                                     if (Enum.TryParse<ManualCaptureStartTypes>(manualCaptureOptionSetting.Value, out manualCaptureOption)) ManalCaptureStartOption = manualCaptureOption;
@@ -628,7 +628,7 @@ namespace NCheckStandalone.ViewModels
                                     IrisQualityThreshold = DeviceSettingsUtils.GetDefaultValueFor(ServiceSettingKey.IRIS_QUALITY);
                                 }
                                 ServiceSetting thumbnailSizeSetting = settings.Where(x => x.Key == ServiceSettingKey.EVENTLOG_IMAGE_SIZE.ToString()).FirstOrDefault();
-                                EventlogThumbnailSize thumbnailSize = EventlogThumbnailSize.Small;
+                                EventlogThumbnailSize thumbnailSize = EventlogThumbnailSize.SMALL;
                                 if (thumbnailSizeSetting != null)
                                 {
                                     if (Enum.TryParse<EventlogThumbnailSize>(thumbnailSizeSetting.Value, out thumbnailSize)) EventlogThumbnailSize = thumbnailSize;
@@ -697,15 +697,15 @@ namespace NCheckStandalone.ViewModels
                             Logger.Error(ex);
                         }
                     }
-                    if (payload.Operation == NCheckOperation.UpdateDeviceConfig)
+                    if (payload.Operation == NCheckOperation.UPDATE_DEVICE_CONFIGURATIONS)
                     {
                         try
                         {
                             NCheckResponse<ServiceSetting> response = payload.Response as NCheckResponse<ServiceSetting>;
-                            if (response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue != null)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue != null)
                             {
                                 Logger.Info("Successfully updated device configurations");
-                                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Controller)) == 0)
+                                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                                 {
                                     List<ServiceSetting> serviceSettings = Settings.RegistrationInfo.ServiceSettings;
                                     var storedSetting = serviceSettings.Where(x => x.Key == ServiceSettingKey.KIOSK_MODE_ENABLED.ToString()).FirstOrDefault();
@@ -726,12 +726,12 @@ namespace NCheckStandalone.ViewModels
                             Logger.Error(ex);
                         }
                     }
-                    if (payload.Operation == NCheckOperation.UpdateAdministratorPassword)
+                    if (payload.Operation == NCheckOperation.CHANGE_ADMIN_PASSWORD)
                     {
                         try
                         {
                             NCheckResponse<bool> response = payload.Response as NCheckResponse<bool>;
-                            if (response.StatusCode == NCheckResponseStatus.Success)
+                            if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 ClearPasswords();
                                 MessageUserControl messageControl = new MessageUserControl();
@@ -743,7 +743,7 @@ namespace NCheckStandalone.ViewModels
                                 _settings.IsEmptyPasswordAllow = IsEmptyPasswordAllow;
                                 ContainerLocator.Container.Resolve<INCheckSettings>().Settings = _settings;
                             }
-                            else if (response.StatusCode == NCheckResponseStatus.InvalidPassword)
+                            else if (response.StatusCode == NCheckResponseStatus.INCORRECT_PASSWORD)
                             {
                                 Logger.Error(response.StatusDescription);
                                 PasswordErrorMessage = NCheck.Core.Resources.Resource.InvalidPassword_Str;
@@ -776,7 +776,7 @@ namespace NCheckStandalone.ViewModels
         {
             _currentRequest = new NCheckDataServicePayload
             {
-                Operation = NCheckOperation.ReadServiceSettings
+                Operation = NCheckOperation.LOAD_DEVICE_CONFIGURATIONS
             };
             _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_currentRequest);
         }
@@ -785,7 +785,7 @@ namespace NCheckStandalone.ViewModels
         {
             _currentRequest = new NCheckDataServicePayload
             {
-                Operation = NCheckOperation.UpdateDeviceConfig,
+                Operation = NCheckOperation.UPDATE_DEVICE_CONFIGURATIONS,
                 Request = setting
             };
             _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_currentRequest);
@@ -834,7 +834,7 @@ namespace NCheckStandalone.ViewModels
                     _currentRequest = new NCheckDataServicePayload
                     {
                         ParameterMap = parameters,
-                        Operation = NCheckOperation.UpdateAdministratorPassword
+                        Operation = NCheckOperation.CHANGE_ADMIN_PASSWORD
                     };
                     _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_currentRequest);
                 }
@@ -848,7 +848,7 @@ namespace NCheckStandalone.ViewModels
                 _currentRequest = new NCheckDataServicePayload
                 {
                     ParameterMap = emptyParameters,
-                    Operation = NCheckOperation.UpdateAdministratorPassword
+                    Operation = NCheckOperation.CHANGE_ADMIN_PASSWORD
                 };
                 _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_currentRequest);
             }
@@ -1473,14 +1473,14 @@ namespace NCheckStandalone.ViewModels
         {
             get
             {
-                return AuthenticationMode == PeripheralConfigMode.Verification;
+                return AuthenticationMode == PeripheralConfigMode.VERIFICATION;
             }
         }
         public bool IdentificationOptionsEnabled
         {
             get
             {
-                return AuthenticationMode == PeripheralConfigMode.Identification;
+                return AuthenticationMode == PeripheralConfigMode.IDENTIFICATION;
             }
         }
         private PeripheralConfigEvent _eventMode;

@@ -117,7 +117,7 @@ namespace NCheckStandalone.ViewModels
 			/* Region Manager */ this.regionManager = regionManager;
             nCheckAdminService = container.Resolve<INCheckAdminService>();
             settings = container.Resolve<INCheckSettings>().Settings;
-            IsStandalone = ((settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.StandAlone) ? true : false);
+            IsStandalone = ((settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone) ? true : false);
             LogOutCommand = new DelegateCommand(LogOut);
             ListViewSelectionChnagedCommand = new DelegateCommand<object>(ListViewSelectionChanged);
             ControlPanelLoadedCommand = new DelegateCommand<object>(OnControlPanelLoaded);
@@ -188,7 +188,7 @@ namespace NCheckStandalone.ViewModels
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            IsStandalone = ((settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.StandAlone) ? true : false);
+            IsStandalone = ((settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone) ? true : false);
 
 			/*Always UserManagementUserControl is default selected*/ CurrentIndex = 0;
         }

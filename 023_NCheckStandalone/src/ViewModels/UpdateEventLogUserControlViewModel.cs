@@ -130,7 +130,7 @@ namespace NCheckStandalone.ViewModels
         {
             _CurrentPayload = new NCheckDataServicePayload
             {
-                Operation = NCheckOperation.FilteredShiftListOperation
+                Operation = NCheckOperation.GET_ALL_SHIFTS
             };
             eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_CurrentPayload);
         }
@@ -146,10 +146,10 @@ namespace NCheckStandalone.ViewModels
             {
                 if (payload.Equals(_CurrentPayload))
                 {
-                    if (payload.Operation == NCheckOperation.FilteredShiftListOperation)
+                    if (payload.Operation == NCheckOperation.GET_ALL_SHIFTS)
                     {
                         NCheckResponse<List<Shift>> response = payload.Response as NCheckResponse<List<Shift>>;
-                        if (response.StatusCode == NCheckResponseStatus.Success)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             ShiftList.Clear();
                             ShiftList.AddRange(response.ReturnValue);

@@ -148,25 +148,25 @@ namespace NCheckStandalone.ViewModels
         private string GetParameterDisplayName(ExternalExecutableParameter param)
         {
             var paramName = string.Empty;
-            if (param == ExternalExecutableParameter.EventsCode)
+            if (param == ExternalExecutableParameter.EVENT)
                 paramName = "EVENT";
-            else if (param == ExternalExecutableParameter.Location)
+            else if (param == ExternalExecutableParameter.LOCATION)
                 paramName = "LOCATION";
-            else if (param == ExternalExecutableParameter.SequenceID)
+            else if (param == ExternalExecutableParameter.SEQUENCE_ID)
                 paramName = "SEQUENCE ID";
-            else if (param == ExternalExecutableParameter.ShiftCode)
+            else if (param == ExternalExecutableParameter.SHIFT_CODE)
                 paramName = "SHIFT CODE";
-            else if (param == ExternalExecutableParameter.TimeStamp)
+            else if (param == ExternalExecutableParameter.TIMESTAMP)
                 paramName = "TIME STAMP";
-            else if (param == ExternalExecutableParameter.UserFirstLastName)
+            else if (param == ExternalExecutableParameter.USER_NAME)
                 paramName = "USER NAME";
-            else if (param == ExternalExecutableParameter.UserRef)
+            else if (param == ExternalExecutableParameter.USER_REF)
                 paramName = "USER REF";
-            else if (param == ExternalExecutableParameter.UserStatus)
+            else if (param == ExternalExecutableParameter.USER_STATUS)
                 paramName = "USER STATUS";
-            else if (param == ExternalExecutableParameter.WorkstationID)
+            else if (param == ExternalExecutableParameter.ADDRESS)
                 paramName = "ADDRESS";
-            else if (param == ExternalExecutableParameter.PeripheralSerialID)
+            else if (param == ExternalExecutableParameter.PERIPHERAL_CODE)
                 paramName = "PERIPHERAL CODE";
 
             return paramName;
@@ -244,25 +244,25 @@ namespace NCheckStandalone.ViewModels
         {
             var paramValue = string.Empty;
             if (paramName == "EVENT")
-                paramValue = ExternalExecutableParameter.EventsCode.ToString();
+                paramValue = ExternalExecutableParameter.EVENT.ToString();
             else if (paramName == "LOCATION")
-                paramValue = ExternalExecutableParameter.Location.ToString();
+                paramValue = ExternalExecutableParameter.LOCATION.ToString();
             else if (paramName == "SEQUENCE ID")
-                paramValue = ExternalExecutableParameter.SequenceID.ToString();
+                paramValue = ExternalExecutableParameter.SEQUENCE_ID.ToString();
             else if (paramName == "SHIFT CODE")
-                paramValue = ExternalExecutableParameter.ShiftCode.ToString();
+                paramValue = ExternalExecutableParameter.SHIFT_CODE.ToString();
             else if (paramName == "TIME STAMP")
-                paramValue = ExternalExecutableParameter.TimeStamp.ToString();
+                paramValue = ExternalExecutableParameter.TIMESTAMP.ToString();
             else if (paramName == "USER NAME")
-                paramValue = ExternalExecutableParameter.UserFirstLastName.ToString();
+                paramValue = ExternalExecutableParameter.USER_NAME.ToString();
             else if (paramName == "USER REF")
-                paramValue = ExternalExecutableParameter.UserRef.ToString();
+                paramValue = ExternalExecutableParameter.USER_REF.ToString();
             else if (paramName == "USER STATUS")
-                paramValue = ExternalExecutableParameter.UserStatus.ToString();
+                paramValue = ExternalExecutableParameter.USER_STATUS.ToString();
             else if (paramName == "ADDRESS")
-                paramValue = ExternalExecutableParameter.WorkstationID.ToString();
+                paramValue = ExternalExecutableParameter.ADDRESS.ToString();
             else if (paramName == "PERIPHERAL CODE")
-                paramValue = ExternalExecutableParameter.PeripheralSerialID.ToString();
+                paramValue = ExternalExecutableParameter.PERIPHERAL_CODE.ToString();
 
             return paramValue;
         }

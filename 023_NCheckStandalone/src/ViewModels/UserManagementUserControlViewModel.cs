@@ -210,9 +210,9 @@ namespace NCheckStandalone.ViewModels
                 new ObservableCollection<PassAssignment>();
             RefreshUsers();
             IsSurveillance = string.Compare(clientInfo.Application,
-                ApplicationConfig.GetApplicationNameFor(ClientType.CTCDC)) == 0;
+                ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0;
             IsStandalone = ctr.Resolve<INCheckSettings>().Settings.RegistrationInfo.ServiceInfo
-                .ServiceType == ServiceType.CTStandAlone;
+                .ServiceType == ServiceType.Standalone;
             this.eventAggregator.GetEvent<NCheckDataServiceResponseEvent>()
                 .Subscribe(AdminAPICallResponseReceived, ThreadOption.UIThread);
         }
@@ -273,13 +273,13 @@ namespace NCheckStandalone.ViewModels
         {
             try
             {
-                if (payload.Operation == NCheckOperation.DeletePerson &&
+                if (payload.Operation == NCheckOperation.DELETE_USER &&
                     payload.Equals(currentPayload))
                 {
                     var negResponse =
                         payload.Response as NCheckResponse<Person>;
 
-                    if (negResponse.StatusCode == NCheckResponseStatus.Success)
+                    if (negResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         await LoadPersonsAsync();
 
@@ -297,12 +297,12 @@ namespace NCheckStandalone.ViewModels
                         Log.Error(negResponse.StatusDescription);
                     }
                 }
-                else if (payload.Operation == NCheckOperation.SaveAuthenticationData &&
+                else if (payload.Operation == NCheckOperation.UPDATE_BIOMETRICS &&
                          payload.Equals(currentPayload))
                 {
                     var updatePersonResponse =
                         payload.Response as NCheckResponse<Person>;
-                    if (updatePersonResponse.StatusCode == NCheckResponseStatus.Success)
+                    if (updatePersonResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         RefreshPersonDetails();
                     }
@@ -313,12 +313,12 @@ namespace NCheckStandalone.ViewModels
                 }
                
               
-                else if (payload.Operation == NCheckOperation.DeleteAuthenticationData &&
+                else if (payload.Operation == NCheckOperation.DELETE_BIOMETRICS &&
                          payload.Equals(currentPayload))
                 {
                     var updatePersonResponse =
                         payload.Response as NCheckResponse<Person>;
-                    if (updatePersonResponse.StatusCode == NCheckResponseStatus.Success)
+                    if (updatePersonResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         RefreshPersonDetails();
                     }
@@ -327,10 +327,10 @@ namespace NCheckStandalone.ViewModels
                         Log.Error(updatePersonResponse.StatusDescription);
                     }
                 }
-                else if (payload.Operation == NCheckOperation.GetPassAssignmentsForPerson)
+                else if (payload.Operation == NCheckOperation.GET_PASSASSIGNMENTS)
                 {
                     var passListResponse = payload.Response as NCheckResponse<List<PassAssignment>>;
-                    if (passListResponse.StatusCode == NCheckResponseStatus.Success &&
+                    if (passListResponse.StatusCode == NCheckResponseStatus.SUCCESS &&
                         passListResponse.ReturnValue != null)
                     {
                         this.CurrentPasses.Clear();
@@ -341,10 +341,10 @@ namespace NCheckStandalone.ViewModels
                         Log.Error(passListResponse.StatusDescription);
                     }
                 }
-                else if (payload.Operation == NCheckOperation.GetPersonExtended)
+                else if (payload.Operation == NCheckOperation.GET_PERSON)
                 {
                     var personExtendedResponse = payload.Response as NCheckResponse<Person>;
-                    if (personExtendedResponse.StatusCode == NCheckResponseStatus.Success)
+                    if (personExtendedResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         LoadBiometricImages(personExtendedResponse);
                         RefreshPasses();
@@ -424,7 +424,7 @@ namespace NCheckStandalone.ViewModels
             // publish the request
             currentPayload = new NCheckDataServicePayload
             {
-                Operation = NCheckOperation.DeleteAuthenticationData,
+                Operation = NCheckOperation.DELETE_BIOMETRICS,
                 Request = authenticationData
             };
             this.eventAggregator.GetEvent<NCheckDataServiceRequestEvent>()
@@ -485,7 +485,7 @@ namespace NCheckStandalone.ViewModels
                                     typeof(BiometricType), item.PeripheralType.ToString()),
                                 Person = null,
                                 PersonID = ActivePerson?.PersonID ?? 0,
-                                Status = AuthenticationDataStatus.Unprocessed
+                                Status = AuthenticationDataStatus.PENDING_ENROLLMENT
                             };
                             if (matchingService.CanAssignAuthenticationData(authenticationData))
                             {
@@ -509,7 +509,7 @@ namespace NCheckStandalone.ViewModels
 
                             currentPayload = new NCheckDataServicePayload
                             {
-                                Operation = NCheckOperation.SaveAuthenticationData,
+                                Operation = NCheckOperation.UPDATE_BIOMETRICS,
                                 ParameterMap = payloadMap,
                                 Request = templateDataList
                             };
@@ -557,10 +557,10 @@ namespace NCheckStandalone.ViewModels
                             {
                                 Image = (byte[])converter.ConvertTo(data.Key, typeof(byte[])),
                                 Template = data.Value,
-                                Modality = BiometricType.Iris,
+                                Modality = BiometricType.IRIS,
                                 Person = ActivePerson,
                                 PersonID = ActivePerson.PersonID,
-                                Status = data.Value == null ? AuthenticationDataStatus.Unprocessed : AuthenticationDataStatus.ExtractionSuccess
+                                Status = data.Value == null ? AuthenticationDataStatus.PENDING_ENROLLMENT : AuthenticationDataStatus.SUCCESS_ENROLLMENT
                             });
                         }
 
@@ -571,7 +571,7 @@ namespace NCheckStandalone.ViewModels
 
                         currentPayload = new NCheckDataServicePayload
                         {
-                            Operation = NCheckOperation.SaveAuthenticationData,
+                            Operation = NCheckOperation.UPDATE_BIOMETRICS,
                             ParameterMap = payloadMap,
                             Request = authenticationDataDetails
                         };
@@ -600,7 +600,7 @@ namespace NCheckStandalone.ViewModels
                 passDetails.ValidTo = DateTime.Now;
                 currentPayload = new NCheckDataServicePayload
                 {
-                    Operation = NCheckOperation.UpdatePassAssignment,
+                    Operation = NCheckOperation.UPDATE_PASSASSIGNMENT,
                     Request = passDetails
                 };
 
@@ -619,12 +619,12 @@ namespace NCheckStandalone.ViewModels
         {
             try
             {
-                if (payload.Operation == NCheckOperation.UpdatePassAssignment &&
+                if (payload.Operation == NCheckOperation.UPDATE_PASSASSIGNMENT &&
                     payload.Equals(currentPayload))
                 {
                     var person =
                         payload.Response as NCheckResponse<PassAssignment>;
-                    if (person.StatusCode == NCheckResponseStatus.Success)
+                    if (person.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         RefreshPasses();
                     }
@@ -648,7 +648,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     var payload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.GetPassAssignmentsForPerson,
+                        Operation = NCheckOperation.GET_PASSASSIGNMENTS,
                         Request = ActivePerson.PersonID
                     };
                     this.eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
@@ -777,7 +777,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     currentPayload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.GetPersonExtended,
+                        Operation = NCheckOperation.GET_PERSON,
                         Request = ActivePerson.PersonID
                     };
 
@@ -809,7 +809,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     currentPayload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.DeletePerson,
+                        Operation = NCheckOperation.DELETE_USER,
                         Request = ActivePerson.PersonID
                     };
                     this.eventAggregator.GetEvent<NCheckDataServiceRequestEvent>()
@@ -822,16 +822,16 @@ namespace NCheckStandalone.ViewModels
             }
         }
 
-        private void AddFaceImages() => EnrollBiometrics(BiometricType.face);
-        private void AddFingerImages() => EnrollBiometrics(BiometricType.fingerprint);
-        private void AddIrisImages() => EnrollBiometrics(BiometricType.Iris);
+        private void AddFaceImages() => EnrollBiometrics(BiometricType.FACE);
+        private void AddFingerImages() => EnrollBiometrics(BiometricType.FINGER);
+        private void AddIrisImages() => EnrollBiometrics(BiometricType.IRIS);
 
         /// <summary>
         /// Add face images from history
         /// </summary>
         private void AddFaceImagesFromHistory()
         {
-            AddFromHistory(new List<PeripheralType?>() { PeripheralType.faceCapture });
+            AddFromHistory(new List<PeripheralType?>() { PeripheralType.FACE });
         }
 
         /// <summary>
@@ -839,7 +839,7 @@ namespace NCheckStandalone.ViewModels
         /// </summary>
         private void AddFingerImagesFromHistory()
         {
-            AddFromHistory(new List<PeripheralType?>() { PeripheralType.fingerprintCapture });
+            AddFromHistory(new List<PeripheralType?>() { PeripheralType.FINGER });
         }
 
         /// <summary>
@@ -847,7 +847,7 @@ namespace NCheckStandalone.ViewModels
         /// </summary>
         private void AddIrisImagesFromHistory()
         {
-            AddFromHistory(new List<PeripheralType?>() { PeripheralType.irisCapture });
+            AddFromHistory(new List<PeripheralType?>() { PeripheralType.IRIS });
         }
 
         /// <summary>
@@ -857,9 +857,9 @@ namespace NCheckStandalone.ViewModels
         {
             AddFromHistory(new List<PeripheralType?>()
             {
-                PeripheralType.cardReader,
-                PeripheralType.magStripeEntry,
-                PeripheralType.barcodeEntry
+                PeripheralType.RFID,
+                PeripheralType.USER_ID,
+                PeripheralType.BARCODE
             });
         }
 
@@ -870,7 +870,7 @@ namespace NCheckStandalone.ViewModels
         {
             AddFromHistory(new List<PeripheralType?>()
             {
-                PeripheralType.plateCapture
+                PeripheralType.LICENSE_PLATE
             });
         }
 
@@ -902,7 +902,7 @@ namespace NCheckStandalone.ViewModels
                     {
                         new PassIdData()
                         {
-                            PassIdType = PeripheralType.plateCapture
+                            PassIdType = PeripheralType.LICENSE_PLATE
                         }
                     }
                 }
@@ -990,17 +990,17 @@ namespace NCheckStandalone.ViewModels
                     {
                         new PassIdData()
                         {
-                            PassIdType = PeripheralType.barcodeEntry,
+                            PassIdType = PeripheralType.BARCODE,
                             Data = String.Empty
                         },
                         new PassIdData()
                         {
-                            PassIdType = PeripheralType.cardReader,
+                            PassIdType = PeripheralType.RFID,
                             Data = String.Empty
                         },
                         new PassIdData()
                         {
-                            PassIdType = PeripheralType.magStripeEntry,
+                            PassIdType = PeripheralType.USER_ID,
                             Data = String.Empty
                         }
                     }
@@ -1023,7 +1023,7 @@ namespace NCheckStandalone.ViewModels
 
                 await task;
 
-                if (ret.StatusCode == NCheckResponseStatus.Success)
+                if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     PersonList.Clear();
                     var activePeople =
@@ -1076,7 +1076,7 @@ namespace NCheckStandalone.ViewModels
         private void LoadBiometricImages(NCheckResponse<Person> p)
         {
             var person = p.ReturnValue;
-            if (p.StatusCode == NCheckResponseStatus.Success && person != null && person.AuthenticationData != null)
+            if (p.StatusCode == NCheckResponseStatus.SUCCESS && person != null && person.AuthenticationData != null)
             {
                 CurrentBiometricImages.Clear();
                 foreach (var kn in person.AuthenticationData)
@@ -1110,7 +1110,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     var payload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.GetPersonExtended,
+                        Operation = NCheckOperation.GET_PERSON,
                         Request = ActivePerson.PersonID
                     };
                     this.eventAggregator.GetEvent<NCheckDataServiceRequestEvent>()

@@ -150,36 +150,36 @@ namespace NCheckStandalone.ViewModels
                 if (payload.Equals(_personUpdatePayload))
                 {
 
-                    if (payload.Operation == Common.UI.EventAggregators.NCheckOperation.Update || payload.Operation == Common.UI.EventAggregators.NCheckOperation.Create)
+                    if (payload.Operation == Common.UI.EventAggregators.NCheckOperation.EDIT_USER || payload.Operation == Common.UI.EventAggregators.NCheckOperation.ADD_USER)
                     {
                         // If Response is of another type, the as-cast yields null and the next
                         // line throws, which the outer catch logs.
                         NCheck.Core.Model.NCheckResponse<NCheck.Core.Model.Person> response = payload.Response as NCheck.Core.Model.NCheckResponse<Person>;
-                        if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.StatusOk)
+                        if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.SUCCESS)
                         {
                             // On success the hosting DialogHost is closed, with the saved person
                             // returned by the service as the dialog result.
                             MaterialDesignThemes.Wpf.DialogHost.CloseDialogCommand.Execute(response.ReturnValue, null);
                         }
-                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.PersonFirstNameNotFound)
+                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.FIRST_NAME_EMPTY)
                         {
                             HasError = true;
                             ErrorMessage = Resource.FirstNameIsEmpty_Str;
                             _logger.Error(response.StatusDescription);
                         }
-                        else if(response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.PersonLastNameNotFound)
+                        else if(response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.LAST_NAME_EMPTY)
                         {
                             HasError = true;
                             ErrorMessage = Resource.LastNameIsEmpty_Str;
                             _logger.Error(response.StatusDescription);
                         }
-                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.PersonEMailAlreadyExists)
+                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.EMAIL_ALREADY_TAKEN)
                         {
                             HasError = true;
                             ErrorMessage = Resource.EMailAlreadyAssigned_Str;
                             _logger.Error(response.StatusDescription);
                         }
-                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.EmployeeCodeAlreadySet)
+                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.INVALID_EMPCODE)
                         {
                             HasError = true;
                             _logger.Error(response.StatusDescription);
@@ -198,7 +198,7 @@ namespace NCheckStandalone.ViewModels
 
 
                         }
-                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.MaxNumOfPersonReached)
+                        else if (response.StatusCode == NCheck.Core.Model.NCheckResponseStatus.USER_COUNT_EXCEED_PLAN_LIMIT)
                         {
                             HasError = true;
                             _logger.Error(response.StatusDescription);
@@ -229,7 +229,7 @@ namespace NCheckStandalone.ViewModels
                 // response against it. Request is the live ActivePerson object, not a copy.
                 _personUpdatePayload = new Common.UI.EventAggregators.NCheckDataServicePayload()
                 {
-                    Operation = _isUpdate ? Common.UI.EventAggregators.NCheckOperation.Update : Common.UI.EventAggregators.NCheckOperation.Create,
+                    Operation = _isUpdate ? Common.UI.EventAggregators.NCheckOperation.EDIT_USER : Common.UI.EventAggregators.NCheckOperation.ADD_USER,
                     Request = ActivePerson
                 };
                 _eventAggregator.GetEvent<Common.UI.EventAggregators.NCheckDataServiceRequestEvent>().Publish(_personUpdatePayload);

@@ -4,6 +4,7 @@ namespace NCheck.Core.Model
     {
         FACE,
         FINGER,
-        IRIS
+        IRIS,
+        VOICE
     }
 }

@@ -12,6 +12,7 @@ namespace NCheck.Core.Model
         IRIS,
         SECRET,
         LICENSE_PLATE,//ANPR
+        VOICE,
         UNKNOWN=99
     }
 }
