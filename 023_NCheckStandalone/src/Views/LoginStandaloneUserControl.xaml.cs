@@ -1,3 +1,5 @@
+using System.Windows.Input;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace NCheckStandalone.Views
@@ -10,6 +12,12 @@ namespace NCheckStandalone.Views
         public LoginStandaloneUserControl()
         {
             InitializeComponent();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // The box's Tag holds the view model's command for this box; it is given the box.
+            ((sender as PasswordBox)?.Tag as ICommand)?.Execute(sender);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using System.Windows;
 using System.Windows.Controls;
 using NCheckStandalone.ViewModels;
@@ -12,6 +13,12 @@ namespace NCheckStandalone.Views
         public PasswordChangeUserControl()
         {
             InitializeComponent();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // The box's Tag holds the view model's command for this box; it is given the box.
+            ((sender as PasswordBox)?.Tag as ICommand)?.Execute(sender);
         }
     }
 }
