@@ -24,6 +24,8 @@ namespace NCheckStandalone
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            containerRegistry.RegisterForNavigation<LoginStandaloneUserControl>();
+            containerRegistry.RegisterForNavigation<StandaloneControlPanel>();
         }
     }
 }
