@@ -3,6 +3,8 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using Common.UI.EventAggregators;
+using Common.UI.ViewModels;
+using MaterialDesignThemes.Wpf;
 using System.Windows;
 using System.Windows.Input;
 using NCheck.Core.Resources;
@@ -51,7 +53,7 @@ namespace NCheckControlPanel.ViewModels
             _eventAggregator.GetEvent<NCheckWebControlPanelStateChangedEvent>().Subscribe(OnControlPanelWebAppStateChanged, ThreadOption.UIThread);
             _eventAggregator.GetEvent<NCheckBiometricEnrollStateChangedEvent>().Subscribe(OnBiometirEnrollmentAppStateChanged);
             _eventAggregator.GetEvent<NCheckBarcodeRFIDEnrollStateChangedEvent>().Subscribe(OnBarcodeRFIDEnrollmentAppStateChanged);
-            _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(OnServiceSSLValidationRequested);
+            _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(OnServiceSSLValidationRequested, ThreadOption.UIThread);
 
             WindowClosedCommand = new DelegateCommand(() =>
             {
@@ -179,13 +181,13 @@ namespace NCheckControlPanel.ViewModels
             }
         }
 
-        private void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
+        private async void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
         {
             try
             {
-                string message = string.Format("{0}\n{1}: {2}\n{3}", payload.Certificate.Subject, Resource.ServerSSLCertificateExpire_Str, payload.Certificate.GetExpirationDateString(), payload.PolicyErrors);
-                payload.Accepted = Application.Current.Dispatcher.Invoke(() =>
-                    MessageBox.Show(message, Resource.CertificateTrustConfirmation_Str, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes);
+                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
+                var result = await DialogHost.Show(new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Title, expired), "RootDialog");
+                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
             }
             finally
             {
