@@ -3,7 +3,6 @@
  * event aggregator, and OnInitialized does nothing, so loading the module sets up no views.
  */
 using System.Runtime.CompilerServices;
-using NCheck.Core.Common;
 using NCheckDatabase;
 using NCheckStandalone;
 using Prism.Events;

@@ -13,7 +13,6 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 
 using NCheckDatabase;
-using CyviLin.Data;
 using System.Linq.Expressions;
 using NCheckDatabase.Utils;
 

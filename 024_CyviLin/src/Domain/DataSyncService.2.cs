@@ -7,7 +7,6 @@ using NCheckDatabase.Utils;
 using Microsoft.EntityFrameworkCore;
 using Prism.Events;
 using Prism.Ioc;
-using Prism.Services.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Linq;

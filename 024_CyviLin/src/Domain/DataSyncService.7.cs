@@ -1,15 +1,10 @@
 using Microsoft.EntityFrameworkCore;
-using NCheck.Core.Common;
-using NCheck.Core.Enum;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
 using NCheckDatabase;
-using NCheckDatabase.Model;
 using NCheckDatabase.Utils;
-using NCheckDatabase.ViewModel;
-using CyviLin.Splunk;
 using Prism.Ioc;
 using System;
 using System.Collections.Generic;

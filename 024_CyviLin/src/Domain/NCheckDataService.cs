@@ -1,12 +1,10 @@
 using Common.UI.EventAggregators;
-using NCheck.Core.Exceptions;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Reports;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
 using NCheck.Core.Util.URLUtils;
-using NCheck.Service;
 using NCheckStandalone;
 using Prism.Events;
 using Prism.Ioc;

@@ -18,7 +18,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
 using CyviLin.Domain;
-using CyviLin.Events;
 using CyviLin.Views;
 using Prism.Commands;
 using Prism.Events;

@@ -4,7 +4,6 @@ using Common.UI.EventAggregators;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using CyviLin.Helpers;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;

@@ -8,7 +8,6 @@ using ControlPanelUI.Domain;
 using CefSharp;
 using CefSharp.Wpf;
 
-using NCheck.Core.Extensions;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;

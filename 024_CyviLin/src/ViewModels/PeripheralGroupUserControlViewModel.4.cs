@@ -4,38 +4,28 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using BiometricSupportUI.Controls;
 using CefSharp.Wpf;
 using Common.UI;
-using Common.UI.Constant;
 using Common.UI.Domain;
-using Common.UI.Domain.Keypad;
 using Common.UI.EventAggregators;
 using Common.UI.Properties;
-using Common.UI.Service;
-using Common.UI.Support.Coachmarks;
-using Common.UI.Support.Coachmarks.ViewModel;
-using Common.UI.Util;
 using Common.UI.ViewModels;
 using ControlPanelUI.ViewModels;
-using TalreRel.Core.LoggerUtil;
-using TalreRel.Core.Model;
-using TalreRel.Core.Service;
-using TalreRel.Core.Util;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheck.Core.Util;
 using Newtonsoft.Json;
-using CyviLin.Constant;
 using CyviLin.Domain;
-using PeripheralSDK;
 using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
-using Prism.Services.Dialogs;
 
 namespace CyviLin.ViewModels
 {
 	public partial class PeripheralGroupUserControlViewModel : BindableBase
 	{
-		private void OnEventImageRegisteredSuccessfully(TalreRelResponse<EventReport> response, Peripheral peripheral, List<EventIdData> eventIdData)
+		private void OnEventImageRegisteredSuccessfully(NCheckResponse<EventReport> response, Peripheral peripheral, List<EventIdData> eventIdData)
 		{
 			int refNumber = 1;
 			foreach (EventIdData eventId in eventIdData)
@@ -47,14 +37,14 @@ namespace CyviLin.ViewModels
 					{ "statusCode", response.StatusCode },
 					{ "eventIdReference", refNumber++ }
 				};
-				TalreRelDataServicePayload eventIdDataPayload = new TalreRelDataServicePayload
+				NCheckDataServicePayload eventIdDataPayload = new NCheckDataServicePayload
 				{
 					ParameterMap = collection,
-					Operation = TalreRelOperation.UpdateEventIdData,
+					Operation = NCheckOperation.UpdateEventIdData,
 					Request = response.ReturnValue
 				};
 				MFRSfuIiAZ.Add(eventIdDataPayload);
-				lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(eventIdDataPayload);
+				lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(eventIdDataPayload);
 			}
 		}
 
@@ -82,13 +72,13 @@ namespace CyviLin.ViewModels
 		public void SetEventReportData(EventReport returnValue)
 		{
 			EventReportViewData = new EventReportViewData(returnValue, lOvSeadm3e);
-			TalreRelDataServicePayload query = new TalreRelDataServicePayload
+			NCheckDataServicePayload query = new NCheckDataServicePayload
 			{
-				Operation = TalreRelOperation.PopulateEventReport,
+				Operation = NCheckOperation.PopulateEventReport,
 				Request = returnValue.EventLog.Person.SystemId
 			};
 			eoB2ttgfLj.Add(query, EventReportViewData);
-			lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(query);
+			lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(query);
 		}
 
 		private void CancelLastEvent(object obj)
@@ -98,13 +88,13 @@ namespace CyviLin.ViewModels
 			{
 				try
 				{
-					TalreRelDataServicePayload cancelEvent = new TalreRelDataServicePayload
+					NCheckDataServicePayload cancelEvent = new NCheckDataServicePayload
 					{
-						Operation = TalreRelOperation.CancelEvent
+						Operation = NCheckOperation.CancelEvent
 					};
 					eoB2ttgfLj.Add(cancelEvent, eventReportViewData);
 					eventReportViewData.IsBusy = true;
-					lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(cancelEvent);
+					lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(cancelEvent);
 				}
 				catch (Exception ex)
 				{
@@ -330,10 +320,10 @@ namespace CyviLin.ViewModels
 								ErrorEventType.INCOMPATIBLE_COMPLIANCE
 							}
 						};
-						TalreRelDataServicePayload unknowneventIdDataPayload = new TalreRelDataServicePayload
+						NCheckDataServicePayload unknowneventIdDataPayload = new NCheckDataServicePayload
 						{
 							ParameterMap = collection,
-							Operation = TalreRelOperation.RegisterUnIDEvent,
+							Operation = NCheckOperation.RegisterUnIDEvent,
 							Request = new List<UnIdentifiedIdData>
 							{
 								new UnIdentifiedIdData
@@ -348,7 +338,7 @@ namespace CyviLin.ViewModels
 							}
 						};
 						qKJSENc0p7.Info("Publish payload to data service to register Unidentified event");
-						lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
+						lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
 						ctrl.SetResult(isSuccessful: true);
 					}
 					else

@@ -1,30 +1,17 @@
 using CefSharp;
 using Common.UI.Domain;
 using Common.UI.EventAggregators;
-using Common.UI.Factories;
-using Common.UI.Helpers;
-using Common.UI.Managers;
-using Common.UI.Message.Business;
-using Common.UI.Message.Database;
-using Common.UI.Message.Employee;
-using Common.UI.Message.Security;
-using Common.UI.Models;
-using Common.UI.Models.Employee;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 using MaterialDesignThemes.Wpf;
 using NCheck.Core;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
-using NCheck.Core.Peripheral;
-using NCheck.Core.Peripheral.Specification;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
 using NCheck.Core.Service.Camera;
 using NCheck.Core.Util;
-using NCheck.Database.Common.Entities;
 using NCheckStandalone;
-using CyviLin.Controls;
 using CyviLin.Domain;
 using CyviLin.Views;
 using Prism.Events;
@@ -43,7 +30,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
-using static Common.UI.EventAggregators.ExtensionMethods;
 
 namespace CyviLin.ViewModels
 {

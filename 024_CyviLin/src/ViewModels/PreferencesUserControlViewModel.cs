@@ -1,12 +1,9 @@
 using Common.UI;
-using NCheck.Core.Extensions;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.Service.Enum;
 using NCheck.Core.Util;
-using NCheck.Core.Util.Enum;
 using NCheckDatabase.Utils;
 using NCheckStandalone.Pages;
 using NCheckStandalone.ViewModels;

@@ -1,4 +1,3 @@
-using BiometricSupport.BiometricFactory;
 using System.Windows;
 using System.Windows.Controls;
 
