@@ -3,6 +3,7 @@
  * event aggregator, and OnInitialized does nothing, so loading the module sets up no views.
  */
 using System.Runtime.CompilerServices;
+using NCheck.Core.Service;
 using NCheckDatabase;
 using NCheckStandalone;
 using Prism.Events;
@@ -23,6 +24,11 @@ public class CyviLinModule : IModule
 	{
 		_regionManager = regionManager;
 		_eventAggregator = eventAggregator;
+	}
+
+	public void RegisterTypes(IContainerRegistry containerRegistry)
+	{
+		containerRegistry.Register<INCheckStanaloneService, NCheckStandaloneService>();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,7 +7,7 @@ using LoggerManager = NCheck.Core.LoggerUtil.LoggerManager;
 
 namespace Connectivity
 {
-    internal static class InternetChecker
+    internal static partial class InternetChecker
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsInternetAvailable()

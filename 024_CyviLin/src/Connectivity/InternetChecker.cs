@@ -2,7 +2,7 @@ using System.Net;
 
 namespace Connectivity
 {
-    static class InternetChecker
+    static partial class InternetChecker
     {
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool HasInternetAccess()

@@ -2,8 +2,6 @@ using CefSharp;
 using CefSharp.Wpf;
 using Common.UI;
 using Common.UI.EventAggregators;
-using ControlPanelUI.Constants;
-using ControlPanelUI.Controller;
 using Microsoft.EntityFrameworkCore;
 using NCheck.Core;
 using NCheck.Core.Model;

@@ -6,7 +6,6 @@ using NCheck.Core.Model;
 using Prism.Events;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Service;
-using NCheckStandalone.Dialogs.Events;
 using NCheckDatabase;
 using Microsoft.EntityFrameworkCore;
 using NCheckDatabase.Utils;

@@ -142,7 +142,7 @@ namespace CyviLin.ViewModels
 				DeviceInfo = phwSrArxDa.RegistrationInfo.DeviceInfo,
 				ServiceSettings = phwSrArxDa.RegistrationInfo.ServiceSettings
 			};
-			string text = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("TalreRelRemoteService")?.GetAccessToken();
+			string text = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.GetAccessToken();
 			callBackData.DeviceToken = "Bearer " + text;
 			return JsonConvert.SerializeObject(callBackData);
 		}
@@ -165,7 +165,7 @@ namespace CyviLin.ViewModels
 					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGERPRINT || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.KEYBOARD || p.PeripheralType == PeripheralType.PASSWORD).ToList().Count() < 1)
 					{
 						HasError = true;
-						PeripheralGroupError = TalreRel.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
+						PeripheralGroupError = NCheck.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
 					}
 					else
 					{
@@ -175,7 +175,7 @@ namespace CyviLin.ViewModels
 				else
 				{
 					HasError = true;
-					PeripheralGroupError = TalreRel.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForIdentification_Str;
+					PeripheralGroupError = NCheck.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForIdentification_Str;
 				}
 			}
 			FpScannerCount = ReusableFingerCollection.Count();
@@ -249,7 +249,7 @@ namespace CyviLin.ViewModels
 						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 						{
-							ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+							ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
 							ctrl.SetResult(isSuccessful: true);
 							return;
 						}
@@ -371,7 +371,7 @@ namespace CyviLin.ViewModels
 							List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 							if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 							{
-								ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+								ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
 								ctrl.SetResult(isSuccessful: true);
 								return;
 							}
@@ -418,7 +418,7 @@ namespace CyviLin.ViewModels
 					if (value == null)
 					{
 						qKJSENc0p7.Info("Peripheral may either disabled or not registered");
-						PeripheralGroupMessage = TalreRel.Core.Resources.Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
+						PeripheralGroupMessage = NCheck.Core.Resources.Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
 						return;
 					}
 					RegisterEventData registerEventInfo = new RegisterEventData
@@ -451,7 +451,7 @@ namespace CyviLin.ViewModels
 						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 						{
-							ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+							ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
 							ctrl.SetResult(isSuccessful: true);
 							return;
 						}

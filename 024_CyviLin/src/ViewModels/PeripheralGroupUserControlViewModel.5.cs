@@ -11,7 +11,6 @@ using NCheck.Core.Service;
 using NCheck.Core.Util;
 using NCheck.Core.Util.URLUtils;
 using NCheckDatabase;
-using NCheckStandalone.Domain;
 using CyviLin.Domain;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Service.Camera;
-using NCheckStandalone.Utils;
 using CyviLin.ViewModels;
 using Newtonsoft.Json;
 using Prism.Events;
@@ -22,7 +21,6 @@ using System.Linq;
 using System.Reflection;
 using System.Timers;
 using System.Windows.Media.Imaging;
-using TransactionEventData = NCheck.Database.TransactionEventData;
 
 namespace CyviLin.ViewModels
 {

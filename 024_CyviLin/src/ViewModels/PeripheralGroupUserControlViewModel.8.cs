@@ -13,8 +13,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheckDatabase;
 using NCheckStandalone;
-using NCheckStandalone.Utility;
-using NCheckStandalone.Utility.IO;
 using CyviLin.Domain;
 using CyviLin.Views;
 using Newtonsoft.Json;
@@ -23,7 +21,6 @@ using Common.UI;
 using Common.UI.ViewModels;
 using Prism.Commands;
 using Prism.Mvvm;
-using Device = BiometricSupport.Devices;
 using Prism.Regions;
 namespace CyviLin.ViewModels
 {

@@ -5,7 +5,6 @@ using NCheck.Core.Resources;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
 using NCheckDatabase.Utils;
-using NCheckStandalone.Pages;
 using NCheckStandalone.ViewModels;
 using Prism.Commands;
 using Prism.Ioc;
