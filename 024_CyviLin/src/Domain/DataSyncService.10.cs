@@ -43,7 +43,7 @@ namespace CyviLin.Domain
                     {
                         try
                         {
-                            if (updatedPasses != null && updatedPasses.StatusCode == NCheckResponseStatus.Success && updatedPasses.ReturnValue != null)
+                            if (updatedPasses != null && updatedPasses.StatusCode == NCheckResponseStatus.SUCCESS && updatedPasses.ReturnValue != null)
                             {
                                 foreach (Pass pass in updatedPasses.ReturnValue)
                                 {
@@ -208,7 +208,7 @@ namespace CyviLin.Domain
                     {
                         try
                         {
-                            if (updatedRosters.StatusCode != NCheckResponseStatus.Success)
+                            if (updatedRosters.StatusCode != NCheckResponseStatus.SUCCESS)
                             {
                                 result = false;
                                 WuIuQDcZHq.Error(updatedRosters.StatusDescription);
@@ -306,7 +306,7 @@ namespace CyviLin.Domain
 
                         try
                         {
-                            if (updatedTasks.StatusCode != NCheckResponseStatus.Success)
+                            if (updatedTasks.StatusCode != NCheckResponseStatus.SUCCESS)
                             {
                                 result = false;
                                 WuIuQDcZHq.Error(updatedTasks.StatusDescription);

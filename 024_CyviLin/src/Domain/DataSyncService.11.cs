@@ -41,7 +41,7 @@ namespace CyviLin.Domain
                     DateTime requestEndDate = requestEndIterval;
                     long requestStartId = pagenum;
                     response = oNCheckRemoteService.GetUpdatedPersons(requestEndIterval, 20, page, pagenum);
-                    if (response.StatusCode != NCheckResponseStatus.Succeed)
+                    if (response.StatusCode != NCheckResponseStatus.SUCCESS)
                     {
                         logger.Error(response.StatusDescription);
                         serverSyncSucess = false;
@@ -57,12 +57,12 @@ namespace CyviLin.Domain
                         foreach (var person in response.ReturnValue.Data)
                         {
                             var avatarResponse = oNCheckRemoteService.GetPersonThumbnail(person.SystemId);
-                            if (avatarResponse.StatusCode == NCheckResponseStatus.Succeed)
+                            if (avatarResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 person.thumbnail = Convert.FromBase64String(avatarResponse.ReturnValue);
                             }
                             NCheckResponse<PersonUpdateData> responsePersonUpdate = null;
-                            var supportDoSynchrocalulation = !ApplicationUtils.IsServerCompetible(oSettings.RegistrationInfo.ServiceInfo.MinClientVersion) || String.Compare(ApplicationUtils.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckOnline)) == 0;
+                            var supportDoSynchrocalulation = !ApplicationUtils.IsServerCompetible(oSettings.RegistrationInfo.ServiceInfo.MinClientVersion) || String.Compare(ApplicationUtils.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0;
                             if (supportDoSynchrocalulation)
                             {
                                 responsePersonUpdate = oNCheckRemoteService.GetPersonUpdates(person.SystemId, true, true);
@@ -71,14 +71,14 @@ namespace CyviLin.Domain
                             {
                                 responsePersonUpdate = oNCheckRemoteService.GetPersonUpdates(person.SystemId, false, true);
                             }
-                            if (responsePersonUpdate.StatusCode == NCheckResponseStatus.Succeed)
+                            if (responsePersonUpdate.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 var authenticationData = responsePersonUpdate.ReturnValue?.AuthenticationData;
                                 if (supportDoSynchrocalulation && authenticationData != null)
                                 {
                                     if (BiometricExtractor != null)
                                     {
-                                        BiometricType[] biometricModalities = { BiometricType.Generic, BiometricType.Fingerprint, BiometricType.Face };
+                                        BiometricType[] biometricModalities = { BiometricType.Generic, BiometricType.FINGER, BiometricType.FACE };
                                         var biometricData = authenticationData?.Where(x => biometricModalities.Contains(x.AuthenticationMethod)).ToList();
                                         if (biometricData?.Count > 0)
                                         {
@@ -435,11 +435,11 @@ namespace CyviLin.Domain
 
                         var currentThread = new NCheckDataServicePayload
                         {
-                            Operation = NCheckOperation.SynchronizePersonFromServer,
+                            Operation = NCheckOperation.UPDATE_USERS_ON_SYNC,
                             Request = requestEndIterval,
                             Response = new NCheckResponse<List<Person>>
                             {
-                                StatusCode = NCheckResponseStatus.Succeed,
+                                StatusCode = NCheckResponseStatus.SUCCESS,
                                 ReturnValue = modifiedPersons
                             }
                         };

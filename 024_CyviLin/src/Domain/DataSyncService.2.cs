@@ -32,7 +32,7 @@ namespace CyviLin.Domain
                     try
                     {
                         DateTime deleteBefore = DateTime.Now.AddDays(-7);
-                        foreach (var eventLog in db.EventLogs.Where(x => x.EventTimeLocal <= deleteBefore && x.SyncStatus == SyncStatus.Synced).ToList())
+                        foreach (var eventLog in db.EventLogs.Where(x => x.EventTimeLocal <= deleteBefore && x.SyncStatus == SyncStatus.SUCCESS).ToList())
                         {
                             EventLog eventLogNull = db.EventLogs.Where(x => x.PreviousEventID == eventLog.EventLogID).FirstOrDefault();
                             if (eventLogNull is not null)
@@ -77,7 +77,7 @@ namespace CyviLin.Domain
                     try
                     {
                         DateTime deleteBefore = DateTime.Now.AddDays(-1);
-                        foreach (var eventLog in db.UnidentifiedEventLogs.Where(x => x.timeLocal <= deleteBefore && x.SyncStatus == SyncStatus.Synced).ToList())
+                        foreach (var eventLog in db.UnidentifiedEventLogs.Where(x => x.timeLocal <= deleteBefore && x.SyncStatus == SyncStatus.SUCCESS).ToList())
                         {
                             db.UnidentifiedEventLogs.Remove(eventLog);
                             db.SaveChanges();
@@ -119,7 +119,7 @@ namespace CyviLin.Domain
                     Common.UI.EventAggregators.UpdateResultViewInfoCollection editResult = new Common.UI.EventAggregators.UpdateResultViewInfoCollection();
                     try
                     {
-                        if (response.StatusCode != NCheckResponseStatus.Success)
+                        if (response.StatusCode != NCheckResponseStatus.SUCCESS)
                         {
                             success = false;
                             logger.Error(response.StatusDescription);
@@ -231,13 +231,13 @@ namespace CyviLin.Domain
                 dbEvent.IsLimitOT = syncEventlogView.IsLimitOT;
                 dbEvent.MaxOT = syncEventlogView.MaxOT;
                 dbEvent.FaceMaskConfidence = syncEventlogView.FaceMaskConfidence;
-                dbEvent.SyncStatus = SyncStatus.Synced;
+                dbEvent.SyncStatus = SyncStatus.SUCCESS;
                 dbEvent.NonCompliance = syncEventlogView.NonCompliance == null || syncEventlogView.NonCompliance.Count == 0
                     ? ComplianceValueType.NONE
                     : syncEventlogView.NonCompliance.Aggregate(ComplianceValueType.NONE, (current, value) => current | value);
                 if (pairedEvent != null)
                 {
-                    if (dbEvent.EventType == EventType.In && pairedEvent.EventType != EventType.In)
+                    if (dbEvent.EventType == EventType.CHECKIN && pairedEvent.EventType != EventType.CHECKIN)
                         dbEvent.NextEventID = pairedEvent.EventLogID;
                     else
                         dbEvent.NextEventID = null;

@@ -45,7 +45,7 @@ namespace CyviLin.Domain
                 {
                     var syncDevice = _remoteService.GetDevice();
 
-                    if (syncDevice != null && syncDevice.StatusCode == NCheckResponseStatus.OK && syncDevice.ReturnValue != null)
+                    if (syncDevice != null && syncDevice.StatusCode == NCheckResponseStatus.SUCCESS && syncDevice.ReturnValue != null)
                     {
                         using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
                         {
@@ -53,7 +53,7 @@ namespace CyviLin.Domain
                             {
                                 try
                                 {
-                                    if (syncDevice.StatusCode == NCheckResponseStatus.OK && syncDevice.ReturnValue != null)
+                                    if (syncDevice.StatusCode == NCheckResponseStatus.SUCCESS && syncDevice.ReturnValue != null)
                                     {
                                         var deviceEntry = syncDevice.ReturnValue;
                                         var databaseDevice = _dbContext.Devices.FirstOrDefault();
@@ -110,7 +110,7 @@ namespace CyviLin.Domain
 
                         var devicePayload = new NCheckDataServicePayload()
                         {
-                            Operation =NCheckOperation.GetDevice,
+                            Operation =NCheckOperation.GET_DEVICE,
                             Response = syncDevice
                         };
 
@@ -224,7 +224,7 @@ namespace CyviLin.Domain
                 _syncPercentage = _syncPercentage + step;
                 PublishSyncPercentage(_syncPercentage);
 
-                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckDevice)) == 0)
+                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                 {
                     this.DownloadEventLogsForBridge();
                     
@@ -244,7 +244,7 @@ namespace CyviLin.Domain
                 }
 
 
-                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.NCheckDevice)) == 0)
+                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                 {
                     this.UploadUnIdentifiedEventLogForBridge();
                     
@@ -275,7 +275,7 @@ namespace CyviLin.Domain
                 List<NCheck.Core.Model.UnIdentifiedEventLog> logs = new List<NCheck.Core.Model.UnIdentifiedEventLog>();
                 using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
                 {
-                    logs.AddRange(_dbContext.UnidentifiedEventLogs.Include("Person").Include(x=>x.CloseMatchData).ThenInclude(x=>x.Person).Where(x=> x.SyncStatus == NCheck.Core.Model.SyncStatus.COMPLETED).ToList());
+                    logs.AddRange(_dbContext.UnidentifiedEventLogs.Include("Person").Include(x=>x.CloseMatchData).ThenInclude(x=>x.Person).Where(x=> x.SyncStatus == NCheck.Core.Model.SyncStatus.SUCCESS).ToList());
                 }
 
                 if (logs.Count > 0)
@@ -333,7 +333,7 @@ namespace CyviLin.Domain
 
                         var ret = _remoteService.RegisterEvent(registerEventData);
 
-                        if (ret.StatusCode == NCheckResponseStatus.OK)
+                        if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             _logger.Info("Synchronizing unidentified event id data From Client To Server");
                             Task.Run(() =>
@@ -349,7 +349,7 @@ namespace CyviLin.Domain
                                         var eventLog = _dbContext.UnidentifiedEventLogs.Where(x => x.UnIdentifiedEventLogID == unidentifiedEventLog.UnIdentifiedEventLogID).FirstOrDefault();
                                         if (eventLog != null)
                                         {
-                                            eventLog.SyncStatus = NCheck.Core.Model.SyncStatus.UPLOADING;
+                                            eventLog.SyncStatus = NCheck.Core.Model.SyncStatus.PENDING;
                                         }
 
                                         _dbContext.SaveChanges();

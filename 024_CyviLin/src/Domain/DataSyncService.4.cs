@@ -25,14 +25,14 @@ namespace CyviLin.Domain
                 var offlineLogs = new List<EventLog>();
                 using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(Client, settings), Client.Application))
                 {
-                    offlineLogs.AddRange(ctx.EventLogs.Include("Person").Where(x => x.SyncStatus == SyncStatus.CacheToCloud && x.IsDeleted == true).OrderBy(x => x.EventTime));
+                    offlineLogs.AddRange(ctx.EventLogs.Include("Person").Where(x => x.SyncStatus == SyncStatus.PENDING && x.IsDeleted == true).OrderBy(x => x.EventTime));
                 }
                 if (offlineLogs.Count > 0)
                 {
                     foreach (var log in offlineLogs)
                     {
                         var epv = new EventLogPairView { PersonSystemId = log.Person.SystemId };
-                        if (log.EventType == EventType.Checkin)
+                        if (log.EventType == EventType.CHECKIN)
                         {
                             epv.CheckinTime = log.EventTime;
                             epv.CheckinId = log.EventLogID;
@@ -43,7 +43,7 @@ namespace CyviLin.Domain
                             epv.CheckoutId = log.EventLogID;
                         }
                         var response = service.UpdateEventLogToServer(epv, true);
-                        if (response != null && response.StatusCode == NCheckResponseStatus.Ok)
+                        if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(Client, settings), Client.Application))
                             {
@@ -56,7 +56,7 @@ namespace CyviLin.Domain
                                             var logger = ctx.EventLogs.Where(x => x.EventLogID == epv.CheckinId).FirstOrDefault();
                                             if (logger != null)
                                             {
-                                                logger.SyncStatus = SyncStatus.Synchronized;
+                                                logger.SyncStatus = SyncStatus.SUCCESS;
                                             }
                                         }
 
@@ -65,7 +65,7 @@ namespace CyviLin.Domain
                                             var logger = ctx.EventLogs.Where(x => x.EventLogID == epv.CheckoutId).FirstOrDefault();
                                             if (logger != null)
                                             {
-                                                logger.SyncStatus = SyncStatus.Synchronized;
+                                                logger.SyncStatus = SyncStatus.SUCCESS;
                                             }
                                         }
                                         ctx.SaveChanges();
@@ -133,16 +133,16 @@ namespace CyviLin.Domain
                 //关联下一个
                 var NextLog = ctx.EventLogs.Where(x => x.PersonID == person.PersonID && !x.IsDeleted && x.EventTimeLocal > eventLog.EventTimeLocal).OrderBy(x => x.EventTime).FirstOrDefault();
                 //之前的记录是checkin
-                if (previousLog != null && previousLog.EventType == EventType.Checkin)
+                if (previousLog != null && previousLog.EventType == EventType.CHECKIN)
                 {
                     //1 如果编辑后的记录是checkin
-                    if (eventLog.EventType == EventType.Checkin)
+                    if (eventLog.EventType == EventType.CHECKIN)
                     {
                         //断开原记录与下一条记录的关联
                         previousLog.NextEventID = null;
                     }
                     //2 如果编辑后的记录是checkout
-                    else if (eventLog.EventType == EventType.Checkout)
+                    else if (eventLog.EventType == EventType.CHECKOUT)
                     {
                         //将编辑后的记录与之前的事件关联
                         previousLog.NextEventID = eventLog.EventLogID;
@@ -151,16 +151,16 @@ namespace CyviLin.Domain
                 }
                 //---------------------下一个
                 //之后的记录是checkout
-                if (NextLog != null && NextLog.EventType == EventType.Checkout)
+                if (NextLog != null && NextLog.EventType == EventType.CHECKOUT)
                 {
                     //1 如果编辑后的记录是checkout
-                    if (eventLog.EventType == EventType.Checkout)
+                    if (eventLog.EventType == EventType.CHECKOUT)
                     {
                         //断开原记录与下一条记录的关联
                         NextLog.PreviousEventID = null;
                     }
                     //2 如果编辑后的记录是checkin
-                    else if (eventLog.EventType == EventType.Checkin)
+                    else if (eventLog.EventType == EventType.CHECKIN)
                     {
                         //将编辑后的记录与之后的事件关联
                         eventLog.NextEventID = NextLog.EventLogID;

@@ -28,7 +28,7 @@ namespace CyviLin.Domain
                 List<UnIdentifiedEventLog> unidentifiedEventLogs = null;
                 using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
                 {
-                    unidentifiedEventLogs = db.UnidentifiedEventLogs.Include("Person").Where(x => (int)x.SyncStatus == (int)SyncStatus.Transferring
+                    unidentifiedEventLogs = db.UnidentifiedEventLogs.Include("Person").Where(x => (int)x.SyncStatus == (int)SyncStatus.PENDING
                     && x.timeLocal > DateTime.Now.AddMinutes(-1 * 1 * 60))
                     .OrderByDescending(x => x.timeLocal).Take(60).ToList();
                 }
@@ -78,14 +78,14 @@ namespace CyviLin.Domain
                         }
                     }
                     var response = nCheckRemoteService.UpdateUnidentifiedEventlog(syncEventLogData);
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
                         {
                             try
                             {
                                 db.UnidentifiedEventLogs.Attach(unidentifiedEvent);
-                                unidentifiedEvent.SyncStatus = SyncStatus.Completed;
+                                unidentifiedEvent.SyncStatus = SyncStatus.SUCCESS;
                                 db.SaveChanges();
                                 WuIuQDcZHq.Info("Successfully uploaded unidentified event log");
                             }
@@ -129,9 +129,9 @@ namespace CyviLin.Domain
             var eventTill = DateTime.Now.AddSeconds(syncInterval);
             using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
             {
-               return db.EventLogs.Where(x => (int)x.SyncStatus == (int)NCheck.Core.Model.SyncStatus.Transferring && x.EventTimeLocal < eventTill)
+               return db.EventLogs.Where(x => (int)x.SyncStatus == (int)NCheck.Core.Model.SyncStatus.PENDING && x.EventTimeLocal < eventTill)
                     .Select(events => events).Count()
-                    + db.UnidentifiedEventLogs.Where(x => (int)x.SyncStatus == (int)NCheck.Core.Model.SyncStatus.Transferring && x.timeLocal < eventTill)
+                    + db.UnidentifiedEventLogs.Where(x => (int)x.SyncStatus == (int)NCheck.Core.Model.SyncStatus.PENDING && x.timeLocal < eventTill)
                     .Select(uievents => uievents).Count();
             }
         }

@@ -33,7 +33,7 @@ namespace CyviLin.Domain
             {
                 var response = service.UpdateEventLogsToServer(events);
 
-                if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue !=null)
+                if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue !=null)
                 {
                     var settings =
                         Prism.Ioc.ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
@@ -48,7 +48,7 @@ namespace CyviLin.Domain
 
                         try
                         {
-                            if (syncEventLogResponse.ResponseStatus == NCheckResponseStatus.Success && syncEventLogResponse.SyncEventlogView != null)
+                            if (syncEventLogResponse.ResponseStatus == NCheckResponseStatus.SUCCESS && syncEventLogResponse.SyncEventlogView != null)
                             {
 
                                 List<EventIdData> rlstEvents = null;
@@ -78,7 +78,7 @@ namespace CyviLin.Domain
 
                                         var res = service.UpdateEventData(syncEventLogResponse.SyncEventlogView.EventlogID.GetValueOrDefault(), e);
 
-                                        if (res != null && res.StatusCode == NCheckResponseStatus.Success)
+                                        if (res != null && res.StatusCode == NCheckResponseStatus.SUCCESS)
                                         {
                                             WuIuQDcZHq.Info($"Sync event id data success");
                                         }
@@ -89,7 +89,7 @@ namespace CyviLin.Domain
                                     }
                                 }
                             }
-                            else if (syncEventLogResponse.ResponseStatus == NCheckResponseStatus.BadRequestError || syncEventLogResponse.ResponseStatus == NCheckResponseStatus.PersonNotFound)
+                            else if (syncEventLogResponse.ResponseStatus == NCheckResponseStatus.BAD_REQUEST || syncEventLogResponse.ResponseStatus == NCheckResponseStatus.USER_NOT_AVAILABLE)
                             {
                                 DeletePerson(syncEventLogResponse.SyncEventlogView.PersonSystemId, settings);
                             }
@@ -108,7 +108,7 @@ namespace CyviLin.Domain
                     {
 
                         var syncEventIdList = events.Where((t, i) =>
-                                response.ReturnValue[i].ResponseStatus == NCheckResponseStatus.Success)
+                                response.ReturnValue[i].ResponseStatus == NCheckResponseStatus.SUCCESS)
                             .Select(t => t.EventlogID).ToList();
                         var eventLogs = db.EventLogs.Where(x => syncEventIdList.Contains(x.EventLogID)).ToList();
 
@@ -116,7 +116,7 @@ namespace CyviLin.Domain
 
                         foreach (var evLog in eventLogs)
                         {
-                            evLog.SyncStatus = SyncStatus.SyncDone;
+                            evLog.SyncStatus = SyncStatus.SUCCESS;
                         }
 
                         db.SaveChanges();
@@ -198,7 +198,7 @@ namespace CyviLin.Domain
                     {
                         var response1 = iNCheckService.UpdateEventLogToServer(eventLog, false);
 
-                        if (response1.StatusCode == NCheckResponseStatus.Success   )
+                        if (response1.StatusCode == NCheckResponseStatus.SUCCESS   )
                         {
                             using (var db = new LocalDbContext(
                                                                 DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
@@ -212,14 +212,14 @@ namespace CyviLin.Domain
                                         {
                                             var checkinEvent = db.EventLogs.Where(x => x.EventLogID == eventLog.CheckinId).FirstOrDefault();
                                             if (checkinEvent != null)
-                                                checkinEvent.SyncStatus = SyncStatus.SyncDone;
+                                                checkinEvent.SyncStatus = SyncStatus.SUCCESS;
                                         }
 
                                         if (eventLog.CheckoutId != null)
                                         {
                                             var checkoutEvent = db.EventLogs.Where(x => x.EventLogID == eventLog.CheckoutId).FirstOrDefault();
                                             if (checkoutEvent != null)
-                                                checkoutEvent.SyncStatus = SyncStatus.SyncDone;
+                                                checkoutEvent.SyncStatus = SyncStatus.SUCCESS;
                                         }
 
                                         db.SaveChanges();
@@ -240,7 +240,7 @@ namespace CyviLin.Domain
                         }
                         
 
-                        if (response1 != null && response1.ReturnValue != null && response1.StatusCode == NCheckResponseStatus.Success)
+                        if (response1 != null && response1.ReturnValue != null && response1.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             var eventIds = new List<EventIdData>();
                             var eventIdsOut = new List<EventIdData>();
@@ -284,7 +284,7 @@ namespace CyviLin.Domain
                                 var response = iNCheckService.UpdateEventData(
                                 response1.ReturnValue.CheckinId.Value, item);
                                 if (response != null
-                                    && response.StatusCode == NCheckResponseStatus.Success)
+                                    && response.StatusCode == NCheckResponseStatus.SUCCESS)
                                 {
                                     WuIuQDcZHq.Info($"Sync event id data success");
                                 }
@@ -299,7 +299,7 @@ namespace CyviLin.Domain
                                 var response = iNCheckService.UpdateEventData(
                                                 response1.ReturnValue.CheckoutId.Value, item);
                                 if (response != null
-                                    && response.StatusCode == NCheckResponseStatus.Success)
+                                    && response.StatusCode == NCheckResponseStatus.SUCCESS)
                                 {
                                     WuIuQDcZHq.Info($"Sync event id data success");
                                 }

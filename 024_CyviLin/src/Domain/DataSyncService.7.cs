@@ -71,7 +71,7 @@ namespace CyviLin.Domain
             LEFT JOIN eventlogs E_COUT ON E.nextEventId = E_COUT.eventlogId 
             LEFT JOIN eventlogs E_CIN ON E.eventlogId = E_CIN.nextEventId 
             INNER JOIN person P ON E.personId = P.personId LEFT JOIN tasks T ON E.taskId = T.taskId 
-            WHERE E.syncStatus = {0} AND E.eventTimeLocal < {1} ", (int)NCheck.Core.Model.SyncStatus.STATUS_SYNC_NOT_INIT, DateTime.Now.AddSeconds(syncEventAge)).ToList();
+            WHERE E.syncStatus = {0} AND E.eventTimeLocal < {1} ", (int)NCheck.Core.Model.SyncStatus.PENDING, DateTime.Now.AddSeconds(syncEventAge)).ToList();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -142,7 +142,7 @@ namespace CyviLin.Domain
 						
 					FROM EventLogs COUT 
 						INNER JOIN person P ON COUT.PersonId = P.PersonId 
-						WHERE COUT.EventType IN ( 1, 2) AND COUT.SyncStatus = {(int)(NCheck.Core.Model.SyncStatus.STATUS_SYNC_NOT_INIT)} AND COUT.IsDeleted = '0' AND COUT.EventTimeLocal < {{0}}
+						WHERE COUT.EventType IN ( 1, 2) AND COUT.SyncStatus = {(int)(NCheck.Core.Model.SyncStatus.PENDING)} AND COUT.IsDeleted = '0' AND COUT.EventTimeLocal < {{0}}
 						AND COUT.PreviousEventID IS NULL) AS EVENT 
 						LEFT JOIN tasks AS T ON EVENT.TaskID = T.TaskID) AS EVENT 
 						LEFT JOIN EventLogs CIN ON EVENT.PreviousEventID = CIN.EventLogID)AS BASE 
@@ -229,11 +229,11 @@ namespace CyviLin.Domain
                                P.employeeCode AS personEmployeeCode
                         FROM EventLogs CIN 
                         INNER JOIN person P ON CIN.PersonID = P.PersonID
-                        WHERE CIN.EventType = {((int)EventType.EVENT_CHECKIN)} AND CIN.IsDeleted = '0') AS EVENT
+                        WHERE CIN.EventType = {((int)EventType.CHECKIN)} AND CIN.IsDeleted = '0') AS EVENT
                      LEFT JOIN tasks AS T ON EVENT.TaskID = T.TaskID) AS EVENT
                   LEFT JOIN EventLogs COUT ON EVENT.NextEventID = COUT.EventLogID)AS BASE
                LEFT JOIN EventLogs CIN ON BASE.checkinId = CIN.EventLogID)AS BASE 
-            LEFT JOIN EventLogs COUT ON BASE.checkoutId = COUT.EventLogID WHERE (BASE.SyncStatus = {(int)(NCheck.Core.Model.SyncStatus.STATUS_SYNC_NOT_INIT)} OR COUT.SyncStatus = {(int)(NCheck.Core.Model.SyncStatus.STATUS_SYNC_NOT_INIT)})  AND (COUT.IsDeleted = '0' OR COUT.IsDeleted IS NULL) AND BASE.checkinTime < {{0}} AND (COUT.EventTime IS NULL OR COUT.EventTime < {{1}})", checkinThreshold, checkinThreshold).Where(x => x.CheckinId != x.CheckoutId).ToList();
+            LEFT JOIN EventLogs COUT ON BASE.checkoutId = COUT.EventLogID WHERE (BASE.SyncStatus = {(int)(NCheck.Core.Model.SyncStatus.PENDING)} OR COUT.SyncStatus = {(int)(NCheck.Core.Model.SyncStatus.PENDING)})  AND (COUT.IsDeleted = '0' OR COUT.IsDeleted IS NULL) AND BASE.checkinTime < {{0}} AND (COUT.EventTime IS NULL OR COUT.EventTime < {{1}})", checkinThreshold, checkinThreshold).Where(x => x.CheckinId != x.CheckoutId).ToList();
         }
 
 
@@ -257,7 +257,7 @@ namespace CyviLin.Domain
                 List<Person> persons = new List<Person>();
                 using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application))
                 {
-                    persons = context.People.Where(x => x.SyncStatus == NCheck.Core.Model.SyncStatus.STATUS_SYNC_NOT_INIT).ToList<Person>();
+                    persons = context.People.Where(x => x.SyncStatus == NCheck.Core.Model.SyncStatus.PENDING).ToList<Person>();
                 }
 
                 foreach (Person person in persons)
@@ -297,7 +297,7 @@ namespace CyviLin.Domain
                                         else
                                         {
                                             dbPerson.SystemId = ret.ReturnValue.SystemId;
-                                            dbPerson.SyncStatus = NCheck.Core.Model.SyncStatus.STATUS_SYNC_SUCCESSFULL;
+                                            dbPerson.SyncStatus = NCheck.Core.Model.SyncStatus.SUCCESS;
                                         }
                                     }
                                     context.SaveChanges();
@@ -313,7 +313,7 @@ namespace CyviLin.Domain
                             }
                         }
                     }
-                    else if (ret.StatusCode == NCheckResponseStatus.NCHKRES_INVALID_PARAMETER || ret.StatusCode == NCheckResponseStatus.NCHKRES_PERSON_ALREADY_REGISTERED)
+                    else if (ret.StatusCode == NCheckResponseStatus.INVALID_PARAMETERS || ret.StatusCode == NCheckResponseStatus.ALREADY_REGISTERED)
                     {
                         DeleteInvalidPersonFromLocal(person.SystemId, localSettings);
                     }
@@ -364,7 +364,7 @@ namespace CyviLin.Domain
                                 authdata.Template = null;
                                 authdata.Image = null;
                                 NCheckResponse<AuthenticationData> ret = remoteService.UpdateAuthDataToServer(authdata, authdata.Person.SystemId);
-                                if (ret.StatusCode == NCheckResponseStatus.SUCCESS || ret.StatusCode == NCheckResponseStatus.DATA_DOES_NOT_EXIST)
+                                if (ret.StatusCode == NCheckResponseStatus.SUCCESS || ret.StatusCode == NCheckResponseStatus.NO_DATA)
                                 {
                                     isDeleted = false;
                                 }

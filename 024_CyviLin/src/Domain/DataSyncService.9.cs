@@ -38,7 +38,7 @@ namespace CyviLin.Domain
                     {
                         try
                         {
-                            if (updatedGroups != null && updatedGroups.StatusCode == NCheckResponseStatus.OK && updatedGroups.ReturnValue != null)
+                            if (updatedGroups != null && updatedGroups.StatusCode == NCheckResponseStatus.SUCCESS && updatedGroups.ReturnValue != null)
                             {
                                 foreach (UserGroup userGroup in updatedGroups.ReturnValue)
                                 {
@@ -142,7 +142,7 @@ namespace CyviLin.Domain
                     {
                         try
                         {
-                            if (updatedMemberships != null && updatedMemberships.StatusCode == NCheckResponseStatus.OK && updatedMemberships.ReturnValue != null)
+                            if (updatedMemberships != null && updatedMemberships.StatusCode == NCheckResponseStatus.SUCCESS && updatedMemberships.ReturnValue != null)
                             {
                                 foreach (SyncMembershipView syncMembershipView in updatedMemberships.ReturnValue)
                                 {

@@ -34,7 +34,7 @@ namespace CyviLin.Domain
                 string serverVersion = settings?.RegistrationInfo?.ServiceInfo?.ServerVersion;
                 string minServerVersion = ServerClientVersionUtil.MinimumServerVersion;
                 string minClientVersion = settings?.RegistrationInfo?.ServiceInfo?.MinClientVersion;
-                if (!(serverVersion == null || settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Direct)
+                if (!(serverVersion == null || settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises)
                     && clientVersion != null && serverVersion != null)
                 {
                     Version client = new Version(clientVersion);
@@ -99,7 +99,7 @@ namespace CyviLin.Domain
                     settings.RegistrationInfo.ServiceInfo = pResp.ReturnValue.ServiceInfo;
                     Container.Resolve<INCheckSettings>().Settings = settings;
                 }
-                if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Direct)
+                if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
                 {
                     _logger.Info("Checking version compatibility");
                     DoCheckVersionCompatibility();
@@ -185,7 +185,7 @@ namespace CyviLin.Domain
                         SyncServerChangesToClient(pResp.ReturnValue.DeviceUpdates, syncOption);//after sync new scans
                         _logger.Info("Finished Syncing server to client");
                     }
-                    else if (string.Compare(_cacheData.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.NCheck)) == 0)
+                    else if (string.Compare(_cacheData.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0)
                     {
                         _logger.Info("Started Syncing server to client");
                         SyncServerChangesToClient(pResp.ReturnValue.DeviceUpdates, syncOption);//after sync new scans
@@ -236,7 +236,7 @@ namespace CyviLin.Domain
             {
                 //get the location restrictions from the server
                 var response = webService.GetLocationRestrictions();
-                if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue != null)
+                if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue != null)
                 {
                     settings = Container.Resolve<INCheckSettings>().Settings;
                     settings = Container.Resolve<INCheckSettings>().Settings;
@@ -426,7 +426,7 @@ namespace CyviLin.Domain
                 },
                 requestLicense = requestLicense
             });
-            if (licResponse != null && licResponse.StatusCode == NCheckResponseStatus.Success)
+            if (licResponse != null && licResponse.StatusCode == NCheckResponseStatus.SUCCESS)
             {
                 licenseConfig.LicenseStatusLogs?.RemoveAll(x => licenseStatusLog.Where(y => y.UpdateCounter == x.UpdateCounter).Any());
                 licenseConfig.SaveConfig(_cacheData.Application);
@@ -438,7 +438,7 @@ namespace CyviLin.Domain
                         if (deviceUpdate != null) { settings.OfflineSyncStatus.LastUpdatedTimeServerAssignedLicense = deviceUpdate.lastUpdate; }                        
                         Container.Resolve<INCheckSettings>().Settings = settings;
 
-                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.LicenseChanged);
+                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_LICENSE);
                     }
                 }
             }
@@ -458,7 +458,7 @@ namespace CyviLin.Domain
                 {
                     //get the settings from the server
                     var serviceResponse = webService.GetSettings();
-                    if (serviceResponse != null && serviceResponse.StatusCode == NCheckResponseStatus.Success && serviceResponse.ReturnValue != null)
+                    if (serviceResponse != null && serviceResponse.StatusCode == NCheckResponseStatus.SUCCESS && serviceResponse.ReturnValue != null)
                     {
                         UpdateServiceSettings(serviceResponse.ReturnValue);
                         settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseSettings = dUpd.lastUpdate;
@@ -471,7 +471,7 @@ namespace CyviLin.Domain
                         _ = Container.Resolve<INCheckSettings>().Settings;
 
                         NCheckDataServicePayload payload = new NCheckDataServicePayload 
-                        {Operation=NCheckOperation.GetSettings,Response = serviceResponse };
+                        {Operation=NCheckOperation.LOAD_DEVICE_CONFIGURATIONS,Response = serviceResponse };
                         _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                     }
                     else

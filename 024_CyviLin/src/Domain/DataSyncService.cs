@@ -24,7 +24,7 @@ namespace CyviLin.Domain
         private bool isSyncingData;
         private bool IsSyncRequestPending;
         private double OperationProgress;
-        private NCheckDataSyncServiceState serviceState = NCheckDataSyncServiceState.Stopped;
+        private NCheckDataSyncServiceState serviceState = NCheckDataSyncServiceState.STOP;
         private IBiometricService biometricService;
         private ILicensingService licensingService;
         static readonly object syncclientStateObject = new object();
@@ -114,7 +114,7 @@ namespace CyviLin.Domain
         {
                 switch (obj.Operation)
                 {
-                    case NCheckOperation.UpdateDevice:
+                    case NCheckOperation.UPDATE_DEVICE:
                         Device device = null;
                         device = obj.Request as Device;
                         if (device != null)
@@ -143,7 +143,7 @@ namespace CyviLin.Domain
                 logger.Info("DATA SYNC STATUS: " + serviceState.ToString());
                 switch (serviceState)
                 {
-                    case NCheckDataSyncServiceState.Starting:
+                    case NCheckDataSyncServiceState.START:
                         if (!isDataStorageRunning)
                         {
                             this.isDataStorageRunning = true;
@@ -155,7 +155,7 @@ namespace CyviLin.Domain
                         }
                         break;
 
-                    case NCheckDataSyncServiceState.Shutdown:
+                    case NCheckDataSyncServiceState.STOP:
                         if (isDataStorageRunning)
                         {
                             eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Unsubscribe(OnDataSyncServiceStateChanged);
@@ -185,7 +185,7 @@ namespace CyviLin.Domain
         {
             logger.Info("Starting data Synchronization service");
             StartOfflineService();
-            eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.Running);
+            eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.RUNNING);
             eventAggregator.GetEvent<SyncDataOptionAvailabilityChangeEvent>().Publish(true);
         }
 
@@ -239,14 +239,14 @@ namespace CyviLin.Domain
                     return;
                 }
 
-                if (serviceState == NCheckDataSyncServiceState.Running)
+                if (serviceState == NCheckDataSyncServiceState.RUNNING)
                 {
                     Task.Run(UpdateUsingPalmfox);
                 }
                 var defaultSyncTime = 5;
                 var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 if (settings.RegistrationInfo != null &&
-                    settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Local)
+                    settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                 {
                     defaultSyncTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.AUTOMATIC_SYNC_INTERVAL, 5);
                 }
@@ -287,11 +287,11 @@ namespace CyviLin.Domain
                     {
                         OperationProgress = 0;
                         UpdateProgessBarSync(OperationProgress);
-                        eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Started);
+                        eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_STARTED);
                         ModifyDataSets(syncOption);
                         OperationProgress = 100;
                         UpdateProgessBarSync(OperationProgress);
-                        eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Stopped);
+                        eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_FINISHED);
                         OperationProgress = 0;
                         UpdateProgessBarSync(OperationProgress);
                         return;
@@ -310,17 +310,17 @@ namespace CyviLin.Domain
 
                     var getLatestStatusFromRemote = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.Ping(highestSyncId);
 
-                    if (getLatestStatusFromRemote != null && getLatestStatusFromRemote.StatusCode == NCheckResponseStatus.Success)
+                    if (getLatestStatusFromRemote != null && getLatestStatusFromRemote.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         try
                         {
                             OperationProgress = 0;
                             UpdateProgessBarSync(OperationProgress);
-                            eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Started);
+                            eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_STARTED);
                             SyncLocalDataWithRemoteData(getLatestStatusFromRemote, syncOption);
                             OperationProgress = 100;
                             UpdateProgessBarSync(OperationProgress);
-                            eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.Stopped);
+                            eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_FINISHED);
                             OperationProgress = 0;
                             UpdateProgessBarSync(OperationProgress);
                             eventAggregator.GetEvent<SyncDataResultChangeEvent>().Publish(true);

@@ -85,8 +85,8 @@ namespace CyviLin.Domain
             try
             {
                 if (string.Compare(this._clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.PersonalNCheckApp)) != 0
-                    && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.NCHECK_OFFLINE_PLUS &&
-                    EventReport.CheckInLimitView != null && EventReport.EventLog != null && EventReport.EventLog.EventType == EventType.CheckIn)
+                    && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone &&
+                    EventReport.CheckInLimitView != null && EventReport.EventLog != null && EventReport.EventLog.EventType == EventType.CHECKIN)
                 {
                     if (EventReport.CheckInLimitView.CheckinCount <= EventReport.CheckInLimitView.CheckinLimit)
                     {
@@ -129,7 +129,7 @@ namespace CyviLin.Domain
             ShowWeeklyWorkHours = true;
             if (string.Compare(this._clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.PersonalNCheckApp)) == 0)
             {
-                if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.NCHECK_OFFLINE_PLUS)
+                if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                 {
                     ShowMonthlyWorkHours = false;
                     ShowWeeklyWorkHours = false;
@@ -137,7 +137,7 @@ namespace CyviLin.Domain
             }
             else
             {
-                if (!_licensingService.IsFree() && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.NCHECK_OFFLINE_PLUS)
+                if (!_licensingService.IsFree() && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                 {
                     bool enableAccumulatedWorkHours = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.WorkHoursEnableAccumulatedWorkHours, false);
                     if (enableAccumulatedWorkHours)
@@ -157,7 +157,7 @@ namespace CyviLin.Domain
             ComputeCloseMatchInfo();
             LinkWorkAndScheduleSummaryInfo();
             var idData = EventReport.EventLog != null ? EventReport.EventLog.EventLogData : EventReport.UnidentifiedEventLogView?.EventLogData;
-            var licenseData = idData?.FirstOrDefault(x => x.PeripheralType == PeripheralType.LicensePlateReader);
+            var licenseData = idData?.FirstOrDefault(x => x.PeripheralType == PeripheralType.LICENSE_PLATE);
             this.LicensePlateText = licenseData?.TemplateData == null ? null : Encoding.UTF8.GetString(licenseData.TemplateData);
         }
 
@@ -347,7 +347,7 @@ namespace CyviLin.Domain
             }
             if (_clientInfo.CurrentRole != null)
             {
-                IsEditEnable = (this.EventReportFilterType == EventReportFilterType.Visitor || this.EventReportFilterType == EventReportFilterType.UnIdentified || this.EventReportFilterType == EventReportFilterType.SearchMatch || this.EventReportFilterType == EventReportFilterType.BlackList);
+                IsEditEnable = (this.EventReportFilterType == EventReportFilterType.Visitor || this.EventReportFilterType == EventReportFilterType.Unidentified || this.EventReportFilterType == EventReportFilterType.SearchMatch || this.EventReportFilterType == EventReportFilterType.BlackList);
             }
             else
             {
@@ -356,7 +356,7 @@ namespace CyviLin.Domain
         }
         private void ComputeFilterType()
         {
-            EventReportFilterType = EventReportFilterType.UnIdentified;
+            EventReportFilterType = EventReportFilterType.Unidentified;
             if (EventReport.EventLog != null)
             {
                 EventReportFilterType = EventReportFilterType.Visitor;
@@ -367,7 +367,7 @@ namespace CyviLin.Domain
             }
             else if (EventReport.UnidentifiedEventLogView != null && EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.NoUserIdentified)
             {
-                EventReportFilterType = EventReportFilterType.UnIdentified;
+                EventReportFilterType = EventReportFilterType.Unidentified;
             }
             else if (EventReport.UnidentifiedEventLogView != null && ((EventReport.UnidentifiedEventLogView.CloseMatches != null && EventReport.UnidentifiedEventLogView.CloseMatches.Count > 0)
                                                                        || EventReport.UnidentifiedEventLogView.Person != null))
@@ -400,17 +400,17 @@ namespace CyviLin.Domain
             EventColor = Brushes.Orange;
             if (EventReport.EventLog != null)
             {
-                if (EventReport.EventLog.EventType == EventType.CheckIn)
+                if (EventReport.EventLog.EventType == EventType.CHECKIN)
                 {
                     EventColor = Brushes.SeaGreen;
                     InOutDirection = Resource.CheckedIn_Str;
                 }
-                else if (EventReport.EventLog.EventType == EventType.CheckOut)
+                else if (EventReport.EventLog.EventType == EventType.CHECKOUT)
                 {
                     EventColor = Brushes.IndianRed;
                     InOutDirection = Resource.CheckedOut_Str;
                 }
-                else if (EventReport.EventLog.EventType == EventType.Access)
+                else if (EventReport.EventLog.EventType == EventType.ACCESS)
                 {
                     EventColor = Brushes.LightSeaGreen;
                     InOutDirection = Resource.Access_Str;
@@ -423,7 +423,7 @@ namespace CyviLin.Domain
                     EventColor = Brushes.Gray;
                     InOutDirection = Resource.BlackListedDirection_Str;
                 }
-                else if (EventReportFilterType == EventReportFilterType.UnIdentified)
+                else if (EventReportFilterType == EventReportFilterType.Unidentified)
                 {
                     EventColor = Brushes.Orange;
                     InOutDirection = Resource.UnIdentifiedDirection_Str;
@@ -595,7 +595,7 @@ namespace CyviLin.Domain
 
         private bool ShouldDisableSelfServiceManualCheckoutForEmployees()
         {
-            if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.NCHECK_OFFLINE_PLUS)
+            if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
             {
                 bool uc = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.WorkHoursEnableAccumulatedWorkHours, false);
                 if (!_licensingService.IsFree())

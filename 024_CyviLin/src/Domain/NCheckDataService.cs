@@ -56,7 +56,7 @@ namespace CyviLin.Domain
             {
                 if (_licensingService.IsFree() == false)
                 {
-                    if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.DIRECT_NCHECK_SERVER ||
+                    if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises ||
                         DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false))
                     {
                         return ContainerLocator.Container.Resolve<INCheckStanaloneService>();
@@ -73,8 +73,8 @@ namespace CyviLin.Domain
 
             if (_licensingService.IsFree() == false)
             {
-                if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.DIRECT_NCHECK_SERVER ||
-                    string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.ADMIN)) == 0 ||
+                if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises ||
+                    string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0 ||
                     DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false))
                 {
                     return ContainerLocator.Container.Resolve<INCheckAdminService>();
@@ -87,7 +87,7 @@ namespace CyviLin.Domain
         private void OnReceiveRequest(NCheckDataServicePayload payload)
         {
 
-            if (payload.Operation == NCheckOperation.RegisterDevice)
+            if (payload.Operation == NCheckOperation.UPDATE_DEVICE)
             {
                 var request = payload.Request as NCheck.Core.Model.Device;
 
@@ -95,25 +95,25 @@ namespace CyviLin.Domain
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.CancelLastEvent)
+            else if (payload.Operation == NCheckOperation.CANCEL_LAST_EVENT)
             {
                 var result = CancelLastEvent();
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.GetDevice)
+            else if (payload.Operation == NCheckOperation.GET_DEVICE)
             {
                 var result = GetDevice();
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.Health)
+            else if (payload.Operation == NCheckOperation.HEALTH)
             {
                 var result = _nCheckService.Health();
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.GetUserThumbnail)
+            else if (payload.Operation == NCheckOperation.GET_USER_IMAGE)
             {
                 var request = (string)payload.Request;
 
@@ -121,7 +121,7 @@ namespace CyviLin.Domain
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.SelfEnroll)
+            else if (payload.Operation == NCheckOperation.SELF_ENROLL)
             {
                 var request = (long)payload.Request;
 
@@ -129,7 +129,7 @@ namespace CyviLin.Domain
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.RecordUnidentifiedEventLog)
+            else if (payload.Operation == NCheckOperation.REGSITER_EVENT)
             {
                 var unIdentifiedIdData = (List<UnIdentifiedIdData>)payload.Request;
                 var eventTime = (DateTime)payload.ParameterMap["time"];
@@ -146,15 +146,15 @@ namespace CyviLin.Domain
 
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.Resource)
+            else if (payload.Operation == NCheckOperation.RESOURCE)
             {
                 var result = Resource();
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.RecordEvent)
+            else if (payload.Operation == NCheckOperation.REGSITER_EVENT)
             {
-                _logger.Info("Data service: " + NCheckOperation.RecordEvent);
+                _logger.Info("Data service: " + NCheckOperation.REGSITER_EVENT);
                 var checkOutEventIdData = new List<KeyValuePair<EventIdData, byte[]>>();
                 var request = payload.Request as RegisterEventData;
                 var selfEnrollActivated = false;
@@ -169,7 +169,7 @@ namespace CyviLin.Domain
                     foreach (var idDate in request.RegisterEventIdData.Where(x => x.RawData != null && x.TemplateData != null))
                     {
                         checkOutEventIdData.Add(new KeyValuePair<EventIdData, byte[]>(idDate, idDate.RawData));
-                        if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.ADMIN)) != 0
+                        if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) != 0
                             && !selfEnrollActivated)
                         {
                             idDate.RawData = null;
@@ -190,9 +190,9 @@ namespace CyviLin.Domain
                 _logger.Info("Data service: Publish event response");
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.RecordEventFingerAndFace)
+            else if (payload.Operation == NCheckOperation.REGSITER_EVENT)
             {
-                _logger.Info("Data service: " + NCheckOperation.RecordEvent);
+                _logger.Info("Data service: " + NCheckOperation.REGSITER_EVENT);
                 var checkOutEventIdData = new List<KeyValuePair<EventIdData, byte[]>>();
                 var request = payload.Request as RegisterEventData;
                 var selfEnrollActivated = false;
@@ -205,7 +205,7 @@ namespace CyviLin.Domain
                 {
 
                     foreach (var idDate in request.RegisterEventIdData.Where(x => x.RawData != null && x.TemplateData != null)
-                        .Where(x => new List<PeripheralType> { PeripheralType.FINGERPRINT, PeripheralType.IRIS, PeripheralType.CARD }.Contains(x.Peripheral.PeripheralType)))
+                        .Where(x => new List<PeripheralType> { PeripheralType.FINGER, PeripheralType.IRIS, PeripheralType.RFID }.Contains(x.Peripheral.PeripheralType)))
                     {
                         if (!selfEnrollActivated)
                         {
@@ -234,7 +234,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.UpdateUnidentifiedEvent)
+            else if (payload.Operation == NCheckOperation.UPDATE_UNIDENTIFIED_EVENT_DATA)
             {
                 var response = payload.Request as EventReport;
                 var eventIdData = (Dictionary<string, object>)payload.ParameterMap;
@@ -245,7 +245,7 @@ namespace CyviLin.Domain
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.UpdateIdentifiedEvent)
+            else if (payload.Operation == NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA)
             {
                 var response = payload.Request as EventReport;
                 var eventIdData = (Dictionary<string, object>)payload.ParameterMap;
@@ -256,7 +256,7 @@ namespace CyviLin.Domain
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.GetGroupUsers)
+            else if (payload.Operation == NCheckOperation.SEARCH_DEVICE_GROUP)
             {
                 var groupUsers = new NCheckResponse<PageData<Person>>();
 
@@ -274,7 +274,7 @@ namespace CyviLin.Domain
                 payload.Response = groupUsers;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.FindPersonByEmployeeCode)
+            else if (payload.Operation == NCheckOperation.GET_PERSON_BY_EMPCODE)
             {
                 var service = GetStandaloneNCheckAdminService();
                 var empCode = payload.Request as string;
@@ -292,7 +292,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetAuthImage)
+            else if (payload.Operation == NCheckOperation.GET_AUTHDATA_IMAGE)
             {
 
                 var result = new NCheckResponse<string>();
@@ -312,8 +312,8 @@ namespace CyviLin.Domain
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
 
             }
-            else if (payload.Operation == NCheckOperation.AddPerson ||
-                payload.Operation == NCheckOperation.UpdatePerson)
+            else if (payload.Operation == NCheckOperation.ADD_USER ||
+                payload.Operation == NCheckOperation.EDIT_USER)
             {
 
                 var service = GetStandaloneNCheckAdminService();
@@ -325,7 +325,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.DeletePerson)
+            else if (payload.Operation == NCheckOperation.DELETE_USER)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -337,7 +337,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.UpdateBiometrics)
+            else if (payload.Operation == NCheckOperation.UPDATE_BIOMETRICS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -351,7 +351,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.DeleteBiometrics)
+            else if (payload.Operation == NCheckOperation.DELETE_BIOMETRICS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -363,7 +363,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.UpdatePass)
+            else if (payload.Operation == NCheckOperation.UPDATE_PASS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -374,7 +374,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.UpdatePassAssignment)
+            else if (payload.Operation == NCheckOperation.UPDATE_PASSASSIGNMENT)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -385,7 +385,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetPassAssignments)
+            else if (payload.Operation == NCheckOperation.GET_PASSASSIGNMENTS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -396,7 +396,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetPerson)
+            else if (payload.Operation == NCheckOperation.GET_PERSON)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -408,7 +408,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.MigrateDbFromPreviousVersion)
+            else if (payload.Operation == NCheckOperation.MIGRATE_DB_FROM_PREVIOUS_VERSION)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -419,7 +419,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.RestoreDatabaseData)
+            else if (payload.Operation == NCheckOperation.RESTORE_DATABASE)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -430,7 +430,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.BackUpDataBase)
+            else if (payload.Operation == NCheckOperation.BACKUP_DATABASE)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -441,7 +441,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.ExportData)
+            else if (payload.Operation == NCheckOperation.EXPORT_DATA)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -456,7 +456,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.ImportData)
+            else if (payload.Operation == NCheckOperation.IMPORT_DATA)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -470,7 +470,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetAuditLogs)
+            else if (payload.Operation == NCheckOperation.GET_AUDIT_LOGS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -484,7 +484,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetWorkHourReportData)
+            else if (payload.Operation == NCheckOperation.GET_WORK_HOUR_REPORT_DATA)
             {
                 var service = GetStandaloneNCheckAdminService();
                 var startTime = (DateTime)payload.ParameterMap["startDate"];
@@ -497,7 +497,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetWorkedHourSummary)
+            else if (payload.Operation == NCheckOperation.GET_PERSONAL_WORK_HOUR_REPORT_DATA)
             {
                 if (_nCheckService != null)
                 {
@@ -506,7 +506,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetAttendanceReportData)
+            else if (payload.Operation == NCheckOperation.GET_ATTENDANCE_REPORT_DATA)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -519,7 +519,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetDevicePersonEvents)
+            else if (payload.Operation == NCheckOperation.GET_EVENT_REPORTS)
             {
                 if (_nCheckService != null)
                 {
@@ -532,7 +532,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetUnIdentifiedIdData)
+            else if (payload.Operation == NCheckOperation.GET_UNIDENTIFIED_ID_DATA)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -546,7 +546,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.RemoveUnidentifiedIdData)
+            else if (payload.Operation == NCheckOperation.REMOVE_UNIDENTIFIED_ID_DATA)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -558,7 +558,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetEventLogs)
+            else if (payload.Operation == NCheckOperation.GET_EVENT_LOGS)
             {
                 var service = GetStandaloneNCheckAdminService();
 
@@ -572,7 +572,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetDeviceConfPayload)
+            else if (payload.Operation == NCheckOperation.LOAD_DEVICE_CONFIGURATIONS)
             {
                 var service = GetStandaloneNCheckAdminService();
 
@@ -583,7 +583,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.UpdateDeviceConPayload)
+            else if (payload.Operation == NCheckOperation.UPDATE_DEVICE_CONFIGURATIONS)
             {
                 var service = GetStandaloneNCheckAdminService();
 
@@ -597,7 +597,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.UpdateDevice)
+            else if (payload.Operation == NCheckOperation.UPDATE_DEVICE)
             {
                 var service = GetStandaloneNCheckAdminService();
 
@@ -610,7 +610,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetEventReportsBefore)
+            else if (payload.Operation == NCheckOperation.GET_EVENT_REPORTS)
             {
                 var service = GetStandaloneNCheckAdminService();
 
@@ -625,7 +625,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetUnidentifiedEventReport)
+            else if (payload.Operation == NCheckOperation.GET_UNIDENTIFIED_EVENT_BY_ID)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -638,7 +638,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.GetEventLog)
+            else if (payload.Operation == NCheckOperation.GET_EVENT_BY_ID)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -650,7 +650,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.ReEvaluateEventLogs)
+            else if (payload.Operation == NCheckOperation.REEVALUATE_EVENT_LOGS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -662,7 +662,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetAllShifts)
+            else if (payload.Operation == NCheckOperation.GET_ALL_SHIFTS)
             {
                 var service = GetStandaloneNCheckAdminService();
 
@@ -674,7 +674,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.UpdateEventLog)
+            else if (payload.Operation == NCheckOperation.UPDATE_EVENT_LOG)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -688,7 +688,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.DeleteEventLog)
+            else if (payload.Operation == NCheckOperation.DELETE_EVENT_LOG)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -702,7 +702,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.ChangeDbPassword)
+            else if (payload.Operation == NCheckOperation.CHANGE_DB_PASSWORD)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -717,7 +717,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.ChangePassword)
+            else if (payload.Operation == NCheckOperation.CHANGE_ADMIN_PASSWORD)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -733,7 +733,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.LogIn)
+            else if (payload.Operation == NCheckOperation.STANDALONE_CONTROL_PANEL_LOGIN)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -747,7 +747,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.Logout)
+            else if (payload.Operation == NCheckOperation.STANDALONE_CONTROL_PANEL_LOGOUT)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -759,7 +759,7 @@ namespace CyviLin.Domain
                 }
 
             }
-            else if (payload.Operation == NCheckOperation.ReExtractBiometrics)
+            else if (payload.Operation == NCheckOperation.REEXTRACT_BIOMETRICS)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -769,7 +769,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GetPersons)
+            else if (payload.Operation == NCheckOperation.GetAllPersons)
             {
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
@@ -780,9 +780,9 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GuardRecordEvent)
+            else if (payload.Operation == NCheckOperation.GUARD_RECORD_EVENTLOG)
             {
-                _logger.Info("Data service: " + NCheckOperation.GuardRecordEvent);
+                _logger.Info("Data service: " + NCheckOperation.GUARD_RECORD_EVENTLOG);
                 var request = payload.Request as RegisterEventData;
                 var service = GetStandaloneNCheckService();
                 NCheckResponse<EventReport> result = null;
@@ -790,14 +790,14 @@ namespace CyviLin.Domain
                     _logger.Info("Data service: Guard record event Response from local service");
                 else
                     service = _nCheckService;
-                result = service.guardRecordEventlog(request.ValidEventId, request.ErrorEventId, request.PersonID, request.EventType ?? EventType.UNKNOWN);
+                result = service.guardRecordEventlog(request.ValidEventId, request.ErrorEventId, request.PersonID, request.EventType ?? EventType.NOTKNOWN);
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
 
             }
-            else if (payload.Operation == NCheckOperation.IdentifyByIdIdData)
+            else if (payload.Operation == NCheckOperation.IDENTIFY_BY_PASS)
             {
-                _logger.Info("Data service: " + NCheckOperation.IdentifyByIdIdData);
+                _logger.Info("Data service: " + NCheckOperation.IDENTIFY_BY_PASS);
                 var service = GetStandaloneNCheckService();
                 if (service != null)
                 {
@@ -817,7 +817,7 @@ namespace CyviLin.Domain
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
             {
 
                 if (_licensingService.IsFree() == false)
@@ -851,7 +851,7 @@ namespace CyviLin.Domain
             var result = new NCheckResponse<string>();
 
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
             {
                 var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
@@ -883,7 +883,7 @@ namespace CyviLin.Domain
             var result = new NCheckResponse<AuthenticationError>();
 
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
             {
 
                 var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
@@ -953,7 +953,7 @@ namespace CyviLin.Domain
             {
                 result = service.RegisterDevice(device);
 
-                if (result != null && result.StatusCode == NCheckResponseStatus.Ok)
+                if (result != null && result.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     Settings settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
 
@@ -972,7 +972,7 @@ namespace CyviLin.Domain
             {
                 result = _nCheckService.RegisterDevice(device);
 
-                if (result != null && result.StatusCode == NCheckResponseStatus.Ok)
+                if (result != null && result.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     Settings settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                     if (settings?.RegistrationInfo != null)
@@ -1064,7 +1064,7 @@ namespace CyviLin.Domain
             byte[] scaleRawData = null; ;
             if (finger != null)
             {
-                var fingerList = new ArrayList { PeripheralType.FINGERPRINT, PeripheralType.IRIS, PeripheralType.CARD, PeripheralType.NFC_CARD };
+                var fingerList = new ArrayList { PeripheralType.FINGER, PeripheralType.IRIS, PeripheralType.RFID, PeripheralType.RFID };
                 if (fingerList.Contains(finger.PeripheralType))
                 {
                     try
@@ -1137,7 +1137,7 @@ namespace CyviLin.Domain
         {
             if (_syncService != null)
             {
-                _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.CLOSED);
+                _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.STOP);
             }
         }
 
@@ -1155,7 +1155,7 @@ namespace CyviLin.Domain
                 {
                     case AttendanceState.ACTIVITED:
                         {
-                            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
+                            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
                             {
                                 _nCheckService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
                             }
@@ -1166,14 +1166,14 @@ namespace CyviLin.Domain
                             {
                                 if (_syncService != null)
                                 {
-                                    _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.CLOSED);
+                                    _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.STOP);
                                     _syncService = null;
                                 }
 
 
                                 _lastservicetype = settings.RegistrationInfo.ServiceInfo.ServiceType;
                                 _lastdbname = settings.RegistrationInfo.DatabaseId;
-                                if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
+                                if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
                                 {
                                     _lastserverurl = settings.RegistrationInfo.ServerUrl;
                                 }
@@ -1185,13 +1185,13 @@ namespace CyviLin.Domain
                                 this._eventAggregator.GetEvent<SyncedUserCountChangeEvent>().Publish(null);
                             }
 
-                            if (_licensingService.IsFree() == false && settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.DIRECT_NCHECK_SERVER)
+                            if (_licensingService.IsFree() == false && settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
                             {
                                 if (_syncService == null)
                                 {
                                     _syncService = new DataSyncService(this._eventAggregator, this._nCheckService,
                                         GetStandaloneNCheckAdminService(), this._clientInfo);
-                                    _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.STARTING);
+                                    _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.START);
                                 }
                                 else
                                 {
@@ -1203,13 +1203,13 @@ namespace CyviLin.Domain
                             {
                                 _eventAggregator.GetEvent<SyncDataOptionAvailabilityChangeEvent>().Publish(false);
                             }
-                            _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.INACTIVE);
+                            _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.STOP);
 
                         }
 
                         break;
                     case AttendanceState.CONFIG_UPDATED:
-                        if (settings.RegistrationInfo?.ServiceInfo?.ServiceType != ServiceType.DIRECT_NCHECK_SERVER &&
+                        if (settings.RegistrationInfo?.ServiceInfo?.ServiceType != ServiceType.OnPremises &&
                             _licensingService.IsFree() == false)
                         {
                             _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.CONFIG_UPDATED);

@@ -517,7 +517,7 @@ public class UnidentifiedDataView : BindableBase
 			RegisterEventIdData = new List<EventIdData>(),
 			ErrorEventId = ((EventReport?.ErrorEventId.GetValueOrDefault(-1L) > 0) ? EventReport?.ErrorEventId : null),
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
-			Origin = EventOrigin.GUARD_REGISTRATION,
+			Origin = EventOrigin.GUARD,
 			ErrorEventType = ErrorEventType.UNKNOWN_EMPLOYEE_CODE
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
@@ -577,7 +577,7 @@ public class UnidentifiedDataView : BindableBase
 				{
 					RegisterEventIdData = EventReport!.EventLog.EventLogData,
 					ValidEventId = EventReport!.EventLog.EventLogID,
-					Origin = EventOrigin.GUARD_REGISTRATION,
+					Origin = EventOrigin.GUARD,
 					MatchingDetails = list,
 					ErrorEventType = ((list.Count > 1) ? ErrorEventType.MULTIPLE_FINGERPRINT_MATCHES : ErrorEventType.UNKNOWN_EMPLOYEE_CODE)
 				}
@@ -596,7 +596,7 @@ public class UnidentifiedDataView : BindableBase
 			ErrorEventId = ((EventReport?.ErrorEventId.GetValueOrDefault(-1L) > 0) ? EventReport?.ErrorEventId : null),
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			PersonID = Person!.PersonID,
-			Origin = EventOrigin.GUARD_REGISTRATION,
+			Origin = EventOrigin.GUARD,
 			ErrorEventType = ErrorEventType.INVALID_EVENT
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
@@ -640,8 +640,8 @@ public class UnidentifiedDataView : BindableBase
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			EmployeeCode = Person!.EmployeeCode,
 			PersonID = Person!.PersonID,
-			EventType = EventType.CHECK_OUT,
-			Origin = EventOrigin.GUARD_REGISTRATION
+			EventType = EventType.CHECKOUT,
+			Origin = EventOrigin.GUARD
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -684,8 +684,8 @@ public class UnidentifiedDataView : BindableBase
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			EmployeeCode = Person!.EmployeeCode,
 			PersonID = Person!.PersonID,
-			EventType = EventType.CHECK_IN,
-			Origin = EventOrigin.GUARD_REGISTRATION
+			EventType = EventType.CHECKIN,
+			Origin = EventOrigin.GUARD
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{

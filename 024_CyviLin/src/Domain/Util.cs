@@ -28,7 +28,7 @@ namespace CyviLin.Domain
                 NCheckResponse<byte[]> response = service?.GetUserThumbnail(systemId);
                 if (response != null)
                 {
-                    if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.Success)
+                    if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         try
                         {
@@ -52,7 +52,7 @@ namespace CyviLin.Domain
                 {
                     log.Error("Get user thumbnail service respone is null");
                 }
-                if (response != null && response.StatusCode != NCheckResponseStatus.Success)
+                if (response != null && response.StatusCode != NCheckResponseStatus.SUCCESS)
                 {
                     log.Error("Get user thumbnail failed: " + response.StatusCode);
                 }
@@ -90,7 +90,7 @@ namespace CyviLin.Domain
         public static RegisteredGroupPersonLocationInfo GetRegisretedGroupPersonLocationInfo(ClientInfo clientInfo, Settings settings, DeviceView deviceView)
         {
             var retVal = new RegisteredGroupPersonLocationInfo();
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.FaceflowStandalone) // Normal CyviLin client
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone) // Normal CyviLin client
             {
                 try
                 {

@@ -116,23 +116,23 @@ namespace CyviLin.ViewModels
                             {
                                 _eventAggregator.GetEvent<EventReportAvailableEvent>().Publish(response.ReturnValue.ReturnValue);
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.YOU_ARE_OUT_OF_LOCATION)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                             {
                                 MessageQueue.Enqueue("Location restricted");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.ORGANIZATION_IS_BLOCKED)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.CUSTOMER_BLOCKED)
                             {
                                 MessageQueue.Enqueue("Customer account is blocked");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.USER_BLOCKED)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.PERSON_BLOCKED)
                             {
                                 MessageQueue.Enqueue("User is blocked");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.EXTRACTION_FAILED)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.FAILED_TO_EXTRACT)
                             {
                                 MessageQueue.Enqueue("Failed to extract the image.Image quality may be low.");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.MATCH_COULD_NOT_FOUND)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.NO_MATCH_FOUND)
                             {
                                 if (_settings.RegistrationInfo.DeviceInfo.Person.PersonID > 0)
                                 {
@@ -143,15 +143,15 @@ namespace CyviLin.ViewModels
                                     MessageQueue.Enqueue("Failed to identify the face");
                                 }
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.FACE_RECOG_UNAVAILABLE)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.MATCHING_SERVER_ERROR)
                             {
                                 MessageQueue.Enqueue("Cannot connect to Service. Please retry");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.DEVICE_DETAILS_EMPTY)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.DEVICE_NOT_AVAILABLE)
                             {
                                 MessageQueue.Enqueue("Device not registered. Please inform administrator");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.DATETIME_DIFF_DETECTED)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.INVALID_CLIENT_TIME)
                             {
                                 MessageQueue.Enqueue("Time difference detected, Check device time settings");
                             }
@@ -159,15 +159,15 @@ namespace CyviLin.ViewModels
                             {
                                 MessageQueue.Enqueue("No templates available for user");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.SHIFT_DETAILS_NOT_FOUND)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.INVALID_SHIFT)
                             {
                                 MessageQueue.Enqueue("No shifts available. Please inform administrator");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.FACE_NOT_FOUND)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.FAILED_TO_EXTRACT)
                             {
                                 MessageQueue.Enqueue("User not found for the face");
                             }
-                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.TIME_IS_NOT_IN_WORK_HOURS)
+                            else if (response.ReturnValue.StatusCode == NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED)
                             {
                                 MessageQueue.Enqueue("Attendance time is restricted");
                             }

@@ -67,7 +67,7 @@ namespace CyviLin.ViewModels
 
         private void AppEvents_NCheckResponse(Common.UI.EventAggregators.NCheckDataServicePayload result)
         {
-            if (result.Operation == NCheckOperation.NCheckGetDeviceRequest && result.Equals(retryPayload))
+            if (result.Operation == NCheckOperation.GET_DEVICE && result.Equals(retryPayload))
             {
                 try
                 {
@@ -75,17 +75,17 @@ namespace CyviLin.ViewModels
 
                     switch (response.StatusCode)
                     {
-                        case NCheckResponseStatus.Success:
+                        case NCheckResponseStatus.SUCCESS:
                             _eventAggregator.GetEvent<NCheckStateChangedEvent>()
-                                            .Publish(Common.UI.EventAggregators.NCheckState.Ready);
+                                            .Publish(Common.UI.EventAggregators.NCheckState.START_ATTENDANCE);
                             break;
-                        case NCheckResponseStatus.Invalid_License:
+                        case NCheckResponseStatus.INVALID_LICENSE:
                             _logger.Error(response.StatusDescription);
 
                             _eventAggregator.GetEvent<NCheckStateChangedEvent>()
-                                            .Publish(Common.UI.EventAggregators.NCheckState.Authenticate);
+                                            .Publish(Common.UI.EventAggregators.NCheckState.CHECK_LICENSE);
                             break;
-                        case NCheckResponseStatus.Connection_Error:
+                        case NCheckResponseStatus.NETWORK_ERROR:
                             ConnectionErrorMessage = Resource.ErrorConnectingTheServer_Str;
                             _logger.Error("Connection Error");
 
@@ -167,7 +167,7 @@ namespace CyviLin.ViewModels
             {
                 retryPayload = new Common.UI.EventAggregators.NCheckDataServicePayload()
                 {
-                    Operation = Common.UI.EventAggregators.NCheckOperation.NCheckGetDeviceRequest
+                    Operation = Common.UI.EventAggregators.NCheckOperation.GET_DEVICE
                 };
 
                 IsRetrying = true;

@@ -67,7 +67,7 @@ namespace CyviLin.ViewModels
             IsApplicationInitialized = false;
 
 
-            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Surveillance)) == 0)
+            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE)) == 0)
                 ClientName = string.Format(Resource.NCheckSurveillanceStandard_Str, Resource.ProductNameShort_Str);
             else
                 ClientName = _licensingService.IsFree() ?
@@ -120,7 +120,7 @@ namespace CyviLin.ViewModels
                 {
                     logger.Info("Client not registered with a server");
                     _eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(false);
-                    _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.StandbyMode);
+                    _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONTINUE_ATTENDANCE);
                     return;
                 }
                 logger.Info("Registration with server found");
@@ -134,12 +134,12 @@ namespace CyviLin.ViewModels
                     {
                         logger.Info("Lite client does not support standalone");
                         _eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(false);
-                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.StandbyMode);
+                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONTINUE_ATTENDANCE);
                     }
                     else
                     {
                         _eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(true);
-                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.NormalMode);
+                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
                     }
 
 
@@ -149,7 +149,7 @@ namespace CyviLin.ViewModels
                 else
                 {
                     if (_clientInfo.Application == ApplicationConfig.GetApplicationNameFor(ClientType.Correspondent) ||
-                        _clientInfo.Application == ApplicationConfig.GetApplicationNameFor(ClientType.Surveillance))
+                        _clientInfo.Application == ApplicationConfig.GetApplicationNameFor(ClientType.SURVEILLANCE))
                     {
                         var dbPath =  
                             appSettings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone?
@@ -209,7 +209,7 @@ namespace CyviLin.ViewModels
                         logger.Info("Checking service type");
                         logger.Info("Continuing with non-standalone configuration");
                     }
-                    _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.ClientMode);
+                    _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
                     IsApplicationInitialized = true;
 
                     return;
@@ -280,7 +280,7 @@ namespace CyviLin.ViewModels
                 logger.Error(ex);
             }
 
-            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Initializing);
+            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_REGISTRATION);
 
         }
 

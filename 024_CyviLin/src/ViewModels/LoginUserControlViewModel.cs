@@ -258,7 +258,7 @@ namespace CyviLin.ViewModels
                 //configure request access
                 RegistrationDescription = string.Format(Resource.RegistrationDescription_Str,Resource.ProductNameShort_Str, Resource.ProductNameShort_Str, Resource.ProductNameShort_Str);
                 ShowHelpMeDecide = ApplicationConfig.SHOW_HELP_ME_DECIDE_URL; 
-                if (_client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.FACETONE) || _client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.NCHECK))
+                if (_client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.FACETONE) || _client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD))
                 {
                     IsStandaloneEnabled = _iLicensingService.IsFree() == false?ApplicationConfig.IsStandaloneAllowed:false;
                     IsOnPremisesEnabled = ApplicationConfig.IsOnPremisesAllowed;
@@ -1079,7 +1079,7 @@ namespace CyviLin.ViewModels
                 Back();
                 return;
             }
-            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Setup);
+            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
             return;
         }
         /// <summary>
@@ -1367,7 +1367,7 @@ namespace CyviLin.ViewModels
                     settings.RegistrationInfo.DeviceInfo.DefaultConfiguration = new PeripheralConfiguration
                     {
                         ConfigurationName = "Default",
-                        Events = PeripheralConfigEvent.Manual,
+                        Events = PeripheralConfigEvent.ANY,
                         Description = "Default Configuration",
                         Mode = PeripheralConfigMode.ONLINE_ON_RESULT_LOG_ON_USER,
                         ExternalExecutableList = new List<ExternalExecutable>(),
@@ -1379,7 +1379,7 @@ namespace CyviLin.ViewModels
 
                     ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;
                     DBUtils.IsTriedDeleteTempDbFiles = false;
-                    this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Setup);
+                    this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
                     this._eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(true);
                     _eventAggregator.GetEvent<ResultsResetChangedEvent>().Publish();
                     
@@ -1389,7 +1389,7 @@ namespace CyviLin.ViewModels
                 {
                     device.Application = ApplicationConfig.GetRegsiterClientName(ApplicationConfig.CLIENT_TYPE, _iLicensingService.IsFree());
                     NCheckResponse<DeviceView> res = new NCheckRemoteService(new Uri(ServerUrl), "register_client", RegistrationCode, RegistrationCode, SSLUIUtils.SSLCeriticateCallback).RegisterDevice(device);
-                    if (res.StatusCode == NCheckResponseStatus.NCP_SUCCESS)
+                    if (res.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         res.ReturnValue.ServiceInfo.ServiceType = ServiceMode;
                         ContainerLocator.Container.GetContainer().RegisterInstance<INCheckService>("NCheckRemoteService", null);
@@ -1420,20 +1420,20 @@ namespace CyviLin.ViewModels
 
 
                         DBUtils.IsTriedDeleteTempDbFiles = false;
-                        this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Setup);
+                        this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
                         this._eventAggregator.GetEvent<RegisteredGroupPersonLocationInfoChangedEvent>().Publish(Domain.Util.GetRegisretedGroupPersonLocationInfo(_client, settings, res.ReturnValue));
                         this._eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(true);
                         _eventAggregator.GetEvent<ResultsResetChangedEvent>().Publish();
                     }
-                    else if (res.StatusCode == NCheckResponseStatus.NCP_INVALID_TOKEN)
+                    else if (res.StatusCode == NCheckResponseStatus.INVALID_TOKEN)
                     {
                         StatusMsg = Resource.InvalidToken_Str;
                     }
-                    else if (res.StatusCode == NCheckResponseStatus.NCP_TOKEN_EXPIRED)
+                    else if (res.StatusCode == NCheckResponseStatus.TOKEN_EXPIRED)
                     {
                         StatusMsg = Resource.TokenExpired_Str;
                     }
-                    else if (res.StatusCode == NCheckResponseStatus.NCP_DEVICE_INFO_INVALID)
+                    else if (res.StatusCode == NCheckResponseStatus.INVALID_PARAMETERS)
                     {
                         StatusMsg = Resource.DeviceInformationInvalid_Str;
                     }

@@ -103,19 +103,19 @@ namespace CyviLin.ViewModels
         {
             try
             {
-                if ((NCheckOperation.MigrateStandaloneDatabase == payload.Operation) && payload.Equals(_payload))
+                if ((NCheckOperation.MIGRATE_DB_FROM_PREVIOUS_VERSION == payload.Operation) && payload.Equals(_payload))
                 {
                     try
                     {
                         var response = payload.Response as NCheckResponse<ClientResponseCode>;
 
-                        if (response.StatusCode == NCheckResponseStatus.AllOk)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             ImportStatus = "Success";
                             var p = new NavigationParameters();
                             _eventAggregator
                                 .GetEvent<NCheckV4DatabaseMigrationStateChangedEvent>()
-                                .Publish(new NCheckV4DatabaseMigrateData { MigrationState = NCheckV4DatabaseMigrationState.Completed, Data = p });
+                                .Publish(new NCheckV4DatabaseMigrateData { MigrationState = NCheckV4DatabaseMigrationState.MIGRATION_DONE, Data = p });
                         }
                         else
                         {
@@ -123,23 +123,23 @@ namespace CyviLin.ViewModels
 
                             ImportStatus = "Failed";
 
-                            if (response.ReturnValue == ClientResponseCode.StandaloneDatabaseNotFound)
+                            if (response.ReturnValue == ClientResponseCode.DATABASE_NOT_FOUND)
                             {
                                 ErrorMessage = "Cannot access the database specified";
                             }
-                            else if (response.ReturnValue == ClientResponseCode.StandaloneManagerCorruptDb)
+                            else if (response.ReturnValue == ClientResponseCode.DATABASE_CORRUPTED)
                             {
                                 ErrorMessage = "Database is corrupted";
                             }
-                            else if (response.ReturnValue == ClientResponseCode.DbAccessFailureNotExclusive)
+                            else if (response.ReturnValue == ClientResponseCode.DATABASE_IN_USED)
                             {
                                 ErrorMessage = "Cannot access the database. May be it is used by another process.";
                             }
-                            else if (response.ReturnValue == ClientResponseCode.DbAccessFailureLocked)
+                            else if (response.ReturnValue == ClientResponseCode.DATABASE_LOCKED)
                             {
                                 ErrorMessage = "Cannot access the database. It may be locked";
                             }
-                            else if (response.ReturnValue == ClientResponseCode.StandaloneManagerConnectionFailure)
+                            else if (response.ReturnValue == ClientResponseCode.DATABASE_ACCESS_DENIED)
                             {
                                 ErrorMessage = "Failed to migrate data from previous version";
                             }
@@ -174,7 +174,7 @@ namespace CyviLin.ViewModels
             var p = new NavigationParameters();
             _eventAggregator
                 .GetEvent<NCheckV4DatabaseMigrationStateChangedEvent>()
-                .Publish(new NCheckV4DatabaseMigrateData { MigrationState = NCheckV4DatabaseMigrationState.Completed, Data = p });
+                .Publish(new NCheckV4DatabaseMigrateData { MigrationState = NCheckV4DatabaseMigrationState.MIGRATION_DONE, Data = p });
         }
 
         private void Back()
@@ -182,7 +182,7 @@ namespace CyviLin.ViewModels
             var p = new NavigationParameters();
             _eventAggregator
                 .GetEvent<NCheckV4DatabaseMigrationStateChangedEvent>()
-                .Publish(new NCheckV4DatabaseMigrateData { MigrationState = NCheckV4DatabaseMigrationState.Ongoing, Data = p });
+                .Publish(new NCheckV4DatabaseMigrateData { MigrationState = NCheckV4DatabaseMigrationState.START_MIGRATION, Data = p });
         }
 
         public void OnNavigatedTo(NavigationContext navigationContext)
@@ -218,7 +218,7 @@ namespace CyviLin.ViewModels
                 {
                     _payload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.MigrateStandaloneDatabase,
+                        Operation = NCheckOperation.MIGRATE_DB_FROM_PREVIOUS_VERSION,
                         Request = _filePath
                     };
 

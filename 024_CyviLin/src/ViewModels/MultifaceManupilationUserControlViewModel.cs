@@ -150,7 +150,7 @@ namespace CyviLin.ViewModels
                 try
                 {
                     var result = await Task.Run(() => ProceedRecord(bypassComment, item));
-                    if(result.StatusCode == NCheckResponseStatus.DeviceLocationRestriction && String.IsNullOrWhiteSpace(bypassComment) &&!bypassMsgRequested)
+                    if(result.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED && String.IsNullOrWhiteSpace(bypassComment) &&!bypassMsgRequested)
                     {
                         LocationRestrictionByPassMessageUserControl view = new LocationRestrictionByPassMessageUserControl { DataContext = new LocationRestrictionByPassMessageUserControlViewModel() };
                             await DialogHost.Show(view, "RootDialog", async (object obj, DialogClosingEventArgs arg) =>
@@ -167,7 +167,7 @@ namespace CyviLin.ViewModels
                     }
                     else
                     {
-                        if (result.StatusCode == NCheckResponseStatus.Success)
+                        if (result.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             var itemToRemove = MatchingPairList.FirstOrDefault(x => x.GroupPerson != null && x.GroupPerson.Equals(item));
                             if (itemToRemove != null)
@@ -221,13 +221,13 @@ namespace CyviLin.ViewModels
             var ret = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.RecordMultifaceEvent(eventIdData, groupPerson.Person.PersonID, (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds, DateTime.Now, loc.Longitude, loc.Latitude, groupPerson.IsLocationRestricted ? bypassComment : null);
 
 
-            if (ret != null && ret.StatusCode == NCheckResponseStatus.DeviceLocationRestriction)
+            if (ret != null && ret.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
             {
                 groupPerson.IsRecorded = false;
                 groupPerson.IsLocationRestricted = true;
                 groupPerson.IsRecordingFailed = false;
             }
-            else if (ret != null && ret.StatusCode == NCheckResponseStatus.Success)
+            else if (ret != null && ret.StatusCode == NCheckResponseStatus.SUCCESS)
             {
                 groupPerson.IsRecorded = true;
                 groupPerson.IsLocationRestricted = false;
@@ -295,7 +295,7 @@ namespace CyviLin.ViewModels
 
         private void OnCaptureMore()
         {
-            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CapturingMultiface);
+            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_MULTIFACE_ATTENDANCE);
         }
 
         #endregion

@@ -82,10 +82,10 @@ namespace CyviLin.ViewModels
         }
         private void UpdateMultiFaceUnIdentifiedData_ResponseReceived(NCheckDataServicePayload e)
         {
-            if (e.Operation == NCheckOperation.UpdateMultifaceUnIdentifiedData)
+            if (e.Operation == NCheckOperation.MULTIFACE_UPDATE_UNIDENTIFIED_DATA)
             {
                
-                if (e.Response is NCheckResponse<object> nCheckResult && nCheckResult.StatusCode == NCheckResponseStatus.NCHECK_NO_ERROR && nCheckResult.ReturnValue != null)
+                if (e.Response is NCheckResponse<object> nCheckResult && nCheckResult.StatusCode == NCheckResponseStatus.SUCCESS && nCheckResult.ReturnValue != null)
                 {
                     logger.Info("API Call Response: Update unidentified data for multiface: Success");
                 }
@@ -97,7 +97,7 @@ namespace CyviLin.ViewModels
 
         private void IgnoreAndContinue()
         {
-            this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.Live);
+            this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.RECORD_USERS);
         }
 
         private async void RecordAndContinue()
@@ -146,7 +146,7 @@ namespace CyviLin.ViewModels
 
                 dataList.Add(new NCheck.Core.Model.UnIdentifiedIdData
                 {
-                    IdDataSubType = PeripheralType.Faceprint,
+                    IdDataSubType = PeripheralType.FACE,
                     Peripheral = MultifaceCaptureHelper.Peripheral,
                     RawData = imageAsBytes
                 });
@@ -157,7 +157,7 @@ namespace CyviLin.ViewModels
                 var payLoad = new NCheckDataServicePayload()
                 {
                     ParameterMap = parameterMapData,
-                    Operation = NCheckOperation.UpdateMultifaceUnIdentifiedData,
+                    Operation = NCheckOperation.MULTIFACE_UPDATE_UNIDENTIFIED_DATA,
                     Request = dataList
                 };
                 this._eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payLoad);
@@ -166,7 +166,7 @@ namespace CyviLin.ViewModels
 
             if (isRecordingSuccessful)
             {
-                this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.Live);
+                this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.RECORD_USERS);
             }
         }
 
@@ -196,7 +196,7 @@ namespace CyviLin.ViewModels
 
                         var response = this._nCheckService.RecordMultifaceEvent(recordPerson.Person.PersonID, deviceTimeZoneOffset, dateTimeToRecord, peripheralCode);
 
-                        if (response.StatusCode == NCheckResponseStatus.NCHECK_NO_ERROR)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             recordPerson.IsRecorded = true;
                             NCheck.Core.Model.EventReport report = response.ReturnValue;

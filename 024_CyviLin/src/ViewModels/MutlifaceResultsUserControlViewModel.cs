@@ -41,7 +41,7 @@ namespace CyviLin.ViewModels
 
         private void Done()
         {
-            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Main);
+            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
         }
 
         public ObservableCollection<EventReportViewData> EventReportDataList

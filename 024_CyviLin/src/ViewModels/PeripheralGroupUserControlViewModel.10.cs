@@ -31,7 +31,7 @@ namespace CyviLin.ViewModels
                         await this.FillFacilityPeripherals();
                         string matchFingerId = ((ICaptureDevice)ctr.CurrentFinger).HardwareId;
                         Peripheral peripheral = (from p in (from p in this._peripheralConfig.PeripheralList
-                                                            where p.PeripheralType == PeripheralType.ManualEntry
+                                                            where p.PeripheralType == PeripheralType.USER_ID
                                                             select p).ToList<Peripheral>()
                                                  where p.VendorModelId == matchFingerId
                                                  select p).FirstOrDefault<Peripheral>();
@@ -44,12 +44,12 @@ namespace CyviLin.ViewModels
                                     new EventIdData
                                     {
                                         TemplateData = eventArgs.EventIdData[0].TemplateData,
-                                        PeripheralType = PeripheralType.ManualEntry,
+                                        PeripheralType = PeripheralType.USER_ID,
                                         RawData = eventArgs.EventIdData[0].RawData,
                                         Peripheral = new Peripheral
                                         {
                                             PeripheralID = peripheral.PeripheralID,
-                                            PeripheralType = PeripheralType.ManualEntry,
+                                            PeripheralType = PeripheralType.USER_ID,
                                             PeripheralCode = peripheral.PeripheralCode
                                         }
                                     }

@@ -43,7 +43,7 @@ namespace CyviLin.ViewModels
         {
             foreach (var cam in ReusableCameraCollection)
             {
-                if (cam.Peripheral.Keys.Contains(PeripheralType.Camera))
+                if (cam.Peripheral.Keys.Contains(PeripheralType.FACE))
                 {
                     if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
@@ -52,7 +52,7 @@ namespace CyviLin.ViewModels
 
                     cam.EnableDetectFaces = UpdateFaceDetectionConfigOnOff();
                 }
-                if (cam.Peripheral.Keys.Contains(PeripheralType.Barcode1D))
+                if (cam.Peripheral.Keys.Contains(PeripheralType.BARCODE))
                 {
                     if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
@@ -268,7 +268,7 @@ namespace CyviLin.ViewModels
 
             try
             {
-                var allCams = peripherals.Where(x => x.PeripheralType == PeripheralType.Camera || x.PeripheralType == PeripheralType.Barcode1D).ToList();
+                var allCams = peripherals.Where(x => x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.BARCODE).ToList();
 
                 foreach (var updatedCam in allCams)
                 {
@@ -280,7 +280,7 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                var allFPs = peripherals.Where(x => x.PeripheralType == PeripheralType.Fingerprint).ToList();
+                var allFPs = peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER).ToList();
 
                 foreach (var updatedFp in allFPs)
                 {
@@ -292,7 +292,7 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                var allIrisp = peripherals.Where(x => x.PeripheralType == PeripheralType.Iris).ToList();
+                var allIrisp = peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS).ToList();
 
                 foreach (var updatedIrisp in allIrisp)
                 {
@@ -378,8 +378,8 @@ namespace CyviLin.ViewModels
 
             if (result)
             {
-                var eventFpIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.Fingerprint);
-                var eventFaceIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.Camera);
+                var eventFpIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FINGER);
+                var eventFaceIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FACE);
 
                 result = this.PeripheralGroupInfo.Results != null && this.PeripheralGroupInfo.Results[0].RegisterEventIdData != null &&
                     (eventFpIdData != null || this.phwSrArxDa.RegistrationInfo.DeviceInfo.Person != null) && eventFaceIdData != null &&
@@ -405,7 +405,7 @@ namespace CyviLin.ViewModels
 
                 bool detectAntiSpoofing = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.AntiSpoofingCheck, false);
 
-                var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.Primary : false;
+                var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.OnPremises : false;
 
                 if (client && detectAntiSpoofing && ConnectionUtils.ConnectionStatus == ConnectionStatus.Online)
                 {
@@ -544,9 +544,9 @@ namespace CyviLin.ViewModels
                 }
                 else
                 {
-                    if (peripheralType == PeripheralType.Fingerprint ||
-                        peripheralType == PeripheralType.Camera ||
-                        peripheralType == PeripheralType.Iris)
+                    if (peripheralType == PeripheralType.FINGER ||
+                        peripheralType == PeripheralType.FACE ||
+                        peripheralType == PeripheralType.IRIS)
                     {
                         qKJSENc0p7.Info("Biometrics has already given");
                     }
@@ -591,9 +591,9 @@ namespace CyviLin.ViewModels
 
                         switch (peripheralType)
                         {
-                            case PeripheralType.Barcode2D:
-                            case PeripheralType.Barcode1D:
-                            case PeripheralType.Keyboard:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.USER_ID:
                                 this.UpdateDetectionFlag(true);
                                 this.UpdateCaptureFromKeyboardFalg(false);
                                 break;
@@ -613,9 +613,9 @@ namespace CyviLin.ViewModels
 
                         switch (peripheralType)
                         {
-                            case PeripheralType.Barcode2D:
-                            case PeripheralType.Barcode1D:
-                            case PeripheralType.Keyboard:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.USER_ID:
                                 this.CaptureStatusInfo = Resource.WaitingForCaptureBiometrics_Str;
                                 this.UpdateDetectionFlag(true);
                                 this.UpdateCaptureFromKeyboardFalg(false);

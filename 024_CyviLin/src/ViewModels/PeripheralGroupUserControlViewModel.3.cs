@@ -210,7 +210,7 @@ namespace CyviLin.ViewModels
         {
             foreach (var peripheral in ReusableCameraCollection) // Face detection can only be enabled for the webcam
             {
-                if (peripheral.EnableCameraCapture && peripheral.Peripheral.Keys.Contains(PeripheralType.CameraWebcam))
+                if (peripheral.EnableCameraCapture && peripheral.Peripheral.Keys.Contains(PeripheralType.FACE))
                 {
                     peripheral.EnableDetectFaces = isDetectionEnabled;
                 }
@@ -242,7 +242,7 @@ namespace CyviLin.ViewModels
 
             foreach (var camera in ReusableCameraCollection)
             {
-                if (camera.EnableBarcodeCapture && camera.Peripheral.Keys.Contains(PeripheralType.Camera))
+                if (camera.EnableBarcodeCapture && camera.Peripheral.Keys.Contains(PeripheralType.FACE))
                 {
                     camera.EnableDetectBarcode = isCaptureEnabled;
                 }
@@ -328,7 +328,7 @@ namespace CyviLin.ViewModels
                         _logger.Info("Do Register Event:  create payload for register event");
                         NCheckDataServicePayload payload = new NCheckDataServicePayload()
                         {
-                            Operation = NCheckOperation.RegisterEvent,
+                            Operation = NCheckOperation.REGSITER_EVENT,
                             Request = registerEventData
                         };
                         _dicRequest.Add(payload, collectObjects[0]);
@@ -490,38 +490,38 @@ namespace CyviLin.ViewModels
                     }
 
                     //End: 30709902 C Save Image
-                    if (eventReportRes.StatusCode == NCheckResponseStatus.CommunicationTimeout)
+                    if (eventReportRes.StatusCode == NCheckResponseStatus.TIMEOUT)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.CommunicationTimeout}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TIMEOUT}");
                         statusMsg = Resource.SOCKET_TIMEOUT_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.ServiceDeviceNotRegistered)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.ServiceDeviceNotRegistered}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.DEVICE_NOT_REGISTERED}");
                         statusMsg = Resource.DEVICE_NOT_REGISTERED_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NoAccessToEMS)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NoAccessToEMS}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
                         statusMsg = eventReportRes.StatusDescription;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.EmsNetworkError)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.EmsNetworkError}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
                         statusMsg = eventReportRes.StatusDescription;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NoError)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         //30700473 Start Show warning message while localdb cannot be loaded
                         _ea.GetEvent<EventReportAvailableEvent>().Publish(eventReportRes.ReturnValue);
                         //30700473 End Show warning message while localdb cannot be loaded
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NoError}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.SUCCESS}");
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.UserNotFound || eventReportRes.StatusCode == NCheckResponseStatus.ImageQualityToLowForMatching)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.USER_NOT_AVAILABLE || eventReportRes.StatusCode == NCheckResponseStatus.INVALID_IMAGE)
                     {
                         if (report != null)
                         {
-                            if (_registrationInfo.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Access)
+                            if (_registrationInfo.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud)
                             {
                                 if (report.UnidentifiedEventLogView != null && (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.NotEnrolledUser || report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.UserMatchedType))
                                 {
@@ -541,40 +541,40 @@ namespace CyviLin.ViewModels
                         _logger.Info($"Update Register Event Status: {eventReportRes.StatusCode}");
                         statusMsg = Resource.UserNotFound_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.PersonLocationRestricted)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.PersonLocationRestricted}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
                         statusMsg = Resource.LOCATION_RESTRICTED_Str;
                         var perpheralBase = peripheralObject as PeripheralBase;
                         DetectAction(perpheralBase, req);
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.LocationNotApproaproved)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.PersonLocationRestricted}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
                         statusMsg = Resource.LOCATION_RESTRICTED_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.CustomerBlacklisted)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.CUSTOMER_BLOCKED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.CustomerBlacklisted}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.CUSTOMER_BLOCKED}");
                         statusMsg = Resource.CUSTOMER_BLOCKED_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.EventChecked)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.EVENT_CHECKED)
                     {
-                        if (report != null && _registrationInfo.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Access && report.UnidentifiedEventLogView != null && eventReportRes.ReturnValue.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.WorkTimeRestricted)
+                        if (report != null && _registrationInfo.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud && report.UnidentifiedEventLogView != null && eventReportRes.ReturnValue.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.WorkTimeRestricted)
                         {
                             _ea.GetEvent<EventReportAvailableEvent>().Publish(report);
                         }
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.EventChecked}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.EVENT_CHECKED}");
                         statusMsg = Resource.ATTENDANCE_NOT_ALLOWED_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.UnsupportedMode)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.UNSUPPORTED_MODALITY)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.UnsupportedMode}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.UNSUPPORTED_MODALITY}");
                         statusMsg = Resource.UNSUPPORTED_MODALITY_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.FailedIdentify)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NO_MATCH_FOUND)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.FailedIdentify}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_MATCH_FOUND}");
                         if (report != null && report.UnidentifiedEventLogView != null)
                         {
                             if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.FaceSpoofed)
@@ -614,71 +614,71 @@ namespace CyviLin.ViewModels
                             statusMsg = Resource.FailedToIdentify_Str;
                         }
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.RemoteCommunicationError)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.RemoteCommunicationError}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
                         statusMsg = Resource.UNKNOWN_ERROR_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.ServiceDeviceNotRegistered)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.ServiceDeviceNotRegistered}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.DEVICE_NOT_REGISTERED}");
                         statusMsg = Resource.DEVICE_NOT_REGISTERED_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.EventNotAllowed)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.EventNotAllowed}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED}");
                         statusMsg = Resource.INVALID_CLIENT_TIME_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.TemplateNotAvailable)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NO_TEMPLATES_AVAILABLE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TemplateNotAvailable}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_TEMPLATES_AVAILABLE}");
                         statusMsg = Resource.NO_TEMPLATES_AVAILABLE_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.TaskNotAllowed)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.TASK_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TaskNotAllowed}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TASK_RESTRICTED}");
                         statusMsg = Resource.TASK_NOT_AVAILABLE_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.TaskNotScheduled)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.TASK_NOT_AVAILABLE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TaskNotScheduled}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TASK_NOT_AVAILABLE}");
                         statusMsg = Resource.TASK_RESTRICTED_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.PeripheralNotReady)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.PERIPHERAL_NOT_AVAILABLE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.PeripheralNotReady}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.PERIPHERAL_NOT_AVAILABLE}");
                         statusMsg = Resource.PeripheralNotReady_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.CheckINWaitPeriodNotElapsed || eventReportRes.StatusCode == NCheckResponseStatus.CheckOUTWaitPeriodNotElapsed)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.ALREADY_CHECKIN || eventReportRes.StatusCode == NCheckResponseStatus.ALREADY_CHECKOUT)
                     {
                         // 30703464 - A Local time is not aligned to Local time zone started
                         string lastEventTime = eventReportRes.ReturnValue.EventLog.EventTimeLocal.ToString("HH:mm:ss");
                         int waitPeriod = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT, 3);
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.CheckINWaitPeriodNotElapsed}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.ALREADY_CHECKIN}");
                         // 30703464 - A Local time is not aligned to Local time zone ended
                         if (lastEventTime != null)
                         {
                             statusMsg = $"Last event time {lastEventTime}\nNext event is allowed after {waitPeriod} seconds";
                         }
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.MatchingConnectionFailed)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.MATCHING_SERVER_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.MatchingConnectionFailed}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.MATCHING_SERVER_ERROR}");
                         statusMsg = Resource.MATCHING_SERVER_ERROR_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.UserNotAllowedToCheckinWhileOnRestrictedLeave)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.IS_ON_RESTRICTED_LEAVE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.UserNotAllowedToCheckinWhileOnRestrictedLeave}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.IS_ON_RESTRICTED_LEAVE}");
                         statusMsg = Resource.UserNotAllowedToCheckinWhileOnRestrictedLeave_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.OutgoingNotAllowedOutsideGeofence)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.OutgoingNotAllowedOutsideGeofence}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
                         statusMsg = Resource.SpoofDetected_Str;
                     }
-                    else if (eventReportRes.StatusCode == NCheckResponseStatus.VisitNotFound)
+                    else if (eventReportRes.StatusCode == NCheckResponseStatus.NO_VALID_VISIT_FOUND)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.VisitNotFound}");
+                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_VALID_VISIT_FOUND}");
                         statusMsg = Resource.NoValidVisitFound_Str;
                     }
                     else
@@ -713,7 +713,7 @@ namespace CyviLin.ViewModels
                 NCheckDataServicePayload payload = new NCheckDataServicePayload()
                 {
                     ParameterMap = param,
-                    Operation = NCheckOperation.FetchEventImage,
+                    Operation = NCheckOperation.GET_AUTHDATA_IMAGE,
                     Request = eventReportRes.ReturnValue,
                 };
                 _dicInnerRequest.Add(payload);

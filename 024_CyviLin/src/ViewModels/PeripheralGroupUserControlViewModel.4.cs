@@ -40,7 +40,7 @@ namespace CyviLin.ViewModels
 				NCheckDataServicePayload eventIdDataPayload = new NCheckDataServicePayload
 				{
 					ParameterMap = collection,
-					Operation = NCheckOperation.UpdateEventIdData,
+					Operation = NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA,
 					Request = response.ReturnValue
 				};
 				MFRSfuIiAZ.Add(eventIdDataPayload);
@@ -74,7 +74,7 @@ namespace CyviLin.ViewModels
 			EventReportViewData = new EventReportViewData(returnValue, lOvSeadm3e);
 			NCheckDataServicePayload query = new NCheckDataServicePayload
 			{
-				Operation = NCheckOperation.PopulateEventReport,
+				Operation = NCheckOperation.GET_EVENT_REPORTS,
 				Request = returnValue.EventLog.Person.SystemId
 			};
 			eoB2ttgfLj.Add(query, EventReportViewData);
@@ -90,7 +90,7 @@ namespace CyviLin.ViewModels
 				{
 					NCheckDataServicePayload cancelEvent = new NCheckDataServicePayload
 					{
-						Operation = NCheckOperation.CancelEvent
+						Operation = NCheckOperation.CANCEL_LAST_EVENT
 					};
 					eoB2ttgfLj.Add(cancelEvent, eventReportViewData);
 					eventReportViewData.IsBusy = true;
@@ -160,9 +160,9 @@ namespace CyviLin.ViewModels
 		{
 			if (!NmuSaHODvp.IsFree() && kC62g2EtWu.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION && phwSrArxDa.RegistrationInfo.DeviceInfo.Person == null)
 			{
-				if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.OTHER).ToList().Count() > 0)
+				if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.UNKNOWN).ToList().Count() > 0)
 				{
-					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGERPRINT || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.KEYBOARD || p.PeripheralType == PeripheralType.PASSWORD).ToList().Count() < 1)
+					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGER || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.USER_ID || p.PeripheralType == PeripheralType.SECRET).ToList().Count() < 1)
 					{
 						HasError = true;
 						PeripheralGroupError = NCheck.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
@@ -244,7 +244,7 @@ namespace CyviLin.ViewModels
 					{
 						registerEventInfo.EventType = ManualEventData.EventType;
 					}
-					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 					{
 						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
@@ -292,9 +292,9 @@ namespace CyviLin.ViewModels
 				try
 				{
 					string registeredId = ((ICaptureDevice)ctrl.CurrentCamera.Camera).HardwareId;
-					Peripheral peripheral = PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.OTHER).ToList().Where(delegate(Peripheral p)
+					Peripheral peripheral = PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.UNKNOWN).ToList().Where(delegate(Peripheral p)
 					{
-						if (p.PeripheralType == PeripheralType.CAMERA || p.PeripheralType == PeripheralType.OTHER)
+						if (p.PeripheralType == PeripheralType.FACE || p.PeripheralType == PeripheralType.UNKNOWN)
 						{
 							return p.PeripheralCode == registeredId;
 						}
@@ -323,7 +323,7 @@ namespace CyviLin.ViewModels
 						NCheckDataServicePayload unknowneventIdDataPayload = new NCheckDataServicePayload
 						{
 							ParameterMap = collection,
-							Operation = NCheckOperation.RegisterUnIDEvent,
+							Operation = NCheckOperation.REGSITER_EVENT,
 							Request = new List<UnIdentifiedIdData>
 							{
 								new UnIdentifiedIdData
@@ -366,7 +366,7 @@ namespace CyviLin.ViewModels
 						{
 							registerEventInfo.EventType = ManualEventData.EventType;
 						}
-						if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+						if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 						{
 							List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 							if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
@@ -446,7 +446,7 @@ namespace CyviLin.ViewModels
 					{
 						registerEventInfo.EventType = ManualEventData.EventType;
 					}
-					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 					{
 						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)

@@ -41,7 +41,7 @@ namespace CyviLin.ViewModels
 
                 var id = sender.CurrentIris?.HardwareId;
                 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.Iris).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.IRIS).FirstOrDefault();
                 if (peripheral == null)
                 {
                     logger.Error("Peripheral is not found.");
@@ -55,9 +55,9 @@ namespace CyviLin.ViewModels
                     eventIdData.Add(new EventIdData
                     {
                         TemplateData = data.TemplateData,
-                        PeripheralType = PeripheralType.Iris,
+                        PeripheralType = PeripheralType.IRIS,
                         RawData = data.RawData,
-                        Peripheral = new Peripheral() { PeripheralID = peripheral.PeripheralID, PeripheralType = PeripheralType.Iris, PeripheralCode = peripheral.PeripheralCode }
+                        Peripheral = new Peripheral() { PeripheralID = peripheral.PeripheralID, PeripheralType = PeripheralType.IRIS, PeripheralCode = peripheral.PeripheralCode }
                     });
                 }
                 RegisterEventData registerEventInfo = new RegisterEventData()
@@ -119,7 +119,7 @@ namespace CyviLin.ViewModels
 
                 var id = sender.CurrentPasswordScanner.HardwareId;
 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).ToList().Where(p => p.PeripheralType == PeripheralType.Password).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).ToList().Where(p => p.PeripheralType == PeripheralType.SECRET).FirstOrDefault();
                 
                 RegisterEventData registerEventInfo = new RegisterEventData()
                 {
@@ -133,7 +133,7 @@ namespace CyviLin.ViewModels
                             Peripheral = new Peripheral()
                             {
                                 PeripheralID = peripheral.PeripheralID,
-                                PeripheralType = PeripheralType.Password,
+                                PeripheralType = PeripheralType.SECRET,
                                 PeripheralCode = peripheral.PeripheralCode
                             },
                             RawData = Encoding.UTF8.GetBytes(password)
@@ -345,7 +345,7 @@ namespace CyviLin.ViewModels
 
             var id = sender.CurrentScanner.CurrentFpDevice.HardwareId;
             
-            var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.FPFinger).FirstOrDefault();
+            var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.FINGER).FirstOrDefault();
 
             var registerEventInfo = new RegisterEventData()
             {
@@ -437,7 +437,7 @@ namespace CyviLin.ViewModels
 
         private void StopPasswordScannersOnPeripheralUpdate()
         {
-            var updatedPasswordsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Password).ToList();
+            var updatedPasswordsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.SECRET).ToList();
             var removedPasswords = (from item in ReusablePasswordScannerCollection where !updatedPasswordsForGroup!.Exists(o => item.CurrentPasswordScanner.HardwareId == o.HardwareInfo.Id) select item).ToList();
             foreach (var item in removedPasswords)
             {
@@ -448,7 +448,7 @@ namespace CyviLin.ViewModels
 
         private void StopKeyboardScannersOnPeripheralUpdate()
         {
-            var updatedKeyboardsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Keyboard).ToList();
+            var updatedKeyboardsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.USER_ID).ToList();
             if (updatedKeyboardsForGroup.Count < 1)
             {
                 foreach (var item in ReusableUserIdScannerCollection.ToList())
@@ -491,7 +491,7 @@ namespace CyviLin.ViewModels
 
         private void StopIrisScannersOnPeripheralUpdate()
         {
-            var updatedIrisesForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Iris).ToList();
+            var updatedIrisesForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.IRIS).ToList();
             var removedIrisScanners = (from item in ReusableIrisCollection where !updatedIrisesForGroup!.Exists(o => item.CurrentIris.HardwareId == o.HardwareInfo.Id) select item).ToList();
             foreach (var item in removedIrisScanners)
             {
@@ -515,7 +515,7 @@ namespace CyviLin.ViewModels
 
         private void StopFpFingerScannersOnPeripheralUpdate()
         {
-            var updatedFpsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.FPFinger).ToList();
+            var updatedFpsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.FINGER).ToList();
             var removedFpScanners = (from item in ReusableFingerCollection where !updatedFpsForGroup!.Exists(o => item.CurrentScanner.CurrentFpDevice.HardwareId == o.HardwareInfo.Id) select item).ToList();
             foreach (var item in removedFpScanners)
             {
@@ -531,26 +531,26 @@ namespace CyviLin.ViewModels
             logger.Info("Stop cameras on peripheral update");
             lock (_object)
             {
-                var peripheralCameraIDs = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Camera).ToList();
-                var peripheralBarcodeIDs = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.Barcode).ToList();
+                var peripheralCameraIDs = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.FACE).ToList();
+                var peripheralBarcodeIDs = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.BARCODE).ToList();
                 foreach (var item in ReusableCameraCollection)
                 {
                     Peripheral? p = null;
-                    item.Peripheral.TryGetValue(PeripheralType.Camera, out p);
+                    item.Peripheral.TryGetValue(PeripheralType.FACE, out p);
                     if (p != null && !peripheralCameraIDs.Any(pr => item.CurrentScanner.UniqueId == pr.HardwareInfo.Id))
                     {
                         item.EnableCameraCapture = false;
                         item.EnableDetectFaces = false;
-                        item.Peripheral.Remove(PeripheralType.Camera);
+                        item.Peripheral.Remove(PeripheralType.FACE);
                         item.UpdateGuidanceMeessage();
                     }
                     p = null;
-                    item.Peripheral.TryGetValue(PeripheralType.Barcode, out p);
+                    item.Peripheral.TryGetValue(PeripheralType.BARCODE, out p);
                     if (p != null && !peripheralBarcodeIDs.Any(pr => item.CurrentScanner.UniqueId == pr.HardwareInfo.Id))
                     {
                         item.EnableBarcodeCapture = false;
                         item.EnableDetectBarcode = false;
-                        item.Peripheral.Remove(PeripheralType.Barcode);
+                        item.Peripheral.Remove(PeripheralType.BARCODE);
                     }
                 }
 

@@ -232,7 +232,7 @@ namespace CyviLin.ViewModels
                     foreach (var reusableFaceCaptureCamera in ReusableCameraCollection)
                     {
                         Peripheral peripheral = null;
-                        reusableFaceCaptureCamera.Peripheral.TryGetValue(PeripheralType.MODALITY_FACE, out peripheral);
+                        reusableFaceCaptureCamera.Peripheral.TryGetValue(PeripheralType.FACE, out peripheral);
                         if (peripheral != null && peripheral.PeripheralCode == updatedCamera.PeripheralCode)
                         {
                             isNewCamera = true;
@@ -278,7 +278,7 @@ namespace CyviLin.ViewModels
                                 {
                                     reusableBarcodeCaptureCamera.EnableDetectFaces = IsCaptureModalityFirst();
                                 }
-                                reusableBarcodeCaptureCamera.Peripheral.Add(PeripheralType.MODALITY_FACE, updatedCamera);
+                                reusableBarcodeCaptureCamera.Peripheral.Add(PeripheralType.FACE, updatedCamera);
                                 break;
                             }
                         }
@@ -323,7 +323,7 @@ namespace CyviLin.ViewModels
                         reusableCameraUserControlViewModel.OnCaptureSettingsChangedEvent += OnCaptureSettingsChanged;
                         reusableCameraUserControlViewModel.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(x => x.PeripheralCode == updatedCamera.PeripheralCode).FirstOrDefault();
 
-                        reusableCameraUserControlViewModel.Peripheral.Add(PeripheralType.MODALITY_FACE, updatedCamera);
+                        reusableCameraUserControlViewModel.Peripheral.Add(PeripheralType.FACE, updatedCamera);
                         reusableCameraUserControlViewModel.StartCapturing();
                         ReusableCameraCollection.Add(reusableCameraUserControlViewModel);
                     }
@@ -349,7 +349,7 @@ namespace CyviLin.ViewModels
                         foreach (var reusableBarcodeCaptureCamera in ReusableCameraCollection)
                         {
                             Peripheral peripheral = null;
-                            reusableBarcodeCaptureCamera.Peripheral.TryGetValue(PeripheralType.MODALITY_FACE, out peripheral);
+                            reusableBarcodeCaptureCamera.Peripheral.TryGetValue(PeripheralType.FACE, out peripheral);
                             if (peripheral != null && (peripheral.PeripheralCode + "BARCODE_EXT" == updatedRelatedBarcode.PeripheralCode))
                             {
                                 isNewBarcode = true;
@@ -417,12 +417,12 @@ namespace CyviLin.ViewModels
 
         private LivenessMode GetLivenessFromString(string livenessString)
         {
-            LivenessMode livenessMode = LivenessMode.NONE;
-            if (string.Equals(livenessString, "ACTIVE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.ACTIVE;
-            if (string.Equals(livenessString, "PASSIVE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.PASSIVE;
-            if (string.Equals(livenessString, "PASSIVE_AND_ACTIVE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.PASSIVE_AND_ACTIVE;
-            if (string.Equals(livenessString, "SIMPLE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.SIMPLE;
-            if (string.Equals(livenessString, "CUSTOM", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.CUSTOM;
+            LivenessMode livenessMode = LivenessMode.None;
+            if (string.Equals(livenessString, "ACTIVE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.Active;
+            if (string.Equals(livenessString, "PASSIVE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.Passive;
+            if (string.Equals(livenessString, "PASSIVE_AND_ACTIVE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.PassiveAndActive;
+            if (string.Equals(livenessString, "SIMPLE", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.Simple;
+            if (string.Equals(livenessString, "CUSTOM", StringComparison.OrdinalIgnoreCase)) livenessMode = LivenessMode.Custom;
             return livenessMode;
         }
     }

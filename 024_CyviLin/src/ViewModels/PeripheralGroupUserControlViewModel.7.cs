@@ -145,18 +145,18 @@ namespace CyviLin.ViewModels
         }
 
         #region Camera
-        private bool CameraCapturingIdMode(Peripheral a) => !IsPeripheralFiltered(a) && ((a.PeripheralType == PeripheralType.CAMERA) || (a.PeripheralType == PeripheralType.BARCODESCANNER && a.PeripheralCode.Contains("BARCODE_EXT")));
+        private bool CameraCapturingIdMode(Peripheral a) => !IsPeripheralFiltered(a) && ((a.PeripheralType == PeripheralType.FACE) || (a.PeripheralType == PeripheralType.BARCODE && a.PeripheralCode.Contains("BARCODE_EXT")));
 
-        private bool CameraCapturingFaceMode(Peripheral a) => !IsPeripheralFiltered(a) && (a.PeripheralType == PeripheralType.IRISCAMERA);
+        private bool CameraCapturingFaceMode(Peripheral a) => !IsPeripheralFiltered(a) && (a.PeripheralType == PeripheralType.IRIS);
 
-        private bool CameraCapturingCaptureMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINTCONTROLLER) && !IsPeripheralFiltered(a);
+        private bool CameraCapturingCaptureMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER) && !IsPeripheralFiltered(a);
 
-        private bool CameraScanningBarcodeMode(Peripheral a) => (a.PeripheralType == PeripheralType.CAMERA) && !IsPeripheralFiltered(a);
+        private bool CameraScanningBarcodeMode(Peripheral a) => (a.PeripheralType == PeripheralType.FACE) && !IsPeripheralFiltered(a);
         private bool CameraNotScanningBarcodeMode(Peripheral a) => IsPeripheralFiltered(a);
         #endregion
 
         #region Fp
-        private bool FpCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINT || a.PeripheralType == PeripheralType.FINGERPRINTAUTHENTICATOR || (a.PeripheralType == PeripheralType.BARCODESCANNER && !a.PeripheralCode.Contains("BARCODE_EXT"))) && !IsPeripheralFiltered(a);
+        private bool FpCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER || a.PeripheralType == PeripheralType.FINGER || (a.PeripheralType == PeripheralType.BARCODE && !a.PeripheralCode.Contains("BARCODE_EXT"))) && !IsPeripheralFiltered(a);
 
         private bool FpNotAdded(Peripheral selected)
         {
@@ -168,11 +168,11 @@ namespace CyviLin.ViewModels
             TryToInitViewModels();
         }
 
-        private bool FpControllerCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINTCONTROLLER) && !IsPeripheralFiltered(a);
+        private bool FpControllerCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER) && !IsPeripheralFiltered(a);
         #endregion
 
         #region Iris
-        private bool IrisCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.IRISCAMERA) && !IsPeripheralFiltered(a);
+        private bool IrisCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.IRIS) && !IsPeripheralFiltered(a);
 
         private bool IrisNotCapturingMode(Peripheral a) => IsPeripheralFiltered(a);
 
@@ -186,7 +186,7 @@ namespace CyviLin.ViewModels
         #region External scanners
         private bool ExernalScanningQr(Peripheral selected)
         {
-            return selected.PeripheralType == PeripheralType.BARCODESCANNER && selected.PeripheralCode.Contains("BARCODE_EXT") && !IsPeripheralFiltered(selected);
+            return selected.PeripheralType == PeripheralType.BARCODE && selected.PeripheralCode.Contains("BARCODE_EXT") && !IsPeripheralFiltered(selected);
         }
         #endregion
 

@@ -235,7 +235,7 @@ namespace CyviLin.ViewModels
 
       internal bool IsDisconnectedIris(Peripheral x)
       {
-        return x.PeripheralType == PeripheralType.Iris && !owner.IsPeripheralConnected(x);
+        return x.PeripheralType == PeripheralType.IRIS && !owner.IsPeripheralConnected(x);
       }
     }
 
@@ -291,7 +291,7 @@ namespace CyviLin.ViewModels
 
       internal bool IsConnectedIris(Peripheral x)
       {
-        return x.PeripheralType == PeripheralType.Iris && owner.IsPeripheralConnected(x);
+        return x.PeripheralType == PeripheralType.IRIS && owner.IsPeripheralConnected(x);
       }
 
       internal bool IsRemoved(ReusableIrisUserControlViewModel x)

@@ -42,9 +42,9 @@ namespace CyviLin.ViewModels
         {
             logger.Info($"API Call Response Received");
 
-            if ((payload.Operation == NCheckOperation.SaveEvent || payload.Operation == NCheckOperation.RegisterEvent) && viewIDToViewModel.ContainsKey(payload))
+            if ((payload.Operation == NCheckOperation.REGSITER_EVENT || payload.Operation == NCheckOperation.REGSITER_EVENT) && viewIDToViewModel.ContainsKey(payload))
             {
-                logger.Info($"API Call Response Received: {NCheckOperation.SaveEvent}");
+                logger.Info($"API Call Response Received: {NCheckOperation.REGSITER_EVENT}");
 
                 var viewModel = viewIDToViewModel[payload];
 
@@ -56,7 +56,7 @@ namespace CyviLin.ViewModels
                 }
 
                 // common seciton
-                if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue != null)
+                if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue != null)
                 {
                     logger.Info("API Call Response: Register event Status success");
                 }
@@ -65,7 +65,7 @@ namespace CyviLin.ViewModels
                     logger.Info("API Call Response: Register event not success");
                 }
 
-                if (response.StatusCode == NCheckResponseStatus.QuotaExceed)
+                if (response.StatusCode == NCheckResponseStatus.LIMIT_EXCEEDS)
                 {
                     logger.Error(response.StatusDescription);
                     viewIDToViewModel.Remove(payload);
@@ -114,11 +114,11 @@ namespace CyviLin.ViewModels
                 }
 
 
-                if (response.StatusCode == NCheckResponseStatus.EventPendingForApproval)
+                if (response.StatusCode == NCheckResponseStatus.EVENT_PENDING_FOR_APPROVAL)
                 {
                     PeripheralGroupInfo.IsDataReady = false;
 
-                    var identificationEvent = idRegisterEventIdData.FirstOrDefault(x => x.Peripheral.Code.PeripheralType == PeripheralType.FaceCapture);
+                    var identificationEvent = idRegisterEventIdData.FirstOrDefault(x => x.Peripheral.Code.PeripheralType == PeripheralType.FACE);
                     if (IsSelfEnrollmentAllowed() && identificationEvent != null)
                     {
 
@@ -139,13 +139,13 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                if (response.StatusCode == NCheckResponseStatus.UnAuthorizedLocation && !currentRequestQueue.IsFree() && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.Identify)
+                if (response.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED && !currentRequestQueue.IsFree() && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.Identify)
                 {
                     logger.Info($"Start verification on duplicate identification");
                     // this is where we need some special handling. We have to ask verification of the same visitor
-                    if (PeripheralGroupInfo.PeripheralList.Any(x => x.Code.PeripheralType == PeripheralType.FaceCapture || x.Code.PeripheralType == PeripheralType.FingerprintCapture))
+                    if (PeripheralGroupInfo.PeripheralList.Any(x => x.Code.PeripheralType == PeripheralType.FACE || x.Code.PeripheralType == PeripheralType.FINGER))
                     {
-                        if (PeripheralGroupInfo.Results != null && PeripheralGroupInfo.Results.Count > 0 && PeripheralGroupInfo.Results[0].RegisterEventIdData != null && !(PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FaceCapture) && PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FingerprintCapture)))
+                        if (PeripheralGroupInfo.Results != null && PeripheralGroupInfo.Results.Count > 0 && PeripheralGroupInfo.Results[0].RegisterEventIdData != null && !(PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FACE) && PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FINGER)))
                         {
                             // we need id
                             PeripheralGroupInfo.IsDataReady = false;
@@ -176,7 +176,7 @@ namespace CyviLin.ViewModels
                 }
 
 
-                if (response.StatusCode == NCheckResponseStatus.Success)
+                if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     WriteRealtimeLogForIdentification(response, peripheral, data);
                     CanStartCaptureProcess(0);
@@ -201,9 +201,9 @@ namespace CyviLin.ViewModels
 
             }
 
-            if (payload.Operation == NCheckOperation.UpdateIdentifiedEvent && viewIDToUpdateFreeEvent.Contains(payload))
+            if (payload.Operation == NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA && viewIDToUpdateFreeEvent.Contains(payload))
             {
-                logger.Info($"API Call Response Received: {NCheckOperation.UpdateIdentifiedEvent}");
+                logger.Info($"API Call Response Received: {NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA}");
 
                 try
                 {
@@ -215,7 +215,7 @@ namespace CyviLin.ViewModels
                         response = payload.Response as NCheckResponse<object>;
                     }
 
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         logger.Info("API Call Response: Update identified event data Status success");
 
@@ -244,9 +244,9 @@ namespace CyviLin.ViewModels
 
             }
 
-            if (payload.Operation == NCheckOperation.UpdateUnidentifiedEvent && viewIDToUpdateUnidentifiedFreeEvent.Contains(payload))
+            if (payload.Operation == NCheckOperation.UPDATE_UNIDENTIFIED_EVENT_DATA && viewIDToUpdateUnidentifiedFreeEvent.Contains(payload))
             {
-                logger.Info($"API Call Response Received: {NCheckOperation.UpdateUnidentifiedEvent}");
+                logger.Info($"API Call Response Received: {NCheckOperation.UPDATE_UNIDENTIFIED_EVENT_DATA}");
 
                 try
                 {
@@ -258,7 +258,7 @@ namespace CyviLin.ViewModels
                         response = payload.Response as NCheckResponse<object>;
                     }
 
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         logger.Info("API Call Response: Update un identified event data Status success");
                         var uploadIDsAfterUpdate = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.UploadActivitiesAfterUpdate, false);
@@ -292,7 +292,7 @@ namespace CyviLin.ViewModels
                 
             }
 
-            if (payload.Operation == NCheckOperation.SelfEnroll)
+            if (payload.Operation == NCheckOperation.SELF_ENROLL)
             {
                 try
                 {
@@ -304,13 +304,13 @@ namespace CyviLin.ViewModels
                     }
 
 
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
-                        if (response.ReturnValue == AuthenticationError.Success)
+                        if (response.ReturnValue == AuthenticationError.OK)
                         {
                             PeripheralGroupMessage = Resource.SuccessfullyEnrolled_Str;
                         }
-                        else if (response.ReturnValue == AuthenticationError.CloselyMatched)
+                        else if (response.ReturnValue == AuthenticationError.DUPLICATE_FOUND)
                         {
                             PeripheralGroupMessage = Resource.ImageIsCloselyMatchineWithAnotherUser_Str;
                         }
@@ -339,7 +339,7 @@ namespace CyviLin.ViewModels
 
             }
 
-            if (payload.Operation == NCheckOperation.CancelSaveEvent && viewIDToEventReportVD.ContainsKey(payload))
+            if (payload.Operation == NCheckOperation.CANCEL_LAST_EVENT && viewIDToEventReportVD.ContainsKey(payload))
             {
                 logger.Info($"Cancel event API response received");
                 EventReportViewData eventReportVD = viewIDToEventReportVD[payload];
@@ -353,17 +353,17 @@ namespace CyviLin.ViewModels
                         response = payload.Response as NCheckResponse<long>;
                     }
 
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Success)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         DeleteInitiatedNCheckEvent();
                     }
 
-                    if (response.StatusCode == NCheckResponseStatus.CannotCloseIDDocumentEventInProgress)
+                    if (response.StatusCode == NCheckResponseStatus.OPERATION_NOT_ALLOWED)
                     {
                         logger.Error(response.StatusDescription);
                         eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CloseNCheckComponent);
                     }
-                    else if (response.StatusCode == NCheckResponseStatus.CannotDeleteEvent)
+                    else if (response.StatusCode == NCheckResponseStatus.DELETE_ERROR)
                     {
                         logger.Error(response.StatusDescription);
                     }
@@ -381,7 +381,7 @@ namespace CyviLin.ViewModels
                 }
             }
 
-            if (payload.Operation == NCheckOperation.GetUser && viewIDToEventReportVD.ContainsKey(payload))
+            if (payload.Operation == NCheckOperation.GET_PERSON && viewIDToEventReportVD.ContainsKey(payload))
             {
                 logger.Info($"Get user API response received");
                 EventReportViewData eventReportVD = viewIDToEventReportVD[payload];
@@ -391,7 +391,7 @@ namespace CyviLin.ViewModels
                     response = payload.Response as NCheckResponse<byte[]>;
                     if (response != null)
                     {
-                        if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.Success)
+                        if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             if (eventReportVD.Equals(eventReportVD))
                             {

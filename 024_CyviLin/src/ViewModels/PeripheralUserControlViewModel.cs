@@ -405,12 +405,12 @@ namespace CyviLin.ViewModels
             {
                 switch (attendanceState)
                 {
-                    case AttendanceState.Started:
+                    case AttendanceState.START:
                         {
                             StartPeripherals();
                             break;
                         }
-                    case AttendanceState.Ended:
+                    case AttendanceState.STOP:
                         {
                             StopPeripherals();
                             break;
@@ -437,7 +437,7 @@ namespace CyviLin.ViewModels
             Settings settings = _container.Resolve<INCheckSettings>().Settings;
 
             //UPDTAE DEVICE
-            if (obj.Operation == NCheckOperation.UPDATEDEVICE)
+            if (obj.Operation == NCheckOperation.UPDATE_DEVICE)
             {
                 try
                 {
@@ -446,13 +446,13 @@ namespace CyviLin.ViewModels
                     {
                         rsp = obj.Response as NCheckResponse<DeviceView>;
                     }
-                    if (rsp != null && NCheckResponseStatus.OK == rsp.StatusCode && rsp.ReturnValue != null)
+                    if (rsp != null && NCheckResponseStatus.SUCCESS == rsp.StatusCode && rsp.ReturnValue != null)
                     {
                         UpdatePeripherals(rsp.ReturnValue.Device);
 
                         bool IsServerUpdatedDeviceConfig = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.IGNORE_CONFIG_CHANGES);
-                        bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.NCHECK)) == 0);
-                        bool IsOfflineMode = settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.NLITE;
+                        bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0);
+                        bool IsOfflineMode = settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.FREE;
                         if (isSameApplication && !IsOfflineMode)
                         {
                             if (IsServerUpdatedDeviceConfig)
@@ -467,13 +467,13 @@ namespace CyviLin.ViewModels
                     {
                         Logger.Error(rsp.StatusCode);
                     }
-                    if (rsp.StatusCode == NCheckResponseStatus.DEVICENOTFOUND)
+                    if (rsp.StatusCode == NCheckResponseStatus.DEVICE_NOT_AVAILABLE)
                     {
                         Logger.Error(rsp.StatusDescription);
 
-                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.reRegisterDevice);
+                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
                     }
-                    else if (rsp.StatusCode == NCheckResponseStatus.INVALID_KEY)
+                    else if (rsp.StatusCode == NCheckResponseStatus.INCORRECT_PASSWORD)
                     {
                         Logger.Error(rsp.StatusDescription);
                     }
@@ -488,7 +488,7 @@ namespace CyviLin.ViewModels
                 }
             }
             //MULTIFACE DEVICE
-            else if (obj.Operation == NCheckOperation.REGISTERED_GROUP_LOCATION_INFO_UPDATE)
+            else if (obj.Operation == NCheckOperation.SEARCH_DEVICE_GROUP)
             {
                 try
                 {
@@ -497,7 +497,7 @@ namespace CyviLin.ViewModels
                     {
                         rsp = obj.Response as NCheckResponse<Device>;
                     }
-                    if (rsp != null && NCheckResponseStatus.OK == rsp.StatusCode)
+                    if (rsp != null && NCheckResponseStatus.SUCCESS == rsp.StatusCode)
                     {
                         if (rsp.ReturnValue != null)
                         {
@@ -511,7 +511,7 @@ namespace CyviLin.ViewModels
                 }
             }
             //PSERIPHERALS
-            else if (obj.Operation == NCheckOperation.LIST_DEVICE_CONFIG)
+            else if (obj.Operation == NCheckOperation.LOAD_DEVICE_CONFIGURATIONS)
             {
                 try
                 {
@@ -520,7 +520,7 @@ namespace CyviLin.ViewModels
                     {
                         rsp = obj.Response as NCheckResponse<List<ServiceSetting>>;
                     }
-                    if (rsp != null && NCheckResponseStatus.OK == rsp.StatusCode)
+                    if (rsp != null && NCheckResponseStatus.SUCCESS == rsp.StatusCode)
                     {
                         if (rsp.ReturnValue != null)
                         {
@@ -593,7 +593,7 @@ namespace CyviLin.ViewModels
 
         private void RequestDeviceReRegistration()
         {
-            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.reRegisterDevice);
+            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
         }
         #endregion
         #region SECTION - NCHECK DEVICE PROPERTY CHANGED EVENT
@@ -813,11 +813,11 @@ namespace CyviLin.ViewModels
                 PeripheralConfigMode configMode = ins.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode;
 
                 //DEVICE SETTINGS
-                foreach (ICaptureDevice item in CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.CAMERA).ToList())
+                foreach (ICaptureDevice item in CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.FACE).ToList())
                 {
                     CaptureDeviceList.Remove(item);
                 }
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.CAMERA).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.FACE).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -829,7 +829,7 @@ namespace CyviLin.ViewModels
                 List<Peripheral> CameraPPR = new List<Peripheral>();
                 if (_Device.Peripherals != null)
                 {
-                    CameraPPR = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.CAMERA && x.IsConnected && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                    CameraPPR = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE && x.IsConnected && x.Status == PeripheralStatus.DISABLED).ToList();
                 }
 
                 List<IFrameSource> camX = new List<IFrameSource>();
@@ -839,11 +839,11 @@ namespace CyviLin.ViewModels
                     Peripheral cameraPPR = null;
                     if (IsIdCaptureEnabled(ins.RegistrationInfo.DeviceInfo))
                     {
-                        barCodePPRI = _Device.Peripherals.Where(x => x.Status == PeripheralStatus.ATTACHED_INACTIVE && x.PeripheralType == PeripheralType.BARCODE && (x.PeripheralCode == availableScanner.Camera.HardwareId + BarcodeExtSuffix)).FirstOrDefault();
+                        barCodePPRI = _Device.Peripherals.Where(x => x.Status == PeripheralStatus.DISABLED && x.PeripheralType == PeripheralType.BARCODE && (x.PeripheralCode == availableScanner.Camera.HardwareId + BarcodeExtSuffix)).FirstOrDefault();
                     }
                     if (IsBiometricCaptureEnabled(ins.RegistrationInfo.DeviceInfo))
                     {
-                        cameraPPR = CameraPPR?.FirstOrDefault(x => x.Status == PeripheralStatus.ATTACHED_INACTIVE && availableScanner.Camera.HardwareId == x.PeripheralCode);
+                        cameraPPR = CameraPPR?.FirstOrDefault(x => x.Status == PeripheralStatus.DISABLED && availableScanner.Camera.HardwareId == x.PeripheralCode);
                     }
 
                     if (cameraPPR != null || barCodePPRI != null)
@@ -892,7 +892,7 @@ namespace CyviLin.ViewModels
         #region SECTION -- SURVEILLANCE ALIAS CAMERA/INPUT            
         private void UpdateSurveillanceCameraNames(List<Peripheral> cameraPPR)
         {
-            var serverFPConfig = cameraPPR.Where(x => x.PeripheralType == PeripheralType.CAMERA).ToList();
+            var serverFPConfig = cameraPPR.Where(x => x.PeripheralType == PeripheralType.FACE).ToList();
 
             Settings settings = _container.Resolve<INCheckSettings>().Settings;
 
@@ -1049,7 +1049,7 @@ namespace CyviLin.ViewModels
                 {
                     if (IsBiometricCaptureEnabled(_Device))
                     {
-                        availableFpUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGERPRINT && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                        availableFpUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER && x.Status == PeripheralStatus.DISABLED).ToList();
                     }
                 }
 
@@ -1058,11 +1058,11 @@ namespace CyviLin.ViewModels
                 {
                     foreach (var subitem in availableFpUserDevice)
                     {
-                        if (subitem.PeripheralType == PeripheralType.FINGERPRINT)
+                        if (subitem.PeripheralType == PeripheralType.FINGER)
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
                             {
                                 _FpScannerCollection.Add(item);
                                 break;
@@ -1071,14 +1071,14 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                foreach (ICaptureDevice item in CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.FINGERPRINT).ToList())
+                foreach (ICaptureDevice item in CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.FINGER).ToList())
                 {
                     CaptureDeviceList.Remove(item);
                 }
 
                 CaptureDeviceList.AddRange(_FpScannerCollection);
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.FINGERPRINT).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.FINGER).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -1087,11 +1087,11 @@ namespace CyviLin.ViewModels
                 {
                     foreach (var subitem in availableFpUserDevice)
                     {
-                        if (subitem.PeripheralType == PeripheralType.FINGERPRINT)
+                        if (subitem.PeripheralType == PeripheralType.FINGER)
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
                             {
                                 PeripheralList.Add(subitem);
                                 break;
@@ -1263,7 +1263,7 @@ namespace CyviLin.ViewModels
                 {
                     if (IsBiometricCaptureEnabled(_Device))
                     {
-                        availableIrisUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS && !IsExternalPeripheral(x) && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                        availableIrisUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS && !IsExternalPeripheral(x) && x.Status == PeripheralStatus.DISABLED).ToList();
                     }
                 }
 
@@ -1276,7 +1276,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
                             {
                                 IrisScannerCollection.Add(item);
                                 break;
@@ -1305,7 +1305,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
                             {
                                 PeripheralList.Add(subitem);
                                 break;
@@ -1349,11 +1349,11 @@ namespace CyviLin.ViewModels
 
                 if (IsBiometricCaptureEnabled(settings.RegistrationInfo.DeviceInfo))
                 {
-                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.CAMERA || x.PeripheralType == PeripheralType.FINGERPRINT || x.PeripheralType == PeripheralType.IRIS) && x.Status == PeripheralStatus.ATTACHED_INACTIVE && IsExternalPeripheral(x)).ToList());
+                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.FINGER || x.PeripheralType == PeripheralType.IRIS) && x.Status == PeripheralStatus.DISABLED && IsExternalPeripheral(x)).ToList());
                 }
                 if (IsIdCaptureEnabled(settings.RegistrationInfo.DeviceInfo))
                 {
-                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.SMART_CARD_BARCODE || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.MIFARE) && x.Status == PeripheralStatus.ATTACHED_INACTIVE && IsExternalPeripheral(x)).ToList());
+                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.RFID) && x.Status == PeripheralStatus.DISABLED && IsExternalPeripheral(x)).ToList());
                 }
 
                 List<ExternalCaptureDeviceWrapper> fpScannerCollection = new List<ExternalCaptureDeviceWrapper>();
@@ -1362,7 +1362,7 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availableExternalUserDevice)
                     {
-                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.DISABLED)
                         {
                             fpScannerCollection.Add(item);
                             break;
@@ -1382,7 +1382,7 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availableExternalUserDevice)
                     {
-                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.DISABLED)
                         {
                             PeripheralList.Add(subitem);
                             break;
@@ -1537,7 +1537,7 @@ namespace CyviLin.ViewModels
                         {
                             PeripheralCode = captureDevice.Camera.HardwareId,
                             PeripheralName = captureDevice.Camera.Name,
-                            PeripheralType = PeripheralType.CAMERA,
+                            PeripheralType = PeripheralType.FACE,
                             IsConnected = true
                         });
                     }
@@ -1573,7 +1573,7 @@ namespace CyviLin.ViewModels
                         {
                             PeripheralCode = devicePath,
                             PeripheralName = fingerPrintScanner.Name,
-                            PeripheralType = PeripheralType.FINGERPRINT,
+                            PeripheralType = PeripheralType.FINGER,
                             IsConnected = true
                         });
                     }
@@ -1792,9 +1792,9 @@ namespace CyviLin.ViewModels
                             vm.StopAllPeripherals();
                         }
 
-                        if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.LITE)
+                        if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.FREE)
                         {
-                            bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.NCHECK)) == 0);
+                            bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0);
                             if (isSameApplication)
                             {
                                 ManualCaptureStartTypes captureStartType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE);
@@ -1894,7 +1894,7 @@ namespace CyviLin.ViewModels
                             ExternalCaptureDeviceList = ExternalCaptureDeviceList
                         };
 
-                        bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.NCHECK)) == 0);
+                        bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0);
 
                         if (isSameApplication)
                         {
@@ -2043,7 +2043,7 @@ namespace CyviLin.ViewModels
                     else if (item.Key == ServiceSettingKey.BYPASSMODEL_ON_MANUAL_CAPTURE_WHEN_LOCATION_UNMAPPED.ToString() ||
                        item.Key == ServiceSettingKey.MANUAL_CAPTURE_START_TYPE.ToString())
                     {
-                        bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.NCHECK)) == 0);
+                        bool isSameApplication = (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0);
 
                         if (isSameApplication)
                         {
@@ -2130,11 +2130,11 @@ namespace CyviLin.ViewModels
                 {
                     if (IsIdCaptureEnabled(_Device))
                     {
-                        availableIdUserDevice = _Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.SMART_CARD_BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))) && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                        availableIdUserDevice = _Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))) && x.Status == PeripheralStatus.DISABLED).ToList();
                     }
                 }
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.SMART_CARD_BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2157,7 +2157,7 @@ namespace CyviLin.ViewModels
 
                 if (_Device.Peripherals != null)
                 {
-                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SMART_CARD_BARCODE && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.DISABLED).ToList();
                 }
 
                 foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE).ToList())
@@ -2181,11 +2181,11 @@ namespace CyviLin.ViewModels
 
                 if (_Device.Peripherals != null)
                 {
-                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SMART_CARD_BARCODE && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.DISABLED).ToList();
                 }
 
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.SMART_CARD_BARCODE).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2206,7 +2206,7 @@ namespace CyviLin.ViewModels
                 List<Peripheral> availablePasswordUserDevice = new List<Peripheral>();
                 if (_Device.Peripherals != null)
                 {
-                    availablePasswordUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.PASSWORD && x.Status == PeripheralStatus.ATTACHED_INACTIVE).ToList();
+                    availablePasswordUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SECRET && x.Status == PeripheralStatus.DISABLED).ToList();
                 }
 
                 List<IKeyboardScanner> activePasswordScannerToDisplay = new List<IKeyboardScanner>();
@@ -2214,11 +2214,11 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availablePasswordUserDevice)
                     {
-                        if (subitem.PeripheralType == PeripheralType.PASSWORD)
+                        if (subitem.PeripheralType == PeripheralType.SECRET)
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ATTACHED_INACTIVE)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
                             {
                                 activePasswordScannerToDisplay.Add(item);
                                 break;
@@ -2227,18 +2227,18 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                List<IKeyboardScanner> passwordScannersToAdd = activePasswordScannerToDisplay.Where(x => !CaptureDeviceList.Where(y => y.PeripheralType == PeripheralType.PASSWORD).ToList().Any(y => y.HardwareId == x.HardwareId)).ToList();
-                List<ICaptureDevice> toBeRemovedPassword = CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.PASSWORD).ToList().Where(x => !activePasswordScannerToDisplay.Any(y => y.HardwareId == x.HardwareId)).ToList();
+                List<IKeyboardScanner> passwordScannersToAdd = activePasswordScannerToDisplay.Where(x => !CaptureDeviceList.Where(y => y.PeripheralType == PeripheralType.SECRET).ToList().Any(y => y.HardwareId == x.HardwareId)).ToList();
+                List<ICaptureDevice> toBeRemovedPassword = CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.SECRET).ToList().Where(x => !activePasswordScannerToDisplay.Any(y => y.HardwareId == x.HardwareId)).ToList();
 
                 CaptureDeviceList.AddRange(passwordScannersToAdd);
 
                 foreach (ICaptureDevice item in toBeRemovedPassword)
                 {
-                    ICaptureDevice toBeRemovedItem = CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.PASSWORD).ToList().Where(x => x.HardwareId == item.HardwareId).ToList().FirstOrDefault();
+                    ICaptureDevice toBeRemovedItem = CaptureDeviceList.Where(x => x.PeripheralType == PeripheralType.SECRET).ToList().Where(x => x.HardwareId == item.HardwareId).ToList().FirstOrDefault();
                     CaptureDeviceList.Remove(toBeRemovedItem);
                 }
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.PASSWORD).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.SECRET).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2256,7 +2256,7 @@ namespace CyviLin.ViewModels
         {
             Settings ins = _container.Resolve<INCheckSettings>().Settings;
 
-            List<Peripheral> serialScannerServerList = tValues.Where(x => x.PeripheralType == PeripheralType.SMART_CARD_BARCODE || x.PeripheralType == PeripheralType.BARCODE).ToList();
+            List<Peripheral> serialScannerServerList = tValues.Where(x => x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.BARCODE).ToList();
 
             //UPDATE EXISTING
             foreach (SerialScanner item in ins.SerialScannerList)
@@ -2290,7 +2290,7 @@ namespace CyviLin.ViewModels
             {
                 _isNavigatedAway = true;
 
-                _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.Ending);
+                _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_STOP);
             }
             catch (Exception ex)
             {
@@ -2331,7 +2331,7 @@ namespace CyviLin.ViewModels
             {
                 _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.NCHECK_TABLET_OR_HUB_RUNNING);
             }
-            _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.Starting);
+            _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
         }
 
         private void ShowResultsView()
@@ -2379,7 +2379,7 @@ namespace CyviLin.ViewModels
             {
                 //POST DEVICE
                 string application = "NCHECK";
-                if (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.NCHECK)) == 0 && _licensingService.IsFree())
+                if (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0 && _licensingService.IsFree())
                 {
                     application = "BIO_ATTENDANCE";
                 }
@@ -2405,7 +2405,7 @@ namespace CyviLin.ViewModels
 
                 var context = new NCheckDataServicePayload
                 {
-                    Operation = NCheckOperation.UPDATEDEVICE,
+                    Operation = NCheckOperation.UPDATE_DEVICE,
                     Request = _Device,
                 };
 

@@ -98,7 +98,7 @@ namespace CyviLin.ViewModels
             _eventAggregator = container.Resolve<IEventAggregator>();
 
             _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe((obj) => {
-                if (obj.Operation == NCheckOperation.GetUserImageAPI && _getUserImagePayload != null && _getUserImagePayload.Equals(obj))
+                if (obj.Operation == NCheckOperation.GET_USER_IMAGE && _getUserImagePayload != null && _getUserImagePayload.Equals(obj))
                 {
                     _logger.Info("Get user image API response received");
                     try
@@ -110,7 +110,7 @@ namespace CyviLin.ViewModels
 
                         if (response != null)
                         {
-                            if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.Success)
+                            if (response.ReturnValue != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
                                 try
                                 {
@@ -139,11 +139,11 @@ namespace CyviLin.ViewModels
                         _logger.Error(e);
                     }
                 }
-                else if (obj.Operation == NCheckOperation.GetReportsAPI && _getUserEventPayload != null && _getUserEventPayload.Equals(obj))
+                else if (obj.Operation == NCheckOperation.GET_PERSONAL_ATTENDANCE_REPORT_DATA && _getUserEventPayload != null && _getUserEventPayload.Equals(obj))
                 {
                     _logger.Info("Get event reports API response received");
                     var response = obj.Response as NCheckResponse<PageData<EventLogView>>;
-                    if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue != null)
+                    if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue != null)
                     {
                         if (response.ReturnValue.Data != null)
                         {
@@ -170,7 +170,7 @@ namespace CyviLin.ViewModels
             {
                 _getUserImagePayload = new NCheckDataServicePayload()
                 {
-                    Operation = NCheckOperation.GetUserImageAPI,
+                    Operation = NCheckOperation.GET_USER_IMAGE,
                     Request = systemId
                 };
                 _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_getUserImagePayload);
@@ -189,7 +189,7 @@ namespace CyviLin.ViewModels
                         { "endDate", EventDate},
                         { "personId", personId }
                     },
-                    Operation = NCheckOperation.GetReportsAPI
+                    Operation = NCheckOperation.GET_PERSONAL_ATTENDANCE_REPORT_DATA
                 };
                 _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_getUserEventPayload);
             }

@@ -126,13 +126,13 @@ namespace CyviLin.ViewModels
             _eventAggregator = container.Resolve<IEventAggregator>();
 
             _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe((obj) => {
-                if (obj.Operation == NCheckOperation.GetUserWorkHours && getWorkHoursPayload != null && getWorkHoursPayload.Equals(obj))
+                if (obj.Operation == NCheckOperation.GET_PERSONAL_WORK_HOUR_REPORT_DATA && getWorkHoursPayload != null && getWorkHoursPayload.Equals(obj))
                 {
                     try
                     {
                         _logger.Info("Get Work hours API response received");
                         var response = obj.Response as NCheckResponse<DeviceReportSummary>;
-                        if (response != null && response.StatusCode == NCheckResponseStatus.Success && response.ReturnValue != null)
+                        if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue != null)
                         {
                             var deviceSummaryReport = response.ReturnValue;
 
@@ -178,7 +178,7 @@ namespace CyviLin.ViewModels
         {
             getWorkHoursPayload = new NCheckDataServicePayload()
             {
-                Operation = NCheckOperation.GetUserWorkHours
+                Operation = NCheckOperation.GET_PERSONAL_WORK_HOUR_REPORT_DATA
             };
             _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(getWorkHoursPayload);
 

@@ -383,11 +383,11 @@ namespace CyviLin.ViewModels
             CameraGuidanceMessage = _settingsValue.CameraGuidanceMessage;
             IsFree = container.Resolve<ILicensingService>().IsFree();
 
-            IsSurveillance = URLUtils.ApplicationConfig.CLIENT_TYPE == URLUtils.ClientType.Surveillance;
+            IsSurveillance = URLUtils.ApplicationConfig.CLIENT_TYPE == URLUtils.ClientType.SURVEILLANCE;
             IsAdminApp = URLUtils.ApplicationConfig.CLIENT_TYPE == URLUtils.ClientType.Employee && !IsFree;
 
             LocalDBRequired = IsSurveillance ? true : (IsAdminApp ? ((_settingsValue == null ? false :
-                _settingsValue.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Premium) ||
+                _settingsValue.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud) ||
                 (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.GenerateAuditTrail))) : false);
 
 
@@ -527,7 +527,7 @@ namespace CyviLin.ViewModels
                 new AddEditSerialScannerUserControlViewModel(this,
                 new SerialScanner
                 {
-                    Type = PeripheralType.SerialScanner,
+                    Type = PeripheralType.BARCODE,
                     ComPort = ports.Count > 0 ? ports[0] : "",
                     BaudRate = 9600,
                     Parity = Parity.None,
@@ -773,7 +773,7 @@ namespace CyviLin.ViewModels
         {
             Settings set = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             ClientInfo client = ContainerLocator.Container.Resolve<ClientInfo>();
-            bool? result = DBUtils.ChangePassword(set != null && set.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Premium ?
+            bool? result = DBUtils.ChangePassword(set != null && set.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud ?
                     DbHelper.GetStandaloneDbPath(client, set) : DbHelper.GetOfflineDbPath(client, set),
                     DatabaseEncyptionPasswordViewModel.NewPasswordDb, DatabaseEncyptionPasswordViewModel.CurrentPasswordDb);
             if (result == true)

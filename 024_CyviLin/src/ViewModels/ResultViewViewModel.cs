@@ -119,12 +119,12 @@ namespace CyviLin.ViewModels
                 _settings = container.Resolve<INCheckSettings>().Settings;
                 Report = report;
 
-                if (Report.EventLog.EventType == Model.EventType.CHECK_IN)
+                if (Report.EventLog.EventType == Model.EventType.CHECKIN)
                 {
                     EventColor = Brushes.SeaGreen;
                     InOutDirection = Resource.CheckedIn_Str;
                 }
-                else if (Report.EventLog.EventType == Model.EventType.CHECK_OUT)
+                else if (Report.EventLog.EventType == Model.EventType.CHECKOUT)
                 {
                     EventColor = Brushes.IndianRed;
                     InOutDirection = Resource.CheckedOut_Str;
@@ -169,7 +169,7 @@ namespace CyviLin.ViewModels
 
                 INCheckService nCheckService;
                 if (!_licensingService.IsFree() &&
-                    (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OFFLINE | forceShowOffline))
+                    (_settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone | forceShowOffline))
                 {
                     nCheckService = ContainerLocator.Container.Resolve<INCheckStanaloneService>();
                 }

@@ -163,7 +163,7 @@ namespace CyviLin.ViewModels
             localEventReports = new ObservableCollection<EventReportViewData>();
             filterEventTypes = new ObservableCollection<KeyValuePair<EventReportFilterType, string>>
         {
-            new KeyValuePair<EventReportFilterType, string>(EventReportFilterType.None, Resource.Any_Str),
+            new KeyValuePair<EventReportFilterType, string>(EventReportFilterType.Any, Resource.Any_Str),
             new KeyValuePair<EventReportFilterType, string>(EventReportFilterType.WhiteList, Resource.WhiteList_Str),
             new KeyValuePair<EventReportFilterType, string>(EventReportFilterType.BlackList, Resource.BlackList_Str),
             new KeyValuePair<EventReportFilterType, string>(EventReportFilterType.CloseMatch, Resource.CloseMatch_Str),
@@ -388,7 +388,7 @@ namespace CyviLin.ViewModels
                 NCheckDataServicePayload nCheckDataServicePayload = new NCheckDataServicePayload
                 {
                     ParameterMap = dictionary,
-                    Operation = NCheckOperation.GET_EVENTS,
+                    Operation = NCheckOperation.GET_EVENT_REPORTS,
                     Request = FilterDateTime
                 };
                 mEventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(nCheckDataServicePayload);
@@ -423,7 +423,7 @@ namespace CyviLin.ViewModels
 
         private void NCheckDataOperationResponse(NCheckDataServicePayload response)
         {
-            if (response.Operation == NCheckOperation.CANCEL_EVENT && pendingResponses.ContainsKey(response))
+            if (response.Operation == NCheckOperation.CANCEL_LAST_EVENT && pendingResponses.ContainsKey(response))
             {
                 logger.Info("Cancel event API response received");
                 EventReportViewData eventReportViewData = pendingResponses[response];
@@ -448,7 +448,7 @@ namespace CyviLin.ViewModels
                     if (nCheckResponse.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
                         logger.Error(nCheckResponse.StatusDescription);
-                        mEventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.NCHECK_SERVICE_CONNECTION_BROKEN);
+                        mEventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
                     }
                     else if (nCheckResponse.StatusCode == NCheckResponseStatus.SYSTEM_ERROR)
                     {
@@ -515,7 +515,7 @@ namespace CyviLin.ViewModels
                     pendingResponses.Remove(response);
                 }
             }
-            if (response.Operation == NCheckOperation.USER_SYNC)
+            if (response.Operation == NCheckOperation.UPDATE_USERS_ON_SYNC)
             {
                 logger.Info("Update results on Users Sync API response received");
                 NCheckResponse<List<Person>>? nCheckResponse3 = response.Response as NCheckResponse<List<Person>>;
@@ -549,7 +549,7 @@ namespace CyviLin.ViewModels
                     return;
                 }
             }
-            else if (response.Operation == NCheckOperation.GET_EVENTS)
+            else if (response.Operation == NCheckOperation.GET_EVENT_REPORTS)
             {
                 logger.Info("Get event reports API response received");
                 NCheckResponse<List<EventReportWrapper>>? nCheckResponse6 = response.Response as NCheckResponse<List<EventReportWrapper>>;
@@ -629,12 +629,12 @@ namespace CyviLin.ViewModels
                     {
                         timeToFilter = FilterDateTime;
                         logger.Info("Not Current time line");
-                        list = EventReports.Where((EventReportViewData x) => SelectedFilterEventType == EventReportFilterType.None ? (x.EventTime <= timeToFilter) : (x.EventReportFilterType == SelectedFilterEventType && x.EventTime <= timeToFilter)).OrderByDescending((EventReportViewData x) => x.EventTime).Take(50).ToList();
+                        list = EventReports.Where((EventReportViewData x) => SelectedFilterEventType == EventReportFilterType.Any ? (x.EventTime <= timeToFilter) : (x.EventReportFilterType == SelectedFilterEventType && x.EventTime <= timeToFilter)).OrderByDescending((EventReportViewData x) => x.EventTime).Take(50).ToList();
                     }
                     else
                     {
                         logger.Info("Running On current time line");
-                        list = EventReports.Where((EventReportViewData x) => SelectedFilterEventType == EventReportFilterType.None || x.EventReportFilterType == SelectedFilterEventType).OrderByDescending((EventReportViewData x) => x.EventTime).Take(50).ToList();
+                        list = EventReports.Where((EventReportViewData x) => SelectedFilterEventType == EventReportFilterType.Any || x.EventReportFilterType == SelectedFilterEventType).OrderByDescending((EventReportViewData x) => x.EventTime).Take(50).ToList();
                     }
                     filteredEventReports.AddRange(list);
                     if (isQueryLocalDB)
@@ -785,7 +785,7 @@ namespace CyviLin.ViewModels
                 {
                     NCheckDataServicePayload nCheckDataServicePayload = new NCheckDataServicePayload
                     {
-                        Operation = NCheckOperation.CANCEL_EVENT
+                        Operation = NCheckOperation.CANCEL_LAST_EVENT
                     };
                     pendingResponses.Add(nCheckDataServicePayload, reportViewData);
                     reportViewData.IsBusy = true;
@@ -910,13 +910,13 @@ namespace CyviLin.ViewModels
         private void SetSetverInfo()
         {
             logger.Info("Check for Server Info changes");
-            if (lastSelectedModeType != mSettings.RegistrationInfo.ServiceInfo.ServiceType || (mSettings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.REMOTE_GATEWAY && string.Compare(lastWorkingServerUrl, mSettings.RegistrationInfo.ServerUrl, true) != 0) || string.Compare(lastSelectedDBID, mSettings.RegistrationInfo.DatabaseId) != 0)
+            if (lastSelectedModeType != mSettings.RegistrationInfo.ServiceInfo.ServiceType || (mSettings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud && string.Compare(lastWorkingServerUrl, mSettings.RegistrationInfo.ServerUrl, true) != 0) || string.Compare(lastSelectedDBID, mSettings.RegistrationInfo.DatabaseId) != 0)
             {
                 logger.Info("Clearing Event Report Data");
                 EventReports.Clear();
                 lastSelectedModeType = mSettings.RegistrationInfo.ServiceInfo.ServiceType;
                 lastSelectedDBID = mSettings.RegistrationInfo.DatabaseId;
-                if (mSettings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.REMOTE_GATEWAY)
+                if (mSettings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud)
                 {
                     lastWorkingServerUrl = mSettings.RegistrationInfo.ServerUrl;
                 }
@@ -940,7 +940,7 @@ namespace CyviLin.ViewModels
             ViewEventReports.Clear();
             localEventReports.Clear();
             SetSetverInfo();
-            if (mSettings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.REMOTE_GATEWAY)
+            if (mSettings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud)
             {
                 EventReports.Clear();
             }

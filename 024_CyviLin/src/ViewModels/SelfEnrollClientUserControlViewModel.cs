@@ -113,9 +113,9 @@ namespace CyviLin.ViewModels
                             IsBusy = true;
                             try
                             {
-                                var rValue = await Task.Run(() => service.SelfEnroll( PeripheralType.FacialCamera, ImageData, null));
+                                var rValue = await Task.Run(() => service.SelfEnroll( PeripheralType.FACE, ImageData, null));
 
-				                if (rValue.StatusCode == NCheckResponseStatus.Successful && rValue.ReturnValue == NCheck.Core.Model.AuthenticationError.NONE)
+				                if (rValue.StatusCode == NCheckResponseStatus.SUCCESS && rValue.ReturnValue == NCheck.Core.Model.AuthenticationError.OK)
 				                {
 					                State = SEState.SEDONE;
 				                }

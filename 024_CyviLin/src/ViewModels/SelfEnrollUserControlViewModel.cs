@@ -165,10 +165,10 @@ namespace CyviLin.ViewModels
             {
                 // get all paired devices from device settings
                 var peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals
-                    .Where(x => (x.PeripheralType == PeripheralType.Scanner ||
+                    .Where(x => (x.PeripheralType == PeripheralType.BARCODE ||
                                  x.PeripheralType == PeripheralType.MobileApp ||
-                                 x.PeripheralType == PeripheralType.MagneticCardReader) &&
-                                x.Status == PeripheralStatus.Enabled)
+                                 x.PeripheralType == PeripheralType.RFID) &&
+                                x.Status == PeripheralStatus.ENABLED)
                     .ToList();
 
                 // if they are not paired or not found for verify mode

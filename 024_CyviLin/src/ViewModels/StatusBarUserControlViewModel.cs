@@ -135,7 +135,7 @@ namespace CyviLin.ViewModels
             _eventAggregator.GetEvent<SyncDataStatusChangeEvent>()
                 .Subscribe((status) =>
                 {
-                    if (status == SyncDataStatus.inprogress)
+                    if (status == SyncDataStatus.SYNC_STARTED)
                     {
                         IsSyncing = true;
                     }
@@ -335,11 +335,11 @@ namespace CyviLin.ViewModels
                             this.Server = _Settings.RegistrationInfo.ServerUrl;
                             //Checking connection to the server
                             var result = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.GetDevice();
-                            if (result.StatusCode == NCheckResponseStatus.Error || result.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || result.StatusCode == NCheckResponseStatus.ACCESS_DENIED)
+                            if (result.StatusCode == NCheckResponseStatus.ERROR || result.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || result.StatusCode == NCheckResponseStatus.OPERATION_NOT_ALLOWED)
                             {
                                 ConnectionUtils.ConnectionStatus = ConnectionStatus.Disconnected;
                                 this.ServerConnectivity = false;
-                                if (result.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || result.StatusCode == NCheckResponseStatus.ACCESS_DENIED)
+                                if (result.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || result.StatusCode == NCheckResponseStatus.OPERATION_NOT_ALLOWED)
                                 {
                                     this.ServiceModeToolTip = GetDeviceTypeAsText() + "(" + Resource.DEVICE_NOT_REGISTERED_Str + ")";
                                 }
@@ -349,7 +349,7 @@ namespace CyviLin.ViewModels
                                 }
                                 if (!this.IsOfflineEnabled)
                                 {
-                                    this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.NO_INTERNET);
+                                    this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
                                 }
                             }
                             else
@@ -452,7 +452,7 @@ namespace CyviLin.ViewModels
             try
             {
                 var result = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.Health();
-                if (result == null || result.StatusCode != NCheckResponseStatus.Error)
+                if (result == null || result.StatusCode != NCheckResponseStatus.ERROR)
                 {
                     return true;
                 }

@@ -85,7 +85,7 @@ namespace CyviLin.ViewModels
                 return;
             }
             this._eventAggregator.GetEvent<NCheckStateChangedEvent>()
-               .Publish(NCheckState.ProcessingOperation);
+               .Publish(NCheckState.CONTINUE_ATTENDANCE);
 
             HasError = false;
             StatusMessage = "";

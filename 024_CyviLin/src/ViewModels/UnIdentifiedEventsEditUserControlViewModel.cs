@@ -185,7 +185,7 @@ namespace CyviLin.ViewModels
                         }
                         else
                         {
-                            _dataServicePayload = new NCheckDataServicePayload() { Operation = NCheckOperation.GET_MATCHING_IMAGE, Request = new AuthenticationData() { AuthenticationDataID = cm.CloseMatchID } };
+                            _dataServicePayload = new NCheckDataServicePayload() { Operation = NCheckOperation.GET_AUTHDATA_IMAGE, Request = new AuthenticationData() { AuthenticationDataID = cm.CloseMatchID } };
                             _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_dataServicePayload);
                         }
                     }
@@ -310,7 +310,7 @@ namespace CyviLin.ViewModels
             {
                 Logger.Info("SEARCH_DEVICE_GROUP API response received");
                 var responseData = response.Response as NCheckResponse<PageData<Person>>;
-                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.ERR_NONE && responseData.ReturnValue != null && responseData.ReturnValue.Data.Count>0)
+                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.SUCCESS && responseData.ReturnValue != null && responseData.ReturnValue.Data.Count>0)
                 {
                     ShowPerson(responseData.ReturnValue.Data[0]);
                     ErrorMessage = "";
@@ -323,7 +323,7 @@ namespace CyviLin.ViewModels
             {
                 Logger.Info("GET_PERSON_BY_EMPCODE API response received");
                 var responseData = response.Response as NCheckResponse<Person>;
-                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.ERR_NONE && responseData.ReturnValue != null)
+                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.SUCCESS && responseData.ReturnValue != null)
                 {
                     ShowPerson(responseData.ReturnValue);
                     ErrorMessage = "";
@@ -337,7 +337,7 @@ namespace CyviLin.ViewModels
             {
                 Logger.Info("GET_PERSON API response received");
                 var responseData = response.Response as NCheckResponse<Person>;
-                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.ERR_NONE && responseData.ReturnValue != null)
+                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.SUCCESS && responseData.ReturnValue != null)
                 {
                     var person = responseData.ReturnValue;
 
@@ -363,12 +363,12 @@ namespace CyviLin.ViewModels
                     SelectedUnidentifiedView.MatchingImage = image;
                 }
             }
-            else if (response.Operation == NCheckOperation.GET_MATCHING_IMAGE)
+            else if (response.Operation == NCheckOperation.GET_AUTHDATA_IMAGE)
             {
                 Logger.Info("GET_AUTHDATA_IMAGE API response received");
                 var responseData = response.Response as NCheckResponse<string>;
                 var req = response.Request as AuthenticationData;
-                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.ERR_NONE && responseData.ReturnValue != null)
+                if (responseData != null && responseData.StatusCode == NCheckResponseStatus.SUCCESS && responseData.ReturnValue != null)
                 {
                     var unView = UnidentifiedDataViewList.Where(x => x.CloseMatch != null && x.CloseMatch.CloseMatchID == req.AuthenticationDataID).FirstOrDefault();
 

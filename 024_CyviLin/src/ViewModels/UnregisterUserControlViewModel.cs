@@ -96,7 +96,7 @@ namespace CyviLin.ViewModels
                         break;
                     case URState.UREND:
                         ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<RegisterPropertyEnabledChangedEvent>().Publish(false);
-                        ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.OFFLINE);
+                        ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
                         OnCancel();
                         break;
                 }
@@ -115,7 +115,7 @@ namespace CyviLin.ViewModels
 		{
             INCheckService service = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
             var serviceInfo = ContainerLocator.Container.Resolve<INCheckSettings>().Settings.RegistrationInfo?.ServiceInfo; 
-            if (serviceInfo?.ServiceType == ServiceType.MainServer)
+            if (serviceInfo?.ServiceType == ServiceType.OnPremises)
             {
                 ResetLocalSettings();
                 State = URState.UREND;
@@ -123,7 +123,7 @@ namespace CyviLin.ViewModels
             else
             {
                 NCheckResponse<string> response = service.UnregisterDevice();
-                if (response.StatusCode == NCheckResponseStatus.Successful)
+                if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     ResetLocalSettings();
                     State = URState.UREND;

@@ -52,7 +52,7 @@ namespace CyviLin.ViewModels
 
         private void ExecuteContinue()
         {
-            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.ExitBeforeLogin);
+            _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
         }
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -68,7 +68,7 @@ namespace CyviLin.ViewModels
                 if (Process.GetProcessesByName(name).Length == 0)
                 {
                     ControlPanelRunning = false;
-                    _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.ExitBeforeLogin);
+                    _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
                 }
                 else
                 {

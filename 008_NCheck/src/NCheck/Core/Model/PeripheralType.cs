@@ -12,6 +12,11 @@ namespace NCheck.Core.Model
         IRIS,
         SECRET,
         LICENSE_PLATE,//ANPR
+        External,
+        MobileApp,
+        IDCardCapture,
+        PassportCapture,
+        DriverLicenseCapture,
         UNKNOWN=99
     }
 }

@@ -7,7 +7,18 @@ namespace NCheck.Core.Util
             STANDARD,
             SURVEILLANCE,
             COMMAND_CENTER,
-            Mobile
+            Mobile,
+            EXTERNAL_CLIENT,
+            REGISTRATION_CLIENT,
+            F50,
+            FACETONE,
+            Admin,
+            PersonalNCheckApp,
+            Kiosk,
+            Correspondent,
+            Standalone,
+            Employee,
+            WebClient
 
         }
     }
