@@ -244,7 +244,7 @@ namespace CyviLin.Domain
                 try
                 {
                     byte[] bytes = null;
-                    if (EventReportFilterType == EventReportFilterType.Visitor)
+                    if (EventReportFilterType == EventReportFilterType.WhiteList)
                     {
                         bytes = EventReport.EventLog?.Person?.thumbnail;
                     }
@@ -295,8 +295,8 @@ namespace CyviLin.Domain
                         _eventAggregator.GetEvent<UpdateResultViewEvent>().Publish(viewData);
 
                         logger.Info("Trigger to sync guard events to server");
-                        var option = SyncOption.Senddata;
-                        if (ConnectionUtils.ConnectionStatus == ConnectionStatus.ONLINE)
+                        var option = SyncOption.CLIENT_TO_SERVER;
+                        if (ConnectionUtils.ConnectionStatus == ConnectionStatus.CONNECTED)
                         {
                             _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(option);
                         }
@@ -347,7 +347,7 @@ namespace CyviLin.Domain
             }
             if (_clientInfo.CurrentRole != null)
             {
-                IsEditEnable = (this.EventReportFilterType == EventReportFilterType.Visitor || this.EventReportFilterType == EventReportFilterType.Unidentified || this.EventReportFilterType == EventReportFilterType.SearchMatch || this.EventReportFilterType == EventReportFilterType.BlackList);
+                IsEditEnable = (this.EventReportFilterType == EventReportFilterType.WhiteList || this.EventReportFilterType == EventReportFilterType.Unidentified || this.EventReportFilterType == EventReportFilterType.CloseMatch || this.EventReportFilterType == EventReportFilterType.BlackList);
             }
             else
             {
@@ -359,20 +359,20 @@ namespace CyviLin.Domain
             EventReportFilterType = EventReportFilterType.Unidentified;
             if (EventReport.EventLog != null)
             {
-                EventReportFilterType = EventReportFilterType.Visitor;
+                EventReportFilterType = EventReportFilterType.WhiteList;
             }
-            else if (EventReport.UnidentifiedEventLogView != null && EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BlackListedIdentify)
+            else if (EventReport.UnidentifiedEventLogView != null && EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST)
             {
                 EventReportFilterType = EventReportFilterType.BlackList;
             }
-            else if (EventReport.UnidentifiedEventLogView != null && EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.NoUserIdentified)
+            else if (EventReport.UnidentifiedEventLogView != null && EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.UNIDENTIFIED)
             {
                 EventReportFilterType = EventReportFilterType.Unidentified;
             }
             else if (EventReport.UnidentifiedEventLogView != null && ((EventReport.UnidentifiedEventLogView.CloseMatches != null && EventReport.UnidentifiedEventLogView.CloseMatches.Count > 0)
                                                                        || EventReport.UnidentifiedEventLogView.Person != null))
             {
-                EventReportFilterType = EventReportFilterType.SearchMatch;
+                EventReportFilterType = EventReportFilterType.CloseMatch;
             }
         }
 
@@ -388,7 +388,7 @@ namespace CyviLin.Domain
                 Person = EventReport.UnidentifiedEventLogView.Person;
                 FullName = Person?.FullName;
             }
-            else if (EventReportFilterType == EventReportFilterType.SearchMatch && EventReport.UnidentifiedEventLogView != null)
+            else if (EventReportFilterType == EventReportFilterType.CloseMatch && EventReport.UnidentifiedEventLogView != null)
             {
                 Person = EventReport.UnidentifiedEventLogView.Person;
                 FullName = Person?.FullName;

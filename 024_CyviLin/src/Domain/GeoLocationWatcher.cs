@@ -98,7 +98,7 @@ namespace CyviLin.Domain
         {
             PhysicalLocation location = null;
             var prefLoc = DeviceSettingsUtils.GetValueAndCovertFor(NCheck.Core.Model.ServiceSettingKey.LocationPreference, default(LocationPreference));
-            if (prefLoc == LocationPreference.CustomLocation || prefLoc == LocationPreference.SystemLocation && Status != GeoPositionStatus.Ready)
+            if (prefLoc == LocationPreference.ALWAYS_PREDEFINED || prefLoc == LocationPreference.GPS_PREFERED && Status != GeoPositionStatus.Ready)
             {
                 try
                 {

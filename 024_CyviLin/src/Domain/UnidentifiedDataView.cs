@@ -518,7 +518,7 @@ public class UnidentifiedDataView : BindableBase
 			ErrorEventId = ((EventReport?.ErrorEventId.GetValueOrDefault(-1L) > 0) ? EventReport?.ErrorEventId : null),
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			Origin = EventOrigin.GUARD,
-			ErrorEventType = ErrorEventType.UNKNOWN_EMPLOYEE_CODE
+			ErrorEventType = ErrorEventType.UNIDENTIFIED
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -579,7 +579,7 @@ public class UnidentifiedDataView : BindableBase
 					ValidEventId = EventReport!.EventLog.EventLogID,
 					Origin = EventOrigin.GUARD,
 					MatchingDetails = list,
-					ErrorEventType = ((list.Count > 1) ? ErrorEventType.MULTIPLE_FINGERPRINT_MATCHES : ErrorEventType.UNKNOWN_EMPLOYEE_CODE)
+					ErrorEventType = ((list.Count > 1) ? ErrorEventType.MULTIPLE_MATCHING : ErrorEventType.UNIDENTIFIED)
 				}
 			};
 			eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(recordEventPayload);
@@ -597,7 +597,7 @@ public class UnidentifiedDataView : BindableBase
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			PersonID = Person!.PersonID,
 			Origin = EventOrigin.GUARD,
-			ErrorEventType = ErrorEventType.INVALID_EVENT
+			ErrorEventType = ErrorEventType.BLACKLIST
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -775,7 +775,7 @@ public class UnidentifiedDataView : BindableBase
 					{
 						reportViewData.UpdateEventReport(nCheckResponse2!.ReturnValue!.EventLog!);
 					}
-					else if (nCheckResponse2!.ReturnValue!.ErrorEventId.HasValue && nCheckResponse2!.ReturnValue!.ErrorEventId > 0 && (nCheckResponse2!.ReturnValue!.UnidentifiedEventLogView.ErrorEventType is ErrorEventType.INVALID_EVENT or ErrorEventType.MULTIPLE_FINGERPRINT_MATCHES or ErrorEventType.UNKNOWN_EMPLOYEE_CODE))
+					else if (nCheckResponse2!.ReturnValue!.ErrorEventId.HasValue && nCheckResponse2!.ReturnValue!.ErrorEventId > 0 && (nCheckResponse2!.ReturnValue!.UnidentifiedEventLogView.ErrorEventType is ErrorEventType.BLACKLIST or ErrorEventType.MULTIPLE_MATCHING or ErrorEventType.UNIDENTIFIED))
 					{
 						reportViewData.UpdateEventReport(nCheckResponse2!.ReturnValue!.UnidentifiedEventLogView, null);
 					}

@@ -31,9 +31,17 @@ namespace RectpackSharp
             SortKey = 0;
         }
 
-        public uint Right => X + Width;
+        public uint Right
+        {
+            get { return X + Width; }
+            set { Width = value - X; }
+        }
 
-        public uint Bottom => Y + Height;
+        public uint Bottom
+        {
+            get { return Y + Height; }
+            set { Height = value - Y; }
+        }
 
         public uint Area => Width * Height;
 

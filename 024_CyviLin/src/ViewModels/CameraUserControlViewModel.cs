@@ -5,6 +5,7 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Service.Camera;
+using CyviLin.Events;
 using CyviLin.Views;
 using Prism.Commands;
 using Prism.Events;

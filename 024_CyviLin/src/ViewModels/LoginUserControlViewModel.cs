@@ -36,6 +36,7 @@ using Common.UI.EventAggregators;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 using Common.UI.utils;
+using ControlPanelUI.Views;
 
 namespace CyviLin.ViewModels
 {
@@ -1369,7 +1370,7 @@ namespace CyviLin.ViewModels
                         ConfigurationName = "Default",
                         Events = PeripheralConfigEvent.ANY,
                         Description = "Default Configuration",
-                        Mode = PeripheralConfigMode.ONLINE_ON_RESULT_LOG_ON_USER,
+                        Mode = PeripheralConfigMode.IDENTIFICATION,
                         ExternalExecutableList = new List<ExternalExecutable>(),
                     };
                     settings.RegistrationInfo.ShowWorkHoursSummary = true;

@@ -2,7 +2,7 @@ using Common.UI.EventAggregators;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using NCheckDatabase.Utils;
 using Prism.Commands;
 using Prism.Events;

@@ -18,6 +18,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
 using CyviLin.Domain;
+using CyviLin.Events;
 using CyviLin.Views;
 using Prism.Commands;
 using Prism.Events;

@@ -194,7 +194,7 @@ namespace CyviLin.ViewModels
                     if (recordPerson.MarkedForRecording)
                     {
 
-                        var response = this._nCheckService.RecordMultifaceEvent(recordPerson.Person.PersonID, deviceTimeZoneOffset, dateTimeToRecord, peripheralCode);
+                        var response = this._nCheckService.RecordMultifaceEvent(new List<EventIdData> { new EventIdData { PeripheralType = PeripheralType.FACE, Peripheral = MultifaceCaptureHelper.Peripheral } }, recordPerson.Person.PersonID, deviceTimeZoneOffset, dateTimeToRecord, longitude, latitude, null);
 
                         if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {

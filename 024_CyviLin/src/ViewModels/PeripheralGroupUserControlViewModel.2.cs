@@ -407,7 +407,7 @@ namespace CyviLin.ViewModels
 
                 var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.OnPremises : false;
 
-                if (client && detectAntiSpoofing && ConnectionUtils.ConnectionStatus == ConnectionStatus.Online)
+                if (client && detectAntiSpoofing && ConnectionUtils.ConnectionStatus == ConnectionStatus.CONNECTED)
                 {
                     this.lOvSeadm3e.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SyncPendingLogsToCloud);
                 }

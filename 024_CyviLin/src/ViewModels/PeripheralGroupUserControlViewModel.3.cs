@@ -16,6 +16,7 @@ using Common.UI.EventAggregators;
 using NCheck.Core.Resources;
 using NCheck.Core.Util;
 using CyviLin.Domain;
+using CyviLin.Events;
 using Prism.Ioc;
 
 using System.Timers;

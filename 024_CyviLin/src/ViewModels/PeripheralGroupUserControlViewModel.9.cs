@@ -262,7 +262,7 @@ namespace CyviLin.ViewModels
                     {
                         logger.Info("API Call Response: Update un identified event data Status success");
                         var uploadIDsAfterUpdate = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.UploadActivitiesAfterUpdate, false);
-                        if (string.Compare(userInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.WebClient)) == 0 && peripheralViewModel.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone && uploadIDsAfterUpdate && NCheck.Core.Util.ConnectionUtils.ConnectionStatus == NCheck.Core.Util.ConnectionStatus.Connected)
+                        if (string.Compare(userInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.WebClient)) == 0 && peripheralViewModel.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone && uploadIDsAfterUpdate && NCheck.Core.Util.ConnectionUtils.ConnectionStatus == NCheck.Core.Util.ConnectionStatus.CONNECTED)
                         {
                             eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SendDBActivities | SyncOption.DownloadUpdates | SyncOption.UploadDocuments);
                         }

@@ -4,6 +4,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using NCheckDatabase.Utils;
 using NCheckStandalone.ViewModels;
 using Prism.Commands;

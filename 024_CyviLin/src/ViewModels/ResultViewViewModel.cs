@@ -119,12 +119,12 @@ namespace CyviLin.ViewModels
                 _settings = container.Resolve<INCheckSettings>().Settings;
                 Report = report;
 
-                if (Report.EventLog.EventType == Model.EventType.CHECKIN)
+                if (Report.EventLog.EventType == EventType.CHECKIN)
                 {
                     EventColor = Brushes.SeaGreen;
                     InOutDirection = Resource.CheckedIn_Str;
                 }
-                else if (Report.EventLog.EventType == Model.EventType.CHECKOUT)
+                else if (Report.EventLog.EventType == EventType.CHECKOUT)
                 {
                     EventColor = Brushes.IndianRed;
                     InOutDirection = Resource.CheckedOut_Str;

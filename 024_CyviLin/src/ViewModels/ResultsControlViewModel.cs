@@ -19,6 +19,7 @@ using NCheck.Core.Service;
 using NCheck.Core.Util;
 using NCheck.Core.Util.URLUtils;
 using CyviLin.Domain;
+using CyviLin.Events;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;

@@ -337,7 +337,7 @@ namespace CyviLin.ViewModels
                             var result = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.GetDevice();
                             if (result.StatusCode == NCheckResponseStatus.ERROR || result.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || result.StatusCode == NCheckResponseStatus.OPERATION_NOT_ALLOWED)
                             {
-                                ConnectionUtils.ConnectionStatus = ConnectionStatus.Disconnected;
+                                ConnectionUtils.ConnectionStatus = ConnectionStatus.NOT_CONNECTED;
                                 this.ServerConnectivity = false;
                                 if (result.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED || result.StatusCode == NCheckResponseStatus.OPERATION_NOT_ALLOWED)
                                 {
@@ -354,7 +354,7 @@ namespace CyviLin.ViewModels
                             }
                             else
                             {
-                                ConnectionUtils.ConnectionStatus = ConnectionStatus.Connected;
+                                ConnectionUtils.ConnectionStatus = ConnectionStatus.CONNECTED;
                                 this.ServerConnectivity = true;
                                 this.ServiceModeToolTip = GetDeviceTypeAsText() + "(" + Resource.Connected_Str + ")";
                             }

@@ -114,7 +114,7 @@ namespace CyviLin.ViewModels
 
         private void SyncDataWithServer()
         {
-            this._eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.GetLatestData);
+            this._eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SERVER_TO_CLIENT);
         }
 
         public void OnNavigatedTo(NavigationContext navigationContext)

@@ -92,7 +92,7 @@ namespace CyviLin.ViewModels
             _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(OnResponse, ThreadOption.BackgroundThread);
             UnidentifiedDataViewList = new ObservableCollection<UnidentifiedDataView>();
             ColumnCount = 2;
-            if (report.EventReport.EventLog != null || (report.EventReport.UnidentifiedEventLogView != null && report.EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.ERROR_AUTHENTICATION_NOT_IN_DATABASE))
+            if (report.EventReport.EventLog != null || (report.EventReport.UnidentifiedEventLogView != null && report.EventReport.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.UNIDENTIFIED))
             {
                 Title = Resource.EditUnIdentifiedEventsTitle_Str;
             }

@@ -122,7 +122,7 @@ namespace CyviLin.ViewModels
             }
             else
             {
-                NCheckResponse<string> response = service.UnregisterDevice();
+                NCheckResponse<Device> response = service.UnregisterDevice();
                 if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     ResetLocalSettings();
