@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using NCheck.Core.Service;
 using NCheckDatabase;
 using NCheckStandalone;
+using CyviLin.Views;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -29,6 +30,10 @@ public class CyviLinModule : IModule
 	public void RegisterTypes(IContainerRegistry containerRegistry)
 	{
 		containerRegistry.Register<INCheckStanaloneService, NCheckStandaloneService>();
+		containerRegistry.RegisterForNavigation<ResultsControl>();
+		containerRegistry.RegisterForNavigation<PausedUserControl>();
+		containerRegistry.RegisterForNavigation<MultifaceRecordUsersManupilationUserControl>();
+		containerRegistry.RegisterForNavigation<MutlifaceResultsUserControl>();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
