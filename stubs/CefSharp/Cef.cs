@@ -54,7 +54,7 @@ namespace CefSharp
 
         public static ResultCode GetExitCode() => ResultCode.NormalExit;
 
-        public static ICookieManager GetGlobalCookieManager(ICompletionCallback callback) => _globalCookieManager;
+        public static ICookieManager GetGlobalCookieManager(ICompletionCallback callback = null) => _globalCookieManager;
     }
 
     public class Cookie

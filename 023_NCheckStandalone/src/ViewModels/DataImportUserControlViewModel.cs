@@ -5,7 +5,6 @@ using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.Utility;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -96,14 +95,14 @@ namespace NCheckStandalone.ViewModels
             try
             {
 
-                if (c.Operation == NCheckOperation.ImportDataForArchivedUsers && c.Equals(payload))
+                if (c.Operation == NCheckOperation.IMPORT_DATA && c.Equals(payload))
                 {
                     try
                     {
 
 
                         var userInfoResponse = c.Response as NCheckResponse<bool>;
-                        if (userInfoResponse.StatusCode == NCheckResponseStatus.Success)
+                        if (userInfoResponse.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             OperationStatusMsg = Resource.DataImportedSuccessfully_Str;
                             Application.Current.Dispatcher.Invoke(Clear);
@@ -172,7 +171,7 @@ namespace NCheckStandalone.ViewModels
                             payload = new NCheckDataServicePayload
                             {
                                 ParameterMap = ParameterMap,
-                                Operation = NCheckOperation.ImportDataForArchivedUsers,
+                                Operation = NCheckOperation.IMPORT_DATA,
                                 Request = extractPath
                             };
                             IsBusy = true;

@@ -5,7 +5,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Reports;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.ServiceFactory;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -131,7 +130,7 @@ namespace NCheckStandalone.ViewModels
         {
             _CurrentPayload = new NCheckDataServicePayload
             {
-                Operation = NCheckOperation.FilteredShiftListOperation
+                Operation = NCheckOperation.GET_ALL_SHIFTS
             };
             eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(_CurrentPayload);
         }
@@ -147,10 +146,10 @@ namespace NCheckStandalone.ViewModels
             {
                 if (payload.Equals(_CurrentPayload))
                 {
-                    if (payload.Operation == NCheckOperation.FilteredShiftListOperation)
+                    if (payload.Operation == NCheckOperation.GET_ALL_SHIFTS)
                     {
                         NCheckResponse<List<Shift>> response = payload.Response as NCheckResponse<List<Shift>>;
-                        if (response.StatusCode == NCheckResponseStatus.Success)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             ShiftList.Clear();
                             ShiftList.AddRange(response.ReturnValue);
