@@ -3,9 +3,10 @@
  * event aggregator, and OnInitialized does nothing, so loading the module sets up no views.
  */
 using System.Runtime.CompilerServices;
-using NCheck.Core.Common;
+using NCheck.Core.Service;
 using NCheckDatabase;
 using NCheckStandalone;
+using CyviLin.Views;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -24,6 +25,15 @@ public class CyviLinModule : IModule
 	{
 		_regionManager = regionManager;
 		_eventAggregator = eventAggregator;
+	}
+
+	public void RegisterTypes(IContainerRegistry containerRegistry)
+	{
+		containerRegistry.Register<INCheckStanaloneService, NCheckStandaloneService>();
+		containerRegistry.RegisterForNavigation<ResultsControl>();
+		containerRegistry.RegisterForNavigation<PausedUserControl>();
+		containerRegistry.RegisterForNavigation<MultifaceRecordUsersManupilationUserControl>();
+		containerRegistry.RegisterForNavigation<MutlifaceResultsUserControl>();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

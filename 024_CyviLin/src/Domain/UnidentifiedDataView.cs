@@ -517,8 +517,8 @@ public class UnidentifiedDataView : BindableBase
 			RegisterEventIdData = new List<EventIdData>(),
 			ErrorEventId = ((EventReport?.ErrorEventId.GetValueOrDefault(-1L) > 0) ? EventReport?.ErrorEventId : null),
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
-			Origin = EventOrigin.GUARD_REGISTRATION,
-			ErrorEventType = ErrorEventType.UNKNOWN_EMPLOYEE_CODE
+			Origin = EventOrigin.GUARD,
+			ErrorEventType = ErrorEventType.UNIDENTIFIED
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -577,9 +577,9 @@ public class UnidentifiedDataView : BindableBase
 				{
 					RegisterEventIdData = EventReport!.EventLog.EventLogData,
 					ValidEventId = EventReport!.EventLog.EventLogID,
-					Origin = EventOrigin.GUARD_REGISTRATION,
+					Origin = EventOrigin.GUARD,
 					MatchingDetails = list,
-					ErrorEventType = ((list.Count > 1) ? ErrorEventType.MULTIPLE_FINGERPRINT_MATCHES : ErrorEventType.UNKNOWN_EMPLOYEE_CODE)
+					ErrorEventType = ((list.Count > 1) ? ErrorEventType.MULTIPLE_MATCHING : ErrorEventType.UNIDENTIFIED)
 				}
 			};
 			eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(recordEventPayload);
@@ -596,8 +596,8 @@ public class UnidentifiedDataView : BindableBase
 			ErrorEventId = ((EventReport?.ErrorEventId.GetValueOrDefault(-1L) > 0) ? EventReport?.ErrorEventId : null),
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			PersonID = Person!.PersonID,
-			Origin = EventOrigin.GUARD_REGISTRATION,
-			ErrorEventType = ErrorEventType.INVALID_EVENT
+			Origin = EventOrigin.GUARD,
+			ErrorEventType = ErrorEventType.BLACKLIST
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -640,8 +640,8 @@ public class UnidentifiedDataView : BindableBase
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			EmployeeCode = Person!.EmployeeCode,
 			PersonID = Person!.PersonID,
-			EventType = EventType.CHECK_OUT,
-			Origin = EventOrigin.GUARD_REGISTRATION
+			EventType = EventType.CHECKOUT,
+			Origin = EventOrigin.GUARD
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -684,8 +684,8 @@ public class UnidentifiedDataView : BindableBase
 			ValidEventId = ((EventReport?.EventLog?.EventLogID > 0) ? EventReport?.EventLog?.EventLogID : null),
 			EmployeeCode = Person!.EmployeeCode,
 			PersonID = Person!.PersonID,
-			EventType = EventType.CHECK_IN,
-			Origin = EventOrigin.GUARD_REGISTRATION
+			EventType = EventType.CHECKIN,
+			Origin = EventOrigin.GUARD
 		};
 		if (EventReport!.UnidentifiedEventLogView != null && EventReport!.UnidentifiedEventLogView.CloseMatches != null && EventReport!.UnidentifiedEventLogView.CloseMatches!.Count > 0)
 		{
@@ -775,7 +775,7 @@ public class UnidentifiedDataView : BindableBase
 					{
 						reportViewData.UpdateEventReport(nCheckResponse2!.ReturnValue!.EventLog!);
 					}
-					else if (nCheckResponse2!.ReturnValue!.ErrorEventId.HasValue && nCheckResponse2!.ReturnValue!.ErrorEventId > 0 && (nCheckResponse2!.ReturnValue!.UnidentifiedEventLogView.ErrorEventType is ErrorEventType.INVALID_EVENT or ErrorEventType.MULTIPLE_FINGERPRINT_MATCHES or ErrorEventType.UNKNOWN_EMPLOYEE_CODE))
+					else if (nCheckResponse2!.ReturnValue!.ErrorEventId.HasValue && nCheckResponse2!.ReturnValue!.ErrorEventId > 0 && (nCheckResponse2!.ReturnValue!.UnidentifiedEventLogView.ErrorEventType is ErrorEventType.BLACKLIST or ErrorEventType.MULTIPLE_MATCHING or ErrorEventType.UNIDENTIFIED))
 					{
 						reportViewData.UpdateEventReport(nCheckResponse2!.ReturnValue!.UnidentifiedEventLogView, null);
 					}

@@ -24,6 +24,7 @@ using NCheck.Core.Service;
 using NCheck.Core.Util.URLUtils;
 using NCheckDatabase.Utils;
 using CyviLin.Domain;
+using CyviLin.Views;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -36,6 +37,7 @@ using Common.UI.EventAggregators;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 using Common.UI.utils;
+using ControlPanelUI.Views;
 
 namespace CyviLin.ViewModels
 {
@@ -258,7 +260,7 @@ namespace CyviLin.ViewModels
                 //configure request access
                 RegistrationDescription = string.Format(Resource.RegistrationDescription_Str,Resource.ProductNameShort_Str, Resource.ProductNameShort_Str, Resource.ProductNameShort_Str);
                 ShowHelpMeDecide = ApplicationConfig.SHOW_HELP_ME_DECIDE_URL; 
-                if (_client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.FACETONE) || _client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.NCHECK))
+                if (_client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.FACETONE) || _client.Application == ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD))
                 {
                     IsStandaloneEnabled = _iLicensingService.IsFree() == false?ApplicationConfig.IsStandaloneAllowed:false;
                     IsOnPremisesEnabled = ApplicationConfig.IsOnPremisesAllowed;
@@ -278,10 +280,30 @@ namespace CyviLin.ViewModels
                     ServerUrlRelative = url.Substring("https://".Length);
                 }
                 _eventAggregator = eventAggregator;
+                // this screen registers the remote service with SSLUIUtils.SSLCeriticateCallback, which waits for an answer
+                _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(OnServiceSSLValidationRequested, ThreadOption.UIThread, true);
             }
             catch (Exception ex)
             {
                 logger.Error(ex);
+            }
+        }
+
+        private async void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
+        {
+            try
+            {
+                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
+                var result = await DialogHost.Show(new SSLCertficateValidationUserControl { DataContext = new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Resource.ProductNameShort_Str, expired) }, "RootDialog");
+                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+            }
+            finally
+            {
+                payload.AnswerReadyEvent.Set();
             }
         }
         #endregion
@@ -1079,7 +1101,7 @@ namespace CyviLin.ViewModels
                 Back();
                 return;
             }
-            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Setup);
+            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
             return;
         }
         /// <summary>
@@ -1367,9 +1389,9 @@ namespace CyviLin.ViewModels
                     settings.RegistrationInfo.DeviceInfo.DefaultConfiguration = new PeripheralConfiguration
                     {
                         ConfigurationName = "Default",
-                        Events = PeripheralConfigEvent.Manual,
+                        Events = PeripheralConfigEvent.ANY,
                         Description = "Default Configuration",
-                        Mode = PeripheralConfigMode.ONLINE_ON_RESULT_LOG_ON_USER,
+                        Mode = PeripheralConfigMode.IDENTIFICATION,
                         ExternalExecutableList = new List<ExternalExecutable>(),
                     };
                     settings.RegistrationInfo.ShowWorkHoursSummary = true;
@@ -1379,7 +1401,7 @@ namespace CyviLin.ViewModels
 
                     ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;
                     DBUtils.IsTriedDeleteTempDbFiles = false;
-                    this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Setup);
+                    this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
                     this._eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(true);
                     _eventAggregator.GetEvent<ResultsResetChangedEvent>().Publish();
                     
@@ -1389,7 +1411,7 @@ namespace CyviLin.ViewModels
                 {
                     device.Application = ApplicationConfig.GetRegsiterClientName(ApplicationConfig.CLIENT_TYPE, _iLicensingService.IsFree());
                     NCheckResponse<DeviceView> res = new NCheckRemoteService(new Uri(ServerUrl), "register_client", RegistrationCode, RegistrationCode, SSLUIUtils.SSLCeriticateCallback).RegisterDevice(device);
-                    if (res.StatusCode == NCheckResponseStatus.NCP_SUCCESS)
+                    if (res.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         res.ReturnValue.ServiceInfo.ServiceType = ServiceMode;
                         ContainerLocator.Container.GetContainer().RegisterInstance<INCheckService>("NCheckRemoteService", null);
@@ -1420,20 +1442,20 @@ namespace CyviLin.ViewModels
 
 
                         DBUtils.IsTriedDeleteTempDbFiles = false;
-                        this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Setup);
+                        this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.REGISTER);
                         this._eventAggregator.GetEvent<RegisteredGroupPersonLocationInfoChangedEvent>().Publish(Domain.Util.GetRegisretedGroupPersonLocationInfo(_client, settings, res.ReturnValue));
                         this._eventAggregator.GetEvent<ServiceModeChangedEvent>().Publish(true);
                         _eventAggregator.GetEvent<ResultsResetChangedEvent>().Publish();
                     }
-                    else if (res.StatusCode == NCheckResponseStatus.NCP_INVALID_TOKEN)
+                    else if (res.StatusCode == NCheckResponseStatus.INVALID_TOKEN)
                     {
                         StatusMsg = Resource.InvalidToken_Str;
                     }
-                    else if (res.StatusCode == NCheckResponseStatus.NCP_TOKEN_EXPIRED)
+                    else if (res.StatusCode == NCheckResponseStatus.TOKEN_EXPIRED)
                     {
                         StatusMsg = Resource.TokenExpired_Str;
                     }
-                    else if (res.StatusCode == NCheckResponseStatus.NCP_DEVICE_INFO_INVALID)
+                    else if (res.StatusCode == NCheckResponseStatus.INVALID_PARAMETERS)
                     {
                         StatusMsg = Resource.DeviceInformationInvalid_Str;
                     }

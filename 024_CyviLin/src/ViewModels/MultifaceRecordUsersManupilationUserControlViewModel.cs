@@ -4,7 +4,6 @@ using Common.UI.EventAggregators;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using CyviLin.Helpers;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -83,10 +82,10 @@ namespace CyviLin.ViewModels
         }
         private void UpdateMultiFaceUnIdentifiedData_ResponseReceived(NCheckDataServicePayload e)
         {
-            if (e.Operation == NCheckOperation.UpdateMultifaceUnIdentifiedData)
+            if (e.Operation == NCheckOperation.MULTIFACE_UPDATE_UNIDENTIFIED_DATA)
             {
                
-                if (e.Response is NCheckResponse<object> nCheckResult && nCheckResult.StatusCode == NCheckResponseStatus.NCHECK_NO_ERROR && nCheckResult.ReturnValue != null)
+                if (e.Response is NCheckResponse<object> nCheckResult && nCheckResult.StatusCode == NCheckResponseStatus.SUCCESS && nCheckResult.ReturnValue != null)
                 {
                     logger.Info("API Call Response: Update unidentified data for multiface: Success");
                 }
@@ -98,7 +97,7 @@ namespace CyviLin.ViewModels
 
         private void IgnoreAndContinue()
         {
-            this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.Live);
+            this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.RECORD_USERS);
         }
 
         private async void RecordAndContinue()
@@ -147,7 +146,7 @@ namespace CyviLin.ViewModels
 
                 dataList.Add(new NCheck.Core.Model.UnIdentifiedIdData
                 {
-                    IdDataSubType = PeripheralType.Faceprint,
+                    IdDataSubType = PeripheralType.FACE,
                     Peripheral = MultifaceCaptureHelper.Peripheral,
                     RawData = imageAsBytes
                 });
@@ -158,7 +157,7 @@ namespace CyviLin.ViewModels
                 var payLoad = new NCheckDataServicePayload()
                 {
                     ParameterMap = parameterMapData,
-                    Operation = NCheckOperation.UpdateMultifaceUnIdentifiedData,
+                    Operation = NCheckOperation.MULTIFACE_UPDATE_UNIDENTIFIED_DATA,
                     Request = dataList
                 };
                 this._eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payLoad);
@@ -167,7 +166,7 @@ namespace CyviLin.ViewModels
 
             if (isRecordingSuccessful)
             {
-                this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.Live);
+                this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.RECORD_USERS);
             }
         }
 
@@ -195,9 +194,9 @@ namespace CyviLin.ViewModels
                     if (recordPerson.MarkedForRecording)
                     {
 
-                        var response = this._nCheckService.RecordMultifaceEvent(recordPerson.Person.PersonID, deviceTimeZoneOffset, dateTimeToRecord, peripheralCode);
+                        var response = this._nCheckService.RecordMultifaceEvent(new List<EventIdData> { new EventIdData { PeripheralType = PeripheralType.FACE, Peripheral = MultifaceCaptureHelper.Peripheral } }, recordPerson.Person.PersonID, deviceTimeZoneOffset, dateTimeToRecord, longitude, latitude, null);
 
-                        if (response.StatusCode == NCheckResponseStatus.NCHECK_NO_ERROR)
+                        if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             recordPerson.IsRecorded = true;
                             NCheck.Core.Model.EventReport report = response.ReturnValue;

@@ -4,7 +4,6 @@ using Common.UI.EventAggregators;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using CyviLin.Domain;
-using CyviLin.Helpers;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -42,7 +41,7 @@ namespace CyviLin.ViewModels
 
         private void Done()
         {
-            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Main);
+            this._eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
         }
 
         public ObservableCollection<EventReportViewData> EventReportDataList

@@ -8,7 +8,6 @@ using ControlPanelUI.Domain;
 using CefSharp;
 using CefSharp.Wpf;
 
-using NCheck.Core.Extensions;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
@@ -44,7 +43,7 @@ namespace CyviLin.ViewModels
         {
             foreach (var cam in ReusableCameraCollection)
             {
-                if (cam.Peripheral.Keys.Contains(PeripheralType.Camera))
+                if (cam.Peripheral.Keys.Contains(PeripheralType.FACE))
                 {
                     if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
@@ -53,7 +52,7 @@ namespace CyviLin.ViewModels
 
                     cam.EnableDetectFaces = UpdateFaceDetectionConfigOnOff();
                 }
-                if (cam.Peripheral.Keys.Contains(PeripheralType.Barcode1D))
+                if (cam.Peripheral.Keys.Contains(PeripheralType.BARCODE))
                 {
                     if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
@@ -269,7 +268,7 @@ namespace CyviLin.ViewModels
 
             try
             {
-                var allCams = peripherals.Where(x => x.PeripheralType == PeripheralType.Camera || x.PeripheralType == PeripheralType.Barcode1D).ToList();
+                var allCams = peripherals.Where(x => x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.BARCODE).ToList();
 
                 foreach (var updatedCam in allCams)
                 {
@@ -281,7 +280,7 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                var allFPs = peripherals.Where(x => x.PeripheralType == PeripheralType.Fingerprint).ToList();
+                var allFPs = peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER).ToList();
 
                 foreach (var updatedFp in allFPs)
                 {
@@ -293,7 +292,7 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                var allIrisp = peripherals.Where(x => x.PeripheralType == PeripheralType.Iris).ToList();
+                var allIrisp = peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS).ToList();
 
                 foreach (var updatedIrisp in allIrisp)
                 {
@@ -379,8 +378,8 @@ namespace CyviLin.ViewModels
 
             if (result)
             {
-                var eventFpIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.Fingerprint);
-                var eventFaceIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.Camera);
+                var eventFpIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FINGER);
+                var eventFaceIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FACE);
 
                 result = this.PeripheralGroupInfo.Results != null && this.PeripheralGroupInfo.Results[0].RegisterEventIdData != null &&
                     (eventFpIdData != null || this.phwSrArxDa.RegistrationInfo.DeviceInfo.Person != null) && eventFaceIdData != null &&
@@ -406,9 +405,9 @@ namespace CyviLin.ViewModels
 
                 bool detectAntiSpoofing = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.AntiSpoofingCheck, false);
 
-                var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.Primary : false;
+                var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.OnPremises : false;
 
-                if (client && detectAntiSpoofing && ConnectionUtils.ConnectionStatus == ConnectionStatus.Online)
+                if (client && detectAntiSpoofing && ConnectionUtils.ConnectionStatus == ConnectionStatus.CONNECTED)
                 {
                     this.lOvSeadm3e.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SyncPendingLogsToCloud);
                 }
@@ -545,9 +544,9 @@ namespace CyviLin.ViewModels
                 }
                 else
                 {
-                    if (peripheralType == PeripheralType.Fingerprint ||
-                        peripheralType == PeripheralType.Camera ||
-                        peripheralType == PeripheralType.Iris)
+                    if (peripheralType == PeripheralType.FINGER ||
+                        peripheralType == PeripheralType.FACE ||
+                        peripheralType == PeripheralType.IRIS)
                     {
                         qKJSENc0p7.Info("Biometrics has already given");
                     }
@@ -592,9 +591,9 @@ namespace CyviLin.ViewModels
 
                         switch (peripheralType)
                         {
-                            case PeripheralType.Barcode2D:
-                            case PeripheralType.Barcode1D:
-                            case PeripheralType.Keyboard:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.USER_ID:
                                 this.UpdateDetectionFlag(true);
                                 this.UpdateCaptureFromKeyboardFalg(false);
                                 break;
@@ -614,9 +613,9 @@ namespace CyviLin.ViewModels
 
                         switch (peripheralType)
                         {
-                            case PeripheralType.Barcode2D:
-                            case PeripheralType.Barcode1D:
-                            case PeripheralType.Keyboard:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.BARCODE:
+                            case PeripheralType.USER_ID:
                                 this.CaptureStatusInfo = Resource.WaitingForCaptureBiometrics_Str;
                                 this.UpdateDetectionFlag(true);
                                 this.UpdateCaptureFromKeyboardFalg(false);

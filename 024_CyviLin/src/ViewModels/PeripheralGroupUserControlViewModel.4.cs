@@ -4,38 +4,28 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using BiometricSupportUI.Controls;
 using CefSharp.Wpf;
 using Common.UI;
-using Common.UI.Constant;
 using Common.UI.Domain;
-using Common.UI.Domain.Keypad;
 using Common.UI.EventAggregators;
 using Common.UI.Properties;
-using Common.UI.Service;
-using Common.UI.Support.Coachmarks;
-using Common.UI.Support.Coachmarks.ViewModel;
-using Common.UI.Util;
 using Common.UI.ViewModels;
 using ControlPanelUI.ViewModels;
-using TalreRel.Core.LoggerUtil;
-using TalreRel.Core.Model;
-using TalreRel.Core.Service;
-using TalreRel.Core.Util;
+using NCheck.Core.LoggerUtil;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheck.Core.Util;
 using Newtonsoft.Json;
-using CyviLin.Constant;
 using CyviLin.Domain;
-using PeripheralSDK;
 using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
-using Prism.Services.Dialogs;
 
 namespace CyviLin.ViewModels
 {
 	public partial class PeripheralGroupUserControlViewModel : BindableBase
 	{
-		private void OnEventImageRegisteredSuccessfully(TalreRelResponse<EventReport> response, Peripheral peripheral, List<EventIdData> eventIdData)
+		private void OnEventImageRegisteredSuccessfully(NCheckResponse<EventReport> response, Peripheral peripheral, List<EventIdData> eventIdData)
 		{
 			int refNumber = 1;
 			foreach (EventIdData eventId in eventIdData)
@@ -47,14 +37,14 @@ namespace CyviLin.ViewModels
 					{ "statusCode", response.StatusCode },
 					{ "eventIdReference", refNumber++ }
 				};
-				TalreRelDataServicePayload eventIdDataPayload = new TalreRelDataServicePayload
+				NCheckDataServicePayload eventIdDataPayload = new NCheckDataServicePayload
 				{
 					ParameterMap = collection,
-					Operation = TalreRelOperation.UpdateEventIdData,
+					Operation = NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA,
 					Request = response.ReturnValue
 				};
 				MFRSfuIiAZ.Add(eventIdDataPayload);
-				lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(eventIdDataPayload);
+				lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(eventIdDataPayload);
 			}
 		}
 
@@ -82,13 +72,13 @@ namespace CyviLin.ViewModels
 		public void SetEventReportData(EventReport returnValue)
 		{
 			EventReportViewData = new EventReportViewData(returnValue, lOvSeadm3e);
-			TalreRelDataServicePayload query = new TalreRelDataServicePayload
+			NCheckDataServicePayload query = new NCheckDataServicePayload
 			{
-				Operation = TalreRelOperation.PopulateEventReport,
+				Operation = NCheckOperation.GET_EVENT_REPORTS,
 				Request = returnValue.EventLog.Person.SystemId
 			};
 			eoB2ttgfLj.Add(query, EventReportViewData);
-			lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(query);
+			lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(query);
 		}
 
 		private void CancelLastEvent(object obj)
@@ -98,13 +88,13 @@ namespace CyviLin.ViewModels
 			{
 				try
 				{
-					TalreRelDataServicePayload cancelEvent = new TalreRelDataServicePayload
+					NCheckDataServicePayload cancelEvent = new NCheckDataServicePayload
 					{
-						Operation = TalreRelOperation.CancelEvent
+						Operation = NCheckOperation.CANCEL_LAST_EVENT
 					};
 					eoB2ttgfLj.Add(cancelEvent, eventReportViewData);
 					eventReportViewData.IsBusy = true;
-					lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(cancelEvent);
+					lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(cancelEvent);
 				}
 				catch (Exception ex)
 				{
@@ -152,7 +142,7 @@ namespace CyviLin.ViewModels
 				DeviceInfo = phwSrArxDa.RegistrationInfo.DeviceInfo,
 				ServiceSettings = phwSrArxDa.RegistrationInfo.ServiceSettings
 			};
-			string text = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("TalreRelRemoteService")?.GetAccessToken();
+			string text = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.GetAccessToken();
 			callBackData.DeviceToken = "Bearer " + text;
 			return JsonConvert.SerializeObject(callBackData);
 		}
@@ -170,12 +160,12 @@ namespace CyviLin.ViewModels
 		{
 			if (!NmuSaHODvp.IsFree() && kC62g2EtWu.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION && phwSrArxDa.RegistrationInfo.DeviceInfo.Person == null)
 			{
-				if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.OTHER).ToList().Count() > 0)
+				if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.UNKNOWN).ToList().Count() > 0)
 				{
-					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGERPRINT || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.KEYBOARD || p.PeripheralType == PeripheralType.PASSWORD).ToList().Count() < 1)
+					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGER || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.USER_ID || p.PeripheralType == PeripheralType.SECRET).ToList().Count() < 1)
 					{
 						HasError = true;
-						PeripheralGroupError = TalreRel.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
+						PeripheralGroupError = NCheck.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
 					}
 					else
 					{
@@ -185,7 +175,7 @@ namespace CyviLin.ViewModels
 				else
 				{
 					HasError = true;
-					PeripheralGroupError = TalreRel.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForIdentification_Str;
+					PeripheralGroupError = NCheck.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForIdentification_Str;
 				}
 			}
 			FpScannerCount = ReusableFingerCollection.Count();
@@ -254,12 +244,12 @@ namespace CyviLin.ViewModels
 					{
 						registerEventInfo.EventType = ManualEventData.EventType;
 					}
-					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 					{
 						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 						{
-							ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+							ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
 							ctrl.SetResult(isSuccessful: true);
 							return;
 						}
@@ -302,9 +292,9 @@ namespace CyviLin.ViewModels
 				try
 				{
 					string registeredId = ((ICaptureDevice)ctrl.CurrentCamera.Camera).HardwareId;
-					Peripheral peripheral = PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.OTHER).ToList().Where(delegate(Peripheral p)
+					Peripheral peripheral = PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.UNKNOWN).ToList().Where(delegate(Peripheral p)
 					{
-						if (p.PeripheralType == PeripheralType.CAMERA || p.PeripheralType == PeripheralType.OTHER)
+						if (p.PeripheralType == PeripheralType.FACE || p.PeripheralType == PeripheralType.UNKNOWN)
 						{
 							return p.PeripheralCode == registeredId;
 						}
@@ -330,10 +320,10 @@ namespace CyviLin.ViewModels
 								ErrorEventType.INCOMPATIBLE_COMPLIANCE
 							}
 						};
-						TalreRelDataServicePayload unknowneventIdDataPayload = new TalreRelDataServicePayload
+						NCheckDataServicePayload unknowneventIdDataPayload = new NCheckDataServicePayload
 						{
 							ParameterMap = collection,
-							Operation = TalreRelOperation.RegisterUnIDEvent,
+							Operation = NCheckOperation.REGSITER_EVENT,
 							Request = new List<UnIdentifiedIdData>
 							{
 								new UnIdentifiedIdData
@@ -348,7 +338,7 @@ namespace CyviLin.ViewModels
 							}
 						};
 						qKJSENc0p7.Info("Publish payload to data service to register Unidentified event");
-						lOvSeadm3e.GetEvent<TalreRelDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
+						lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
 						ctrl.SetResult(isSuccessful: true);
 					}
 					else
@@ -376,12 +366,12 @@ namespace CyviLin.ViewModels
 						{
 							registerEventInfo.EventType = ManualEventData.EventType;
 						}
-						if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+						if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 						{
 							List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 							if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 							{
-								ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+								ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
 								ctrl.SetResult(isSuccessful: true);
 								return;
 							}
@@ -428,7 +418,7 @@ namespace CyviLin.ViewModels
 					if (value == null)
 					{
 						qKJSENc0p7.Info("Peripheral may either disabled or not registered");
-						PeripheralGroupMessage = TalreRel.Core.Resources.Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
+						PeripheralGroupMessage = NCheck.Core.Resources.Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
 						return;
 					}
 					RegisterEventData registerEventInfo = new RegisterEventData
@@ -456,12 +446,12 @@ namespace CyviLin.ViewModels
 					{
 						registerEventInfo.EventType = ManualEventData.EventType;
 					}
-					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.TalreRel)) == 0)
+					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 					{
 						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 						{
-							ctrl.EventStatusMessage = TalreRel.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
+							ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
 							ctrl.SetResult(isSuccessful: true);
 							return;
 						}

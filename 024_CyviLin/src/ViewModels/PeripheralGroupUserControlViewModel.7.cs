@@ -4,19 +4,9 @@ using Common.UI.Views;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using NCheck.Core.Service.Biometric;
-using NCheck.Core.Service.Bluetooth;
 using NCheck.Core.Service.Camera;
-using NCheck.Core.Service.Database;
-using NCheck.Core.Service.Image;
-using NCheck.Core.Service.RestApi;
-using NCheck.Core.Service.Scanner;
-using NCheck.Core.Service.Speak;
-using NCheck.Database;
-using NCheckStandalone.Utils;
 using CyviLin.ViewModels;
 using Newtonsoft.Json;
-using PeripheralSDK;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
@@ -31,7 +21,6 @@ using System.Linq;
 using System.Reflection;
 using System.Timers;
 using System.Windows.Media.Imaging;
-using TransactionEventData = NCheck.Database.TransactionEventData;
 
 namespace CyviLin.ViewModels
 {
@@ -156,18 +145,18 @@ namespace CyviLin.ViewModels
         }
 
         #region Camera
-        private bool CameraCapturingIdMode(Peripheral a) => !IsPeripheralFiltered(a) && ((a.PeripheralType == PeripheralType.CAMERA) || (a.PeripheralType == PeripheralType.BARCODESCANNER && a.PeripheralCode.Contains("BARCODE_EXT")));
+        private bool CameraCapturingIdMode(Peripheral a) => !IsPeripheralFiltered(a) && ((a.PeripheralType == PeripheralType.FACE) || (a.PeripheralType == PeripheralType.BARCODE && a.PeripheralCode.Contains("BARCODE_EXT")));
 
-        private bool CameraCapturingFaceMode(Peripheral a) => !IsPeripheralFiltered(a) && (a.PeripheralType == PeripheralType.IRISCAMERA);
+        private bool CameraCapturingFaceMode(Peripheral a) => !IsPeripheralFiltered(a) && (a.PeripheralType == PeripheralType.IRIS);
 
-        private bool CameraCapturingCaptureMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINTCONTROLLER) && !IsPeripheralFiltered(a);
+        private bool CameraCapturingCaptureMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER) && !IsPeripheralFiltered(a);
 
-        private bool CameraScanningBarcodeMode(Peripheral a) => (a.PeripheralType == PeripheralType.CAMERA) && !IsPeripheralFiltered(a);
+        private bool CameraScanningBarcodeMode(Peripheral a) => (a.PeripheralType == PeripheralType.FACE) && !IsPeripheralFiltered(a);
         private bool CameraNotScanningBarcodeMode(Peripheral a) => IsPeripheralFiltered(a);
         #endregion
 
         #region Fp
-        private bool FpCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINT || a.PeripheralType == PeripheralType.FINGERPRINTAUTHENTICATOR || (a.PeripheralType == PeripheralType.BARCODESCANNER && !a.PeripheralCode.Contains("BARCODE_EXT"))) && !IsPeripheralFiltered(a);
+        private bool FpCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER || a.PeripheralType == PeripheralType.FINGER || (a.PeripheralType == PeripheralType.BARCODE && !a.PeripheralCode.Contains("BARCODE_EXT"))) && !IsPeripheralFiltered(a);
 
         private bool FpNotAdded(Peripheral selected)
         {
@@ -179,11 +168,11 @@ namespace CyviLin.ViewModels
             TryToInitViewModels();
         }
 
-        private bool FpControllerCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGERPRINTCONTROLLER) && !IsPeripheralFiltered(a);
+        private bool FpControllerCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER) && !IsPeripheralFiltered(a);
         #endregion
 
         #region Iris
-        private bool IrisCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.IRISCAMERA) && !IsPeripheralFiltered(a);
+        private bool IrisCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.IRIS) && !IsPeripheralFiltered(a);
 
         private bool IrisNotCapturingMode(Peripheral a) => IsPeripheralFiltered(a);
 
@@ -197,7 +186,7 @@ namespace CyviLin.ViewModels
         #region External scanners
         private bool ExernalScanningQr(Peripheral selected)
         {
-            return selected.PeripheralType == PeripheralType.BARCODESCANNER && selected.PeripheralCode.Contains("BARCODE_EXT") && !IsPeripheralFiltered(selected);
+            return selected.PeripheralType == PeripheralType.BARCODE && selected.PeripheralCode.Contains("BARCODE_EXT") && !IsPeripheralFiltered(selected);
         }
         #endregion
 

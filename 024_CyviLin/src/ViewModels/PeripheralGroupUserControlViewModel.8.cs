@@ -6,35 +6,21 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using BiometricSupport.Core.Services;
-using BiometricSupport.Core.Utils;
-using BiometricSupport.Devices;
 using MaterialDesignThemes.Wpf;
 using NCheck;
 using NCheck.Core;
-using NCheck.Core.Configurations;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
-using NCheck.Core.Services;
-using NCheck.Core.WebApiIn;
 using NCheckDatabase;
-using NCheckDatabase.Core;
 using NCheckStandalone;
-using NCheckStandalone.Utility;
-using NCheckStandalone.Utility.IO;
 using CyviLin.Domain;
-using CyviLin.Domain.Exceptions;
 using CyviLin.Views;
 using Newtonsoft.Json;
-using PeripheralSDK.Devices;
 using Common.UI.Domain;
 using Common.UI;
 using Common.UI.ViewModels;
 using Prism.Commands;
 using Prism.Mvvm;
-using Device = BiometricSupport.Devices;
-using BiometricSupport.Sdks;
-using Common.UI.MessageKeys;
 using Prism.Regions;
 namespace CyviLin.ViewModels
 {
@@ -249,7 +235,7 @@ namespace CyviLin.ViewModels
 
       internal bool IsDisconnectedIris(Peripheral x)
       {
-        return x.PeripheralType == PeripheralType.Iris && !owner.IsPeripheralConnected(x);
+        return x.PeripheralType == PeripheralType.IRIS && !owner.IsPeripheralConnected(x);
       }
     }
 
@@ -305,7 +291,7 @@ namespace CyviLin.ViewModels
 
       internal bool IsConnectedIris(Peripheral x)
       {
-        return x.PeripheralType == PeripheralType.Iris && owner.IsPeripheralConnected(x);
+        return x.PeripheralType == PeripheralType.IRIS && owner.IsPeripheralConnected(x);
       }
 
       internal bool IsRemoved(ReusableIrisUserControlViewModel x)

@@ -1,14 +1,11 @@
 using Common.UI;
-using NCheck.Core.Extensions;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
-using NCheck.Core.Service.Enum;
 using NCheck.Core.Util;
-using NCheck.Core.Util.Enum;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using NCheckDatabase.Utils;
-using NCheckStandalone.Pages;
 using NCheckStandalone.ViewModels;
 using Prism.Commands;
 using Prism.Ioc;
@@ -387,11 +384,11 @@ namespace CyviLin.ViewModels
             CameraGuidanceMessage = _settingsValue.CameraGuidanceMessage;
             IsFree = container.Resolve<ILicensingService>().IsFree();
 
-            IsSurveillance = URLUtils.ApplicationConfig.CLIENT_TYPE == URLUtils.ClientType.Surveillance;
+            IsSurveillance = URLUtils.ApplicationConfig.CLIENT_TYPE == URLUtils.ClientType.SURVEILLANCE;
             IsAdminApp = URLUtils.ApplicationConfig.CLIENT_TYPE == URLUtils.ClientType.Employee && !IsFree;
 
             LocalDBRequired = IsSurveillance ? true : (IsAdminApp ? ((_settingsValue == null ? false :
-                _settingsValue.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Premium) ||
+                _settingsValue.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud) ||
                 (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.GenerateAuditTrail))) : false);
 
 
@@ -531,7 +528,7 @@ namespace CyviLin.ViewModels
                 new AddEditSerialScannerUserControlViewModel(this,
                 new SerialScanner
                 {
-                    Type = PeripheralType.SerialScanner,
+                    Type = PeripheralType.BARCODE,
                     ComPort = ports.Count > 0 ? ports[0] : "",
                     BaudRate = 9600,
                     Parity = Parity.None,
@@ -777,7 +774,7 @@ namespace CyviLin.ViewModels
         {
             Settings set = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             ClientInfo client = ContainerLocator.Container.Resolve<ClientInfo>();
-            bool? result = DBUtils.ChangePassword(set != null && set.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Premium ?
+            bool? result = DBUtils.ChangePassword(set != null && set.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Cloud ?
                     DbHelper.GetStandaloneDbPath(client, set) : DbHelper.GetOfflineDbPath(client, set),
                     DatabaseEncyptionPasswordViewModel.NewPasswordDb, DatabaseEncyptionPasswordViewModel.CurrentPasswordDb);
             if (result == true)

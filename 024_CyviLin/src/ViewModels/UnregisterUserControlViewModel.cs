@@ -96,7 +96,7 @@ namespace CyviLin.ViewModels
                         break;
                     case URState.UREND:
                         ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<RegisterPropertyEnabledChangedEvent>().Publish(false);
-                        ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.OFFLINE);
+                        ContainerLocator.Container.Resolve<IEventAggregator>().GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
                         OnCancel();
                         break;
                 }
@@ -115,15 +115,15 @@ namespace CyviLin.ViewModels
 		{
             INCheckService service = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
             var serviceInfo = ContainerLocator.Container.Resolve<INCheckSettings>().Settings.RegistrationInfo?.ServiceInfo; 
-            if (serviceInfo?.ServiceType == ServiceType.MainServer)
+            if (serviceInfo?.ServiceType == ServiceType.OnPremises)
             {
                 ResetLocalSettings();
                 State = URState.UREND;
             }
             else
             {
-                NCheckResponse<string> response = service.UnregisterDevice();
-                if (response.StatusCode == NCheckResponseStatus.Successful)
+                NCheckResponse<Device> response = service.UnregisterDevice();
+                if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     ResetLocalSettings();
                     State = URState.UREND;

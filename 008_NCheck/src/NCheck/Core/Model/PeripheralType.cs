@@ -13,6 +13,11 @@ namespace NCheck.Core.Model
         SECRET,
         LICENSE_PLATE,//ANPR
         VOICE,
+        External,
+        MobileApp,
+        IDCardCapture,
+        PassportCapture,
+        DriverLicenseCapture,
         UNKNOWN=99
     }
 }
