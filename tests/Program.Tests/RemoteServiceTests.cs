@@ -240,11 +240,11 @@ namespace Program.Tests
         [Fact]
         public void ProbeFindsTheServerAndTheServiceTalksToIt()
         {
-            var found = new List<BeaconLocation>();
+            List<BeaconLocation> found = null;
             var updated = new ManualResetEventSlim();
             using (var probe = new Probe("NCheck5") { DiscoveryEndPoint = new IPEndPoint(IPAddress.Loopback, server.DiscoveryPort) })
             {
-                probe.BeaconsUpdated += beacons => { found.AddRange(beacons); updated.Set(); };
+                probe.BeaconsUpdated += beacons => { if (beacons.Any() && found == null) { found = beacons.ToList(); updated.Set(); } };
                 probe.Start();
                 Assert.True(updated.Wait(TimeSpan.FromSeconds(10)));
             }

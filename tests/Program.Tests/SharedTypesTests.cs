@@ -80,7 +80,7 @@ namespace Program.Tests
                 var updated = new ManualResetEventSlim();
                 var stopped = new ManualResetEventSlim();
                 var probe = new Probe("NCheck5") { DiscoveryEndPoint = (IPEndPoint)beacon.Client.LocalEndPoint };
-                probe.BeaconsUpdated += beacons => { found.AddRange(beacons); updated.Set(); probe.Stop(); };
+                probe.BeaconsUpdated += beacons => { if (!beacons.Any()) return; found.AddRange(beacons); updated.Set(); probe.Stop(); };
                 probe.OnStopped += () => stopped.Set();
                 probe.Start();
 
