@@ -30,7 +30,7 @@ namespace Program.Tests
 
         public AlraToClientTests()
         {
-            _terminal = new TerminalServer(FreePort());
+            _terminal = new TerminalServer(TestPorts.Free());
             _terminal.Start();
             _address = "127.0.0.1:" + _terminal.Port;
         }
@@ -38,15 +38,6 @@ namespace Program.Tests
         public void Dispose()
         {
             _terminal.Dispose();
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         private UMXClient Session()
@@ -200,7 +191,7 @@ namespace Program.Tests
         [Fact]
         public void PushListenerReadsAWholeAuthRequestAndAnswersIt()
         {
-            int port = FreePort();
+            int port = TestPorts.Free();
             UMXClient client = new UMXClient();
             ManualResetEvent pushed = new ManualResetEvent(false);
             PushCaptureDataEventArgs data = null;
@@ -242,7 +233,7 @@ namespace Program.Tests
             [Fact]
         public void TerminalServerAcknowledgesAConnectingTerminal()
         {
-            int port = FreePort();
+            int port = TestPorts.Free();
             UMXServer server = new UMXServer();
             ManualResetEvent connected = new ManualResetEvent(false);
             ClientInfo device = null;

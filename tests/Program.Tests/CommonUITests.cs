@@ -32,19 +32,10 @@ namespace Program.Tests
             return eventAggregator;
         }
 
-        private static int FreePort(ProtocolType protocol)
-        {
-            using (var socket = new Socket(AddressFamily.InterNetwork, protocol == ProtocolType.Udp ? SocketType.Dgram : SocketType.Stream, protocol))
-            {
-                socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                return ((IPEndPoint)socket.LocalEndPoint).Port;
-            }
-        }
-
         [Fact]
         public void CheckInRunsTheExecutableAndCallsHttpTcpAndUdpAddresses()
         {
-            var httpPort = FreePort(ProtocolType.Tcp);
+            var httpPort = TestPorts.Free(ProtocolType.Tcp);
             var http = new HttpListener();
             http.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
             http.Start();

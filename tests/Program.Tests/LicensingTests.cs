@@ -47,15 +47,6 @@ namespace Program.Tests
             return ContainerLocator.Container.Resolve<ILicensingService>();
         }
 
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         private static void WriteLicenceFile(string app, string text)
         {
             Directory.CreateDirectory(LicenseUtil.GetLicenseFolder(app));
@@ -241,7 +232,7 @@ namespace Program.Tests
         [Fact]
         public void ServerAnswerThroughUpdateLicenseTakesTheStatusLogs()
         {
-            int port = FreePort();
+            int port = TestPorts.Free();
             using (var server = new AttendanceServer.AttendanceServer(port, "device", "secret"))
             {
                 server.Start();
@@ -266,7 +257,7 @@ namespace Program.Tests
             StartProgram(NewApp());
             var proxy = WebRequest.DefaultWebProxy;
             // The report looks up the public address at a fixed outside site: here the look-up goes to a closed local port.
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + TestPorts.Free());
             try
             {
                 var viewModel = new DiagnosticsUserControlViewModel(null);

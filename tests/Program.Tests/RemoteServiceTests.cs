@@ -20,7 +20,7 @@ namespace Program.Tests
     {
         private const string User = "device-user";
         private const string Password = "device-secret";
-        private readonly int port = FreePort();
+        private readonly int port = TestPorts.Free();
         private AttendanceServer.AttendanceServer server;
         private readonly INCheckService service;
 
@@ -42,15 +42,6 @@ namespace Program.Tests
             var server = new AttendanceServer.AttendanceServer(port, User, Password);
             server.Start();
             return server;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private Person SeedPerson(string employeeCode)
