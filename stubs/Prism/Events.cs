@@ -1,6 +1,6 @@
 // Stand-in for Prism's event aggregator (Prism.Events), which is not served here.
-// Delivers published payloads to subscribers; UIThread posts through the SynchronizationContext
-// captured when the aggregator was made, and calls directly where there is none (tests).
+// Delivers published payloads to subscribers; UIThread always posts through the SynchronizationContext
+// captured when the aggregator was made, as Prism does, and calls directly where there is none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +110,7 @@ namespace Prism.Events
                     case ThreadOption.BackgroundThread:
                         Task.Run(() => action.DynamicInvoke(arguments));
                         break;
-                    case ThreadOption.UIThread when SynchronizationContext != null && SynchronizationContext.Current != SynchronizationContext:
+                    case ThreadOption.UIThread when SynchronizationContext != null:
                         SynchronizationContext.Post(o => action.DynamicInvoke(arguments), null);
                         break;
                     default:
