@@ -34,6 +34,13 @@ public class CyviLinModule : IModule
 		containerRegistry.RegisterForNavigation<PausedUserControl>();
 		containerRegistry.RegisterForNavigation<MultifaceRecordUsersManupilationUserControl>();
 		containerRegistry.RegisterForNavigation<MutlifaceResultsUserControl>();
+		containerRegistry.RegisterForNavigation<InitializingUserControl>();
+		containerRegistry.RegisterForNavigation<LoginUserControl>();
+		containerRegistry.RegisterForNavigation<ConnectionWaitingUserControl>();
+		containerRegistry.RegisterForNavigation<TryDataSynchronizeUserControl>();
+		containerRegistry.RegisterForNavigation<WaitingForControlPanelWindow>();
+		containerRegistry.RegisterForNavigation<MultifaceManupilationUserControl>();
+		containerRegistry.RegisterForNavigation<StatusBarUserControl>();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -280,30 +280,10 @@ namespace CyviLin.ViewModels
                     ServerUrlRelative = url.Substring("https://".Length);
                 }
                 _eventAggregator = eventAggregator;
-                // this screen registers the remote service with SSLUIUtils.SSLCeriticateCallback, which waits for an answer
-                _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(OnServiceSSLValidationRequested, ThreadOption.UIThread, true);
             }
             catch (Exception ex)
             {
                 logger.Error(ex);
-            }
-        }
-
-        private async void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
-        {
-            try
-            {
-                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
-                var result = await DialogHost.Show(new SSLCertficateValidationUserControl { DataContext = new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Resource.ProductNameShort_Str, expired) }, "RootDialog");
-                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
-            }
-            catch (Exception ex)
-            {
-                logger.Error(ex);
-            }
-            finally
-            {
-                payload.AnswerReadyEvent.Set();
             }
         }
         #endregion
