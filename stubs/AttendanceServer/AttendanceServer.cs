@@ -439,6 +439,7 @@ namespace AttendanceServer
             {
                 ["device"] = Device,
                 ["deviceUsername"] = DeviceUser,
+                ["devicePassword"] = DevicePassword,
                 ["serviceInfo"] = ServiceInfo(),
                 ["deviceSettings"] = Array("settings", null),
                 ["restrictedLocation"] = Array("restricted_locations", null),

@@ -125,8 +125,9 @@ namespace Prism.Regions
 
         public IContainerProvider Container { get; }
 
-        /// <summary>The control that shows the active view, when a view set one through RegionManager.RegionName.</summary>
-        public ContentControl Host { get; set; }
+        /// <summary>The control (a ContentControl) that shows the active view, when a view set one through RegionManager.RegionName;
+        /// typed object so that navigation runs where WPF cannot load.</summary>
+        public object Host { get; set; }
 
         public object ActiveView { get; private set; }
 
@@ -166,7 +167,7 @@ namespace Prism.Regions
                 }
                 ActiveView = view;
                 _current = context;
-                if (Host != null) Host.Content = view;
+                if (Host != null) Show(Host, view);
                 Each(view, a => a.OnNavigatedTo(context));
                 callback?.Invoke(new NavigationResult(context, true));
             }
@@ -176,6 +177,8 @@ namespace Prism.Regions
                 callback(new NavigationResult(context, false, e));
             }
         }
+
+        private static void Show(object host, object view) => ((ContentControl)host).Content = view;
 
         private static bool IsTarget(object view, NavigationContext context)
         {
@@ -187,7 +190,8 @@ namespace Prism.Regions
         private static void Each(object view, Action<INavigationAware> action)
         {
             if (view is INavigationAware aware) action(aware);
-            if (view is FrameworkElement element && element.DataContext is INavigationAware model && !ReferenceEquals(model, view)) action(model);
+            // a view's DataContext (FrameworkElement's), read by name so that navigation runs where WPF cannot load
+            if (view.GetType().GetProperty("DataContext")?.GetValue(view) is INavigationAware model && !ReferenceEquals(model, view)) action(model);
         }
     }
 

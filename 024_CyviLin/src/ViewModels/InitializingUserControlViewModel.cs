@@ -195,10 +195,7 @@ namespace CyviLin.ViewModels
 
                         if (HasError && DBUtils.CanOpen(dbPath, null) == false)
                         {
-                            Application.Current.Dispatcher.InvokeAsync(() =>
-                            {
-                                EnterEncryptionKeyAsync(dbPath);
-                            });
+                            AskEncryptionKey(dbPath);
                             return;
                         }
 
@@ -225,6 +222,15 @@ namespace CyviLin.ViewModels
 
             SimulateAction("Initializing error");
 
+        }
+
+        // the key dialog on the UI thread (apart from Init, whose checks then run where WPF cannot load)
+        private void AskEncryptionKey(string dbPath)
+        {
+            Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                EnterEncryptionKeyAsync(dbPath);
+            });
         }
 
         private async void EnterEncryptionKeyAsync(string dbPath)
