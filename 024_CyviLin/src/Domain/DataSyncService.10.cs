@@ -29,7 +29,7 @@ namespace CyviLin.Domain
             if (admin == null || settings.RegistrationInfo == null)
                 return false;
 
-            WuIuQDcZHq.Info(String.Format("Synchronizing pass from server to client, starting from {0:s}", syncDate));
+            logger.Info(String.Format("Synchronizing pass from server to client, starting from {0:s}", syncDate));
 
             Boolean result = true;
 
@@ -37,7 +37,7 @@ namespace CyviLin.Domain
             {
                 NCheckResponse<List<Pass>> updatedPasses = admin.GetPassUpdates(syncDate);
 
-                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (IDbContextTransaction transaction = context.Database.BeginTransaction())
                     {
@@ -84,13 +84,13 @@ namespace CyviLin.Domain
                                         if (dbPass.PassIdData == null)
                                             dbPass.PassIdData = new List<PassIdData>();
 
-                                        dbPass.PassIdData.RemoveAll(currentPersonData => !pass.PassIdData.Any(serverPersonData => serverPersonData.SystemId == currentPersonData.SystemId));
+                                        dbPass.PassIdData.RemoveAll(currentPersonData => !pass.PassIdData.Any(serverPersonData => serverPersonData.PassIdType == currentPersonData.PassIdType && serverPersonData.Data == currentPersonData.Data));
 
                                         if(pass.PassIdData != null)
                                         {
                                             pass.PassIdData.ForEach(serverPersonData =>
                                             {
-                                                PassIdData currentPersonData = dbPass.PassIdData.FirstOrDefault(x => x.SystemId == serverPersonData.SystemId);
+                                                PassIdData currentPersonData = dbPass.PassIdData.FirstOrDefault(x => x.PassIdType == serverPersonData.PassIdType && x.Data == serverPersonData.Data);
 
                                                 if (currentPersonData == null)
                                                 {
@@ -98,15 +98,7 @@ namespace CyviLin.Domain
                                                 }
                                                 else
                                                 {
-                                                    currentPersonData.CardData = serverPersonData.CardData;
-                                                    currentPersonData.FacialData = serverPersonData.FacialData;
-                                                    currentPersonData.Fingerprint = serverPersonData.Fingerprint;
-                                                    currentPersonData.DeletedAt = serverPersonData.DeletedAt;
-                                                    currentPersonData.CreatedAt = serverPersonData.CreatedAt;
-                                                    currentPersonData.ModifiedAt = serverPersonData.ModifiedAt;
-                                                    currentPersonData.Palmdata2 = serverPersonData.Palmdata2;
-                                                    currentPersonData.PreferedFinger = serverPersonData.PreferedFinger;
-                                                    currentPersonData.PreferedPalm = serverPersonData.PreferedPalm;
+                                                    currentPersonData.Data = serverPersonData.Data;
                                                 }
                                             });
                                         }
@@ -122,22 +114,7 @@ namespace CyviLin.Domain
                                         {
                                             pass.PassAssignments.ForEach(serverPersonData =>
                                             {
-                                                PassAssignment currentPersonData = dbPass.PassAssignments.FirstOrDefault(x => x.SystemId == serverPersonData.SystemId);
-
-                                                if (currentPersonData == null)
-                                                {
-                                                    dbPass.PassAssignments.Add(serverPersonData);
-                                                }
-                                                else
-                                                {
-                                                    currentPersonData.CreatedAt = serverPersonData.CreatedAt;
-                                                    currentPersonData.DeletedAt = serverPersonData.DeletedAt;
-                                                    currentPersonData.EndDate = serverPersonData.EndDate;
-                                                    currentPersonData.ModifiedAt = serverPersonData.ModifiedAt;
-                                                    currentPersonData.PersonId = serverPersonData.PersonId;
-                                                    currentPersonData.StartDate = serverPersonData.StartDate;
-                                                    currentPersonData.PersonSystemId = serverPersonData.Person.SystemId;
-                                                }
+                                                SyncPassAssignment(context, dbPass, serverPersonData);
                                             });
                                         }
 
@@ -160,24 +137,24 @@ namespace CyviLin.Domain
                         {
                             result = false;
 
-                            WuIuQDcZHq.Error("Offline update user groups failed");
-                            WuIuQDcZHq.Error(ex);
+                            logger.Error("Offline update user groups failed");
+                            logger.Error(ex);
 
                             transaction.Rollback();
                         }
                     }
                 }
 
-                WuIuQDcZHq.Info("Write person updates to database finished");
+                logger.Info("Write person updates to database finished");
             }
             catch (Exception ex)
             {
                 result = false;
 
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
 
-            WuIuQDcZHq.Info(String.Format("Synchronizing passes from server to client finished", syncDate));
+            logger.Info(String.Format("Synchronizing passes from server to client finished", syncDate));
 
             return result;
         }
@@ -192,7 +169,7 @@ namespace CyviLin.Domain
             if (admin == null || settings.RegistrationInfo == null)
                 return false;
 
-            WuIuQDcZHq.Info(String.Format("Synchronizing rosters from server to client"));
+            logger.Info(String.Format("Synchronizing rosters from server to client"));
 
             Boolean result = true;
 
@@ -202,7 +179,7 @@ namespace CyviLin.Domain
 
                 updatedRosters = admin.GetUpdatedRosters(syncDate);
 
-                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (IDbContextTransaction transaction = context.Database.BeginTransaction())
                     {
@@ -211,7 +188,7 @@ namespace CyviLin.Domain
                             if (updatedRosters.StatusCode != NCheckResponseStatus.SUCCESS)
                             {
                                 result = false;
-                                WuIuQDcZHq.Error(updatedRosters.StatusDescription);
+                                logger.Error(updatedRosters.StatusDescription);
                             }
                             else if (updatedRosters.ReturnValue != null)
                             {
@@ -260,8 +237,8 @@ namespace CyviLin.Domain
                         {
                             result = false;
 
-                            WuIuQDcZHq.Error("Offline update rosters failed");
-                            WuIuQDcZHq.Error(ex);
+                            logger.Error("Offline update rosters failed");
+                            logger.Error(ex);
 
                             transaction.Rollback();
                         }
@@ -272,10 +249,10 @@ namespace CyviLin.Domain
             {
                 result = false;
 
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
 
-            WuIuQDcZHq.Info(String.Format("Synchronizing rosters from server to client finished"));
+            logger.Info(String.Format("Synchronizing rosters from server to client finished"));
 
             return result;
         }
@@ -289,7 +266,7 @@ namespace CyviLin.Domain
             if (admin == null || settings.RegistrationInfo == null)
                 return false;
 
-            WuIuQDcZHq.Info(String.Format("Synchronizing tasks from server to client"));
+            logger.Info(String.Format("Synchronizing tasks from server to client"));
 
             Boolean result = true;
 
@@ -299,7 +276,7 @@ namespace CyviLin.Domain
 
                 updatedTasks = admin.GetUpdatedTasks(syncDate);
 
-                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (IDbContextTransaction transaction = context.Database.BeginTransaction())
                     {
@@ -309,7 +286,7 @@ namespace CyviLin.Domain
                             if (updatedTasks.StatusCode != NCheckResponseStatus.SUCCESS)
                             {
                                 result = false;
-                                WuIuQDcZHq.Error(updatedTasks.StatusDescription);
+                                logger.Error(updatedTasks.StatusDescription);
                             }
                             else if (updatedTasks.ReturnValue != null)
                             {
@@ -370,8 +347,8 @@ namespace CyviLin.Domain
                         {
                             result = false;
 
-                            WuIuQDcZHq.Error("Offline update tasks failed");
-                            WuIuQDcZHq.Error(ex);
+                            logger.Error("Offline update tasks failed");
+                            logger.Error(ex);
 
                             transaction.Rollback();
                         }
@@ -382,10 +359,10 @@ namespace CyviLin.Domain
             {
                 result = false;
 
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
 
-            WuIuQDcZHq.Info(String.Format("Synchronizing tasks from server to client finished"));
+            logger.Info(String.Format("Synchronizing tasks from server to client finished"));
 
             return result;
         }

@@ -62,7 +62,7 @@ namespace CyviLin.Domain
                                 person.thumbnail = Convert.FromBase64String(avatarResponse.ReturnValue);
                             }
                             NCheckResponse<PersonUpdateData> responsePersonUpdate = null;
-                            var supportDoSynchrocalulation = !ApplicationUtils.IsServerCompetible(oSettings.RegistrationInfo.ServiceInfo.MinClientVersion) || String.Compare(ApplicationUtils.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0;
+                            var supportDoSynchrocalulation = !clientInfo.IsServerCompetible(oSettings.RegistrationInfo.ServiceInfo.MinClientVersion) || String.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0;
                             if (supportDoSynchrocalulation)
                             {
                                 responsePersonUpdate = oNCheckRemoteService.GetPersonUpdates(person.SystemId, true, true);
@@ -76,13 +76,13 @@ namespace CyviLin.Domain
                                 var authenticationData = responsePersonUpdate.ReturnValue?.AuthenticationData;
                                 if (supportDoSynchrocalulation && authenticationData != null)
                                 {
-                                    if (BiometricExtractor != null)
+                                    if (biometricService != null)
                                     {
-                                        BiometricType[] biometricModalities = { BiometricType.Generic, BiometricType.FINGER, BiometricType.FACE };
-                                        var biometricData = authenticationData?.Where(x => biometricModalities.Contains(x.AuthenticationMethod)).ToList();
+                                        BiometricType[] biometricModalities = { BiometricType.IRIS, BiometricType.FINGER, BiometricType.FACE };
+                                        var biometricData = authenticationData?.Where(x => biometricModalities.Contains(x.Modality)).ToList();
                                         if (biometricData?.Count > 0)
                                         {
-                                            BiometricExtractor.Extract(authenticationData);
+                                            biometricService.Extract(authenticationData);
                                         }
                                     }
                                     else
@@ -146,7 +146,7 @@ namespace CyviLin.Domain
                         foreach (var serverPerson in response.ReturnValue.Data)
                         {                            
                             var serverPersonId = serverPerson.PersonID;
-                            using (var localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(ApplicationUtils, oSettings), ApplicationUtils.Application))
+                            using (var localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, oSettings), clientInfo.Application))
                             {
                                 using (var transaction = localDbContext.Database.BeginTransaction())
                                 { 
@@ -425,7 +425,7 @@ namespace CyviLin.Domain
 
                         logger.Info("Write person updates to databse finished");
 
-                        using (var localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(ApplicationUtils, oSettings), ApplicationUtils.Application))
+                        using (var localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, oSettings), clientInfo.Application))
                         {
                             foreach (var p in modifiedPersons)
                             {
@@ -444,16 +444,16 @@ namespace CyviLin.Domain
                             }
                         };
 
-                        EventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(currentThread);
+                        eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(currentThread);
 
                         pageCount = response.ReturnValue.TotalPages;
-                        long? userCount = GetTotalRecordCountInPersonTable();
-                        EventAggregator.GetEvent<SyncedUserCountChangeEvent>().Publish(userCount);                        
+                        long? userCount = UserCount();
+                        eventAggregator.GetEvent<SyncedUserCountChangeEvent>().Publish(userCount);                        
                         if (pageCount > 1)
                         {
                             double progressOffset = (double)30 / pageCount;
-                            progress += progressOffset;
-                            UpdateMemberUpdateProgress(progress);
+                            OperationProgress += progressOffset;
+                            UpdateUIProgress(OperationProgress);
                         }
                         page++;
                         if (!serverSyncSucess)
@@ -465,7 +465,7 @@ namespace CyviLin.Domain
                             break;
                         }
 
-                        if (PublishPropertiesChagedEvent || IsTimeOut)
+                        if (IsSyncRequestPending || isSyncTimeout)
                         {                            
                             logger.Info("returning from person update due to pending sync or sync time out");
                             oSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson = requestEndDate;

@@ -20,7 +20,7 @@ namespace CyviLin.Domain
         /// </summary>
         private void OldSync()
         {
-            OnSyncData(SyncOption.None);
+            ManualDataSync(SyncOption.ALL_ENTITIES);
         }
 
         #endregion

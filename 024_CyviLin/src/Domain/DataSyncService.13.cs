@@ -4,6 +4,7 @@ using System.Timers;
 using System.Xaml;
 using Microsoft.EntityFrameworkCore;
 using NCheck.Core.Model;
+using NCheckDatabase;
 using Microsoft.Extensions.DependencyInjection;
 using Prism.Ioc;
 using Prism.Regions;
@@ -16,7 +17,7 @@ namespace CyviLin.Domain
         /// <summary>
         /// kod do syncowania danych
         /// </summary>
-        private void SyncPassAssignment(Pass dbPass, PassAssignment x)
+        private void SyncPassAssignment(LocalDbContext context, Pass dbPass, PassAssignment x)
         {
             var dbAssignment = dbPass.PassAssignments.FirstOrDefault(xdb => x.SystemId != null && x.SystemId.Equals(xdb.SystemId));
             var person = context.People.FirstOrDefault(p => p.EmployeeCode.Equals(x.Person.EmployeeCode));
@@ -46,7 +47,7 @@ namespace CyviLin.Domain
                 return;
             }
 
-            Log.Error(string.Format("Pass is assigned to unknown person ({0})", x.Person.EmployeeCode));
+            logger.Error(string.Format("Pass is assigned to unknown person ({0})", x.Person.EmployeeCode));
         }
     }
 }

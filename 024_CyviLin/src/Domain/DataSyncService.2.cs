@@ -26,7 +26,7 @@ namespace CyviLin.Domain
                 {
                     return;
                 }
-                using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_client, settings), _client.Application))
+                using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using var transaction = db.Database.BeginTransaction();
                     try
@@ -71,7 +71,7 @@ namespace CyviLin.Domain
                 {
                     return;
                 }
-                using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_client, settings), _client.Application))
+                using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using var transaction = db.Database.BeginTransaction();
                     try
@@ -113,7 +113,7 @@ namespace CyviLin.Domain
             try
             {
                 NCheckResponse<List<SyncEventlogView>> response = remoteService.GetPersonEventlogViewUpdates(lastUpdate);
-                using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(_client, settings), _client.Application))
+                using (LocalDbContext db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using var ts = db.Database.BeginTransaction();
                     Common.UI.EventAggregators.UpdateResultViewInfoCollection editResult = new Common.UI.EventAggregators.UpdateResultViewInfoCollection();
@@ -148,7 +148,7 @@ namespace CyviLin.Domain
                         editResult.EditedEvents.Clear();
                         editResult.DeletedEvents.Clear();
                     }
-                    _eventAggregator.GetEvent<UpdateResultViewEvent>().Publish(editResult);
+                    eventAggregator.GetEvent<UpdateResultViewEvent>().Publish(editResult);
                 }
             }
             catch (Exception ex)
@@ -283,9 +283,9 @@ namespace CyviLin.Domain
         void ResetRosterItem(List<DeviceUpdate> deviceUpdates)
         {
             //同步
-            progress = 60;
-            ProgressChanged(progress);
-            var diTimeGroup = deviceUpdates.Where(x => x.table == "RosterItem").FirstOrDefault();
+            OperationProgress = 60;
+            UpdateUIProgress(OperationProgress);
+            var diTimeGroup = deviceUpdates.Where(x => x.deviceUpdateKey == DeviceUpdateKey.ROSTER_ITEM).FirstOrDefault();
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (diTimeGroup != null && settings.RegistrationInfo != null)
             {
@@ -305,16 +305,16 @@ namespace CyviLin.Domain
         void ResetRoster(List<DeviceUpdate> deviceUpdates)
         {
             //同步
-            progress = 55;
-            ProgressChanged(progress);
-            var diTimeGroup = deviceUpdates.Where(x => x.table == "Roster").FirstOrDefault();
+            OperationProgress = 55;
+            UpdateUIProgress(OperationProgress);
+            var diTimeGroup = deviceUpdates.Where(x => x.deviceUpdateKey == DeviceUpdateKey.ROSTER).FirstOrDefault();
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (diTimeGroup != null && settings.RegistrationInfo != null)
             {
                 settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 if (DateTime.Compare(diTimeGroup.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseRoster) != 0)
                 {
-                    if (CompareRosterTime(GetTimeSettings(diTimeGroup.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseRoster)))
+                    if (SyncRostersFromCentral(GetTimeSettings(diTimeGroup.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseRoster)))
                     {
                         settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseRoster = diTimeGroup.lastUpdate;
                         ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;
@@ -334,16 +334,16 @@ namespace CyviLin.Domain
         void ResetShift(List<DeviceUpdate> deviceUpdates)
         {
             //同步
-            progress = 50;
-            ProgressChanged(progress);
-            var diTimeGroup = deviceUpdates.Where(x => x.table == "Shift").FirstOrDefault();
+            OperationProgress = 50;
+            UpdateUIProgress(OperationProgress);
+            var diTimeGroup = deviceUpdates.Where(x => x.deviceUpdateKey == DeviceUpdateKey.SHIFT).FirstOrDefault();
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             if (diTimeGroup != null && settings.RegistrationInfo != null)
             {
                 settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 if (DateTime.Compare(diTimeGroup.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseShift) != 0)
                 {
-                    if (CompareShiftTime(GetTimeSettings(diTimeGroup.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseShift)))
+                    if (SyncTasksFromCentral(GetTimeSettings(diTimeGroup.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseShift)))
                     {
                         settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseShift = diTimeGroup.lastUpdate;
                         ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;

@@ -29,12 +29,12 @@ namespace CyviLin.Domain
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ObsoleteMethod800(List<DeviceUpdate> rosterAndDevice )
         {
-            var deviceUpdate = rosterAndDevice?.Where(x => x.deviceUpdate).FirstOrDefault();
+            var deviceUpdate = rosterAndDevice?.Where(x => x.deviceUpdateKey == DeviceUpdateKey.DEVICE).FirstOrDefault();
 
             if (deviceUpdate != null)
             {
                 var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-                var _remoteService = ContainerLocator.Container.Resolve<INCheckService>(NCheckServiceFlag.NCheckRemoteService);
+                var _remoteService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
 
                 if (_remoteService == null || settings.RegistrationInfo == null)
                 {
@@ -47,7 +47,7 @@ namespace CyviLin.Domain
 
                     if (syncDevice != null && syncDevice.StatusCode == NCheckResponseStatus.SUCCESS && syncDevice.ReturnValue != null)
                     {
-                        using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
+                        using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                         {
                             using (var transaction = _dbContext.Database.BeginTransaction())
                             {
@@ -71,17 +71,17 @@ namespace CyviLin.Domain
 
                                         if (deviceEntry.Location != null)
                                         {
-                                            databaseDevice.Location = CreateOrUpdateLocation(_dbContext, deviceEntry.Location);
+                                            databaseDevice.Location = InsertPhysicalLocationClient(_dbContext, deviceEntry.Location);
                                         }
 
                                         if (deviceEntry.UserGroup != null)
                                         {
-                                            databaseDevice.UserGroup = CreateOrUpdateUserGroup(_dbContext, deviceEntry.UserGroup);
+                                            databaseDevice.UserGroup = InsertUserGroupClient(_dbContext, deviceEntry.UserGroup);
                                         }
 
                                         if (deviceEntry.Person != null)
                                         {
-                                            databaseDevice.Person = CreateOrUpdatePerson(_dbContext, deviceEntry.Person);
+                                            databaseDevice.Person = InsertPersonClient(_dbContext, deviceEntry.Person);
                                         }
 
                                         _dbContext.SaveChanges();
@@ -91,15 +91,15 @@ namespace CyviLin.Domain
                                 }
                                 catch (Exception e)
                                 {
-                                    _logger.Error("Offline update rosters failed");
-                                    _logger.Error(e);
+                                    logger.Error("Offline update rosters failed");
+                                    logger.Error(e);
                                 
                                     transaction.Rollback();
                                 }
                             }
                         }
 
-                        if (UpdateDeviceConfigurationSettings(syncDevice.ReturnValue?.Peripherals, syncDevice.ReturnValue?.DefaultConfiguration))
+                        if (UpdatePeripheralsAndConfigurations(syncDevice.ReturnValue?.Peripherals, syncDevice.ReturnValue?.DefaultConfiguration))
                         {
                             settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseDevice = deviceUpdate.lastUpdate;
                             ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;
@@ -114,14 +114,14 @@ namespace CyviLin.Domain
                             Response = syncDevice
                         };
 
-                        _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(devicePayload);
+                        eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(devicePayload);
                     }
                     else
                     {
-                        _logger.Error("Get device failed");
+                        logger.Error("Get device failed");
                         if (syncDevice != null)
                         {
-                            _logger.Error(syncDevice.StatusCode.ToString());
+                            logger.Error(syncDevice.StatusCode.ToString());
                         }
                     }
                 }
@@ -140,7 +140,7 @@ namespace CyviLin.Domain
             bool ret = true;
             try
             {
-                using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
+                using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (var transaction = _dbContext.Database.BeginTransaction())
                     {
@@ -173,8 +173,8 @@ namespace CyviLin.Domain
                         catch (Exception e)
                         {
                             ret = false;
-                            _logger.Error(e);
-                            _logger.Error("Failed to update device configurations");
+                            logger.Error(e);
+                            logger.Error("Failed to update device configurations");
                         
                             transaction.Rollback();
                         }
@@ -184,7 +184,7 @@ namespace CyviLin.Domain
             catch (Exception e)
             {
                 ret = false;
-                _logger.Error(e);
+                logger.Error(e);
             }
 
             return ret;
@@ -193,58 +193,58 @@ namespace CyviLin.Domain
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ObsoleteMethod46(SyncOption syncOption)
         {
-            if (syncOption.HasFlag(SyncOption.UploadOnly) || syncOption.HasFlag(SyncOption.SimpleSync))
+            if (syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER) || syncOption.HasFlag(SyncOption.ALL_ENTITIES))
             {
-                if (_syncingInProgress || _syncTimeOutPending)
+                if (IsSyncRequestPending || isSyncTimeout)
                 {
-                    _logger.Info("returning due to pending sync or sync time out");
+                    logger.Info("returning due to pending sync or sync time out");
                     return;
                 }
 
                 const int step = 16;
-                PublishSyncPercentage(_syncPercentage);
-                UploadOfflineCheckinCheckOut();
+                UpdateUIProgress(OperationProgress);
+                SyncEventLogs();
 
-                if (_syncingInProgress || _syncTimeOutPending)
+                if (IsSyncRequestPending || isSyncTimeout)
                 {
-                    _logger.Info("returning due to pending sync or sync time out");
+                    logger.Info("returning due to pending sync or sync time out");
                     return;
                 }
 
-                _syncPercentage = _syncPercentage + step;
-                PublishSyncPercentage(_syncPercentage);
-                UploadOfflineEnrollment();
+                OperationProgress = OperationProgress + step;
+                UpdateUIProgress(OperationProgress);
+                SyncPersonsFromClientToServer();
 
-                if (_syncingInProgress || _syncTimeOutPending)
+                if (IsSyncRequestPending || isSyncTimeout)
                 {
-                    _logger.Info("returning due to pending sync or sync time out");
+                    logger.Info("returning due to pending sync or sync time out");
                     return;
                 }
 
-                _syncPercentage = _syncPercentage + step;
-                PublishSyncPercentage(_syncPercentage);
+                OperationProgress = OperationProgress + step;
+                UpdateUIProgress(OperationProgress);
 
-                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
+                if (string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                 {
-                    this.DownloadEventLogsForBridge();
+                    this.DownloadEventLogs();
                     
                 }
                 else
                 {
-                    UploadUnIdentifiedEventLog();
+                    UploadUnidentifiedEventLogs();
                 }
 
-                _syncPercentage = 50;
-                PublishSyncPercentage(_syncPercentage);
+                OperationProgress = 50;
+                UpdateUIProgress(OperationProgress);
 
-                if (_syncingInProgress|| _syncTimeOutPending)
+                if (IsSyncRequestPending|| isSyncTimeout)
                 {
-                    _logger.Info("returning due to pending sync or sync time out");
+                    logger.Info("returning due to pending sync or sync time out");
                     return;
                 }
 
 
-                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
+                if (string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                 {
                     this.UploadUnIdentifiedEventLogForBridge();
                     
@@ -262,18 +262,18 @@ namespace CyviLin.Domain
         private void UploadUnIdentifiedEventLogForBridge()
         {
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            var _remoteService = ContainerLocator.Container.Resolve<INCheckService>(NCheckServiceFlag.NCheckRemoteService);
+            var _remoteService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
 
             if (_remoteService == null || settings.RegistrationInfo == null)
             {
                 return;
             }
 
-            _logger.Info("Synchronizing Unidentified Event Logs From Client To Server");
+            logger.Info("Synchronizing Unidentified Event Logs From Client To Server");
             try
             {
                 List<NCheck.Core.Model.UnIdentifiedEventLog> logs = new List<NCheck.Core.Model.UnIdentifiedEventLog>();
-                using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
+                using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     logs.AddRange(_dbContext.UnidentifiedEventLogs.Include("Person").Include(x=>x.CloseMatchData).ThenInclude(x=>x.Person).Where(x=> x.SyncStatus == NCheck.Core.Model.SyncStatus.SUCCESS).ToList());
                 }
@@ -284,7 +284,7 @@ namespace CyviLin.Domain
                     foreach (var unidentifiedEventLog in logs)
                     {
                         var unidentifiedEventIdData = new List<NCheck.Core.Model.UnIdentifiedIdData>();
-                        using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
+                        using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                         {
                             unidentifiedEventIdData = _dbContext.UnIdentifiedIdData.Include("Peripheral").Where(x => x.UnIdentifiedEventLogID == unidentifiedEventLog.UnIdentifiedEventLogID).ToList();
                         }
@@ -312,11 +312,11 @@ namespace CyviLin.Domain
                             ErrorEventType = unidentifiedEventLog.ErrorEventType //Use the same saved value as was unidentified
                         };
 
-                        if (unidentifiedEventLog.ErrorEventType == NCheck.Core.Model.ErrorEventType.EmployeeCodeIdentification && person != null)
+                        if (unidentifiedEventLog.ErrorEventType == NCheck.Core.Model.ErrorEventType.VerificationFailed && person != null)
                         {
                             registerEventData.EmployeeCode = person.EmployeeCode; //Exists only if the failure was due to employee code identification
                         }
-                        else if (unidentifiedEventLog.ErrorEventType == NCheck.Core.Model.ErrorEventType.BridgeFacePartiallyLostWithMatchData)
+                        else if (unidentifiedEventLog.ErrorEventType == NCheck.Core.Model.ErrorEventType.CloseMatching)
                         {
                             registerEventData.MatchingDetails = new List<NCheck.Core.Model.MatchingDetails>();
 
@@ -335,12 +335,12 @@ namespace CyviLin.Domain
 
                         if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
-                            _logger.Info("Synchronizing unidentified event id data From Client To Server");
+                            logger.Info("Synchronizing unidentified event id data From Client To Server");
                             Task.Run(() =>
                             {
                             });
 
-                            using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, settings), _clientInfo.Application))
+                            using (var _dbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                             {
                                 using (var transaction = _dbContext.Database.BeginTransaction())
                                 {
@@ -357,8 +357,8 @@ namespace CyviLin.Domain
                                     }
                                     catch (Exception e)
                                     {
-                                        _logger.Error("Offline update unidentified event log failed");
-                                        _logger.Error(e);
+                                        logger.Error("Offline update unidentified event log failed");
+                                        logger.Error(e);
 
                                         transaction.Rollback();
                                     }
@@ -367,21 +367,21 @@ namespace CyviLin.Domain
                         }
                         else
                         {
-                            _logger.Error($"{ret.StatusCode}");
+                            logger.Error($"{ret.StatusCode}");
                         }
                     }
 
                 }
                 else
                 {
-                    _logger.Info("No unidentified event logs to sync to server");
+                    logger.Info("No unidentified event logs to sync to server");
                 }
             }
             catch (Exception e)
             {
-                _logger.Error(e);
+                logger.Error(e);
             }
-            _logger.Info("Synchronizing Unidentified Event Logs From Client To Server finished");
+            logger.Info("Synchronizing Unidentified Event Logs From Client To Server finished");
         }
     }
 }

@@ -19,11 +19,11 @@ namespace CyviLin.Domain
             var settings = container.Resolve<INCheckSettings>().Settings;
             var service = container.Resolve<INCheckService>("NCheckRemoteService");
             if (service == null || settings.RegistrationInfo == null) return;
-            LOG.Info("Synchronizing Event Logs From Client To Server");
+            logger.Info("Synchronizing Event Logs From Client To Server");
             try
             {
                 var offlineLogs = new List<EventLog>();
-                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(Client, settings), Client.Application))
+                using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     offlineLogs.AddRange(ctx.EventLogs.Include("Person").Where(x => x.SyncStatus == SyncStatus.PENDING && x.IsDeleted == true).OrderBy(x => x.EventTime));
                 }
@@ -45,7 +45,7 @@ namespace CyviLin.Domain
                         var response = service.UpdateEventLogToServer(epv, true);
                         if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
-                            using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(Client, settings), Client.Application))
+                            using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                             {
                                 using (var transaction = ctx.Database.BeginTransaction())
                                 {
@@ -73,8 +73,8 @@ namespace CyviLin.Domain
                                     }
                                     catch (Exception ex)
                                     {
-                                        LOG.Error("Offline update event log failed");
-                                        LOG.Error(ex);
+                                        logger.Error("Offline update event log failed");
+                                        logger.Error(ex);
                                         transaction.Rollback();
                                         continue;
                                     }
@@ -84,17 +84,17 @@ namespace CyviLin.Domain
                             }
                         }
                         else
-                            LOG.Error(response?.StatusCode);
+                            logger.Error(response?.StatusCode);
                     }
                 }
             }
             catch (Exception ex)
             {
-                LOG.Error(ex);
+                logger.Error(ex);
             }
-            LOG.Info("Synchronizing deleted Event Logs From Client To Server finished");
+            logger.Info("Synchronizing deleted Event Logs From Client To Server finished");
             //Synchronize System Params Location to server
-            SynchronizeDeviceLocationToServer();
+            SyncLocalDeviceChanges();
         }
 
         #region 编辑
@@ -107,7 +107,7 @@ namespace CyviLin.Domain
                 var person = eventLog.Person;
                 if (person == null)
                 {
-                    LOG.Error("Failed to update event log");
+                    logger.Error("Failed to update event log");
                     return false;
                 }
                 //再改原始数据
@@ -172,7 +172,7 @@ namespace CyviLin.Domain
             }
             catch (Exception)
             {
-                LOG.Error("Error occured while updateing event");
+                logger.Error("Error occured while updateing event");
                 return false;
             }
         }

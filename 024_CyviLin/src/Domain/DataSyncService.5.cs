@@ -22,11 +22,11 @@ namespace CyviLin.Domain
             var nCheckRemoteService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
             if (nCheckRemoteService == null || settings.RegistrationInfo == null)
                 return;
-            WuIuQDcZHq.Info("Synchronizing Un Identified Data From Client To Server");
+            logger.Info("Synchronizing Un Identified Data From Client To Server");
             try
             {
                 List<UnIdentifiedEventLog> unidentifiedEventLogs = null;
-                using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     unidentifiedEventLogs = db.UnidentifiedEventLogs.Include("Person").Where(x => (int)x.SyncStatus == (int)SyncStatus.PENDING
                     && x.timeLocal > DateTime.Now.AddMinutes(-1 * 1 * 60))
@@ -34,7 +34,7 @@ namespace CyviLin.Domain
                 }
                 if (!(unidentifiedEventLogs != null && unidentifiedEventLogs.Count > 0))
                 {
-                    WuIuQDcZHq.Info("No Un Identified Data to sync to server");
+                    logger.Info("No Un Identified Data to sync to server");
                     return;
                 }
                 foreach (var unidentifiedEvent in unidentifiedEventLogs)
@@ -56,7 +56,7 @@ namespace CyviLin.Domain
                     };
                     syncEventLogData.UnIdentifiedIdData = new List<SyncUnIdentifiedIdDataView>();
                     List<UnIdentifiedIdData> uiids = null;
-                    using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                    using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                     {
                         uiids = db.UnIdentifiedIdData
                         .Include(x => x.Peripheral).Include(x => x.ComplianceValues)
@@ -80,26 +80,26 @@ namespace CyviLin.Domain
                     var response = nCheckRemoteService.UpdateUnidentifiedEventlog(syncEventLogData);
                     if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
-                        using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                        using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                         {
                             try
                             {
                                 db.UnidentifiedEventLogs.Attach(unidentifiedEvent);
                                 unidentifiedEvent.SyncStatus = SyncStatus.SUCCESS;
                                 db.SaveChanges();
-                                WuIuQDcZHq.Info("Successfully uploaded unidentified event log");
+                                logger.Info("Successfully uploaded unidentified event log");
                             }
                             catch (Exception e)
                             {
-                                WuIuQDcZHq.Error("Failed to upload unidentified event log");
-                                WuIuQDcZHq.Error(e);
+                                logger.Error("Failed to upload unidentified event log");
+                                logger.Error(e);
                             }
                         }
                         continue;
                     }
-                    WuIuQDcZHq.Error("Failed to upload unidentified event log");
+                    logger.Error("Failed to upload unidentified event log");
                 }
-                using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     db.Database.ExecuteSqlRaw("DELETE FROM ComplianceValues WHERE UnIdentifiedIdDataID in(select  eid.UnidentifiedIdDataID from UnIdentifiedIdData eid INNER JOIN UnidentifiedEventLogs el ON eid.UnIdentifiedEventLogID=el.UnIdentifiedEventLogID where el.timeLocal< {0} )", DateTime.Now.Date.AddMinutes(-60));
                     db.Database.ExecuteSqlRaw("DELETE FROM UnIdentifiedIdData WHERE UnIdentifiedEventLogID in(select  UnIdentifiedEventLogID from UnidentifiedEventLogs where timeLocal < {0} )", DateTime.Now.Date.AddMinutes(-60));
@@ -109,14 +109,14 @@ namespace CyviLin.Domain
             }
             catch (Exception e)
             {
-                WuIuQDcZHq.Error(e);
+                logger.Error(e);
             }
-            WuIuQDcZHq.Info("Synchronizing Un Identified Data From Client To Server finished");
+            logger.Info("Synchronizing Un Identified Data From Client To Server finished");
         }
 
         private void UpdateUIProgress(double progression)
         {
-            wcwuD5DX3J.GetEvent<SyncDataProgressChangeEvent>().Publish(progression);
+            eventAggregator.GetEvent<SyncDataProgressChangeEvent>().Publish(progression);
             System.Threading.Thread.Sleep(200);
         }
 
@@ -127,7 +127,7 @@ namespace CyviLin.Domain
             if (syncInterval <= 0)
                 syncInterval = 5;
             var eventTill = DateTime.Now.AddSeconds(syncInterval);
-            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
             {
                return db.EventLogs.Where(x => (int)x.SyncStatus == (int)NCheck.Core.Model.SyncStatus.PENDING && x.EventTimeLocal < eventTill)
                     .Select(events => events).Count()

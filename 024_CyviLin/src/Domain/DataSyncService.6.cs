@@ -20,7 +20,7 @@ namespace CyviLin.Domain
       
         private void SyncEventLogs()
         {
-            var events = GetEventLogs();
+            var events = GetOffLineEvents();
 
             var service = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
             if (service == null)
@@ -53,8 +53,8 @@ namespace CyviLin.Domain
 
                                 List<EventIdData> rlstEvents = null;
                                 using (var db = new LocalDbContext(
-                                               DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
-                                               rpuuOvaIx2.Application))
+                                               DbHelper.GetCurrentDbPath(clientInfo, settings),
+                                               clientInfo.Application))
                                 {
                                     rlstEvents = db.EventIdData
                                         .Where(x => x.EventLogID == syncEventLog.EventlogID)
@@ -80,11 +80,11 @@ namespace CyviLin.Domain
 
                                         if (res != null && res.StatusCode == NCheckResponseStatus.SUCCESS)
                                         {
-                                            WuIuQDcZHq.Info($"Sync event id data success");
+                                            logger.Info($"Sync event id data success");
                                         }
                                         else
                                         {
-                                            WuIuQDcZHq.Info($"Sync event id data failed for {syncEventLog.EventlogID}");
+                                            logger.Info($"Sync event id data failed for {syncEventLog.EventlogID}");
                                         }
                                     }
                                 }
@@ -96,15 +96,15 @@ namespace CyviLin.Domain
                         }
                         catch (Exception ex)
                         {
-                            WuIuQDcZHq.Error($"Offline update event log failed : {syncEventLog.EventlogID}");
-                            WuIuQDcZHq.Error(ex);
+                            logger.Error($"Offline update event log failed : {syncEventLog.EventlogID}");
+                            logger.Error(ex);
 
                         }
                     }
 
                     using (var db = new LocalDbContext(
-                                DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
-                                rpuuOvaIx2.Application))
+                                DbHelper.GetCurrentDbPath(clientInfo, settings),
+                                clientInfo.Application))
                     {
 
                         var syncEventIdList = events.Where((t, i) =>
@@ -137,8 +137,8 @@ namespace CyviLin.Domain
         private void DeletePerson(string personSystemId, Settings settings)
         {
             var personid = (long)-1;
-            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
-                                                rpuuOvaIx2.Application))
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings),
+                                                clientInfo.Application))
             {
                 var person = db.People.FirstOrDefault(x => x.SystemId.Equals(personSystemId));
                 if (person != null)
@@ -165,7 +165,7 @@ namespace CyviLin.Domain
         private void SyncOfflineEventLog()
         {
 
-            WuIuQDcZHq.Info($"Synchronizing Event Logs From Client To Server");
+            logger.Info($"Synchronizing Event Logs From Client To Server");
             try
             {
                 var settings =
@@ -178,8 +178,8 @@ namespace CyviLin.Domain
 
                 int eventLogCount = 0;
                 using (var db = new LocalDbContext(
-                                DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
-                                rpuuOvaIx2.Application))
+                                DbHelper.GetCurrentDbPath(clientInfo, settings),
+                                clientInfo.Application))
                 {
                     eventLogCount = db.EventLogs.Count();
                 }
@@ -187,8 +187,8 @@ namespace CyviLin.Domain
                 if (eventLogCount > 0)
                 {
                     var localEventLogsList = new List<EventLogPairView>();
-                    var outofPlantEventLogsList = FetchLocalOfflineEventLogs();
-                    var inPlantEventLogsList = FetchLocalInPlantOfflineEventLogs();
+                    var outofPlantEventLogsList = GetOffLineEventPairs();
+                    var inPlantEventLogsList = GetAllDirtyEventLogPairs();
 
                     localEventLogsList.AddRange(outofPlantEventLogsList);
                     localEventLogsList.AddRange(inPlantEventLogsList);
@@ -201,8 +201,8 @@ namespace CyviLin.Domain
                         if (response1.StatusCode == NCheckResponseStatus.SUCCESS   )
                         {
                             using (var db = new LocalDbContext(
-                                                                DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings),
-                                                                rpuuOvaIx2.Application))
+                                                                DbHelper.GetCurrentDbPath(clientInfo, settings),
+                                                                clientInfo.Application))
                             {
                                 using (var transaction = db.Database.BeginTransaction())
                                 {
@@ -227,8 +227,8 @@ namespace CyviLin.Domain
                                     }
                                     catch (Exception exe)
                                     {
-                                        WuIuQDcZHq.Error("Offline update event log failed");
-                                        WuIuQDcZHq.Error(exe);
+                                        logger.Error("Offline update event log failed");
+                                        logger.Error(exe);
                                         transaction.Rollback();
                                     }
                                 }
@@ -236,7 +236,7 @@ namespace CyviLin.Domain
                         }
                         else
                         {
-                            WuIuQDcZHq.Error(response1.StatusCode);
+                            logger.Error(response1.StatusCode);
                         }
                         
 
@@ -246,7 +246,7 @@ namespace CyviLin.Domain
                             var eventIdsOut = new List<EventIdData>();
 
                             using (var db = new LocalDbContext(
-                                    DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                                    DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                             {
                                 using (var transaction = db.Database.BeginTransaction())
                                 {
@@ -272,8 +272,8 @@ namespace CyviLin.Domain
                                     }
                                     catch (Exception exe)
                                     {
-                                        WuIuQDcZHq.Error("Offline update event log failed");
-                                        WuIuQDcZHq.Error(exe);
+                                        logger.Error("Offline update event log failed");
+                                        logger.Error(exe);
                                         transaction.Rollback();
                                     }
                                 }
@@ -286,11 +286,11 @@ namespace CyviLin.Domain
                                 if (response != null
                                     && response.StatusCode == NCheckResponseStatus.SUCCESS)
                                 {
-                                    WuIuQDcZHq.Info($"Sync event id data success");
+                                    logger.Info($"Sync event id data success");
                                 }
                                 else
                                 {
-                                    WuIuQDcZHq.Info($"Sync event id data failed");
+                                    logger.Info($"Sync event id data failed");
                                 }
                             }
 
@@ -301,30 +301,30 @@ namespace CyviLin.Domain
                                 if (response != null
                                     && response.StatusCode == NCheckResponseStatus.SUCCESS)
                                 {
-                                    WuIuQDcZHq.Info($"Sync event id data success");
+                                    logger.Info($"Sync event id data success");
                                 }
                                 else
                                 {
-                                    WuIuQDcZHq.Info($"Sync event id data failed");
+                                    logger.Info($"Sync event id data failed");
                                 }
                             }
                         }
                         else
                         {
-                            WuIuQDcZHq.Error("Error occurred. Ret value null");
+                            logger.Error("Error occurred. Ret value null");
                         }
                     }
                 }
                 else
                 {
-                    WuIuQDcZHq.Info($"No event logs to sync to server");
+                    logger.Info($"No event logs to sync to server");
                 }
             }
             catch (Exception exc)
             {
-                WuIuQDcZHq.Error(exc);
+                logger.Error(exc);
             }
-            WuIuQDcZHq.Info($"Synchronizing Event Logs From Client To Server finished");
+            logger.Info($"Synchronizing Event Logs From Client To Server finished");
         }
     }
 }

@@ -26,7 +26,7 @@ namespace CyviLin.Domain
                 return new List<SyncEventlogView>();
             }
 
-            LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application);
+            LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application);
 
 
             int syncEventAge = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SYNC_EVENT_TIME_THRESHOLD, 5);
@@ -84,7 +84,7 @@ namespace CyviLin.Domain
                 return new List<EventLogPairView>();
             }
 
-            LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application);
+            LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application);
 
             int syncEventAge = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SYNC_EVENT_TIME_THRESHOLD, 5);
 
@@ -164,7 +164,7 @@ namespace CyviLin.Domain
             {
                 return new List<EventLogPairView>();
             }
-            LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application);
+            LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application);
 
             int syncEventAge = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.SYNC_EVENT_TIME_THRESHOLD, 5);
             if (syncEventAge <= 0)
@@ -250,12 +250,12 @@ namespace CyviLin.Domain
             {
                 return;
             }
-            WuIuQDcZHq.Info($"Synchronizing Persons From Client To Server");
+            logger.Info($"Synchronizing Persons From Client To Server");
 
             try
             {
                 List<Person> persons = new List<Person>();
-                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application))
+                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application))
                 {
                     persons = context.People.Where(x => x.SyncStatus == NCheck.Core.Model.SyncStatus.PENDING).ToList<Person>();
                 }
@@ -266,7 +266,7 @@ namespace CyviLin.Domain
 
                     if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
-                        using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application))
+                        using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application))
                         {
                             using (var transaction = context.Database.BeginTransaction())
                             {
@@ -306,8 +306,8 @@ namespace CyviLin.Domain
                                 }
                                 catch (Exception ex)
                                 {
-                                    WuIuQDcZHq.Error($"Offline update person from clent to server failed");
-                                    WuIuQDcZHq.Error(ex);
+                                    logger.Error($"Offline update person from clent to server failed");
+                                    logger.Error(ex);
                                     transaction.Rollback();
                                 }
                             }
@@ -315,19 +315,19 @@ namespace CyviLin.Domain
                     }
                     else if (ret.StatusCode == NCheckResponseStatus.INVALID_PARAMETERS || ret.StatusCode == NCheckResponseStatus.ALREADY_REGISTERED)
                     {
-                        DeleteInvalidPersonFromLocal(person.SystemId, localSettings);
+                        DeletePerson(person.SystemId, localSettings);
                     }
                     else
                     {
-                        WuIuQDcZHq.Error("failed to sync");
+                        logger.Error("failed to sync");
                     }
                 }
             }
             catch (Exception ex)
             {
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
-            WuIuQDcZHq.Info($"Synchronizing Persons From Client To Server finished");
+            logger.Info($"Synchronizing Persons From Client To Server finished");
 
         }
 
@@ -341,12 +341,12 @@ namespace CyviLin.Domain
             {
                 return;
             }
-            WuIuQDcZHq.Info($"Synchronizing to the Server: AUTHENTICATION_DATA");
+            logger.Info($"Synchronizing to the Server: AUTHENTICATION_DATA");
 
             try
             {
                 List<AuthenticationData> authenticationData = null;
-                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application))
+                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application))
                 {
                     authenticationData = context.AuthenticationData.Where(x => x.IsDeleted == true || x.SystemId == null).Include(x => x.Person).ToList();
                 }
@@ -354,7 +354,7 @@ namespace CyviLin.Domain
                 {
                     foreach (AuthenticationData authdata in authenticationData)
                     {
-                        WuIuQDcZHq.Info($" Synchronizing updated authentication data. person id : {authdata.PersonID}, id : {authdata.AuthenticationDataID} and system id : {authdata.SystemId}");
+                        logger.Info($" Synchronizing updated authentication data. person id : {authdata.PersonID}, id : {authdata.AuthenticationDataID} and system id : {authdata.SystemId}");
                         if (authdata.IsDeleted == true)
                         {
                             bool isDeleted = false;
@@ -375,16 +375,16 @@ namespace CyviLin.Domain
                             }
                             if (!isDeleted)
                             {
-                                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application))
+                                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application))
                                 {
                                     context.AuthenticationData.Remove(authdata);
                                     context.SaveChanges();
                                 }
-                                WuIuQDcZHq.Error($"Authentication data is deleted from server. id : {authdata.AuthenticationDataID} System id : {authdata.SystemId}");
+                                logger.Error($"Authentication data is deleted from server. id : {authdata.AuthenticationDataID} System id : {authdata.SystemId}");
                             }
                             else
                             {
-                                WuIuQDcZHq.Error($"Failed to delete authentication data from server. id : {authdata.AuthenticationDataID} System id : {authdata.SystemId}");
+                                logger.Error($"Failed to delete authentication data from server. id : {authdata.AuthenticationDataID} System id : {authdata.SystemId}");
                             }
                         }
                         else
@@ -393,7 +393,7 @@ namespace CyviLin.Domain
                             if (ret.StatusCode == NCheckResponseStatus.SUCCESS)
                             {
 
-                                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, localSettings), rpuuOvaIx2.Application))
+                                using (LocalDbContext context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, localSettings), clientInfo.Application))
                                 {
                                     context.AuthenticationData.Attach(authdata);
                                     authdata.SystemId = ret.ReturnValue.SystemId;
@@ -402,7 +402,7 @@ namespace CyviLin.Domain
                             }
                             else
                             {
-                                WuIuQDcZHq.Error($"Failed to sync authentication data. id : {authdata.AuthenticationDataID}  system id : {authdata.SystemId}");
+                                logger.Error($"Failed to sync authentication data. id : {authdata.AuthenticationDataID}  system id : {authdata.SystemId}");
                             }
                         }
                     }
@@ -410,9 +410,9 @@ namespace CyviLin.Domain
             }
             catch (Exception ex)
             {
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
-            WuIuQDcZHq.Info($"Synchronizing Authentication data From Client To Server finished");
+            logger.Info($"Synchronizing Authentication data From Client To Server finished");
         }
     }
 }

@@ -25,14 +25,14 @@ namespace CyviLin.Domain
                 return false;
             }
 
-            WuIuQDcZHq.Info("Synchronizing user groups from server to client");
+            logger.Info("Synchronizing user groups from server to client");
             bool result = true;
 
             try
             {
                 NCheckResponse<List<UserGroup>> updatedGroups = iNCheckService.GetUpdatedGroups(since);
 
-                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (Microsoft.EntityFrameworkCore.Storage.IDbContextTransaction transaction = localDbContext.Database.BeginTransaction())
                     {
@@ -102,8 +102,8 @@ namespace CyviLin.Domain
                         catch (Exception ex)
                         {
                             result = false;
-                            WuIuQDcZHq.Error("Offline update user groups failed");
-                            WuIuQDcZHq.Error(ex);
+                            logger.Error("Offline update user groups failed");
+                            logger.Error(ex);
                             transaction.Rollback();
                         }
                     }
@@ -112,10 +112,10 @@ namespace CyviLin.Domain
             catch (Exception ex)
             {
                 result = false;
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
 
-            WuIuQDcZHq.Info("Synchronizing user groups from server to client finished");
+            logger.Info("Synchronizing user groups from server to client finished");
             return result;
         }
 
@@ -129,14 +129,14 @@ namespace CyviLin.Domain
                 return false;
             }
 
-            WuIuQDcZHq.Info("Synchronizing user group memberships from server to client");
+            logger.Info("Synchronizing user group memberships from server to client");
             bool result = true;
 
             try
             {
                 NCheckResponse<List<SyncMembershipView>> updatedMemberships = iNCheckService.GetUpdatedMemberships(since);
 
-                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(rpuuOvaIx2, settings), rpuuOvaIx2.Application))
+                using (LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (Microsoft.EntityFrameworkCore.Storage.IDbContextTransaction transaction = localDbContext.Database.BeginTransaction())
                     {
@@ -184,8 +184,8 @@ namespace CyviLin.Domain
                         catch (Exception ex)
                         {
                             result = false;
-                            WuIuQDcZHq.Error("Offline update user group membership failed");
-                            WuIuQDcZHq.Error(ex);
+                            logger.Error("Offline update user group membership failed");
+                            logger.Error(ex);
                             transaction.Rollback();
                         }
                     }
@@ -194,10 +194,10 @@ namespace CyviLin.Domain
             catch (Exception ex)
             {
                 result = false;
-                WuIuQDcZHq.Error(ex);
+                logger.Error(ex);
             }
 
-            WuIuQDcZHq.Info("Synchronizing user group memberships from server to client finished");
+            logger.Info("Synchronizing user group memberships from server to client finished");
             return result;
         }
     }

@@ -9,6 +9,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Resources;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
+using NCheck.Core.Util.URLUtils;
 using NCheckDatabase;
 using NCheckDatabase.Utils;
 using Prism.Ioc;
@@ -30,7 +31,7 @@ namespace CyviLin.Domain
                 string message = string.Empty;
                 string description = string.Empty;
                 bool isWarning = false;
-                string clientVersion = _cacheData?.AppVersionString;
+                string clientVersion = clientInfo?.AppVersionString;
                 string serverVersion = settings?.RegistrationInfo?.ServiceInfo?.ServerVersion;
                 string minServerVersion = ServerClientVersionUtil.MinimumServerVersion;
                 string minClientVersion = settings?.RegistrationInfo?.ServiceInfo?.MinClientVersion;
@@ -53,9 +54,9 @@ namespace CyviLin.Domain
                         description = string.Format(Resource.ToolTipServerIncompatibility_Str, serverVersion, minServer);
                         isWarning = true;
                     }
-                    _logger.Info(message);
-                    _logger.Info(description);
-                    var warningEvent = _eventAggregator.GetEvent<WarningMessageChangeEvent>();
+                    logger.Info(message);
+                    logger.Info(description);
+                    var warningEvent = eventAggregator.GetEvent<WarningMessageChangeEvent>();
                     WarningMessageInfo warningInfo = isWarning
                         ? new WarningMessageInfo { Message = message, Description = description, IsWarning = isWarning }
                         : null;
@@ -64,8 +65,8 @@ namespace CyviLin.Domain
             }
             catch (Exception ex)
             {
-                _logger.Error(ex);
-                _logger.Error("Error when checking version incompatibility");
+                logger.Error(ex);
+                logger.Error("Error when checking version incompatibility");
             }
         }
 
@@ -89,10 +90,10 @@ namespace CyviLin.Domain
         {
             var settings = Container.Resolve<INCheckSettings>().Settings;
             if (settings.RegistrationInfo == null) return;
-            _logger.Info("Sync Device Changes");
+            logger.Info("Sync Device Changes");
             try
             {
-                _logger.Info("Saving service info");
+                logger.Info("Saving service info");
                 //update serviceinfo
                 if (pResp.ReturnValue.ServiceInfo != null)               
                 {
@@ -101,10 +102,10 @@ namespace CyviLin.Domain
                 }
                 if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
                 {
-                    _logger.Info("Checking version compatibility");
+                    logger.Info("Checking version compatibility");
                     DoCheckVersionCompatibility();
                 }
-                _logger.Info("Syncing service settings");
+                logger.Info("Syncing service settings");
                 
                 bool restrictCheckin = DeviceSettingsUtils.GetValueAndCovertFor<bool>
                             (ServiceSettingKey.DeviceAccessEnableRestrictCheckin);
@@ -113,9 +114,9 @@ namespace CyviLin.Domain
                             (ServiceSettingKey.OfflineEnableSyncClientDeviceState);
 
                 //if license is free we are in lite version do not need to sync
-                if (!_licensingService.IsFree())
+                if (!licensingService.IsFree())
                 {
-                    _logger.Info("Syncing local device changes");
+                    logger.Info("Syncing local device changes");
                     if (localChanges)
                     {
                         SyncLocalDeviceChanges();                       
@@ -130,8 +131,8 @@ namespace CyviLin.Domain
 
                     bool restrictCheckpointNew = DeviceSettingsUtils.GetValueAndCovertFor<bool>
                             (ServiceSettingKey.DeviceAccessEnableRestrictCheckin);
-                    LicenseConfig licenseConfig = LicenseConfig.ReadConfig(_cacheData.Application);
-                    DeviceUpdate dUpd = pResp.ReturnValue.DeviceUpdates?.Where(x => x.updateType == "all")?.FirstOrDefault();
+                    LicenseConfig licenseConfig = LicenseConfig.ReadConfig(clientInfo.Application);
+                    DeviceUpdate dUpd = pResp.ReturnValue.DeviceUpdates?.Where(x => x.deviceUpdateKey == DeviceUpdateKey.LICENSE)?.FirstOrDefault();
                     bool dbNeedsUpdate = dUpd != null && (DateTime.Compare(dUpd.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeServerAssignedLicense) > 0)|| !(restrictCheckin == restrictCheckpointNew);
                     bool haveOfflineLogs = licenseConfig.LicenseStatusLogs != null && licenseConfig.LicenseStatusLogs.Count > 0;
                     bool licenseModeChanged = restrictCheckpointNew && licenseConfig.LicenseMode == LicenseActivatioMode.TRIAL;
@@ -142,12 +143,12 @@ namespace CyviLin.Domain
                     }
                 }
 
-                _logger.Info("Syncing peripheral changes from server to client");              
+                logger.Info("Syncing peripheral changes from server to client");              
                 //update device settings
-                SyncDevices(pResp.ReturnValue.DeviceUpdates);
+                ObsoleteMethod800(pResp.ReturnValue.DeviceUpdates);
                 //after successfull update from server to client 
                 //update the restrictedlocation information for the client
-                _logger.Info("Syncing location restriction changes");
+                logger.Info("Syncing location restriction changes");
                 SyncLocationRestrictions(pResp.ReturnValue.DeviceUpdates);
                 
                 _syncInterval = 2;
@@ -155,52 +156,52 @@ namespace CyviLin.Domain
 
                 if (localChanges)
                 {
-                    _logger.Info("Offline enabled");
+                    logger.Info("Offline enabled");
                 }
                 else
                 {
-                    _logger.Info("Offline disabled");
+                    logger.Info("Offline disabled");
                 }
 
-                if (!_licensingService.IsFree())
+                if (!licensingService.IsFree())
                 { 
                     if (localChanges || _offlineLocallyEnabled)
                     {
-                        if (_pendingSyncClientToServer || _syncClientTimeOut)
+                        if (IsSyncRequestPending || isSyncTimeout)
                         {
-                            _logger.Info("returning due to pending sync or sync time out");
+                            logger.Info("returning due to pending sync or sync time out");
                             return;
                         }
-                        _logger.Info("Started Syncing client to server");
+                        logger.Info("Started Syncing client to server");
                         //sync new scans from offline database to the server                       
-                        SyncClientChangesToServer(syncOption);
-                        _logger.Info("Finished Syncing client to server");
-                        if (_pendingSyncClientToServer || _syncClientTimeOut)
+                        ObsoleteMethod46(syncOption);
+                        logger.Info("Finished Syncing client to server");
+                        if (IsSyncRequestPending || isSyncTimeout)
                         {
-                            _logger.Info("returning due to pending sync or sync time out");
+                            logger.Info("returning due to pending sync or sync time out");
                             return;
                         }
 
-                        _logger.Info("Started Syncing server to client");
-                        SyncServerChangesToClient(pResp.ReturnValue.DeviceUpdates, syncOption);//after sync new scans
-                        _logger.Info("Finished Syncing server to client");
+                        logger.Info("Started Syncing server to client");
+                        SyncRemoteChanges(pResp.ReturnValue.DeviceUpdates, syncOption);//after sync new scans
+                        logger.Info("Finished Syncing server to client");
                     }
-                    else if (string.Compare(_cacheData.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.STANDARD)) == 0)
+                    else if (string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                     {
-                        _logger.Info("Started Syncing server to client");
-                        SyncServerChangesToClient(pResp.ReturnValue.DeviceUpdates, syncOption);//after sync new scans
-                        _logger.Info("Finished Syncing server to client");
+                        logger.Info("Started Syncing server to client");
+                        SyncRemoteChanges(pResp.ReturnValue.DeviceUpdates, syncOption);//after sync new scans
+                        logger.Info("Finished Syncing server to client");
                     }
                     UserCount();
-                    _eventAggregator.GetEvent<SyncedUserCountChangeEvent>().Publish(_offlineLocallyEnabled ? UserCount() : null);
+                    eventAggregator.GetEvent<SyncedUserCountChangeEvent>().Publish(_offlineLocallyEnabled ? UserCount() : null);
                     _offlineLocallyEnabled = localChanges;
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error(ex);
+                logger.Error(ex);
             }
-            _logger.Info("Finished Sync Device Changes");
+            logger.Info("Finished Sync Device Changes");
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -211,15 +212,15 @@ namespace CyviLin.Domain
             long? userCount = null;
             try
             {
-                using (var locDbCtx = new LocalDbContext(DbHelper.GetCurrentDbPath(_cacheData, settings), _cacheData.Application))
+                using (var locDbCtx = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     userCount = locDbCtx.People.Count();
                 }
             }
             catch (Exception e1)
             {
-                _logger.Error("Failed to get user count");
-                _logger.Error(e1);
+                logger.Error("Failed to get user count");
+                logger.Error(e1);
             }
             return userCount;
         }
@@ -230,7 +231,7 @@ namespace CyviLin.Domain
             var settings = Container.Resolve<INCheckSettings>().Settings;
             var webService = Container.Resolve<INCheckService>("NCheckRemoteService");
             if (webService == null || settings.RegistrationInfo == null) { return; }
-            DeviceUpdate dUpd = remoteDeviceUpdate != null ? remoteDeviceUpdate.Where(x => x.updateType == "locaterestrictions")?.FirstOrDefault() : null;
+            DeviceUpdate dUpd = remoteDeviceUpdate != null ? remoteDeviceUpdate.Where(x => x.deviceUpdateKey == DeviceUpdateKey.RESTRICTED_LOCATIONS)?.FirstOrDefault() : null;
 
             if ((dUpd != null) && (DateTime.Compare(dUpd.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseLocationRestrictions) > 0))
             {
@@ -248,8 +249,8 @@ namespace CyviLin.Domain
                 }
                 else
                 {
-                    _logger.Error("Get location restrictions failed");
-                    if (response != null) { _logger.Error(response.StatusCode.ToString()); }
+                    logger.Error("Get location restrictions failed");
+                    if (response != null) { logger.Error(response.StatusCode.ToString()); }
                 }
                 settings.RegistrationInfo.RestrictedLocations = response?.ReturnValue;
             }
@@ -263,7 +264,7 @@ namespace CyviLin.Domain
             bool ret = true;
             try
             {
-                using (var locDbCtx = new LocalDbContext(DbHelper.GetCurrentDbPath(_cacheData, settings), _cacheData.Application))
+                using (var locDbCtx = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
                 {
                     using (var dbTransaction = locDbCtx.Database.BeginTransaction())
                     {
@@ -301,8 +302,8 @@ namespace CyviLin.Domain
                         catch (Exception e2)
                         {
                             ret = false;
-                            _logger.Error(e2);
-                            _logger.Error("Failed to update location restrictions");
+                            logger.Error(e2);
+                            logger.Error("Failed to update location restrictions");
                             dbTransaction.Rollback();
                         }
                     }
@@ -311,7 +312,7 @@ namespace CyviLin.Domain
             catch (Exception e1)
             {
                 ret = false;
-                _logger.Error(e1);
+                logger.Error(e1);
             }
             return ret;
         }
@@ -400,10 +401,10 @@ namespace CyviLin.Domain
             var settings = Container.Resolve<INCheckSettings>().Settings;
             var webService = Container.Resolve<INCheckService>("NCheckRemoteService");
             if (webService == null || settings.RegistrationInfo == null) { return; }
-            if (DateTime.Compare(_lastUpdatedDateTimeOfflineDevice, settings.OfflineSyncStatus.DeviceLastUpdatedTimeOfflineDatabaseToServer) > 0)
+            if (DateTime.Compare(startTileForHeartbeat, settings.OfflineSyncStatus.DeviceLastUpdatedTimeOfflineDatabaseToServer) > 0)
             {
-                webService.RegisterDevice(mLocalDevice);
-                settings.OfflineSyncStatus.DeviceLastUpdatedTimeOfflineDatabaseToServer = _lastUpdatedDateTimeOfflineDevice;
+                webService.RegisterDevice(latestHeartbeat);
+                settings.OfflineSyncStatus.DeviceLastUpdatedTimeOfflineDatabaseToServer = startTileForHeartbeat;
                 Container.Resolve<INCheckSettings>().Settings = settings;
             }
         }
@@ -413,7 +414,7 @@ namespace CyviLin.Domain
         {
             var settings = Container.Resolve<INCheckSettings>().Settings;
             var webService = Container.Resolve<INCheckService>("NCheckRemoteService");
-            LicenseConfig licenseConfig = LicenseConfig.ReadConfig(_cacheData.Application);
+            LicenseConfig licenseConfig = LicenseConfig.ReadConfig(clientInfo.Application);
             if (webService == null || settings.RegistrationInfo == null) { return; }
             var licenseStatusLog = licenseConfig.LicenseStatusLogs;
             var licResponse = webService.UpdateLicense(new LicenseView()
@@ -428,8 +429,8 @@ namespace CyviLin.Domain
             });
             if (licResponse != null && licResponse.StatusCode == NCheckResponseStatus.SUCCESS)
             {
-                licenseConfig.LicenseStatusLogs?.RemoveAll(x => licenseStatusLog.Where(y => y.UpdateCounter == x.UpdateCounter).Any());
-                licenseConfig.SaveConfig(_cacheData.Application);
+                licenseConfig.LicenseStatusLogs?.RemoveAll(x => licenseStatusLog.Where(y => y.Id == x.Id).Any());
+                licenseConfig.SaveConfig(clientInfo.Application);
                 if (requestLicense)
                 {
                     if (licResponse?.ReturnValue?.License != null)
@@ -438,7 +439,7 @@ namespace CyviLin.Domain
                         if (deviceUpdate != null) { settings.OfflineSyncStatus.LastUpdatedTimeServerAssignedLicense = deviceUpdate.lastUpdate; }                        
                         Container.Resolve<INCheckSettings>().Settings = settings;
 
-                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_LICENSE);
+                        eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_LICENSE);
                     }
                 }
             }
@@ -447,7 +448,7 @@ namespace CyviLin.Domain
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SyncServiceSettings(List<DeviceUpdate> remoteDeviceUpdate)
         {
-            DeviceUpdate dUpd = remoteDeviceUpdate?.Where(x => x.updateType == "settings")?.FirstOrDefault();
+            DeviceUpdate dUpd = remoteDeviceUpdate?.Where(x => x.deviceUpdateKey == DeviceUpdateKey.SETTINGS)?.FirstOrDefault();
             if (dUpd != null)
             {
                 var settings = Container.Resolve<INCheckSettings>().Settings;
@@ -460,7 +461,7 @@ namespace CyviLin.Domain
                     var serviceResponse = webService.GetSettings();
                     if (serviceResponse != null && serviceResponse.StatusCode == NCheckResponseStatus.SUCCESS && serviceResponse.ReturnValue != null)
                     {
-                        UpdateServiceSettings(serviceResponse.ReturnValue);
+                        ObsoleteMethod400(serviceResponse.ReturnValue);
                         settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseSettings = dUpd.lastUpdate;
                         Container.Resolve<INCheckSettings>().Settings = settings;                        
                         
@@ -472,13 +473,13 @@ namespace CyviLin.Domain
 
                         NCheckDataServicePayload payload = new NCheckDataServicePayload 
                         {Operation=NCheckOperation.LOAD_DEVICE_CONFIGURATIONS,Response = serviceResponse };
-                        _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
+                        eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                     }
                     else
                     {
                         //error
-                        _logger.Error("Get settings failed");
-                        if (serviceResponse != null) { _logger.Error(serviceResponse.StatusCode.ToString()); }
+                        logger.Error("Get settings failed");
+                        if (serviceResponse != null) { logger.Error(serviceResponse.StatusCode.ToString()); }
                     }
                 }
             }

@@ -12,6 +12,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Prism.Events;
 using Prism.Ioc;
+using NCheckDatabase;
+using NCheckDatabase.Utils;
 using System.Timers;
 
 namespace CyviLin.Domain
@@ -38,6 +40,8 @@ namespace CyviLin.Domain
         private bool isDataStorageRunning = false;
         private System.Timers.Timer syncTimeout;
         private bool isSyncTimeout;
+        private bool _offlineLocallyEnabled;
+        private int _syncInterval;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataSyncService(IEventAggregator eventAggregator, INCheckService remoteService, INCheckAdminService localAdminService, ClientInfo clientInfo)
@@ -241,7 +245,7 @@ namespace CyviLin.Domain
 
                 if (serviceState == NCheckDataSyncServiceState.RUNNING)
                 {
-                    Task.Run(UpdateUsingPalmfox);
+                    Task.Run(OldSync);
                 }
                 var defaultSyncTime = 5;
                 var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
@@ -283,17 +287,17 @@ namespace CyviLin.Domain
                 isSyncingData = true;
                 try
                 {
-                    if (syncOption.HasFlag(SyncOption.DeleteResult) || syncOption.HasFlag(SyncOption.Transaction))
+                    if (syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER_EVENTLOGS) || syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER))
                     {
                         OperationProgress = 0;
-                        UpdateProgessBarSync(OperationProgress);
+                        UpdateUIProgress(OperationProgress);
                         eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_STARTED);
                         ModifyDataSets(syncOption);
                         OperationProgress = 100;
-                        UpdateProgessBarSync(OperationProgress);
+                        UpdateUIProgress(OperationProgress);
                         eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_FINISHED);
                         OperationProgress = 0;
-                        UpdateProgessBarSync(OperationProgress);
+                        UpdateUIProgress(OperationProgress);
                         return;
                     }
 
@@ -305,7 +309,7 @@ namespace CyviLin.Domain
 
                     if (isPalmFoxEnrolmentEnabled)
                     {
-                        highestSyncId = GetHighestSyncIDFromBiometricDatabase();
+                        highestSyncId = GetSyncCount();
                     }
 
                     var getLatestStatusFromRemote = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.Ping(highestSyncId);
@@ -315,14 +319,14 @@ namespace CyviLin.Domain
                         try
                         {
                             OperationProgress = 0;
-                            UpdateProgessBarSync(OperationProgress);
+                            UpdateUIProgress(OperationProgress);
                             eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_STARTED);
-                            SyncLocalDataWithRemoteData(getLatestStatusFromRemote, syncOption);
+                            SyncDeviceChanges(getLatestStatusFromRemote, syncOption);
                             OperationProgress = 100;
-                            UpdateProgessBarSync(OperationProgress);
+                            UpdateUIProgress(OperationProgress);
                             eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_FINISHED);
                             OperationProgress = 0;
-                            UpdateProgessBarSync(OperationProgress);
+                            UpdateUIProgress(OperationProgress);
                             eventAggregator.GetEvent<SyncDataResultChangeEvent>().Publish(true);
                         }
                         catch (Exception ex)
@@ -363,30 +367,30 @@ namespace CyviLin.Domain
             {
                 ModifyPass();
             }
-            ModifyEvents();
+            SynchronizeEventLogs();
 
-            if (option.HasFlag(SyncOption.DeleteResult))
+            if (option.HasFlag(SyncOption.CLIENT_TO_SERVER_EVENTLOGS))
             {
                 if (string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0)
                 {
-                    ModifyResultWithRespectToDeletion();
+                    SyncDeleteEventLogsBefore7DaysOnLocalDb();
                 }
                 else
                 {
-                    ModifyResultWithRespectToPerson();
+                    SyncDeleteUnidentifiedEventLogsBefore24HoursOnLocalDb();
                 }
             }
             
-            if (option.HasFlag(SyncOption.Transaction))
+            if (option.HasFlag(SyncOption.CLIENT_TO_SERVER))
             {
                 var settings2 = settings.RegistrationInfo?.ServiceInfo?.ServerVersion != null ? settings.RegistrationInfo?.ServiceInfo?.ServerVersion : null;
                 if (settings2 != null && string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0)
                 {
-                    ModifyFRTransaction_LastUpdateTime();
+                    DownloadEventLogs();
                 }
                 else
                 {
-                    ModifyFRTransaction();
+                    SyncOfflineEventLog();
                 }
             }
 
@@ -397,7 +401,7 @@ namespace CyviLin.Domain
         {
             if (remoteUpdadedDeviceList != null)
             {
-                if (option.HasFlag(SyncOption.Automatic) || option.HasFlag(SyncOption.Manual))
+                if (option.HasFlag(SyncOption.ALL_ENTITIES) || option.HasFlag(SyncOption.SERVER_TO_CLIENT))
                 {
                     if (IsSyncRequestPending || isSyncTimeout)
                     {
@@ -449,7 +453,7 @@ namespace CyviLin.Domain
                     }
                     SyncDailyShiftScheduleData(remoteUpdadedDeviceList);
                 }
-                SyncBiometricData();
+                SyncAuthenticationDataFromClientToServer();
             }
         }
 
@@ -462,7 +466,7 @@ namespace CyviLin.Domain
                 return;
             }
             OperationProgress = 95;
-            UpdateProgessBarSync(OperationProgress);
+            UpdateUIProgress(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
                 .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.ROSTER_ITEM)
                 .FirstOrDefault();
@@ -474,7 +478,7 @@ namespace CyviLin.Domain
                     {
                         latestFRTransaction.lastUpdate = DateTime.Now.AddDays(-7);
                     }
-                    if (IsRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs)))
+                    if (SynchronizeEventLogsFromServerToClient(GetTimeSettings(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs)))
                     {
                         latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs = latestFRTransaction.lastUpdate;
                         ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
@@ -487,7 +491,7 @@ namespace CyviLin.Domain
         private void SyncPersonInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
         {
             OperationProgress = 65;
-            UpdateProgessBarSync(OperationProgress);
+            UpdateUIProgress(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
                 .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.PERSON)
                 .FirstOrDefault();
@@ -499,7 +503,7 @@ namespace CyviLin.Domain
                      (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson) == 0 &&
                     latestFRTransaction.LastUpdateId > latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId))
                 {
-                    if (IsRecordTimeAndIDUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson), latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId))
+                    if (SynchronizePersonUpdateFromServer(GetTimeSettings(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson), latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId))
                     {
                         latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePerson = latestFRTransaction.lastUpdate;
                         latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedPersonId = latestFRTransaction.LastUpdateId;
@@ -513,7 +517,7 @@ namespace CyviLin.Domain
         private void SyncUserGroupInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
         {
             OperationProgress = 65;
-            UpdateProgessBarSync(OperationProgress);
+            UpdateUIProgress(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
                 .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.GROUPS)
                 .FirstOrDefault();
@@ -523,7 +527,7 @@ namespace CyviLin.Domain
                 latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup) != 0)
                 {
-                    if (IsUserGroupRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup)))
+                    if (SyncUserGroupsFromServer(GetTimeSettings(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup)))
                     {
                         latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroup = latestFRTransaction.lastUpdate;
                         ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
@@ -537,7 +541,7 @@ namespace CyviLin.Domain
         private void SyncUserMembershipInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
         {
             OperationProgress = 65;
-            UpdateProgessBarSync(OperationProgress);
+            UpdateUIProgress(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
                 .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.GROUP_MEMBERSHIPS)
                 .FirstOrDefault();
@@ -547,7 +551,7 @@ namespace CyviLin.Domain
                 latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership) != 0)
                 {
-                    if (IsUserGroupMembershipRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership)))
+                    if (SyncUserGroupMembershipsFromServer(GetTimeSettings(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership)))
                     {
                         latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseUserGroupMembership = latestFRTransaction.lastUpdate;
                         ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
@@ -561,7 +565,7 @@ namespace CyviLin.Domain
         private void SyncDeviceInfo(List<DeviceUpdate> remoteUpdadedDeviceList)
         {
             OperationProgress = 85;
-            UpdateProgessBarSync(OperationProgress);
+            UpdateUIProgress(OperationProgress);
             var latestFRTransaction = remoteUpdadedDeviceList
                 .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.DEVICE)
                 .FirstOrDefault();
@@ -571,7 +575,7 @@ namespace CyviLin.Domain
                 latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass) != 0)
                 {
-                    if (IsPassRecordTimeUpdatedOrNot(DateTimeRange(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass)))
+                    if (SyncPassesFromCentral(GetTimeSettings(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass)))
                     {
                         latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass = latestFRTransaction.lastUpdate;
                         ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
@@ -579,6 +583,117 @@ namespace CyviLin.Domain
                     }
                 }
             }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnSyncIntervalChanged(int syncInterval)
+        {
+            logger.Info("Sync time out set to " + syncInterval + " mins");
+            syncTimeout.Interval = syncInterval * 60 * 1000;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncFRTransaction(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            ResetShift(remoteUpdadedDeviceList);
+            ResetRoster(remoteUpdadedDeviceList);
+            ResetRosterItem(remoteUpdadedDeviceList);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncAuditLog(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            var latestEventLogs = remoteUpdadedDeviceList.FirstOrDefault(obj => obj.deviceUpdateKey == DeviceUpdateKey.EVENTLOGS);
+            if (latestEventLogs != null && settings.RegistrationInfo != null &&
+                DateTime.Compare(latestEventLogs.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs) != 0 &&
+                SynchronizeEventLogsFromServerToClient(GetTimeSettings(latestEventLogs.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs)))
+            {
+                settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs = latestEventLogs.lastUpdate;
+                ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SyncPassInformation(List<DeviceUpdate> remoteUpdadedDeviceList)
+        {
+            var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            var latestPass = remoteUpdadedDeviceList.FirstOrDefault(obj => obj.deviceUpdateKey == DeviceUpdateKey.PASS);
+            if (latestPass != null && settings.RegistrationInfo != null &&
+                DateTime.Compare(latestPass.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass) != 0 &&
+                SyncPassesFromCentral(GetTimeSettings(latestPass.lastUpdate, settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass)))
+            {
+                settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass = latestPass.lastUpdate;
+                ContainerLocator.Container.Resolve<INCheckSettings>().Settings = settings;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ModifyPass()
+        {
+            var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            SyncPassesFromCentral(settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void DownloadEventLogs()
+        {
+            var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            if (settings.RegistrationInfo != null)
+            {
+                SynchronizeEventLogsFromServerToClient(settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnSyncFinished()
+        {
+            SyncDeleteEventLogsBefore7DaysOnLocalDb();
+            SyncDeleteUnidentifiedEventLogsBefore24HoursOnLocalDb();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CompareRosterItemTime(DateTime since)
+        {
+            var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
+            var remoteService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
+            var response = remoteService?.GetUpdatedRosterItems(since);
+            if (response == null || response.StatusCode != NCheckResponseStatus.SUCCESS || response.ReturnValue == null)
+            {
+                logger.Error("Get roster items failed");
+                return false;
+            }
+            using (var context = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings), clientInfo.Application))
+            {
+                foreach (var serverRosterItem in response.ReturnValue)
+                {
+                    var rosterItem = context.RosterItems.FirstOrDefault(x => x.SystemId == serverRosterItem.SystemId);
+                    if (serverRosterItem.DeletedDate != null)
+                    {
+                        if (rosterItem != null)
+                        {
+                            context.RosterItems.Remove(rosterItem);
+                        }
+                        continue;
+                    }
+                    var roster = context.Rosters.FirstOrDefault(x => x.SystemId == serverRosterItem.Roster.SystemId);
+                    if (roster == null)
+                    {
+                        continue;
+                    }
+                    if (rosterItem == null)
+                    {
+                        rosterItem = context.RosterItems.Add(new RosterItem { SystemId = serverRosterItem.SystemId }).Entity;
+                    }
+                    rosterItem.RosterID = roster.RosterID;
+                    rosterItem.ShiftID = context.Tasks.FirstOrDefault(x => x.SystemId == serverRosterItem.Task.SystemId)?.TaskID;
+                    rosterItem.DayNumber = serverRosterItem.DayNumber;
+                    rosterItem.CreatedAt = serverRosterItem.CreatedAt;
+                    rosterItem.ModifiedAt = serverRosterItem.ModifiedAt;
+                }
+                context.SaveChanges();
+            }
+            return true;
         }
     }
 }

@@ -679,7 +679,7 @@ namespace CyviLin.Domain
                 var service = GetStandaloneNCheckAdminService();
                 if (service != null)
                 {
-                    var eventlog = payload.Request as EventLog;
+                    var eventlog = payload.Request as NCheck.Core.Model.EventLog;
                     var shift = (Shift)payload.ParameterMap["shift"];
 
                     var result = service.UpdateEventLog(eventlog, shift);
@@ -1069,7 +1069,7 @@ namespace CyviLin.Domain
                 {
                     try
                     {
-                        var eventlogPhotoSize = DeviceSettingsUtils.GetValueAndCovertFor<EventlogThumbnailSize>(ServiceSettingKey.EVENTLOG_IMAGE_SIZE, EventlogThumbnailSize.LARGE_THUMBNAIL);
+                        var eventlogPhotoSize = DeviceSettingsUtils.GetValueAndCovertFor<EventlogThumbnailSize>(ServiceSettingKey.EVENTLOG_IMAGE_SIZE, EventlogThumbnailSize.ORIGINAL);
 
                         using (MemoryStream memStream = new MemoryStream(finger.RawData))
                         {
@@ -1153,7 +1153,7 @@ namespace CyviLin.Domain
 
                 switch (state)
                 {
-                    case AttendanceState.ACTIVITED:
+                    case AttendanceState.REQUEST_START:
                         {
                             if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
                             {
@@ -1195,7 +1195,7 @@ namespace CyviLin.Domain
                                 }
                                 else
                                 {
-                                    _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.RESTART);
+                                    _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.RUNNING);
                                     _eventAggregator.GetEvent<SyncDataOptionAvailabilityChangeEvent>().Publish(true);
                                 }
                             }
@@ -1203,18 +1203,18 @@ namespace CyviLin.Domain
                             {
                                 _eventAggregator.GetEvent<SyncDataOptionAvailabilityChangeEvent>().Publish(false);
                             }
-                            _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.STOP);
+                            _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.START);
 
                         }
 
                         break;
-                    case AttendanceState.CONFIG_UPDATED:
+                    case AttendanceState.REQUEST_STOP:
                         if (settings.RegistrationInfo?.ServiceInfo?.ServiceType != ServiceType.OnPremises &&
                             _licensingService.IsFree() == false)
                         {
-                            _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.CONFIG_UPDATED);
+                            _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.PAUSED);
                         }
-                        _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.ATTENDANCE_UPDATED);
+                        _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.STOP);
                         break;
                     default:
                         break;
