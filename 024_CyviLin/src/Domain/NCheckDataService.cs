@@ -129,16 +129,16 @@ namespace CyviLin.Domain
                 payload.Response = result;
                 _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
             }
-            else if (payload.Operation == NCheckOperation.REGSITER_EVENT)
+            else if (payload.Operation == NCheckOperation.MULTIFACE_UPDATE_UNIDENTIFIED_DATA)
             {
                 var unIdentifiedIdData = (List<UnIdentifiedIdData>)payload.Request;
                 var eventTime = (DateTime)payload.ParameterMap["time"];
                 var timeZone = (int)payload.ParameterMap["timeZone"];
-                var lat = (double)payload.ParameterMap["lat"];
-                var lon = (double)payload.ParameterMap["lon"];
-                var address = (string)payload.ParameterMap["address"];
+                var lat = payload.ParameterMap.TryGetValue("lat", out var latValue) ? (double)latValue : 0;
+                var lon = payload.ParameterMap.TryGetValue("lon", out var lonValue) ? (double)lonValue : 0;
+                var address = payload.ParameterMap.TryGetValue("address", out var addressValue) ? (string)addressValue : null;
 
-                var unIdenType = (ErrorEventType)payload.ParameterMap["unidentifiedtype"];
+                var unIdenType = payload.ParameterMap.TryGetValue("unidentifiedtype", out var typeValue) ? (ErrorEventType)typeValue : ErrorEventType.UNIDENTIFIED;
 
                 var result = RecordUnidentifiedEventlog(eventTime, timeZone, lat, lon, address, unIdentifiedIdData, unIdenType);
 
@@ -519,7 +519,7 @@ namespace CyviLin.Domain
                     _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Publish(payload);
                 }
             }
-            else if (payload.Operation == NCheckOperation.GET_EVENT_REPORTS)
+            else if (payload.Operation == NCheckOperation.GET_PERSONAL_ATTENDANCE_REPORT_DATA)
             {
                 if (_nCheckService != null)
                 {
