@@ -1,3 +1,4 @@
+using Common.UI.EventAggregators;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheckStandalone.Views;
@@ -16,6 +17,7 @@ namespace NCheckStandalone.ViewModels
     public class StandaloneControlPanelViewModel : BindableBase, INavigationAware
     {
         private readonly IRegionManager regionManager;
+        private readonly IEventAggregator eventAggregator;
         private INCheckAdminService nCheckAdminService;
         private Settings settings;
         private bool _IsOfflineEnabled;
@@ -115,6 +117,7 @@ namespace NCheckStandalone.ViewModels
             CurrentIndex = -1;
 			/* Unity Container */ IContainerProvider container = ContainerLocator.Container;
 			/* Region Manager */ this.regionManager = regionManager;
+            this.eventAggregator = eventAggregator;
             nCheckAdminService = container.Resolve<INCheckAdminService>();
             settings = container.Resolve<INCheckSettings>().Settings;
             IsStandalone = ((settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone) ? true : false);
@@ -175,6 +178,7 @@ namespace NCheckStandalone.ViewModels
 
         private void LogOut()
         {
+            eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONTINUE_ATTENDANCE);
         }
 
         public bool IsNavigationTarget(NavigationContext navigationContext)

@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 namespace NCheckStandalone.Views
 {
 	/// <summary>
@@ -8,6 +9,8 @@ namespace NCheckStandalone.Views
 		public AddUnidentifiedIdDataUserControl()
 		{
 			InitializeComponent();
+			Loaded += (s, e) => (DataContext as AddUnidentifiedIdDataUserControlViewModel)?.LoadedCommand.Execute(null);
+			Unloaded += (s, e) => (DataContext as AddUnidentifiedIdDataUserControlViewModel)?.UnLoadedCommand.Execute(null);
 		}
 	}
 }

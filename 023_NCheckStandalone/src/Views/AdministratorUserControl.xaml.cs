@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 using System.Windows.Controls;
 
 namespace NCheckStandalone.Views
@@ -10,6 +11,7 @@ namespace NCheckStandalone.Views
         public AdministratorUserControl()
         {
             InitializeComponent();
+            Unloaded += (s, e) => (DataContext as AdministratorUserControlViewModel)?.UnLoadedCommand.Execute(null);
         }
     }
 }

@@ -13,6 +13,7 @@ namespace NCheckStandalone.Views
 		public BackupdatabaseUserControl()
 		{
 			InitializeComponent();
+			Unloaded += (s, e) => (DataContext as BackupdatabaseUserControlViewModel)?.UnLoadedCommand.Execute(null);
 		}
 
         private void Pwbox_PasswordChanged(object sender, EventArgs e)

@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 namespace NCheckStandalone.Views
 {
 	/// <summary>
@@ -8,6 +9,7 @@ namespace NCheckStandalone.Views
         public BiometricReExtractionUserControl()
         {
             InitializeComponent();
+            Unloaded += (s, e) => (DataContext as BiometricReExtractionUserControlViewModel)?.UnLoadedCommand.Execute(null);
         }
     }
 }

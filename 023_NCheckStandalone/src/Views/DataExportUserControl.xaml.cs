@@ -13,6 +13,7 @@ namespace NCheckStandalone.Views
 		public DataExportUserControl()
 		{
 			InitializeComponent();
+			Unloaded += (s, e) => (DataContext as DataExportUserControlViewModel)?.UnLoadedCommand.Execute(null);
 		}      
 
 		private void Pwbox_PasswordChanged(object sender, EventArgs e)

@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 namespace NCheckStandalone.Views
 {
     /// <summary>
@@ -8,6 +9,13 @@ namespace NCheckStandalone.Views
 		public DataImportUserControl()
 		{
 			InitializeComponent();
+			Unloaded += (s, e) => (DataContext as DataImportUserControlViewModel)?.UnLoadedCommand.Execute(null);
+		}
+
+		private void PasswordBox_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+		{
+			// The box's Tag holds the view model's command for this box; it is given the box.
+			((sender as System.Windows.Controls.PasswordBox)?.Tag as System.Windows.Input.ICommand)?.Execute(sender);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 namespace NCheckStandalone.Views
 {
     /// <summary>
@@ -8,6 +9,7 @@ namespace NCheckStandalone.Views
         public DeviceManagementUserControl()
         {
             InitializeComponent();
+            Unloaded += (s, e) => (DataContext as DeviceManagementUserControlViewModel)?.UnLoadedCommand?.Execute(null);
         }
     }
 }

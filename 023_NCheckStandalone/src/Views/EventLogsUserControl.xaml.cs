@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 namespace NCheckStandalone.Views
 {
     /// <summary>
@@ -8,6 +9,8 @@ namespace NCheckStandalone.Views
         public EventLogsUserControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as EventLogsUserControlViewModel)?.LoadedCommand.Execute();
+            Unloaded += (s, e) => (DataContext as EventLogsUserControlViewModel)?.UnLoadedCommand.Execute(null);
         }
     }
 }

@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,6 +24,8 @@ namespace NCheckStandalone.Views
         public ReportsUserControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as ReportsUserControlViewModel)?.LoadedCommand?.Execute(null);
+            Unloaded += (s, e) => (DataContext as ReportsUserControlViewModel)?.UnLoadedCommand?.Execute(null);
         }
 
         private void ReportUserControl_OnInitialized(object sender, EventArgs e)

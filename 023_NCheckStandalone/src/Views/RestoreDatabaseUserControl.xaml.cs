@@ -11,6 +11,13 @@ namespace NCheckStandalone.Views
         public RestoreDatabaseUserControl()
         {
             InitializeComponent();
+            Unloaded += (s, e) => (DataContext as RestoreDatabaseUserControlViewModel)?.UnLoadedCommand.Execute(null);
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            // The box's Tag holds the view model's command for this box; it is given the box.
+            ((sender as System.Windows.Controls.PasswordBox)?.Tag as System.Windows.Input.ICommand)?.Execute(sender);
         }
     }
 }

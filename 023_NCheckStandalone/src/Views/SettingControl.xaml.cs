@@ -12,7 +12,14 @@ namespace NCheckStandalone.Views
         public SettingControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as SettingControlViewModel)?.LoadedCommand?.Execute(null);
+            Unloaded += (s, e) => (DataContext as SettingControlViewModel)?.UnLoadedCommand?.Execute(null);
         }
-     
+
+        private void PasswordBox_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            // The box's Tag holds the view model's command for this box; it is given the box.
+            ((sender as PasswordBox)?.Tag as System.Windows.Input.ICommand)?.Execute(sender);
+        }
     }
 }

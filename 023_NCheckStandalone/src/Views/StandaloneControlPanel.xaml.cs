@@ -8,6 +8,7 @@ namespace NCheckStandalone.Views {
     public partial class StandaloneControlPanel : UserControl {
         public StandaloneControlPanel() {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as StandaloneControlPanelViewModel)?.ControlPanelLoadedCommand.Execute(this);
         }
     }
 }

@@ -1,3 +1,4 @@
+using NCheckStandalone.ViewModels;
 using System.Windows.Controls;
 
 namespace NCheckStandalone.Views
@@ -10,6 +11,7 @@ namespace NCheckStandalone.Views
         public UpdateEventLogUserControl()
         {
             InitializeComponent();
+            Unloaded += (s, e) => (DataContext as UpdateEventLogUserControlViewModel)?.UnLoadedCommand.Execute(null);
         }
     }
 }

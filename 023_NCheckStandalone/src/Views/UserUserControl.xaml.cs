@@ -11,6 +11,7 @@ namespace NCheckStandalone.Views
         public UserUserControl()
         {
             InitializeComponent();
+            Unloaded += (s, e) => (DataContext as UserUserControlViewModel)?.UnLoadedCommand.Execute(null);
         }       
     }
 }
