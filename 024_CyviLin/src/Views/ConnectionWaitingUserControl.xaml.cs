@@ -1,6 +1,8 @@
 /*
- * Code-behind for the connection waiting view; its constructor only loads its XAML layout.
+ * Code-behind for the connection waiting view; it loads its XAML layout and runs the view model's
+ * UnLoadedCommand when the view unloads.
  */
+using CyviLin.ViewModels;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 
@@ -12,5 +14,6 @@ public partial class ConnectionWaitingUserControl : UserControl
 	public ConnectionWaitingUserControl()
 	{
 		InitializeComponent();
+		Unloaded += (s, e) => (DataContext as ConnectionWaitingUserControlViewModel)?.UnLoadedCommand.Execute(null);
 	}
 }
