@@ -263,7 +263,7 @@ namespace Program.Tests
             Assert.Equal("in", events[0].Description);
         }
 
-        private class RefusingLicensing : ILicensingService
+        internal class RefusingLicensing : ILicensingService
         {
             public bool IsLicenseEnabled { get; set; } = true;
             public bool IsObtainFailed => true;
@@ -276,7 +276,7 @@ namespace Program.Tests
             public void ActivateLicense(string LicenseText, LicenseActivatioMode activationFrom, out string errorMessage, bool isServerAssigned = false) => errorMessage = "refused";
         }
 
-        private class UnusedBiometrics : IBiometricService
+        internal class UnusedBiometrics : IBiometricService
         {
             public void Extract(List<EventIdData> bimetricData, bool bForErrol = false) => throw new NotSupportedException();
             public void Extract(List<AuthenticationData> bimetricData) => throw new NotSupportedException();

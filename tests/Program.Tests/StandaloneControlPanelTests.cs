@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Common.UI.EventAggregators;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheckDatabase;
+using NCheckStandalone.ViewModels;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Unity;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The standalone control panel's view model as its view wires it (issue 23): Log out leaves the admin screens.
+    [Collection("ContainerLocator")]
+    public class StandaloneControlPanelTests : IDisposable
+    {
+        private readonly string app = "StandaloneControlPanelTests" + Guid.NewGuid().ToString("N");
+
+        public void Dispose()
+        {
+            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void LogOutReturnsToAttendanceAsTheLoginsCancelDoes()
+        {
+            var settings = new NCheckSettings(app);
+            settings.Settings.RegistrationInfo = new RegistrationInfo
+            {
+                DeviceInfo = new Device { DeviceCode = "DEV-1", HardwareId = "HW-1" },
+                ServiceInfo = new ServiceInfo { ServiceType = ServiceType.Standalone }
+            };
+            ContainerLocator.SetContainerExtension(() => new UnityContainerExtension());
+            ContainerLocator.Current.RegisterInstance(typeof(INCheckSettings), settings);
+            ContainerLocator.Current.RegisterInstance(typeof(ClientInfo), new ClientInfo(new AssemblyName("NCheck") { Version = new Version(5, 2, 0, 0) }, app));
+            ContainerLocator.Current.RegisterInstance(typeof(ILicensingService), new AdminServiceTests.RefusingLicensing());
+            ContainerLocator.Current.RegisterInstance(typeof(IBiometricService), new AdminServiceTests.UnusedBiometrics());
+            new NCheckDatabaseModule(null).RegisterTypes(ContainerLocator.Current);
+            var events = new EventAggregator();
+            var states = new List<NCheckState>();
+            events.GetEvent<NCheckStateChangedEvent>().Subscribe(states.Add);
+
+            var panel = new StandaloneControlPanelViewModel(null, events);
+            Assert.True(panel.IsStandalone);
+            panel.LogOutCommand.Execute(null);
+
+            Assert.Equal(NCheckState.CONTINUE_ATTENDANCE, Assert.Single(states));
+        }
+    }
+}
