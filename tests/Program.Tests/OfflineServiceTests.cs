@@ -182,7 +182,7 @@ namespace Program.Tests
             }).StatusCode);
             var faced = AddPerson("E3");
             var face = EnrolFace(faced, squares: true);
-            var now = DateTime.Now;
+            var now = DateTime.Today.AddHours(10);
 
             var byCard = service.RegisterEvent(Event("CARD-1", PeripheralType.RFID, Encoding.UTF8.GetBytes("E1"), now));
             Assert.Equal(NCheckResponseStatus.SUCCESS, byCard.StatusCode);
@@ -209,6 +209,38 @@ namespace Program.Tests
             Assert.Equal(NCheckResponseStatus.SUCCESS, checkOut.StatusCode);
             Assert.Equal(EventType.CHECKOUT, checkOut.ReturnValue.EventLog.EventType);
             Assert.Equal(byFace.ReturnValue.EventLog.EventLogID, checkOut.ReturnValue.EventLog.PreviousEventID);
+        }
+
+        private EventLog ByCard(string code, DateTime time) => service.RegisterEvent(Event("CARD-1", PeripheralType.RFID, Encoding.UTF8.GetBytes(code), time)).ReturnValue.EventLog;
+
+        // A default 08:00-17:00 shift: events of one day are filed under that day's shift, whatever the time of day.
+        [Fact]
+        public void ADaysCheckOutClosesThatDaysCheckInAndBothAreListedForTheDay()
+        {
+            AddPerson("E1");
+            var day = DateTime.Today;
+
+            var checkIn = ByCard("E1", day.AddHours(7).AddMinutes(55));
+            var checkOut = ByCard("E1", day.AddHours(17).AddMinutes(5));
+
+            Assert.Equal(EventType.CHECKIN, checkIn.EventType);
+            Assert.Equal(EventType.CHECKOUT, checkOut.EventType);
+            Assert.Equal(day.AddHours(8), checkOut.ShiftStart);
+            Assert.Equal(checkIn.EventLogID, checkOut.PreviousEventID);
+            Assert.Equal(new[] { checkIn.EventLogID, checkOut.EventLogID }, admin.GetEventLogs(null, day).ReturnValue.Select(x => x.EventLogID));
+        }
+
+        [Fact]
+        public void ACheckInAfterTheShiftHasStartedIsFiledUnderItAndNotRepeatedWithinSeconds()
+        {
+            AddPerson("E1");
+            var time = DateTime.Today.AddHours(13).AddMinutes(15);
+
+            var checkIn = ByCard("E1", time);
+
+            Assert.Equal(EventType.CHECKIN, checkIn.EventType);
+            Assert.Equal(DateTime.Today.AddHours(8), checkIn.ShiftStart);
+            Assert.Equal(NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED, service.RegisterEvent(Event("CARD-1", PeripheralType.RFID, Encoding.UTF8.GetBytes("E1"), time.AddSeconds(2))).StatusCode);
         }
         [Fact]
         public void AnUnidentifiedFaceIsIdentifiedByCardAndRecordedByTheGuard()

@@ -35,11 +35,13 @@ namespace NCheck.Core.Model
     public DateTime? DeletedDate { get; set; }
     public DateTime RosterDate { get; set; }
 
+    // As the offline service's roster filters read them: the last and the first moment of the roster day. Until the
+    // last, an event is filed under this item's shift and the shift's check-in stays open for its check-out.
     [NotMapped]
-    public DateTime RosterItemWorkStartTime => RosterDate.AddSeconds(Task?.StartTimeSeconds ?? 0);
+    public DateTime RosterItemWorkStartTime => RosterDate.AddDays(1).AddSeconds(-1);
 
     [NotMapped]
-    public DateTime RosterItemWorkEndTime => RosterDate.AddSeconds(Task?.EndTimeSeconds ?? 0);
+    public DateTime RosterItemWorkEndTime => RosterDate;
 
     [NotMapped]
     public string JobLocationCode => JobLocation?.LocationCode;
@@ -48,7 +50,7 @@ namespace NCheck.Core.Model
     public IdentificationPersonType PersonTypes { get; set; }
 
     [NotMapped]
-    public DateTime? Item => RosterItemWorkStartTime;
+    public DateTime? Item => RosterDate.AddSeconds(Task?.StartTimeSeconds ?? 0);
 
     [NotMapped]
     public EventLog EventLog { get; set; }
