@@ -319,7 +319,7 @@ namespace NCheckDatabase
                         StatusDescription = "Error occurred while changing password"
                     };
                 }
-                else if (EncryptUtils.ReadRegistryData(EncryptUtils.UserChangedDbPasswordKey) == bool.TrueString && String.Compare(EncryptUtils.DecryptString(EncryptUtils.ReadRegistryData(EncryptUtils.DbKey)), currentPassword) != 0)
+                else if (String.Compare(EncryptUtils.DecryptString(EncryptUtils.ReadRegistryData(EncryptUtils.DbKey)), currentPassword) != 0)
                 {
                     return new NCheckResponse<bool>()
                     {
@@ -328,17 +328,15 @@ namespace NCheckDatabase
                         StatusDescription = "Invalid password"
                     };
                 }
-                SqliteConnection connection = null;
                 bool isChanged = true;
                 var databaseList = Directory.GetFiles(Path.GetDirectoryName(DbHelper.GetCurrentDbPath(_clientInfo, _Settings)), "*.db", SearchOption.AllDirectories).ToList();
                 List<string> failedDatabases = new List<string>();
-                foreach (var database in databaseList)
+                List<string> changedDatabases = new List<string>();
+                void Rekey(string database, string oldKey, string key)
                 {
-                    try
+                    using (var connection = new SqliteConnection($"Data Source={database}"))
                     {
-                        connection = new SqliteConnection($"Data Source={database}");
                         connection.Open();
-                        string oldKey = EncryptUtils.ReadRegistryData(EncryptUtils.UserChangedDbPasswordKey) == bool.TrueString ? currentPassword : "123456";
                         using (var command = connection.CreateCommand())
                         {
                             command.CommandText = $"SELECT quote($password);";
@@ -347,8 +345,10 @@ namespace NCheckDatabase
                             command.CommandText = "PRAGMA key = " + result;
                             command.Parameters.Clear();
                             command.ExecuteNonQuery();
+                            // the key must open the database before it is changed
+                            command.CommandText = "SELECT count(*) FROM sqlite_master;";
+                            command.ExecuteScalar();
                         }
-                        string key = newPassword;
                         using (var command = connection.CreateCommand())
                         {
                             command.CommandText = $"SELECT quote($password1);";
@@ -359,6 +359,14 @@ namespace NCheckDatabase
                             command.ExecuteNonQuery();
                         }
                     }
+                }
+                foreach (var database in databaseList)
+                {
+                    try
+                    {
+                        Rekey(database, currentPassword, newPassword);
+                        changedDatabases.Add(database);
+                    }
                     catch (Exception ex)
                     {
                         failedDatabases.Add(database);
@@ -366,12 +374,12 @@ namespace NCheckDatabase
                         _logger.Error("Changing password failed.");
                         continue;
                     }
-                    finally
-                    {
-                        connection.Close();
-                    }
                 }
-                EncryptUtils.WriteRegistryData(EncryptUtils.DbKey, EncryptUtils.EncryptString(newPassword));
+                // Either every database takes the new key and it is stored, or those changed go back to the stored key.
+                if (isChanged)
+                    EncryptUtils.TryCreateDbKey(_clientInfo.Application, newPassword);
+                else
+                    changedDatabases.ForEach(database => Rekey(database, newPassword, currentPassword));
                 IContainerProviderExtensions.Resolve<INCheckSettings>(ContainerLocator.Container).Settings = _Settings;
                 StringBuilder builder = new StringBuilder();
                 for (int i = 0; i < failedDatabases.Count; i++)
@@ -380,12 +388,12 @@ namespace NCheckDatabase
                     if (i != failedDatabases.Count - 1)
                         builder.Append(",");
                 }
-                string message = !isChanged ? $"Password is changed successfully except the databases." + builder?.ToString()
+                string message = !isChanged ? $"Password is not changed: it could not be changed for the databases." + builder?.ToString()
                     : "Change password success.";
                 return new NCheckResponse<bool>
                 {
-                    StatusCode = NCheckResponseStatus.SUCCESS,
-                    ReturnValue = true,
+                    StatusCode = isChanged ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.ERROR,
+                    ReturnValue = isChanged,
                     StatusDescription = message
                 };
             }

@@ -263,6 +263,29 @@ namespace Program.Tests
             Assert.Equal("in", events[0].Description);
         }
 
+        [Fact]
+        public void TheDatabasePasswordChangesFromTheCurrentOneOnlyAndInEveryDatabaseOrNone()
+        {
+            // An install whose key the user never changed: the default key.
+            File.Delete(DbHelper.GetStandaloneDbPath(clientInfo, settings.Settings));
+            EncryptUtils.WriteRegistryData(EncryptUtils.DbKey, EncryptUtils.EncryptString(EncryptUtils.DB_DEFAULT_PWD));
+            EncryptUtils.WriteRegistryData(EncryptUtils.UserChangedDbPasswordKey, bool.FalseString);
+            NewDatabase("db2");
+            var path = DbHelper.GetStandaloneDbPath(clientInfo, settings.Settings);
+
+            Assert.Equal(NCheckResponseStatus.INCORRECT_PASSWORD, service.ChangeDbPassword("wrong", "first").StatusCode);
+            Assert.True(service.ChangeDbPassword(EncryptUtils.DB_DEFAULT_PWD, "first").ReturnValue);
+            Assert.True(service.ChangeDbPassword("first", "second").ReturnValue);
+            Assert.True(DBUtils.CanOpen(path, "second"));
+            Assert.True(DBUtils.IsPassword("second"));
+
+            // A database file that the key does not open: no database and not the stored key change.
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(path), "other.db"), "not a database");
+            Assert.False(service.ChangeDbPassword("second", "third").ReturnValue);
+            Assert.True(DBUtils.CanOpen(path, "second"));
+            Assert.True(DBUtils.IsPassword("second"));
+        }
+
         private class RefusingLicensing : ILicensingService
         {
             public bool IsLicenseEnabled { get; set; } = true;
