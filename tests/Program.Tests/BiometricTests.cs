@@ -144,5 +144,20 @@ namespace Program.Tests
             Assert.Equal(new[] { 7 }, matcher.Identify(brighter, 48, out _, out _).Keys);
             Assert.Empty(matcher.Identify(brighter, 900, out _, out _));
         }
+
+        [Fact]
+        public void AnIdentificationsThresholdIsNotLeftForTheNextVerification()
+        {
+            var matcher = new TemplateMatcher();
+            var template = Template(Picture(0));
+            var brighter = Template(Picture(0, brightness: 4));
+            matcher.AddTemplate(7, template);
+            var score = matcher.GetMatchingScore(template, brighter);
+            Assert.True(score > 0);
+
+            Assert.Empty(matcher.Identify(brighter, score + 1, out _, out _));
+            Assert.Equal(score, matcher.GetMatchingScore(template, brighter));
+            Assert.Equal(new[] { 7 }, matcher.Identify(brighter, score, out _, out _).Keys);
+        }
     }
 }

@@ -49,7 +49,9 @@ namespace BiometricSupport.util
             {
                 var subject1 = NSubject.FromMemory(templateFirst);
                 var subject2 = NSubject.FromMemory(templateSecond);
-                if (_engine.Verify(subject1, subject2) == NBiometricStatus.Ok && subject2.MatchingResults.Count > 0)
+                NBiometricStatus retCode;
+                lock (_engine) retCode = _engine.Verify(subject1, subject2);
+                if (retCode == NBiometricStatus.Ok && subject2.MatchingResults.Count > 0)
                 {
                     matchingScore = subject2.MatchingResults[0].Score;
                 }
@@ -70,8 +72,15 @@ namespace BiometricSupport.util
             try
             {
                 var subject = NSubject.FromMemory(template);
-                _engine.MatchingThreshold = far;
-                NBiometricStatus retCode = _engine.Identify(subject);
+                NBiometricStatus retCode;
+                lock (_engine)
+                {
+                    // this call's threshold, given back so that the next match on the shared engine keeps its own
+                    int threshold = _engine.MatchingThreshold;
+                    _engine.MatchingThreshold = far;
+                    try { retCode = _engine.Identify(subject); }
+                    finally { _engine.MatchingThreshold = threshold; }
+                }
                 if (retCode != NBiometricStatus.Ok)
                 {
                     Log.Error("Identify Failed. Code : " + retCode);
