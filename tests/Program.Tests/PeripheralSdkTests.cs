@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows;
 using Neurotec.NCheck.PeripheralSDK;
@@ -91,6 +92,26 @@ namespace Program.Tests
             {
                 Assert.Equal(CaptureDeviceStatus.DISCONECTED, listener.Statuses[listener.Statuses.Count - 1]);
             }
+        }
+
+        private static bool LastStatusBecomes(Listener listener, CaptureDeviceStatus status) =>
+            SpinWait.SpinUntil(() => { lock (listener.Statuses) return listener.Statuses.Count > 0 && listener.Statuses[listener.Statuses.Count - 1] == status; }, TimeSpan.FromSeconds(20));
+
+        [Fact]
+        public void AScannerUnpluggedAndThenDisconnectedIsClosedOnce()
+        {
+            Listener listener = new Listener();
+            ExternalCaptureDevice device = new ExternalCaptureDevice(PluginFile);
+            device.SetCaptureDeviceListener(listener);
+            device.Connect();
+            Assert.True(LastStatusBecomes(listener, CaptureDeviceStatus.READY));
+
+            // The scanner is unplugged: the plug-in's polling finds it gone and closes it.
+            Environment.SetEnvironmentVariable("FTRSCAN_FRAME", null);
+            Assert.True(LastStatusBecomes(listener, CaptureDeviceStatus.NOT_READY));
+            Assert.Equal(IntPtr.Zero, device.Service.GetType().GetField("mDeviceHandle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(device.Service));
+            device.Disconnect();
+            Assert.True(LastStatusBecomes(listener, CaptureDeviceStatus.DISCONECTED));
         }
 
         [Fact]

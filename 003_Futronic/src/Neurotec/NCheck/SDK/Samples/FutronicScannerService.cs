@@ -282,6 +282,7 @@ namespace Neurotec.NCheck.SDK.Samples
             if (mDeviceHandle != IntPtr.Zero)
             {
                 ftrScanCloseDevice(mDeviceHandle);
+                mDeviceHandle = IntPtr.Zero;
             }
         }
 
