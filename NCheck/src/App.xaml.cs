@@ -62,6 +62,7 @@ namespace NCheck
             containerRegistry.RegisterInstance<IUserIdScannerService>(new UserIdScannerService());
             containerRegistry.RegisterInstance<IPasswordScannerService>(new PasswordScannerService());
             containerRegistry.RegisterSingleton<MQTTServer>();
+            containerRegistry.RegisterSingleton<NCheckDataService>();
         }
 
         protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
@@ -91,7 +92,9 @@ namespace NCheck
 
         protected override void OnInitialized()
         {
-            // the broker for the attendance state, and the device location that the location restrictions read
+            // the one data service, which answers the whole program's data requests; the broker for the attendance
+            // state; the device location that the location restrictions read
+            Container.Resolve<NCheckDataService>();
             Container.Resolve<MQTTServer>();
             GeoLocationWatcher.Init();
             Container.Resolve<IRegionManager>().RequestNavigate("StatusBarRegion", "StatusBarUserControl");

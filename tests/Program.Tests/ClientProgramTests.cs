@@ -5,6 +5,7 @@ using System.Threading;
 using BiometricSupport;
 using Common.UI.EventAggregators;
 using Common.UI.utils;
+using CyviLin.Domain;
 using CyviLin.ViewModels;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
@@ -12,6 +13,8 @@ using NCheck.Core.Service;
 using NCheck.Licensing.Service;
 using NCheck.ViewModels;
 using NCheckDatabase;
+using NCheckDatabase.Utils;
+using NCheckStandalone.ViewModels;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
@@ -73,6 +76,7 @@ namespace Program.Tests
             registry.RegisterInstance(clientInfo);
             registry.RegisterInstance<INCheckSettings>(settings);
             registry.RegisterInstance<INCheckService>(new NCheckRemoteService(SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
+            registry.RegisterSingleton<NCheckDataService>();
             // the modules: LicensingModule (the full edition's licence service; its checks stay in force), 014, 026, 024
             registry.RegisterSingleton<ILicensingService, LicensingServiceExt>();
             new BiometricSupportModule(null).RegisterTypes(registry);
@@ -100,6 +104,7 @@ namespace Program.Tests
             Shows<PeripheralUserControl>("PeripheralUserControl");
             var shell = ContainerLocator.Container.Resolve<MainWindowViewModel>();
             // App.OnInitialized
+            ContainerLocator.Container.Resolve<NCheckDataService>();
             events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_REGISTRATION);
             return shell;
         }
@@ -148,6 +153,47 @@ namespace Program.Tests
                 Assert.Equal($"http://127.0.0.1:{port}/", settings.Settings.RegistrationInfo.ServerUrl);
                 Assert.Equal(ServiceType.OnPremises, new NCheckSettings(settingsApp).Settings.RegistrationInfo.ServiceInfo.ServiceType);
             }
+        }
+
+        private NCheckResponse<bool> Request(NCheckOperation operation, Dictionary<string, object> parameters)
+        {
+            var request = new NCheckDataServicePayload { Operation = operation, ParameterMap = parameters };
+            NCheckDataServicePayload answer = null;
+            events.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(p => answer = p, ThreadOption.PublisherThread, true, p => p == request);
+            events.GetEvent<NCheckDataServiceRequestEvent>().Publish(request);
+            WaitFor(() => answer != null);
+            return (NCheckResponse<bool>)answer.Response;
+        }
+
+        // The admin login's view model holds a PasswordBox (WPF), so its request is sent here as it sends it.
+        private NCheckResponse<bool> AdminLogIn(string password)
+            => Request(NCheckOperation.STANDALONE_CONTROL_PANEL_LOGIN, new Dictionary<string, object> { ["userName"] = "admin", ["password"] = password });
+
+        [Fact]
+        public void StandaloneRegistrationMakesTheDatabaseAndOnlyTheAdministratorPasswordOpensItsControlPanel()
+        {
+            Shows<LoginStandaloneUserControl>("LoginStandaloneUserControl");
+            Shows<StandaloneControlPanelViewModel>("StandaloneControlPanel");
+            var shell = StartShell();
+            WaitFor(() => Shown is Screen<LoginUserControlViewModel>);
+            var login = ((Screen<LoginUserControlViewModel>)Shown).ViewModel;
+            login.ServiceTypeChangeCommand.Execute(ServiceType.Standalone.ToString());
+            login.RegistrationCode = "0000";
+            login.SubmitCommand.Execute(null);
+            WaitFor(() => Shown is Screen<PeripheralUserControl>);
+            Assert.True(File.Exists(DbHelper.GetStandaloneDbPath(clientInfo, settings.Settings)));
+            // the administrator's password, as the administrator screen sets it
+            Assert.Equal(NCheckResponseStatus.SUCCESS, Request(NCheckOperation.CHANGE_ADMIN_PASSWORD,
+                new Dictionary<string, object> { ["currentPassword"] = "", ["password"] = "admin-secret", ["useEmptyPassword"] = true }).StatusCode);
+            settings.Settings.IsEmptyPasswordAllow = false;
+
+            shell.ControlPanelCommand.Execute(null);
+            WaitFor(() => Shown is Screen<LoginStandaloneUserControl>);
+            Assert.NotEqual(NCheckResponseStatus.SUCCESS, AdminLogIn("wrong").StatusCode);
+            Thread.Sleep(500);
+            Assert.IsType<Screen<LoginStandaloneUserControl>>(Shown);
+            Assert.Equal(NCheckResponseStatus.SUCCESS, AdminLogIn("admin-secret").StatusCode);
+            WaitFor(() => Shown is Screen<StandaloneControlPanelViewModel>);
         }
 
         [Fact]
