@@ -1,8 +1,11 @@
 // Stand-in for CefSharp.Wpf (ChromiumWebBrowser, IWpfWebBrowser, CefSettings), which is not served here:
-// a plain WPF control that keeps the address it is sent and reports each load as started and ended;
-// it shows no page.
+// a plain WPF control that loads the address it is given (set or through Load) with a plain HTTP GET, as
+// the browser starts once its thread is free, and reports the load as started and ended, or as failed when
+// the address cannot be reached; it shows no page and runs no script.
 using System;
-using System.Windows;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Controls;
 
 namespace CefSharp.Wpf
@@ -25,7 +28,9 @@ namespace CefSharp.Wpf
             _mainFrame = new MainFrame(this);
         }
 
-        public string Address { get; set; }
+        private string _address;
+
+        public string Address { get => _address; set => Load(value); }
         public IRequestHandler RequestHandler { get; set; }
         public IDownloadHandler DownloadHandler { get; set; }
         public IJavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
@@ -36,9 +41,32 @@ namespace CefSharp.Wpf
 
         public void Load(string url)
         {
-            Address = url;
+            _address = url;
+            (SynchronizationContext.Current ?? new SynchronizationContext()).Post(_ => Task.Run(() => Navigate(url)), null);
+        }
+
+        private void Navigate(string url)
+        {
+            int status = 0;
+            if (url != null && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+            {
+                try
+                {
+                    using (var response = (HttpWebResponse)WebRequest.Create(url).GetResponse())
+                        status = (int)response.StatusCode;
+                }
+                catch (WebException ex) when (ex.Response is HttpWebResponse response)
+                {
+                    status = (int)response.StatusCode;
+                }
+                catch (Exception ex)
+                {
+                    LoadError?.Invoke(this, new LoadErrorEventArgs(_mainFrame, CefErrorCode.Failed, ex.Message, url));
+                    return;
+                }
+            }
             FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(_mainFrame, url));
-            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(_mainFrame, url, 0));
+            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(_mainFrame, url, status));
         }
 
         public IFrame GetMainFrame() => _mainFrame;

@@ -57,6 +57,8 @@ namespace NCheck.Core.Model
 
         private OfflineSyncStatus _offlineSyncStatus;
 
+        private string _discoveryAddress;
+
         public Settings()
         {
             UseLocalCameras = true; //make camera on by default.
@@ -285,6 +287,13 @@ namespace NCheck.Core.Model
         {
             get => _offlineSyncStatus;
             set => _offlineSyncStatus = value;
+        }
+
+        /// <summary>Where the server search sends its probe ("address:port"); unset, it is broadcast on the network.</summary>
+        public string DiscoveryAddress
+        {
+            get => _discoveryAddress;
+            set => _discoveryAddress = value;
         }
     }
 }

@@ -6,6 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using NCheck.Core.Service;
+using Prism.Ioc;
 
 namespace NCheck.Core.Networking
 {
@@ -35,11 +37,23 @@ namespace NCheck.Core.Networking
         public Probe(string beaconType)
         {
             _beaconType = beaconType;
-            DiscoveryEndPoint = new IPEndPoint(IPAddress.Broadcast, DiscoveryPort);
+            DiscoveryEndPoint = SettingsEndPoint() ?? new IPEndPoint(IPAddress.Broadcast, DiscoveryPort);
         }
 
-        /// <summary>Where the probe is sent: the broadcast address and <see cref="DiscoveryPort"/>.</summary>
+        /// <summary>Where the probe is sent: the program's DiscoveryAddress setting, else the broadcast address and <see cref="DiscoveryPort"/>.</summary>
         public IPEndPoint DiscoveryEndPoint { get; set; }
+
+        private static IPEndPoint SettingsEndPoint()
+        {
+            var container = ContainerLocator.Current;
+            if (container == null || !container.IsRegistered(typeof(INCheckSettings)))
+                return null;
+            string address = container.Resolve<INCheckSettings>().Settings?.DiscoveryAddress;
+            int separator = address?.LastIndexOf(':') ?? -1;
+            if (separator < 0)
+                return null;
+            return new IPEndPoint(IPAddress.Parse(address.Substring(0, separator)), int.Parse(address.Substring(separator + 1), CultureInfo.InvariantCulture));
+        }
 
         public void Start()
         {
