@@ -100,12 +100,20 @@ namespace Program.Tests
             var session = JsonConvert.DeserializeObject<SessionInfo>("{\"currentRole\":\"EMP_ADMIN\",\"roles\":[\"EMP_ADMIN\",\"USER\"]}", new CustomArrayConverter<string>());
             var mmf = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME, "mmf");
             Directory.CreateDirectory(Path.GetDirectoryName(mmf));
+            // Mono maps a rewritten file without extending it again (the write then crashes the process): start from none.
+            File.Delete(mmf);
+            try
+            {
+                InterProcessCommunicationUtil.WriteObjectToMMF(mmf, new IPCPayLoad { Label = "login", Data = session, RedirectToApp = false });
 
-            InterProcessCommunicationUtil.WriteObjectToMMF(mmf, new IPCPayLoad { Label = "login", Data = session, RedirectToApp = false });
-
-            var login = Assert.IsType<IPCPayLoad>(InterProcessCommunicationUtil.ReadObjectFromMMF(mmf));
-            Assert.Equal("login", login.Label);
-            Assert.Equal(new List<string> { "EMP_ADMIN", "USER" }, ((SessionInfo)login.Data).Roles);
+                var login = Assert.IsType<IPCPayLoad>(InterProcessCommunicationUtil.ReadObjectFromMMF(mmf));
+                Assert.Equal("login", login.Label);
+                Assert.Equal(new List<string> { "EMP_ADMIN", "USER" }, ((SessionInfo)login.Data).Roles);
+            }
+            finally
+            {
+                File.Delete(mmf);
+            }
         }
 
         [Fact]
