@@ -10,7 +10,6 @@ using ControlPanelUI.ViewModels;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Util;
-using NCheck.Licensing.Service;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Events;
@@ -22,7 +21,7 @@ namespace Program.Tests
 {
     // The web control panels' script bridge (031 for the full edition's 017, 019 for the free edition's 028), called as the
     // page's script calls callbackObj, with the attendance server stand-in on a free loopback port. 017's licence check
-    // stays in force (LicensingServiceExt refuses here): these tests begin behind it. WPF cannot load under Mono, so only
+    // stays in force (no licence is made or passed): these tests begin behind it. WPF cannot load under Mono, so only
     // the methods that name no WPF type run; the rest is followed through the code (README).
     [Collection("ContainerLocator")]
     public class ControlPanelBridgeTests : IDisposable
@@ -56,13 +55,6 @@ namespace Program.Tests
 
         public void Dispose() => server.Dispose();
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(100);
-            Assert.True(condition());
-        }
-
         // 031's view model constructor names WPF's Application (its browser-start failure branch), so Mono cannot compile
         // it: the view model is made without it and its handlers are joined to the bridge as that constructor joins them.
         private static ControlPanelUI.Domain.CallbackObjectForJs FullEditionBridge()
@@ -78,7 +70,6 @@ namespace Program.Tests
         [Fact]
         public void FullPanelAnswersDevicePropertiesAndServerCallsFromTheServer()
         {
-            ContainerLocator.Current.RegisterSingleton<ILicensingService, LicensingServiceExt>();
             var bridge = FullEditionBridge();
             server.Seed("settings", JObject.FromObject(new { settingKey = "Theme", settingValue = "dark" }));
 
@@ -139,7 +130,8 @@ namespace Program.Tests
 
             screen.OnNavigatedTo(new NavigationContext(null, new Uri("RequestServerUserControl", UriKind.Relative), null));
 
-            WaitFor(() => !string.IsNullOrEmpty(screen.ServerUrlRelative));
+            for (int i = 0; i < 100 && string.IsNullOrEmpty(screen.ServerUrlRelative); i++)
+                Thread.Sleep(100);
             Assert.EndsWith(":" + port, screen.ServerUrlRelative);
         }
     }
