@@ -64,6 +64,11 @@ namespace Neurotec.Biometrics
         public NBiometricStatus Status { get; internal set; }
 
         public NTemplate Template { get; internal set; }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 
     public sealed class NLAttributes : NBiometricAttributes
@@ -71,7 +76,14 @@ namespace Neurotec.Biometrics
         // The value the SDK gives for an attribute it did not determine; this stand-in determines none.
         private const byte NotDetermined = 254;
 
-        public Rectangle BoundingRect { get; internal set; }
+        private Rectangle _boundingRect;
+
+        // Set once the face is found in the image, as the SDK reports each attribute it determines.
+        public Rectangle BoundingRect
+        {
+            get { return _boundingRect; }
+            internal set { _boundingRect = value; OnPropertyChanged(nameof(BoundingRect)); }
+        }
 
         public float Yaw { get; internal set; }
 
@@ -108,12 +120,9 @@ namespace Neurotec.Biometrics
         internal override void SetObject(NTemplate template)
         {
             Objects.Clear();
-            Objects.Add(new NLAttributes
-            {
-                Status = NBiometricStatus.Ok,
-                Template = template,
-                BoundingRect = new Rectangle(0, 0, (int)Image.Width, (int)Image.Height),
-            });
+            var face = new NLAttributes { Status = NBiometricStatus.Ok, Template = template };
+            Objects.Add(face);
+            face.BoundingRect = new Rectangle(0, 0, (int)Image.Width, (int)Image.Height);
         }
 
         internal override IEnumerable<NTemplate> GetTemplates() => Objects.Select(x => x.Template);

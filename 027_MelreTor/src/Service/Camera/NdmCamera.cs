@@ -279,7 +279,7 @@ namespace MelreTor.Service.Camera
                             GC.Collect();
 
                             System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(this,
-                            new BiometricResultEventArgs() { Result = BiometricResult.NotDetected }));
+                            new BiometricResultEventArgs() { Result = BiometricResult.Detected, Objects = new List<object>() }));
                         }
 
                         subject = new NSubject();
@@ -352,6 +352,7 @@ namespace MelreTor.Service.Camera
                         }
                         else if (status == NBiometricStatus.Canceled)
                         {
+                            continue;
                         }
                         else if (status == NBiometricStatus.ObjectNotFound)
                         {
@@ -597,7 +598,7 @@ namespace MelreTor.Service.Camera
 
         private void FaceObjects_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.NotDetected };
+            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.Detected };
             if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
             {
                 foreach (var item in _faceAttributes)
@@ -627,17 +628,34 @@ namespace MelreTor.Service.Camera
                         if (_faceAttributes.Contains((NLAttributes)item))
                         {
                             ((NLAttributes)item).PropertyChanged -= FaceObject_PropertyChanged;
+                            _faceAttributes.Remove((NLAttributes)item);
                         }
                     }
                 }
             }
+            resultArgs.Objects = _faceAttributes.Select(x => (object)TrackingId(x)).ToList();
             System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(this, resultArgs));
         }
 
         private void FaceObject_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.NotDetected };
-            System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(sender, resultArgs));
+            var face = (NLAttributes)sender;
+            var value = typeof(NLAttributes).GetProperty(e.PropertyName)?.GetValue(face);
+            if (value is NLivenessAction || value is NIcaoWarnings)
+            {
+                value = Enum.GetValues(value.GetType()).Cast<Enum>().Where(((Enum)value).HasFlag).Select(x => x.ToString()).ToList();
+            }
+            else if (value == null && Enum.TryParse(e.PropertyName, out NBiometricAttributeId attributeId))
+            {
+                value = face.GetAttributeValue(attributeId);
+            }
+            BiometricResultEventArgs resultArgs = new BiometricResultEventArgs() { Result = BiometricResult.Detected, Attribute = (e.PropertyName, value) };
+            System.Threading.Tasks.Task.Run(() => OnResultAvailable?.Invoke(TrackingId(face), resultArgs));
+        }
+
+        private static string TrackingId(NLAttributes face)
+        {
+            return "Face" + face.GetHashCode();
         }
 
         private int CalcIod(uint width, uint height)
