@@ -1,15 +1,25 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using Common.UI.Domain;
 using MelreTor.Service.Camera;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Service.Camera;
 using Neurotec.Devices;
 using Neurotec.Images;
+using Newtonsoft.Json;
+using Prism.Events;
 using Prism.Ioc;
 using Xunit;
 
@@ -69,6 +79,101 @@ namespace Program.Tests
             finally
             {
                 NDeviceManager.UnplugDevice(device);
+            }
+        }
+
+        private static EventAggregator NewContainer()
+        {
+            ContainerLocator.SetContainerExtension(() => new Prism.Unity.UnityContainerExtension());
+            var eventAggregator = new EventAggregator();
+            ContainerLocator.Current.RegisterInstance<IEventAggregator>(eventAggregator);
+            return eventAggregator;
+        }
+
+        // An unidentified event runs the executables set for it: each configured argument in its place, EVENT as
+        // UNKNOWN, an empty value as an empty argument, and a file: URI run from its local path.
+        [Fact]
+        public void UnidentifiedEventRunsExecutablesWithEachArgumentInItsPlace()
+        {
+            NewContainer();
+            var dir = Path.Combine(Path.GetTempPath(), "CameraAndTriggerTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var script = Path.Combine(dir, "onevent.sh");
+            var output = Path.Combine(dir, "args.txt");
+            File.WriteAllText(script, "#!/bin/sh\nprintf '[%s]' \"$@\" >> " + output + "\necho >> " + output + "\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            var data = new List<ExecutableData>
+            {
+                new ExecutableData { key = "event", value = "EVENT", type = ExecutableDataType.PARAMETER },
+                new ExecutableData { key = "door", value = "D1", type = ExecutableDataType.CONSTANT },
+            };
+            var executables = new List<ExternalExecutable>
+            {
+                new ExternalExecutable { ExecutablePath = script, Parameters = "EVENT,USER_REF", TriggerOn = TriggerOnEvent.UNIDENTIFIED },
+                new ExternalExecutable { ExecutablePath = JsonConvert.SerializeObject(new ExecutableConfig { url = new Uri(script).AbsoluteUri, data = data }), TriggerOn = TriggerOnEvent.UNIDENTIFIED },
+            };
+
+            ExternalExecutableUtil.RunExternalExecutables(new EventReport(), PeripheralConfigMode.IDENTIFICATION,
+                new List<EventIdData> { new EventIdData { Peripheral = new Peripheral { PeripheralCode = "P1" } } }, executables, new ClientInfo());
+
+            Assert.Equal(new[] { "[UNKNOWN][UNKNOWN]", "[][D1]" }, File.ReadAllLines(output));
+        }
+
+        // TCP, UDP and MQTT addresses get the key=value pairs joined as a query's are; the MQTT message goes to the
+        // topic that 001's MQTTClient subscribes to for the same address.
+        [Fact]
+        public async Task NetworkAddressesGetSeparatedPairsAndMqttReachesTheClientOfTheSameUrl()
+        {
+            NewContainer();
+            var server = new MQTTServer();
+            ContainerLocator.Current.RegisterInstance(server);
+            await server.Start_Server();
+            var client = new MQTTClient();
+            var received = new TaskCompletionSource<MQTTServer.MsgRcvdArgs>();
+            client.MessageReceived += (sender, e) => received.TrySetResult(e);
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            var tcpText = Task.Run(() =>
+            {
+                using (var accepted = tcp.AcceptTcpClient())
+                {
+                    var buffer = new byte[256];
+                    return Encoding.UTF8.GetString(buffer, 0, accepted.GetStream().Read(buffer, 0, buffer.Length));
+                }
+            });
+            var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            var udpText = Task.Run(() => { var from = new IPEndPoint(IPAddress.Any, 0); return Encoding.UTF8.GetString(udp.Receive(ref from)); });
+            try
+            {
+                var url = "mqtt://127.0.0.1:1883/door/open";
+                await client.Subscribe(new Uri(url));
+                var data = new List<ExecutableData>
+                {
+                    new ExecutableData { key = "user", value = "EMP7", type = ExecutableDataType.CONSTANT },
+                    new ExecutableData { key = "event", value = "CHECKIN", type = ExecutableDataType.CONSTANT },
+                };
+                var addresses = new List<ExecutableConfig>
+                {
+                    new ExecutableConfig { url = "tcp://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port, data = data },
+                    new ExecutableConfig { url = "udp://127.0.0.1:" + ((IPEndPoint)udp.Client.LocalEndPoint).Port, data = data },
+                    new ExecutableConfig { url = url, data = data },
+                };
+
+                ExternalExecutableUtil.ExecuteExternalExecutable(JsonConvert.SerializeObject(addresses), new List<KeyValuePair<string, string>>());
+
+                Assert.True(tcpText.Wait(5000), "no tcp call");
+                Assert.Equal("user=EMP7&event=CHECKIN", tcpText.Result);
+                Assert.True(udpText.Wait(5000), "no udp call");
+                Assert.Equal("user=EMP7&event=CHECKIN", udpText.Result);
+                Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(5000)));
+                Assert.Equal("user=EMP7&event=CHECKIN", Encoding.UTF8.GetString(received.Task.Result.Data));
+            }
+            finally
+            {
+                tcp.Stop();
+                udp.Close();
+                await client.Disconnect();
+                await server.Stop_Server();
             }
         }
     }

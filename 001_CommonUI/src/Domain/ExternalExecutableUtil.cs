@@ -109,7 +109,7 @@ namespace Common.UI.Domain
             {
                 foreach (string paramName in optionalArgs)
                 {
-                    if (paramName.ToString().Equals("EVENT") && eventReport != null && eventReport.EventLog != null)
+                    if (paramName.ToString().Equals("EVENT"))
                         paramArgs.Add(new KeyValuePair<string, string>("EVENT", (eventReport != null && eventReport.EventLog != null) ? eventReport.EventLog.EventType.ToString() : "UNKNOWN"));
 
                     if (paramName.ToString().Equals("SEQUENCE_ID"))
@@ -251,7 +251,7 @@ namespace Common.UI.Domain
                     else if (uri.Scheme == "file")
                     {
                         var executableData = getParamData(conf?.data, dataObject);
-                        ExecuteExe(conf.url, executableData.Select(x => new KeyValuePair<string, string>(x.key, x.value)).ToList()); ;
+                        ExecuteExe(uri.LocalPath, executableData.Select(x => new KeyValuePair<string, string>(x.key, x.value)).ToList()); ;
                     }
                     else
                         Log.Error("Unknown uri : " + path);
@@ -302,7 +302,7 @@ namespace Common.UI.Domain
                 {
                     var executableData = getParamData(config?.data, dataObject);
 
-                    Byte[] data = System.Text.Encoding.UTF8.GetBytes(executableData.Aggregate("", (x, y) => x + y.ToString()));
+                    Byte[] data = System.Text.Encoding.UTF8.GetBytes(string.Join("&", executableData));
                     TcpClient client = new TcpClient(uri.Host, uri.Port);
 
                     // Send the text message to the connected TcpServer. 
@@ -334,7 +334,7 @@ namespace Common.UI.Domain
                 {
                     var executableData = getParamData(config?.data, dataObject);
 
-                    Byte[] data = System.Text.Encoding.UTF8.GetBytes(executableData.Aggregate("", (x, y) => x + y.ToString()));
+                    Byte[] data = System.Text.Encoding.UTF8.GetBytes(string.Join("&", executableData));
 
                     udpClient.Connect(uri.Host, uri.Port);
 
@@ -363,7 +363,7 @@ namespace Common.UI.Domain
                     BluetoothAddress addr = new BluetoothAddress(uri.Host.Split(new char[] { '.' }).Select(x => Convert.ToByte(x, 16)).ToArray<byte>());
                     cli.Connect(addr, BluetoothService.SerialPort);
 
-                    Byte[] data = System.Text.Encoding.UTF8.GetBytes(executableData.Aggregate("", (x, y) => x + y.ToString()));
+                    Byte[] data = System.Text.Encoding.UTF8.GetBytes(string.Join("&", executableData));
                     NetworkStream stream = cli.GetStream();
 
                     stream.Write(data, 0, data.Length);
@@ -388,7 +388,7 @@ namespace Common.UI.Domain
                     if (mqttService != null)
                     {
                         var executableData = getParamData(config?.data, dataObject);
-                        mqttService.InjectMessage(uri.AbsolutePath.Substring(1), executableData.Aggregate("", (x, y) => x + y.ToString()));
+                        mqttService.InjectMessage(uri.AbsolutePath, string.Join("&", executableData));
                     }
                 }
                 catch (Exception e)
@@ -478,7 +478,7 @@ namespace Common.UI.Domain
                 if (!string.IsNullOrEmpty(kp.Value))
                     finalArgs += string.Format("{0}{1}", "\"" + kp.Value.Replace("\"", "\\\"") + "\"", " ");
                 else
-                    finalArgs += string.Format("{0}{1}", string.Empty, " ");
+                    finalArgs += string.Format("{0}{1}", "\"\"", " ");
             }
 
             var process = new Process()
