@@ -12,12 +12,15 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.UI.Domain;
+using Common.UI.EventAggregators;
 using MelreTor.Service.Camera;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheck.Core.Service.Camera;
 using Neurotec.Devices;
 using Neurotec.Images;
+using MQTTnet;
+using MQTTnet.Client;
 using Newtonsoft.Json;
 using Prism.Events;
 using Prism.Ioc;
@@ -173,6 +176,53 @@ namespace Program.Tests
                 tcp.Stop();
                 udp.Close();
                 await client.Disconnect();
+                await server.Stop_Server();
+            }
+        }
+
+        private static async Task<bool> BrokerAccepts()
+        {
+            var client = new MqttFactory().CreateMqttClient();
+            try
+            {
+                await client.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).Build());
+                await client.DisconnectAsync();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private static async Task<bool> BrokerAcceptsWithin(bool expected)
+        {
+            for (int i = 0; i < 50 && await BrokerAccepts() != expected; i++)
+            {
+                await Task.Delay(100);
+            }
+            return await BrokerAccepts();
+        }
+
+        // The local broker as 017 and 028 register it follows the attendance states: a request to start (031's, the
+        // attendance screen's) is not yet the start; the answer START (024's data service) starts it, STOP stops it.
+        [Fact]
+        public async Task LocalBrokerRunsFromStartToStop()
+        {
+            var states = NewContainer().GetEvent<AttendanceStateChangedEvent>();
+            ContainerLocator.Current.RegisterSingleton<MQTTServer>();
+            var server = ContainerLocator.Container.Resolve<MQTTServer>();
+            try
+            {
+                states.Publish(AttendanceState.REQUEST_START);
+                Assert.False(await BrokerAcceptsWithin(false));
+                states.Publish(AttendanceState.START);
+                Assert.True(await BrokerAcceptsWithin(true));
+                states.Publish(AttendanceState.STOP);
+                Assert.False(await BrokerAcceptsWithin(false));
+            }
+            finally
+            {
                 await server.Stop_Server();
             }
         }
