@@ -27,7 +27,7 @@ namespace Futronic
         /// <param name="e"></param>
         private void TestButton_Click(object sender, RoutedEventArgs e)
         {
-            new CaptureDeviceServiceTest(new Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath).ShowDialog();
+            new CaptureDeviceServiceTest(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath).ShowDialog();
         }
     }
 }
