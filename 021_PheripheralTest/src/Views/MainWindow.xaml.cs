@@ -205,7 +205,7 @@ namespace PheripheralTest.Views
                                     image.CacheOption = BitmapCacheOption.OnLoad;
                                     image.StreamSource = stream;
                                     image.EndInit();
-                                    
+                                    image.Freeze();
                                     BiometricData bData = new BiometricData();
                                     bData.Image = image;
                                     bData.Modality = authdata["modality"].ToObject<String>()+(authdata["position"]==null?"":"[" + authdata["position"].ToObject<String>()+"]");
@@ -214,9 +214,9 @@ namespace PheripheralTest.Views
                             }
                         }
                         list.Add(new BiometricData() { Modality = "Data: \r\n" + json["customdata"] });
-                        AuthDataView.ItemsSource = list;
                         Dispatcher.Invoke(() =>
                         {
+                            AuthDataView.ItemsSource = list;
                             Preview.Source = null;
                         });
                     }
@@ -251,7 +251,7 @@ namespace PheripheralTest.Views
                             bData.Image = image;
                             bData.Modality = dataType.ToString();
 
-                            AuthDataView.ItemsSource = new List<BiometricData>() { bData };
+                            Dispatcher.Invoke(() => AuthDataView.ItemsSource = new List<BiometricData>() { bData });
                         }
 
                     }
@@ -269,7 +269,7 @@ namespace PheripheralTest.Views
                             BiometricData bData = new BiometricData();
                             bData.Modality = dataType.ToString() + " : (" + strData + ")";
 
-                            AuthDataView.ItemsSource = new List<BiometricData>() { bData };
+                            Dispatcher.Invoke(() => AuthDataView.ItemsSource = new List<BiometricData>() { bData });
                         }
                     }
 
