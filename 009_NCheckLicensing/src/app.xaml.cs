@@ -5,6 +5,7 @@ using NCheck.Core.LocaleHelper;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Util;
+using NCheck.Core.Service;
 using NCheckLicensing.Views;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -23,9 +24,7 @@ public partial class App : PrismApplication
     private ILogger _logger;
     protected override Window CreateShell()
     {
-        var mainWindow = Container.Resolve<MainWindow>();
-        mainWindow.Loaded += MainWindow_Loaded;
-        return mainWindow;
+        return Container.Resolve<MainWindow>();
     }
     protected override void OnStartup(StartupEventArgs e)
     {
@@ -38,6 +37,8 @@ public partial class App : PrismApplication
 
     protected override void RegisterTypes(IContainerRegistry containerRegistry)
     {
+        containerRegistry.RegisterInstance<INCheckSettings>(new NCheckSettings(NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME));
+        containerRegistry.RegisterInstance<INCheckService>(new NCheckRemoteService(Common.UI.utils.SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
     }
 
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
@@ -50,10 +51,5 @@ public partial class App : PrismApplication
 
     private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
     {
-    }
-    private void MainWindow_Loaded(object sender, RoutedEventArgs e)
-    {
-        var regionManager = Container.Resolve<IRegionManager>();
-        regionManager.RequestNavigate("ContentRegion", "SelectLicenseUserControl");
     }
 }

@@ -38,7 +38,7 @@ public class InitializingUserControlViewModel : BindableBase, INavigationAware
 
     public void OnNavigatedTo(NavigationContext navigationContext)
     {
-        _eventAggregator.GetEvent<LicenseStateEvent>().Publish(LicensingState.Active);
+        _eventAggregator.GetEvent<LicenseStateEvent>().Publish(_licensingService.IsTrial() ? LicensingState.Trial : LicensingState.Active);
     }
 
     public bool IsNavigationTarget(NavigationContext navigationContext)

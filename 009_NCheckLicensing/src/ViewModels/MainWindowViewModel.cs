@@ -54,7 +54,7 @@ public class MainWindowViewModel : BindableBase
         string applicationName = NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME;
         if (commandArgs != null && commandArgs.Length > 2)
             applicationName = commandArgs[2];
-        ContainerLocator.Current.RegisterInstance(new NCheck.Core.Model.ClientInfo(typeof(App).Assembly.GetName(), applicationName));
+        ContainerLocator.Current.RegisterInstance(new NCheck.Core.Model.ClientInfo(typeof(MainWindowViewModel).Assembly.GetName(), applicationName));
         _eventAggregator.GetEvent<LicenseStateEvent>().Subscribe(LicenseState, ThreadOption.UIThread);
         LoadedCommand = new DelegateCommand(async () => await Loaded());
 
@@ -87,15 +87,22 @@ public class MainWindowViewModel : BindableBase
             if (elapsedTime < minTime)
                 await Task.Delay(minTime - elapsedTime);
 
-            App.Current.Shutdown((string.IsNullOrEmpty(errMessage)) ? 0 : - 1);
+            Shutdown((string.IsNullOrEmpty(errMessage)) ? 0 : - 1);
+        }
+        else
+        {
+            _regionManager.RequestNavigate("ContentRegion", "InitializingUserControl");
         }
     }
+    // The only call into WPF's Application, kept apart so that the routing below runs where WPF does not.
+    private static void Shutdown(int exitCode = 0) => Application.Current.Shutdown(exitCode);
+
     private void LicenseState(LicensingState state)
     {
         switch (state)
         {
             case LicensingState.OBTAIN_FAILED:
-                Application.Current.Shutdown();
+                Shutdown();
                 break;
             case LicensingState.Active:
                 if (commandArgs != null && commandArgs.Length > 1 && commandArgs[1] != null && commandArgs[1].Equals("check"))
@@ -118,7 +125,7 @@ public class MainWindowViewModel : BindableBase
                 }
                 else
                 { 
-                    Application.Current.Shutdown();
+                    Shutdown();
                 }
                 break;
             default:
