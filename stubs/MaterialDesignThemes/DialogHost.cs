@@ -79,7 +79,9 @@ namespace MaterialDesignThemes.Wpf
 
         public DialogHost()
         {
-            lock (LoadedInstances) LoadedInstances.Add(new WeakReference<DialogHost>(this));
+            // Found while loaded, as the library keeps its loaded hosts: a closed window's host is forgotten.
+            Loaded += (s, e) => { lock (LoadedInstances) LoadedInstances.Add(new WeakReference<DialogHost>(this)); };
+            Unloaded += (s, e) => { lock (LoadedInstances) LoadedInstances.RemoveAll(r => !r.TryGetTarget(out var h) || h == this); };
             CommandBindings.Add(new CommandBinding(CloseDialogCommand, (s, e) => InternalClose(e.Parameter)));
             CommandBindings.Add(new CommandBinding(OpenDialogCommand, async (s, e) => await ShowInternal(e.Parameter, null, null)));
         }

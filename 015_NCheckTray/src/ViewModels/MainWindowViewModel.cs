@@ -307,6 +307,7 @@ namespace NCheckTray.ViewModels
 
 
             string msg = Resource.ConfigurationSavedSuccessfullyInfo_Str;
+            bool close = false;
             if (!_settingsManager.SaveSettings())
             {
                 msg = Resource.SavingConfigurationFailed_Str;
@@ -337,7 +338,7 @@ namespace NCheckTray.ViewModels
                     }
 
                     IsBussy = false;
-                    Application.Current.MainWindow.Close();
+                    close = true;
                 }
                 catch (Exception e)
                 {
@@ -352,6 +353,7 @@ namespace NCheckTray.ViewModels
                 messageBox.DataContext = new MessageWindowViewModel { Message = msg };
 
                 var result = await DialogHost.Show(messageBox, "RootDialog", ClosingEventHandler);
+                if (close) Application.Current.MainWindow.Close();
             }
             catch (Exception ex)
             {
