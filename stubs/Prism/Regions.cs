@@ -125,8 +125,8 @@ namespace Prism.Regions
 
         public IContainerProvider Container { get; }
 
-        /// <summary>The control that shows the active view, when a view set one through RegionManager.RegionName.</summary>
-        public ContentControl Host { get; set; }
+        /// <summary>Shows the active view in the control that a view named through RegionManager.RegionName, when there is one.</summary>
+        public Action<object> Show { get; set; }
 
         public object ActiveView { get; private set; }
 
@@ -166,7 +166,7 @@ namespace Prism.Regions
                 }
                 ActiveView = view;
                 _current = context;
-                if (Host != null) Host.Content = view;
+                Show?.Invoke(view);
                 Each(view, a => a.OnNavigatedTo(context));
                 callback?.Invoke(new NavigationResult(context, true));
             }
@@ -187,6 +187,12 @@ namespace Prism.Regions
         private static void Each(object view, Action<INavigationAware> action)
         {
             if (view is INavigationAware aware) action(aware);
+            if (view is DependencyObject) EachModel(view, action);
+        }
+
+        // Apart from Each, so that navigation between plain view models runs where WPF does not.
+        private static void EachModel(object view, Action<INavigationAware> action)
+        {
             if (view is FrameworkElement element && element.DataContext is INavigationAware model && !ReferenceEquals(model, view)) action(model);
         }
     }
@@ -213,7 +219,7 @@ namespace Prism.Regions
         private static void OnRegionNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (_default != null && d is ContentControl host && e.NewValue is string name)
-                ((Region)_default[name]).Host = host;
+                ((Region)_default[name]).Show = view => host.Content = view;
         }
 
         public IRegionCollection Regions => this;
