@@ -72,7 +72,7 @@ namespace Program.Tests
         [Fact]
         public void TraySettingsSaveADatabaseFileAndPortAndReadThemBack()
         {
-            // The service's parameters as its installer leaves them (Mono keeps HKLM under its own registry folder).
+            // The service's parameters as its installer leaves them (Mono keeps HKLM for the whole machine, in /etc/mono/registry).
             var saved = Registry.GetValue(SettingsManager.RegKey, "AppParameters", null);
             Registry.SetValue(SettingsManager.RegKey, "AppParameters", "-Dncheck.port=\"8443\" -Dncheck.database=\"HSQL\" -jar NCheckService.jar");
             try
@@ -97,7 +97,8 @@ namespace Program.Tests
             }
             finally
             {
-                Registry.SetValue(SettingsManager.RegKey, "AppParameters", saved ?? "");
+                if (saved != null) Registry.SetValue(SettingsManager.RegKey, "AppParameters", saved);
+                else using (var key = Registry.LocalMachine.OpenSubKey(SettingsManager.RegKey.Substring("HKEY_LOCAL_MACHINE\\".Length), true)) key.DeleteValue("AppParameters");
             }
         }
     }
