@@ -125,9 +125,8 @@ namespace Prism.Regions
 
         public IContainerProvider Container { get; }
 
-        /// <summary>The control (a ContentControl) that shows the active view, when a view set one through RegionManager.RegionName;
-        /// typed object so that navigation runs where WPF cannot load.</summary>
-        public object Host { get; set; }
+        /// <summary>Shows the active view in the control that a view named through RegionManager.RegionName, when there is one.</summary>
+        public Action<object> Show { get; set; }
 
         public object ActiveView { get; private set; }
 
@@ -167,7 +166,7 @@ namespace Prism.Regions
                 }
                 ActiveView = view;
                 _current = context;
-                if (Host != null) Show(Host, view);
+                Show?.Invoke(view);
                 Each(view, a => a.OnNavigatedTo(context));
                 callback?.Invoke(new NavigationResult(context, true));
             }
@@ -177,8 +176,6 @@ namespace Prism.Regions
                 callback(new NavigationResult(context, false, e));
             }
         }
-
-        private static void Show(object host, object view) => ((ContentControl)host).Content = view;
 
         private static bool IsTarget(object view, NavigationContext context)
         {
@@ -190,8 +187,13 @@ namespace Prism.Regions
         private static void Each(object view, Action<INavigationAware> action)
         {
             if (view is INavigationAware aware) action(aware);
-            // a view's DataContext (FrameworkElement's), read by name so that navigation runs where WPF cannot load
-            if (view.GetType().GetProperty("DataContext")?.GetValue(view) is INavigationAware model && !ReferenceEquals(model, view)) action(model);
+            if (view is DependencyObject) EachModel(view, action);
+        }
+
+        // Apart from Each, so that navigation between plain view models runs where WPF does not.
+        private static void EachModel(object view, Action<INavigationAware> action)
+        {
+            if (view is FrameworkElement element && element.DataContext is INavigationAware model && !ReferenceEquals(model, view)) action(model);
         }
     }
 
@@ -217,7 +219,7 @@ namespace Prism.Regions
         private static void OnRegionNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (_default != null && d is ContentControl host && e.NewValue is string name)
-                ((Region)_default[name]).Host = host;
+                ((Region)_default[name]).Show = view => host.Content = view;
         }
 
         public IRegionCollection Regions => this;
