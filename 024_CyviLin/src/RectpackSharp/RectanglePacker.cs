@@ -22,6 +22,61 @@ public static class RectanglePacker
 
 	private static readonly object listLock;
 
+	/// <summary>
+	/// Places the rectangles (X and Y are set in place) so that the bounds they use are as small as
+	/// the hints find; bounds is that area. Throws PackingException when they do not fit in the
+	/// given maximum bounds.
+	/// </summary>
+	public static void Pack(Span<PackingRectangle> rectangles, out PackingRectangle bounds, PackingHints packingHints = PackingHints.FindBest, double acceptableDensity = 1, uint stepSize = 1, uint? maxBoundsWidth = null, uint? maxBoundsHeight = null)
+	{
+		bounds = default(PackingRectangle);
+		if (rectangles.Length == 0)
+		{
+			return;
+		}
+		uint totalWidth = 0u;
+		uint totalHeight = 0u;
+		PackingRectangle[] current = new PackingRectangle[rectangles.Length];
+		int[] ids = new int[rectangles.Length];
+		for (int i = 0; i < rectangles.Length; i++)
+		{
+			totalWidth += rectangles[i].Width;
+			totalHeight += rectangles[i].Height;
+			ids[i] = rectangles[i].Id;
+		}
+		uint acceptableArea = (uint)Math.Ceiling(CalculateTotalArea(rectangles) / acceptableDensity);
+		Span<PackingHints> hints = stackalloc PackingHints[6];
+		SortHelper.ExtractHints(packingHints, ref hints);
+		List<PackingRectangle> emptySpaces = GetList(rectangles.Length);
+		PackingRectangle[] best = null;
+		foreach (PackingHints hint in hints)
+		{
+			for (int i = 0; i < rectangles.Length; i++)
+			{
+				current[i] = rectangles[i];
+				current[i].Id = i;
+			}
+			SortHelper.SortByHint(current, hint);
+			PackingRectangle[] packed = new PackingRectangle[rectangles.Length];
+			if (TryFindBestBin(emptySpaces, ref current, ref packed, maxBoundsWidth ?? totalWidth, maxBoundsHeight ?? totalHeight, stepSize, acceptableArea, out var found) && (best == null || found.Area < bounds.Area))
+			{
+				bounds = found;
+				best = (PackingRectangle[])current.Clone();
+			}
+			current = new PackingRectangle[rectangles.Length];
+		}
+		ReturnList(emptySpaces);
+		if (best == null)
+		{
+			throw new PackingException("The rectangles do not fit in the given bounds.");
+		}
+		foreach (PackingRectangle placed in best)
+		{
+			rectangles[placed.Id] = placed;
+			rectangles[placed.Id].Id = ids[placed.Id];
+		}
+	}
+
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private static bool TryFindBestBin(List<PackingRectangle> emptySpaces, ref PackingRectangle[] currentOrder, ref PackingRectangle[] packedOrder, uint binWidth, uint binHeight, uint stepSize, uint acceptableArea, out PackingRectangle bestBounds)
 	{

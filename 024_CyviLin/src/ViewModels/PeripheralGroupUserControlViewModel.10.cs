@@ -28,12 +28,12 @@ namespace CyviLin.ViewModels
                     }
                     else
                     {
-                        await this.FillFacilityPeripherals();
+                        await this.InitializePeripherals();
                         string matchFingerId = ((ICaptureDevice)ctr.CurrentFinger).HardwareId;
-                        Peripheral peripheral = (from p in (from p in this._peripheralConfig.PeripheralList
+                        Peripheral peripheral = (from p in (from p in this.PeripheralGroupInfo.PeripheralList
                                                             where p.PeripheralType == PeripheralType.USER_ID
                                                             select p).ToList<Peripheral>()
-                                                 where p.VendorModelId == matchFingerId
+                                                 where p.PeripheralCode == matchFingerId
                                                  select p).FirstOrDefault<Peripheral>();
                         RegisterEventData registerEventData = new RegisterEventData
                         {
@@ -60,9 +60,9 @@ namespace CyviLin.ViewModels
                             registerEventData.EventType = this.ManualEventData.EventType;
                         }
                         // Geo-location check 
-                        if (string.Compare(this._clientConfig.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Kiosk)) == 0)
+                        if (string.Compare(this._clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Kiosk)) == 0)
                         {
-                            List<RestrictedLocation> _restrictedLocations = _registrationSingleton.RegistrationInfo.RestrictedLocations;
+                            List<RestrictedLocation> _restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
                             if (_restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
                             {
                                 ctr.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
@@ -76,7 +76,7 @@ namespace CyviLin.ViewModels
                                 {
                                     if (restrictedLocation.AllowBypass)
                                     {
-                                        this.RegisterFingerEvent(ctr, registerEventData);
+                                        this.RegisterEvent(registerEventData, ctr);
                                         return;
                                     }
                                 }
@@ -89,13 +89,13 @@ namespace CyviLin.ViewModels
                         }
                         Task.Run(delegate ()
                         {
-                            this.RegisterFingerEvent(ctr, registerEventData);
+                            this.RegisterEvent(registerEventData, ctr);
                         });
                     }
                 }
                 catch (Exception ex)
                 {
-                    _logger.Error(ex);
+                    logger.Error(ex);
                     ctr.SetResult(false, true);
                 }
             }

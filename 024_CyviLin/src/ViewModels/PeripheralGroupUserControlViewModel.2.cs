@@ -1,6 +1,8 @@
 #region Using Directives
 
+using URLUtils = NCheck.Core.Util.URLUtils;
 using Common.UI.EventAggregators;
+using CyviLin.Events;
 using Common.UI.ViewModels;
 using Common.UI.Views;
 using ControlPanelUI.Domain;
@@ -45,58 +47,58 @@ namespace CyviLin.ViewModels
             {
                 if (cam.Peripheral.Keys.Contains(PeripheralType.FACE))
                 {
-                    if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                    if (PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
-                        bool captureIdFirst = kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                        bool captureIdFirst = PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                     }
 
-                    cam.EnableDetectFaces = UpdateFaceDetectionConfigOnOff();
+                    cam.EnableDetectFaces = IsDetectFacesEnabled();
                 }
                 if (cam.Peripheral.Keys.Contains(PeripheralType.BARCODE))
                 {
-                    if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                    if (PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
-                        bool captureIdFirst = kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                        bool captureIdFirst = PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                     }
 
-                    cam.EnableDetectBarcode = UpdateAutoCaptureFlagWithReference();
+                    cam.EnableDetectBarcode = IsCaptureOnTypingEnabled();
                 }
             }
             foreach (var fp in ReusableFingerCollection)
             {
-                if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                if (PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                 {
-                    bool captureIdFirst = kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                    bool captureIdFirst = PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                 }
 
-                fp.EnableDetectFingers = UpdateFaceDetectionConfigOnOff();
+                fp.EnableDetectFingers = IsDetectFacesEnabled();
             }
             foreach (var iris in ReusableIrisCollection)
             {
-                if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                if (PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                 {
-                    bool captureIdFirst = kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                    bool captureIdFirst = PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                 }
 
-                iris.EnableDetectIrises = UpdateFaceDetectionConfigOnOff();
+                iris.EnableDetectIrises = IsDetectFacesEnabled();
             }
             foreach (var ext in ReusableExternalScannerCollection)
             {
-                if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                if (PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                 {
-                    bool captureIdFirst = kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                    bool captureIdFirst = PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                 }
 
-                ext.EnableDetectModalities = UpdateFaceDetectionConfigOnOff();
+                ext.EnableDetectModalities = IsDetectFacesEnabled();
             }
             foreach (var usrId in this.ReusableUserIdScannerCollection)
             {
-                if (kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                if (PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                 {
-                    bool captureIdFirst = kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                    bool captureIdFirst = PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                 }
 
-                usrId.EnableEnter = UpdateAutoCaptureFlagWithReference();
+                usrId.EnableEnter = IsCaptureOnTypingEnabled();
             }
         }
 
@@ -134,11 +136,11 @@ namespace CyviLin.ViewModels
 
                         if (resultCode == CefSharp.Enums.ResultCode.NormalExitProcessNotified)
                         {
-                            qKJSENc0p7.Error($"Cef.Initialize failed with {resultCode}, another process is already using cache path");
+                            logger.Error($"Cef.Initialize failed with {resultCode}, another process is already using cache path");
                         }
                         else
                         {
-                            qKJSENc0p7.Error($"Cef.Initialize failed with {resultCode}, check the log file for more details.");
+                            logger.Error($"Cef.Initialize failed with {resultCode}, check the log file for more details.");
                         }
                     }
                 }
@@ -148,18 +150,18 @@ namespace CyviLin.ViewModels
 
             WebBrowser.RequestHandler = new KioskRequestHandler();
 
-            JPRSTtn6u7.GetDeviceProperties += this.GetDevicePropertiesForJS;
+            _CallbackObjectForJs.GetDeviceProperties += this.BuildControlPanelConfiguration;
 
-            JPRSTtn6u7.GetEventReportData += this.GetEventReportDataForBrowserContent;
+            _CallbackObjectForJs.GetEventReportData += this.BuildCallbackMetaInfo;
 
             CefSharpSettings.WcfEnabled = true;
 
             WebBrowser.JavascriptObjectRepository.Settings.LegacyBindingEnabled = true;
 
-            WebBrowser.JavascriptObjectRepository.Register("callbackObj", JPRSTtn6u7, false, BindingOptions.DefaultBinder);
+            WebBrowser.JavascriptObjectRepository.Register("callbackObj", _CallbackObjectForJs, false, BindingOptions.DefaultBinder);
 
-            qKJSENc0p7.Info("Subscribing to ServiceResponseEvent");
-            lOvSeadm3e.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(this.OnDataServiceResponseReceived, ThreadOption.UIThread);
+            logger.Info("Subscribing to ServiceResponseEvent");
+            _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(this.OnDataServiceResponseReceived, ThreadOption.UIThread);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -172,17 +174,17 @@ namespace CyviLin.ViewModels
 
             if (grid.ActualWidth != double.NaN && grid.ActualHeight != double.NaN)
             {
-                mSbSKxo15E = (uint)grid.ActualWidth;
-                SImSpmgu5j = (uint)grid.ActualHeight;
+                CameraListCapacity = (uint)grid.ActualWidth;
+                CameraListCount = (uint)grid.ActualHeight;
 
                 //HandleCornerCases
-                if (mSbSKxo15E > 0 && SImSpmgu5j <= 0)
+                if (CameraListCapacity > 0 && CameraListCount <= 0)
                 {
-                    SImSpmgu5j = mSbSKxo15E;
+                    CameraListCount = CameraListCapacity;
                 }
-                else if (SImSpmgu5j > 0 && mSbSKxo15E <= 0)
+                else if (CameraListCount > 0 && CameraListCapacity <= 0)
                 {
-                    mSbSKxo15E = SImSpmgu5j;
+                    CameraListCapacity = CameraListCount;
                 }
 
                 LoadApp();
@@ -192,16 +194,16 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadApp()
         {
-            if (S2DSX3ipgG.Count <= 0)
+            if (CameraListPositions.Count <= 0)
             {
                 return;
             }
 
-            var rectanglesArr = S2DSX3ipgG.ToArray();
+            var rectanglesArr = CameraListPositions.ToArray();
 
             RectanglePacker.Pack(rectanglesArr, out var packingResults, PackingHints.FindBest, 1d);
 
-            var idealScale = Math.Sqrt((double)mSbSKxo15E * SImSpmgu5j / packingResults.Area);
+            var idealScale = Math.Sqrt((double)CameraListCapacity * CameraListCount / packingResults.Area);
 
             var status = true;
 
@@ -216,11 +218,11 @@ namespace CyviLin.ViewModels
                 {
                     for (int i = 0; i < rectanglesArr.Length; i++)
                     {
-                        rectanglesArr[i].Width = (uint)(S2DSX3ipgG[i].Width * idealScale);
-                        rectanglesArr[i].Height = (uint)(S2DSX3ipgG[i].Height * idealScale);
+                        rectanglesArr[i].Width = (uint)(CameraListPositions[i].Width * idealScale);
+                        rectanglesArr[i].Height = (uint)(CameraListPositions[i].Height * idealScale);
                     }
 
-                    RectanglePacker.Pack(rectanglesArr, out packingResults, PackingHints.FindBest, 1d, 1, mSbSKxo15E, SImSpmgu5j);
+                    RectanglePacker.Pack(rectanglesArr, out packingResults, PackingHints.FindBest, 1d, 1, CameraListCapacity, CameraListCount);
 
                     status = false;
                 }
@@ -232,9 +234,9 @@ namespace CyviLin.ViewModels
 
             ObservableCollection<FrameworkElement> tempControls = new ObservableCollection<FrameworkElement>();
 
-            double ratioWidth = (double)mSbSKxo15E / (packingResults.Width);
+            double ratioWidth = (double)CameraListCapacity / (packingResults.Width);
 
-            double ratioHeight = (double)SImSpmgu5j / (packingResults.Height);
+            double ratioHeight = (double)CameraListCount / (packingResults.Height);
 
             for (int i = 0; i < rectanglesArr.Length; i++)
             {
@@ -255,10 +257,10 @@ namespace CyviLin.ViewModels
         {
             List<Peripheral> peripherals = null;
 
-            if (phwSrArxDa != null && phwSrArxDa.RegistrationInfo != null && phwSrArxDa.RegistrationInfo.DeviceInfo != null &&
-                phwSrArxDa.RegistrationInfo.DeviceInfo.Peripherals != null)
+            if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.DeviceInfo != null &&
+                _settings.RegistrationInfo.DeviceInfo.Peripherals != null)
             {
-                peripherals = phwSrArxDa.RegistrationInfo.DeviceInfo.Peripherals;
+                peripherals = _settings.RegistrationInfo.DeviceInfo.Peripherals;
             }
 
             if (peripherals == null)
@@ -272,7 +274,7 @@ namespace CyviLin.ViewModels
 
                 foreach (var updatedCam in allCams)
                 {
-                    var cam = ReusableCameraCollection.Where(c => c.VID == updatedCam.VID && c.PID == updatedCam.PID && c.IsPeripheralSupported).FirstOrDefault();
+                    var cam = ReusableCameraCollection.Where(c => c.Peripheral.Values.Any(p => p.PeripheralCode == updatedCam.PeripheralCode)).FirstOrDefault();
 
                     if (cam != null)
                     {
@@ -284,7 +286,7 @@ namespace CyviLin.ViewModels
 
                 foreach (var updatedFp in allFPs)
                 {
-                    var fp = ReusableFingerCollection.Where(c => c.VID == updatedFp.VID && c.PID == updatedFp.PID && c.IsPeripheralSupported).FirstOrDefault();
+                    var fp = ReusableFingerCollection.Where(c => c.Peripheral?.PeripheralCode == updatedFp.PeripheralCode).FirstOrDefault();
 
                     if (fp != null)
                     {
@@ -296,7 +298,7 @@ namespace CyviLin.ViewModels
 
                 foreach (var updatedIrisp in allIrisp)
                 {
-                    var iris = ReusableIrisCollection.Where(c => c.VID == updatedIrisp.VID && c.PID == updatedIrisp.PID && c.IsPeripheralSupported).FirstOrDefault();
+                    var iris = ReusableIrisCollection.Where(c => c.Peripheral?.PeripheralCode == updatedIrisp.PeripheralCode).FirstOrDefault();
 
                     if (iris != null)
                     {
@@ -308,7 +310,7 @@ namespace CyviLin.ViewModels
 
                 foreach (var updatedExternalp in allExternalp)
                 {
-                    var ext = ReusableExternalScannerCollection.Where(c => c.VID == updatedExternalp.VID && c.PID == updatedExternalp.PID && c.IsPeripheralSupported).FirstOrDefault();
+                    var ext = ReusableExternalScannerCollection.Where(c => c.Peripheral?.PeripheralCode == updatedExternalp.PeripheralCode).FirstOrDefault();
 
                     if (ext != null)
                     {
@@ -319,42 +321,42 @@ namespace CyviLin.ViewModels
                 List<FrameworkElement> controls = new List<FrameworkElement>();
                 List<FrameworkElement> userIdscanner = new List<FrameworkElement>();
 
-                S2DSX3ipgG.Clear();
+                CameraListPositions.Clear();
                 foreach (var ctrl in ReusableCameraCollection)
                 {
                     controls.Add(new ReusableCameraUserControl() { DataContext = ctrl });
-                    S2DSX3ipgG.Add(new PackingRectangle(0, 0, 32, 24, S2DSX3ipgG.Count));
+                    CameraListPositions.Add(new PackingRectangle(0, 0, 32, 24, CameraListPositions.Count));
                 }
 
                 foreach (var ctrl in ReusableFingerCollection)
                 {
                     controls.Add(new ReusableFingerUserControl() { DataContext = ctrl });
-                    S2DSX3ipgG.Add(new PackingRectangle(0, 0, 24, 12, S2DSX3ipgG.Count));
+                    CameraListPositions.Add(new PackingRectangle(0, 0, 24, 12, CameraListPositions.Count));
                 }
 
                 foreach (var ctrl in ReusableIrisCollection)
                 {
                     controls.Add(new ReusableIrisUserControl() { DataContext = ctrl });
-                    S2DSX3ipgG.Add(new PackingRectangle(0, 0, 24, 12, S2DSX3ipgG.Count));
+                    CameraListPositions.Add(new PackingRectangle(0, 0, 24, 12, CameraListPositions.Count));
                 }
 
                 foreach (var ctrl in ReusableExternalScannerCollection)
                 {
                     controls.Add(new ReusableExternalPeripheralUserControl() { DataContext = ctrl });
-                    S2DSX3ipgG.Add(new PackingRectangle(0, 0, 24, 12, S2DSX3ipgG.Count));
+                    CameraListPositions.Add(new PackingRectangle(0, 0, 24, 12, CameraListPositions.Count));
                 }
 
                 if (controls.Count > 0)
                 {
                     userIdscanner = controls?.Where(c => c is ReusableKeyboardUserControl).ToList();
                     controls.RemoveRange(0, userIdscanner.Count);
-                    S2DSX3ipgG.RemoveRange(userIdscanner.Count, S2DSX3ipgG.Count - userIdscanner.Count);
+                    CameraListPositions.RemoveRange(userIdscanner.Count, CameraListPositions.Count - userIdscanner.Count);
                  }
 
                 Controls = new ObservableCollection<FrameworkElement>(userIdscanner);
                 SecondaryControls = new ObservableCollection<FrameworkElement>(controls);
 
-                if (mSbSKxo15E > 0 && SImSpmgu5j > 0)
+                if (CameraListCapacity > 0 && CameraListCount > 0)
                 {
                     LoadApp();
                 }
@@ -367,8 +369,8 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Unloaded()
         {
-            qKJSENc0p7.Info("Unsubscribing ServiceResponseEvent");
-            lOvSeadm3e.GetEvent<NCheckDataServiceResponseEvent>().Unsubscribe(this.OnDataServiceResponseReceived);
+            logger.Info("Unsubscribing ServiceResponseEvent");
+            _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Unsubscribe(this.OnDataServiceResponseReceived);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -382,7 +384,7 @@ namespace CyviLin.ViewModels
                 var eventFaceIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FACE);
 
                 result = this.PeripheralGroupInfo.Results != null && this.PeripheralGroupInfo.Results[0].RegisterEventIdData != null &&
-                    (eventFpIdData != null || this.phwSrArxDa.RegistrationInfo.DeviceInfo.Person != null) && eventFaceIdData != null &&
+                    (eventFpIdData != null || this._settings.RegistrationInfo.DeviceInfo.Person != null) && eventFaceIdData != null &&
                      eventFaceIdData.RawData != null;
             }
 
@@ -405,11 +407,11 @@ namespace CyviLin.ViewModels
 
                 bool detectAntiSpoofing = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.AntiSpoofingCheck, false);
 
-                var client = this.VLHSN2OEb6.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this.phwSrArxDa.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.OnPremises : false;
+                var client = this._clientInfo.Application == URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.Admin) ? this._settings.RegistrationInfo.ServiceInfo?.ServiceType != ServiceType.OnPremises : false;
 
                 if (client && detectAntiSpoofing && ConnectionUtils.ConnectionStatus == ConnectionStatus.CONNECTED)
                 {
-                    this.lOvSeadm3e.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SyncPendingLogsToCloud);
+                    this._eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.CLIENT_TO_SERVER_EVENTLOGS);
                 }
             });
         }
@@ -417,9 +419,9 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ResetDataInViewModel()
         {
-            qKJSENc0p7.Info($"Start reset results of view models");
+            logger.Info($"Start reset results of view models");
 
-            foreach (object viewModel in this.kC62g2EtWu.ViewModelObjects)
+            foreach (object viewModel in this.PeripheralGroupInfo.ViewModelObjects)
             {
                 try
                 {
@@ -427,17 +429,17 @@ namespace CyviLin.ViewModels
 
                     if (peripheralBase != null)
                     {
-                        peripheralBase.SetResult(forceSet: true, forceReset: true);
-                        qKJSENc0p7.Info($"FACE: Set result");
+                        peripheralBase.SetResult(true, true);
+                        logger.Info($"FACE: Set result");
                     }
                 }
                 catch (Exception ex)
                 {
-                    qKJSENc0p7.Error(ex);
+                    logger.Error(ex);
                 }
             }
 
-            this.kC62g2EtWu.ViewModelObjects.Clear();
+            this.PeripheralGroupInfo.ViewModelObjects.Clear();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -446,12 +448,12 @@ namespace CyviLin.ViewModels
             try
             {
                 PeripheralGroupMessage = "";
-                hR3SbMPxHG.Stop();
-                EgS20XTiU1 = false;
+                DialogTimer.Stop();
+                EnableDialog = false;
             }
             catch (Exception ex)
             {
-                qKJSENc0p7.Error(ex);
+                logger.Error(ex);
             }
         }
 
@@ -465,14 +467,14 @@ namespace CyviLin.ViewModels
                 try
                 {
                     // Sending Event for Register
-                    this.lOvSeadm3e.GetEvent<ImageEvent>().Publish((ctrl, registerEventInfo));
-                    qKJSENc0p7.Info(sourceLog + "ImageEvent publish to ImageDebugger");
+                    this._eventAggregator.GetEvent<ImageEvent>().Publish((ctrl, registerEventInfo));
+                    logger.Info(sourceLog + "ImageEvent publish to ImageDebugger");
 
-                    qKJSENc0p7.DataToLog(registerEventInfo);
+                    logger.Debug(registerEventInfo);
                 }
                 catch (Exception ex)
                 {
-                    qKJSENc0p7.Error(sourceLog + ex.Message);
+                    logger.Error(sourceLog + ex.Message);
                 }
             }));
         }
@@ -483,21 +485,21 @@ namespace CyviLin.ViewModels
             try
             {
                 PeripheralType peripheralType = registerEventInfo.RegisterEventIdData[0].PeripheralType;
-                qKJSENc0p7.Info($"{peripheralType.ToString()}: Update event data started");
+                logger.Info($"{peripheralType.ToString()}: Update event data started");
 
                 bool success = this.UpdateRegisterEvent(registerEventInfo, peripheralType, ctrl);
 
                 if(!success)
                 {
-                    qKJSENc0p7.Info($"{peripheralType.ToString()}: Event data not updated. Set result");
-                    ctrl.SetResult(forceSet: false, forceReset: true);
+                    logger.Info($"{peripheralType.ToString()}: Event data not updated. Set result");
+                    ctrl.SetResult(false, true);
                 }
             }
             catch (Exception ex)
             {
-                qKJSENc0p7.Error("RegisterUserEvent: Event data not updated due to error. Set result");
-                ctrl.SetResult(forceSet: false, forceReset: true);
-                qKJSENc0p7.Error(ex);
+                logger.Error("RegisterUserEvent: Event data not updated due to error. Set result");
+                ctrl.SetResult(false, true);
+                logger.Error(ex);
             }
         }
 
@@ -513,18 +515,18 @@ namespace CyviLin.ViewModels
                 return false;
             }
 
-            if (this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.Fast ||
-                this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.NonInteractive ||
-                this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.Comparison ||
-                (!this.NmuSaHODvp.IsFree() && this.kC62g2EtWu.PeripheralConfiguration.Mode == PeripheralConfigMode.Interactive && this.phwSrArxDa.RegistrationInfo.DeviceInfo.Person != null) ||
-                (this.NmuSaHODvp.IsFree() && this.kC62g2EtWu.PeripheralConfiguration.Mode == PeripheralConfigMode.Interactive))
+            if (this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.IDENTIFICATION ||
+                this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.BIOMETRIC_OR_ID ||
+                this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.NONE ||
+                (!this._licensingService.IsFree() && this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION && this._settings.RegistrationInfo.DeviceInfo.Person != null) ||
+                (this._licensingService.IsFree() && this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION))
             {
                 if (this.PeripheralGroupInfo.NeedVerification == false)
                 {
-                    if (this.kC62g2EtWu.IsDataReady == false)
+                    if (this.PeripheralGroupInfo.IsDataReady == false)
                     {
-                        qKJSENc0p7.Info($"{peripheralType.ToString()}:Register Event process started");
-                        this.kC62g2EtWu.IsDataReady = true;
+                        logger.Info($"{peripheralType.ToString()}:Register Event process started");
+                        this.PeripheralGroupInfo.IsDataReady = true;
 
                         if (this.PeripheralGroupInfo.Results.Count != 0)
                         {
@@ -532,13 +534,13 @@ namespace CyviLin.ViewModels
                             this.PeripheralGroupInfo.Results.Clear();
                         }
 
-                        this.kC62g2EtWu.Results.Add(registerEventInfo);
-                        this.kC62g2EtWu.ViewModelObjects.Add(ctrl);
-                        success = this.RaiseEvent(ctrl);
+                        this.PeripheralGroupInfo.Results.Add(registerEventInfo);
+                        this.PeripheralGroupInfo.ViewModelObjects.Add(ctrl);
+                        success = this.DoRegisterEvent(ctrl);
                     }
                     else
                     {
-                        qKJSENc0p7.Info($"{peripheralType.ToString()}:Register Event process ignored. Event register in progress.");
+                        logger.Info($"{peripheralType.ToString()}:Register Event process ignored. Event register in progress.");
                         success = false;
                     }
                 }
@@ -548,51 +550,51 @@ namespace CyviLin.ViewModels
                         peripheralType == PeripheralType.FACE ||
                         peripheralType == PeripheralType.IRIS)
                     {
-                        qKJSENc0p7.Info("Biometrics has already given");
+                        logger.Info("Biometrics has already given");
                     }
                     else
                     {
-                        this.kC62g2EtWu.IsDataReady = true;
-                        this.kC62g2EtWu.Results[0].RegisterEventIdData.AddRange(registerEventInfo.RegisterEventIdData);
-                        this.kC62g2EtWu.ViewModelObjects.Clear();
-                        this.kC62g2EtWu.ViewModelObjects.Add(ctrl);
-                        success = this.RaiseEvent(ctrl);
+                        this.PeripheralGroupInfo.IsDataReady = true;
+                        this.PeripheralGroupInfo.Results[0].RegisterEventIdData.AddRange(registerEventInfo.RegisterEventIdData);
+                        this.PeripheralGroupInfo.ViewModelObjects.Clear();
+                        this.PeripheralGroupInfo.ViewModelObjects.Add(ctrl);
+                        success = this.DoRegisterEvent(ctrl);
                         this.CaptureStatusInfo = "";
-                        this.YQDS3RZbn3.Stop();
-                        this.YQDS3RZbn3.Elapsed -= this.OnCaptureTimerTick;
-                        bool autoCaptureWithReference = UpdateAutoCaptureFlagWithReference();
+                        this._timerForPeripheralCaptureStatus.Stop();
+                        this._timerForPeripheralCaptureStatus.Elapsed -= this.CaptureStatus_Elapsed;
+                        bool autoCaptureWithReference = IsCaptureOnTypingEnabled();
                         this.UpdateCaptureFromKeyboardFalg(autoCaptureWithReference);
-                        bool faceConfig = UpdateFaceDetectionConfigOnOff();
+                        bool faceConfig = IsDetectFacesEnabled();
                         this.UpdateDetectionFlag(faceConfig);
                         this.PeripheralGroupInfo.NeedVerification = false;
                     }
                 }
             }
-            else if (this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.Interactive)
+            else if (this.PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION)
             {
-                if (!this.kC62g2EtWu.IsDataReady)
+                if (!this.PeripheralGroupInfo.IsDataReady)
                 {
                     bool? captureFirst = null;
 
-                    if (this.kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.HasValue)
+                    if (this.PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.HasValue)
                     {
-                        captureFirst = this.kC62g2EtWu.PeripheralConfiguration.CaptureIdFirst.Value;
+                        captureFirst = this.PeripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst.Value;
                     }
 
-                    if (this.kC62g2EtWu.Results.Count != 0 && this.kC62g2EtWu.Results[0].RegisterEventIdData.Count != 0)
+                    if (this.PeripheralGroupInfo.Results.Count != 0 && this.PeripheralGroupInfo.Results[0].RegisterEventIdData.Count != 0)
                     {
-                        this.kC62g2EtWu.IsDataReady = true;
-                        this.kC62g2EtWu.Results[0].RegisterEventIdData.Add(registerEventInfo.RegisterEventIdData[0]);
-                        this.kC62g2EtWu.ViewModelObjects.Add(ctrl);
-                        success = this.RaiseEvent(ctrl);
+                        this.PeripheralGroupInfo.IsDataReady = true;
+                        this.PeripheralGroupInfo.Results[0].RegisterEventIdData.Add(registerEventInfo.RegisterEventIdData[0]);
+                        this.PeripheralGroupInfo.ViewModelObjects.Add(ctrl);
+                        success = this.DoRegisterEvent(ctrl);
                         this.CaptureStatusInfo = String.Empty;
-                        this.YQDS3RZbn3.Stop();
-                        this.YQDS3RZbn3.Elapsed -= this.OnCaptureTimerTick;
+                        this._timerForPeripheralCaptureStatus.Stop();
+                        this._timerForPeripheralCaptureStatus.Elapsed -= this.CaptureStatus_Elapsed;
 
                         switch (peripheralType)
                         {
                             case PeripheralType.BARCODE:
-                            case PeripheralType.BARCODE:
+                            case PeripheralType.RFID:
                             case PeripheralType.USER_ID:
                                 this.UpdateDetectionFlag(true);
                                 this.UpdateCaptureFromKeyboardFalg(false);
@@ -606,15 +608,15 @@ namespace CyviLin.ViewModels
                     }
                     else
                     {
-                        this.kC62g2EtWu.Results.Add(registerEventInfo);
-                        this.YQDS3RZbn3.Elapsed += this.OnCaptureTimerTick;
-                        this.YQDS3RZbn3.Interval = 10000;
-                        this.YQDS3RZbn3.Start();
+                        this.PeripheralGroupInfo.Results.Add(registerEventInfo);
+                        this._timerForPeripheralCaptureStatus.Elapsed += this.CaptureStatus_Elapsed;
+                        this._timerForPeripheralCaptureStatus.Interval = 10000;
+                        this._timerForPeripheralCaptureStatus.Start();
 
                         switch (peripheralType)
                         {
                             case PeripheralType.BARCODE:
-                            case PeripheralType.BARCODE:
+                            case PeripheralType.RFID:
                             case PeripheralType.USER_ID:
                                 this.CaptureStatusInfo = Resource.WaitingForCaptureBiometrics_Str;
                                 this.UpdateDetectionFlag(true);
@@ -628,12 +630,12 @@ namespace CyviLin.ViewModels
                                 break;
                         }
 
-                        ctrl.SetResult(forceSet: true, forceReset: true);
+                        ctrl.SetResult(true, true);
                     }
                 }
                 else
                 {
-                    qKJSENc0p7.Info("Update event Id data ignored.Event register in progress.");
+                    logger.Info("Update event Id data ignored.Event register in progress.");
                     success = false;
                 }
             }

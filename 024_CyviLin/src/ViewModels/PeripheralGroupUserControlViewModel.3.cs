@@ -1,5 +1,6 @@
 #region Using Namespaces
 
+using URLUtils = NCheck.Core.Util.URLUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,22 +37,22 @@ namespace CyviLin.ViewModels
         private bool IsDetectFacesEnabled()
         {
             var result = true;
-            if (!_ncheckDataService.IsFree())
+            if (!_licensingService.IsFree())
             {
                 var captureIdFirst = _peripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst;
                 var isIdSelectionDefault = !captureIdFirst.HasValue || captureIdFirst.Value;
 
                 switch (PeripheralGroupInfo.PeripheralConfiguration.Mode)
                 {
-                    case PeripheralConfigMode.SelfEnroll:
-                    case PeripheralConfigMode.SelfVerify:
+                    case PeripheralConfigMode.IDENTIFICATION:
+                    case PeripheralConfigMode.BIOMETRIC_OR_ID:
                         result = true;
                         break;
-                    case PeripheralConfigMode.CaptureOnly:
+                    case PeripheralConfigMode.NONE:
                         result = false;
                         break;
                     default:
-                        if (_registrationInfo.RegistrationInfo.DeviceInfo.Person != null)
+                        if (_settings.RegistrationInfo.DeviceInfo.Person != null)
                         {
                             result = true;
                         }
@@ -73,23 +74,23 @@ namespace CyviLin.ViewModels
         private bool IsCaptureOnTypingEnabled()
         {
             var result = true;
-            if (!_ncheckDataService.IsFree())
+            if (!_licensingService.IsFree())
             {
                 var captureIdFirst = _peripheralGroupInfo.PeripheralConfiguration.CaptureIdFirst;
                 var isIdSelectionDefault = !captureIdFirst.HasValue || captureIdFirst.Value;
                 switch (PeripheralGroupInfo.PeripheralConfiguration.Mode)
                 {
-                    case PeripheralConfigMode.SelfEnroll:
+                    case PeripheralConfigMode.IDENTIFICATION:
                         result = false;
                         break;
-                    case PeripheralConfigMode.CaptureOnly:
+                    case PeripheralConfigMode.NONE:
                         result = true;
                         break;
-                    case PeripheralConfigMode.SelfVerify when _registrationInfo.RegistrationInfo.DeviceInfo.Person == null:
+                    case PeripheralConfigMode.BIOMETRIC_OR_ID when _settings.RegistrationInfo.DeviceInfo.Person == null:
                         result = true;
                         break;
                     default:
-                        if (_registrationInfo.RegistrationInfo.DeviceInfo.Person != null)
+                        if (_settings.RegistrationInfo.DeviceInfo.Person != null)
                         {
                             result = false;
                         }
@@ -115,11 +116,11 @@ namespace CyviLin.ViewModels
             _peripheralGroupInfo.IsDataReady = false;
             bool isIdRequired = false;
 
-            if (!_ncheckDataService.IsFree())
+            if (!_licensingService.IsFree())
             {
-                if (PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.SemiSupervised)
+                if (PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION)
                 {
-                    isIdRequired = _registrationInfo.RegistrationInfo.DeviceInfo.Person != null;
+                    isIdRequired = _settings.RegistrationInfo.DeviceInfo.Person != null;
                 }
                 else
                 {
@@ -135,7 +136,7 @@ namespace CyviLin.ViewModels
             var isIdSelectionDefault = !captureIdFirst.HasValue || captureIdFirst.Value;
 
             var captureAfterClickBtn = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.MANUAL_CAPTURE_START, false);
-            if (!_ncheckDataService.IsFree())
+            if (!_licensingService.IsFree())
             {
                 if (!captureAfterClickBtn)
                 {
@@ -150,8 +151,8 @@ namespace CyviLin.ViewModels
                     // Disable detection for all peripherals
                     DisableDetectionOfAllPeripherals();
 
-                    var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.Show);
-                    if (captueType == ManualCaptureStartTypes.Show)
+                    var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION);
+                    if (captueType == ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION)
                     {
                         ManualEventData = new ManualEventData()
                         {
@@ -170,8 +171,8 @@ namespace CyviLin.ViewModels
             }
             else
             {
-                var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.Show);
-                if (captueType == ManualCaptureStartTypes.Show)
+                var captueType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION);
+                if (captueType == ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION)
                 {
                     ManualEventData = new ManualEventData()
                     {
@@ -253,7 +254,7 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CaptureStatus_Elapsed(object sender, ElapsedEventArgs args)
         {
-            if (_peripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.SemiSupervised)
+            if (_peripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION)
             {
                 UnsubscribeTimerEventAndStop();
                 _peripheralGroupInfo.Results.Clear();
@@ -306,14 +307,14 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool DoRegisterEvent(object args)
         {
-            _logger.Info("Do Register Event");
+            logger.Info("Do Register Event");
             try
             {
                 if (_peripheralGroupInfo.Results != null)
                 {
                     if (PeripheralGroupInfo?.ViewModelObjects is List<object> collectObjects && _peripheralGroupInfo.IsDataReady && collectObjects.Count > 0)
                     {
-                        _logger.Info("Do Register Event:  data ready to register event");
+                        logger.Info("Do Register Event:  data ready to register event");
                         var registerEventData = _peripheralGroupInfo.Results[0];
                         PhysicalLocation geoLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
                         //Fill data.
@@ -324,32 +325,32 @@ namespace CyviLin.ViewModels
                         var loginInfo = ContainerLocator.Container.Resolve<ClientInfo>();
                         if (loginInfo?.CurrentRole != null)
                         {
-                            registerEventData.Origin = EventOrigin.CheckinHistory;
+                            registerEventData.Origin = EventOrigin.ADMIN;
                         }
-                        _logger.Info("Do Register Event:  create payload for register event");
+                        logger.Info("Do Register Event:  create payload for register event");
                         NCheckDataServicePayload payload = new NCheckDataServicePayload()
                         {
                             Operation = NCheckOperation.REGSITER_EVENT,
                             Request = registerEventData
                         };
-                        _dicRequest.Add(payload, collectObjects[0]);
-                        _logger.Info("Do Register Event:  publish payload to data service to register event");
-                        _ea.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
+                        total_payload.Add(payload, collectObjects[0]);
+                        logger.Info("Do Register Event:  publish payload to data service to register event");
+                        _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
                     }
                     else
                     {
-                        _logger.Info("Do Register Event:  data not ready to register event");
+                        logger.Info("Do Register Event:  data not ready to register event");
                     }
                 }
                 else
                 {
-                    _logger.Info("Do Register Event: peripheralGroupInfo.Results data null");
+                    logger.Info("Do Register Event: peripheralGroupInfo.Results data null");
                 }
             }
             catch (Exception ex)
             {
                 _peripheralGroupInfo.IsDataReady = false;
-                _logger.Error(ex);
+                logger.Error(ex);
                 return false;
             }
             return true;
@@ -358,7 +359,7 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ClearDataShowingTimer_Elapsed()
         {
-            _clearDataShowingTimer.Stop();
+            reCaptureTimer.Stop();
             ClearInfoData();
         }
 
@@ -383,7 +384,7 @@ namespace CyviLin.ViewModels
             }
             
             UnsubscribeTimerEventAndStop();
-            _logger.Info("Register event process finished.");
+            logger.Info("Register event process finished.");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -405,30 +406,30 @@ namespace CyviLin.ViewModels
                 }
             }
 
-            if (_clearDataShowingTimer != null)
+            if (reCaptureTimer != null)
             {
                 try
                 {
-                    _clearDataShowingTimer.Stop();
+                    reCaptureTimer.Stop();
                 }
                 catch (Exception)
                 {
 
                 }
 
-                _clearDataShowingTimer.Interval = second * 1000;
-                _clearDataShowingTimer.Start();
+                reCaptureTimer.Interval = second * 1000;
+                reCaptureTimer.Start();
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void LockReply_DoOnEventPublish(NCheckResponse<EventReport> eventReportRes, Peripheral peripheral, RegisterEventData req)
         {
-            if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ShowEventReportResultOnScreen, false) || _registrationInfo?.RegistrationInfo?.DeviceInfo?.Person != null)
+            if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ShowEventReportResultOnScreen, false) || _settings?.RegistrationInfo?.DeviceInfo?.Person != null)
             {
                 if (eventReportRes.ReturnValue.VisitAppointment != null)
                 {
-                    SetLastVisitInfoView(eventReportRes.ReturnValue);
+                    OnReceivedEventReport(eventReportRes.ReturnValue);
                 }
                 else
                 {
@@ -438,7 +439,7 @@ namespace CyviLin.ViewModels
 
             System.Media.SystemSounds.Asterisk.Play();
 
-            if (_registrationInfo.RegistrationInfo.DeviceInfo.Person != null && PersonalSummary != null)
+            if (_settings.RegistrationInfo.DeviceInfo.Person != null && PersonalSummary != null)
             {
                 double workedSecondsOfTheDay = 0;
                 if (eventReportRes != null && eventReportRes.ReturnValue?.WorkHourSummary?.WorkedSecondsOfTheDay != null)
@@ -464,7 +465,7 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         void LockReply_UpdateRegisterEventStatus(NCheckResponse<EventReport> eventReportRes, Peripheral peripheral, object peripheralObject, RegisterEventData req)
         {
-            _logger.Info("Update Register Event Status");
+            logger.Info("Update Register Event Status");
 
             string statusMsg = "";
             try
@@ -493,40 +494,40 @@ namespace CyviLin.ViewModels
                     //End: 30709902 C Save Image
                     if (eventReportRes.StatusCode == NCheckResponseStatus.TIMEOUT)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TIMEOUT}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.TIMEOUT}");
                         statusMsg = Resource.SOCKET_TIMEOUT_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.DEVICE_NOT_REGISTERED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.DEVICE_NOT_REGISTERED}");
                         statusMsg = Resource.DEVICE_NOT_REGISTERED_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
                         statusMsg = eventReportRes.StatusDescription;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
                         statusMsg = eventReportRes.StatusDescription;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
                         //30700473 Start Show warning message while localdb cannot be loaded
-                        _ea.GetEvent<EventReportAvailableEvent>().Publish(eventReportRes.ReturnValue);
+                        _eventAggregator.GetEvent<EventReportAvailableEvent>().Publish(eventReportRes.ReturnValue);
                         //30700473 End Show warning message while localdb cannot be loaded
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.SUCCESS}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.SUCCESS}");
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.USER_NOT_AVAILABLE || eventReportRes.StatusCode == NCheckResponseStatus.INVALID_IMAGE)
                     {
                         if (report != null)
                         {
-                            if (_registrationInfo.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud)
+                            if (_settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud)
                             {
-                                if (report.UnidentifiedEventLogView != null && (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.NotEnrolledUser || report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.UserMatchedType))
+                                if (report.UnidentifiedEventLogView != null && (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.UNIDENTIFIED || report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.CloseMatching))
                                 {
-                                    _ea.GetEvent<EventReportAvailableEvent>().Publish(report);
+                                    _eventAggregator.GetEvent<EventReportAvailableEvent>().Publish(report);
                                 }
                             }
                             if (report != null && report.UnidentifiedEventLogView != null && report.UnidentifiedEventLogView.CloseMatches != null)
@@ -534,78 +535,78 @@ namespace CyviLin.ViewModels
                                 foreach (var match in report.UnidentifiedEventLogView.CloseMatches)
                                 {
                                     if (match.Person != null)
-                                        _logger.Info($"Person id:{match.Person.PersonID} match with score of:{match.Score}");
+                                        logger.Info($"Person id:{match.Person.PersonID} match with score of:{match.Score}");
                                 }
                             }
                         }
 
-                        _logger.Info($"Update Register Event Status: {eventReportRes.StatusCode}");
+                        logger.Info($"Update Register Event Status: {eventReportRes.StatusCode}");
                         statusMsg = Resource.UserNotFound_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
                         statusMsg = Resource.LOCATION_RESTRICTED_Str;
                         var perpheralBase = peripheralObject as PeripheralBase;
-                        DetectAction(perpheralBase, req);
+                        ShowLocationBypassConfirmation(perpheralBase, req);
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
                         statusMsg = Resource.LOCATION_RESTRICTED_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.CUSTOMER_BLOCKED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.CUSTOMER_BLOCKED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.CUSTOMER_BLOCKED}");
                         statusMsg = Resource.CUSTOMER_BLOCKED_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.EVENT_CHECKED)
                     {
-                        if (report != null && _registrationInfo.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud && report.UnidentifiedEventLogView != null && eventReportRes.ReturnValue.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.WorkTimeRestricted)
+                        if (report != null && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Cloud && report.UnidentifiedEventLogView != null && eventReportRes.ReturnValue.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.TASK_NOT_AVAILABLE)
                         {
-                            _ea.GetEvent<EventReportAvailableEvent>().Publish(report);
+                            _eventAggregator.GetEvent<EventReportAvailableEvent>().Publish(report);
                         }
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.EVENT_CHECKED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.EVENT_CHECKED}");
                         statusMsg = Resource.ATTENDANCE_NOT_ALLOWED_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.UNSUPPORTED_MODALITY)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.UNSUPPORTED_MODALITY}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.UNSUPPORTED_MODALITY}");
                         statusMsg = Resource.UNSUPPORTED_MODALITY_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.NO_MATCH_FOUND)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_MATCH_FOUND}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_MATCH_FOUND}");
                         if (report != null && report.UnidentifiedEventLogView != null)
                         {
-                            if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.FaceSpoofed)
+                            if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.SPOOF_DETECTED)
                             {
                                 statusMsg = Resource.SpoofDetected_Str;
                             }
-                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.EvidenceExpired ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.PersonExpired ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.PersonTerminated ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.PersonUnassigned ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.FriendFraudDetected ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.PersonNotCurrent ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.PersonTemporaryLeave ||
-                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.PersonNoActiveProject)
+                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.VerificationFailed ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.MULTIPLE_MATCHING ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.RESTRICTED_LEAVE ||
+                                report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BLACKLIST)
                             {
                                 statusMsg = Resource.FailedToIdentifyTryAgain_Str;
                             }
-                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.FormatNotSupported)
+                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.OBJECT_NOT_FOUND)
                             {
                                 statusMsg = Resource.NoFacesAvailable_Str;
                             }
-                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.ImageQualityBad)
+                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BAD_LIGHTING)
                             {
                                 statusMsg = Resource.FailedToIdentifyTryWithDifferentLighting_Str;
                             }
-                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.MatchingServerError)
+                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.BIOMETRIC_MATCHER_ERROR)
                             {
                                 statusMsg = Resource.MATCHING_SERVER_ERROR_Str;
                             }
-                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.NoMatch)
+                            else if (report.UnidentifiedEventLogView.ErrorEventType == ErrorEventType.UNIDENTIFIED)
                             {
                                 statusMsg = Resource.FailedToIdentify_Str;
                             }
@@ -617,37 +618,37 @@ namespace CyviLin.ViewModels
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.NETWORK_ERROR}");
                         statusMsg = Resource.UNKNOWN_ERROR_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.DEVICE_NOT_REGISTERED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.DEVICE_NOT_REGISTERED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.DEVICE_NOT_REGISTERED}");
                         statusMsg = Resource.DEVICE_NOT_REGISTERED_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.ATTENDANCE_NOT_ALLOWED}");
                         statusMsg = Resource.INVALID_CLIENT_TIME_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.NO_TEMPLATES_AVAILABLE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_TEMPLATES_AVAILABLE}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_TEMPLATES_AVAILABLE}");
                         statusMsg = Resource.NO_TEMPLATES_AVAILABLE_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.TASK_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TASK_RESTRICTED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.TASK_RESTRICTED}");
                         statusMsg = Resource.TASK_NOT_AVAILABLE_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.TASK_NOT_AVAILABLE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.TASK_NOT_AVAILABLE}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.TASK_NOT_AVAILABLE}");
                         statusMsg = Resource.TASK_RESTRICTED_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.PERIPHERAL_NOT_AVAILABLE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.PERIPHERAL_NOT_AVAILABLE}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.PERIPHERAL_NOT_AVAILABLE}");
                         statusMsg = Resource.PeripheralNotReady_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.ALREADY_CHECKIN || eventReportRes.StatusCode == NCheckResponseStatus.ALREADY_CHECKOUT)
@@ -655,7 +656,7 @@ namespace CyviLin.ViewModels
                         // 30703464 - A Local time is not aligned to Local time zone started
                         string lastEventTime = eventReportRes.ReturnValue.EventLog.EventTimeLocal.ToString("HH:mm:ss");
                         int waitPeriod = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.DUPLICATE_EVENT_TIMEOUT, 3);
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.ALREADY_CHECKIN}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.ALREADY_CHECKIN}");
                         // 30703464 - A Local time is not aligned to Local time zone ended
                         if (lastEventTime != null)
                         {
@@ -664,39 +665,39 @@ namespace CyviLin.ViewModels
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.MATCHING_SERVER_ERROR)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.MATCHING_SERVER_ERROR}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.MATCHING_SERVER_ERROR}");
                         statusMsg = Resource.MATCHING_SERVER_ERROR_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.IS_ON_RESTRICTED_LEAVE)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.IS_ON_RESTRICTED_LEAVE}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.IS_ON_RESTRICTED_LEAVE}");
                         statusMsg = Resource.UserNotAllowedToCheckinWhileOnRestrictedLeave_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.LOCATION_RESTRICTED}");
                         statusMsg = Resource.SpoofDetected_Str;
                     }
                     else if (eventReportRes.StatusCode == NCheckResponseStatus.NO_VALID_VISIT_FOUND)
                     {
-                        _logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_VALID_VISIT_FOUND}");
+                        logger.Info($"Update Register Event Status: {NCheckResponseStatus.NO_VALID_VISIT_FOUND}");
                         statusMsg = Resource.NoValidVisitFound_Str;
                     }
                     else
                     {
-                        _logger.Info($"Update Register Event Status: Error");
+                        logger.Info($"Update Register Event Status: Error");
                         statusMsg = Resource.ServiceReportedError_Str;
                     }
                 }
                 else
                 {
-                    _logger.Error("Update Register Event Status: Return value null");
+                    logger.Error("Update Register Event Status: Return value null");
                 }
-                RegisterCallback(peripheralObject, statusMsg);
+                PeripheralSelectionDismissed(peripheralObject, statusMsg);
             }
             catch (Exception ex)
             {
-                _logger.Error(ex);
+                logger.Error(ex);
             }
         }
 
@@ -717,8 +718,8 @@ namespace CyviLin.ViewModels
                     Operation = NCheckOperation.GET_AUTHDATA_IMAGE,
                     Request = eventReportRes.ReturnValue,
                 };
-                _dicInnerRequest.Add(payload);
-                _ea.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
+                total_payload_count.Add(payload);
+                _eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
             }
         }
         #endregion

@@ -1,3 +1,5 @@
+using NCheck.Core.Util.URLUtils;
+using URLUtils = NCheck.Core.Util.URLUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +19,7 @@ using NCheck.Core.Service;
 using NCheck.Core.Util;
 using Newtonsoft.Json;
 using CyviLin.Domain;
+using CyviLin.Events;
 using Prism.Commands;
 using Prism.Ioc;
 using Prism.Mvvm;
@@ -43,8 +46,8 @@ namespace CyviLin.ViewModels
 					Operation = NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA,
 					Request = response.ReturnValue
 				};
-				MFRSfuIiAZ.Add(eventIdDataPayload);
-				lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(eventIdDataPayload);
+				total_payload_count.Add(eventIdDataPayload);
+				_eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(eventIdDataPayload);
 			}
 		}
 
@@ -54,36 +57,36 @@ namespace CyviLin.ViewModels
 			if (peripheralBase != null)
 			{
 				peripheralBase.EventStatusMessage = arg2;
-				peripheralBase.SetResult(isSuccessful: true);
-				qKJSENc0p7.Info("RegisterEvent: Set result");
+				peripheralBase.SetResult(true);
+				logger.Info("RegisterEvent: Set result");
 			}
 			else
 			{
-				qKJSENc0p7.Error("Clould not resolve Reusable peripheral VM");
+				logger.Error("Clould not resolve Reusable peripheral VM");
 			}
 		}
 
 		public void ExecuteVisitorAppointment()
 		{
-			T8CSI3Qbjw.Stop();
+			reCaptureTimer.Stop();
 			VisitorFeedbackData.ExecuteVisitorAppointment();
 		}
 
 		public void SetEventReportData(EventReport returnValue)
 		{
-			EventReportViewData = new EventReportViewData(returnValue, lOvSeadm3e);
+			EventReportViewData = new EventReportViewData(returnValue, _eventAggregator);
 			NCheckDataServicePayload query = new NCheckDataServicePayload
 			{
 				Operation = NCheckOperation.GET_EVENT_REPORTS,
 				Request = returnValue.EventLog.Person.SystemId
 			};
-			eoB2ttgfLj.Add(query, EventReportViewData);
-			lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(query);
+			payloadReportDictionary.Add(query, EventReportViewData);
+			_eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(query);
 		}
 
 		private void CancelLastEvent(object obj)
 		{
-			qKJSENc0p7.Info("Cancelling the last event");
+			logger.Info("Cancelling the last event");
 			if (obj is EventReportViewData eventReportViewData)
 			{
 				try
@@ -92,46 +95,46 @@ namespace CyviLin.ViewModels
 					{
 						Operation = NCheckOperation.CANCEL_LAST_EVENT
 					};
-					eoB2ttgfLj.Add(cancelEvent, eventReportViewData);
+					payloadReportDictionary.Add(cancelEvent, eventReportViewData);
 					eventReportViewData.IsBusy = true;
-					lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(cancelEvent);
+					_eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(cancelEvent);
 				}
 				catch (Exception ex)
 				{
-					qKJSENc0p7.Error(ex);
+					logger.Error(ex);
 				}
 			}
 		}
 
 		private void OnReceivedEventReport(EventReport returnValue)
 		{
-			VisitorFeedbackData = new OnViewVisitorFeedbackData(lOvSeadm3e, returnValue, phwSrArxDa);
+			VisitorFeedbackData = new OnViewVisitorFeedbackData(_eventAggregator, returnValue, _settings);
 			if (!string.IsNullOrWhiteSpace(VisitorFeedbackData.Address))
 			{
-				QpZ2l8LCYJ = true;
-				WebBrowser.Load(phwSrArxDa.RegistrationInfo.ServerUrl.TrimEnd('/') + "/" + VisitorFeedbackData.Address.TrimStart('/'));
+				IsVisitorFeedbackDataHTML = true;
+				WebBrowser.Load(_settings.RegistrationInfo.ServerUrl.TrimEnd('/') + "/" + VisitorFeedbackData.Address.TrimStart('/'));
 			}
 			VisitorFeedbackData.ExecuteVisitorAppointmentCommand = new DelegateCommand(ExecuteVisitorAppointment);
 			if (string.IsNullOrWhiteSpace(VisitorFeedbackData.CurrentVisit))
 			{
-				VisitorFeedbackData.CurrentVisit = phwSrArxDa.RegistrationInfo.DeviceInfo.Customer?.Company;
+				VisitorFeedbackData.CurrentVisit = _settings.RegistrationInfo.DeviceInfo.Customer?.Company;
 			}
 			int closeWindowTimer = DeviceSettingsUtils.GetValueAndCovertFor(ServiceSettingKey.DialogCloseInterval, 5);
 			if (closeWindowTimer <= 0)
 			{
 				closeWindowTimer = 5;
 			}
-			if (T8CSI3Qbjw != null)
+			if (reCaptureTimer != null)
 			{
 				try
 				{
-					T8CSI3Qbjw.Stop();
+					reCaptureTimer.Stop();
 				}
 				catch (Exception)
 				{
 				}
-				T8CSI3Qbjw.Interval = closeWindowTimer * 1000;
-				T8CSI3Qbjw.Start();
+				reCaptureTimer.Interval = closeWindowTimer * 1000;
+				reCaptureTimer.Start();
 			}
 		}
 
@@ -139,8 +142,8 @@ namespace CyviLin.ViewModels
 		{
 			CallBackData callBackData = new CallBackData
 			{
-				DeviceInfo = phwSrArxDa.RegistrationInfo.DeviceInfo,
-				ServiceSettings = phwSrArxDa.RegistrationInfo.ServiceSettings
+				DeviceInfo = _settings.RegistrationInfo.DeviceInfo,
+				ServiceSettings = _settings.RegistrationInfo.ServiceSettings
 			};
 			string text = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService")?.GetAccessToken();
 			callBackData.DeviceToken = "Bearer " + text;
@@ -158,11 +161,11 @@ namespace CyviLin.ViewModels
 
 		public void ValidatePeripherals()
 		{
-			if (!NmuSaHODvp.IsFree() && kC62g2EtWu.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION && phwSrArxDa.RegistrationInfo.DeviceInfo.Person == null)
+			if (!_licensingService.IsFree() && PeripheralGroupInfo.PeripheralConfiguration.Mode == PeripheralConfigMode.VERIFICATION && _settings.RegistrationInfo.DeviceInfo.Person == null)
 			{
-				if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.UNKNOWN).ToList().Count() > 0)
+				if (PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType != PeripheralType.UNKNOWN).ToList().Count() > 0)
 				{
-					if (kC62g2EtWu.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGER || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.USER_ID || p.PeripheralType == PeripheralType.SECRET).ToList().Count() < 1)
+					if (PeripheralGroupInfo.PeripheralList.Where((Peripheral p) => p.PeripheralType == PeripheralType.FINGER || p.PeripheralType == PeripheralType.IRIS || p.PeripheralType == PeripheralType.USER_ID || p.PeripheralType == PeripheralType.SECRET).ToList().Count() < 1)
 					{
 						HasError = true;
 						PeripheralGroupError = NCheck.Core.Resources.Resource.AtleastOnePeripheralIsRequiredForVerification_Str;
@@ -194,13 +197,13 @@ namespace CyviLin.ViewModels
 			{
 				item.OnImageCapturedEvent -= OnCameraImageCaptured;
 				item.OnBarcodeCapturedEvent -= OnCameraBarcodeCaptured;
-				item.OnCaptureSettingsChangedEvent -= OnCameraCaptureSettingsChanged;
+				item.OnCaptureSettingsChangedEvent -= OnCaptureSettingsChanged;
 				item.StopCapturing();
 				ReusableCameraCollection.Remove(item);
 			}
 			foreach (ReusableFingerUserControlViewModel item2 in ReusableFingerCollection.ToList())
 			{
-				item2.OnImageCapturedEvent -= OnFpImageCaptured;
+				item2.OnImageCapturedEvent -= OnFpFingerImageCaptured;
 				item2.StopCapturing();
 				ReusableFingerCollection.Remove(item2);
 			}
@@ -212,18 +215,18 @@ namespace CyviLin.ViewModels
 			}
 			foreach (ReusableKeyboardUserControlViewModel item4 in ReusableUserIdScannerCollection.ToList())
 			{
-				item4.OnUserIdSubmitEvent -= OnUserIdDataSubmitted;
+				item4.OnUserIdSubmitEvent -= OnUserIdSubmit;
 				item4.StopCapturing();
 				ReusableUserIdScannerCollection.Remove(item4);
 			}
 			foreach (ReusablePasswordUserControlViewModel item5 in ReusablePasswordScannerCollection.ToList())
 			{
-				item5.OnPasswordSubmitEvent -= OnPasswordDataSubmitted;
+				item5.OnPasswordSubmitEvent -= OnPasswordSubmit;
 				ReusablePasswordScannerCollection.Remove(item5);
 			}
 			foreach (ReusableExternalPeripheralUserControlViewModel item6 in ReusableExternalScannerCollection.ToList())
 			{
-				item6.OnImageCapturedEvent -= OnBiometricImageCaptured;
+				item6.OnImageCapturedEvent -= OnExternalImageCaptured;
 				item6.StopCapturing();
 				ReusableExternalScannerCollection.Remove(item6);
 			}
@@ -231,9 +234,9 @@ namespace CyviLin.ViewModels
 
 		private void RegisterEvent(RegisterEventData registerEventInfo, PeripheralBase ctrl, int? respondedPeripheralId = null)
 		{
-			if (IsAwaitingForInput || bvG2xhNkGa != null)
+			if (IsAwaitingForInput || VisitorFeedbackData != null)
 			{
-				ctrl.SetResult(isSuccessful: true);
+				ctrl.SetResult(true);
 				return;
 			}
 			if (!IsAwaitingForInput)
@@ -244,13 +247,13 @@ namespace CyviLin.ViewModels
 					{
 						registerEventInfo.EventType = ManualEventData.EventType;
 					}
-					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
+					if (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 					{
-						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
+						List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 						{
 							ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
-							ctrl.SetResult(isSuccessful: true);
+							ctrl.SetResult(true);
 							return;
 						}
 						PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
@@ -268,23 +271,23 @@ namespace CyviLin.ViewModels
 					}
 					Task.Run(delegate
 					{
-						lOvSeadm3e.GetEvent<RegisterEventTrigger>().Publish(registerEventInfo);
+						_eventAggregator.GetEvent<ImageEvent>().Publish((ctrl, registerEventInfo));
 						ctrl.EventStatusMessage = null;
 					});
 				}
 				catch (Exception ex)
 				{
-					qKJSENc0p7.Error(ex);
-					ctrl.SetResult(isSuccessful: false);
+					logger.Error(ex);
+					ctrl.SetResult(false);
 				}
 			}
 		}
 
 		private void OnCameraImageCaptured(BiometricResultEventArgs resultEventArgs, ReusableCameraUserControlViewModel ctrl, List<ComplianceValue> compliance)
 		{
-			if (IsAwaitingForInput || bvG2xhNkGa != null)
+			if (IsAwaitingForInput || VisitorFeedbackData != null)
 			{
-				ctrl.SetResult(isSuccessful: true);
+				ctrl.SetResult(true);
 				return;
 			}
 			if (!IsAwaitingForInput)
@@ -300,12 +303,12 @@ namespace CyviLin.ViewModels
 						}
 						return false;
 					}).FirstOrDefault();
-					List<ComplianceValue> compliance2 = compliance?.Where((ComplianceValue c) => c.UpdateType != 0).ToList();
-					if (resultEventArgs.Result == BiometricResult.NON_COMPLIANT || compliance2?.Count > 0)
+					List<ComplianceValue> compliance2 = compliance?.Where((ComplianceValue c) => c.Value != 0).ToList();
+					if (resultEventArgs.Result == BiometricResult.BadObject || compliance2?.Count > 0)
 					{
-						if (resultEventArgs.Result == BiometricResult.NON_COMPLIANT && !compliance2.Any((ComplianceValue c) => c.ComplianceValueType == ComplianceValueType.COMPLIANCE_FLAGS))
+						if (resultEventArgs.Result == BiometricResult.BadObject && !compliance2.Any((ComplianceValue c) => c.Type == ComplianceValueType.NONE))
 						{
-							compliance2.Add(new ComplianceValue(ComplianceValueType.COMPLIANCE_FLAGS, 0, 0, FacePropertyDetectionModes.NONE));
+							compliance2.Add(new ComplianceValue(ComplianceValueType.NONE, 0, 0, FacePropertyDetectionModes.NONE));
 						}
 						PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
 						Dictionary<string, object> collection = new Dictionary<string, object>
@@ -317,7 +320,7 @@ namespace CyviLin.ViewModels
 							{ "lon", preferedDeviceLocation.Longitude },
 							{
 								"unidentifiedtype",
-								ErrorEventType.INCOMPATIBLE_COMPLIANCE
+								ErrorEventType.BAD_OBJECT
 							}
 						};
 						NCheckDataServicePayload unknowneventIdDataPayload = new NCheckDataServicePayload
@@ -337,9 +340,9 @@ namespace CyviLin.ViewModels
 								}
 							}
 						};
-						qKJSENc0p7.Info("Publish payload to data service to register Unidentified event");
-						lOvSeadm3e.GetEvent<NCheckDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
-						ctrl.SetResult(isSuccessful: true);
+						logger.Info("Publish payload to data service to register Unidentified event");
+						_eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(unknowneventIdDataPayload);
+						ctrl.SetResult(true);
 					}
 					else
 					{
@@ -359,20 +362,20 @@ namespace CyviLin.ViewModels
 								}
 							},
 							NonCompliance = ((compliance != null) ? (from c in compliance
-								where c.UpdateType != 0
-								select c.ComplianceValueType).ToList() : null)
+								where c.Value != 0
+								select c.Type).ToList() : null)
 						};
 						if (ManualEventData != null)
 						{
 							registerEventInfo.EventType = ManualEventData.EventType;
 						}
-						if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
+						if (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 						{
-							List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
+							List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
 							if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 							{
 								ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
-								ctrl.SetResult(isSuccessful: true);
+								ctrl.SetResult(true);
 								return;
 							}
 							PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
@@ -390,15 +393,15 @@ namespace CyviLin.ViewModels
 						}
 						Task.Run(delegate
 						{
-							lOvSeadm3e.GetEvent<RegisterEventTrigger>().Publish(registerEventInfo);
+							_eventAggregator.GetEvent<ImageEvent>().Publish((ctrl, registerEventInfo));
 							ctrl.EventStatusMessage = null;
 						});
 					}
 				}
 				catch (Exception ex)
 				{
-					qKJSENc0p7.Error(ex);
-					ctrl.SetResult(isSuccessful: false);
+					logger.Error(ex);
+					ctrl.SetResult(false);
 				}
 			}
 		}
@@ -407,7 +410,7 @@ namespace CyviLin.ViewModels
 		{
 			if (IsAwaitingForInput)
 			{
-				ctrl.SetResult(isSuccessful: true);
+				ctrl.SetResult(true);
 				return;
 			}
 			if (!IsAwaitingForInput)
@@ -417,7 +420,7 @@ namespace CyviLin.ViewModels
 					ctrl.Peripheral.TryGetValue(PeripheralType.BARCODE, out var value);
 					if (value == null)
 					{
-						qKJSENc0p7.Info("Peripheral may either disabled or not registered");
+						logger.Info("Peripheral may either disabled or not registered");
 						PeripheralGroupMessage = NCheck.Core.Resources.Resource.PeripheralMayEitherDisabledOrNotRegistered_Str;
 						return;
 					}
@@ -446,13 +449,13 @@ namespace CyviLin.ViewModels
 					{
 						registerEventInfo.EventType = ManualEventData.EventType;
 					}
-					if (string.Compare(VLHSN2OEb6.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
+					if (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
 					{
-						List<RestrictedLocation> restrictedLocations = phwSrArxDa.RegistrationInfo.RestrictedLocations;
+						List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
 						if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != System.Device.Location.GeoPositionPermission.Granted)
 						{
 							ctrl.EventStatusMessage = NCheck.Core.Resources.Resource.LocationPermissionsDeniedForApplication_Str;
-							ctrl.SetResult(isSuccessful: true);
+							ctrl.SetResult(true);
 							return;
 						}
 						PhysicalLocation preferedDeviceLocation = GeoLocationWatcher.GetPreferedDeviceLocation();
@@ -470,14 +473,14 @@ namespace CyviLin.ViewModels
 					}
 					Task.Run(delegate
 					{
-						lOvSeadm3e.GetEvent<RegisterEventTrigger>().Publish(registerEventInfo);
+						_eventAggregator.GetEvent<ImageEvent>().Publish((ctrl, registerEventInfo));
 						ctrl.EventStatusMessage = null;
 					});
 				}
 				catch (Exception ex)
 				{
-					qKJSENc0p7.Error(ex);
-					ctrl.SetResult(isSuccessful: false);
+					logger.Error(ex);
+					ctrl.SetResult(false);
 				}
 			}
 		}

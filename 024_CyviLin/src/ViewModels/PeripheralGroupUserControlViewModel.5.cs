@@ -41,7 +41,7 @@ namespace CyviLin.ViewModels
 
                 var id = sender.CurrentIris?.HardwareId;
                 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.IRIS).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).Where(p => p.PeripheralType == PeripheralType.IRIS).FirstOrDefault();
                 if (peripheral == null)
                 {
                     logger.Error("Peripheral is not found.");
@@ -70,9 +70,9 @@ namespace CyviLin.ViewModels
                 {
                     registerEventInfo.EventType = ManualEventData.EventType;
                 }
-                if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
                 {
-                    List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                    List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
                     if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
                     {
                         sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
@@ -87,7 +87,7 @@ namespace CyviLin.ViewModels
                         {
                             if (location.AllowBypass)
                             {
-                                BypassCaptureConfirmation(sender, registerEventInfo);
+                                ShowLocationBypassConfirmation(sender, registerEventInfo);
                                 return;
                             }
                         }
@@ -99,7 +99,7 @@ namespace CyviLin.ViewModels
                         }
                     }
                 }
-                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+                Task.Run(() => RegisterEvent(registerEventInfo, sender));
             }
             catch (Exception ex)
             {
@@ -112,14 +112,9 @@ namespace CyviLin.ViewModels
         {
             try
             {
-                if (!PasswordExpiryUtil.CheckCurrentPasswordIsExpired())
-                {
-                    return;
-                }
-
                 var id = sender.CurrentPasswordScanner.HardwareId;
 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).ToList().Where(p => p.PeripheralType == PeripheralType.SECRET).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).ToList().Where(p => p.PeripheralType == PeripheralType.SECRET).FirstOrDefault();
                 
                 RegisterEventData registerEventInfo = new RegisterEventData()
                 {
@@ -144,7 +139,7 @@ namespace CyviLin.ViewModels
                 {
                     registerEventInfo.EventType = ManualEventData.EventType;
                 }
-                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+                Task.Run(() => RegisterEvent(registerEventInfo, sender));
             }
             catch (Exception ex)
             {
@@ -198,9 +193,9 @@ namespace CyviLin.ViewModels
                 {
                     registerEventInfo.EventType = ManualEventData.EventType;
                 }
-                if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
                 {
-                    List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                    List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
                     if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
                     {
                         sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
@@ -214,7 +209,7 @@ namespace CyviLin.ViewModels
                         {
                             if (location.AllowBypass)
                             {
-                                BypassCaptureConfirmation(sender, registerEventInfo);
+                                ShowLocationBypassConfirmation(sender, registerEventInfo);
                                 return;
                             }
                         }
@@ -225,7 +220,7 @@ namespace CyviLin.ViewModels
                         }
                     }
                 }
-                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+                Task.Run(() => RegisterEvent(registerEventInfo, sender));
             }
             catch (Exception ex)
             {
@@ -242,15 +237,9 @@ namespace CyviLin.ViewModels
                     return;
                 }
 
-                if (!PasswordExpiryUtil.CheckCurrentPasswordIsExpired())
-                {
-                    sender.SetResult(false, true);
-                    return;
-                }
-
                 var id = sender.CurrentScanner.HardwareId;
                 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.External).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).Where(p => p.PeripheralType == PeripheralType.External).FirstOrDefault();
                 
                 RegisterEventData registerEventInfo = new RegisterEventData()
                 {
@@ -286,9 +275,9 @@ namespace CyviLin.ViewModels
                     var customData = Encoding.UTF8.GetBytes(a.customData);
                     registerEventInfo.CustomData = Convert.ToBase64String(customData);
                 }
-                if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+                if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
                 {
-                    List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                    List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
                     if (restrictedLocations.Count > 0 && GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
                     {
                         sender.EventStatusMessage = Resource.LocationPermissionsDeniedForApplication_Str;
@@ -303,7 +292,7 @@ namespace CyviLin.ViewModels
                         {
                             if (location.AllowBypass)
                             {
-                                BypassCaptureConfirmation(sender, registerEventInfo);
+                                ShowLocationBypassConfirmation(sender, registerEventInfo);
                                 return;
                             }
                         }
@@ -315,7 +304,7 @@ namespace CyviLin.ViewModels
                         }
                     }
                 }
-                Task.Run(() => RegisterEvent(sender, registerEventInfo));
+                Task.Run(() => RegisterEvent(registerEventInfo, sender));
             }
             catch (Exception ex)
             {
@@ -331,21 +320,15 @@ namespace CyviLin.ViewModels
                 return;
             }
 
-            if (!PasswordExpiryUtil.CheckCurrentPasswordIsExpired())
-            {
-                sender.SetResult(false, true);
-                return;
-            }
-
             if (ReusableUserIdScannerCollection.Count != 0)
             {
                 logger.Info($"{CANCEL_TEXT_INPUT}in Peripheral Group");
-                ReusableUserIdScannerCollection[0].Cancel();
+                ReusableUserIdScannerCollection[0].UserId = string.Empty;
             }
 
-            var id = sender.CurrentScanner.CurrentFpDevice.HardwareId;
+            var id = sender.CurrentFinger.HardwareId;
             
-            var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.HardwareInfo.Id == id).Where(p => p.PeripheralType == PeripheralType.FINGER).FirstOrDefault();
+            var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).Where(p => p.PeripheralType == PeripheralType.FINGER).FirstOrDefault();
 
             var registerEventInfo = new RegisterEventData()
             {
@@ -376,14 +359,11 @@ namespace CyviLin.ViewModels
                     }
                 };
                 registerEventInfo.RegisterEventIdData.Add(eventData);
-                RegisteredUserTemplates.Add(eventData);
-                
-                sender.CurrentTemplate = e.RawData;
             }
 
-            if (string.Compare(_appSettings.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
+            if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.F50)) == 0)
             {
-                List<RestrictedLocation> restrictedLocations = _controlPanel.RegistrationInfo.RestrictedLocations;
+                List<RestrictedLocation> restrictedLocations = _settings.RegistrationInfo.RestrictedLocations;
                 if (restrictedLocations.Count > 0)
                 {
                     if (GeoLocationWatcher.Permission != GeoPositionPermission.Granted)
@@ -408,7 +388,7 @@ namespace CyviLin.ViewModels
                                 }
                                 else
                                 {
-                                    BypassCaptureConfirmation(sender, registerEventInfo);
+                                    ShowLocationBypassConfirmation(sender, registerEventInfo);
                                     return;
                                 }
                             }
@@ -421,14 +401,13 @@ namespace CyviLin.ViewModels
                     }
                 }
             }
-            RegisterAllEventsToSO();
-
-            Task.Run(() => RegisterEvent(sender, registerEventInfo));
+            Task.Run(() => RegisterEvent(registerEventInfo, sender));
         }
 
         public void StopRemovedPeripheralsOnPeripheralUpdate()
         {
             StopScannersOnPeripheralUpdate();
+            StopPasswordScannersOnPeripheralUpdate();
             StopFpFingerScannersOnPeripheralUpdate();
             StopIrisScannersOnPeripheralUpdate();
             StopKeyboardScannersOnPeripheralUpdate();
@@ -438,7 +417,7 @@ namespace CyviLin.ViewModels
         private void StopPasswordScannersOnPeripheralUpdate()
         {
             var updatedPasswordsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.SECRET).ToList();
-            var removedPasswords = (from item in ReusablePasswordScannerCollection where !updatedPasswordsForGroup!.Exists(o => item.CurrentPasswordScanner.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            var removedPasswords = (from item in ReusablePasswordScannerCollection where !updatedPasswordsForGroup!.Exists(o => item.CurrentPasswordScanner.HardwareId == o.PeripheralCode) select item).ToList();
             foreach (var item in removedPasswords)
             {
                 item.OnPasswordSubmitEvent -= OnPasswordSubmit;
@@ -465,7 +444,7 @@ namespace CyviLin.ViewModels
                 if (ReusableUserIdScannerCollection.Count == 0)
                 {
                     var codeString = Resource.Code_Str;
-                    var item = new ReusableKeyboardUserControlViewModel(FormFactorStackPanel, ControlPanelWindow)
+                    var item = new ReusableKeyboardUserControlViewModel(regionManager, _eventAggregator)
                     {
                         CodeString = codeString
                     };
@@ -492,7 +471,7 @@ namespace CyviLin.ViewModels
         private void StopIrisScannersOnPeripheralUpdate()
         {
             var updatedIrisesForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.IRIS).ToList();
-            var removedIrisScanners = (from item in ReusableIrisCollection where !updatedIrisesForGroup!.Exists(o => item.CurrentIris.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            var removedIrisScanners = (from item in ReusableIrisCollection where !updatedIrisesForGroup!.Exists(o => item.CurrentIris.HardwareId == Encoding.UTF8.GetString(Convert.FromBase64String(o.PeripheralCode))) select item).ToList();
             foreach (var item in removedIrisScanners)
             {
                 item.OnImageCapturedEvent -= OnIrisImageCaptured;
@@ -504,7 +483,7 @@ namespace CyviLin.ViewModels
         private void StopExternalScannersOnPeripheralUpdate()
         {
             var updatedExternalsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.External).ToList();
-            var removedExternalScanners = (from item in ReusableExternalScannerCollection where !updatedExternalsForGroup!.Exists(o => item.CurrentScanner.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            var removedExternalScanners = (from item in ReusableExternalScannerCollection where !updatedExternalsForGroup!.Exists(o => item.CurrentScanner.HardwareId == o.PeripheralCode) select item).ToList();
             foreach (var item in removedExternalScanners)
             {
                 item.OnImageCapturedEvent -= OnExternalImageCaptured;
@@ -516,7 +495,7 @@ namespace CyviLin.ViewModels
         private void StopFpFingerScannersOnPeripheralUpdate()
         {
             var updatedFpsForGroup = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralType == PeripheralType.FINGER).ToList();
-            var removedFpScanners = (from item in ReusableFingerCollection where !updatedFpsForGroup!.Exists(o => item.CurrentScanner.CurrentFpDevice.HardwareId == o.HardwareInfo.Id) select item).ToList();
+            var removedFpScanners = (from item in ReusableFingerCollection where !updatedFpsForGroup!.Exists(o => item.CurrentFinger.HardwareId == Encoding.UTF8.GetString(Convert.FromBase64String(o.PeripheralCode))) select item).ToList();
             foreach (var item in removedFpScanners)
             {
                 item.OnImageCapturedEvent -= OnFpFingerImageCaptured;
@@ -537,7 +516,7 @@ namespace CyviLin.ViewModels
                 {
                     Peripheral? p = null;
                     item.Peripheral.TryGetValue(PeripheralType.FACE, out p);
-                    if (p != null && !peripheralCameraIDs.Any(pr => item.CurrentScanner.UniqueId == pr.HardwareInfo.Id))
+                    if (p != null && !peripheralCameraIDs.Any(pr => ((ICaptureDevice)item.CurrentCamera).HardwareId == pr.PeripheralCode))
                     {
                         item.EnableCameraCapture = false;
                         item.EnableDetectFaces = false;
@@ -546,7 +525,7 @@ namespace CyviLin.ViewModels
                     }
                     p = null;
                     item.Peripheral.TryGetValue(PeripheralType.BARCODE, out p);
-                    if (p != null && !peripheralBarcodeIDs.Any(pr => item.CurrentScanner.UniqueId == pr.HardwareInfo.Id))
+                    if (p != null && !peripheralBarcodeIDs.Any(pr => ((ICaptureDevice)item.CurrentCamera).HardwareId + "BARCODE_EXT" == pr.PeripheralCode))
                     {
                         item.EnableBarcodeCapture = false;
                         item.EnableDetectBarcode = false;
@@ -558,8 +537,8 @@ namespace CyviLin.ViewModels
                 var toBeRemoved = ReusableCameraCollection.Where(h => h.IsCapturing).ToList();
                 foreach (var item in toBeRemoved.ToList())
                 {
-                    item.OnImageCapturedEvent -= OnMultiCameraPeripheralImageCaptured;
-                    item.OnBarcodeCapturedEvent -= OnBarcodePeripheralCaptured;
+                    item.OnImageCapturedEvent -= OnCameraImageCaptured;
+                    item.OnBarcodeCapturedEvent -= OnCameraBarcodeCaptured;
                     item.OnCaptureSettingsChangedEvent -= OnCaptureSettingsChanged;
                     item.StopCapturing();
                     ReusableCameraCollection.Remove(item);
@@ -571,12 +550,12 @@ namespace CyviLin.ViewModels
         public void StartPeripheralsOnPeripheralUpdate()
         {
             logger.Info("Start peripherals on peripheral update");
-            StartPasswordPeripheralsOnPeripheralUpdate();
-            StartKeyboardPeripheralsOnPeripheralUpdate();
-            StartIrisPeripheralsOnPeripheralUpdate();
-            StartExternalPeripheralsOnPeripheralUpdate();
-            StartFpFingerPeripheralsOnPeripheralUpdate();
-            StartDevicesOnPeripheralUpdate();
+            AddPassword();
+            AddUserIdPeripheral();
+            AddIris();
+            AddExternal();
+            AddFinger();
+            AddNewCameraList();
         }
 
  

@@ -28,7 +28,7 @@ namespace CyviLin.ViewModels
         private void AddUserIdPeripheral()
         {
             // get added keyboard peripheral list
-            var addedKeyboardPeripherals = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralCategory == PeripheralCategory.INPUT_DEVICE).ToList();
+            var addedKeyboardPeripherals = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.RFID || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.EndsWith("BARCODE_EXT"))).ToList();
 
             // if keyboard is no longer existed then remove keyboard user control
             if (addedKeyboardPeripherals.Count < 1)
@@ -36,7 +36,7 @@ namespace CyviLin.ViewModels
                 // stop and remove keyboard control from collection that now being disabled in the peripheral details service
                 foreach (var reusableUserIdScannerUserControlViewModel in ReusableUserIdScannerCollection.ToList())
                 {
-                    reusableUserIdScannerUserControlViewModel.OnUserIdSubmitEvent -= OnUserIdSubmitEvent;
+                    reusableUserIdScannerUserControlViewModel.OnUserIdSubmitEvent -= OnUserIdSubmit;
                     reusableUserIdScannerUserControlViewModel.StopCapturing();
                     ReusableUserIdScannerCollection.Remove(reusableUserIdScannerUserControlViewModel);
                 }
@@ -49,13 +49,13 @@ namespace CyviLin.ViewModels
                     // init values
                     string codeString = Resource.Code_Str;
 
-                    ReusableKeyboardUserControlViewModel reusableKeyboardUserControlViewModel = new ReusableKeyboardUserControlViewModel(SFeSkwL27q, lOvSeadm3e)
+                    ReusableKeyboardUserControlViewModel reusableKeyboardUserControlViewModel = new ReusableKeyboardUserControlViewModel(regionManager, _eventAggregator)
                     {
                         CodeString = codeString
                     };
-                    reusableKeyboardUserControlViewModel.OnUserIdSubmitEvent += OnUserIdSubmitEvent;
+                    reusableKeyboardUserControlViewModel.OnUserIdSubmitEvent += OnUserIdSubmit;
                     // need to disable Enter key depending on the Client type if we get Code from scanner. 
-                    if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                    if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                     {
                         if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                         {
@@ -63,12 +63,12 @@ namespace CyviLin.ViewModels
                         }
                         else
                         {
-                            reusableKeyboardUserControlViewModel.EnableEnter = IsIdCaptureFirst();
+                            reusableKeyboardUserControlViewModel.EnableEnter = IsCaptureOnTypingEnabled();
                         }
                     }
                     else
                     {
-                        reusableKeyboardUserControlViewModel.EnableEnter = IsIdCaptureFirst();
+                        reusableKeyboardUserControlViewModel.EnableEnter = IsCaptureOnTypingEnabled();
                     }
                     reusableKeyboardUserControlViewModel.Peripherals = new List<Peripheral>();
 
@@ -100,7 +100,7 @@ namespace CyviLin.ViewModels
         private bool IsMarkedAsExternalDevice(Peripheral peripheral)
         {
             return ExternalCaptureDeviceList != null &&
-                    ExternalCaptureDeviceList.Any(externalCaptureDeviceWrapper => externalCaptureDeviceWrapper.PeripheralCode == peripheral.PeripheralCode);
+                    ExternalCaptureDeviceList.Any(externalCaptureDeviceWrapper => externalCaptureDeviceWrapper.HardwareId == peripheral.PeripheralCode);
         }
 
         /// <summary>
@@ -109,15 +109,15 @@ namespace CyviLin.ViewModels
         private void AddIris()
         {
             // get the iris they're not yet exist in the overview
-            var addedIrisList = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralCategory == PeripheralCategory.IRIS_CAPTURE).ToList().Where(IsNewIrisPeripheral).ToList();
+            var addedIrisList = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.IRIS).ToList().Where(IrisNotAdded).ToList();
             foreach (var addedIris in addedIrisList)
             {
                 //add the added iris here
-                ReusableIrisUserControlViewModel reusableIrisUserControlViewModel = new ReusableIrisUserControlViewModel(SFeSkwL27q, lOvSeadm3e);
-                reusableIrisUserControlViewModel.OnImageCapturedEvent += OnImageCapturedEventForIris;
+                ReusableIrisUserControlViewModel reusableIrisUserControlViewModel = new ReusableIrisUserControlViewModel(regionManager, _eventAggregator);
+                reusableIrisUserControlViewModel.OnImageCapturedEvent += OnIrisImageCaptured;
                 reusableIrisUserControlViewModel.Peripheral = addedIris;
                 // init values
-                if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                 {
                     if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                     {
@@ -125,15 +125,15 @@ namespace CyviLin.ViewModels
                     }
                     else
                     {
-                        reusableIrisUserControlViewModel.EnableDetectIrises = IsCaptureModalityFirst();
+                        reusableIrisUserControlViewModel.EnableDetectIrises = IsDetectFacesEnabled();
                     }
                 }
                 else
                 {
-                    reusableIrisUserControlViewModel.EnableDetectIrises = IsCaptureModalityFirst();
+                    reusableIrisUserControlViewModel.EnableDetectIrises = IsDetectFacesEnabled();
                 }
 
-                reusableIrisUserControlViewModel.CurrentIris = (IIrisScanner)CaptureDeviceList.Where(x => x.PeripheralCode == addedIris.PeripheralCode).FirstOrDefault();
+                reusableIrisUserControlViewModel.CurrentIris = (IIrisScanner)CaptureDeviceList.Where(new IrisDeviceMatch { addedIris = addedIris }.MatchesDevice).FirstOrDefault();
                 reusableIrisUserControlViewModel.StartCapturing();
                 ReusableIrisCollection.Add(reusableIrisUserControlViewModel);
             }
@@ -145,16 +145,16 @@ namespace CyviLin.ViewModels
         private void AddExternal()
         {
             // get the external they're not yet exist in the overview
-            var addedExternalPeripherals = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralCategory == PeripheralCategory.BIO_EXTERNAL ||
-                                                                                                IsMarkedAsExternalDevice(x)).ToList().Where(IsNewExternalPeripheral).ToList();
+            var addedExternalPeripherals = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.External ||
+                                                                                                IsMarkedAsExternalDevice(x)).ToList().Where(ExternalScannerNotAdded).ToList();
             foreach (var addedExternal in addedExternalPeripherals)
             {
                 //add the added external here
-                ReusableExternalPeripheralUserControlViewModel reusableExternalPeripheralUserControlViewModel = new ReusableExternalPeripheralUserControlViewModel(SFeSkwL27q, lOvSeadm3e);
-                reusableExternalPeripheralUserControlViewModel.OnImageCapturedEvent += OnImageCapturedEventForExternal;
+                ReusableExternalPeripheralUserControlViewModel reusableExternalPeripheralUserControlViewModel = new ReusableExternalPeripheralUserControlViewModel(regionManager, _eventAggregator);
+                reusableExternalPeripheralUserControlViewModel.OnImageCapturedEvent += OnExternalImageCaptured;
                 reusableExternalPeripheralUserControlViewModel.Peripheral = addedExternal;
                 // init values
-                if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                 {
                     if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                     {
@@ -162,14 +162,14 @@ namespace CyviLin.ViewModels
                     }
                     else
                     {
-                        reusableExternalPeripheralUserControlViewModel.EnableDetectModalities = IsCaptureModalityFirst();
+                        reusableExternalPeripheralUserControlViewModel.EnableDetectModalities = IsDetectFacesEnabled();
                     }
                 }
                 else
                 {
-                    reusableExternalPeripheralUserControlViewModel.EnableDetectModalities = IsCaptureModalityFirst();
+                    reusableExternalPeripheralUserControlViewModel.EnableDetectModalities = IsDetectFacesEnabled();
                 }
-                reusableExternalPeripheralUserControlViewModel.CurrentScanner = ExternalCaptureDeviceList.Where(x => x.PeripheralCode == addedExternal.PeripheralCode).FirstOrDefault();
+                reusableExternalPeripheralUserControlViewModel.CurrentScanner = ExternalCaptureDeviceList.Where(new CaptureDeviceMatch { p = addedExternal }.MatchesHardwareId).FirstOrDefault();
                 reusableExternalPeripheralUserControlViewModel.StartCapturing();
                 ReusableExternalScannerCollection.Add(reusableExternalPeripheralUserControlViewModel);
             }
@@ -181,15 +181,15 @@ namespace CyviLin.ViewModels
         private void AddFinger()
         {
             // get the fingers they're not yet exist in the overview
-            var addedFpList = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralCategory == PeripheralCategory.FP_CAPTURE).ToList().Where(IsNewFpPeripheral).ToList();
+            var addedFpList = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.FINGER).ToList().Where(FpNotAdded).ToList();
             foreach (var addedFp in addedFpList)
             {
                 //add the added fp here
-                ReusableFingerUserControlViewModel reusableFingerUserControlViewModel = new ReusableFingerUserControlViewModel(SFeSkwL27q, lOvSeadm3e);
-                reusableFingerUserControlViewModel.OnImageCapturedEvent += OnImageCapturedEventForFp;
+                ReusableFingerUserControlViewModel reusableFingerUserControlViewModel = new ReusableFingerUserControlViewModel(regionManager, _eventAggregator);
+                reusableFingerUserControlViewModel.OnImageCapturedEvent += OnFpFingerImageCaptured;
                 reusableFingerUserControlViewModel.Peripheral = addedFp;
                 // init values
-                if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                 {
                     if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                     {
@@ -197,14 +197,14 @@ namespace CyviLin.ViewModels
                     }
                     else
                     {
-                        reusableFingerUserControlViewModel.EnableDetectFingers = IsCaptureModalityFirst();
+                        reusableFingerUserControlViewModel.EnableDetectFingers = IsDetectFacesEnabled();
                     }
                 }
                 else
                 {
-                    reusableFingerUserControlViewModel.EnableDetectFingers = IsCaptureModalityFirst();
+                    reusableFingerUserControlViewModel.EnableDetectFingers = IsDetectFacesEnabled();
                 }
-                reusableFingerUserControlViewModel.CurrentFinger = (IFpScanner)CaptureDeviceList.Where(x => x.PeripheralCode == addedFp.PeripheralCode).FirstOrDefault();
+                reusableFingerUserControlViewModel.CurrentFinger = (IFpScanner)CaptureDeviceList.Where(x => x.HardwareId == System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(addedFp.PeripheralCode))).FirstOrDefault();
                 reusableFingerUserControlViewModel.StartCapturing();
                 ReusableFingerCollection.Add(reusableFingerUserControlViewModel);
             }
@@ -216,14 +216,14 @@ namespace CyviLin.ViewModels
         /// </summary>
         private void AddNewCameraList()
         {
-            qKJSENc0p7.Info($"Start cameras on peripheral update");
-            var manualCaptureStartType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.AUTOMATIC);
+            logger.Info($"Start cameras on peripheral update");
+            var manualCaptureStartType = DeviceSettingsUtils.GetValueAndCovertFor<ManualCaptureStartTypes>(ServiceSettingKey.MANUAL_CAPTURE_START_TYPE, ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION);
 
             lock (_object)
             {
                 // check added cameras
-                var addedCameras = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralCategory == PeripheralCategory.CAMERA).ToList();
-                var addedBarcodeFromGenericScanners = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralCategory == PeripheralCategory.INPUT_DEVICE).ToList();
+                var addedCameras = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.FACE).ToList();
+                var addedBarcodeFromGenericScanners = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.PeripheralCode.EndsWith("BARCODE_EXT")).ToList();
 
                 // start cameras if they're new
                 foreach (var updatedCamera in addedCameras)
@@ -249,9 +249,9 @@ namespace CyviLin.ViewModels
                             if (peripheral != null && (peripheral.PeripheralCode == ($"{updatedCamera.PeripheralCode}BARCODE_EXT")))
                             {
                                 isNewCamera = true;
-                                if (NmuSaHODvp.IsFree())
+                                if (_licensingService.IsFree())
                                 {
-                                    if (manualCaptureStartType == ManualCaptureStartTypes.MANUAL)
+                                    if (manualCaptureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                     {
                                         reusableBarcodeCaptureCamera.AllowManualCapture = true;
                                     }
@@ -259,11 +259,11 @@ namespace CyviLin.ViewModels
                                     {
                                         reusableBarcodeCaptureCamera.AllowManualCapture = false;
                                     }
-                                    reusableBarcodeCaptureCamera.IsMultiFaceEnabled = phwSrArxDa.IsMultifaceEnabled;
+                                    reusableBarcodeCaptureCamera.IsMultiFaceEnabled = _settings.IsMultifaceEnabled;
                                 }
                                 reusableBarcodeCaptureCamera.EnableCameraCapture = true;
                                 // init values
-                                if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                                if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                                 {
                                     if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                                     {
@@ -271,12 +271,12 @@ namespace CyviLin.ViewModels
                                     }
                                     else
                                     {
-                                        reusableBarcodeCaptureCamera.EnableDetectFaces = IsCaptureModalityFirst();
+                                        reusableBarcodeCaptureCamera.EnableDetectFaces = IsDetectFacesEnabled();
                                     }
                                 }
                                 else
                                 {
-                                    reusableBarcodeCaptureCamera.EnableDetectFaces = IsCaptureModalityFirst();
+                                    reusableBarcodeCaptureCamera.EnableDetectFaces = IsDetectFacesEnabled();
                                 }
                                 reusableBarcodeCaptureCamera.Peripheral.Add(PeripheralType.FACE, updatedCamera);
                                 break;
@@ -287,10 +287,10 @@ namespace CyviLin.ViewModels
                     if (!isNewCamera)
                     {
                         //add the added camera here
-                        ReusableCameraUserControlViewModel reusableCameraUserControlViewModel = new ReusableCameraUserControlViewModel(SFeSkwL27q, lOvSeadm3e, true);
-                        if (NmuSaHODvp.IsFree())
+                        ReusableCameraUserControlViewModel reusableCameraUserControlViewModel = new ReusableCameraUserControlViewModel(regionManager, _eventAggregator, true);
+                        if (_licensingService.IsFree())
                         {
-                            if (manualCaptureStartType == ManualCaptureStartTypes.MANUAL)
+                            if (manualCaptureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                             {
                                 reusableCameraUserControlViewModel.AllowManualCapture = true;
                             }
@@ -298,12 +298,12 @@ namespace CyviLin.ViewModels
                             {
                                 reusableCameraUserControlViewModel.AllowManualCapture = false;
                             }
-                            reusableCameraUserControlViewModel.IsMultiFaceEnabled = phwSrArxDa.IsMultifaceEnabled;
+                            reusableCameraUserControlViewModel.IsMultiFaceEnabled = _settings.IsMultifaceEnabled;
                         }
                         reusableCameraUserControlViewModel.EnableCameraCapture = true;
 
                         // init values
-                        if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                        if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                         {
                             if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                             {
@@ -311,17 +311,17 @@ namespace CyviLin.ViewModels
                             }
                             else
                             {
-                                reusableCameraUserControlViewModel.EnableDetectFaces = IsCaptureModalityFirst();
+                                reusableCameraUserControlViewModel.EnableDetectFaces = IsDetectFacesEnabled();
                             }
                         }
                         else
                         {
-                            reusableCameraUserControlViewModel.EnableDetectFaces = IsCaptureModalityFirst();
+                            reusableCameraUserControlViewModel.EnableDetectFaces = IsDetectFacesEnabled();
                         }
-                        reusableCameraUserControlViewModel.OnImageCapturedEvent += OnImageCapturedEventForCamera; // include barcode when detect it from camera
-                        reusableCameraUserControlViewModel.OnBarcodeCapturedEvent += OnBarcodeCapturedEventForCameraModality;
+                        reusableCameraUserControlViewModel.OnImageCapturedEvent += OnCameraImageCaptured; // include barcode when detect it from camera
+                        reusableCameraUserControlViewModel.OnBarcodeCapturedEvent += OnCameraBarcodeCaptured;
                         reusableCameraUserControlViewModel.OnCaptureSettingsChangedEvent += OnCaptureSettingsChanged;
-                        reusableCameraUserControlViewModel.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(x => x.PeripheralCode == updatedCamera.PeripheralCode).FirstOrDefault();
+                        reusableCameraUserControlViewModel.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(x => x.HardwareId == updatedCamera.PeripheralCode).FirstOrDefault();
 
                         reusableCameraUserControlViewModel.Peripheral.Add(PeripheralType.FACE, updatedCamera);
                         reusableCameraUserControlViewModel.StartCapturing();
@@ -355,7 +355,7 @@ namespace CyviLin.ViewModels
                                 isNewBarcode = true;
                                 reusableBarcodeCaptureCamera.EnableBarcodeCapture = true;
                                 // init values
-                                if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                                if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                                 {
                                     if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                                     {
@@ -363,12 +363,12 @@ namespace CyviLin.ViewModels
                                     }
                                     else
                                     {
-                                        reusableBarcodeCaptureCamera.EnableDetectBarcode = IsIdCaptureFirst();
+                                        reusableBarcodeCaptureCamera.EnableDetectBarcode = IsCaptureOnTypingEnabled();
                                     }
                                 }
                                 else
                                 {
-                                    reusableBarcodeCaptureCamera.EnableDetectBarcode = IsIdCaptureFirst();
+                                    reusableBarcodeCaptureCamera.EnableDetectBarcode = IsCaptureOnTypingEnabled();
                                 }
                                 reusableBarcodeCaptureCamera.Peripheral.Add(PeripheralType.BARCODE, updatedRelatedBarcode);
                                 break;
@@ -379,12 +379,12 @@ namespace CyviLin.ViewModels
                     if (!isNewBarcode)
                     {
                         //add the added camera here
-                        ReusableCameraUserControlViewModel reusableCameraUserControlViewModel = new ReusableCameraUserControlViewModel(SFeSkwL27q, lOvSeadm3e, true);
+                        ReusableCameraUserControlViewModel reusableCameraUserControlViewModel = new ReusableCameraUserControlViewModel(regionManager, _eventAggregator, true);
 
                         reusableCameraUserControlViewModel.EnableBarcodeCapture = true;
 
                         // init values
-                        if (String.Compare(VLHSN2OEb6.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
+                        if (String.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.EXTERNAL_CLIENT)) == 0)
                         {
                             if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DISABLE_USER_ID, false))
                             {
@@ -392,18 +392,18 @@ namespace CyviLin.ViewModels
                             }
                             else
                             {
-                                reusableCameraUserControlViewModel.EnableDetectBarcode = IsIdCaptureFirst();
+                                reusableCameraUserControlViewModel.EnableDetectBarcode = IsCaptureOnTypingEnabled();
                             }
                         }
                         else
                         {
-                            reusableCameraUserControlViewModel.EnableDetectBarcode = IsIdCaptureFirst();
+                            reusableCameraUserControlViewModel.EnableDetectBarcode = IsCaptureOnTypingEnabled();
                         }
 
-                        reusableCameraUserControlViewModel.OnImageCapturedEvent += OnImageCapturedEventForCamera; // include barcode when detect it from camera
-                        reusableCameraUserControlViewModel.OnBarcodeCapturedEvent += OnBarcodeCapturedEventForCameraModality;
+                        reusableCameraUserControlViewModel.OnImageCapturedEvent += OnCameraImageCaptured; // include barcode when detect it from camera
+                        reusableCameraUserControlViewModel.OnBarcodeCapturedEvent += OnCameraBarcodeCaptured;
                         reusableCameraUserControlViewModel.OnCaptureSettingsChangedEvent += OnCaptureSettingsChanged;
-                        reusableCameraUserControlViewModel.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(x => x.PeripheralCode == updatedRelatedBarcode.PeripheralCode).FirstOrDefault();
+                        reusableCameraUserControlViewModel.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(x => x.HardwareId + "BARCODE_EXT" == updatedRelatedBarcode.PeripheralCode).FirstOrDefault();
 
                         reusableCameraUserControlViewModel.Peripheral.Add(PeripheralType.BARCODE, updatedRelatedBarcode);
                         reusableCameraUserControlViewModel.StartCapturing();
@@ -411,7 +411,7 @@ namespace CyviLin.ViewModels
                     }
                 }
             }
-            qKJSENc0p7.Info($"End start cameras on peripheral update");
+            logger.Info($"End start cameras on peripheral update");
         }
 
 

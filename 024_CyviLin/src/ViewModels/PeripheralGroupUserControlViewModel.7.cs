@@ -28,28 +28,28 @@ namespace CyviLin.ViewModels
     {
         ~PeripheralGroupUserControlViewModel()
         {
-            if (hR3SbMPxHG != null)
+            if (DialogTimer != null)
             {
-                hR3SbMPxHG.Elapsed -= FaceExistedTimerElapsed;
+                DialogTimer.Elapsed -= OnMessageTimerTick;
             }
 
-            if (T8CSI3Qbjw != null)
+            if (reCaptureTimer != null)
             {
-                T8CSI3Qbjw.Elapsed -= CaptureIdFirstTimerElapsed;
+                reCaptureTimer.Elapsed -= CheckPinChangeAfterCheckinDataClearing_Elapsed;
             }
         }
 
         #region Private methods
         private void OnCaptureSettingsChanged(ReusableCameraUserControlViewModel camera)
         {
-            qKJSENc0p7.Info($"Restart camera on capture settings changed");
+            logger.Info($"Restart camera on capture settings changed");
             lock (_object)
             {
                 try
                 {
                     if (!ReusableCameraCollection.Contains(camera))
                     {
-                        qKJSENc0p7.Error($"Can not find reusable camera view model");
+                        logger.Error($"Can not find reusable camera view model");
                         return;
                     }
 
@@ -65,37 +65,37 @@ namespace CyviLin.ViewModels
                     var source = cameraService.GetSources().Where(a => ((ICaptureDevice)a).HardwareId == hardwareId).FirstOrDefault();
                     if (source == null)
                     {
-                        qKJSENc0p7.Error($"Can not find camera device. May be it is unpluged.");
+                        logger.Error($"Can not find camera device. May be it is unpluged.");
                         return;
                     }
 
                     var deviceBack = CaptureDeviceList.Where(a => a.HardwareId == hardwareId).FirstOrDefault();
                     CaptureDeviceList.Remove(deviceBack);
 
-                    camera.OnImageCapturedEvent -= HandleImageCaptured;
-                    camera.OnBarcodeCapturedEvent -= HandleBarcodeCaptured;
+                    camera.OnImageCapturedEvent -= OnCameraImageCaptured;
+                    camera.OnBarcodeCapturedEvent -= OnCameraBarcodeCaptured;
                     camera.OnCaptureSettingsChangedEvent -= OnCaptureSettingsChanged;
 
                     camera.StopCapturing();
                     ReusableCameraCollection.Remove(camera);
                     CaptureDeviceList.Add((ICaptureDevice)source);
 
-                    var newCamera = new ReusableCameraUserControlViewModel(SFeSkwL27q, lOvSeadm3e, true);
+                    var newCamera = new ReusableCameraUserControlViewModel(regionManager, _eventAggregator, true);
 
-                    if (NmuSaHODvp.IsFree())
+                    if (_licensingService.IsFree())
                     {
                         newCamera.AllowManualCapture = true;
-                        newCamera.IsMultiFaceEnabled = phwSrArxDa.IsMultifaceEnabled;
+                        newCamera.IsMultiFaceEnabled = _settings.IsMultifaceEnabled;
                     }
 
                     newCamera.EnableCameraCapture = enableCameraCapture;
                     newCamera.EnableBarcodeCapture = enableBarcodeCapture;
 
-                    newCamera.EnableDetectFaces = CameraCapturingFaceMode();
-                    newCamera.EnableDetectBarcode = CameraScanningBarcodeMode();
+                    newCamera.EnableDetectFaces = IsDetectFacesEnabled();
+                    newCamera.EnableDetectBarcode = IsCaptureOnTypingEnabled();
 
-                    newCamera.OnImageCapturedEvent += HandleImageCaptured;
-                    newCamera.OnBarcodeCapturedEvent += HandleBarcodeCaptured;
+                    newCamera.OnImageCapturedEvent += OnCameraImageCaptured;
+                    newCamera.OnBarcodeCapturedEvent += OnCameraBarcodeCaptured;
                     newCamera.OnCaptureSettingsChangedEvent += OnCaptureSettingsChanged;
 
                     newCamera.CurrentCamera = (IFrameSource)CaptureDeviceList.Where(a => a.HardwareId == hardwareId).FirstOrDefault();
@@ -107,10 +107,10 @@ namespace CyviLin.ViewModels
                 }
                 catch(Exception ex)
                 {
-                    qKJSENc0p7.Error(ex);
+                    logger.Error(ex);
                 }
             }
-            qKJSENc0p7.Info($"End restart camera on capture settings changed");
+            logger.Info($"End restart camera on capture settings changed");
         }
 
         private BitmapImage ConvertWsqToBmp(byte[] data)
@@ -141,7 +141,7 @@ namespace CyviLin.ViewModels
 
         static PeripheralGroupUserControlViewModel()
         {
-            qKJSENc0p7 = LoggerManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+            logger = LoggerManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         }
 
         #region Camera
@@ -165,7 +165,7 @@ namespace CyviLin.ViewModels
 
         private void FFcontrollerDeviceListHasChanged()
         {
-            TryToInitViewModels();
+            StartPeripheralsOnPeripheralUpdate();
         }
 
         private bool FpControllerCapturingMode(Peripheral a) => (a.PeripheralType == PeripheralType.FINGER) && !IsPeripheralFiltered(a);

@@ -28,9 +28,13 @@ namespace CyviLin.ViewModels
   {
     private sealed partial class bk
     {
+      public PeripheralGroupUserControlViewModel py;
+      public NCheckResponse<EventReport> response;
+      public object viewModel;
+
       internal void OnDialogClosing(object sender, DialogClosingEventArgs evtArgs)
       {
-        py.OnDialogClosed(viewModel, null);
+        py.PeripheralSelectionDismissed(viewModel, null);
       }
     }
 
@@ -45,8 +49,8 @@ namespace CyviLin.ViewModels
           dialogContext.response.ReturnValue,
           dialogContext.py.PeripheralGroupInfo.PeripheralConfiguration.Mode,
           param.RegisterEventIdData,
-          dialogContext.py._configuration.RegistrationInfo.DeviceInfo.DefaultConfiguration.ExternalExecutableList,
-          dialogContext.py._executionContext);
+          dialogContext.py._settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.ExternalExecutableList,
+          dialogContext.py._clientInfo);
       }
     }
 
@@ -66,7 +70,7 @@ namespace CyviLin.ViewModels
         owner.IsAwaitingForInput = true;
         try
         {
-          if (!owner._registerResult.Results.Any(HasValidLocation))
+          if (!owner.PeripheralGroupInfo.Results.Any(r => !string.IsNullOrEmpty(r.Bypass)))
           {
             BypassDialogHandler handler = new BypassDialogHandler();
             handler.parent = this;
@@ -87,7 +91,7 @@ namespace CyviLin.ViewModels
         }
         catch (Exception ex)
         {
-          Log.Error(ex);
+          logger.Error(ex);
           ctrl.SetResult(true, true);
         }
         finally

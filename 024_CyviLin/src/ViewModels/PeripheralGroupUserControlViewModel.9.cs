@@ -1,3 +1,4 @@
+using URLUtils = NCheck.Core.Util.URLUtils;
 using CefSharp;
 using Common.UI.Domain;
 using Common.UI.EventAggregators;
@@ -42,11 +43,11 @@ namespace CyviLin.ViewModels
         {
             logger.Info($"API Call Response Received");
 
-            if ((payload.Operation == NCheckOperation.REGSITER_EVENT || payload.Operation == NCheckOperation.REGSITER_EVENT) && viewIDToViewModel.ContainsKey(payload))
+            if ((payload.Operation == NCheckOperation.REGSITER_EVENT || payload.Operation == NCheckOperation.REGSITER_EVENT) && total_payload.ContainsKey(payload))
             {
                 logger.Info($"API Call Response Received: {NCheckOperation.REGSITER_EVENT}");
 
-                var viewModel = viewIDToViewModel[payload];
+                var viewModel = total_payload[payload];
 
                 // common section
                 NCheckResponse<EventReport> response = null;
@@ -68,9 +69,9 @@ namespace CyviLin.ViewModels
                 if (response.StatusCode == NCheckResponseStatus.LIMIT_EXCEEDS)
                 {
                     logger.Error(response.StatusDescription);
-                    viewIDToViewModel.Remove(payload);
+                    total_payload.Remove(payload);
                     PeripheralGroupInfo.IsDataReady = false;
-                    NotifyScanFinished();
+                    ResetDataInViewModel();
                     PeripheralGroupInfo.Results.Clear();
                     logger.Info($"Identify visitor event process finished.");
                     logger.Info($"Register event process finished.");
@@ -87,7 +88,7 @@ namespace CyviLin.ViewModels
                     PeripheralType.PassportCapture,
                     PeripheralType.DriverLicenseCapture
                 };
-                var idRegisterEventIdData = data.RegisterEventIdData.Where(x => identityTypes.Contains(x.Peripheral.Code.PeripheralType)).ToList();
+                var idRegisterEventIdData = data.RegisterEventIdData.Where(x => identityTypes.Contains(x.Peripheral.PeripheralType)).ToList();
 
                 var peripheral = data.RegisterEventIdData.First().Peripheral;
                 if (data.RegisterEventIdData.Count > 1)
@@ -108,7 +109,7 @@ namespace CyviLin.ViewModels
 
                         if (response.ReturnValue.ErrorEventId != null && response.ReturnValue.ErrorEventId > 0 && idRegisterEventIdData != null && idRegisterEventIdData.Count > 0)
                     {
-                        ShowWatchListEvent(response, peripheral, idRegisterEventIdData);
+                        OnEventImageRegisteredSuccessfully(response, peripheral, idRegisterEventIdData);
                     }
 
                 }
@@ -118,41 +119,41 @@ namespace CyviLin.ViewModels
                 {
                     PeripheralGroupInfo.IsDataReady = false;
 
-                    var identificationEvent = idRegisterEventIdData.FirstOrDefault(x => x.Peripheral.Code.PeripheralType == PeripheralType.FACE);
+                    var identificationEvent = idRegisterEventIdData.FirstOrDefault(x => x.Peripheral.PeripheralType == PeripheralType.FACE);
                     if (IsSelfEnrollmentAllowed() && identificationEvent != null)
                     {
 
                         var selfEnroll = new SelfEnrollClientUserControl();
                         var vm = (selfEnroll.DataContext as SelfEnrollClientUserControlViewModel);
                         vm.State = SelfEnrollClientUserControlViewModel.SEState.SESTART;
-                        vm.Image = CreateImage(identificationEvent.RawData);
+                        vm.Image = ConvertWsqToBmp(identificationEvent.RawData);
                         vm.ImageData = identificationEvent.RawData;
 
                         if (!DialogHost.IsDialogOpen("RootDialog"))
                             await DialogHost.Show(selfEnroll, "RootDialog",
-                                                 (sender, args) =>
+                                                 new DialogClosingEventHandler((sender, args) =>
                                                  {
                                                      
-                                                 });
+                                                 }));
 
                         return;
                     }
                 }
 
-                if (response.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED && !currentRequestQueue.IsFree() && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && peripheralViewModel.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.Identify)
+                if (response.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED && !_licensingService.IsFree() && _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.IDENTIFICATION)
                 {
                     logger.Info($"Start verification on duplicate identification");
                     // this is where we need some special handling. We have to ask verification of the same visitor
-                    if (PeripheralGroupInfo.PeripheralList.Any(x => x.Code.PeripheralType == PeripheralType.FACE || x.Code.PeripheralType == PeripheralType.FINGER))
+                    if (PeripheralGroupInfo.PeripheralList.Any(x => x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.FINGER))
                     {
-                        if (PeripheralGroupInfo.Results != null && PeripheralGroupInfo.Results.Count > 0 && PeripheralGroupInfo.Results[0].RegisterEventIdData != null && !(PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FACE) && PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.Code.PeripheralType == PeripheralType.FINGER)))
+                        if (PeripheralGroupInfo.Results != null && PeripheralGroupInfo.Results.Count > 0 && PeripheralGroupInfo.Results[0].RegisterEventIdData != null && !(PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.PeripheralType == PeripheralType.FACE) && PeripheralGroupInfo.Results[0].RegisterEventIdData.Any(x => x.Peripheral.PeripheralType == PeripheralType.FINGER)))
                         {
                             // we need id
                             PeripheralGroupInfo.IsDataReady = false;
                             PeripheralGroupInfo.NeedVerification = true;
-                            viewIDToViewModel.Remove(payload);
-                            StartOnlyVersificationProcess();
-                            WriteRealtimeLogForDuplicateVersification(viewModel, null);
+                            total_payload.Remove(payload);
+                            StartCommunicationTimeout();
+                            PeripheralSelectionDismissed(viewModel, null);
                             return;
                         }
 
@@ -164,7 +165,7 @@ namespace CyviLin.ViewModels
 
                 }
 
-                if (!currentRequestQueue.IsFree())
+                if (!_licensingService.IsFree())
                 {
                     Task.Factory.StartNew(() =>
                     {
@@ -178,30 +179,30 @@ namespace CyviLin.ViewModels
 
                 if (response.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
-                    WriteRealtimeLogForIdentification(response, peripheral, data);
-                    CanStartCaptureProcess(0);
+                    LockReply_DoOnEventPublish(response, peripheral, data);
+                    StopIntervalClock(0);
 
-                    if (!currentRequestQueue.IsFree())
-                        ShowUnauthorizedCaptureEvent(response, peripheral, data);
+                    if (!_licensingService.IsFree())
+                        LockReply_FetchEventImage(response, peripheral, data);
 
                     
                     
                 }
                 else
                 {
-                    CanStartCaptureProcess(2);
+                    StopIntervalClock(2);
                 }
                 
-                WriteRealtimeLogForIdentification(response, peripheral, viewModel, data);
+                LockReply_UpdateRegisterEventStatus(response, peripheral, viewModel, data);
 
-                viewIDToViewModel.Remove(payload);
+                total_payload.Remove(payload);
                 
                 logger.Info($"Register event process finished.");
                 logger.Info($"Register event process finished.");
 
             }
 
-            if (payload.Operation == NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA && viewIDToUpdateFreeEvent.Contains(payload))
+            if (payload.Operation == NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA && total_payload_count.Contains(payload))
             {
                 logger.Info($"API Call Response Received: {NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA}");
 
@@ -238,13 +239,13 @@ namespace CyviLin.ViewModels
                 }
                 finally
                 {
-                    if (viewIDToUpdateFreeEvent.Contains(payload))
-                        viewIDToUpdateFreeEvent.Remove(payload);
+                    if (total_payload_count.Contains(payload))
+                        total_payload_count.Remove(payload);
                 }
 
             }
 
-            if (payload.Operation == NCheckOperation.UPDATE_UNIDENTIFIED_EVENT_DATA && viewIDToUpdateUnidentifiedFreeEvent.Contains(payload))
+            if (payload.Operation == NCheckOperation.UPDATE_UNIDENTIFIED_EVENT_DATA && false_payload_count.Contains(payload))
             {
                 logger.Info($"API Call Response Received: {NCheckOperation.UPDATE_UNIDENTIFIED_EVENT_DATA}");
 
@@ -262,9 +263,9 @@ namespace CyviLin.ViewModels
                     {
                         logger.Info("API Call Response: Update un identified event data Status success");
                         var uploadIDsAfterUpdate = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.UploadActivitiesAfterUpdate, false);
-                        if (string.Compare(userInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.WebClient)) == 0 && peripheralViewModel.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone && uploadIDsAfterUpdate && NCheck.Core.Util.ConnectionUtils.ConnectionStatus == NCheck.Core.Util.ConnectionStatus.CONNECTED)
+                        if (string.Compare(_clientInfo.Application, URLUtils.ApplicationConfig.GetApplicationNameFor(URLUtils.ClientType.WebClient)) == 0 && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone && uploadIDsAfterUpdate && NCheck.Core.Util.ConnectionUtils.ConnectionStatus == NCheck.Core.Util.ConnectionStatus.CONNECTED)
                         {
-                            eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SendDBActivities | SyncOption.DownloadUpdates | SyncOption.UploadDocuments);
+                            _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.CLIENT_TO_SERVER | SyncOption.SERVER_TO_CLIENT | SyncOption.CLIENT_TO_SERVER_UNIDENTIFIED_EVENTLOGS);
                         }
                         logger.Info("Finished updating unidentified event data");
 
@@ -283,10 +284,10 @@ namespace CyviLin.ViewModels
                 }
                 finally
                 {
-                    if (viewIDToUpdateUnidentifiedFreeEvent.Contains(payload))
+                    if (false_payload_count.Contains(payload))
                     {
                         logger.Info("Finished update unidentified event");
-                        viewIDToUpdateUnidentifiedFreeEvent.Remove(payload);
+                        false_payload_count.Remove(payload);
                     }
                 }
                 
@@ -314,7 +315,7 @@ namespace CyviLin.ViewModels
                         {
                             PeripheralGroupMessage = Resource.ImageIsCloselyMatchineWithAnotherUser_Str;
                         }
-                        else if (response.ReturnValue == AuthenticationError.InadequateLightning)
+                        else if (response.ReturnValue == AuthenticationError.EXTRACTION_ERROR)
                         {
                             PeripheralGroupMessage = Resource.FailedToIdentifyCaptureWithEnoughLighting_Str;
                         }
@@ -339,10 +340,10 @@ namespace CyviLin.ViewModels
 
             }
 
-            if (payload.Operation == NCheckOperation.CANCEL_LAST_EVENT && viewIDToEventReportVD.ContainsKey(payload))
+            if (payload.Operation == NCheckOperation.CANCEL_LAST_EVENT && payloadReportDictionary.ContainsKey(payload))
             {
                 logger.Info($"Cancel event API response received");
-                EventReportViewData eventReportVD = viewIDToEventReportVD[payload];
+                EventReportViewData eventReportVD = payloadReportDictionary[payload];
                 try
                 {
                     NCheckResponse<long> response = null;
@@ -355,13 +356,13 @@ namespace CyviLin.ViewModels
 
                     if (response != null && response.StatusCode == NCheckResponseStatus.SUCCESS)
                     {
-                        DeleteInitiatedNCheckEvent();
+                        ClearInfoData();
                     }
 
                     if (response.StatusCode == NCheckResponseStatus.OPERATION_NOT_ALLOWED)
                     {
                         logger.Error(response.StatusDescription);
-                        eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CloseNCheckComponent);
+                        _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_REGISTRATION);
                     }
                     else if (response.StatusCode == NCheckResponseStatus.DELETE_ERROR)
                     {
@@ -377,14 +378,14 @@ namespace CyviLin.ViewModels
                 finally
                 {
                     eventReportVD.IsBusy = false;
-                    viewIDToEventReportVD.Remove(payload);
+                    payloadReportDictionary.Remove(payload);
                 }
             }
 
-            if (payload.Operation == NCheckOperation.GET_PERSON && viewIDToEventReportVD.ContainsKey(payload))
+            if (payload.Operation == NCheckOperation.GET_PERSON && payloadReportDictionary.ContainsKey(payload))
             {
                 logger.Info($"Get user API response received");
-                EventReportViewData eventReportVD = viewIDToEventReportVD[payload];
+                EventReportViewData eventReportVD = payloadReportDictionary[payload];
                 try
                 {
                     NCheckResponse<byte[]> response = null;
@@ -424,7 +425,7 @@ namespace CyviLin.ViewModels
                 }
                 finally
                 {
-                    viewIDToEventReportVD.Remove(payload);
+                    payloadReportDictionary.Remove(payload);
                 }
             }
         }

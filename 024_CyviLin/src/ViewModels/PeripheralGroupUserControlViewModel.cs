@@ -16,6 +16,9 @@ using Prism.Mvvm;
 using Prism.Regions;
 using RectpackSharp;
 using System.Collections.Generic;
+using System.Linq;
+using CyviLin.Events;
+using NCheck.Core.Util;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -34,6 +37,7 @@ namespace CyviLin.ViewModels
         private ILicensingService _licensingService;
         private System.Timers.Timer licensingTimer;
         private System.Timers.Timer reCaptureTimer;
+        private System.Timers.Timer _timerForPeripheralCaptureStatus = new System.Timers.Timer();
         private Dictionary<NCheckDataServicePayload, object> total_payload;
         private List<NCheckDataServicePayload> total_payload_count;
         private List<NCheckDataServicePayload> false_payload_count;
@@ -347,23 +351,80 @@ namespace CyviLin.ViewModels
             CameraCount = 0;
 
             DialogTimer = new System.Timers.Timer();
-            DialogTimer.Elapsed += dialogTimer_Elapsed;
+            DialogTimer.Elapsed += OnMessageTimerTick;
             DialogTimer.Interval = 3000;
 
             UnLoadedCommand = new DelegateCommand(Unloaded);
             LoadedCommand = new DelegateCommand(Loaded);
-            CancelEventCommand = new DelegateCommand<object>(CancelEvent);
+            CancelEventCommand = new DelegateCommand<object>(CancelLastEvent);
             SizeChangedCommand = new DelegateCommand<Grid>(SizeChanged);
 
             reCaptureTimer = new System.Timers.Timer();
             reCaptureTimer.AutoReset = false;
-            reCaptureTimer.Elapsed += ReCaptureTimer_Elapsed;
+            reCaptureTimer.Elapsed += CheckPinChangeAfterCheckinDataClearing_Elapsed;
             _CallbackObjectForJs = new CallbackObjectForJs
             {
             };
             if (_settings.RegistrationInfo.DeviceInfo.Person != null)
             {
                 PersonalSummary = ContainerLocator.Container.Resolve<PersonalDeviceUserSummary>();
+            }
+            _eventAggregator.GetEvent<ImageEvent>().Subscribe(e => UpdateRegisterEvent(e.Item2, e.Item1), ThreadOption.BackgroundThread, true);
+            _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(OnApiResponseReceived, ThreadOption.UIThread, true);
+        }
+
+        private const string CANCEL_TEXT_INPUT = "Cancel text input ";
+
+        private void UnsubscribeTimerEventAndStop()
+        {
+            _timerForPeripheralCaptureStatus.Stop();
+            _timerForPeripheralCaptureStatus.Elapsed -= CaptureStatus_Elapsed;
+        }
+
+        private void ShowLocationBypassConfirmation(PeripheralBase ctrl, RegisterEventData registerEventInfo)
+        {
+            new BypassRegistration { owner = this, ctrl = ctrl, registerEventInfo = registerEventInfo }.Run();
+        }
+
+        private bool IsSelfEnrollmentAllowed()
+        {
+            return DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.ENABLE_SELF_ENROLLMENT, false);
+        }
+
+        private bool IsPeripheralConnected(Peripheral peripheral)
+        {
+            return PeripheralGroupInfo.PeripheralList.Any(p => p.PeripheralCode == peripheral.PeripheralCode);
+        }
+
+        private bool IsPeripheralFiltered(Peripheral peripheral)
+        {
+            return !IsPeripheralConnected(peripheral);
+        }
+
+        private void StartIDCaptureWithBarcode()
+        {
+            UpdateCaptureFromKeyboardFalg(IsCaptureOnTypingEnabled());
+        }
+
+        private void ValidateDocuments()
+        {
+            if (DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.UploadActivitiesAfterUpdate, false) && _settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone && ConnectionUtils.ConnectionStatus == ConnectionStatus.CONNECTED)
+            {
+                _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.CLIENT_TO_SERVER_EVENTLOGS);
+            }
+        }
+
+        /// <summary>
+        /// Add the password scanners that did not exist in the previous tob
+        /// </summary>
+        private void AddPassword()
+        {
+            var addedPasswords = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.SECRET && !ReusablePasswordScannerCollection.Any(r => r.Peripheral?.PeripheralCode == x.PeripheralCode)).ToList();
+            foreach (var addedPassword in addedPasswords)
+            {
+                var reusablePasswordUserControlViewModel = new ReusablePasswordUserControlViewModel(regionManager) { Peripheral = addedPassword };
+                reusablePasswordUserControlViewModel.OnPasswordSubmitEvent += OnPasswordSubmit;
+                ReusablePasswordScannerCollection.Add(reusablePasswordUserControlViewModel);
             }
         }
 

@@ -1,3 +1,4 @@
+using URLUtils = NCheck.Core.Util.URLUtils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -370,7 +371,7 @@ namespace CyviLin.ViewModels
         {
             lock (SyncLock)
             {
-                if (applicationState == ApplicationState.ACTIVATED)
+                if (applicationState == ApplicationState.ACTIAVTED)
                 {
                     _isAppDeactivated = false;
                     if (!_isNavigatedAway)
@@ -457,7 +458,7 @@ namespace CyviLin.ViewModels
                         {
                             if (IsServerUpdatedDeviceConfig)
                             {
-                                _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.ALL);
+                                _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.ALL_ENTITIES);
                             }
                         }
 
@@ -571,10 +572,10 @@ namespace CyviLin.ViewModels
         {
             switch (Tstate)
             {
-                case NCheckMultifaceState.Added:
+                case NCheckMultifaceState.VIEW_RESULTS:
                     ShowMultifaceUserManipulation();
                     break;
-                case NCheckMultifaceState.Editted:
+                case NCheckMultifaceState.RECORD_USERS:
                     ShowMultifaceResults();
                     break;
                 default:
@@ -771,10 +772,10 @@ namespace CyviLin.ViewModels
                 return false;
             }
 
-            if ((pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG && pc.VerifyOnDuplicate) ||
-                pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT ||
-                pc.Mode == PeripheralConfigMode.MIXED_MODE ||
-                pc.Mode == PeripheralConfigMode.ENROLMENT_CAPTURE)
+            if ((pc.Mode == PeripheralConfigMode.IDENTIFICATION && pc.VerifyOnDuplicate) ||
+                pc.Mode == PeripheralConfigMode.VERIFICATION ||
+                pc.Mode == PeripheralConfigMode.BIOMETRIC_OR_ID ||
+                pc.Mode == PeripheralConfigMode.NONE)
             {
                 return true;
             }
@@ -788,9 +789,9 @@ namespace CyviLin.ViewModels
                 return false;
             }
 
-            if ((pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG ||
-                pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT ||
-                pc.Mode == PeripheralConfigMode.MIXED_MODE))
+            if ((pc.Mode == PeripheralConfigMode.IDENTIFICATION ||
+                pc.Mode == PeripheralConfigMode.VERIFICATION ||
+                pc.Mode == PeripheralConfigMode.BIOMETRIC_OR_ID))
             {
                 return true;
             }
@@ -1473,7 +1474,7 @@ namespace CyviLin.ViewModels
             try
             {
                 ShowProgress = true;
-                if (!InternetConUtil.IsInternetAvailable())
+                if (!Connectivity.InternetChecker.IsInternetAvailable())
                 {
                     MessageQueueUserId.Enqueue("No internet connection. Please check connection settings");
                     ShowProgress = false;
@@ -1780,7 +1781,7 @@ namespace CyviLin.ViewModels
                         vm.ExternalCaptureDeviceList = ExternalCaptureDeviceList;
 
                         if ((oldConfigMode == settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode
-                            && ((oldConfigMode == PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT && oldCaptureIdFirst == settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.CaptureIdFirst) || (oldConfigMode != PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT)))
+                            && ((oldConfigMode == PeripheralConfigMode.VERIFICATION && oldCaptureIdFirst == settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.CaptureIdFirst) || (oldConfigMode != PeripheralConfigMode.VERIFICATION)))
                             == false)
                         {
                             vm.ResetCaptureStatusInfoOnUpdateSettings();
@@ -1802,7 +1803,7 @@ namespace CyviLin.ViewModels
 
                                 if (_licensingService.IsFree())
                                 {
-                                    if (captureStartType == ManualCaptureStartTypes.NONE)
+                                    if (captureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                     {
                                         _peripheralsStopped = true;
                                         vm.StopAllPeripherals();
@@ -1838,7 +1839,7 @@ namespace CyviLin.ViewModels
                                 }
                                 else
                                 {
-                                    if (captureStartType == ManualCaptureStartTypes.ON_EACH_SUCCESS_MATCH)
+                                    if (captureStartType == ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION)
                                     {
                                         _peripheralsStopped = false;
 
@@ -1903,7 +1904,7 @@ namespace CyviLin.ViewModels
 
                             if (_licensingService.IsFree())
                             {
-                                if (captureStartType == ManualCaptureStartTypes.NONE)
+                                if (captureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                 {
 
                                     _peripheralsStopped = true;
@@ -1940,7 +1941,7 @@ namespace CyviLin.ViewModels
                             }
                             else
                             {
-                                if (captureStartType == ManualCaptureStartTypes.ON_EACH_SUCCESS_MATCH)
+                                if (captureStartType == ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION)
                                 {
                                     _peripheralsStopped = false;
 
@@ -2055,7 +2056,7 @@ namespace CyviLin.ViewModels
                             {
                                 if (_licensingService.IsFree())
                                 {
-                                    if (captureStartType == ManualCaptureStartTypes.NONE)
+                                    if (captureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                     {
                                         _peripheralsStopped = true;
 
@@ -2329,7 +2330,7 @@ namespace CyviLin.ViewModels
 
             if (!_licensingService.IsFree())
             {
-                _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.NCHECK_TABLET_OR_HUB_RUNNING);
+                _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_BIOMETRIC);
             }
             _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
         }
