@@ -1,6 +1,6 @@
 /*
  * Prism module for this interface assembly. Its constructor stores the injected region manager and
- * event aggregator, and OnInitialized does nothing, so loading the module sets up no views.
+ * event aggregator; RegisterTypes registers the views the screens navigate to, and OnInitialized does nothing.
  */
 using System.Runtime.CompilerServices;
 using NCheck.Core.Service;
@@ -34,6 +34,9 @@ public class CyviLinModule : IModule
 		containerRegistry.RegisterForNavigation<PausedUserControl>();
 		containerRegistry.RegisterForNavigation<MultifaceRecordUsersManupilationUserControl>();
 		containerRegistry.RegisterForNavigation<MutlifaceResultsUserControl>();
+		containerRegistry.RegisterForNavigation<PeripheralUserControl>();
+		containerRegistry.RegisterForNavigation<PeripheralGroupUserControl>();
+		containerRegistry.RegisterForNavigation<ResultView>();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
