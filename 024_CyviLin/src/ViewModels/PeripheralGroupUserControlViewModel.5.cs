@@ -41,7 +41,7 @@ namespace CyviLin.ViewModels
 
                 var id = sender.CurrentIris?.HardwareId;
                 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).Where(p => p.PeripheralType == PeripheralType.IRIS).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(p => p.PeripheralType == PeripheralType.IRIS).Where(new IrisRegistration { id = id }.MatchesDecodedId).FirstOrDefault();
                 if (peripheral == null)
                 {
                     logger.Error("Peripheral is not found.");
@@ -114,7 +114,7 @@ namespace CyviLin.ViewModels
             {
                 var id = sender.CurrentPasswordScanner.HardwareId;
 
-                var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).ToList().Where(p => p.PeripheralType == PeripheralType.SECRET).FirstOrDefault();
+                var peripheral = PeripheralGroupInfo.PeripheralList.Where(p => p.PeripheralType == PeripheralType.SECRET).ToList().Where(new PasswordRegistration { id = id }.MatchesDecodedId).FirstOrDefault();
                 
                 RegisterEventData registerEventInfo = new RegisterEventData()
                 {
@@ -328,7 +328,7 @@ namespace CyviLin.ViewModels
 
             var id = sender.CurrentFinger.HardwareId;
             
-            var peripheral = PeripheralGroupInfo.PeripheralList.Where(o => o.PeripheralCode == id).Where(p => p.PeripheralType == PeripheralType.FINGER).FirstOrDefault();
+            var peripheral = PeripheralGroupInfo.PeripheralList.Where(p => p.PeripheralType == PeripheralType.FINGER).Where(new FingerRegistration { id = id }.MatchesDecodedId).FirstOrDefault();
 
             var registerEventInfo = new RegisterEventData()
             {

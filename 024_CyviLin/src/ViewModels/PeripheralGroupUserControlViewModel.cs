@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyviLin.Events;
 using NCheck.Core.Util;
+using NCheck.Core.Service.Keyboard;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -369,8 +370,20 @@ namespace CyviLin.ViewModels
             {
                 PersonalSummary = ContainerLocator.Container.Resolve<PersonalDeviceUserSummary>();
             }
-            _eventAggregator.GetEvent<ImageEvent>().Subscribe(e => UpdateRegisterEvent(e.Item2, e.Item1), ThreadOption.BackgroundThread, true);
-            _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(OnApiResponseReceived, ThreadOption.UIThread, true);
+            _eventAggregator.GetEvent<ImageEvent>().Subscribe(OnImageEvent, ThreadOption.BackgroundThread, false, e => IsOwnPeripheral(e.Item1));
+            _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(OnApiResponseReceived, ThreadOption.UIThread);
+        }
+
+        private void OnImageEvent((PeripheralBase, RegisterEventData) captured)
+        {
+            UpdateRegisterEvent(captured.Item2, captured.Item1);
+        }
+
+        private bool IsOwnPeripheral(PeripheralBase peripheral)
+        {
+            return ReusableCameraCollection.Any(c => c == peripheral) || ReusableFingerCollection.Any(c => c == peripheral) ||
+                ReusableIrisCollection.Any(c => c == peripheral) || ReusableUserIdScannerCollection.Any(c => c == peripheral) ||
+                ReusablePasswordScannerCollection.Any(c => c == peripheral) || ReusableExternalScannerCollection.Any(c => c == peripheral);
         }
 
         private const string CANCEL_TEXT_INPUT = "Cancel text input ";
@@ -422,7 +435,11 @@ namespace CyviLin.ViewModels
             var addedPasswords = PeripheralGroupInfo.PeripheralList.Where(x => x.PeripheralType == PeripheralType.SECRET && !ReusablePasswordScannerCollection.Any(r => r.Peripheral?.PeripheralCode == x.PeripheralCode)).ToList();
             foreach (var addedPassword in addedPasswords)
             {
-                var reusablePasswordUserControlViewModel = new ReusablePasswordUserControlViewModel(regionManager) { Peripheral = addedPassword };
+                var reusablePasswordUserControlViewModel = new ReusablePasswordUserControlViewModel(regionManager)
+                {
+                    Peripheral = addedPassword,
+                    CurrentPasswordScanner = (IKeyboardScanner)CaptureDeviceList.FirstOrDefault(x => x.PeripheralType == PeripheralType.SECRET && x.HardwareId == System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(addedPassword.PeripheralCode)))
+                };
                 reusablePasswordUserControlViewModel.OnPasswordSubmitEvent += OnPasswordSubmit;
                 ReusablePasswordScannerCollection.Add(reusablePasswordUserControlViewModel);
             }

@@ -830,7 +830,7 @@ namespace CyviLin.ViewModels
                 List<Peripheral> CameraPPR = new List<Peripheral>();
                 if (_Device.Peripherals != null)
                 {
-                    CameraPPR = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE && x.IsConnected && x.Status == PeripheralStatus.DISABLED).ToList();
+                    CameraPPR = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE && x.IsConnected && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
                 List<IFrameSource> camX = new List<IFrameSource>();
@@ -840,11 +840,11 @@ namespace CyviLin.ViewModels
                     Peripheral cameraPPR = null;
                     if (IsIdCaptureEnabled(ins.RegistrationInfo.DeviceInfo))
                     {
-                        barCodePPRI = _Device.Peripherals.Where(x => x.Status == PeripheralStatus.DISABLED && x.PeripheralType == PeripheralType.BARCODE && (x.PeripheralCode == availableScanner.Camera.HardwareId + BarcodeExtSuffix)).FirstOrDefault();
+                        barCodePPRI = _Device.Peripherals.Where(x => x.Status == PeripheralStatus.ENABLED && x.PeripheralType == PeripheralType.BARCODE && (x.PeripheralCode == availableScanner.Camera.HardwareId + BarcodeExtSuffix)).FirstOrDefault();
                     }
                     if (IsBiometricCaptureEnabled(ins.RegistrationInfo.DeviceInfo))
                     {
-                        cameraPPR = CameraPPR?.FirstOrDefault(x => x.Status == PeripheralStatus.DISABLED && availableScanner.Camera.HardwareId == x.PeripheralCode);
+                        cameraPPR = CameraPPR?.FirstOrDefault(x => x.Status == PeripheralStatus.ENABLED && availableScanner.Camera.HardwareId == x.PeripheralCode);
                     }
 
                     if (cameraPPR != null || barCodePPRI != null)
@@ -1050,7 +1050,7 @@ namespace CyviLin.ViewModels
                 {
                     if (IsBiometricCaptureEnabled(_Device))
                     {
-                        availableFpUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER && x.Status == PeripheralStatus.DISABLED).ToList();
+                        availableFpUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
                 }
 
@@ -1063,7 +1063,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 _FpScannerCollection.Add(item);
                                 break;
@@ -1092,7 +1092,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 PeripheralList.Add(subitem);
                                 break;
@@ -1264,7 +1264,7 @@ namespace CyviLin.ViewModels
                 {
                     if (IsBiometricCaptureEnabled(_Device))
                     {
-                        availableIrisUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS && !IsExternalPeripheral(x) && x.Status == PeripheralStatus.DISABLED).ToList();
+                        availableIrisUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS && !IsExternalPeripheral(x) && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
                 }
 
@@ -1277,7 +1277,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 IrisScannerCollection.Add(item);
                                 break;
@@ -1306,7 +1306,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 PeripheralList.Add(subitem);
                                 break;
@@ -1350,11 +1350,11 @@ namespace CyviLin.ViewModels
 
                 if (IsBiometricCaptureEnabled(settings.RegistrationInfo.DeviceInfo))
                 {
-                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.FINGER || x.PeripheralType == PeripheralType.IRIS) && x.Status == PeripheralStatus.DISABLED && IsExternalPeripheral(x)).ToList());
+                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.FINGER || x.PeripheralType == PeripheralType.IRIS) && x.Status == PeripheralStatus.ENABLED && IsExternalPeripheral(x)).ToList());
                 }
                 if (IsIdCaptureEnabled(settings.RegistrationInfo.DeviceInfo))
                 {
-                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.RFID) && x.Status == PeripheralStatus.DISABLED && IsExternalPeripheral(x)).ToList());
+                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.RFID) && x.Status == PeripheralStatus.ENABLED && IsExternalPeripheral(x)).ToList());
                 }
 
                 List<ExternalCaptureDeviceWrapper> fpScannerCollection = new List<ExternalCaptureDeviceWrapper>();
@@ -1363,7 +1363,7 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availableExternalUserDevice)
                     {
-                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.DISABLED)
+                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.ENABLED)
                         {
                             fpScannerCollection.Add(item);
                             break;
@@ -1383,7 +1383,7 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availableExternalUserDevice)
                     {
-                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.DISABLED)
+                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.ENABLED)
                         {
                             PeripheralList.Add(subitem);
                             break;
@@ -1747,6 +1747,8 @@ namespace CyviLin.ViewModels
                         UpdateCameras(_Device);
                         UpdateIrisScanners(_Device);
                         UpdateIdScannerPeripherals(_Device);
+                        UpdateSmartCardPeripherals(_Device);
+                        UpdatePasswordScanners(_Device);
                         UpdateExternalScanners(_Device);
                     }
 
@@ -2131,11 +2133,11 @@ namespace CyviLin.ViewModels
                 {
                     if (IsIdCaptureEnabled(_Device))
                     {
-                        availableIdUserDevice = _Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))) && x.Status == PeripheralStatus.DISABLED).ToList();
+                        availableIdUserDevice = _Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))) && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
                 }
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.USER_ID || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2158,7 +2160,7 @@ namespace CyviLin.ViewModels
 
                 if (_Device.Peripherals != null)
                 {
-                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.DISABLED).ToList();
+                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
                 foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE).ToList())
@@ -2182,11 +2184,11 @@ namespace CyviLin.ViewModels
 
                 if (_Device.Peripherals != null)
                 {
-                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.DISABLED).ToList();
+                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.RFID).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2207,7 +2209,7 @@ namespace CyviLin.ViewModels
                 List<Peripheral> availablePasswordUserDevice = new List<Peripheral>();
                 if (_Device.Peripherals != null)
                 {
-                    availablePasswordUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SECRET && x.Status == PeripheralStatus.DISABLED).ToList();
+                    availablePasswordUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SECRET && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
                 List<IKeyboardScanner> activePasswordScannerToDisplay = new List<IKeyboardScanner>();
@@ -2219,7 +2221,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 activePasswordScannerToDisplay.Add(item);
                                 break;
@@ -2333,6 +2335,7 @@ namespace CyviLin.ViewModels
                 _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_BIOMETRIC);
             }
             _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
+            ShowResultsView();
         }
 
         private void ShowResultsView()
