@@ -478,7 +478,11 @@ namespace AttendanceServer
         private JToken RegisterEvent(JObject data)
         {
             long personId = data["personId"]?.Value<long>() ?? 0;
-            var person = personId != 0 ? Find("person", "personId", personId.ToString()) : Find("person", "employeeCode", (string)data["employeeCode"]);
+            // Without a person id or code, a typed user id, a card or a barcode in the id data names the person.
+            string code = (string)data["employeeCode"] ?? ((data["registerEventIdData"] as JArray) ?? new JArray())
+                .Where(d => new[] { "USER_ID", "RFID", "BARCODE" }.Contains((string)d["idDataSubType"]) && d["templateData"]?.Type == JTokenType.String)
+                .Select(d => Encoding.UTF8.GetString(Convert.FromBase64String((string)d["templateData"]))).FirstOrDefault();
+            var person = personId != 0 ? Find("person", "personId", personId.ToString()) : Find("person", "employeeCode", code);
             if (person == null)
             {
                 return Response(null, "USER_NOT_AVAILABLE");

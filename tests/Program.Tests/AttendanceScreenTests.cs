@@ -1,16 +1,226 @@
 using System;
-using Xunit;
-using CyviLin.ViewModels;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net.Security;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using BiometricSupport;
+using Common.UI.EventAggregators;
+using CyviLin.Domain;
+using NCheck.Licensing.Service;
+using NCheck.Core.Model;
+using NCheck.Core.Service;
+using NCheckDatabase;
+using NCheckDatabase.Utils;
+using Newtonsoft.Json.Linq;
 using Prism.Events;
+using Prism.Ioc;
+using Prism.Unity;
+using Xunit;
 
 namespace Program.Tests
 {
-    public class AttendanceScreenTests
+    // The attendance screen's jobs as the client program joins them: the container holds the registrations of the
+    // 007, 014 and 026 modules and the remote service (talking to the attendance server stand-in on a free loopback
+    // port), and the program's data service answers the screen's requests. The screen's view models
+    // (PeripheralGroupUserControlViewModel, ResultsControlViewModel) hold WPF types and cannot load here, so the
+    // tests send the requests they send for a capture or a cancel and check the answers they act on.
+    [Collection("ContainerLocator")]
+    public class AttendanceScreenTests : IDisposable
     {
-        [Fact]
-        public void Probe()
+        private const string User = "device-user";
+        private const string Password = "device-secret";
+        private readonly int port = TestPorts.Free();
+        private readonly string app = "AttendanceScreenTests" + Guid.NewGuid().ToString("N");
+        private readonly IEventAggregator events = new EventAggregator();
+        private readonly List<NCheckDataServicePayload> responses = new List<NCheckDataServicePayload>();
+        private ClientInfo clientInfo;
+        private INCheckSettings settings;
+        private AttendanceServer.AttendanceServer server;
+
+        public void Dispose()
         {
-            var vm = new PeripheralGroupUserControlViewModel(null, new EventAggregator());
+            server?.Dispose();
+            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+        }
+
+        private void Start(ServiceType serviceType, params (ServiceSettingKey key, string value)[] serviceSettings)
+        {
+            clientInfo = new ClientInfo(new AssemblyName("NCheck") { Version = new Version(5, 2, 0, 0) }, app);
+            settings = new NCheckSettings(app);
+            settings.Settings.RegistrationInfo = new RegistrationInfo
+            {
+                ServerUrl = $"http://127.0.0.1:{port}/",
+                DeviceUsername = User,
+                DevicePassword = Password,
+                DatabaseId = "db1",
+                DeviceInfo = new Device
+                {
+                    DeviceCode = "DEV-1",
+                    HardwareId = "HW-1",
+                    DefaultConfiguration = new PeripheralConfiguration { Mode = PeripheralConfigMode.BIOMETRIC_OR_ID, Events = PeripheralConfigEvent.ANY }
+                },
+                ServiceInfo = new ServiceInfo { ServiceType = serviceType },
+                ServiceSettings = serviceSettings.Select(s => new ServiceSetting { Key = s.key.ToString(), Value = s.value }).ToList()
+            };
+            ContainerLocator.SetContainerExtension(() => new UnityContainerExtension());
+            var container = ContainerLocator.Current;
+            container.RegisterInstance(typeof(INCheckSettings), settings);
+            container.RegisterInstance(typeof(ClientInfo), clientInfo);
+            container.RegisterInstance(typeof(IEventAggregator), events);
+            container.RegisterSingleton<ILicensingService, LicensingServiceExt>();
+            new BiometricSupportModule(null).RegisterTypes(container);
+            new NCheckDatabaseModule(null).RegisterTypes(container);
+            container.RegisterInstance<INCheckService>(new NCheckRemoteService((certificate, errors) => errors == SslPolicyErrors.None), "NCheckRemoteService");
+            EncryptUtils.TryCreateDbKey(app, "screen-key");
+            Assert.True(DBUtils.TryCreateStandaloneDatabase(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings)));
+            events.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(p => { lock (responses) responses.Add(p); }, ThreadOption.BackgroundThread);
+            new NCheckDataService(events);
+        }
+
+        private void StartServer(params string[] employeeCodes)
+        {
+            server = new AttendanceServer.AttendanceServer(port, User, Password);
+            server.Start();
+            foreach (var code in employeeCodes)
+                server.Seed("person", JObject.FromObject(new { firstName = "First" + code, lastName = "Last", employeeCode = code }));
+        }
+
+        private static T WaitFor<T>(Func<T> value) where T : class
+        {
+            for (int i = 0; i < 300 && value() == null; i++)
+                Thread.Sleep(100);
+            return value();
+        }
+
+        private NCheckResponse<T> Ask<T>(NCheckOperation operation, object request = null, Dictionary<string, object> parameters = null)
+        {
+            var payload = new NCheckDataServicePayload { Operation = operation, Request = request, ParameterMap = parameters };
+            events.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
+            var answer = WaitFor(() => { lock (responses) return responses.FirstOrDefault(r => ReferenceEquals(r, payload)); });
+            Assert.NotNull(answer);
+            return (NCheckResponse<T>)answer.Response;
+        }
+
+        // The screen posts the device with its peripherals when it starts (PeripheralUserControlViewModel.PostDeviceUpdate).
+        private void PostDevice(Peripheral peripheral)
+        {
+            Assert.Equal(NCheckResponseStatus.SUCCESS, Ask<DeviceView>(NCheckOperation.UPDATE_DEVICE,
+                new Device { DeviceCode = "DEV-1", HardwareId = "HW-1", Peripherals = new List<Peripheral> { peripheral } }).StatusCode);
+        }
+
+        private static readonly Peripheral Keyboard = new Peripheral { PeripheralCode = "KEY-1", PeripheralType = PeripheralType.USER_ID, PeripheralName = "Keyboard" };
+
+        // The event PeripheralGroupUserControlViewModel.OnUserIdSubmit makes of a user id typed at the keyboard.
+        private static RegisterEventData TypedUserId(string userId) => new RegisterEventData
+        {
+            Time = DateTime.Now,
+            TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+            RegisterEventIdData = new List<EventIdData>
+            {
+                new EventIdData
+                {
+                    TemplateData = Encoding.UTF8.GetBytes(userId),
+                    PeripheralType = PeripheralType.USER_ID,
+                    Peripheral = Keyboard
+                }
+            }
+        };
+
+        [Fact]
+        public void UserIdsTypedAtTheKeyboardAreCheckedInOnline()
+        {
+            StartServer("E1", "E2");
+            Start(ServiceType.Cloud);
+            PostDevice(Keyboard);
+
+            var first = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E1"));
+            var second = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E2"));
+            var unknown = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E9"));
+
+            Assert.Equal(NCheckResponseStatus.SUCCESS, first.StatusCode);
+            Assert.Equal("E1", first.ReturnValue.EventLog.Person.EmployeeCode);
+            Assert.Equal(EventType.CHECKIN, first.ReturnValue.EventLog.EventType);
+            Assert.Equal("E2", second.ReturnValue.EventLog.Person.EmployeeCode);
+            // The group shows "user not found" (Resource.UserNotFound_Str) for this answer.
+            Assert.Equal(NCheckResponseStatus.USER_NOT_AVAILABLE, unknown.StatusCode);
+            Assert.Equal(2, server.EventLogs.Count);
+        }
+
+        private static byte[] Picture()
+        {
+            using (var bitmap = new Bitmap(64, 64))
+            using (var stream = new MemoryStream())
+            {
+                for (int y = 0; y < 64; y++)
+                    for (int x = 0; x < 64; x++)
+                    {
+                        int grey = ((x / 16 + y / 16) % 2) * 190;
+                        bitmap.SetPixel(x, y, Color.FromArgb(grey, grey, grey));
+                    }
+                bitmap.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        [Fact]
+        public void AFaceIsIdentifiedOfflineAndTheCheckInStoredLocally()
+        {
+            Start(ServiceType.Cloud, (ServiceSettingKey.OFFLINE_ENABLED, "true"));
+            var camera = new Peripheral { PeripheralCode = "CAM-1", PeripheralName = "Camera", PeripheralType = PeripheralType.FACE };
+            PostDevice(camera);
+            // The terminal logs in: the matcher loads the local people (none yet) through the data service.
+            events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Logging);
+            var person = Ask<Person>(NCheckOperation.ADD_USER, new Person { FirstName = "Ada", LastName = "Tester", EmployeeCode = "E3", CustomerID = 1 }).ReturnValue;
+            var enrolment = new List<AuthenticationData> { new AuthenticationData { Image = Picture(), Modality = BiometricType.FACE } };
+            var biometrics = ContainerLocator.Container.Resolve<IBiometricService>();
+            biometrics.Extract(enrolment);
+            Ask<Person>(NCheckOperation.UPDATE_BIOMETRICS, enrolment, new Dictionary<string, object> { { "personId", person.PersonID } });
+
+            // What the camera's view model captures (the stand-in SDK makes the template) and the group sends.
+            var captured = new List<EventIdData> { new EventIdData { RawData = Picture(), PeripheralType = PeripheralType.FACE } };
+            biometrics.Extract(captured);
+            var checkIn = WaitFor(() =>
+            {
+                var answer = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, new RegisterEventData
+                {
+                    Time = DateTime.Now,
+                    TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
+                    RegisterEventIdData = new List<EventIdData>
+                    {
+                        new EventIdData { RawData = captured[0].RawData, PeripheralType = PeripheralType.FACE, Peripheral = camera, TemplateData = captured[0].TemplateData }
+                    }
+                });
+                return answer.StatusCode == NCheckResponseStatus.SUCCESS ? answer : null;
+            });
+
+            Assert.NotNull(checkIn);
+            Assert.Equal(person.PersonID, checkIn.ReturnValue.EventLog.PersonID);
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
+                Assert.Equal(person.PersonID, db.EventLogs.Single(e => e.EventLogID == checkIn.ReturnValue.EventLog.EventLogID).PersonID);
+        }
+
+        [Fact]
+        public void TheLastEventIsCancelled()
+        {
+            StartServer("E1");
+            Start(ServiceType.Cloud);
+            PostDevice(Keyboard);
+            var checkIn = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E1"));
+            var checkOut = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E1"));
+            Assert.Equal(EventType.CHECKOUT, checkOut.ReturnValue.EventLog.EventType);
+
+            // The cancel button of the shown result sends this request (CancelLastEvent, ResultsControlViewModel.AlarmEvent).
+            var cancelled = Ask<long>(NCheckOperation.CANCEL_LAST_EVENT);
+
+            Assert.Equal(checkOut.ReturnValue.EventLog.EventLogID, cancelled.ReturnValue);
+            Assert.Equal(checkIn.ReturnValue.EventLog.EventLogID, (long)server.EventLogs.Single()["eventId"]);
         }
     }
 }
