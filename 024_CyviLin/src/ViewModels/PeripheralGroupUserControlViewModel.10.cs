@@ -107,18 +107,4 @@ namespace CyviLin.ViewModels
                 });
             }
     }
-
-    public class KioskRequestHandler : RequestHandler
-    {
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool OnCertificateError(IWebBrowser chromiumWebBrowser, IBrowser browser, CefErrorCode errorCode, string requestUrl, ISslInfo sslInfo, IRequestCallback callback)
-        {
-            return false;
-        }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public KioskRequestHandler()
-        {
-        }
-    }
-
 }

@@ -148,7 +148,7 @@ namespace CyviLin.ViewModels
 
             WebBrowser = new ChromiumWebBrowser();
 
-            WebBrowser.RequestHandler = new KioskRequestHandler();
+            WebBrowser.RequestHandler = new ControlPanelUI.ViewModels.KioskRequestHandler(new ControlPanelUI.ViewModels.KioskResourceRequestHandler(null));
 
             _CallbackObjectForJs.GetDeviceProperties += this.BuildControlPanelConfiguration;
 
