@@ -715,7 +715,7 @@ namespace CyviLin.ViewModels
                 NCheckDataServicePayload payload = new NCheckDataServicePayload()
                 {
                     ParameterMap = param,
-                    Operation = NCheckOperation.GET_AUTHDATA_IMAGE,
+                    Operation = NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA,
                     Request = eventReportRes.ReturnValue,
                 };
                 total_payload_count.Add(payload);

@@ -77,7 +77,7 @@ namespace CyviLin.ViewModels
 			EventReportViewData = new EventReportViewData(returnValue, _eventAggregator);
 			NCheckDataServicePayload query = new NCheckDataServicePayload
 			{
-				Operation = NCheckOperation.GET_EVENT_REPORTS,
+				Operation = NCheckOperation.GET_USER_IMAGE,
 				Request = returnValue.EventLog.Person.SystemId
 			};
 			payloadReportDictionary.Add(query, EventReportViewData);
@@ -326,7 +326,7 @@ namespace CyviLin.ViewModels
 						NCheckDataServicePayload unknowneventIdDataPayload = new NCheckDataServicePayload
 						{
 							ParameterMap = collection,
-							Operation = NCheckOperation.REGSITER_EVENT,
+							Operation = NCheckOperation.MULTIFACE_UPDATE_UNIDENTIFIED_DATA,
 							Request = new List<UnIdentifiedIdData>
 							{
 								new UnIdentifiedIdData

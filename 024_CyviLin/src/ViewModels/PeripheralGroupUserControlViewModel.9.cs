@@ -382,7 +382,7 @@ namespace CyviLin.ViewModels
                 }
             }
 
-            if (payload.Operation == NCheckOperation.GET_PERSON && payloadReportDictionary.ContainsKey(payload))
+            if (payload.Operation == NCheckOperation.GET_USER_IMAGE && payloadReportDictionary.ContainsKey(payload))
             {
                 logger.Info($"Get user API response received");
                 EventReportViewData eventReportVD = payloadReportDictionary[payload];
