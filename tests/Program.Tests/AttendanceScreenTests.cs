@@ -104,7 +104,7 @@ namespace Program.Tests
             var payload = new NCheckDataServicePayload { Operation = operation, Request = request, ParameterMap = parameters };
             events.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
             var answer = WaitFor(() => { lock (responses) return responses.FirstOrDefault(r => ReferenceEquals(r, payload)); });
-            Assert.NotNull(answer);
+            Assert.True(answer != null, operation + " was not answered");
             return (NCheckResponse<T>)answer.Response;
         }
 
@@ -186,9 +186,11 @@ namespace Program.Tests
             // What the camera's view model captures (the stand-in SDK makes the template) and the group sends.
             var captured = new List<EventIdData> { new EventIdData { RawData = Picture(), PeripheralType = PeripheralType.FACE } };
             biometrics.Extract(captured);
-            var checkIn = WaitFor(() =>
+            // The matcher takes the enrolment on the UI thread, so the first tries may find no match.
+            NCheckResponse<EventReport> checkIn = null;
+            for (int i = 0; i < 100 && checkIn?.StatusCode != NCheckResponseStatus.SUCCESS; i++, Thread.Sleep(100))
             {
-                var answer = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, new RegisterEventData
+                checkIn = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, new RegisterEventData
                 {
                     Time = DateTime.Now,
                     TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
@@ -197,10 +199,9 @@ namespace Program.Tests
                         new EventIdData { RawData = captured[0].RawData, PeripheralType = PeripheralType.FACE, Peripheral = camera, TemplateData = captured[0].TemplateData }
                     }
                 });
-                return answer.StatusCode == NCheckResponseStatus.SUCCESS ? answer : null;
-            });
+            }
 
-            Assert.NotNull(checkIn);
+            Assert.Equal(NCheckResponseStatus.SUCCESS, checkIn.StatusCode);
             Assert.Equal(person.PersonID, checkIn.ReturnValue.EventLog.PersonID);
             using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
                 Assert.Equal(person.PersonID, db.EventLogs.Single(e => e.EventLogID == checkIn.ReturnValue.EventLog.EventLogID).PersonID);
