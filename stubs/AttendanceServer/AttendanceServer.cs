@@ -454,6 +454,7 @@ namespace AttendanceServer
                 ["databaseID"] = databaseId,
                 ["serviceType"] = "OnPremises",
                 ["serverVersion"] = "5.0",
+                ["minClientVersion"] = "5.0",
                 ["serverOS"] = Environment.OSVersion.VersionString,
                 ["userCount"] = List("person").Count
             };

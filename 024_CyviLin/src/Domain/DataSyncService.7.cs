@@ -60,7 +60,6 @@ namespace CyviLin.Domain
             E.OtSpanSeconds AS otSpanSeconds, 
             E.IsLimitOT AS isLimitOT, 
             E.Maxot AS maxOT,  
-            E.Maxot AS maxOT, 
             0 AS 'delete', 
             NULL AS appointmentSystemId, 
             CASE WHEN E.eventType = 0 THEN E_COUT.eventlogId ELSE E_CIN.eventlogId END AS pairedEventId, 
