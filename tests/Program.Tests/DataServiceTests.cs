@@ -157,6 +157,8 @@ namespace Program.Tests
             server.Seed("person", JObject.FromObject(new { firstName = "Ada", lastName = "Tester", employeeCode = "E1" }));
             Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.Cloud,
                 (ServiceSettingKey.OFFLINE_ENABLED, "true"), (ServiceSettingKey.OfflineEnableSyncClientDeviceState, "true"));
+            var rounds = new List<bool>();
+            events.GetEvent<SyncDataResultChangeEvent>().Subscribe(r => { lock (rounds) rounds.Add(r); }, ThreadOption.BackgroundThread);
             // The attendance screen asks to start; the data service starts its sync service, which syncs.
             events.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
             var ada = WaitFor(() => LocalPeople().FirstOrDefault(p => p.EmployeeCode == "E1"));
@@ -194,6 +196,8 @@ namespace Program.Tests
             events.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SERVER_TO_CLIENT);
             Assert.NotNull(WaitFor(() => server.Items("eventlogviews").FirstOrDefault()));
             Assert.NotNull(WaitFor(() => LocalEvents().FirstOrDefault(e => e.SyncStatus == SyncStatus.SUCCESS)));
+            // Both rounds (the service's first and the one asked for) end before the next test's container is set.
+            Assert.NotNull(WaitFor(() => { lock (rounds) return rounds.Count == 2 ? rounds : null; }));
         }
     }
 }
