@@ -151,6 +151,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheAttendanceScreensStartAndStopRequestsAreAnswered()
+        {
+            Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.OnPremises);
+            var states = new List<AttendanceState>();
+            events.GetEvent<AttendanceStateChangedEvent>().Subscribe(s => { lock (states) states.Add(s); }, ThreadOption.BackgroundThread);
+
+            events.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
+            Assert.NotNull(WaitFor(() => { lock (states) return states.Contains(AttendanceState.START) ? states : null; }));
+            events.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_STOP);
+            Assert.NotNull(WaitFor(() => { lock (states) return states.Contains(AttendanceState.STOP) ? states : null; }));
+        }
+
+        [Fact]
         public void ASyncRoundBringsTheServersPeopleAndTakesTheOfflineCheckInsToIt()
         {
             StartServer();

@@ -287,7 +287,7 @@ namespace CyviLin.Domain
                 isSyncingData = true;
                 try
                 {
-                    if (syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER_EVENTLOGS) || syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER))
+                    if (syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER) || syncOption.HasFlag(SyncOption.CLIENT_TO_SERVER_EVENTLOGS))
                     {
                         OperationProgress = 0;
                         UpdateUIProgress(OperationProgress);
@@ -369,7 +369,7 @@ namespace CyviLin.Domain
             }
             SynchronizeEventLogs();
 
-            if (option.HasFlag(SyncOption.CLIENT_TO_SERVER_EVENTLOGS))
+            if (option.HasFlag(SyncOption.CLIENT_TO_SERVER))
             {
                 if (string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0)
                 {
@@ -381,7 +381,7 @@ namespace CyviLin.Domain
                 }
             }
             
-            if (option.HasFlag(SyncOption.CLIENT_TO_SERVER))
+            if (option.HasFlag(SyncOption.CLIENT_TO_SERVER_EVENTLOGS))
             {
                 var settings2 = settings.RegistrationInfo?.ServiceInfo?.ServerVersion != null ? settings.RegistrationInfo?.ServiceInfo?.ServerVersion : null;
                 if (settings2 != null && string.Compare(clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0)
