@@ -1,6 +1,6 @@
 /*
  * Prism module for this interface assembly. Its constructor stores the injected region manager and
- * event aggregator, and OnInitialized does nothing, so loading the module sets up no views.
+ * event aggregator; RegisterTypes registers the views the screens navigate to, and OnInitialized does nothing.
  */
 using System.Runtime.CompilerServices;
 using NCheck.Core.Service;
@@ -41,6 +41,9 @@ public class CyviLinModule : IModule
 		containerRegistry.RegisterForNavigation<WaitingForControlPanelWindow>();
 		containerRegistry.RegisterForNavigation<MultifaceManupilationUserControl>();
 		containerRegistry.RegisterForNavigation<StatusBarUserControl>();
+		containerRegistry.RegisterForNavigation<PeripheralUserControl>();
+		containerRegistry.RegisterForNavigation<PeripheralGroupUserControl>();
+		containerRegistry.RegisterForNavigation<ResultView>();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

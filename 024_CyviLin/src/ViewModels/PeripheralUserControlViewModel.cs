@@ -1,3 +1,4 @@
+using URLUtils = NCheck.Core.Util.URLUtils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -370,7 +371,7 @@ namespace CyviLin.ViewModels
         {
             lock (SyncLock)
             {
-                if (applicationState == ApplicationState.ACTIVATED)
+                if (applicationState == ApplicationState.ACTIAVTED)
                 {
                     _isAppDeactivated = false;
                     if (!_isNavigatedAway)
@@ -457,7 +458,7 @@ namespace CyviLin.ViewModels
                         {
                             if (IsServerUpdatedDeviceConfig)
                             {
-                                _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.ALL);
+                                _eventAggregator.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.ALL_ENTITIES);
                             }
                         }
 
@@ -571,10 +572,10 @@ namespace CyviLin.ViewModels
         {
             switch (Tstate)
             {
-                case NCheckMultifaceState.Added:
+                case NCheckMultifaceState.VIEW_RESULTS:
                     ShowMultifaceUserManipulation();
                     break;
-                case NCheckMultifaceState.Editted:
+                case NCheckMultifaceState.RECORD_USERS:
                     ShowMultifaceResults();
                     break;
                 default:
@@ -771,10 +772,10 @@ namespace CyviLin.ViewModels
                 return false;
             }
 
-            if ((pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG && pc.VerifyOnDuplicate) ||
-                pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT ||
-                pc.Mode == PeripheralConfigMode.MIXED_MODE ||
-                pc.Mode == PeripheralConfigMode.ENROLMENT_CAPTURE)
+            if ((pc.Mode == PeripheralConfigMode.IDENTIFICATION && pc.VerifyOnDuplicate) ||
+                pc.Mode == PeripheralConfigMode.VERIFICATION ||
+                pc.Mode == PeripheralConfigMode.BIOMETRIC_OR_ID ||
+                pc.Mode == PeripheralConfigMode.NONE)
             {
                 return true;
             }
@@ -788,9 +789,9 @@ namespace CyviLin.ViewModels
                 return false;
             }
 
-            if ((pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG ||
-                pc.Mode == PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT ||
-                pc.Mode == PeripheralConfigMode.MIXED_MODE))
+            if ((pc.Mode == PeripheralConfigMode.IDENTIFICATION ||
+                pc.Mode == PeripheralConfigMode.VERIFICATION ||
+                pc.Mode == PeripheralConfigMode.BIOMETRIC_OR_ID))
             {
                 return true;
             }
@@ -829,7 +830,7 @@ namespace CyviLin.ViewModels
                 List<Peripheral> CameraPPR = new List<Peripheral>();
                 if (_Device.Peripherals != null)
                 {
-                    CameraPPR = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE && x.IsConnected && x.Status == PeripheralStatus.DISABLED).ToList();
+                    CameraPPR = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FACE && x.IsConnected && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
                 List<IFrameSource> camX = new List<IFrameSource>();
@@ -839,11 +840,11 @@ namespace CyviLin.ViewModels
                     Peripheral cameraPPR = null;
                     if (IsIdCaptureEnabled(ins.RegistrationInfo.DeviceInfo))
                     {
-                        barCodePPRI = _Device.Peripherals.Where(x => x.Status == PeripheralStatus.DISABLED && x.PeripheralType == PeripheralType.BARCODE && (x.PeripheralCode == availableScanner.Camera.HardwareId + BarcodeExtSuffix)).FirstOrDefault();
+                        barCodePPRI = _Device.Peripherals.Where(x => x.Status == PeripheralStatus.ENABLED && x.PeripheralType == PeripheralType.BARCODE && (x.PeripheralCode == availableScanner.Camera.HardwareId + BarcodeExtSuffix)).FirstOrDefault();
                     }
                     if (IsBiometricCaptureEnabled(ins.RegistrationInfo.DeviceInfo))
                     {
-                        cameraPPR = CameraPPR?.FirstOrDefault(x => x.Status == PeripheralStatus.DISABLED && availableScanner.Camera.HardwareId == x.PeripheralCode);
+                        cameraPPR = CameraPPR?.FirstOrDefault(x => x.Status == PeripheralStatus.ENABLED && availableScanner.Camera.HardwareId == x.PeripheralCode);
                     }
 
                     if (cameraPPR != null || barCodePPRI != null)
@@ -1049,7 +1050,7 @@ namespace CyviLin.ViewModels
                 {
                     if (IsBiometricCaptureEnabled(_Device))
                     {
-                        availableFpUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER && x.Status == PeripheralStatus.DISABLED).ToList();
+                        availableFpUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.FINGER && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
                 }
 
@@ -1062,7 +1063,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 _FpScannerCollection.Add(item);
                                 break;
@@ -1091,7 +1092,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 PeripheralList.Add(subitem);
                                 break;
@@ -1263,7 +1264,7 @@ namespace CyviLin.ViewModels
                 {
                     if (IsBiometricCaptureEnabled(_Device))
                     {
-                        availableIrisUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS && !IsExternalPeripheral(x) && x.Status == PeripheralStatus.DISABLED).ToList();
+                        availableIrisUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.IRIS && !IsExternalPeripheral(x) && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
                 }
 
@@ -1276,7 +1277,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 IrisScannerCollection.Add(item);
                                 break;
@@ -1305,7 +1306,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = System.Text.Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 PeripheralList.Add(subitem);
                                 break;
@@ -1349,11 +1350,11 @@ namespace CyviLin.ViewModels
 
                 if (IsBiometricCaptureEnabled(settings.RegistrationInfo.DeviceInfo))
                 {
-                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.FINGER || x.PeripheralType == PeripheralType.IRIS) && x.Status == PeripheralStatus.DISABLED && IsExternalPeripheral(x)).ToList());
+                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.FACE || x.PeripheralType == PeripheralType.FINGER || x.PeripheralType == PeripheralType.IRIS) && x.Status == PeripheralStatus.ENABLED && IsExternalPeripheral(x)).ToList());
                 }
                 if (IsIdCaptureEnabled(settings.RegistrationInfo.DeviceInfo))
                 {
-                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.RFID) && x.Status == PeripheralStatus.DISABLED && IsExternalPeripheral(x)).ToList());
+                    availableExternalUserDevice.AddRange(_Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.BARCODE || x.PeripheralType == PeripheralType.RFID) && x.Status == PeripheralStatus.ENABLED && IsExternalPeripheral(x)).ToList());
                 }
 
                 List<ExternalCaptureDeviceWrapper> fpScannerCollection = new List<ExternalCaptureDeviceWrapper>();
@@ -1362,7 +1363,7 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availableExternalUserDevice)
                     {
-                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.DISABLED)
+                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.ENABLED)
                         {
                             fpScannerCollection.Add(item);
                             break;
@@ -1382,7 +1383,7 @@ namespace CyviLin.ViewModels
                 {
                     foreach (Peripheral subitem in availableExternalUserDevice)
                     {
-                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.DISABLED)
+                        if (item.HardwareId == subitem.PeripheralCode && subitem.Status == PeripheralStatus.ENABLED)
                         {
                             PeripheralList.Add(subitem);
                             break;
@@ -1473,7 +1474,7 @@ namespace CyviLin.ViewModels
             try
             {
                 ShowProgress = true;
-                if (!InternetConUtil.IsInternetAvailable())
+                if (!Connectivity.InternetChecker.IsInternetAvailable())
                 {
                     MessageQueueUserId.Enqueue("No internet connection. Please check connection settings");
                     ShowProgress = false;
@@ -1746,6 +1747,8 @@ namespace CyviLin.ViewModels
                         UpdateCameras(_Device);
                         UpdateIrisScanners(_Device);
                         UpdateIdScannerPeripherals(_Device);
+                        UpdateSmartCardPeripherals(_Device);
+                        UpdatePasswordScanners(_Device);
                         UpdateExternalScanners(_Device);
                     }
 
@@ -1780,7 +1783,7 @@ namespace CyviLin.ViewModels
                         vm.ExternalCaptureDeviceList = ExternalCaptureDeviceList;
 
                         if ((oldConfigMode == settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode
-                            && ((oldConfigMode == PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT && oldCaptureIdFirst == settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.CaptureIdFirst) || (oldConfigMode != PeripheralConfigMode.ATTENDANCE_LOG_PLUS_ENROLMENT)))
+                            && ((oldConfigMode == PeripheralConfigMode.VERIFICATION && oldCaptureIdFirst == settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.CaptureIdFirst) || (oldConfigMode != PeripheralConfigMode.VERIFICATION)))
                             == false)
                         {
                             vm.ResetCaptureStatusInfoOnUpdateSettings();
@@ -1802,7 +1805,7 @@ namespace CyviLin.ViewModels
 
                                 if (_licensingService.IsFree())
                                 {
-                                    if (captureStartType == ManualCaptureStartTypes.NONE)
+                                    if (captureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                     {
                                         _peripheralsStopped = true;
                                         vm.StopAllPeripherals();
@@ -1838,7 +1841,7 @@ namespace CyviLin.ViewModels
                                 }
                                 else
                                 {
-                                    if (captureStartType == ManualCaptureStartTypes.ON_EACH_SUCCESS_MATCH)
+                                    if (captureStartType == ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION)
                                     {
                                         _peripheralsStopped = false;
 
@@ -1903,7 +1906,7 @@ namespace CyviLin.ViewModels
 
                             if (_licensingService.IsFree())
                             {
-                                if (captureStartType == ManualCaptureStartTypes.NONE)
+                                if (captureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                 {
 
                                     _peripheralsStopped = true;
@@ -1940,7 +1943,7 @@ namespace CyviLin.ViewModels
                             }
                             else
                             {
-                                if (captureStartType == ManualCaptureStartTypes.ON_EACH_SUCCESS_MATCH)
+                                if (captureStartType == ManualCaptureStartTypes.CHECK_IN_CHECKOUT_SELECTION)
                                 {
                                     _peripheralsStopped = false;
 
@@ -2055,7 +2058,7 @@ namespace CyviLin.ViewModels
                             {
                                 if (_licensingService.IsFree())
                                 {
-                                    if (captureStartType == ManualCaptureStartTypes.NONE)
+                                    if (captureStartType == ManualCaptureStartTypes.SELECT_START_BUTTON)
                                     {
                                         _peripheralsStopped = true;
 
@@ -2130,11 +2133,11 @@ namespace CyviLin.ViewModels
                 {
                     if (IsIdCaptureEnabled(_Device))
                     {
-                        availableIdUserDevice = _Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))) && x.Status == PeripheralStatus.DISABLED).ToList();
+                        availableIdUserDevice = _Device.Peripherals.Where(x => (x.PeripheralType == PeripheralType.USER_ID || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))) && x.Status == PeripheralStatus.ENABLED).ToList();
                     }
                 }
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.USER_ID || (x.PeripheralType == PeripheralType.BARCODE && !x.PeripheralCode.Contains(BarcodeExtSuffix))).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2157,7 +2160,7 @@ namespace CyviLin.ViewModels
 
                 if (_Device.Peripherals != null)
                 {
-                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.DISABLED).ToList();
+                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
                 foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE).ToList())
@@ -2181,11 +2184,11 @@ namespace CyviLin.ViewModels
 
                 if (_Device.Peripherals != null)
                 {
-                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.BARCODE && x.Status == PeripheralStatus.DISABLED).ToList();
+                    availableUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.RFID && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
 
-                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.BARCODE).ToList())
+                foreach (Peripheral item in PeripheralList.Where(x => x.PeripheralType == PeripheralType.RFID).ToList())
                 {
                     PeripheralList.Remove(item);
                 }
@@ -2206,7 +2209,7 @@ namespace CyviLin.ViewModels
                 List<Peripheral> availablePasswordUserDevice = new List<Peripheral>();
                 if (_Device.Peripherals != null)
                 {
-                    availablePasswordUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SECRET && x.Status == PeripheralStatus.DISABLED).ToList();
+                    availablePasswordUserDevice = _Device.Peripherals.Where(x => x.PeripheralType == PeripheralType.SECRET && x.Status == PeripheralStatus.ENABLED).ToList();
                 }
 
                 List<IKeyboardScanner> activePasswordScannerToDisplay = new List<IKeyboardScanner>();
@@ -2218,7 +2221,7 @@ namespace CyviLin.ViewModels
                         {
                             byte[] data = Convert.FromBase64String(subitem.PeripheralCode);
                             string devicePath = Encoding.UTF8.GetString(data);
-                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.DISABLED)
+                            if (item.HardwareId == devicePath && subitem.Status == PeripheralStatus.ENABLED)
                             {
                                 activePasswordScannerToDisplay.Add(item);
                                 break;
@@ -2329,9 +2332,10 @@ namespace CyviLin.ViewModels
 
             if (!_licensingService.IsFree())
             {
-                _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.NCHECK_TABLET_OR_HUB_RUNNING);
+                _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_BIOMETRIC);
             }
             _eventAggregator.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
+            ShowResultsView();
         }
 
         private void ShowResultsView()

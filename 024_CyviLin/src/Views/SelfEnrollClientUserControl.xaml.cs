@@ -1,15 +1,17 @@
 using System.Windows.Controls;
+using CyviLin.ViewModels;
 
 namespace CyviLin.Views
 {
     /// <summary>
-    /// Asks an unidentified person to enrol and shows the outcome; its view model is SelfEnrollClientUserControlViewModel
+    /// The self-enrolment dialog the attendance screen opens for a face that is pending approval
     /// </summary>
     public partial class SelfEnrollClientUserControl : UserControl
     {
         public SelfEnrollClientUserControl()
         {
             InitializeComponent();
+            DataContext = new SelfEnrollClientUserControlViewModel();
         }
     }
 }
