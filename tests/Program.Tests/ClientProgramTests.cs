@@ -50,7 +50,7 @@ namespace Program.Tests
             public void OnNavigatedFrom(NavigationContext navigationContext) => Aware?.OnNavigatedFrom(navigationContext);
         }
 
-        // Views whose view models need WPF to be made (or are built by another part): the screen is only named.
+        // Screens only named: those whose view models hold WPF types, and all of them in the map test.
         private class PeripheralUserControl { }
         private class CheckLicenseStatusUserControl { }
         private class LoginStandaloneUserControl { }
