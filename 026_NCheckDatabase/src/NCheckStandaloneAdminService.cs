@@ -272,7 +272,7 @@ namespace NCheckDatabase
                         }
 
                         var oAuthUser = dbContext.OAuth2Users
-                            .FirstOrDefault(x => x.UserName == userName);
+                            .FirstOrDefault(x => x.UserName.ToLower() == userName.ToLower());
 
                         if (oAuthUser != null && PasswordHelper.ValidatePassword(password, oAuthUser.Password))
                         {

@@ -176,7 +176,7 @@ namespace Program.Tests
             var camera = new Peripheral { PeripheralCode = "CAM-1", PeripheralName = "Camera", PeripheralType = PeripheralType.FACE };
             PostDevice(camera);
             // The terminal logs in: the matcher loads the local people (none yet) through the data service.
-            events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Logging);
+            events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
             var person = Ask<Person>(NCheckOperation.ADD_USER, new Person { FirstName = "Ada", LastName = "Tester", EmployeeCode = "E3", CustomerID = 1 }).ReturnValue;
             var enrolment = new List<AuthenticationData> { new AuthenticationData { Image = Picture(), Modality = BiometricType.FACE } };
             var biometrics = ContainerLocator.Container.Resolve<IBiometricService>();

@@ -81,7 +81,7 @@ namespace Program.Tests
             var service = _container.Resolve<IBiometricMatchingService>("BiometricMatchingService");
             var requests = new List<NCheckOperation>();
             _events.GetEvent<NCheckDataServiceRequestEvent>().Subscribe(x => requests.Add(x.Operation));
-            _events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Logging);
+            _events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
             Assert.Equal(NCheckOperation.GetAllPersons, Assert.Single(requests));
             Respond(NCheckOperation.GetAllPersons, persons.ToList());
             return service;

@@ -167,7 +167,7 @@ namespace Program.Tests
 
         // The admin login's view model holds a PasswordBox (WPF), so its request is sent here as it sends it.
         private NCheckResponse<bool> AdminLogIn(string password)
-            => Request(NCheckOperation.STANDALONE_CONTROL_PANEL_LOGIN, new Dictionary<string, object> { ["userName"] = "admin", ["password"] = password });
+            => Request(NCheckOperation.STANDALONE_CONTROL_PANEL_LOGIN, new Dictionary<string, object> { ["userName"] = Resource.Admin_Str, ["password"] = password });
 
         [Fact]
         public void StandaloneRegistrationMakesTheDatabaseAndOnlyTheAdministratorPasswordOpensItsControlPanel()

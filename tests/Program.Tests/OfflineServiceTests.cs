@@ -73,7 +73,7 @@ namespace Program.Tests
             service = ContainerLocator.Container.Resolve<INCheckStanaloneService>();
             admin = ContainerLocator.Container.Resolve<INCheckAdminService>();
             // The terminal logs in and the data service answers the matcher's request for all persons (none yet).
-            events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.Logging);
+            events.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_ATTENDANCE);
             Respond(NCheckOperation.GetAllPersons, new List<Person>());
             Assert.Equal(NCheckResponseStatus.SUCCESS, service.RegisterDevice(new Device
             {

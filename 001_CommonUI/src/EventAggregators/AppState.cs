@@ -20,8 +20,7 @@ namespace Common.UI.EventAggregators
         CONTINUE_ATTENDANCE,
         DATA_SYNC,
         CONNECTION_FAILED,
-        CONTROL_PANEL_LOGIN,
-        Logging
+        CONTROL_PANEL_LOGIN
     }
 
     public enum NCheckMultifaceState

@@ -151,7 +151,7 @@ namespace BiometricSupport.Service
 
         private void UpdateOnBiometricMatchingServiceChanged(NCheckState state)
         {
-            if (state == NCheckState.Logging)
+            if (state == NCheckState.START_ATTENDANCE)
             {
                 NCheck.Core.Model.Settings settings = Prism.Ioc.ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
                 string databaseId = settings.RegistrationInfo.DatabaseId;
