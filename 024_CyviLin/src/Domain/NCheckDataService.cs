@@ -1069,7 +1069,7 @@ namespace CyviLin.Domain
                 {
                     try
                     {
-                        var eventlogPhotoSize = DeviceSettingsUtils.GetValueAndCovertFor<EventlogThumbnailSize>(ServiceSettingKey.EVENTLOG_IMAGE_SIZE, EventlogThumbnailSize.ORIGINAL);
+                        var eventlogPhotoSize = DeviceSettingsUtils.GetValueAndCovertFor<EventlogThumbnailSize>(ServiceSettingKey.EVENTLOG_IMAGE_SIZE, EventlogThumbnailSize.MEDIUM);
 
                         using (MemoryStream memStream = new MemoryStream(finger.RawData))
                         {
