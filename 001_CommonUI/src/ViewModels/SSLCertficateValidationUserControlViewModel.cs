@@ -6,6 +6,7 @@ using System.Windows.Input;
 using MaterialDesignThemes.Wpf;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Resources;
+using NCheck.Core.Service;
 using Prism.Commands;
 using Prism.Mvvm;
 
@@ -100,6 +101,26 @@ namespace Common.UI.ViewModels
         }
 
         #endregion
+
+        /// <summary>Puts the server certificate question to the user in the "RootDialog" host and hands back the answer
+        /// (NCheckServiceSSLValidationEvent); the host's application shows this view model through its data template.</summary>
+        public static async void Answer(NCheckServiceSSLValidationPayload payload, string title)
+        {
+            try
+            {
+                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
+                var result = await DialogHost.Show(new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, title, expired), "RootDialog");
+                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex);
+            }
+            finally
+            {
+                payload.AnswerReadyEvent.Set();
+            }
+        }
 
         private void SeeDetails()
         {

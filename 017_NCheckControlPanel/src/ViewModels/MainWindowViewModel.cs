@@ -181,19 +181,7 @@ namespace NCheckControlPanel.ViewModels
             }
         }
 
-        private async void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
-        {
-            try
-            {
-                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
-                var result = await DialogHost.Show(new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Title, expired), "RootDialog");
-                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
-            }
-            finally
-            {
-                payload.AnswerReadyEvent.Set();
-            }
-        }
+        private void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload) => SSLCertficateValidationUserControlViewModel.Answer(payload, Title);
 
         private void OnLicensingStateChange(LicensingState args)
         {

@@ -40,19 +40,7 @@ namespace NCheckControlPanelLite.ViewModels
             _eventAggregator.GetEvent<NCheckServiceSSLValidationEvent>().Subscribe(UpdateOnSSLValidation, ThreadOption.UIThread);
         }
 
-        private async void UpdateOnSSLValidation(NCheckServiceSSLValidationPayload payload)
-        {
-            try
-            {
-                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
-                var result = await DialogHost.Show(new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Title, expired), "RootDialog");
-                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
-            }
-            finally
-            {
-                payload.AnswerReadyEvent.Set();
-            }
-        }
+        private void UpdateOnSSLValidation(NCheckServiceSSLValidationPayload payload) => SSLCertficateValidationUserControlViewModel.Answer(payload, Title);
 
         private void UpdateOnNCheckWebControlPanelStateChanged(NCheckWebControlPanelData payLoad)
         {

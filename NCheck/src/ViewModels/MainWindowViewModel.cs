@@ -1,8 +1,6 @@
 using Common.UI.EventAggregators;
 using Common.UI.ViewModels;
-using CyviLin.Views;
 using Licensing.Events;
-using MaterialDesignThemes.Wpf;
 using NCheck.Core.LoggerUtil;
 using NCheck.Core.Model;
 using NCheck.Core.Resources;
@@ -168,22 +166,6 @@ namespace NCheck.ViewModels
                 : string.Format(Resource.NCheckStandard_Str, Resource.ProductNameShort_Str);
         }
 
-        private async void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload)
-        {
-            try
-            {
-                bool expired = DateTime.Compare(DateTime.Now, Convert.ToDateTime(payload.Certificate.GetExpirationDateString())) > 0;
-                var result = await DialogHost.Show(new SSLCertficateValidationUserControl { DataContext = new SSLCertficateValidationUserControlViewModel(payload.Certificate, payload.PolicyErrors, Title, expired) }, "RootDialog");
-                payload.Accepted = result is SSLCertficateValidationUserControlViewModel;
-            }
-            catch (Exception ex)
-            {
-                Log.Error(ex);
-            }
-            finally
-            {
-                payload.AnswerReadyEvent.Set();
-            }
-        }
+        private void OnServiceSSLValidationRequested(NCheckServiceSSLValidationPayload payload) => SSLCertficateValidationUserControlViewModel.Answer(payload, Title);
     }
 }
