@@ -30,83 +30,10 @@ namespace Program.Tests
     // (PeripheralGroupUserControlViewModel, ResultsControlViewModel) hold WPF types and cannot load here, so the
     // tests send the requests they send for a capture or a cancel and check the answers they act on.
     [Collection("ContainerLocator")]
-    public class AttendanceScreenTests : IDisposable
+    public class AttendanceScreenTests : DataServiceTestBase
     {
-        private const string User = "device-user";
-        private const string Password = "device-secret";
-        private readonly int port = TestPorts.Free();
-        private readonly string app = "AttendanceScreenTests" + Guid.NewGuid().ToString("N");
-        private readonly IEventAggregator events = new EventAggregator();
-        private readonly List<NCheckDataServicePayload> responses = new List<NCheckDataServicePayload>();
-        private ClientInfo clientInfo;
-        private INCheckSettings settings;
-        private AttendanceServer.AttendanceServer server;
-
-        public void Dispose()
-        {
-            server?.Dispose();
-            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
-            if (Directory.Exists(dir))
-                Directory.Delete(dir, true);
-        }
-
         private void Start(ServiceType serviceType, params (ServiceSettingKey key, string value)[] serviceSettings)
-        {
-            clientInfo = new ClientInfo(new AssemblyName("NCheck") { Version = new Version(5, 2, 0, 0) }, app);
-            settings = new NCheckSettings(app);
-            settings.Settings.RegistrationInfo = new RegistrationInfo
-            {
-                ServerUrl = $"http://127.0.0.1:{port}/",
-                DeviceUsername = User,
-                DevicePassword = Password,
-                DatabaseId = "db1",
-                DeviceInfo = new Device
-                {
-                    DeviceCode = "DEV-1",
-                    HardwareId = "HW-1",
-                    DefaultConfiguration = new PeripheralConfiguration { Mode = PeripheralConfigMode.BIOMETRIC_OR_ID, Events = PeripheralConfigEvent.ANY }
-                },
-                ServiceInfo = new ServiceInfo { ServiceType = serviceType },
-                ServiceSettings = serviceSettings.Select(s => new ServiceSetting { Key = s.key.ToString(), Value = s.value }).ToList()
-            };
-            ContainerLocator.SetContainerExtension(() => new UnityContainerExtension());
-            var container = ContainerLocator.Current;
-            container.RegisterInstance(typeof(INCheckSettings), settings);
-            container.RegisterInstance(typeof(ClientInfo), clientInfo);
-            container.RegisterInstance(typeof(IEventAggregator), events);
-            container.RegisterSingleton<ILicensingService, LicensingServiceExt>();
-            new BiometricSupportModule(null).RegisterTypes(container);
-            new NCheckDatabaseModule(null).RegisterTypes(container);
-            container.RegisterInstance<INCheckService>(new NCheckRemoteService((certificate, errors) => errors == SslPolicyErrors.None), "NCheckRemoteService");
-            EncryptUtils.TryCreateDbKey(app, "screen-key");
-            Assert.True(DBUtils.TryCreateStandaloneDatabase(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings)));
-            events.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(p => { lock (responses) responses.Add(p); }, ThreadOption.BackgroundThread);
-            new NCheckDataService(events);
-        }
-
-        private void StartServer(params string[] employeeCodes)
-        {
-            server = new AttendanceServer.AttendanceServer(port, User, Password);
-            server.Start();
-            foreach (var code in employeeCodes)
-                server.Seed("person", JObject.FromObject(new { firstName = "First" + code, lastName = "Last", employeeCode = code }));
-        }
-
-        private static T WaitFor<T>(Func<T> value) where T : class
-        {
-            for (int i = 0; i < 300 && value() == null; i++)
-                Thread.Sleep(100);
-            return value();
-        }
-
-        private NCheckResponse<T> Ask<T>(NCheckOperation operation, object request = null, Dictionary<string, object> parameters = null)
-        {
-            var payload = new NCheckDataServicePayload { Operation = operation, Request = request, ParameterMap = parameters };
-            events.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
-            var answer = WaitFor(() => { lock (responses) return responses.FirstOrDefault(r => ReferenceEquals(r, payload)); });
-            Assert.True(answer != null, operation + " was not answered");
-            return (NCheckResponse<T>)answer.Response;
-        }
+            => Start("AttendanceScreenTests" + Guid.NewGuid().ToString("N"), serviceType, serviceSettings);
 
         // The screen posts the device with its peripherals when it starts (PeripheralUserControlViewModel.PostDeviceUpdate).
         private void PostDevice(Peripheral peripheral)

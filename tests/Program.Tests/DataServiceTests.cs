@@ -23,92 +23,9 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // 024's data service as the client program creates it: the container holds the registrations of the
-    // 007 (licensing), 014 (biometrics) and 026 (local database) modules and the remote service, which talks
-    // to the attendance server stand-in on a free loopback port; the screens' requests go through the events.
     [Collection("ContainerLocator")]
-    public class DataServiceTests : IDisposable
+    public class DataServiceTests : DataServiceTestBase
     {
-        private const string User = "device-user";
-        private const string Password = "device-secret";
-        private readonly int port = TestPorts.Free();
-        private readonly IEventAggregator events = new EventAggregator();
-        private readonly List<NCheckDataServicePayload> responses = new List<NCheckDataServicePayload>();
-        private string app;
-        private ClientInfo clientInfo;
-        private INCheckSettings settings;
-        private AttendanceServer.AttendanceServer server;
-
-        public void Dispose()
-        {
-            server?.Dispose();
-            events.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.STOP);
-            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), app);
-            if (Directory.Exists(dir))
-                Directory.Delete(dir, true);
-        }
-
-        // The client program's container and registration, then the data service it creates.
-        private void Start(string application, ServiceType serviceType, params (ServiceSettingKey key, string value)[] serviceSettings)
-        {
-            app = application;
-            clientInfo = new ClientInfo(new AssemblyName("NCheck") { Version = new Version(5, 2, 0, 0) }, app);
-            settings = new NCheckSettings(app);
-            settings.Settings.RegistrationInfo = new RegistrationInfo
-            {
-                ServerUrl = $"http://127.0.0.1:{port}/",
-                DeviceUsername = User,
-                DevicePassword = Password,
-                DatabaseId = "db1",
-                DeviceInfo = new Device
-                {
-                    DeviceCode = "DEV-1",
-                    HardwareId = "HW-1",
-                    DefaultConfiguration = new PeripheralConfiguration { Mode = PeripheralConfigMode.BIOMETRIC_OR_ID, Events = PeripheralConfigEvent.ANY }
-                },
-                ServiceInfo = new ServiceInfo { ServiceType = serviceType },
-                ServiceSettings = serviceSettings.Select(s => new ServiceSetting { Key = s.key.ToString(), Value = s.value }).ToList()
-            };
-            ContainerLocator.SetContainerExtension(() => new UnityContainerExtension());
-            var container = ContainerLocator.Current;
-            container.RegisterInstance(typeof(INCheckSettings), settings);
-            container.RegisterInstance(typeof(ClientInfo), clientInfo);
-            container.RegisterInstance(typeof(IEventAggregator), events);
-            // What LicensingModule.RegisterTypes registers besides its two views (WPF types, which cannot load here).
-            container.RegisterSingleton<ILicensingService, LicensingServiceExt>();
-            new BiometricSupportModule(null).RegisterTypes(container);
-            new NCheckDatabaseModule(null).RegisterTypes(container);
-            container.RegisterInstance<INCheckService>(new NCheckRemoteService((certificate, errors) => errors == SslPolicyErrors.None), "NCheckRemoteService");
-            EncryptUtils.TryCreateDbKey(app, "data-key");
-            Assert.True(DBUtils.TryCreateStandaloneDatabase(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings)));
-            events.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(p => { lock (responses) responses.Add(p); }, ThreadOption.BackgroundThread);
-            new NCheckDataService(events);
-        }
-
-        private void StartServer()
-        {
-            // Tokens that expire within a second: the client logs in again to a restarted server.
-            server = new AttendanceServer.AttendanceServer(port, User, Password) { TokenLifetimeSeconds = 1 };
-            server.Start();
-        }
-
-        private static T WaitFor<T>(Func<T> value) where T : class
-        {
-            for (int i = 0; i < 300 && value() == null; i++)
-                Thread.Sleep(100);
-            return value();
-        }
-
-        // Publishes a screen's request and waits for the data service's answer to that payload.
-        private NCheckResponse<T> Ask<T>(NCheckOperation operation, object request = null, Dictionary<string, object> parameters = null)
-        {
-            var payload = new NCheckDataServicePayload { Operation = operation, Request = request, ParameterMap = parameters };
-            events.GetEvent<NCheckDataServiceRequestEvent>().Publish(payload);
-            var answer = WaitFor(() => { lock (responses) return responses.FirstOrDefault(r => ReferenceEquals(r, payload)); });
-            Assert.NotNull(answer);
-            return (NCheckResponse<T>)answer.Response;
-        }
-
         private List<Person> LocalPeople()
         {
             using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
@@ -167,6 +84,8 @@ namespace Program.Tests
         public void ASyncRoundBringsTheServersPeopleAndTakesTheOfflineCheckInsToIt()
         {
             StartServer();
+            // Tokens that expire within a second: the client logs in again to the server once it is restarted.
+            server.TokenLifetimeSeconds = 1;
             server.Seed("person", JObject.FromObject(new { firstName = "Ada", lastName = "Tester", employeeCode = "E1" }));
             Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.Cloud,
                 (ServiceSettingKey.OFFLINE_ENABLED, "true"), (ServiceSettingKey.OfflineEnableSyncClientDeviceState, "true"));
@@ -206,6 +125,7 @@ namespace Program.Tests
 
             // The server is back; the try-again screen asks for a sync.
             StartServer();
+            server.TokenLifetimeSeconds = 1;
             events.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SERVER_TO_CLIENT);
             Assert.NotNull(WaitFor(() => server.Items("eventlogviews").FirstOrDefault()));
             Assert.NotNull(WaitFor(() => LocalEvents().FirstOrDefault(e => e.SyncStatus == SyncStatus.SUCCESS)));
