@@ -64,7 +64,8 @@ namespace Program.Tests
         public void UserIdsTypedAtTheKeyboardAreCheckedInOnline()
         {
             StartServer("E1", "E2");
-            Start(ServiceType.Cloud);
+            // A device of an on-premises server sends its check-ins to that server, as a cloud one does.
+            Start(ServiceType.OnPremises);
             PostDevice(Keyboard);
 
             var first = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E1"));
@@ -78,6 +79,29 @@ namespace Program.Tests
             // The group shows "user not found" (Resource.UserNotFound_Str) for this answer.
             Assert.Equal(NCheckResponseStatus.USER_NOT_AVAILABLE, unknown.StatusCode);
             Assert.Equal(2, server.EventLogs.Count);
+        }
+
+        [Fact]
+        public void AStandaloneDeviceChecksInAgainstTheLocalDatabase()
+        {
+            StartServer("E1");
+            Start(ServiceType.Standalone);
+            PostDevice(Keyboard);
+            var person = Ask<Person>(NCheckOperation.ADD_USER, new Person { FirstName = "Ada", LastName = "Tester", EmployeeCode = "E1", CustomerID = 1 }).ReturnValue;
+            Ask<PassAssignment>(NCheckOperation.UPDATE_PASSASSIGNMENT, new PassAssignment
+            {
+                PersonId = person.PersonID,
+                ValidFrom = DateTime.Now.AddDays(-1),
+                Pass = new Pass { PassCode = "keypad", PassIdData = new List<PassIdData> { new PassIdData { PassIdType = PeripheralType.USER_ID, Data = "E1" } } }
+            });
+
+            var checkIn = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, TypedUserId("E1"));
+
+            Assert.Equal(NCheckResponseStatus.SUCCESS, checkIn.StatusCode);
+            Assert.Equal(person.PersonID, checkIn.ReturnValue.EventLog.PersonID);
+            Assert.Empty(server.EventLogs);
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
+                Assert.Equal(person.PersonID, db.EventLogs.Single().PersonID);
         }
 
         private static byte[] Picture()

@@ -68,16 +68,37 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TheAttendanceScreensStartAndStopRequestsAreAnswered()
+        public void TheAttendanceScreensStartAndStopRequestsAreAnsweredAndAStandaloneDeviceStartsNoSync()
         {
-            Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.OnPremises);
+            Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.Standalone);
             var states = new List<AttendanceState>();
+            var syncStates = new List<NCheckDataSyncServiceState>();
             events.GetEvent<AttendanceStateChangedEvent>().Subscribe(s => { lock (states) states.Add(s); }, ThreadOption.BackgroundThread);
+            events.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Subscribe(s => { lock (syncStates) syncStates.Add(s); }, ThreadOption.BackgroundThread);
 
             events.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
             Assert.NotNull(WaitFor(() => { lock (states) return states.Contains(AttendanceState.START) ? states : null; }));
+            lock (syncStates) Assert.Empty(syncStates);
             events.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_STOP);
             Assert.NotNull(WaitFor(() => { lock (states) return states.Contains(AttendanceState.STOP) ? states : null; }));
+        }
+
+        [Fact]
+        public void RetryOnTheConnectionFailedScreenResumesAttendanceOnceTheServerAnswers()
+        {
+            StartServer();
+            Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.Cloud);
+            var states = new List<NCheckState>();
+            events.GetEvent<NCheckStateChangedEvent>().Subscribe(s => { lock (states) states.Add(s); }, ThreadOption.BackgroundThread);
+            var screen = new CyviLin.ViewModels.ConnectionWaitingUserControlViewModel(null, events);
+            screen.OnNavigatedTo(null);
+            // The server knows the device once it has posted itself (the attendance screen's start).
+            Ask<DeviceView>(NCheckOperation.UPDATE_DEVICE, new Device { DeviceCode = "DEV-1", HardwareId = "HW-1" });
+
+            screen.RetryCommand.Execute(null);
+
+            Assert.NotNull(WaitFor(() => { lock (states) return states.Contains(NCheckState.START_ATTENDANCE) ? states : null; }));
+            screen.OnNavigatedFrom(null);
         }
 
         [Fact]

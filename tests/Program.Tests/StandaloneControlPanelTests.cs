@@ -14,7 +14,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The standalone control panel's view model as its view wires it (issue 23): Log out leaves the admin screens.
+    // The standalone control panel's view model as its view wires it (issue 23): Log out asks the data service to log
+    // the administrator out and leaves the admin screens.
     [Collection("ContainerLocator")]
     public class StandaloneControlPanelTests : IDisposable
     {
@@ -28,7 +29,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void LogOutReturnsToAttendanceAsTheLoginsCancelDoes()
+        public void LogOutLogsTheAdministratorOutAndReturnsToAttendance()
         {
             var settings = new NCheckSettings(app);
             settings.Settings.RegistrationInfo = new RegistrationInfo
@@ -45,11 +46,14 @@ namespace Program.Tests
             var events = new EventAggregator();
             var states = new List<NCheckState>();
             events.GetEvent<NCheckStateChangedEvent>().Subscribe(states.Add);
+            var requests = new List<NCheckOperation>();
+            events.GetEvent<NCheckDataServiceRequestEvent>().Subscribe(p => requests.Add(p.Operation));
 
             var panel = new StandaloneControlPanelViewModel(null, events);
             Assert.True(panel.IsStandalone);
             panel.LogOutCommand.Execute(null);
 
+            Assert.Equal(NCheckOperation.STANDALONE_CONTROL_PANEL_LOGOUT, Assert.Single(requests));
             Assert.Equal(NCheckState.CONTINUE_ATTENDANCE, Assert.Single(states));
         }
     }

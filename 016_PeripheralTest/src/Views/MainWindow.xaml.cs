@@ -298,7 +298,7 @@ namespace PeripheralTest.Views
                         }
 
                         authData.Add(new BiometricData() { Modality = "Data: \r\n" + jsonData["customdata"]?.ToString() });
-                        AuthDataView.ItemsSource = authData;
+                        Dispatcher.Invoke(() => AuthDataView.ItemsSource = authData);
 
                         Dispatcher.Invoke(new Action(delegate
                         {
@@ -353,7 +353,7 @@ namespace PeripheralTest.Views
                         {
                             BiometricData dataItem = new BiometricData();
                             dataItem.Modality = dataType.ToString() + " : (" + strData + ")";
-                            AuthDataView.ItemsSource = new List<BiometricData>() { dataItem };
+                            Dispatcher.Invoke(() => AuthDataView.ItemsSource = new List<BiometricData>() { dataItem });
                         }
                     }
                 }

@@ -178,6 +178,7 @@ namespace NCheckStandalone.ViewModels
 
         private void LogOut()
         {
+            eventAggregator.GetEvent<NCheckDataServiceRequestEvent>().Publish(new NCheckDataServicePayload { Operation = NCheckOperation.STANDALONE_CONTROL_PANEL_LOGOUT });
             eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONTINUE_ATTENDANCE);
         }
 

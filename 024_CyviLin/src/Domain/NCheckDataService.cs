@@ -56,7 +56,7 @@ namespace CyviLin.Domain
             {
                 if (_licensingService.IsFree() == false)
                 {
-                    if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises ||
+                    if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone ||
                         DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false))
                     {
                         return ContainerLocator.Container.Resolve<INCheckStanaloneService>();
@@ -73,7 +73,7 @@ namespace CyviLin.Domain
 
             if (_licensingService.IsFree() == false)
             {
-                if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.OnPremises ||
+                if (settings.RegistrationInfo.ServiceInfo.ServiceType == ServiceType.Standalone ||
                     string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.Admin)) == 0 ||
                     DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false))
                 {
@@ -817,7 +817,7 @@ namespace CyviLin.Domain
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
             var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
             {
 
                 if (_licensingService.IsFree() == false)
@@ -851,7 +851,7 @@ namespace CyviLin.Domain
             var result = new NCheckResponse<string>();
 
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
             {
                 var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
 
@@ -883,7 +883,7 @@ namespace CyviLin.Domain
             var result = new NCheckResponse<AuthenticationError>();
 
             var settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
+            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
             {
 
                 var offlineMode = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.OFFLINE_ENABLED, false);
@@ -1155,7 +1155,7 @@ namespace CyviLin.Domain
                 {
                     case AttendanceState.REQUEST_START:
                         {
-                            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
+                            if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                             {
                                 _nCheckService = ContainerLocator.Container.Resolve<INCheckService>("NCheckRemoteService");
                             }
@@ -1173,7 +1173,7 @@ namespace CyviLin.Domain
 
                                 _lastservicetype = settings.RegistrationInfo.ServiceInfo.ServiceType;
                                 _lastdbname = settings.RegistrationInfo.DatabaseId;
-                                if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
+                                if (settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                                 {
                                     _lastserverurl = settings.RegistrationInfo.ServerUrl;
                                 }
@@ -1185,7 +1185,7 @@ namespace CyviLin.Domain
                                 this._eventAggregator.GetEvent<SyncedUserCountChangeEvent>().Publish(null);
                             }
 
-                            if (_licensingService.IsFree() == false && settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.OnPremises)
+                            if (_licensingService.IsFree() == false && settings.RegistrationInfo.ServiceInfo.ServiceType != ServiceType.Standalone)
                             {
                                 if (_syncService == null)
                                 {
@@ -1209,7 +1209,7 @@ namespace CyviLin.Domain
 
                         break;
                     case AttendanceState.REQUEST_STOP:
-                        if (settings.RegistrationInfo?.ServiceInfo?.ServiceType != ServiceType.OnPremises &&
+                        if (settings.RegistrationInfo?.ServiceInfo?.ServiceType != ServiceType.Standalone &&
                             _licensingService.IsFree() == false)
                         {
                             _eventAggregator.GetEvent<NCheckDataSyncServiceStateChangedEvent>().Publish(NCheckDataSyncServiceState.PAUSED);

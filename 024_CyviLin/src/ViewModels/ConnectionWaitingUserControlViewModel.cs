@@ -71,7 +71,7 @@ namespace CyviLin.ViewModels
             {
                 try
                 {
-                    NCheckResponse<object> response = result.Response as NCheckResponse<object>;
+                    NCheckResponse<Device> response = result.Response as NCheckResponse<Device>;
 
                     switch (response.StatusCode)
                     {

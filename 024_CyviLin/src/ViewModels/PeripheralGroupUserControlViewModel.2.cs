@@ -322,6 +322,12 @@ namespace CyviLin.ViewModels
                 List<FrameworkElement> userIdscanner = new List<FrameworkElement>();
 
                 CameraListPositions.Clear();
+                foreach (var ctrl in ReusableUserIdScannerCollection)
+                {
+                    controls.Add(new ReusableKeyboardUserControl() { DataContext = ctrl });
+                    CameraListPositions.Add(new PackingRectangle(0, 0, 24, 12, CameraListPositions.Count));
+                }
+
                 foreach (var ctrl in ReusableCameraCollection)
                 {
                     controls.Add(new ReusableCameraUserControl() { DataContext = ctrl });

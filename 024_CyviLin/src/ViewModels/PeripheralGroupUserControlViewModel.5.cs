@@ -412,6 +412,7 @@ namespace CyviLin.ViewModels
             StopIrisScannersOnPeripheralUpdate();
             StopKeyboardScannersOnPeripheralUpdate();
             StopExternalScannersOnPeripheralUpdate();
+            UpdatePeripheralGroup();
         }
 
         private void StopPasswordScannersOnPeripheralUpdate()
@@ -556,6 +557,7 @@ namespace CyviLin.ViewModels
             AddExternal();
             AddFinger();
             AddNewCameraList();
+            UpdatePeripheralGroup();
         }
 
  
