@@ -28,6 +28,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
+using System;
 using System.Windows;
 using System.Windows.Threading;
 using TorlaRen;
@@ -100,6 +101,18 @@ namespace NCheck
             Container.Resolve<IRegionManager>().RequestNavigate("StatusBarRegion", "StatusBarUserControl");
             Container.Resolve<IEventAggregator>().GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CHECK_REGISTRATION);
             base.OnInitialized();
+        }
+
+        protected override void OnActivated(EventArgs e)
+        {
+            base.OnActivated(e);
+            Container.Resolve<IEventAggregator>().GetEvent<ApplicationActivateDeactivateEvent>().Publish(ApplicationState.ACTIAVTED);
+        }
+
+        protected override void OnDeactivated(EventArgs e)
+        {
+            base.OnDeactivated(e);
+            Container.Resolve<IEventAggregator>().GetEvent<ApplicationActivateDeactivateEvent>().Publish(ApplicationState.DEACTIVATED);
         }
 
         private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)

@@ -542,7 +542,7 @@ namespace NCheckTray.ViewModels
 
         private void CancelImpl()
         {
-
+            Application.Current.MainWindow.Close();
         }
 
         public ICommand LoadDefaultCommand { get; private set; }
