@@ -51,8 +51,9 @@ namespace Common.UI.Domain
                         maxWidth = (maxWidth > actualWidth) ? actualWidth : maxWidth;
                         maxHeight = (maxHeight > actualHeight) ? actualHeight : maxHeight;
 
-                        var bitmap = new Bitmap(224, 224);
-                        var graphics = Graphics.FromImage(bitmap);
+                        using (var bitmap = new Bitmap(224, 224))
+                        using (var graphics = Graphics.FromImage(bitmap))
+                        {
                         graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                         graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                         graphics.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
@@ -80,6 +81,7 @@ namespace Common.UI.Domain
                             image.CacheOption = BitmapCacheOption.OnLoad;
                             image.EndInit();
                             return image;
+                        }
                         }
                     }
                     catch (Exception)
