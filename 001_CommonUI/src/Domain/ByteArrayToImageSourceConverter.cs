@@ -17,7 +17,8 @@ namespace Common.UI.Domain
                 if (value != null)
                 {
                     using (var ms = new MemoryStream((byte[])value))
-                    using (var img = new Bitmap(System.Drawing.Image.FromStream(ms))) // fix image ARGB
+                    using (var src = System.Drawing.Image.FromStream(ms))
+                    using (var img = new Bitmap(src)) // fix image ARGB
                     using (var ms2 = new MemoryStream())
                     {
                         img.Save(ms2, ImageFormat.Jpeg);
