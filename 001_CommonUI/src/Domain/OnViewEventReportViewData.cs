@@ -275,7 +275,10 @@ namespace Common.UI.Domain
                             // Bitmap.FromStream needs its stream to stay open for the image's
                             // lifetime. Copying into a new Bitmap detaches the image before the
                             // using block disposes the MemoryStream.
-                            UserImage = new Bitmap(Bitmap.FromStream(ms));
+                            using (Image streamImage = Bitmap.FromStream(ms))
+                            {
+                                UserImage = new Bitmap(streamImage);
+                            }
                         }
                     }
                 }
