@@ -88,7 +88,10 @@ namespace Common.UI.Themes
 
                 // Dynamic Resource is frozen: It can't be edited any more. So we have to replace it.
                 if (brush.IsFrozen == false)
+                {
+                    brush.Color = value;
                     return;
+                }
             }
 
             var newBrush = new SolidColorBrush(value);
