@@ -109,10 +109,10 @@ namespace Common.UI.ViewModels
 
 				ReusableCameraCollection[0].StopCapturing();
 				ReusableCameraCollection.Clear();
-				CameraList.Clear();
-				_currentCameraIndex = 0;
-				Refresh();
 			}
+			CameraList.Clear();
+			_currentCameraIndex = 0;
+			Refresh();
 
 		}
 		private void CameraDeviceCllectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -139,6 +139,7 @@ namespace Common.UI.ViewModels
 		{
 			try
 			{
+				_cameraService.CollectionChanged -= CameraDeviceCllectionChanged;
 				StopCapturing();
 				Application.Current.Dispatcher.InvokeAsync(() => DialogHost.Close("RootDialog", this));
 			}
