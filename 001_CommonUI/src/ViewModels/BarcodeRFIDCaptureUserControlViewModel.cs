@@ -200,7 +200,7 @@ namespace Common.UI.ViewModels
                     }
 
                 }
-                if (peripherals.Count > 0)
+                if (peripherals != null && peripherals.Count > 0)
                 {
                     ReusableKeyboardUserControlViewModel ctr = new ReusableKeyboardUserControlViewModel(_regionManager, _eventAggregator);
                     ctr.CodeString = "Code";
