@@ -473,7 +473,11 @@ namespace Common.UI.ViewModels
                 IsProcessing = true;
                 foreach(EventIdData e in eventArgs.EventIdData)
                 {
-                    Bitmap bm = new Bitmap(System.Drawing.Image.FromStream(new MemoryStream(e.RawData)));
+                    Bitmap bm;
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(new MemoryStream(e.RawData)))
+                    {
+                        bm = new Bitmap(img);
+                    }
                     CapturedImages.Add(bm);
                     ImageTemaplateData.Add(bm, e.TemplateData);
                     IdData.Add(e);
@@ -503,8 +507,9 @@ namespace Common.UI.ViewModels
                 IsProcessing = true;
                 Bitmap  bm =  null;
                 using (System.IO.MemoryStream ms = new MemoryStream(eventArgs.EventIdData[0].RawData))
+                using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
                 {
-                    bm = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
+                    bm = new System.Drawing.Bitmap(img);
                 }
                 Application.Current.Dispatcher.Invoke(() => {
                     CapturedImages.Add(bm);
@@ -536,8 +541,9 @@ namespace Common.UI.ViewModels
                 IsProcessing = true;
                 Bitmap bm = null;
                 using (System.IO.MemoryStream ms = new MemoryStream(eventArgs.EventIdData[0].RawData))
+                using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
                 {
-                    bm = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
+                    bm = new System.Drawing.Bitmap(img);
                 }
                 CapturedImages.Add(bm);
                 ImageTemaplateData.Add(bm, eventArgs.EventIdData[0].TemplateData);
@@ -567,8 +573,9 @@ namespace Common.UI.ViewModels
                 {
                     Bitmap bm = null;
                     using (System.IO.MemoryStream ms = new MemoryStream(e.RawData))
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
                     {
-                        bm = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
+                        bm = new System.Drawing.Bitmap(img);
                     }
                     CapturedImages.Add(bm);
                     ImageTemaplateData.Add(bm, e.TemplateData);
@@ -577,8 +584,9 @@ namespace Common.UI.ViewModels
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Log.Error(e);
             }
             finally
             {
@@ -728,7 +736,16 @@ namespace Common.UI.ViewModels
                 EventIdData eventIdData = obj as EventIdData;
                 if (eventIdData != null && IdData.Contains(eventIdData))
                 {
+                    int index = IdData.IndexOf(eventIdData);
+                    if (index < CapturedImages.Count)
+                    {
+                        Bitmap bitmap = CapturedImages[index];
+                        ImageTemaplateData.Remove(bitmap);
+                        CapturedImages.RemoveAt(index);
+                        bitmap.Dispose();
+                    }
                     IdData.Remove(eventIdData);
+                    HasImages = IdData.Count > 0;
                 }
             }
             catch (Exception e)
@@ -946,6 +963,7 @@ namespace Common.UI.ViewModels
             CapturedImages.Clear();
             ImageTemaplateData.Clear();
             IdData.Clear();
+            HasImages = false;
         }
 
         public bool IsNavigationTarget(NavigationContext navigationContext)
