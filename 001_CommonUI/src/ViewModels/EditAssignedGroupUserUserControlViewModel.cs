@@ -55,6 +55,10 @@ namespace Common.UI.ViewModels
         {
             try
             {
+                if (ActivePerson == null)
+                {
+                    return;
+                }
 
                 var person = IdentifiedGroupPersonList.Where(x => x.Person != null
                                                                   && x.Person.PersonID == _groupPerson.Person.PersonID)
