@@ -345,6 +345,8 @@ namespace Common.UI.ViewModels
                     var data = ImageTemaplateData.Where(x => x.Key == bitmap).FirstOrDefault();
                     if (data.Key != null)
                         ImageTemaplateData.Remove(data.Key);
+                    HasImages = CapturedImages.Count > 0;
+                    bitmap.Dispose();
                 }
             }
             catch (Exception e)
@@ -385,7 +387,10 @@ namespace Common.UI.ViewModels
                     Bitmap bmp;
                     using (var ms = new MemoryStream(eventArgs.EventIdData[0].RawData))
                     {
-                        bmp = new Bitmap(Image.FromStream(ms));
+                        using (var img = Image.FromStream(ms))
+                        {
+                            bmp = new Bitmap(img);
+                        }
                     }
 
                     Application.Current.Dispatcher.Invoke(() => {    //  UI Thread
@@ -437,6 +442,8 @@ namespace Common.UI.ViewModels
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             CapturedImages.Clear();
+            _cameraService.CollectionChanged -= CameraDeviceCllectionChanged;
+            _cameraService.CollectionChanged += CameraDeviceCllectionChanged;
 
             if (RefreshCameraList() && ReusableCameraCollection.Count > 0)
             {
@@ -580,6 +587,8 @@ namespace Common.UI.ViewModels
                         item.StopCapturing();
                     }
                 }
+                if (_cameraService != null)
+                    _cameraService.CollectionChanged -= CameraDeviceCllectionChanged;
                 CurrentCamera = null;
             }
             catch (Exception e)
