@@ -279,6 +279,7 @@ namespace Common.UI.ViewModels
                     {
                         ImageTemaplateData.Remove(keyValuePair.Key);
                     }
+                    sampleToDelete.Dispose();
                 }
             }
             catch (Exception e)
@@ -318,6 +319,7 @@ namespace Common.UI.ViewModels
                         reusableFingerModel.StopCapturing();
                     }
                 }
+                _fpService.CollectionChanged -= FpDeviceCollectionChanged;
             }
             catch (Exception e)
             {
@@ -447,7 +449,10 @@ namespace Common.UI.ViewModels
                     Bitmap img;
                     using (var ms = new MemoryStream(eventArgs.EventIdData[0].RawData))
                     {
-                        img = new Bitmap(Image.FromStream(ms));
+                        using (var decoded = Image.FromStream(ms))
+                        {
+                            img = new Bitmap(decoded);
+                        }
                     }
                     CapturedImages.Add(img);
                     ImageTemaplateData.Add(img, eventArgs.EventIdData[0].TemplateData);
