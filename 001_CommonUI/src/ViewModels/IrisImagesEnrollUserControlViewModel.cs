@@ -193,11 +193,12 @@ namespace Common.UI.ViewModels
         {
             if (ReusableIrisCollection != null && ReusableIrisCollection.Count > 0)
             {
+                StopCapturing();
                 ReusableIrisCollection.Clear();
                 IrisList.Clear();
                 _currentIrisIndex = 0;
-                RefreshIris();
             }
+            RefreshIris();
         }
 
         ~IrisImagesEnrollUserControlViewModel()
@@ -211,6 +212,7 @@ namespace Common.UI.ViewModels
             try
             {
                 StopCapturing();
+                _irisService.CollectionChanged -= IrisDeviceCollectionChanged;
                 DialogHost.CloseDialogCommand.Execute(null, null);
             }
             catch (Exception e)
@@ -439,7 +441,10 @@ namespace Common.UI.ViewModels
                         Bitmap irisBitmap;
                         using (var ms = new System.IO.MemoryStream(irisImage))
                         {
-                            irisBitmap = new Bitmap(Drawing.Image.FromStream(ms));
+                            using (var streamImage = Drawing.Image.FromStream(ms))
+                            {
+                                irisBitmap = new Bitmap(streamImage);
+                            }
                         }
                         CapturedImages.Add(irisBitmap);
                         ImageTemaplateData.Add(irisBitmap, iristemplate);
@@ -455,16 +460,19 @@ namespace Common.UI.ViewModels
             catch (Exception e)
             {
                 Log.Error(e);
+                HasError = true;
+                ErrorMessage = e.Message;
             }
             finally
             {
                 IsProcessing = false;
                 if (ctrl != null)
                     ctrl.SetResult(true, true);
-                if (IsVisitorRegistration)
+                if (IsVisitorRegistration && !HasError)
                 {
                     try
                     {
+                        _irisService.CollectionChanged -= IrisDeviceCollectionChanged;
                         DialogHost.CloseDialogCommand.Execute(this, null);
                     }
                     catch (Exception e)
