@@ -81,6 +81,7 @@ namespace Common.UI.ViewModels
             }
             catch (Exception e)
             {
+                StatusMessage = e.Message;
                 return false;
             }
         }
