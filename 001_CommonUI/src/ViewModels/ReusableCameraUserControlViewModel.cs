@@ -100,8 +100,9 @@ namespace Common.UI.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error(ex);
             }
             finally
             {
@@ -714,6 +715,8 @@ namespace Common.UI.ViewModels
                         {
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                             {
+                                lock (_faceObjectsLock)
+                                {
                                 if (faceEvent.Objects.Count == 0)
                                 {
                                     FaceObjects.Clear();
@@ -733,6 +736,7 @@ namespace Common.UI.ViewModels
                                             TrackingId = a as string
                                         });
                                     }
+                                }
                                 }
 
                                 OvelStrokeColor = FaceObjects.Count > 0 ? System.Windows.Media.Brushes.Green : System.Windows.Media.Brushes.Gray;
@@ -802,7 +806,11 @@ namespace Common.UI.ViewModels
 
                     if (sender != null && sender.GetType() == typeof(string) && EnableCameraCapture)
                     {
-                        var trackedFace = FaceObjects.FirstOrDefault(x => x.TrackingId.Equals(sender));
+                        FaceViewModel trackedFace;
+                        lock (_faceObjectsLock)
+                        {
+                            trackedFace = FaceObjects.FirstOrDefault(x => x.TrackingId.Equals(sender));
+                        }
                         if (trackedFace != null && faceEvent != null)
                         {
                             var attr = faceEvent.Attribute;
@@ -890,6 +898,7 @@ namespace Common.UI.ViewModels
                     CurrentCamera.Camera.CaptureHeight = newSettings.CaptureHeight;
                     CurrentCamera.Camera.Fps = newSettings.Fps;
                     CurrentCamera.Camera.Rotate = newSettings.RotationAngle;
+                    CameraRotation = newSettings.RotationAngle;
                     DisplayRotation = newSettings.RotationAngle * -1;
                     FlipX = newSettings.CaptureMirrored ? -1 : 1;
                     CurrentCamera.Camera.FlipHorizontal = newSettings.CaptureMirrored;
@@ -1118,6 +1127,7 @@ namespace Common.UI.ViewModels
                 if (CurrentCamera != null)
                 {
                     CurrentCamera.NewFrame -= OnImageCaptured;
+                    CurrentCamera.OnResultAvailable -= _biometricService_OnFaceResultAvailable;
                     CurrentCamera.NotifyMessage -= CurrentCamera_NotifyMessage;
 
                     CurrentCamera.StopFrameCapture();
@@ -1182,6 +1192,7 @@ namespace Common.UI.ViewModels
 
                         bitmapEncoder.Frames.Add(BitmapFrame.Create(this.CameraImage));
                         bitmapEncoder.Save(outStream);
+                        outStream.Position = 0;
 
                         using (var bmp = new Bitmap(outStream))
                         {
@@ -1203,8 +1214,15 @@ namespace Common.UI.ViewModels
                                         }
                                         MultifaceCaptureHelper.MultifaceImage = clonedBm;
                                     }
-                                   bool success = await GetGroupPersonLIstAndUploadImage(clonedBm);
-                                    IsAwaitingResult = false;
+                                    bool success = false;
+                                    try
+                                    {
+                                        success = await GetGroupPersonLIstAndUploadImage(clonedBm);
+                                    }
+                                    finally
+                                    {
+                                        IsAwaitingResult = false;
+                                    }
                                     if (success)
                                     {
                                         _eventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.START_MULTIFACE_ATTENDANCE);
@@ -1316,6 +1334,7 @@ namespace Common.UI.ViewModels
         private bool _shuttingDown;
 
         private bool _isFaceExtracting = false;
+        private readonly object _faceObjectsLock = new object();
         private class FrameQueue
         {
             private Task executor;
@@ -1332,6 +1351,7 @@ namespace Common.UI.ViewModels
                 while (!queue.IsEmpty)
                 {
                     queue.TryDequeue(out temp);
+                    temp?.Dispose();
                     temp = null;
                 }
                 queue.Enqueue(frame);
