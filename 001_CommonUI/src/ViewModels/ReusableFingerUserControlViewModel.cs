@@ -222,6 +222,8 @@ namespace Common.UI.ViewModels
 
         if (_timer != null) { 
           _timer.Elapsed -= timer_Tick;
+          _timer.Stop();
+          _isTimerRunning = false;
         }
       }
       catch (Exception e)

@@ -188,7 +188,11 @@ namespace Common.UI.ViewModels
                 _rawInput.KeyPressed -= OnKeyPressed;
                 _rawInput.Dispose();
                 if (_timer != null)
+                {
                     _timer.Elapsed -= timer_Tick;
+                    _timer.Stop();
+                    _isTimerRunning = false;
+                }
 
                 foreach (var serialPortReader in _serialPortReaders)
                 {
