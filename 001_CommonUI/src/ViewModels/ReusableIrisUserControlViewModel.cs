@@ -336,8 +336,9 @@ namespace Common.UI.ViewModels
                     sourceImageBitmap.UnlockBits(bitmapData);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error(ex);
             }
         }
 
@@ -358,12 +359,13 @@ namespace Common.UI.ViewModels
             {
                 try
                 {
-                    if (CurrentIris != null && IsCapturing == true)
+                    if (CurrentIris != null)
                     {
                         CurrentIris.OnImageCaptured -= OnImageCaptured;
                         CurrentIris.OnCapturePreview -= OnCapturePreview;
                         CurrentIris.NotifyMessage -= CurrentIris_NotifyMessage;
-                        CurrentIris.StopCapture();
+                        if (IsCapturing == true)
+                            CurrentIris.StopCapture();
                     }
 
                     if (_timer != null)
@@ -396,7 +398,8 @@ namespace Common.UI.ViewModels
 
             CaptureCommand = new DelegateCommand(CaptureImage, CanCaptureImage)
                 .ObservesProperty(() => IsCapturing)
-                .ObservesProperty(() => IsAwaitingResult);
+                .ObservesProperty(() => IsAwaitingResult)
+                .ObservesProperty(() => NoIrisError);
 
             IrisSettingsCommand = new DelegateCommand<bool?>(ChangeIrisSettings);
         }
