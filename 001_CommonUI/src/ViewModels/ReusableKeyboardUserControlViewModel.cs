@@ -272,7 +272,7 @@ namespace Common.UI.ViewModels
                 var id = DeviceHelper.GetBase64EncodedDeviceId(device.Name);
                 _inputPeripheral = Peripherals.Where(x => x.PeripheralCode == id).ToList().FirstOrDefault();
                 if (_inputPeripheral == null)
-                    return true;
+                    return false;
 
                 if (_inputPeripheral!.PeripheralType == PeripheralType.USER_ID)
                 {
