@@ -355,7 +355,7 @@ namespace Common.UI.ViewModels
                 //Get settings from container
                 _settings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
 
-                if (_settings != null && _settings.RegistrationInfo != null)
+                if (_settings != null && _settings.RegistrationInfo != null && _settings.RegistrationInfo.ServiceInfo != null)
                 {
                     if (_settings.RegistrationInfo.ServiceInfo != null)
                     {
