@@ -188,6 +188,7 @@ namespace Common.UI.Views.Camera
         void UpdateErrorLabels()
         {
             List<string> strings = new List<string>();
+            if (LblFaceDetectedForeBrush == _warningBrush) strings.Add("Face not detected");
             if (LblExpressionForeBrush == _warningBrush) strings.Add("Expression");
             if (LblDarkGlassesForeBrush == _warningBrush) strings.Add("Dark glasses");
             if (LblBlinkForeBrush == _warningBrush) strings.Add("Blink");
@@ -195,6 +196,9 @@ namespace Common.UI.Views.Camera
             if (LblLookingAwayForeBrush == _warningBrush) strings.Add("Looking away");
             if (LblRedEyeForeBrush == _warningBrush) strings.Add("Red eye");
             if (LblFaceDarknessForeBrush == _warningBrush) strings.Add("Face darkness");
+            if (LblUnnaturalSkinToneForeBrush == _warningBrush) strings.Add("Unnatural skin tone");
+            if (LblBrushsWashedOutForeBrush == _warningBrush) strings.Add("Washed out");
+            if (LblPixelationForeBrush == _warningBrush) strings.Add("Pixelation");
             if (LblSkinReflectionForeBrush == _warningBrush) strings.Add("Skin reflection");
             if (LblGlassesReflectionForeBrush == _warningBrush) strings.Add("Glasses reflection");
             if (LblRollForeBrush == _warningBrush) strings.Add("Roll");
@@ -206,6 +210,7 @@ namespace Common.UI.Views.Camera
             if (LblTooSouthForeBrush == _warningBrush) strings.Add("Too south");
             if (LblTooEastForeBrush == _warningBrush) strings.Add("Too east");
             if (LblTooWestForeBrush == _warningBrush) strings.Add("too west");
+            if (LblHeavyFrameForeBrush == _warningBrush) strings.Add("Heavy frame");
             if (LblSharpnessForeBrush == _warningBrush) strings.Add(LblSharpness);
             if (LblSaturationForeBrush == _warningBrush) strings.Add(LblSaturation);
             if (LblGrayscaleDensityForeBrush == _warningBrush) strings.Add(LblGrayscaleDensity);
@@ -226,61 +231,73 @@ namespace Common.UI.Views.Camera
             switch (confidence)
             {
                 case "Smile":
+                    _smileConfidence = value;
                     LblExpressionForeBrush = _warnings.Contains("Expression")
                         ? (_smileConfidence <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "DarkGlasses":
+                    _darkGlassesConfidence = value;
                     LblDarkGlassesForeBrush = _warnings.Contains("DarkGlasses")
                         ? (_darkGlassesConfidence <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "EyesOpen":
+                    _eyesOpenConfidence = value;
                     LblBlinkForeBrush = _warnings.Contains("Blink")
                         ? (_eyesOpenConfidence <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "MouthOpen":
+                    _mouthOpenConfidence = value;
                     LblMouthOpenForeBrush = _warnings.Contains("MouthOpen")
                         ? (_mouthOpenConfidence <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "LookingAway":
+                    _lookingAwayConfidence = value;
                     LblLookingAwayForeBrush = _warnings.Contains("LookingAway")
                         ? (_lookingAwayConfidence <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "RedEye":
+                    _redEyeConfidence = value;
                     LblRedEyeForeBrush = _warnings.Contains("RedEye")
                         ? (_redEyeConfidence <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "FaceDarkness":
+                    _redEye = value;
                     LblFaceDarknessForeBrush = _warnings.Contains("FaceDarkness")
                         ? (_redEye <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "SkinTone":
+                    _faceDarkness = value;
                     LblUnnaturalSkinToneForeBrush = _warnings.Contains("UnnaturalSkinTone")
                         ? (_faceDarkness <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "WashedOut":
+                    _washedOut = value;
                     LblBrushsWashedOutForeBrush = _warnings.Contains("WashedOut")
                         ? (_washedOut <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "Pixelation":
+                    _pixelation = value;
                     LblPixelationForeBrush = _warnings.Contains("Pixelation")
                         ? (_pixelation <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "SkinReflection":
+                    _skinReflection = value;
                     LblSkinReflectionForeBrush = _warnings.Contains("SkinReflection")
                         ? (_skinReflection <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
                     break;
                 case "GlassesReflection":
+                    _glassesReflection = value;
                     LblGlassesReflectionForeBrush = _warnings.Contains("GlassesReflection")
                         ? (_glassesReflection <= 100 ? _warningBrush : _indeterminateBrush)
                         : _noWarning;
@@ -349,11 +366,12 @@ namespace Common.UI.Views.Camera
                 if (warnings.Contains("FaceNotDetected"))
                 {
                     LblForeBrush = _warningBrush;
-                    LblFaceDetectedForeBrush = _warningBrush;
                     SetAllBrushes(_indeterminateBrush);
+                    LblFaceDetectedForeBrush = _warningBrush;
                 }
                 else
                 {
+                    LblForeBrush = _noWarning;
                     LblFaceDetectedForeBrush = _noWarning;
                     LblExpressionForeBrush = warnings.Contains("Expression")
                         ? (_smileConfidence <= 100 ? _warningBrush : _indeterminateBrush)
