@@ -263,7 +263,7 @@ namespace Common.UI.Views
             else
             {
                 BlinkGuide.Visibility = Visibility.Hidden;
-                ActionGuideText.Text = string.Empty;
+                if (ActionGuideText.Text == Resource.Blink_Str) ActionGuideText.Text = string.Empty;
             }
         }
 
@@ -285,7 +285,7 @@ namespace Common.UI.Views
             {
                 YawGuide.Visibility = Visibility.Hidden;
                 YawPointer.Visibility = Visibility.Hidden;
-                ActionGuideText.Text = string.Empty;
+                if (ActionGuideText.Text == Resource.TurnHere_Str) ActionGuideText.Text = string.Empty;
             }
         }
     }
