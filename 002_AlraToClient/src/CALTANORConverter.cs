@@ -29,13 +29,13 @@ namespace AlraTo.Client
         }
 
         /// <summary>
-        /// The returned image is created from a stream that is disposed on return.
+        /// The returned image is created from a stream that stays open for the image's lifetime.
         /// </summary>
         static internal Image GetImage(byte[] arr)
         {
             if (arr == null) return null;
-            using (var ms = new MemoryStream(arr))
-                return Image.FromStream(ms);
+            var ms = new MemoryStream(arr);
+            return Image.FromStream(ms);
         }
 
         static internal Image ToImage(byte[] arr)
@@ -49,8 +49,8 @@ namespace AlraTo.Client
         static internal Image GetImage(string base64)
         {
             if (string.IsNullOrEmpty(base64)) return null;
-            using (var ms = new MemoryStream(System.Convert.FromBase64String(base64)))
-                return Image.FromStream(ms);
+            var ms = new MemoryStream(System.Convert.FromBase64String(base64));
+            return Image.FromStream(ms);
         }
 
         /// <summary>
@@ -153,6 +153,8 @@ namespace AlraTo.Client
         /// </summary>
         static internal object ByteToStructure(byte[] data, Type type)
         {
+            if (Marshal.SizeOf(type) != data.Length)
+                return null;
             IntPtr buff = Marshal.AllocHGlobal(data.Length);
             Marshal.Copy(data, 0, buff, data.Length);
             object obj = Marshal.PtrToStructure(buff, type);
@@ -354,12 +356,12 @@ namespace AlraTo.Client
             // 画像1を左右反転させて、画像2に入れる
             for (int y = 0; y < bmp_height; y++)
             {
-                for (int x = 4; x < bmp_width; x++)
+                for (int x = 0; x < bmp_width; x++)
                 {
                     // 画像1
                     int num = y * bmpData.Stride + (x * 4);
                     // 画像2
-                    int num2 = y * bmpData.Stride + ((bmp_width - x) * 4);
+                    int num2 = y * bmpData.Stride + ((bmp_width - 1 - x) * 4);
                     // 画像2に入れる
                     for (int i = 0; i < 3; i++)
                         newpixelValues[num2 + i] = pixelValues[num + i];
@@ -382,16 +384,19 @@ namespace AlraTo.Client
 
         public static unsafe void RGBtoBGR(Bitmap bmp)
         {
-            // Steps 3 bytes at a time over every byte of the locked area, including stride
+            // Steps 3 bytes at a time over the pixel bytes of each row, skipping stride
             // padding, so channels are swapped only when the pixels are 3 bytes each.
             BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadWrite, bmp.PixelFormat);
-            int num = Math.Abs(data.Stride) * bmp.Height;
-            byte* pixel = (byte*)((void*)data.Scan0);
-            for (int i = 0; i < num; i += 3)
+            int num = Math.Min(bmp.Width * 3, Math.Abs(data.Stride));
+            for (int y = 0; y < bmp.Height; y++)
             {
-                byte b = pixel[i];
-                pixel[i] = pixel[i + 2];
-                pixel[i + 2] = b;
+                byte* pixel = (byte*)((void*)data.Scan0) + y * data.Stride;
+                for (int i = 0; i + 2 < num; i += 3)
+                {
+                    byte b = pixel[i];
+                    pixel[i] = pixel[i + 2];
+                    pixel[i + 2] = b;
+                }
             }
             bmp.UnlockBits(data);
         }
