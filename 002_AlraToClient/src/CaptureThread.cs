@@ -587,13 +587,13 @@ namespace AlraTo.Client
             else
             {
                 // A comma decimal separator becomes a dot before parsing, so "36,5" is read as
-                // "36.5". float.Parse still follows the current culture and throws on text it
-                // cannot read.
+                // "36.5". float.Parse uses the invariant culture and throws on text it cannot
+                // read.
                 if (biometricData.Temperature.IndexOf(",") >= 0)
                 {
                     biometricData.Temperature = biometricData.Temperature.Replace(",", ".");
                 }
-                _captureCompletedEventArgs.CaptureData.Temperature = float.Parse(biometricData.Temperature);
+                _captureCompletedEventArgs.CaptureData.Temperature = float.Parse(biometricData.Temperature, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             _captureCompletedEventArgs.CaptureData.TemperatureAlarm = biometricData.TemperatureAlarm;

@@ -196,6 +196,8 @@ namespace AlraTo.Client.CLib_Operators
         public void MatchTemplate(EnrolTemplate irisTemplate, string uuid, string name, string seqUid)
         {
             SUBJECT_DATA subjectData = this.ConvertToSubjectData(irisTemplate, uuid, name);
+            if (!string.IsNullOrEmpty(seqUid))
+                subjectData.seqUID = seqUid;
 
             CAMERA_CONTROL_DATA matchingCameraResponse = new CAMERA_CONTROL_DATA();
             int result = UMXPrevLib.umxc_matchTemplate(PrevHandle, IPAddress, LockUID, subjectData, ref matchingCameraResponse);
@@ -362,16 +364,16 @@ namespace AlraTo.Client.CLib_Operators
                 if (!string.IsNullOrEmpty(farOffFace))
                 {
                     var farOffFace2BitDepth = CALTANORConverter.GetByteFromBase64(farOffFace, this.FaceYUVSub2Mode, this.VerticalFlip);
-                    if (farOffFace2BitDepth == null)
-                        return;
-
-                    if (RawData)
-                        captureResult.FarOffFace24bitBmpByteArray = farOffFace2BitDepth;
-                    if (ImageData)
-                        captureResult.FarOffFace = CALTANORConverter.GetImage(farOffFace2BitDepth);
-                    captureResult.FarOffFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.farOffFaceEyeWidth, bioData.farOffFaceFeatureSize, bioData.farOffFaceFrontalScore, bioData.farOffFaceLeftEyeX, bioData.farOffFaceRightEyeX, bioData.farOffFaceRoll, bioData.farOffFaceScore, bioData.farOffFaceLEDState, bioData.farOffFaceAlgoVersion);
-                    captureResult.EnrolFarOffFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.farOffFaceFeature);
-                    captureResult.FarOffFaceDuplicateUUID = CALTANORConverter.GetString(bioData.farOffFaceDuplicateUUID);
+                    if (farOffFace2BitDepth != null)
+                    {
+                        if (RawData)
+                            captureResult.FarOffFace24bitBmpByteArray = farOffFace2BitDepth;
+                        if (ImageData)
+                            captureResult.FarOffFace = CALTANORConverter.GetImage(farOffFace2BitDepth);
+                        captureResult.FarOffFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.farOffFaceEyeWidth, bioData.farOffFaceFeatureSize, bioData.farOffFaceFrontalScore, bioData.farOffFaceLeftEyeX, bioData.farOffFaceRightEyeX, bioData.farOffFaceRoll, bioData.farOffFaceScore, bioData.farOffFaceLEDState, bioData.farOffFaceAlgoVersion);
+                        captureResult.EnrolFarOffFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.farOffFaceFeature);
+                        captureResult.FarOffFaceDuplicateUUID = CALTANORConverter.GetString(bioData.farOffFaceDuplicateUUID);
+                    }
                 }
 
                 //Set far on face image
@@ -379,31 +381,32 @@ namespace AlraTo.Client.CLib_Operators
                 if (!string.IsNullOrEmpty(farOnFace))
                 {
                     var farOnFace2BitDepth = CALTANORConverter.GetByteFromBase64(farOnFace, false, this.VerticalFlip);
-                    if (farOnFace2BitDepth == null)
-                        return;
-
-                    if (RawData)
-                        captureResult.FarOnFace8bitBmpByteArray = farOnFace2BitDepth;
-                    if (ImageData)
-                        captureResult.FarOnFace = CALTANORConverter.GetImage(farOnFace2BitDepth);
-                    captureResult.FarOnFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.farOnFaceEyeWidth, bioData.farOnFaceFeatureSize, bioData.farOnFaceFrontalScore, bioData.farOnFaceLeftEyeX, bioData.farOnFaceRightEyeX, bioData.farOnFaceRoll, bioData.farOnFaceScore, bioData.farOnFaceLEDState, bioData.farOnFaceAlgoVersion);
-                    captureResult.EnrolFarOnFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.farOnFaceFeature);
-                    captureResult.FarOnFaceDuplicateUUID = CALTANORConverter.GetString(bioData.farOnFaceDuplicateUUID);
+                    if (farOnFace2BitDepth != null)
+                    {
+                        if (RawData)
+                            captureResult.FarOnFace8bitBmpByteArray = farOnFace2BitDepth;
+                        if (ImageData)
+                            captureResult.FarOnFace = CALTANORConverter.GetImage(farOnFace2BitDepth);
+                        captureResult.FarOnFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.farOnFaceEyeWidth, bioData.farOnFaceFeatureSize, bioData.farOnFaceFrontalScore, bioData.farOnFaceLeftEyeX, bioData.farOnFaceRightEyeX, bioData.farOnFaceRoll, bioData.farOnFaceScore, bioData.farOnFaceLEDState, bioData.farOnFaceAlgoVersion);
+                        captureResult.EnrolFarOnFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.farOnFaceFeature);
+                        captureResult.FarOnFaceDuplicateUUID = CALTANORConverter.GetString(bioData.farOnFaceDuplicateUUID);
+                    }
                 }
 
                 string nearOffFace = CALTANORConverter.GetString(bioData.nearOffFace);
                 if (!string.IsNullOrEmpty(nearOffFace))
                 {
                     var nearOffFace2BitDepth = CALTANORConverter.GetByteFromBase64(nearOffFace, this.FaceYUVSub2Mode, this.VerticalFlip);
-                    if (nearOffFace2BitDepth == null)
-                        return;
-                    if (RawData)
-                        captureResult.NearOffFace24bitBmpByteArray = nearOffFace2BitDepth;
-                    if (ImageData)
-                        captureResult.NearOffFace = CALTANORConverter.GetImage(nearOffFace2BitDepth);
-                    captureResult.NearOffFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.nearOffFaceEyeWidth, bioData.nearOffFaceFeatureSize, bioData.nearOffFaceFrontalScore, bioData.nearOffFaceLeftEyeX, bioData.nearOffFaceRightEyeX, bioData.nearOffFaceRoll, bioData.nearOffFaceScore, bioData.nearOffFaceLEDState, bioData.nearOffFaceAlgoVersion);
-                    captureResult.EnrolNearOffFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.nearOffFaceFeature);
-                    captureResult.NearOffFaceDuplicateUUID = CALTANORConverter.GetString(bioData.nearOffFaceDuplicateUUID);
+                    if (nearOffFace2BitDepth != null)
+                    {
+                        if (RawData)
+                            captureResult.NearOffFace24bitBmpByteArray = nearOffFace2BitDepth;
+                        if (ImageData)
+                            captureResult.NearOffFace = CALTANORConverter.GetImage(nearOffFace2BitDepth);
+                        captureResult.NearOffFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.nearOffFaceEyeWidth, bioData.nearOffFaceFeatureSize, bioData.nearOffFaceFrontalScore, bioData.nearOffFaceLeftEyeX, bioData.nearOffFaceRightEyeX, bioData.nearOffFaceRoll, bioData.nearOffFaceScore, bioData.nearOffFaceLEDState, bioData.nearOffFaceAlgoVersion);
+                        captureResult.EnrolNearOffFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.nearOffFaceFeature);
+                        captureResult.NearOffFaceDuplicateUUID = CALTANORConverter.GetString(bioData.nearOffFaceDuplicateUUID);
+                    }
                 }
 
                 //Set near on face image
@@ -411,21 +414,22 @@ namespace AlraTo.Client.CLib_Operators
                 if (!string.IsNullOrEmpty(nearOnFace))
                 {
                     var nearOnFace2BitDepth = CALTANORConverter.GetByteFromBase64(nearOnFace, false, this.VerticalFlip);
-                    if (nearOnFace2BitDepth == null)
-                        return;
-                    if (RawData)
-                        captureResult.NearOnFace8bitBmpByteArray = nearOnFace2BitDepth;
-                    if (ImageData)
-                        captureResult.NearOnFace = CALTANORConverter.GetImage(nearOnFace2BitDepth);
-                    captureResult.NearOnFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.nearOnFaceEyeWidth, bioData.nearOnFaceFeatureSize, bioData.nearOnFaceFrontalScore, bioData.nearOnFaceLeftEyeX, bioData.nearOnFaceRightEyeX, bioData.nearOnFaceRoll, bioData.nearOnFaceScore, bioData.nearOnFaceLEDState, bioData.nearOnFaceAlgoVersion);
-                    captureResult.EnrolNearOnFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.nearOnFaceFeature);
-                    captureResult.NearOnFaceDuplicateUUID = CALTANORConverter.GetString(bioData.nearOnFaceDuplicateUUID);
+                    if (nearOnFace2BitDepth != null)
+                    {
+                        if (RawData)
+                            captureResult.NearOnFace8bitBmpByteArray = nearOnFace2BitDepth;
+                        if (ImageData)
+                            captureResult.NearOnFace = CALTANORConverter.GetImage(nearOnFace2BitDepth);
+                        captureResult.NearOnFaceFeatureInfo = new Client.Entities.FaceFeatureInfo(bioData.nearOnFaceEyeWidth, bioData.nearOnFaceFeatureSize, bioData.nearOnFaceFrontalScore, bioData.nearOnFaceLeftEyeX, bioData.nearOnFaceRightEyeX, bioData.nearOnFaceRoll, bioData.nearOnFaceScore, bioData.nearOnFaceLEDState, bioData.nearOnFaceAlgoVersion);
+                        captureResult.EnrolNearOnFaceFeature = new Client.Entities.EnrolFaceFeature(bioData.nearOnFaceFeature);
+                        captureResult.NearOnFaceDuplicateUUID = CALTANORConverter.GetString(bioData.nearOnFaceDuplicateUUID);
+                    }
                 }
 
                 captureResult.ErrorMessage = CALTANORConverter.GetString(bioData.errorMessage);
                 captureResult.RecordVersion = bioData.recordVersion;
                 string temperatureData = CALTANORConverter.GetString(bioData.temperature);
-                captureResult.Temperature = string.IsNullOrEmpty(temperatureData) ? 0 : (float)Convert.ToDouble(temperatureData);
+                captureResult.Temperature = string.IsNullOrEmpty(temperatureData) ? 0 : (float)Convert.ToDouble(temperatureData, CultureInfo.InvariantCulture);
                 captureResult.TemperatureAlarm = CALTANORConverter.GetString(bioData.temperature_alarm);
                 captureResult.MaskDetection = CALTANORConverter.GetString(bioData.mask_alarm);
                 // Completed is set only on this path. This lets handlers tell a full result from
@@ -594,7 +598,7 @@ namespace AlraTo.Client.CLib_Operators
                 captureResult.RecordVersion = bioData.recordVersion;
                 captureResult.ServerMatchingKey = CALTANORConverter.GetString(bioData.smKey);
                 string temperatureData = CALTANORConverter.GetString(bioData.temperature);
-                captureResult.Temperature = string.IsNullOrEmpty(temperatureData) ? 0 : (float)Convert.ToDouble(temperatureData);
+                captureResult.Temperature = string.IsNullOrEmpty(temperatureData) ? 0 : (float)Convert.ToDouble(temperatureData, CultureInfo.InvariantCulture);
                 captureResult.TemperatureAlarm = CALTANORConverter.GetString(bioData.temperature_alarm);
                 captureResult.MaskDetection = CALTANORConverter.GetString(bioData.mask_alarm);
                 captureResult.Completed = true;
@@ -668,7 +672,7 @@ namespace AlraTo.Client.CLib_Operators
                 captureResult.RecordVersion = bioData.recordVersion;
                 captureResult.ServerMatchingKey = CALTANORConverter.GetString(bioData.smKey);
                 string temperatureData = CALTANORConverter.GetString(bioData.temperature);
-                captureResult.Temperature = string.IsNullOrEmpty(temperatureData) ? 0 : (float)Convert.ToDouble(temperatureData);
+                captureResult.Temperature = string.IsNullOrEmpty(temperatureData) ? 0 : (float)Convert.ToDouble(temperatureData, CultureInfo.InvariantCulture);
                 captureResult.TemperatureAlarm = CALTANORConverter.GetString(bioData.temperature_alarm);
                 captureResult.MaskDetection = CALTANORConverter.GetString(bioData.mask_alarm);
                 // Diameter is created only in version 3. In earlier versions it stays at the
@@ -747,7 +751,7 @@ namespace AlraTo.Client.CLib_Operators
             int counter = 0;
             int timeout_time = (int)timeout;
 
-            while(IsRunTimeout)
+            while(IsRunTimeout && TimeoutThread == Thread.CurrentThread)
             {
                 // The check runs before the increment, so it fires only once counter has passed
                 // timeout_time. With timeout 5, the event fires after about six one-second sleeps.
