@@ -267,7 +267,8 @@ namespace AlraTo.Client.CLib_Operators
         public void ReceivedDoorData(DOOR_STATUS_DATA ds)
         {
             // With no subscriber, the incoming data is dropped and no event arguments are built.
-            if (this.onDoorStatus == null)
+            var handler = this.onDoorStatus;
+            if (handler == null)
                 return;
             var arg = new DoorStatusEventArgs();
             arg.DoorStatus.Tamper = ds.tamper;
@@ -275,7 +276,7 @@ namespace AlraTo.Client.CLib_Operators
             arg.DoorStatus.RTE = ds.rte;
             arg.DoorStatus.DoorSensor = (DoorSensorStatus)ds.doorstatus;
             // The handler runs synchronously on whichever thread called ReceivedDoorData.
-            this.onDoorStatus(arg);
+            handler(arg);
         }
 
         /// <summary>
