@@ -69,7 +69,7 @@ namespace AlraTo.Client.CLib_Operators
             double totalTimeCount = 0.0;
             double timeOut = (double)timeout;
 
-            while (this.IsRunTimeout)
+            while (this.IsRunTimeout && this.TimeoutThread == System.Threading.Thread.CurrentThread)
             {
                 if (totalTimeCount > timeOut)
                 {
