@@ -36,12 +36,20 @@ namespace AlraTo.Client.CLib_Operators
                 DATABASE_DATA db = new DATABASE_DATA();
                 // Each page gets its own 10240000-byte native buffer for the Base64 text.
                 var dbFile = Marshal.AllocHGlobal(10240000);
-                db.File = dbFile;
+                string str;
+                try
+                {
+                    db.File = dbFile;
 
-                var ret = UMXPrevLib.umxc_downloadDB(PrevHandle, IPAddress, LockUID, page, ref db);
-                _lockingConnection.HandleException(ret);
+                    var ret = UMXPrevLib.umxc_downloadDB(PrevHandle, IPAddress, LockUID, page, ref db);
+                    _lockingConnection.HandleException(ret);
 
-                var str = Marshal.PtrToStringAnsi(db.File);
+                    str = Marshal.PtrToStringAnsi(db.File);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(dbFile);
+                }
           
                 // Each page arrives as Base64 text and is decoded before being appended.
                 var unSerialData = Convert.FromBase64String(str);
@@ -64,9 +72,16 @@ namespace AlraTo.Client.CLib_Operators
             var db = new DATABASE_DATA();
             // The device reads the upload from this path, passed as a native ANSI string.
             var filePath = Marshal.StringToHGlobalAnsi(path);
-            db.File = filePath;
-            var ret = UMXPrevLib.umxc_uploadDB(PrevHandle, IPAddress, LockUID, db);
-            _lockingConnection.HandleException(ret);
+            try
+            {
+                db.File = filePath;
+                var ret = UMXPrevLib.umxc_uploadDB(PrevHandle, IPAddress, LockUID, db);
+                _lockingConnection.HandleException(ret);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(filePath);
+            }
         }
 
         public Database ConvertToDatabase(DATABASE_DATA data)
