@@ -302,7 +302,7 @@ namespace AlraTo.Client
                                 {
                                     try
                                     {
-                                        accessEventLogEventArgs.Temperature = (float)Convert.ToDouble(resultInfoArray[1]);
+                                        accessEventLogEventArgs.Temperature = (float)Convert.ToDouble(resultInfoArray[1], System.Globalization.CultureInfo.InvariantCulture);
                                     }
                                     catch { }
                                 }

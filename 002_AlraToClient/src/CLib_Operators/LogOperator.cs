@@ -398,9 +398,8 @@ namespace AlraTo.Client.CLib_Operators
         /// </summary>
         public void ReceivedLogData(LOG_DATA log)
         {
-            // With no onMatchLog subscriber the method returns at once, so the access and device
-            // events are not raised either.
-            if (onMatchLog == null)
+            // With no subscriber to any of the three events the method returns at once.
+            if (onMatchLog == null && onAccessEventLog == null && onDeviceEventLog == null)
             {
                 return;
             }
@@ -449,7 +448,7 @@ namespace AlraTo.Client.CLib_Operators
 
                     if (reuseData.Length > 1)
                     {
-                        accessEventLogEventArgs.Temperature = (float)Convert.ToDouble(reuseData[1]);
+                        accessEventLogEventArgs.Temperature = (float)Convert.ToDouble(reuseData[1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -492,7 +491,10 @@ namespace AlraTo.Client.CLib_Operators
                     matchLogEventArgs.SubjectUID = null;
                 }
 
-                onMatchLog(matchLogEventArgs);
+                if (onMatchLog != null)
+                {
+                    onMatchLog(matchLogEventArgs);
+                }
 
                 #endregion
             }
