@@ -422,9 +422,8 @@ namespace AlraTo.Client.CLib_Operators
                 if (face.EnrolFaceFeature.FaceFeature != null)
                 {
                     point.faceFeature = new byte[8193];
-                    // Copies exactly 8193 bytes, so the source array must be at least that long or
-                    // BlockCopy throws.
-                    System.Buffer.BlockCopy(face.EnrolFaceFeature.FaceFeature, 0, point.faceFeature, 0, 8193);
+                    // Copies up to 8193 bytes; shorter features leave the remaining bytes zero.
+                    System.Buffer.BlockCopy(face.EnrolFaceFeature.FaceFeature, 0, point.faceFeature, 0, System.Math.Min(face.EnrolFaceFeature.FaceFeature.Length, 8193));
                 }
             }
 
