@@ -98,8 +98,8 @@ namespace AlraTo.Client
 
             FileInfo _fileInfo = new FileInfo(_filename);
             // The length is cast to int, so files of 2 GiB or more will not fit.
-            Int32 length = (int)_fileInfo.Length;
-            string fileLength = _fileInfo.Length.ToString();
+            Int32 length = _fileInfo.Exists ? (int)_fileInfo.Length : 0;
+            string fileLength = _fileInfo.Exists ? _fileInfo.Length.ToString() : "0";
 
             if (File.Exists(_filename))
             {
@@ -132,7 +132,7 @@ namespace AlraTo.Client
                         }
 
                         int readBytes = fileStream.Read(serializeBuffer, 0, byteSerialize);
-                        if (readBytes > 0)
+                        if (readBytes > 0 || !isContinue)
                         {
                             if (isContinue)
                             {
@@ -152,8 +152,8 @@ namespace AlraTo.Client
 
                             // Integer division. For a 3,000,000-byte file, length / 100 is 30,000,
                             // so after one chunk of 786,432 bytes progress is 786,432 / 30,000 =
-                            // 26 percent. A file under 100 bytes makes the divisor zero.
-                            int progressPercen = progressCount / (length / 100);
+                            // 26 percent. A file under 100 bytes counts as 100 percent at once.
+                            int progressPercen = length < 100 ? 100 : progressCount / (length / 100);
                             ProgressStatusEvent(progressPercen > 100 ? 100 : progressPercen);
 
                             if (isContinue == false)
