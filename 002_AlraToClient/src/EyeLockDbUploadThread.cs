@@ -162,7 +162,7 @@ namespace AlraTo.Client
                         }
 
                         int bytesRead = reader.Read(buf, 0, buf_size);
-                        if (bytesRead > 0)
+                        if (bytesRead > 0 || first == false)
                         {
                             // `first` is true for every full-size chunk, not only the opening one.
                             // It separates intermediate chunks from the final one.
