@@ -103,10 +103,9 @@ namespace AlraTo.Client
         {
             BackgroundWorker backgroundWorker = sender as BackgroundWorker;
 
-            // FileInfo.Length throws if the file is missing, so the later File.Exists check never
-            // sees a missing file.
+            // A missing file gives length 0, so the later File.Exists check ends with Cancel.
             FileInfo fi = new FileInfo(_filePath);
-            long fl = fi.Length;
+            long fl = fi.Exists ? fi.Length : 0;
             string FileName = fi.Name;
 
             if (File.Exists(_filePath))
@@ -133,7 +132,7 @@ namespace AlraTo.Client
                         _configOperations.StartUSBUpdateFW(_forceupgrade, length);
                     }
                     int post_value = 0;
-                    // Stays true for full chunks; set false once the remaining bytes are fewer
+                    // Stays true for full chunks; set false once the remaining bytes are no more
                     // than a chunk, which marks the final send.
                     bool FirstSend = true;
                     int ReadSize = (_configOperations.GetLockManager().GetCommType() == CommType.USB) ? USB_UPLOAD_BUFFER_SIZE : REST_UPLOAD_BUFFER_SIZE;
@@ -142,10 +141,10 @@ namespace AlraTo.Client
                     string ReStr = "";
                     while (!backgroundWorker.CancellationPending)
                     {
-                        // A file whose size is an exact multiple of the chunk size never takes the
-                        // final-send branch: the last full chunk goes as a normal send and the
-                        // next pass reads zero bytes.
-                        if (fl - post_value >= ReadSize)
+                        // The last chunk, whether full or partial, takes the final-send branch,
+                        // so a file whose size is an exact multiple of the chunk size also ends
+                        // with a final send.
+                        if (fl - post_value > ReadSize)
                             realReadSize = ReadSize;
                         else
                         {
@@ -228,9 +227,8 @@ namespace AlraTo.Client
 
                             post_value += realReadSize;
                             // Integer percentage of bytes sent. Example: 786432 of 2,000,000 bytes
-                            // gives 786432 / 20000 = 39. Files under 100 bytes make the divisor
-                            // zero and throw.
-                            int curr_Progress = (int)(post_value / (fl / 100));
+                            // gives 786432 / 20000 = 39. Files under 100 bytes count as 100 at once.
+                            int curr_Progress = fl < 100 ? 100 : (int)(post_value / (fl / 100));
                             // Rounding of fl / 100 down can push the ratio past 100, so it is
                             // capped.
                             if(curr_Progress > 100)
