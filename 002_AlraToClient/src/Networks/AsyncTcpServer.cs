@@ -40,7 +40,10 @@ namespace AlraTo.Client.Networks
     {
       var client = (TcpClient)o;
       int len = 1024;
-      var stream = client.GetStream();
+      NetworkStream stream = null;
+      try
+      {
+      stream = client.GetStream();
       var buffer = new byte[len];
 
       // A single read of at most 1024 bytes: longer messages are echoed only in part, and a read
@@ -52,9 +55,16 @@ namespace AlraTo.Client.Networks
 
         await stream.WriteAsync(buffer, 0, read).ConfigureAwait(false);
       }
+      }
+      catch (System.IO.IOException)
+      {
+      }
+      finally
+      {
       // cleanup
-      stream.Close();
+      if (stream != null) stream.Close();
       client.Close();
+      }
     }
 
   }
@@ -95,6 +105,8 @@ namespace AlraTo.Client.Networks
 
     private async static void PrograssTcpClient(TcpClient tcpClient)
     {
+      try
+      {
       using (var tcpStream = tcpClient.GetStream())
       {
         byte[] buffer = new byte[1024];
@@ -106,6 +118,15 @@ namespace AlraTo.Client.Networks
         var bytesToSend = System.Text.Encoding.UTF8.GetBytes("Hello: " + data);
         await tcpStream.WriteAsync(bytesToSend, 0, bytesToSend.Length);
         tcpStream.Close();
+      }
+      }
+      catch (System.IO.IOException e)
+      {
+        Console.WriteLine("IOException: {0}", e.Message);
+      }
+      finally
+      {
+        tcpClient.Close();
       }
     }
   }
