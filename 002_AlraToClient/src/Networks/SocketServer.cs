@@ -40,6 +40,10 @@ namespace AlraTo.Client.Networks
         /// Client socket.  
         /// </summary>  
         public Socket workSocket = null;
+        /// <summary>  
+        /// Decoder that keeps partial characters between reads.  
+        /// </summary>  
+        public Decoder decoder = Encoding.UTF8.GetDecoder();
     }
 
     public class SocketServer
@@ -118,12 +122,15 @@ namespace AlraTo.Client.Networks
             Socket handler = state.workSocket;
 
             int bytesRead = handler.EndReceive(ar);
-            // A zero count means the peer closed its side, and no further receive is posted.
+            // A zero count means the peer closed its side, so no further receive is posted and the
+            // socket is closed.
             if (bytesRead > 0)
             {
                 // Text accumulates in sb across reads, so the marker is found even when it arrives
                 // split over two chunks.
-                state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+                char[] chars = new char[state.decoder.GetCharCount(state.buffer, 0, bytesRead)];
+                int charCount = state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                state.sb.Append(chars, 0, charCount);
 
                 content = state.sb.ToString();
                 if (content.IndexOf("<EOF>") > -1)
@@ -141,6 +148,10 @@ namespace AlraTo.Client.Networks
                     // Not all data received. Get more.
                     handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
                 }
+            }
+            else
+            {
+                handler.Close();
             }
         }
 
