@@ -3,6 +3,7 @@ using AlraTo.Client.Packets;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 namespace AlraTo.Client.Operators
 {
@@ -624,8 +625,8 @@ namespace AlraTo.Client.Operators
             completed.ErrorMessage = biometricData.ErrorMessage;
             completed.RecordVersion = biometricData.RecordVersion;
 
-            // An empty temperature becomes 0. Parsing uses the current culture.
-            completed.Temperature = string.IsNullOrEmpty(biometricData.Temperature) ? 0 : (float)Convert.ToDouble(biometricData.Temperature);
+            // An empty temperature becomes 0. Parsing uses the invariant culture.
+            completed.Temperature = string.IsNullOrEmpty(biometricData.Temperature) ? 0 : (float)Convert.ToDouble(biometricData.Temperature, CultureInfo.InvariantCulture);
             completed.TemperatureAlarm = biometricData.TemperatureAlarm;
             completed.MaskDetection = biometricData.MaskDetection;
 
@@ -672,7 +673,7 @@ namespace AlraTo.Client.Operators
         }
 
         /// <summary>
-        /// Returns null for empty or undecodable data. The stream is disposed after FromStream.
+        /// Returns null for empty or undecodable data. The stream stays open for the life of the image.
         /// </summary>
         private Image generateImageFromByteArr(byte[] arr)
         {
@@ -683,10 +684,8 @@ namespace AlraTo.Client.Operators
 
                 try
                 {
-                    using (MemoryStream ms = new MemoryStream(arr))
-                    {
-                        return Image.FromStream(ms);
-                    }
+                    MemoryStream ms = new MemoryStream(arr);
+                    return Image.FromStream(ms);
                 }
                 catch
                 {
