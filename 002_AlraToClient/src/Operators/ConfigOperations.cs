@@ -140,9 +140,9 @@ namespace AlraTo.Client.Operators
             }
             catch (UsbConditionException e)
             {
-                // The USB path here matches 417 while the network path above matches 404, so the
-                // same missing title reports through different codes depending on transport.
-                if (e.Message.Contains("417"))
+                // The USB path here matches 404 like the network path above, so the same missing
+                // title reports through the same code on either transport.
+                if (e.Message.Contains("404"))
                 {
                     throw new DeviceInvalidOperationException("Config string value with title \"" + title + "\" does not exist");
                 }
@@ -188,7 +188,7 @@ namespace AlraTo.Client.Operators
             }
             catch (UsbConditionException e)
             {
-                // Unlike GetConfigString, the USB path for ints matches 404, not 417.
+                // As in GetConfigString, the USB path for ints matches 404.
                 if (e.Message.Contains("404"))
                 {
                     throw new DeviceInvalidOperationException("Config int value with title \"" + title + "\" does not exist");
