@@ -37,7 +37,7 @@ namespace AlraTo.Client.Operators
                         {
                             result.Add(ConvertFaceData(face));
                         }
-                        hasMore = data.HasMore;
+                        hasMore = data.HasMore && data.Items.Any();
                         page++;
                     }
                     else
@@ -275,6 +275,7 @@ namespace AlraTo.Client.Operators
                 FaceRightEyeX = faceData.FaceRightEyeX,
                 FaceRoll = (float)faceData.FaceRoll,
                 FaceScore = (float)faceData.FaceScore,
+                FaceLEDState = faceData.FaceLEDState,
                 EnrolFaceFeature = CreateEnrolFaceFeature(faceData.FaceFeature),
                 FaceAlgoVersion = faceData.FaceAlgoVersion
             };
