@@ -179,7 +179,7 @@ namespace AlraTo.Client.Operators
 
                     // Example: fromId 10, toId -1, All gives GetLogsFromID, which returns entries
                     // from id 10 onward.
-                    if (fromId >= 0 && toId < 0 && type == LogEventType.All)
+                    if (fromId >= 0 && toId <= 0 && type == LogEventType.All)
                     {
                         logEntries = _umxLockingConnection.Client.GetLogsFromID(_umxLockingConnection.LockUID, page, fromId);
                     }
@@ -187,11 +187,11 @@ namespace AlraTo.Client.Operators
                     {
                         logEntries = _umxLockingConnection.Client.GetLogsToID(_umxLockingConnection.LockUID, page, toId);
                     }
-                    else if (fromId < 0 && toId < 0 && type != LogEventType.All)
+                    else if (fromId < 0 && toId <= 0 && type != LogEventType.All)
                     {
                         logEntries = _umxLockingConnection.Client.GetLogsByType(_umxLockingConnection.LockUID, page, type.ToString());
                     }
-                    else if (fromId >= 0 && toId < 0 && type != LogEventType.All)
+                    else if (fromId >= 0 && toId <= 0 && type != LogEventType.All)
                     {
                         logEntries = _umxLockingConnection.Client.GetLogsByTypeFromID(_umxLockingConnection.LockUID, page, fromId, type.ToString());
                     }
@@ -209,7 +209,7 @@ namespace AlraTo.Client.Operators
                     }
                     else
                     {
-                        logEntries = _umxLockingConnection.Client.GetLogsByTypeFromToID(_umxLockingConnection.LockUID, page, fromId, toId, type.ToString());
+                        logEntries = _umxLockingConnection.Client.GetLogsByPage(_umxLockingConnection.LockUID, page);
                     }
 
                     if (logEntries != null && logEntries.Items != null)
@@ -624,8 +624,11 @@ namespace AlraTo.Client.Operators
                     using (var ms = new MemoryStream(bytesFace))
                     {
                         // Image.FromStream needs its stream left open for the life of the image.
-                        // Disposing it here relies on what the image does with that data.
-                        log.MatchedFaceImage = Image.FromStream(ms);
+                        // The image is copied into a new Bitmap so the stream can be disposed here.
+                        using (var img = Image.FromStream(ms))
+                        {
+                            log.MatchedFaceImage = new Bitmap(img);
+                        }
                     }
                 }
                 catch (Exception)
