@@ -112,8 +112,11 @@ namespace AlraTo.Client.Operators {
 
                 CheckConnection();
 
-                // Unlike the uuid lookup, this reply goes straight into conversion.
+                // As in the uuid lookup, a null reply is passed on as null rather than converted.
                 UserInfoData responseData = _umxLockingConnection.Client.GetUserInfoByCard(_umxLockingConnection.LockUID, card);
+
+                if (responseData == null)
+                    return null;
 
                 result = ConvertUserInfoData(responseData);
 
