@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 namespace AlraTo.Client.Packets
 {
     // Device Method Info
+    [DataContract]
     public class DeviceOperationMode
     {
         [DataMember( Name = "op_mode" )]
