@@ -44,15 +44,24 @@ namespace AlraTo.Client
             var address = IPAddress.Any;
             var endpoint = new IPEndPoint(address, port);
             _server = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            _server.Bind(endpoint);
-            _server.Listen(20);
-
-            if (_thread == null)
+            try
             {
-                _thread = new Thread(Recieve);
+                _server.Bind(endpoint);
+                _server.Listen(20);
+            }
+            catch
+            {
+                _server.Close();
+                _server = null;
+                throw;
             }
 
-            _thread.Start();
+            _isRun = true;
+            if (_thread == null || !_thread.IsAlive)
+            {
+                _thread = new Thread(Recieve);
+                _thread.Start();
+            }
       
             return true;
         }
@@ -114,8 +123,6 @@ namespace AlraTo.Client
 
                     if (!String.IsNullOrEmpty(content))
                     {
-                        SendResponse(recieveSocket);
-
                         var Data = content.Split("\r\n".ToCharArray());
                         if (Data[0] == "POST /Auth HTTP/1.1")
                         {
@@ -194,6 +201,8 @@ namespace AlraTo.Client
                             if (onPushCaptureData != null)
                                 onPushCaptureData(args);
                         }
+
+                        SendResponse(recieveSocket);
                     }
                     else
                     {
@@ -206,6 +215,11 @@ namespace AlraTo.Client
                 catch (Exception e)
                 {
                     System.Console.WriteLine(e.Message);
+                }
+                finally
+                {
+                    if (recieveSocket != null)
+                        recieveSocket.Close();
                 }
             }
         }
@@ -307,10 +321,10 @@ namespace AlraTo.Client
             int dstIdx = 0;
             for (int i = 0; i < height; i++)
             {
-                for (int j = 4; j < width; j++)
+                for (int j = 0; j < width; j++)
                 {
                     srcIdx = i * srcInfo.Stride + j * 4;
-                    dstIdx = i * srcInfo.Stride + (width - j) * 4;
+                    dstIdx = i * srcInfo.Stride + (width - 1 - j) * 4;
                     for (int k = 0; k < 3; k++)
                     {
                         dstBuf[dstIdx + k] = srcBuf[srcIdx + k];
