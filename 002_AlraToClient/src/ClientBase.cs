@@ -1670,6 +1670,7 @@ namespace AlraTo.Client
 							*pnPixel = baryArr8bppBmp[1078 + nOriginalImageWidth + iIndex6];
 							pnPixel++;
 						}
+						pnPixel += objBitmapData.Stride - Width;
 					}
 
 					objBitmap.UnlockBits(objBitmapData);
@@ -1706,6 +1707,7 @@ namespace AlraTo.Client
 							*pnPixel = baryArr24bppBmp[54 + nOriginalImageWidth + iIndex6];
 							pnPixel++;
 						}
+						pnPixel += objBitmapData.Stride - Width * 3;
 					}
 					objBitmap.UnlockBits(objBitmapData);
 					return objBitmap;

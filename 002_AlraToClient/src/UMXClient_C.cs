@@ -802,6 +802,7 @@ namespace AlraTo.Client
 									_onExceptionOccurred(caltanorEx);
 								}
 
+								Disconnect();
 								throw new Exception("The firmware version is old version. (Heart beat)");
 							}
 
@@ -930,7 +931,8 @@ namespace AlraTo.Client
 				_deviceStatusMonitorThread.DeviceStatus += new DeviceStatusMonitorThread.DeviceStatusEventHandler(_deviceStatusMonitorThread_DeviceStatus);
 			}
 
-			_deviceStatusMonitorThread.RunWorkerAsync();
+			if (!_deviceStatusMonitorThread.IsBusy)
+				_deviceStatusMonitorThread.RunWorkerAsync();
 		}
 
 		void _deviceStatusMonitorThread_DeviceStatus(DeviceStatusEventArgs deviceStatusEventArgs)
@@ -976,11 +978,13 @@ namespace AlraTo.Client
 			{
                 IniFileManager conFile = new IniFileManager("\\CALTANORConfig.ini");
                 
-                int slaveModeTime = 0;
+                int slaveModeTime = _heartBeatSlaveModeTimeout;
 				if (File.Exists(conFile.Path))
 				{
-					slaveModeTime = conFile.ReadInt("Launcher", "slave_mode_timeout");
-					interval = conFile.ReadInt("PollingTime", "HeartBeat");
+					if (slaveModeTime <= 0)
+						slaveModeTime = conFile.ReadInt("Launcher", "slave_mode_timeout");
+					if (interval < 1)
+						interval = conFile.ReadInt("PollingTime", "HeartBeat");
 				}
 
 				if (slaveModeTime <= 0)
@@ -1876,6 +1880,7 @@ namespace AlraTo.Client
 								*pnPixel = baryArr8bppBmp[1078 + nOriginalImageWidth + iIndex6];
 								pnPixel++;
 							}
+							pnPixel += objBitmapData.Stride - Width;
 						}
 
 						objBitmap.UnlockBits(objBitmapData);
@@ -1914,6 +1919,7 @@ namespace AlraTo.Client
 								*pnPixel = baryArr24bppBmp[54 + nOriginalImageWidth + iIndex6];
 								pnPixel++;
 							}
+							pnPixel += objBitmapData.Stride - Width * 3;
 						}
 						objBitmap.UnlockBits(objBitmapData);
 						return objBitmap;
@@ -2271,6 +2277,7 @@ namespace AlraTo.Client
 			}
 			_lockingConnection.LockUID = lock_uid;
 			_lockingConnection.LockState = Enums.LockState.Locked;
+			InitOperator();
 		}
 		#endregion
 		#region Discovery Module
@@ -2331,13 +2338,13 @@ namespace AlraTo.Client
 						{
 							if (_onFwUploadError != null)
 							{
-								if ((int)event_msg.retData == 1)
+								if (event_msg.ret == 1)
 								{
 									cbint.Exception = new System.IO.FileNotFoundException();
 									_onFwUploadError(cbint);
 								}
 								else {
-									cbint.Exception = new Exception(string.Format("Fail ({0})", event_msg.retData));
+									cbint.Exception = new Exception(string.Format("Fail ({0})", event_msg.ret));
 									_onFwUploadError(cbint);
 								}
 							}
@@ -2361,13 +2368,13 @@ namespace AlraTo.Client
 						{
 							if (_onDbUploadError != null)
 							{
-								if ((int)event_msg.retData == 1)
+								if (event_msg.ret == 1)
 								{
 									cbint.Exception = new System.IO.FileNotFoundException();
 									_onDbUploadError(cbint);
 								}
 								else {
-									cbint.Exception = new Exception(string.Format("Fail ({0})", event_msg.retData));
+									cbint.Exception = new Exception(string.Format("Fail ({0})", event_msg.ret));
 									_onDbUploadError(cbint);
 								}
 							}
