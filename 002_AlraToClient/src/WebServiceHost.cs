@@ -28,13 +28,14 @@ namespace AlraTo.Client
         }
 
         /// <summary>
-        /// UploadFile and Commute have no OperationContract attribute, so WCF does not expose them
-        /// as operations.
+        /// Commute has no OperationContract attribute, so WCF does not expose it
+        /// as an operation.
         /// </summary>
         [ServiceContract]
         public interface IReceiveData
         {
             // http://localhost:9999/iris-api/ef45/UploadFile/test.txt
+            [OperationContract()]
             [WebInvoke(UriTemplate = "UploadFile/{fileName}")]
             void UploadFile(string fileName, Stream fileContents);
 
