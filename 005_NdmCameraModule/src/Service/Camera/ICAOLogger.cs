@@ -191,7 +191,7 @@ namespace NdmCameraModule.Service.Camera
                     {
                         try
                         {
-                            res.Add(new KeyValuePair<string, object>(tokens[0], float.Parse(tokens[1])));
+                            res.Add(new KeyValuePair<string, object>(tokens[0], float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture)));
                         }
                         catch (Exception e)
                         {
