@@ -123,6 +123,14 @@ namespace NdmCameraModule.Service.Camera
 
             if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
+                if (e.Action == NotifyCollectionChangedAction.Replace && e.OldItems != null)
+                {
+                    foreach (NLAttributes f in e.OldItems.OfType<NLAttributes>())
+                    {
+                        if (_faceRectangles.Remove(f))
+                            f.PropertyChanged -= FaceObject_PropertyChanged;
+                    }
+                }
                 if (e.NewItems != null)
                 {
                     foreach (NLAttributes f in e.NewItems.OfType<NLAttributes>())
@@ -231,7 +239,7 @@ namespace NdmCameraModule.Service.Camera
                     _camera.NFaceView_OnResultAvailable(objName, new BiometricResultEventArgs()
                     {
                         Result = BiometricResult.BiometricNotDetected,
-                        Attribute = (e.PropertyName, Enum.GetValues(typeof(NIcaoWarnings)).OfType<NIcaoWarnings>().Where(v => (v & attribs.IcaoWarnings) == v).Select(x => x.ToString()).ToList())
+                        Attribute = (e.PropertyName, Enum.GetValues(typeof(NIcaoWarnings)).OfType<NIcaoWarnings>().Where(v => (v & attribs.IcaoWarnings) == v && (v != 0 || attribs.IcaoWarnings == 0)).Select(x => x.ToString()).ToList())
                     });
                 }
                 else if (_icaoRelatedAttributes.Contains(e.PropertyName))

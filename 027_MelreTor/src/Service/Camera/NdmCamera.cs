@@ -610,6 +610,14 @@ namespace MelreTor.Service.Camera
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add ||
                      e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
             {
+                if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace && e.OldItems != null)
+                {
+                    foreach (var item in e.OldItems)
+                    {
+                        ((NLAttributes)item).PropertyChanged -= FaceObject_PropertyChanged;
+                        _faceAttributes.Remove((NLAttributes)item);
+                    }
+                }
                 if (e.NewItems != null)
                 {
                     foreach (var item in e.NewItems)
@@ -643,7 +651,7 @@ namespace MelreTor.Service.Camera
             var value = typeof(NLAttributes).GetProperty(e.PropertyName)?.GetValue(face);
             if (value is NLivenessAction || value is NIcaoWarnings)
             {
-                value = Enum.GetValues(value.GetType()).Cast<Enum>().Where(((Enum)value).HasFlag).Select(x => x.ToString()).ToList();
+                value = Enum.GetValues(value.GetType()).Cast<Enum>().Where(x => ((Enum)value).HasFlag(x) && (Convert.ToInt64(x) != 0 || Convert.ToInt64(value) == 0)).Select(x => x.ToString()).ToList();
             }
             else if (value == null && Enum.TryParse(e.PropertyName, out NBiometricAttributeId attributeId))
             {
