@@ -76,6 +76,7 @@ namespace Licensing.ViewModels
         private async void RefreshDiagnosticsAsync()
         {
             if (IsBusy) return;
+            IsBusy = true;
             await Task.Run(() => RefreshDiagnosticsImpl());
         }
 
@@ -272,8 +273,9 @@ namespace Licensing.ViewModels
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            if (string.IsNullOrEmpty(DiagnosticText))
+            if (string.IsNullOrEmpty(DiagnosticText) && !IsBusy)
             {
+                IsBusy = true;
                 Task.Run(() => RefreshDiagnosticsImpl());
             }
         }
