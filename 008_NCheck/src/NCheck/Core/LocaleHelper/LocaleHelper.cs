@@ -73,7 +73,7 @@ namespace NCheck.Core.LocaleHelper
                 {
                     var supportedLangs = new List<SupportedLanguage>();
                     supportedLangs.Add(DefaultLanguage);
-                    supportedLangs.Add(new SupportedLanguage() { Language = "Chinese", DisplayText = "中国人", Culture = "zh", Code = "CN", Tag1 = "zh-CN", Tag2 = "zh-_CN" });
+                    supportedLangs.Add(new SupportedLanguage() { Language = "Chinese", DisplayText = "中国人", Culture = "zh", Code = "CN", Tag1 = "zh-CN", Tag2 = "zh_CN" });
                     supportedLangs.Add(new SupportedLanguage() { Language = "Thai", DisplayText = "ไทย", Culture = "th", Code = "TH", Tag1 = "th-TH", Tag2 = "th_TH" });
                     supportedLangs.Add(new SupportedLanguage() { Language = "Spanish", DisplayText = "Española", Culture = "es", Code = "ES", Tag1 = "es-ES", Tag2 = "es_ES" });
                     supportedLangs.Add(new SupportedLanguage() { Language = "French", DisplayText = "Français", Culture = "fr", Code = "FR", Tag1 = "fr-FR", Tag2 = "fr_FR" });
@@ -198,6 +198,8 @@ namespace NCheck.Core.LocaleHelper
                         currentUICulture = SupportedLanguage.DefaultLanguage.Culture;
                         rootKey.SetValue(ApplicationConfig.REGISTRY_LANGUAGE_KEY, SupportedLanguage.DefaultLanguage.Culture, RegistryValueKind.String);
                     }
+
+                    rootKey.Close();
                 }
             }
             catch (Exception)
