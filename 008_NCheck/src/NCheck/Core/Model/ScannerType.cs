@@ -43,7 +43,6 @@ namespace NCheck.Core.Model
     {
         public StopBitsList()
         {
-            Add(new System.Collections.Generic.KeyValuePair<System.IO.Ports.StopBits, string>(System.IO.Ports.StopBits.None, "None"));
             Add(new System.Collections.Generic.KeyValuePair<System.IO.Ports.StopBits, string>(System.IO.Ports.StopBits.One, "1"));
             Add(new System.Collections.Generic.KeyValuePair<System.IO.Ports.StopBits, string>(System.IO.Ports.StopBits.Two, "2"));
             Add(new System.Collections.Generic.KeyValuePair<System.IO.Ports.StopBits, string>(System.IO.Ports.StopBits.OnePointFive, "1.5"));
