@@ -278,7 +278,7 @@ namespace NCheck.Core.Reports
                 var row_height = Calculate_DesiredHeight(Build_TableRow(item));
                 // The test uses >=, so a row that exactly fills the remaining space moves to the
                 // next page.
-                if (pageHeightSum + row_height >= pageHeight)
+                if (allRowHeights.Count > 0 && pageHeightSum + row_height >= pageHeight)
                 {
                     // The row that breaks the page opens the new one, so the running sum restarts
                     // at its height rather than at 0.
@@ -356,9 +356,9 @@ namespace NCheck.Core.Reports
                     {
                         m_is_group = false;
 
-                        // Without groups the underlying source collection is enumerated directly,
-                        // so items come in source order.
-                        var enumerator = itemsSource.SourceCollection.GetEnumerator();
+                        // Without groups the view itself is enumerated, so items come in the
+                        // same sorted and filtered order that was measured.
+                        var enumerator = itemsSource.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
                             newList.Add(enumerator.Current);
@@ -372,9 +372,9 @@ namespace NCheck.Core.Reports
             {
                 int pageCounter = 1;
                 // pageNumber is zero-based and indexes pageIndexes directly.
-                int pageStart = pageIndexes[pageNumber];
+                int pageStart = ToListIndex(newList, pageIndexes[pageNumber]);
                 // The last page runs to the end of the flattened list.
-                int pageEnd = pageIndexes.Count > pageNumber + 1 ? pageIndexes[pageNumber + 1] : newList.Count;
+                int pageEnd = pageIndexes.Count > pageNumber + 1 ? ToListIndex(newList, pageIndexes[pageNumber + 1]) : newList.Count;
 
                 //Build the DataGrid rows for the current page
                 Grid CellsGrid = Handle_TableHeader() as Grid;
@@ -618,6 +618,10 @@ namespace NCheck.Core.Reports
 
             ColumnDefinition columnHalf = new ColumnDefinition();
             columnHalf.Width = new GridLength(.5, GridUnitType.Star);
+            tablePageNumberBar.ColumnDefinitions.Add(columnHalf);
+            ColumnDefinition columnOtherHalf = new ColumnDefinition();
+            columnOtherHalf.Width = new GridLength(.5, GridUnitType.Star);
+            tablePageNumberBar.ColumnDefinitions.Add(columnOtherHalf);
 
             //Print date  
             TextBlock tb_PrintDate = new TextBlock();
@@ -643,7 +647,7 @@ namespace NCheck.Core.Reports
 
             // pageNumber arrives 1-based from CreateDocumentPage; PageCount is read at call time,
             // so the measuring call made during pagination sees 0.
-            tb_PageNumber.Text = "Page" + pageNumber.ToString() + " of " + PageCount.ToString();
+            tb_PageNumber.Text = "Page " + pageNumber.ToString() + " of " + PageCount.ToString();
 
             tb_PageNumber.SetValue(Grid.ColumnProperty, 1);
 
@@ -688,7 +692,7 @@ namespace NCheck.Core.Reports
                         if (Build_Row(cellsHeader, column, item, col, col, 0) == true)
                         {
                             // Only columns that Build_Row placed advance the index, so both the
-                            // item's field position and its grid column count visible columns
+                            // fallback field position and the grid column count visible columns
                             // only.
                             col++;
                         }
@@ -785,7 +789,7 @@ namespace NCheck.Core.Reports
                 // width: for example 140 of 700 gives 0.2*. Only the ratios between columns
                 // matter, since star columns share the whole grid width.
                 columnSize = col.ActualWidth / (PageSize.Width - (PageMargin.Left + PageMargin.Right));
-                columnHeader = col.Header.ToString();
+                columnHeader = Convert.ToString(col.Header);
             }
             else if (obj is GridViewColumn)
             {
@@ -796,7 +800,7 @@ namespace NCheck.Core.Reports
                     return false;
 
                 columnSize = (col.ActualWidth / (PageSize.Width - (PageMargin.Left + PageMargin.Right)));
-                columnHeader = col.Header.ToString();
+                columnHeader = Convert.ToString(col.Header);
             }
             else
             {
@@ -838,8 +842,9 @@ namespace NCheck.Core.Reports
         /// <returns></returns>
         private bool Build_Row(Grid rowContainer, DependencyObject obj, object item, int index, int finalCol, int rowCount, bool is_group = false)
         {
-            // index is the visible-column position used to read the DataRowView field, finalCol is
-            // the grid column the cell goes in, and rowCount is the grid row.
+            // index is the visible-column position used to read the DataRowView field when no
+            // bound field is found, finalCol is the grid column the cell goes in, and rowCount is
+            // the grid row.
             if (obj is DataGridColumn)
             {
                 if ((obj as DataGridColumn).Visibility != Visibility.Visible)
@@ -869,13 +874,16 @@ namespace NCheck.Core.Reports
                         textCell.TextWrapping = TextWrapping.Wrap;
                     else
                         textCell.TextTrimming = TextTrimming.CharacterEllipsis;
-                    // Text cells show data only for DataRowView items, reading the field by
-                    // position; any other item, a row with too few fields or a null field gives an
+                    // Text cells show data only for DataRowView items, reading the field named by
+                    // the column binding, or by position when the binding names no field of the
+                    // table; any other item, a row with too few fields or a null field gives an
                     // empty cell.
                     var row_view = item as System.Data.DataRowView;
-                    if (row_view != null && row_view.Row.ItemArray.Length > index && row_view.Row[index] != null)
+                    var field = ((obj as DataGridTextColumn).Binding as Binding)?.Path?.Path;
+                    int field_index = row_view != null && field != null && row_view.Row.Table.Columns.Contains(field) ? row_view.Row.Table.Columns.IndexOf(field) : index;
+                    if (row_view != null && row_view.Row.ItemArray.Length > field_index && row_view.Row[field_index] != null)
                     {
-                        textCell.Text = row_view.Row[index].ToString();
+                        textCell.Text = row_view.Row[field_index].ToString();
                     }
                     else
                     {
@@ -981,6 +989,25 @@ namespace NCheck.Core.Reports
             RowDefinition rowDefinition = new RowDefinition();
             rowDefinition.Height = length;
             grid.RowDefinitions.Add(rowDefinition);
+        }
+        private static int ToListIndex(ArrayList list, int itemIndex)
+        {
+            // Maps an item position to its place in the flattened list, keeping the group
+            // headers that directly precede the item with it.
+            int items = 0;
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i] is CollectionViewGroup)
+                    continue;
+                if (items == itemIndex)
+                {
+                    while (i > 0 && list[i - 1] is CollectionViewGroup)
+                        i--;
+                    return i;
+                }
+                items++;
+            }
+            return list.Count;
         }
         /// <summary>
         /// Creates a DocumentPage from a WPF Element, which is used to determine the page size.
