@@ -49,7 +49,7 @@ namespace NCheck.Core.Util
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
@@ -78,7 +78,7 @@ namespace NCheck.Core.Util
                 }
                 catch (Exception ex)
                 {
-                    config = new CommonAppData();
+                    throw;
                 }
             }
             else
