@@ -45,7 +45,7 @@ namespace NCheck.Core.Util
             }
 
             string diagnosticFile = Path.Combine(specialFolderbase, "Diagnostic_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".zip");
-            using (var compressedFileStream = new FileStream(diagnosticFile, FileMode.OpenOrCreate))
+            using (var compressedFileStream = new FileStream(diagnosticFile, FileMode.Create))
             {
                 using (var zipArchive = new ZipArchive(compressedFileStream, ZipArchiveMode.Create))
                 {
@@ -437,7 +437,10 @@ namespace NCheck.Core.Util
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetJavaVersion()
         {
-            return Registry.LocalMachine.OpenSubKey(@"SOFTWARE\JavaSoft\Java Runtime Environment").GetValue("CurrentVersion").ToString();
+            using (RegistryKey javaKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\JavaSoft\Java Runtime Environment"))
+            {
+                return javaKey.GetValue("CurrentVersion").ToString();
+            }
         }
 
         /// <summary>   Gets public ip address. </summary>
@@ -520,7 +523,7 @@ namespace NCheck.Core.Util
                     case 0:
                         os = "95";
                         break;
-                    case 10 when ver.Revision.ToString() == "2222A":
+                    case 10 when ver.Build == 2222:
                         os = "98SE";
                         break;
                     case 10:
@@ -545,7 +548,10 @@ namespace NCheck.Core.Util
                         os = ver.Minor == 0 ? "2000" : "XP";
                         break;
                     case 6:
-                        os = ver.Minor == 0 ? "Vista" : "7";
+                        os = ver.Minor == 0 ? "Vista" : ver.Minor == 1 ? "7" : ver.Minor == 2 ? "8" : "8.1";
+                        break;
+                    case 10:
+                        os = "10";
                         break;
                 }
             }
@@ -564,10 +570,12 @@ namespace NCheck.Core.Util
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetProcessorInfo()
         {
-            var processorKey = Registry.LocalMachine.OpenSubKey(@"Hardware\Description\System\CentralProcessor\0", RegistryKeyPermissionCheck.ReadSubTree);
-            if (processorKey != null && processorKey.GetValue("ProcessorNameString") != null)
+            using (var processorKey = Registry.LocalMachine.OpenSubKey(@"Hardware\Description\System\CentralProcessor\0", RegistryKeyPermissionCheck.ReadSubTree))
             {
-                return processorKey.GetValue("ProcessorNameString").ToString();
+                if (processorKey != null && processorKey.GetValue("ProcessorNameString") != null)
+                {
+                    return processorKey.GetValue("ProcessorNameString").ToString();
+                }
             }
 
             return null;
@@ -580,7 +588,8 @@ namespace NCheck.Core.Util
         {
             StringBuilder sb = new StringBuilder();
             List<string> netFrameWorkList = new List<string>();
-            using (RegistryKey ndpKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
+            using (RegistryKey baseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
+            using (RegistryKey ndpKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
             {
                 foreach (string versionKeyName in ndpKey.GetSubKeyNames())
                 {
@@ -631,8 +640,12 @@ namespace NCheck.Core.Util
                                         netFrameWorkList.Add("  " + subKeyName + "  " + name);
                                     }
                                 }
+
+                                subKey.Dispose();
                             }
                         }
+
+                        versionKey.Dispose();
                     }
                 }
             }
