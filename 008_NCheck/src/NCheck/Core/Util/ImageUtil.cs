@@ -50,11 +50,14 @@ namespace NCheck.Core.Util
                 graph.Clear(Color.White);
                 if (clipCircle)
                 {
-                    System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
-                    path.AddEllipse(canvasWidth / 5, canvasHeight / 5, (canvasWidth / 5) * 3, (canvasHeight / 5) * 3);
-                    graph.SetClip(path);
+                    using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
+                    {
+                        path.AddEllipse(canvasWidth / 5, canvasHeight / 5, (canvasWidth / 5) * 3, (canvasHeight / 5) * 3);
+                        graph.SetClip(path);
+                    }
                 }
                 graph.DrawImage(bmpimg, posX, posY, newWidth, newHeight);
+                graph.Dispose();
                 return (resizedImage);
             }
             catch (Exception)
