@@ -120,6 +120,10 @@ namespace NCheck.Core.Util
                     m.ReleaseMutex();
                     return null;
                 }
+                finally
+                {
+                    m.Dispose();
+                }
             }
             catch (FileNotFoundException)
             {
