@@ -20,7 +20,7 @@ namespace NCheck.Core.Util
         {
             try
             {
-                return TimeSpan.FromSeconds((long)reader.Value);
+                return TimeSpan.FromSeconds(Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture));
             }
             catch (Exception)
             {
