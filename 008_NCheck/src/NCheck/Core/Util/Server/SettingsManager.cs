@@ -37,7 +37,7 @@ namespace NCheck.Core.Util.Server
         public ServerSettings ServerSettings { get => _serverSettings; set => SetProperty(ref _serverSettings, value); }
         public ServerSettings CurrentServerSettings { get => _currentServerSettings; set => SetProperty(ref _currentServerSettings, value); }
         public ObservableCollection<String> CertificateList { get => _certificateList; set => SetProperty(ref _certificateList, value); }
-        public ObservableCollection<DatabaseSetting> DatabaseList { get => _databaseList; set => _databaseList = value; }
+        public ObservableCollection<DatabaseSetting> DatabaseList { get => _databaseList; set => SetProperty(ref _databaseList, value); }
         public DatabaseSetting SelectedDatabase { get => _selectedDatabase; set => SetProperty(ref _selectedDatabase, value); }
         public DatabaseSetting CurrentDatabase { get => _currentDatabase; set => SetProperty(ref _currentDatabase, value); }
 
@@ -271,9 +271,11 @@ namespace NCheck.Core.Util.Server
             var success = true;
             try
             {
-                var appParameters = LoadAppParameters();
+                var appParameters = LoadAppParameters() ?? new Dictionary<string, string>();
 
-                var changed = !ServerSettings.Port.ToString().Equals(appParameters["-Dncheck.port"]);
+                string oldPort;
+                appParameters.TryGetValue("-Dncheck.port", out oldPort);
+                var changed = !ServerSettings.Port.ToString().Equals(oldPort);
 
                 appParameters["-Dncheck.port"] = ServerSettings.Port.ToString();
                 appParameters["-Dncheck.keystore"] = ServerSettings.KeystoreFile;
