@@ -154,7 +154,7 @@ namespace Refit.Implementation
             {
                 var ______arguments = new object[] { person };
                 var this_ = this;
-                var ______func = this_.requestBuilder.BuildRestResultFuncForMethod("updatePerson", ______typeParameters66);
+                var ______func = this_.requestBuilder.BuildRestResultFuncForMethod("updatePerson", new global::System.Type[] { typeof(global::NCheck.Core.Model.Person) });
                 try
                 {
                     return await ((global::System.Threading.Tasks.Task<global::NCheck.Core.Model.NCheckResponse<global::NCheck.Core.Model.Person>>)______func(this_.Client, ______arguments)).ConfigureAwait(false);
