@@ -181,7 +181,7 @@ namespace Refit.Implementation
                 global::NCheck.Core.Model.EventIdData eventIdData)
             {
                 var ______arguments = new object[] { id, eventIdData };
-                var ______func = requestBuilder.BuildRestResultFuncForMethod("recordEventlog1", ______typeParameters48);
+                var ______func = requestBuilder.BuildRestResultFuncForMethod("setEventlogIdData", new global::System.Type[] { typeof(long), typeof(global::NCheck.Core.Model.EventIdData) });
 
                 try
                 {
