@@ -182,7 +182,7 @@ namespace NCheck.Core.Reports
 		{
 			if (value == null)
 				return "";
-			if (value is Nullable && ((INullable)value).IsNull)
+			if (value is INullable && ((INullable)value).IsNull)
 				return "";
 			if (value is DateTime)
 			{
@@ -196,7 +196,7 @@ namespace NCheck.Core.Reports
 			}
 
 			string output = value.ToString();
-			if (output.Contains(",") || output.Contains("\""))
+			if (output.Contains(",") || output.Contains("\"") || output.Contains("\n") || output.Contains("\r"))
 				output = '"' + output.Replace("\"", "\"\"") + '"';
 
 			return output;
