@@ -1,6 +1,7 @@
 using TalreRel.Core.Model;
 using TalreRel.Core.Util.URLUtils;
 using Spring.Http;
+using Spring.Http.Client;
 using Spring.Http.Converters;
 using Spring.Http.Converters.Json;
 using Spring.Http.Converters.Xml;
@@ -77,6 +78,11 @@ namespace TalreRel.Core.Service
         public void SetTimeout(int value)
         {
             Timeout = value;
+            WebClientHttpRequestFactory requestFactory = RestTemplate.RequestFactory as WebClientHttpRequestFactory;
+            if (requestFactory != null)
+            {
+                requestFactory.Timeout = Timeout;
+            }
         }
 
         public TalreRelResponse<string> Resource()
