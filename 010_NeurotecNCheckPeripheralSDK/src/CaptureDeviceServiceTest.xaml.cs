@@ -53,6 +53,7 @@ namespace Neurotec.NCheck.PeripheralSDK
                 }
                 catch (Exception ex)
                 {
+                    mExternalDevice = null;
                     MessageBox.Show("Error:" + ex.Message);
                 }
             }
