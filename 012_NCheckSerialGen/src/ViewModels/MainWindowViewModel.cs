@@ -430,6 +430,10 @@ namespace NCheckSerialGen.ViewModels
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Key generation");
+                }
                 finally
                 {
                     cert?.Dispose();
