@@ -260,10 +260,12 @@ namespace Utility
 
         private static void AddLogs(string appName, string zipFilePath)
         {
-            var zip = new ZipFile(zipFilePath);
-            string logsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appName, "log");
-            zip.AddDirectory(logsPath, "log");
-            zip.Save(zipFilePath);
+            using (var zip = new ZipFile(zipFilePath))
+            {
+                string logsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), appName, "log");
+                zip.AddDirectory(logsPath, "log");
+                zip.Save(zipFilePath);
+            }
         }
 
         /// <summary>
@@ -319,8 +321,9 @@ namespace Utility
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                stringBuilder.AppendLine("Failed to read log file : " + e.Message);
             }
 
             return stringBuilder.ToString();
@@ -446,7 +449,7 @@ namespace Utility
                                 os = "95";
                                 break;
                             case 10:
-                                if (osver.Revision.ToString() == "2222A")
+                                if (osver.Build == 2222)
                                 {
                                     os = "98SE";
                                 }
@@ -486,10 +489,21 @@ namespace Utility
                             {
                                 os = "Vista";
                             }
-                            else
+                            else if (osver.Minor == 1)
                             {
                                 os = "7";
                             }
+                            else if (osver.Minor == 2)
+                            {
+                                os = "8";
+                            }
+                            else if (osver.Minor == 3)
+                            {
+                                os = "8.1";
+                            }
+                            break;
+                        case 10:
+                            os = "10";
                             break;
                         default:
                             break;
@@ -524,47 +538,51 @@ namespace Utility
                 {
                     if (versionKeyName.StartsWith("v"))
                     {
-                        RegistryKey versionKey = baseKey.OpenSubKey(versionKeyName);
-                        string version = (string)versionKey.GetValue("Version", "");
-                        string sp = versionKey.GetValue("SP", "").ToString();
-                        string install = versionKey.GetValue("Install", "").ToString();
-                        if (install == "")
+                        using (RegistryKey versionKey = baseKey.OpenSubKey(versionKeyName))
                         {
-                            versions.Add(versionKeyName + "  " + version);
-                        }
-                        else if (sp != "" && install == "1")
-                        {
-                            versions.Add(versionKeyName + "  " + version + "  SP" + sp);
-                        }
-
-                        if (version != "")
-                        {
-                            continue;
-                        }
-
-                        foreach (string subKeyName in versionKey.GetSubKeyNames())
-                        {
-                            RegistryKey subKey = versionKey.OpenSubKey(subKeyName);
-                            version = (string)subKey.GetValue("Version", "");
-                            if (version != "")
-                            {
-                                sp = subKey.GetValue("SP", "").ToString();
-                            }
-
-                            install = subKey.GetValue("Install", "").ToString();
+                            string version = (string)versionKey.GetValue("Version", "");
+                            string sp = versionKey.GetValue("SP", "").ToString();
+                            string install = versionKey.GetValue("Install", "").ToString();
                             if (install == "")
                             {
                                 versions.Add(versionKeyName + "  " + version);
                             }
                             else if (sp != "" && install == "1")
                             {
-                                versions.Add("  " + subKeyName + "  " + version + "  SP" + sp);
+                                versions.Add(versionKeyName + "  " + version + "  SP" + sp);
                             }
-                            else
+
+                            if (version != "")
                             {
-                                if (install == "1")
+                                continue;
+                            }
+
+                            foreach (string subKeyName in versionKey.GetSubKeyNames())
+                            {
+                                using (RegistryKey subKey = versionKey.OpenSubKey(subKeyName))
                                 {
-                                    versions.Add("  " + subKeyName + "  " + version);
+                                    version = (string)subKey.GetValue("Version", "");
+                                    if (version != "")
+                                    {
+                                        sp = subKey.GetValue("SP", "").ToString();
+                                    }
+
+                                    install = subKey.GetValue("Install", "").ToString();
+                                    if (install == "")
+                                    {
+                                        versions.Add(versionKeyName + "  " + version);
+                                    }
+                                    else if (sp != "" && install == "1")
+                                    {
+                                        versions.Add("  " + subKeyName + "  " + version + "  SP" + sp);
+                                    }
+                                    else
+                                    {
+                                        if (install == "1")
+                                        {
+                                            versions.Add("  " + subKeyName + "  " + version);
+                                        }
+                                    }
                                 }
                             }
                         }
