@@ -84,7 +84,7 @@ namespace NCheckControlPanel
                 {
                     _logger.Error("Exception in OnStartup");
                     _logger.Error(ex);
-                    System.Windows.Application.Current.Shutdown();
+                    System.Windows.Application.Current?.Shutdown();
                     return false;
                 }
             }
@@ -95,16 +95,17 @@ namespace NCheckControlPanel
                 var t = new Thread(() =>
                 {
 
-                    string CurLoc = Assembly.GetExecutingAssembly().GetName().CodeBase; //this is the CURRENT location of the app
+                    string CurLoc = Assembly.GetExecutingAssembly().Location; //this is the CURRENT location of the app
                     ProcessStartInfo Info = new ProcessStartInfo();
                     Info.FileName = CurLoc;
+                    Info.Arguments = "restart";
                     Info.WindowStyle = ProcessWindowStyle.Hidden;
                     Info.CreateNoWindow = true;
                     Thread.Sleep(5000);
                     Process.Start(Info);
                 });
                 t.Start();
-                Application.Current.Shutdown();
+                Application.Current?.Shutdown();
             }
 
             protected override void OnStartupNextInstance(StartupNextInstanceEventArgs eventArgs)
