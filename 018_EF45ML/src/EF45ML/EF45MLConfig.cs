@@ -26,7 +26,7 @@ namespace EF45ML
                     }
                     catch (Exception ex)
                     {
-
+                        throw;
                     }
                     finally
                     {
@@ -36,7 +36,7 @@ namespace EF45ML
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
