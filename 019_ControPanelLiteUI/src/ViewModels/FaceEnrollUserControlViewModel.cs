@@ -213,6 +213,7 @@ namespace ControPanelLiteUI.ViewModels
                     ctrl.EnableDetectFaces = true;
                     ctrl.StartCapturing();
                     ReusableCameraCollection.Add(ctrl);
+                    CurrentCamera = cam;
                 }
             }
         }
@@ -360,6 +361,7 @@ namespace ControPanelLiteUI.ViewModels
                 if (obj is System.Drawing.Bitmap imFace)
                 {
                     CapturedImages.Remove(imFace);
+                    HasImages = CapturedImages.Count > 0;
                 }
             }
             catch (Exception ex)
@@ -400,8 +402,9 @@ namespace ControPanelLiteUI.ViewModels
                 IsProcessing = true;
                 System.Drawing.Bitmap image;
                 using (var ms = new MemoryStream(eventArgs.EventIdData[0].RawData))
+                using (var decoded = System.Drawing.Image.FromStream(ms))
                 {
-                    image = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
+                    image = new System.Drawing.Bitmap(decoded);
                 }
                 CapturedImages.Add(image);
                 HasImages = true;
@@ -425,7 +428,7 @@ namespace ControPanelLiteUI.ViewModels
         {
             if (Application.Current != null)
             {
-                Application.Current.Dispatcher.Invoke(() =>
+                Application.Current.Dispatcher.InvokeAsync(() =>
                 {
                     StopAllCapturing();
                 });
@@ -436,6 +439,9 @@ namespace ControPanelLiteUI.ViewModels
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             CapturedImages.Clear();
+            HasImages = false;
+            _cameraService.CollectionChanged -= CameraDeviceCllectionChanged;
+            _cameraService.CollectionChanged += CameraDeviceCllectionChanged;
             RefreshCameraList();
         }
 
@@ -508,7 +514,9 @@ namespace ControPanelLiteUI.ViewModels
                 if (CameraList.Count > 0)
                 {
                     IsSelectionEnabled = true;
-                    SelectedReusablePeipheralVMData = ReusablePeipheralVMDataCollection[0];
+                    if (_currentCameraIndex >= ReusablePeipheralVMDataCollection.Count)
+                        _currentCameraIndex = 0;
+                    SelectedReusablePeipheralVMData = ReusablePeipheralVMDataCollection[_currentCameraIndex];
                 }
                 else
                 {
