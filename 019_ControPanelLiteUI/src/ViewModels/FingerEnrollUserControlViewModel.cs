@@ -197,6 +197,7 @@ namespace ControPanelLiteUI.ViewModels
                 if (obj is System.Drawing.Bitmap image)
                 {
                     CapturedImages.Remove(image);
+                    HasImages = CapturedImages.Count > 0;
                 }
             }
             catch (Exception ex)
@@ -283,7 +284,13 @@ namespace ControPanelLiteUI.ViewModels
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             CapturedImages.Clear();
+            HasImages = false;
             FpList.Clear();
+            if (_fpService != null)
+            {
+                _fpService.CollectionChanged -= FpDeviceCollectionChanged;
+                _fpService.CollectionChanged += FpDeviceCollectionChanged;
+            }
 
             RefreshFp();
         }
@@ -359,9 +366,12 @@ namespace ControPanelLiteUI.ViewModels
                 IsProcessing = true;
                 using (var ms = new System.IO.MemoryStream(eventArgs.EventIdData[0].RawData))
                 {
-                    var img = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
-                    CapturedImages.Add(img);
-                    HasImages = true;
+                    using (var src = System.Drawing.Image.FromStream(ms))
+                    {
+                        var img = new System.Drawing.Bitmap(src);
+                        CapturedImages.Add(img);
+                        HasImages = true;
+                    }
                 }
             }
             catch (Exception ex)
