@@ -140,7 +140,7 @@ namespace ControPanelLiteUI.ViewModels
 
         private bool _hasImages;
         /// <summary>
-        /// Only AddCapturedImage sets this, and ContinueCommand observes it to re-run
+        /// AddCapturedImage, DeleteItem and OnNavigatedTo set this, and ContinueCommand observes it to re-run
         /// CanContniueImageEnrollment.
         /// </summary>
         public bool HasImages
@@ -224,14 +224,14 @@ namespace ControPanelLiteUI.ViewModels
 
         /// <summary>
         /// Rebuilds the scanner list. Clearing IrisList makes every service source count as new, so
-        /// RefreshIris re-adds them all in service order and starts capture at index 0. Nothing
-        /// happens when no capture view model exists, for example after a refresh that found no
-        /// scanner.
+        /// RefreshIris re-adds them all in service order and starts capture at index 0. Any
+        /// running capture is stopped and dropped first.
         /// </summary>
         private void RefreshIrises()
         {
-            if (ReusableIrisCollection != null && ReusableIrisCollection.Count > 0)
+            if (ReusableIrisCollection != null)
             {
+                StopCapturing();
                 ReusableIrisCollection.Clear();
                 IrisList.Clear();
                 _currentIrisIndex = 0;
@@ -334,8 +334,9 @@ namespace ControPanelLiteUI.ViewModels
             {
                 var x = obj as Bitmap;
 
-                if (x is not null)
-                    CapturedImages.Remove(x);
+                if (x is not null && CapturedImages.Remove(x))
+                    x.Dispose();
+                HasImages = CapturedImages.Count > 0;
             }
             catch (Exception ex)
             {
@@ -406,7 +407,7 @@ namespace ControPanelLiteUI.ViewModels
 
         /// <summary>
         /// Stops and clears all capture view models, then unsubscribes from device changes. The
-        /// only subscription is made in the constructor.
+        /// subscription is made in the constructor and renewed in OnNavigatedTo.
         /// </summary>
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
@@ -439,6 +440,12 @@ namespace ControPanelLiteUI.ViewModels
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             this.CapturedImages.Clear();
+            this.HasImages = false;
+            if (_irisService != null)
+            {
+                _irisService.CollectionChanged -= IrisDeviceCollectionChanged;
+                _irisService.CollectionChanged += IrisDeviceCollectionChanged;
+            }
             this.RefreshIris();
         }
 
@@ -551,7 +558,8 @@ namespace ControPanelLiteUI.ViewModels
                     // buffer that fails to decode ends the loop: images already added stay, and
                     // HasImages is not set by this call.
                     using var ms = new MemoryStream(item.RawData);
-                    image = new Bitmap(System.Drawing.Image.FromStream(ms));
+                    using var decoded = System.Drawing.Image.FromStream(ms);
+                    image = new Bitmap(decoded);
                     this.CapturedImages.Add(image);
                 }
                 this.HasImages = true;
