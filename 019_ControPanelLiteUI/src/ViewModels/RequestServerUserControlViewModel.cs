@@ -169,7 +169,11 @@ namespace ControPanelLiteUI.ViewModels
         {
             if (ValidateData())
             {
-                Domain.ControlPanelLiteUtils.SETTINGSSTR = "https://" + ServerUrlRelative;
+                var serverUrl = ServerUrlRelative.Trim();
+                if (!serverUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) &&
+                    !serverUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                    serverUrl = "https://" + serverUrl;
+                Domain.ControlPanelLiteUtils.SETTINGSSTR = serverUrl;
 
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                     _regionManager.RequestNavigate("ContentRegion", "ControlPanelUserControl");
@@ -193,6 +197,14 @@ namespace ControPanelLiteUI.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            var oldProbe = probe;
+            if (oldProbe != null)
+            {
+                oldProbe.BeaconsUpdated -= Probe_BeaconsUpdated;
+                oldProbe.OnStopped -= Probe_OnStopped;
+                oldProbe.Stop();
+                probe = null;
+            }
             HasError = false;
             Error = "";
             ServerUrlRelative = "";
