@@ -6,12 +6,14 @@ using Neurotec.Devices;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Diagnostics;
 
 namespace TorlaRen.Service.Fp
 {
-    public class ObrovikModuleFpScannerService: IFpScannerService
+    public class ObrovikModuleFpScannerService: IFpScannerService, IDisposable
     {
         private NDeviceManager _deviceManager;
+        private bool _disposed;
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
@@ -38,8 +40,10 @@ namespace TorlaRen.Service.Fp
                         break;
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                Trace.TraceError("Error while handling finger scanner collection change: {0}", ex);
+            }
         }
 
         private void OnDeviceCollectionChanged(NotifyCollectionChangedEventArgs e)
@@ -49,7 +53,24 @@ namespace TorlaRen.Service.Fp
 
         ~ObrovikModuleFpScannerService()
         {
-            _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+            Dispose(false);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            if (_disposed) return;
+            _disposed = true;
+            if (disposing && _deviceManager != null)
+            {
+                _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+                _deviceManager.Dispose();
+            }
         }
 
         public IEnumerable<IFpScanner> GetSources()
