@@ -33,8 +33,11 @@ namespace NCheckStandalone.Domain
                 {
                     using (System.IO.MemoryStream ms = new System.IO.MemoryStream(UnIdentifiedIdData.RawData))
                     {
-                        System.Drawing.Bitmap img = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(ms));
-                        return img;
+                        using (System.Drawing.Image decoded = System.Drawing.Image.FromStream(ms))
+                        {
+                            System.Drawing.Bitmap img = new System.Drawing.Bitmap(decoded);
+                            return img;
+                        }
                     }
 
                 }
