@@ -513,6 +513,13 @@ namespace NCheckStandalone.ViewModels
                     }
                 }
 
+                if (authenticationDataList.Count == 0)
+                {
+                    HasError = true;
+                    ErrorMessage = Resource.ErrorOccurredWhileEnrollingUnIdentifiedData_Str;
+                    return;
+                }
+
                 //Enroll authentication data
                 Dictionary<string, object> enrollmentData = new Dictionary<string, object>();
                 // The person ID is sent both in the parameter map and inside each
