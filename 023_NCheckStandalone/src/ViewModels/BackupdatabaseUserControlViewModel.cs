@@ -162,7 +162,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     OperationStatusMsg = Resource.DatabaseBackingUp_Str;
                     //Create temp directory in selected directory
-                    string ttTempDirName = "NCheckBackUp";
+                    string ttTempDirName = "NCheckBackUp_" + Guid.NewGuid().ToString("N");
                     dbDir = Path.Combine(Path.GetDirectoryName(BackUpPath), ttTempDirName);
                     //Service call to backup database files to temporary directory
                     try
@@ -225,9 +225,13 @@ namespace NCheckStandalone.ViewModels
             string[] reportList = Directory.GetFiles(directory, "*" + fileExtension);
             foreach (var reportPath in reportList)
             {
-                if (reportPath.Contains(resName))
+                string reportName = Path.GetFileNameWithoutExtension(reportPath);
+                if (reportName.Equals(resName, StringComparison.OrdinalIgnoreCase)
+                    || (reportName.StartsWith(resName + "(", StringComparison.OrdinalIgnoreCase) && reportName.EndsWith(")")))
                     fileCount++;
             }
+            while (fileCount >= 1 && File.Exists(Path.Combine(directory, fileNameWOEx) + "(" + fileCount.ToString() + ")" + fileExtension))
+                fileCount++;
             return Path.Combine(directory, fileNameWOEx) + (fileCount >= 1 ? "(" + fileCount.ToString() + ")" + fileExtension : fileExtension);
         }
 
@@ -253,7 +257,7 @@ namespace NCheckStandalone.ViewModels
                 return false;
             }
 
-            if (string.IsNullOrEmpty(ConfirmPassword) || !Password.Trim().Equals(ConfirmPassword.Trim()))
+            if (string.IsNullOrEmpty(ConfirmPassword) || !Password.Equals(ConfirmPassword))
             {
                 ErrorMessage = Resource.ConfirmPassword_Str;
                 return false;
