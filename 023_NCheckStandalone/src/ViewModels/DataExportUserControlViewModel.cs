@@ -385,7 +385,9 @@ namespace NCheckStandalone.ViewModels
 
             foreach (var filePath in files)
             {
-                if (filePath.Contains(searchFileName))
+                var fileName = Path.GetFileNameWithoutExtension(filePath);
+                if (fileName.Equals(searchFileName, StringComparison.OrdinalIgnoreCase)
+                    || (fileName.StartsWith(searchFileName + "(", StringComparison.OrdinalIgnoreCase) && fileName.EndsWith(")")))
                 {
                     count++;
                 }
@@ -396,6 +398,10 @@ namespace NCheckStandalone.ViewModels
             }
             else
             {
+                while (File.Exists(Path.Combine(directoryName, fileNameWithoutExt) + "(" + count.ToString() + ")" + fileNameExt))
+                {
+                    count++;
+                }
                 return Path.Combine(directoryName, fileNameWithoutExt) + "(" + count.ToString() + ")" + fileNameExt;
             }
         }
@@ -433,7 +439,7 @@ namespace NCheckStandalone.ViewModels
                 ErrorMessage = Resource.PasswordIsNotStrongEnough_Str;
                 return false;
             }
-            else if (string.IsNullOrEmpty(ConfirmPassword) || !Password.Trim().Equals(ConfirmPassword.Trim()))
+            else if (string.IsNullOrEmpty(ConfirmPassword) || !Password.Equals(ConfirmPassword))
             {
                 ErrorMessage = Resource.ConfirmPassword_Str;
                 return false;

@@ -803,7 +803,7 @@ namespace NCheckStandalone.ViewModels
                 PasswordErrorMessage = NCheck.Core.Resources.Resource.PasswordMustHaveAtleastThreeCharacters_Str;
                 return false;
             }
-            if (string.IsNullOrEmpty(ConfirmPassword) || !Password.Trim().Equals(ConfirmPassword.Trim()))
+            if (string.IsNullOrEmpty(ConfirmPassword) || !Password.Equals(ConfirmPassword))
             {
                 PasswordErrorMessage = NCheck.Core.Resources.Resource.ConfirmPassword_Str;
                 return false;
