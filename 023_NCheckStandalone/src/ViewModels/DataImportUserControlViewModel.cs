@@ -34,6 +34,7 @@ namespace NCheckStandalone.ViewModels
         private bool importEvents;
         private NCheckDataServicePayload payload;
         private string extractPath;
+        private bool extractPathCreated;
         public string Password
         {
             get { return password; }
@@ -122,7 +123,7 @@ namespace NCheckStandalone.ViewModels
                     finally
                     {
                         //delete extracted content
-                        if (Directory.Exists(extractPath)) Directory.Delete(extractPath, true);
+                        if (extractPathCreated && Directory.Exists(extractPath)) Directory.Delete(extractPath, true);
                         IsBusy = false;
 
                     }
@@ -161,7 +162,8 @@ namespace NCheckStandalone.ViewModels
                         zip.Encryption = Ionic.Zip.EncryptionAlgorithm.PkzipWeak;
                         zip.StatusMessageTextWriter = Console.Out;
                         extractPath = Path.Combine(Path.GetDirectoryName(PathToImport), Path.GetFileNameWithoutExtension(PathToImport));
-                        if (!Directory.Exists(extractPath)) Directory.CreateDirectory(extractPath);
+                        extractPathCreated = !Directory.Exists(extractPath);
+                        if (extractPathCreated) Directory.CreateDirectory(extractPath);
                         try
                         {
                             zip.ExtractAll(extractPath, ExtractExistingFileAction.Throw);
@@ -181,7 +183,7 @@ namespace NCheckStandalone.ViewModels
                         catch (Exception)
                         {
                             OperationStatusMsg = Resource.FailedToImportData_Str;
-                            if (Directory.Exists(extractPath)) Directory.Delete(extractPath, true);
+                            if (extractPathCreated && Directory.Exists(extractPath)) Directory.Delete(extractPath, true);
                         }
                     }
 
