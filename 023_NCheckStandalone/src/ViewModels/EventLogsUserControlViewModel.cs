@@ -354,6 +354,9 @@ namespace NCheckStandalone.ViewModels
 
         private void Loaded()
         {
+            var responseEvent = _eventAggregator.GetEvent<NCheckDataServiceResponseEvent>();
+            if (!responseEvent.Contains(AdminAPICallResponseReceived))
+                responseEvent.Subscribe(AdminAPICallResponseReceived, ThreadOption.UIThread);
             //Page initialization complete, enable data services from here onwards
             _loadingPageInProgress = false;
             UpdateData();
@@ -461,11 +464,12 @@ namespace NCheckStandalone.ViewModels
                 
                     if (byteCsvExport != null)
                     {
-                        StreamWriter sw = new StreamWriter(fileName, false, Encoding.UTF8);
-                        byte[] BOMMarkUtf8 = { 0xEF, 0xBB, 0xBF };
-                        sw.BaseStream.Write(BOMMarkUtf8, 0, BOMMarkUtf8.Length);
-                        sw.BaseStream.Write(byteCsvExport, 0, byteCsvExport.Length);
-                        sw.Close();
+                        using (StreamWriter sw = new StreamWriter(fileName, false, new UTF8Encoding(false)))
+                        {
+                            byte[] BOMMarkUtf8 = { 0xEF, 0xBB, 0xBF };
+                            sw.BaseStream.Write(BOMMarkUtf8, 0, BOMMarkUtf8.Length);
+                            sw.BaseStream.Write(byteCsvExport, 0, byteCsvExport.Length);
+                        }
                     }
                 }
             } 
@@ -530,10 +534,11 @@ namespace NCheckStandalone.ViewModels
             string newFullPath = fileNameOnly;
             var existingFiles = System.IO.Directory.GetFiles(path, "*" + extension);
 
-            for (int i = 0; i < existingFiles.Length; i++)
+            while (existingFiles.Any(f => string.Equals(System.IO.Path.GetFileName(f),
+                       repeatCount == 0 ? newFullPath + extension : newFullPath + "(" + repeatCount.ToString() + ")" + extension,
+                       StringComparison.OrdinalIgnoreCase)))
             {
-                if (existingFiles[i].Contains(newFullPath))
-                    repeatCount++;
+                repeatCount++;
             }
 
             if (repeatCount >= 1)
