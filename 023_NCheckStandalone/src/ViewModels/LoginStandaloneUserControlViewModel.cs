@@ -159,6 +159,7 @@ namespace NCheckStandalone.ViewModels
                     }
                     catch (Exception exc)
                     {
+                        StatusMessage = "Log in failed";
                         logger.Error(exc);
                     }
                     finally
