@@ -131,7 +131,7 @@ namespace NCheckStandalone.ViewModels
             int score = 0;
             if (NewPasswordDb.Length < 4)
                 score = 5;
-            if (NewPasswordDb.Length < 8)
+            else if (NewPasswordDb.Length < 8)
                 score = 10;
             else
                 score = 15;
@@ -146,7 +146,7 @@ namespace NCheckStandalone.ViewModels
                  score = 20;
                 PasswordScore = score;
             }
-            if (string.IsNullOrEmpty(ConfirmPasswordDb) || (!this.NewPasswordDb.Trim().Equals(this.ConfirmPasswordDb.Trim())))
+            if (string.IsNullOrEmpty(ConfirmPasswordDb) || (!this.NewPasswordDb.Equals(this.ConfirmPasswordDb)))
             {
                 PasswordErrorMessageDb = Resource.ConfirmPassword_Str;
                 return false;
