@@ -592,6 +592,12 @@ namespace NCheckStandalone.ViewModels
         /// </summary>
         private void Loaded()
         {
+            var responseEvent = this.eventAggregator.GetEvent<NCheckDataServiceResponseEvent>();
+            if (!responseEvent.Contains(this.AdminAPIDataResponseReceivedEvent))
+            {
+                responseEvent.Subscribe(this.AdminAPIDataResponseReceivedEvent, ThreadOption.UIThread);
+            }
+
             this.isLoading = false;
             this.RefreshReports();
         }
@@ -1058,11 +1064,13 @@ namespace NCheckStandalone.ViewModels
                     byte[] textToExport = this.ExportCsv();
                     if (textToExport != null)
                     {
-                        StreamWriter csvFile = new StreamWriter(fileName, false, System.Text.Encoding.UTF8);
-                        byte[] utf8BOMBytes = new byte[] { 0xEF, 0xBB, 0xBF };
-                        csvFile.BaseStream.Write(utf8BOMBytes, 0, utf8BOMBytes.Length);
-                        csvFile.BaseStream.Write(textToExport, 0, textToExport.Length);
-                        csvFile.Close();
+                        using (StreamWriter csvFile = new StreamWriter(fileName, false, new System.Text.UTF8Encoding(false)))
+                        {
+                            byte[] utf8BOMBytes = new byte[] { 0xEF, 0xBB, 0xBF };
+                            csvFile.BaseStream.Write(utf8BOMBytes, 0, utf8BOMBytes.Length);
+                            csvFile.BaseStream.Write(textToExport, 0, textToExport.Length);
+                            csvFile.Close();
+                        }
                     }
                 }
             }
@@ -1149,7 +1157,9 @@ namespace NCheckStandalone.ViewModels
             string[] files = System.IO.Directory.GetFiles(dp, "*" + ext);
             for (int i = 0; i < files.Length; i++)
             {
-                if (files[i].Contains(finalFile))
+                string name = System.IO.Path.GetFileNameWithoutExtension(files[i]);
+                if (name.Equals(finalFile, StringComparison.OrdinalIgnoreCase)
+                    || (name.StartsWith(finalFile + "(", StringComparison.OrdinalIgnoreCase) && name.EndsWith(")")))
                 {
                     count++;
                 }
@@ -1157,7 +1167,14 @@ namespace NCheckStandalone.ViewModels
 
             if (count >= 1)
             {
-                return System.IO.Path.Combine(dp, file) + "(" + count + ")" + ext;
+                string candidate = System.IO.Path.Combine(dp, file) + "(" + count + ")" + ext;
+                while (System.IO.File.Exists(candidate))
+                {
+                    count++;
+                    candidate = System.IO.Path.Combine(dp, file) + "(" + count + ")" + ext;
+                }
+
+                return candidate;
             }
             else
             {
