@@ -184,8 +184,9 @@ namespace NCheckStandalone.ViewModels
                         zip.StatusMessageTextWriter = Console.Out;
 
                         string extractDirectoryPath = Path.Combine(Path.GetDirectoryName(RestorePath), Path.GetFileNameWithoutExtension(RestorePath));
-                        if (!Directory.Exists(extractDirectoryPath))
-                            Directory.CreateDirectory(extractDirectoryPath);
+                        while (Directory.Exists(extractDirectoryPath))
+                            extractDirectoryPath = Path.Combine(Path.GetDirectoryName(RestorePath), Path.GetFileNameWithoutExtension(RestorePath) + "_" + Guid.NewGuid().ToString("N"));
+                        Directory.CreateDirectory(extractDirectoryPath);
                         extractFilePath = extractDirectoryPath;
                         try
                         {
