@@ -219,8 +219,9 @@ namespace NCheckStandalone.ViewModels
                     DialogHost.CloseDialogCommand.Execute(null, null);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorMessage = ex.Message;
 
             }
         }
