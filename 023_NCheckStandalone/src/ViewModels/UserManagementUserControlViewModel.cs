@@ -125,7 +125,7 @@ namespace NCheckStandalone.ViewModels
                 {
                     using (MemoryStream ms = new MemoryStream(ActivePerson.thumbnail))
                     {
-                        return new Bitmap(Image.FromStream(ms));
+                        using (var streamImage = Image.FromStream(ms)) return new Bitmap(streamImage);
                     }
                 }
                 else
@@ -1088,7 +1088,7 @@ namespace NCheckStandalone.ViewModels
                         {
                             using (MemoryStream ms = new MemoryStream(kn.Image))
                             {
-                                btimg = new Bitmap(Image.FromStream(ms));
+                                using (var streamImage = Image.FromStream(ms)) btimg = new Bitmap(streamImage);
                                 //We no longer need the image bytes, the bitmap is what we want
                                 kn.Image = null;
                             }

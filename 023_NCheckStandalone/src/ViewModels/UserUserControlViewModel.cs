@@ -111,7 +111,10 @@ namespace NCheckStandalone.ViewModels
                     {
                         // new Bitmap(Image) copies the decoded image, so the result does not
                         // depend on the stream that the using block closes.
-                        UserImage = new Bitmap(Image.FromStream(ms));
+                        using (Image decoded = Image.FromStream(ms))
+                        {
+                            UserImage = new Bitmap(decoded);
+                        }
                     }
                 }
             }
@@ -254,8 +257,8 @@ namespace NCheckStandalone.ViewModels
                     // using block, while the bitmap is still open.
                     using (Bitmap b = new Bitmap(dlg.FileName))
                     {
-                        this.UserImage = b;
-                        SaveImageInPerson(UserImage);
+                        this.UserImage = new Bitmap(b);
+                        SaveImageInPerson(b);
                     }
                 }
             }
