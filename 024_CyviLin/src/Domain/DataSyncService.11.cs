@@ -247,6 +247,8 @@ namespace CyviLin.Domain
                                                 modifiedPersons.Add(newPerson);
                                             }
 
+                                            if (authenticationDataAll.ContainsKey(serverPerson.SystemId))
+                                            {
                                             var personAuthenticationDatas = localDbContext.AuthenticationData.Where(x => x.PersonID == local_id).ToList();
                                             if (personAuthenticationDatas != null && personAuthenticationDatas.Count > 0)
                                             {
@@ -301,7 +303,7 @@ namespace CyviLin.Domain
                                                         var localRoster = localDbContext.Rosters.Where(x => x.SystemId == serverRosterData.Roster.SystemId).FirstOrDefault();
                                                         var localTask = localDbContext.Tasks.Where(x => x.SystemId == serverRosterData.Task.SystemId).FirstOrDefault();
                                                         
-                                                        if (localRosterItem == null)
+                                                        if (localRosterItem == null && localRoster != null)
                                                         {
                                                             localRosterItem = localDbContext.RosterItems.Add(new RosterItem
                                                             {
@@ -406,6 +408,7 @@ namespace CyviLin.Domain
                                                 }
                                             }
                                             localDbContext.SaveChanges();
+                                            }
                                         }
                                         requestEndDate = serverPerson.ModifiedAt;
                                         requestStartId = serverPersonId;
