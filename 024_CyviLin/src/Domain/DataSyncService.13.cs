@@ -19,7 +19,9 @@ namespace CyviLin.Domain
         /// </summary>
         private void SyncPassAssignment(LocalDbContext context, Pass dbPass, PassAssignment x)
         {
-            var dbAssignment = dbPass.PassAssignments.FirstOrDefault(xdb => x.SystemId != null && x.SystemId.Equals(xdb.SystemId));
+            var dbAssignment = dbPass.PassAssignments.FirstOrDefault(xdb => x.SystemId != null
+                ? x.SystemId.Equals(xdb.SystemId)
+                : xdb.SystemId == null && xdb.Person != null && xdb.Person.EmployeeCode == x.Person.EmployeeCode && xdb.ValidFrom == x.ValidFrom);
             var person = context.People.FirstOrDefault(p => p.EmployeeCode.Equals(x.Person.EmployeeCode));
             if (person != null)
             {
