@@ -207,10 +207,14 @@ namespace CyviLin.Domain
                     dbEvent = new EventLog();
                     db.EventLogs.Add(dbEvent);
                     dbEvent.DeviceID = device.DeviceID;
+                    editResult.AddedEvents.Add(resultInfo);
                 }
-                resultInfo.Person = dbEvent.Person;
-                resultInfo.PreviousEventTime = dbEvent.EventTime;
-                editResult.EditedEvents.Add(resultInfo);
+                else
+                {
+                    resultInfo.Person = dbEvent.Person;
+                    resultInfo.PreviousEventTime = dbEvent.EventTime;
+                    editResult.EditedEvents.Add(resultInfo);
+                }
                 dbEvent.EventType = syncEventlogView.EventType;
                 dbEvent.PersonID = person.PersonID;
                 dbEvent.EventTime = syncEventlogView.EventTime;
@@ -268,6 +272,9 @@ namespace CyviLin.Domain
                     db.CloseMatches.RemoveRange(closeMatches);
                 }
                 db.EventLogs.Remove(dbEvent);
+                resultInfo.Person = dbEvent.Person;
+                resultInfo.PreviousEventTime = dbEvent.EventTime;
+                editResult.DeletedEvents.Add(resultInfo);
             }
             else
             {
