@@ -344,6 +344,8 @@ namespace CyviLin.Domain
                 catch (Exception ex)
                 {
                     logger.Error(ex.Message);
+                    eventAggregator.GetEvent<SyncDataStatusChangeEvent>().Publish(SyncDataStatus.SYNC_FINISHED);
+                    eventAggregator.GetEvent<SyncDataResultChangeEvent>().Publish(false);
                 }
                 finally
                 {
