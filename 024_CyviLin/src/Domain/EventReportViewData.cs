@@ -19,6 +19,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -36,6 +37,7 @@ namespace CyviLin.Domain
         private Settings _settings;
         private IEventAggregator _eventAggregator;
         private ClientInfo _clientInfo;
+        private CancellationTokenSource _timerCancellation;
         #endregion
 
         #region Command
@@ -164,9 +166,9 @@ namespace CyviLin.Domain
         private void LinkWorkAndScheduleSummaryInfo()
         {
             var summary = EventReport.WorkHourSummary;
-            AllowCancel = _clientInfo?.CurrentRole != null || DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DisableSelfServiceManualCheckoutForEmployees, false);
+            AllowCancel = _clientInfo?.CurrentRole != null || !DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.DisableSelfServiceManualCheckoutForEmployees, false);
             ShowWorkedHours = DeviceSettingsUtils.GetValueAndCovertFor<bool>(ServiceSettingKey.SHOW_WORK_HOURS_CLIENT, false);
-            if (ShowWorkedHours && summary != null && string.IsNullOrWhiteSpace(TodayWorkedHours))
+            if (ShowWorkedHours && summary != null)
             {
                 TodayWorkedHours = string.Format("{0:D2}:{1:D2}", (int)summary.WorkedSecondsOfTheDay.TotalHours, summary.WorkedSecondsOfTheDay.Minutes, summary.WorkedSecondsOfTheDay.Seconds);
                 WeekWorkedHours = string.Format("{0:D2}:{1:D2}", (int)summary.WorkedSecondsOfTheWeek.TotalHours, summary.WorkedSecondsOfTheWeek.Minutes, summary.WorkedSecondsOfTheWeek.Seconds);
@@ -181,7 +183,10 @@ namespace CyviLin.Domain
             }
             if (ShowWorkedHours || AllowCancel)
             {
-                Task.Run(async () => { await HandleTimer(); });
+                _timerCancellation?.Cancel();
+                _timerCancellation = new CancellationTokenSource();
+                var token = _timerCancellation.Token;
+                Task.Run(async () => { await HandleTimer(token); });
             }
         }
         public void UpdateEventReport(EventLog e)
@@ -256,7 +261,10 @@ namespace CyviLin.Domain
                     {
                         using (var stream = new MemoryStream(bytes))
                         {
-                            this.UserImage = new System.Drawing.Bitmap(Image.FromStream(stream));
+                            using (var image = Image.FromStream(stream))
+                            {
+                                this.UserImage = new System.Drawing.Bitmap(image);
+                            }
                         }
                     }
                 }
@@ -445,12 +453,12 @@ namespace CyviLin.Domain
             InOutDate = EventTime.ToString(CultureInfo.CurrentUICulture.DateTimeFormat.LongDatePattern);
         }
 
-        private async Task HandleTimer()
+        private async Task HandleTimer(CancellationToken token)
         {
             try
             {
                 var idleTime = DeviceSettingsUtils.GetValueAndCovertFor<int>(ServiceSettingKey.ScreenSaverIdleTimer, 5);
-                await Task.Delay(1000 * ((idleTime > 0 ? idleTime : 5)));
+                await Task.Delay(1000 * ((idleTime > 0 ? idleTime : 5)), token);
                 ShowWorkedHours = false;
                 AllowCancel = false;
                 WarningMessage = string.Empty;
