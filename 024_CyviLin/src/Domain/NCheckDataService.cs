@@ -1035,6 +1035,11 @@ namespace CyviLin.Domain
         {
             _logger.Info("Data service: Update UnIdentified Event Data");
             var result = new NCheckResponse<object>();
+            if (finger == null)
+            {
+                result.StatusCode = NCheckResponseStatus.ERROR;
+                return result;
+            }
 
             var service = GetStandaloneNCheckService();
 
@@ -1073,8 +1078,8 @@ namespace CyviLin.Domain
 
                         using (MemoryStream memStream = new MemoryStream(finger.RawData))
                         {
-                            Bitmap imageSample = new Bitmap(memStream);
-                            imageSample = ImageUtil.ResizeImage(imageSample, eventlogPhotoSize, true, false);
+                            using (Bitmap originalSample = new Bitmap(memStream))
+                            using (Bitmap imageSample = ImageUtil.ResizeImage(originalSample, eventlogPhotoSize, true, false))
                             using (MemoryStream memStreamScale = new MemoryStream())
                             {
                                 imageSample.Save(memStreamScale, ImageFormat.Jpeg);
@@ -1082,13 +1087,20 @@ namespace CyviLin.Domain
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        _logger.Error("Data service: Failed to scale identified event image");
+                        _logger.Error(e);
                     }
 
                 }
             }
             var result = new NCheckResponse<object>();
+            if (finger == null)
+            {
+                result.StatusCode = NCheckResponseStatus.ERROR;
+                return result;
+            }
 
             var service = GetStandaloneNCheckService();
 
