@@ -107,7 +107,8 @@ public class UnidentifiedDataView : BindableBase
 				if (Person!.thumbnail != null)
 				{
 					using MemoryStream memoryStream = new MemoryStream(Person!.thumbnail);
-					ProfImage = new Bitmap(Image.FromStream(memoryStream));
+					using Image image = Image.FromStream(memoryStream);
+					ProfImage = new Bitmap(image);
 				}
 				return;
 			}
@@ -738,7 +739,8 @@ public class UnidentifiedDataView : BindableBase
 						if (Person!.thumbnail != null)
 						{
 							using MemoryStream memoryStream = new MemoryStream(Person!.thumbnail);
-							bitmap = new Bitmap(Image.FromStream(memoryStream));
+							using Image image = Image.FromStream(memoryStream);
+							bitmap = new Bitmap(image);
 						}
 					}
 					catch (Exception ex)
