@@ -35,7 +35,10 @@ namespace CyviLin.Domain
                             byte[] imgArr = response.ReturnValue;
                             using (MemoryStream ms = new MemoryStream(imgArr))
                             {
-                                return new Bitmap(Image.FromStream(ms));
+                                using (Image img = Image.FromStream(ms))
+                                {
+                                    return new Bitmap(img);
+                                }
                             }
                         }
                         catch (Exception ex)
