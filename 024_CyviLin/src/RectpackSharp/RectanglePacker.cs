@@ -275,7 +275,7 @@ public static class RectanglePacker
 			int num5 = num.CompareTo(list[num4].SortKey);
 			if (num5 == 0)
 			{
-				num2 = num4 - 1;
+				num2 = num4;
 				break;
 			}
 			if (num5 < 0)
@@ -287,7 +287,7 @@ public static class RectanglePacker
 				num2 = num4 + 1;
 			}
 		}
-		num2 = Math.Min(num2, list.Count - 1);
+		num2 = Math.Min(num2, list.Count) - 1;
 		// The elements after index are shifted one place left to close the gap before the
 		// rectangle is written at its new slot.
 		for (int i = index; i < num2; i++)
@@ -317,12 +317,12 @@ public static class RectanglePacker
 		PackingRectangle result = rectangles[0];
 		for (int i = 1; i < rectangles.Length; i++)
 		{
+			uint right = result.Right;
+			uint bottom = result.Bottom;
 			result.X = Math.Min(result.X, rectangles[i].X);
 			result.Y = Math.Min(result.Y, rectangles[i].Y);
-			uint right = result.Right;
 			PackingRectangle packingRectangle = rectangles[i];
 			result.Right = Math.Max(right, packingRectangle.Right);
-			uint bottom = result.Bottom;
 			packingRectangle = rectangles[i];
 			result.Bottom = Math.Max(bottom, packingRectangle.Bottom);
 		}
