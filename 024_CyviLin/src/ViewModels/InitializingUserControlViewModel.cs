@@ -107,6 +107,8 @@ namespace CyviLin.ViewModels
             if (IsBusy)
                 return;
             IsBusy = true;
+            ConnectionError = false;
+            HasError = false;
 
             SimulateAction(Resource.CheckingRegistration_Str);
 
@@ -216,6 +218,9 @@ namespace CyviLin.ViewModels
             } catch (Exception ex)
             {
                 logger.Error(ex);
+                ErrorMsg = ex.Message;
+                HasError = true;
+                ConnectionError = true;
             } finally {
                 IsBusy = false;
             }
@@ -275,7 +280,8 @@ namespace CyviLin.ViewModels
                             }
                             else
                             {
-                                EnterEncryptionKeyAsync(data.DBPath);
+                                eventArgs.Cancel();
+                                return;
                             }
                         }
                     }
