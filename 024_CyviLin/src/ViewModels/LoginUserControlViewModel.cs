@@ -550,6 +550,10 @@ namespace CyviLin.ViewModels
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
+                if (!string.IsNullOrEmpty(this.ServerUrlRelative) && !this.ServerUrlRelative.Contains(Uri.SchemeDelimiter))
+                {
+                    return "https://" + this.ServerUrlRelative;
+                }
                 return this.ServerUrlRelative;
             }
         }
@@ -810,7 +814,7 @@ namespace CyviLin.ViewModels
                 }
                 if (!string.IsNullOrEmpty(ServerUrlRelative))
                 {
-                    if (!this.ServerUrlRelative.Contains(Uri.SchemeDelimiter) || !this.ServerUrlRelative.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase))
+                    if (!this.ServerUrlRelative.Contains(Uri.SchemeDelimiter))
                     {
                         ServerUrlRelative = "https://" + ServerUrlRelative;
                     }
@@ -1316,12 +1320,12 @@ namespace CyviLin.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RegisterClient()
         {
+            if (IsBusy)
+            {
+                return;
+            }
             try
             {
-                if (IsBusy)
-                {
-                    return;
-                }
                 ConnectionError = false;
                 IsBusy = true;
                 StatusMsg = string.Empty;
