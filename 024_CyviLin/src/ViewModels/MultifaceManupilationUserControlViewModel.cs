@@ -161,8 +161,8 @@ namespace CyviLin.ViewModels
                                 {
                                     bypassComment = comment;
                                     result = await Task.Run(()=>ProceedRecord(bypassComment, item));
-                                    IsAwaitingResult = false;
                                 }
+                                IsAwaitingResult = false;
                                 bypassMsgRequested = true;
                             });
                     }
@@ -422,7 +422,7 @@ namespace CyviLin.ViewModels
 
         private void CreateIdentifiedRectangles()
         {
-            using (var image = new Bitmap(MultifaceImage))
+            var image = new Bitmap(MultifaceImage);
             {
                 foreach (var identifiedPerson in MultifaceCaptureHelper.IdentifiedPersonList)
                 {
