@@ -36,6 +36,8 @@ namespace CyviLin.ViewModels
        
         private bool _isAwaitingResult;
 
+        private bool _unIdentifiedDataSent;
+
         private ICommand _recordCommand;
         private ICommand _ignoreAndContinueCommand;
 
@@ -126,9 +128,9 @@ namespace CyviLin.ViewModels
 
             TimeSpan tsOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
             DaylightTime dst = TimeZone.CurrentTimeZone.GetDaylightChanges(DateTime.Today.Year);
-            var deviceTimeZoneOffset = (int)(tsOffset - dst.Delta).TotalSeconds;
+            var deviceTimeZoneOffset = (int)tsOffset.TotalSeconds;
 
-            foreach (var item in MultifaceCaptureHelper.UnIdentifiedPersonList)
+            foreach (var item in MultifaceCaptureHelper.UnIdentifiedPersonList.Where(o => !this._unIdentifiedDataSent))
             {
                 byte[] imageAsBytes = null;
                 using (MemoryStream stream = new MemoryStream())
@@ -164,6 +166,8 @@ namespace CyviLin.ViewModels
                
             }
 
+            this._unIdentifiedDataSent = true;
+
             if (isRecordingSuccessful)
             {
                 this._eventAggregator.GetEvent<NCheckMultifaceStateChangedEvent>().Publish(NCheckMultifaceState.RECORD_USERS);
@@ -180,7 +184,7 @@ namespace CyviLin.ViewModels
 
                 TimeSpan tsOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
                 DaylightTime dst = TimeZone.CurrentTimeZone.GetDaylightChanges(DateTime.Today.Year);
-                var deviceTimeZoneOffset = (int)(tsOffset - dst.Delta).TotalSeconds;
+                var deviceTimeZoneOffset = (int)tsOffset.TotalSeconds;
 
                 var dateTimeToRecord = DateTime.Now;
 
@@ -247,6 +251,7 @@ namespace CyviLin.ViewModels
         /// <param name="navigationContext"></param>
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
+            this._unIdentifiedDataSent = false;
             this._eventAggregator.GetEvent<NCheckDataServiceResponseEvent>().Subscribe(this.UpdateMultiFaceUnIdentifiedData_ResponseReceived, ThreadOption.UIThread);
             MapListOfPeople();
         }
