@@ -126,6 +126,8 @@ namespace CyviLin.ViewModels
                 bitmap.BeginInit();
                 MemoryStream memoryStream = new MemoryStream();
                 bmpImage.Save(memoryStream, ImageFormat.Bmp);
+                bmpImage.Dispose();
+                ms.Dispose();
                 memoryStream.Seek(0, SeekOrigin.Begin);
                 bitmap.StreamSource = memoryStream;
                 bitmap.EndInit();
