@@ -115,8 +115,9 @@ namespace CyviLin.ViewModels
                                 try
                                 {
                                     using (var ms = new MemoryStream(response.ReturnValue))
+                                    using (var img = Image.FromStream(ms))
                                     {
-                                        UserImage = new Bitmap(Image.FromStream(ms));
+                                        UserImage = new Bitmap(img);
                                     }
                                 }
                                 catch (Exception ex)
