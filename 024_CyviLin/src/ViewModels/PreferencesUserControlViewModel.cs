@@ -368,6 +368,7 @@ namespace CyviLin.ViewModels
 
             GPUList = GetGPUList();
             UseNVIDIAGPU = _settingsValue.UseNVIDIAGPU;
+            GPUIndex = _settingsValue.GPUIndex;
 
             if (GPUList.Count() == 0)
             {
@@ -571,23 +572,26 @@ namespace CyviLin.ViewModels
             Dictionary<int, string> GpuList = new Dictionary<int, string>();
             try
             {
-                ManagementObjectSearcher MOS = new ManagementObjectSearcher("SELECT * FROM Win32_VideoController");
-                int id = 0;
-                foreach (var manageObj in MOS.Get())
+                using (ManagementObjectSearcher MOS = new ManagementObjectSearcher("SELECT * FROM Win32_VideoController"))
+                using (ManagementObjectCollection results = MOS.Get())
                 {
-                    var dict = (ManagementObject)manageObj;
-                    foreach (var property in dict.Properties)
+                    int id = 0;
+                    foreach (var manageObj in results)
                     {
-                        if (property.Name == "Description")
+                        var dict = (ManagementObject)manageObj;
+                        foreach (var property in dict.Properties)
                         {
-                            _logger.Info(string.Format("GPU : {0}", property.Value));
-                            if (property.Value.ToString().IndexOf("NVIDIA", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                            if (property.Name == "Description")
                             {
-                                GpuList.Add(id, property.Value.ToString());
+                                _logger.Info(string.Format("GPU : {0}", property.Value));
+                                if (property.Value.ToString().IndexOf("NVIDIA", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                                {
+                                    GpuList.Add(id, property.Value.ToString());
+                                }
                             }
                         }
+                        id++;
                     }
-                    id++;
                 }
             }
             catch (Exception ex)
