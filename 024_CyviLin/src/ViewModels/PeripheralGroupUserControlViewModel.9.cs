@@ -400,7 +400,7 @@ namespace CyviLin.ViewModels
                                 {
                                     using (var memoryStream = new MemoryStream(response.ReturnValue))
                                     {
-                                        eventReportVD.UserImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(memoryStream));
+                                        using (var streamImage = System.Drawing.Image.FromStream(memoryStream)) eventReportVD.UserImage = new System.Drawing.Bitmap(streamImage);
                                     }
                                 }
                                 catch (Exception ex)

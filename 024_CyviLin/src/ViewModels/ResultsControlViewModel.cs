@@ -270,7 +270,7 @@ namespace CyviLin.ViewModels
                     }
                     if (eventReportViewData2 != null)
                     {
-                        System.Windows.Application.Current.Dispatcher.Invoke(delegate
+                        System.Windows.Application.Current.Dispatcher.InvokeAsync(delegate
                         {
                             if (ViewEventReports.Contains(eventReportViewData2))
                             {
@@ -332,7 +332,7 @@ namespace CyviLin.ViewModels
                     }
                     if (report != null)
                     {
-                        System.Windows.Application.Current.Dispatcher.Invoke(delegate
+                        System.Windows.Application.Current.Dispatcher.InvokeAsync(delegate
                         {
                             if (ViewEventReports.Contains(report))
                             {
@@ -446,9 +446,9 @@ namespace CyviLin.ViewModels
                         });
                         mEventAggregator.GetEvent<UpdateResultViewEvent>().Publish(updateResultViewInfoCollection);
                     }
-                    if (nCheckResponse.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
+                    if (nCheckResponse == null || nCheckResponse.StatusCode == NCheckResponseStatus.NETWORK_ERROR)
                     {
-                        logger.Error(nCheckResponse.StatusDescription);
+                        logger.Error(nCheckResponse?.StatusDescription);
                         mEventAggregator.GetEvent<NCheckStateChangedEvent>().Publish(NCheckState.CONNECTION_FAILED);
                     }
                     else if (nCheckResponse.StatusCode == NCheckResponseStatus.SYSTEM_ERROR)
@@ -485,8 +485,9 @@ namespace CyviLin.ViewModels
                                 try
                                 {
                                     using (MemoryStream stream = new MemoryStream(nCheckResponse2.ReturnValue))
+                                    using (System.Drawing.Image image = System.Drawing.Image.FromStream(stream))
                                     {
-                                        aSyncData.UserImage = new Bitmap(System.Drawing.Image.FromStream(stream));
+                                        aSyncData.UserImage = new Bitmap(image);
                                     }
                                 }
                                 catch (Exception e)
@@ -768,7 +769,8 @@ namespace CyviLin.ViewModels
                 if (person != null && person.thumbnail != null)
                 {
                     using MemoryStream memoryStream = new MemoryStream(person.thumbnail);
-                    reportViewData.UserImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(memoryStream));
+                    using System.Drawing.Image image = System.Drawing.Image.FromStream(memoryStream);
+                    reportViewData.UserImage = new System.Drawing.Bitmap(image);
                 }
             }
             catch (Exception e)
@@ -877,7 +879,8 @@ namespace CyviLin.ViewModels
                 if (reportViewData != null && byteArray != null)
                 {
                     using MemoryStream stream = new MemoryStream(byteArray);
-                    reportViewData.UserImage = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(stream));
+                    using System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
+                    reportViewData.UserImage = new System.Drawing.Bitmap(image);
                 }
             }
             catch (Exception e)

@@ -141,7 +141,7 @@ namespace CyviLin.ViewModels
                 {
                     using (var ms = new MemoryStream(eventImage))
                     {
-                        EventImage = new Bitmap(Bitmap.FromStream(ms));
+                        using (var streamImage = Bitmap.FromStream(ms)) EventImage = new Bitmap(streamImage);
                     }
                 }
             }
@@ -180,7 +180,7 @@ namespace CyviLin.ViewModels
                         {
                             using (var ms = new MemoryStream(cm.MatchingImage))
                             {
-                                image = new Bitmap(Bitmap.FromStream(ms));
+                                using (var streamImage = Bitmap.FromStream(ms)) image = new Bitmap(streamImage);
                             }
                         }
                         else
@@ -266,7 +266,7 @@ namespace CyviLin.ViewModels
                     {
                         using (var ms = new MemoryStream(person.DefaultAthuenticationData.Image))
                         {
-                            image = new Bitmap(Bitmap.FromStream(ms));
+                            using (var streamImage = Bitmap.FromStream(ms)) image = new Bitmap(streamImage);
                         }
                     }
                 }
@@ -351,7 +351,7 @@ namespace CyviLin.ViewModels
                             {
                                 using (var ms = new MemoryStream(authData.Image))
                                 {
-                                    image = new Bitmap(Bitmap.FromStream(ms));
+                                    using (var streamImage = Bitmap.FromStream(ms)) image = new Bitmap(streamImage);
                                 }
                             }
                         }
@@ -377,7 +377,7 @@ namespace CyviLin.ViewModels
                         Bitmap image = null;
                         using (var ms = new MemoryStream(Convert.FromBase64String(responseData.ReturnValue)))
                         {
-                            image = new Bitmap(Bitmap.FromStream(ms));
+                            using (var streamImage = Bitmap.FromStream(ms)) image = new Bitmap(streamImage);
                         }
                         unView.MatchingImage = image;
                     }
