@@ -126,6 +126,7 @@ namespace CyviLin.ViewModels
                             }
                             catch (Exception)
                             {
+                                State = SEState.SEERROR;
                             }
                             finally
                             {
