@@ -335,8 +335,9 @@ namespace CyviLin.ViewModels
                 {
                     var imageByte = navigationContext.Parameters["capturedImage"] as byte[];
                     using (var ms = new MemoryStream(imageByte))
+                    using (var streamBitmap = new Bitmap(ms))
                     {
-                        CapturedImage = new Bitmap(ms);
+                        CapturedImage = new Bitmap(streamBitmap);
                     }
                 }
                 catch (Exception e)
