@@ -323,7 +323,7 @@ namespace CyviLin.ViewModels
                 _Settings = settingService.Settings;
                 if (_Settings != null)
                 {
-                    if (_Settings.RegistrationInfo != null)
+                    if (_Settings.RegistrationInfo != null && _Settings.RegistrationInfo.ServiceInfo != null)
                     {
                         if (_Settings.RegistrationInfo.ServiceInfo != null)
                         {
