@@ -103,7 +103,7 @@ namespace CyviLin.ViewModels
             }
 			catch (Exception)
 			{
-				//Silent
+				State = URState.URERRROR;
 			}
 			finally
 			{
