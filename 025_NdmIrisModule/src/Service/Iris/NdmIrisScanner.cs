@@ -147,6 +147,8 @@ namespace NdmIrisModule.Service.Iris
         {
             _canContinueCapturing = false;
             StopCapture();
+            _client?.Dispose();
+            GC.SuppressFinalize(this);
         }
 
         public bool StartCapture()
