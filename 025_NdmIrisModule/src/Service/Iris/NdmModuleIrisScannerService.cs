@@ -8,10 +8,11 @@ using System.Reflection;
 
 namespace NdmIrisModule.Service.Iris
 {
-    public class NdmModuleIrisScannerService : IIrisService
+    public class NdmModuleIrisScannerService : IIrisService, IDisposable
     {
         private static readonly ILogger Log = LoggerManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private NDeviceManager _deviceManager;
+        private bool _disposed;
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
         public NdmModuleIrisScannerService()
@@ -39,8 +40,9 @@ namespace NdmIrisModule.Service.Iris
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error("Error while handling iris scanner collection change: " + ex);
             }
         }
 
@@ -51,7 +53,24 @@ namespace NdmIrisModule.Service.Iris
 
         ~NdmModuleIrisScannerService()
         {
-            _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+            Dispose(false);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            if (_disposed) return;
+            _disposed = true;
+            if (disposing && _deviceManager != null)
+            {
+                _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+                _deviceManager.Dispose();
+            }
         }
 
         public IEnumerable<IIrisScanner> GetSources()
