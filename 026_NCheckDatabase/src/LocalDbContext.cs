@@ -51,6 +51,7 @@ namespace NCheckDatabase
         public LocalDbContext(string dbPath, string appName, string pwd = null)
         {
             this.dbPath = dbPath;
+            this.appName = appName;
             this.pwd = pwd;
         }
 
