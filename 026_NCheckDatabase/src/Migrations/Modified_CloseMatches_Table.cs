@@ -36,13 +36,27 @@ namespace NCheckDatabase.Migrations
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.DropForeignKey("FK_CloseMatches_EventLogs_EventLogID", table: "CloseMatches");
-            migrationBuilder.DropForeignKey("FK_CloseMatches_UnidentifiedEventLogs_UnIdentifiedEventLogID", table: "CloseMatches");
-            migrationBuilder.DropIndex("IX_CloseMatches_EventLogID", table: "CloseMatches");
-            migrationBuilder.DropColumn("EventLogID", "CloseMatches");
-            migrationBuilder.DropColumn("MatchingImage", "CloseMatches");
-            migrationBuilder.AlterColumn<long>("UnIdentifiedEventLogID", "CloseMatches", nullable: false, oldClrType: typeof(long), oldNullable: true);
-            migrationBuilder.AddForeignKey(name: "FK_CloseMatches_UnidentifiedEventLogs_UnIdentifiedEventLogID", table: "CloseMatches", column: "UnIdentifiedEventLogID", principalTable: "UnidentifiedEventLogs", principalColumn: "UnIdentifiedEventLogID", onDelete: ReferentialAction.Cascade);
+            migrationBuilder.RenameTable("CloseMatches", null, "Temp_CloseMatches");
+            migrationBuilder.CreateTable
+                (name: "CloseMatches",
+                columns: table => new
+                {
+                    CloseMatchID = table.Column<long>(nullable: false).Annotation("Sqlite:Autoincrement", true),
+                    PersonId = table.Column<long>(nullable: false),
+                    UnIdentifiedEventLogID = table.Column<long>(nullable: false),
+                    Score = table.Column<int>(nullable: false),
+                    Threshold = table.Column<int>(nullable: true),
+                    CreatedAt = table.Column<DateTime>(nullable: false),
+                    ModifiedAt = table.Column<DateTime>(nullable: false),
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_CloseMatches", x => x.CloseMatchID);
+                    table.ForeignKey(name: "FK_CloseMatches_person_PersonId", column: x => x.PersonId, principalTable: "person", principalColumn: "PersonID", onDelete: ReferentialAction.Cascade);
+                    table.ForeignKey(name: "FK_CloseMatches_UnidentifiedEventLogs_UnIdentifiedEventLogID", column: x => x.UnIdentifiedEventLogID, principalTable: "UnidentifiedEventLogs", principalColumn: "UnIdentifiedEventLogID", onDelete: ReferentialAction.Cascade);
+                });
+            migrationBuilder.Sql("INSERT INTO CloseMatches (CloseMatchID,UnIdentifiedEventLogID,PersonId,Score,Threshold,CreatedAt,ModifiedAt) SELECT CloseMatchID,UnIdentifiedEventLogID,PersonId,Score,Threshold,CreatedAt,ModifiedAt FROM Temp_CloseMatches WHERE UnIdentifiedEventLogID IS NOT NULL;", false);
+            migrationBuilder.DropTable("Temp_CloseMatches");
         }
     }
 }
