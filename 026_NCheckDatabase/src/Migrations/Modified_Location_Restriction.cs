@@ -65,43 +65,70 @@ namespace NCheckDatabase.Migrations
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.DropForeignKey(
-                name: "FK_RestrictedLocation_person_PersonID",
-                table: "RestrictedLocation");
+            migrationBuilder.RenameTable(
+                name: "RestrictedLocation",
+                newName: "Temp_RestrictedLocation");
 
-            migrationBuilder.DropForeignKey(
-                name: "FK_RestrictedLocation_UserGroups_UserGroupID",
-                table: "RestrictedLocation");
+            migrationBuilder.CreateTable(
+                name: "RestrictedLocation",
+                columns: table => new
+                {
+                    RestrictedLocationID = table.Column<long>(nullable: false)
+                        .Annotation("Sqlite:Autoincrement", true),
+                    CustomerID = table.Column<long>(nullable: false),
+                    Name = table.Column<string>(nullable: true),
+                    Description = table.Column<string>(nullable: true),
+                    Latitude = table.Column<double>(nullable: false),
+                    Longitude = table.Column<double>(nullable: false),
+                    Address = table.Column<string>(nullable: true),
+                    Radius = table.Column<long>(nullable: false),
+                    AllowBypass = table.Column<bool>(nullable: false),
+                    PersonID = table.Column<long>(nullable: false),
+                    UserGroupID = table.Column<long>(nullable: false),
+                    CreatedAt = table.Column<DateTime>(nullable: false),
+                    ModifiedAt = table.Column<DateTime>(nullable: false),
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_RestrictedLocation", x => x.RestrictedLocationID);
+                    table.ForeignKey(
+                        name: "FK_RestrictedLocation_customer_CustomerID",
+                        column: x => x.CustomerID,
+                        principalTable: "customer",
+                        principalColumn: "CustomerID",
+                        onDelete: ReferentialAction.Cascade);
+                    table.ForeignKey(
+                        name: "FK_RestrictedLocation_person_PersonID",
+                        column: x => x.PersonID,
+                        principalTable: "person",
+                        principalColumn: "PersonID",
+                        onDelete: ReferentialAction.Cascade);
+                    table.ForeignKey(
+                        name: "FK_RestrictedLocation_UserGroups_UserGroupID",
+                        column: x => x.UserGroupID,
+                        principalTable: "UserGroups",
+                        principalColumn: "UserGroupID",
+                        onDelete: ReferentialAction.Cascade);
+                });
 
-            migrationBuilder.AlterColumn<long>(
-                name: "UserGroupID",
+            migrationBuilder.Sql(@"INSERT INTO RestrictedLocation (CustomerID,Name,Description,Latitude,Longitude,Address,Radius,AllowBypass,PersonID,UserGroupID,CreatedAt,ModifiedAt) SELECT CustomerID,Name,Description,Latitude,Longitude,Address,Radius,AllowBypass,PersonID,UserGroupID,CreatedAt,ModifiedAt FROM Temp_RestrictedLocation WHERE PersonID IS NOT NULL AND UserGroupID IS NOT NULL;");
+
+            migrationBuilder.DropTable("Temp_RestrictedLocation");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_RestrictedLocation_CustomerID",
                 table: "RestrictedLocation",
-                nullable: false,
-                oldClrType: typeof(long),
-                oldNullable: true);
+                column: "CustomerID");
 
-            migrationBuilder.AlterColumn<long>(
-                name: "PersonID",
+            migrationBuilder.CreateIndex(
+                name: "IX_RestrictedLocation_PersonID",
                 table: "RestrictedLocation",
-                nullable: false,
-                oldClrType: typeof(long),
-                oldNullable: true);
+                column: "PersonID");
 
-            migrationBuilder.AddForeignKey(
-                name: "FK_RestrictedLocation_person_PersonID",
+            migrationBuilder.CreateIndex(
+                name: "IX_RestrictedLocation_UserGroupID",
                 table: "RestrictedLocation",
-                column: "PersonID",
-                principalTable: "person",
-                principalColumn: "PersonID",
-                onDelete: ReferentialAction.Cascade);
-
-            migrationBuilder.AddForeignKey(
-                name: "FK_RestrictedLocation_UserGroups_UserGroupID",
-                table: "RestrictedLocation",
-                column: "UserGroupID",
-                principalTable: "UserGroups",
-                principalColumn: "UserGroupID",
-                onDelete: ReferentialAction.Cascade);
+                column: "UserGroupID");
         }
 
         protected override void BuildTargetModel(ModelBuilder modelBuilder)
