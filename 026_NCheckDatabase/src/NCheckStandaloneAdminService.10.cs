@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 
 namespace NCheckDatabase
@@ -135,14 +136,14 @@ namespace NCheckDatabase
 
                             EventLogPairView pairView = new EventLogPairView();
 
-                            string checkinTime = reader.IsDBNull(reader.GetOrdinal("checkintime")) ? null : reader.GetDateTime(reader.GetOrdinal("checkintime")).ToUniversalTime().ToString("yyyy - MM - dd HH: mm:ss");
-                            pairView.CheckinTime = checkinTime == null ? (DateTime?)null : DateTime.Parse(checkinTime);
+                            string checkinTime = reader.IsDBNull(reader.GetOrdinal("checkintime")) ? null : reader.GetDateTime(reader.GetOrdinal("checkintime")).ToUniversalTime().ToString("o", CultureInfo.InvariantCulture);
+                            pairView.CheckinTime = checkinTime == null ? (DateTime?)null : DateTime.Parse(checkinTime, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 
-                            string checkoutTime = reader.IsDBNull(reader.GetOrdinal("checkouttime")) ? null : reader.GetDateTime(reader.GetOrdinal("checkouttime")).ToUniversalTime().ToString("yyyy - MM - dd HH: mm:ss");
-                            pairView.CheckoutTime = checkoutTime == null ? (DateTime?)null : DateTime.Parse(checkoutTime);
+                            string checkoutTime = reader.IsDBNull(reader.GetOrdinal("checkouttime")) ? null : reader.GetDateTime(reader.GetOrdinal("checkouttime")).ToUniversalTime().ToString("o", CultureInfo.InvariantCulture);
+                            pairView.CheckoutTime = checkoutTime == null ? (DateTime?)null : DateTime.Parse(checkoutTime, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 
-                            string shiftStart = reader.IsDBNull(reader.GetOrdinal("taskstart")) ? null : reader.GetDateTime(reader.GetOrdinal("taskstart")).ToString("yyyy - MM - dd HH: mm:ss");
-                            pairView.ShiftStart = shiftStart == null ? (DateTime?)null : DateTime.Parse(shiftStart);
+                            string shiftStart = reader.IsDBNull(reader.GetOrdinal("taskstart")) ? null : reader.GetDateTime(reader.GetOrdinal("taskstart")).ToString("o", CultureInfo.InvariantCulture);
+                            pairView.ShiftStart = shiftStart == null ? (DateTime?)null : DateTime.Parse(shiftStart, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 
                             long milliseconds = (long)System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds;
 
@@ -275,8 +276,8 @@ namespace NCheckDatabase
                         {
                             AuthenticationDataID = reader.GetInt32(0),
                             Modality = ConvertBiometricType(reader.GetInt32(1)),
-                            Template = (byte[])reader.GetValue(2),
-                            Image = (byte[])reader.GetValue(3),
+                            Template = reader.IsDBNull(2) ? null : (byte[])reader.GetValue(2),
+                            Image = reader.IsDBNull(3) ? null : (byte[])reader.GetValue(3),
                             PersonID = reader.GetInt32(4),
                         });
                     }
@@ -484,9 +485,9 @@ namespace NCheckDatabase
                             PersonID = reader.GetInt32(0),
                             FirstName = reader.GetString(1),
                             LastName = reader.GetString(2),
-                            EMail = reader.GetString(3),
+                            EMail = reader.IsDBNull(3) ? null : reader.GetString(3),
                             EmployeeCode = reader.GetString(4),
-                            thumbnail = (byte[])reader.GetValue(5),
+                            thumbnail = reader.IsDBNull(5) ? null : (byte[])reader.GetValue(5),
                             CreatedAt = DateTime.UtcNow,
                             ModifiedAt = DateTime.UtcNow,
                         });
