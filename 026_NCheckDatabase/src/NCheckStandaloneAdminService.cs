@@ -97,9 +97,9 @@ namespace NCheckDatabase
 
                 return new NCheckResponse<Person>()
                 {
-                    StatusCode = NCheckResponseStatus.SUCCESS,
+                    StatusCode = person != null ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.USER_NOT_AVAILABLE,
                     ReturnValue = person,
-                    StatusDescription = "User is deleted.",
+                    StatusDescription = person != null ? "User is deleted." : "User is not found.",
                 };
             }
         }
