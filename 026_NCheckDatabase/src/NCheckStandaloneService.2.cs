@@ -197,11 +197,11 @@ namespace NCheckDatabase
                 DateTime weekDate = DateTime.Now.Date;
                 if (weekStart < (int)DateTime.Now.DayOfWeek)
                 {
-                    weekDate = DateTime.Now.AddDays(weekStart - (int)DateTime.Now.DayOfWeek);
+                    weekDate = DateTime.Now.Date.AddDays(weekStart - (int)DateTime.Now.DayOfWeek);
                 }
                 else
                 {
-                    weekDate = DateTime.Now.AddDays((int)DateTime.Now.DayOfWeek - weekStart);
+                    weekDate = DateTime.Now.Date.AddDays(-(((int)DateTime.Now.DayOfWeek - weekStart + 7) % 7));
                 }
                 var workHourReportDataThisWeek = GetWorkHourReportData(person, weekDate, DateTime.Now.Date.AddDays(1));
                 if (workHourReportDataThisWeek != null && workHourReportDataThisWeek.StatusCode == NCheckResponseStatus.SUCCESS && workHourReportDataThisWeek.ReturnValue != null && workHourReportDataThisWeek.ReturnValue.Count > 0)
