@@ -22,7 +22,7 @@ namespace NCheckDatabase
         {
             Shift shiftToRecord = shift == null ? settings.DefaultShift : shift;
             long? taskID = shift == null ? null : (long?)shiftToRecord.TaskID as long?;
-            var OTEnd = shiftToRecord.OTStart == null ? (DateTime?)null : DateTime.Now.AddSeconds((long)shiftToRecord.OTStart);
+            var OTEnd = shiftToRecord.OTStart == null ? (DateTime?)null : deviceTime.AddSeconds((long)shiftToRecord.OTStart);
             var eventLog = localDbContext.EventLogs.Add(new EventLog
             {
                 DeviceID = peripheral.Device.DeviceID,
