@@ -54,6 +54,10 @@ namespace NCheckDatabase
             if (eventData.ErrorEventId != null && eventData.ErrorEventId > 0)
             {
                 var unidentifiedEvent = _Db.UnidentifiedEventLogs.Include(x => x.UnIdentifiedIdData).ThenInclude(x => x.Peripheral).Include("Person").FirstOrDefault(x => x.UnIdentifiedEventLogID == eventData.ErrorEventId);
+                if (unidentifiedEvent == null)
+                {
+                    return new EventReport { ErrorEventId = null, UnidentifiedEventLogView = null };
+                }
                 var p = _Db.Peripherals.Include("Device").FirstOrDefault(x => x.PeripheralCode == unidentifiedEvent.UnIdentifiedIdData[0].Peripheral.PeripheralCode);
                 var person = eventData.PersonID > 0 ? _Db.People.FirstOrDefault(x => x.PersonID == eventData.PersonID) : null;
                 eventData.Time = unidentifiedEvent.ServerTime.AddSeconds(unidentifiedEvent.TimeZone);
@@ -83,6 +87,10 @@ namespace NCheckDatabase
             else if (eventData.ValidEventId != null && eventData.ValidEventId > 0)
             {
                 var validEvent = _Db.EventLogs.Include(x => x.EventLogData).ThenInclude(x => x.Peripheral).Include("Person").FirstOrDefault(x => x.EventLogID == eventData.ValidEventId);
+                if (validEvent == null)
+                {
+                    return new EventReport { ErrorEventId = null, UnidentifiedEventLogView = null };
+                }
                 var person = eventData.PersonID > 0 ? _Db.People.FirstOrDefault(x => x.PersonID == eventData.PersonID) : null;
                 var peripheral = _Db.Peripherals.Include("Device").FirstOrDefault(x => x.PeripheralCode == validEvent.EventLogData[0].Peripheral.PeripheralCode);
 
@@ -142,6 +150,10 @@ namespace NCheckDatabase
             if (eventData.ErrorEventId != null && eventData.ErrorEventId > 0)
             {
                 unidentifiedEvent = _Db.UnidentifiedEventLogs.Include(x => x.UnIdentifiedIdData).ThenInclude(x => x.Peripheral).Include("Person").FirstOrDefault(x => x.UnIdentifiedEventLogID == eventData.ErrorEventId);
+                if (unidentifiedEvent == null)
+                {
+                    return new EventReport { ErrorEventId = eventData.ErrorEventId };
+                }
                 p = _Db.Peripherals.Include("Device").FirstOrDefault(x => x.PeripheralCode == unidentifiedEvent.UnIdentifiedIdData[0].Peripheral.PeripheralCode);
                 eventData.Time = unidentifiedEvent.ServerTime.AddSeconds(unidentifiedEvent.TimeZone);
                 eventData.TimeZone = unidentifiedEvent.TimeZone;
@@ -160,6 +172,10 @@ namespace NCheckDatabase
             else if (eventData.ValidEventId != null && eventData.ValidEventId > 0)
             {
                 eventLog = _Db.EventLogs.Include(x => x.EventLogData).ThenInclude(x => x.Peripheral).Include("Person").FirstOrDefault(x => x.EventLogID == eventData.ValidEventId);
+                if (eventLog == null)
+                {
+                    return new EventReport { ErrorEventId = -1 };
+                }
                 p = _Db.Peripherals.Include("Device").FirstOrDefault(x => x.PeripheralCode == eventLog.EventLogData[0].Peripheral.PeripheralCode);
                 eventData.Time = eventLog.EventTime.AddSeconds(eventLog.EventTimeZone);
                 eventData.TimeZone = (int)eventLog.EventTimeZone;
