@@ -5,6 +5,7 @@ using System.IO;
 using NCheck.Core.LoggerUtil;
 using System.Reflection;
 using System.Text;
+using System.Globalization;
 
 using System.Security.Cryptography;
 using System.Linq;
@@ -163,7 +164,7 @@ namespace MelreTor.Service.Camera
                     {
                         try
                         {
-                            ret.Add(new KeyValuePair<string, object>(elements[0], float.Parse(elements[1])));
+                            ret.Add(new KeyValuePair<string, object>(elements[0], float.Parse(elements[1], CultureInfo.InvariantCulture)));
                         }
                         catch (Exception e)
                         {
