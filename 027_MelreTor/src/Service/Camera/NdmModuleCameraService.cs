@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Specialized;
+using System.Diagnostics;
 using NCheck.Core.Service;
 using NCheck.Core.Model;
 using Prism.Ioc;
@@ -19,7 +20,7 @@ using Neurotec.ComponentModel;
 
 namespace MelreTor.Service.Camera
 {
-    public class NdmModuleCameraService : ICameraService
+    public class NdmModuleCameraService : ICameraService, IDisposable
     {
         /// <summary>
         /// The settings are held by reference, and GetSources reads SurveillanceCameraList again on
@@ -27,6 +28,7 @@ namespace MelreTor.Service.Camera
         /// </summary>
         private Settings _settings;
         private NDeviceManager _deviceManager;
+        private bool _disposed;
         private ClientInfo _clientInfo;
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
@@ -63,14 +65,32 @@ namespace MelreTor.Service.Camera
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Trace.TraceError("Error while handling camera collection change: {0}", ex);
             }
         }
 
         ~NdmModuleCameraService()
         {
-            _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+            Dispose(false);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            if (_disposed) return;
+            _disposed = true;
+            if (disposing && _deviceManager != null)
+            {
+                _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+                _deviceManager.Dispose();
+            }
         }
 
         private void OnDeviceCollectionChanged(NotifyCollectionChangedEventArgs e)
@@ -133,8 +153,9 @@ namespace MelreTor.Service.Camera
                 // The connected device is cast to NCamera.
                 ipCameraAsNDevice = (NCamera)_deviceManager.ConnectToDevice(plugin, parameters.ToPropertyBag());
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Trace.TraceError("Could not connect to surveillance camera {0}: {1}", ipCamera.HardwareId, ex);
             }
 
             return ipCameraAsNDevice;
