@@ -82,7 +82,7 @@ namespace NCheckTray
                 {
                     Logger.Error("Exception in OnStartup");
                     Logger.Error(ex);
-                    Application.Current.Shutdown();
+                    Application.Current?.Shutdown();
                     return false;
                 }
             }
@@ -91,10 +91,11 @@ namespace NCheckTray
             {
                 Thread restartThread = new Thread(delegate ()
                 {
-                    string loc = System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase;
+                    string loc = System.Reflection.Assembly.GetExecutingAssembly().Location;
 
                     ProcessStartInfo info = new ProcessStartInfo();
                     info.FileName = loc;
+                    info.Arguments = "restart";
                     info.WindowStyle = ProcessWindowStyle.Hidden;
                     info.CreateNoWindow = true;
 
@@ -105,7 +106,7 @@ namespace NCheckTray
                 });
 
                 restartThread.Start();
-                Application.Current.Shutdown();
+                Application.Current?.Shutdown();
             }
 
             protected override void OnStartupNextInstance(StartupNextInstanceEventArgs eventArgs)

@@ -49,7 +49,7 @@ namespace NCheckControlPanelLite
                 {
                     Logger.Error("Exception in OnStartup");
                     Logger.Error(ex);
-                    Application.Current.Shutdown();
+                    Application.Current?.Shutdown();
                     return false;
                 }
             }
@@ -59,10 +59,12 @@ namespace NCheckControlPanelLite
                 Thread thread = new Thread(() =>
                 {
                     string executablePath = Assembly.GetExecutingAssembly().GetName().CodeBase;
+                    string[] args = Environment.GetCommandLineArgs();
 
                     var startInfo = new ProcessStartInfo
                     {
                         FileName = executablePath,
+                        Arguments = string.Format("\"{0}\" \"{1}\" restart", args.Length > 1 ? args[1] : "notspecified", args.Length > 2 ? args[2] : NCheck.Core.Util.URLUtils.ApplicationConfig.APPLICATION_NAME),
                         WindowStyle = ProcessWindowStyle.Hidden,
                         CreateNoWindow = true,
                     };
@@ -74,7 +76,7 @@ namespace NCheckControlPanelLite
                 });
                 thread.Start();
 
-                Application.Current.Shutdown();
+                Application.Current?.Shutdown();
             }
 
             protected override void OnStartupNextInstance(StartupNextInstanceEventArgs eventArgs)
@@ -97,7 +99,7 @@ namespace NCheckControlPanelLite
         {
             NCheck.Core.LocaleHelper.LocaleHelper.InitializeCultures();
 
-            if (args.Length > 0 && args[0].Equals("restart"))
+            if (args.Length > 0 && args[args.Length - 1].Equals("restart"))
             {
                 // Let the previously running process finish shutting down
                 Thread.Sleep(6000);
