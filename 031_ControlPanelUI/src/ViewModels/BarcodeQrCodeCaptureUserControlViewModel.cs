@@ -227,6 +227,8 @@ namespace ControlPanelUI.ViewModels
             catch (Exception ex)
             {
                 Log.Error(ex);
+                CameraErrorMessage = ex.Message;
+                CameraError = true;
                 return false;
             }
             finally
@@ -367,11 +369,10 @@ namespace ControlPanelUI.ViewModels
                     ReusableCameraCollection[0].OnCaptureSettingsChangedEvent -= RestartCameraOnCaptureSettingsChanged;
                     ReusableCameraCollection[0].StopCapturing();
                     ReusableCameraCollection.Clear();
-                    CameraList.Clear();
-                    _currentCameraIndex = 0;
-                    Refresh();
                 }
             }
+            CameraList.Clear();
+            Refresh();
         }
 
         private void CameraDeviceCllectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -418,6 +419,9 @@ namespace ControlPanelUI.ViewModels
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
+            _cameraService.CollectionChanged -= CameraDeviceCllectionChanged;
+            _cameraService.CollectionChanged += CameraDeviceCllectionChanged;
+            _isVisitorRegistration = false;
             if(navigationContext != null)
                 if(navigationContext.Parameters.Count() > 0)
                     if (navigationContext.Parameters["visitorRegsitration"] !=null)
