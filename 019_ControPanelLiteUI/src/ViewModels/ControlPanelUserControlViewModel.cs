@@ -212,17 +212,17 @@ namespace ControPanelLiteUI.ViewModels
                 CefSharp.CefSharpSettings.WcfEnabled = true;
                 WebBrowser.JavascriptObjectRepository.Settings.LegacyBindingEnabled = true;
                 WebBrowser.JavascriptObjectRepository.Register("callbackObj", _callbackObj, false, BindingOptions.DefaultBinder);
+                WebBrowser.FrameLoadEnd += Browser_FrameLoadEnd;
+                WebBrowser.FrameLoadStart += WebBrowser_FrameLoadStart;
+                WebBrowser.LoadError += WebBrowser_LoadError;
+                WebBrowser.RequestHandler = new KioskRequestHandler();
+                WebBrowser.DownloadHandler = new DownloadHandler();
 
                 ICookieManager mngr = Cef.GetGlobalCookieManager();
                 var localeCookie = new Cookie { Name = "LOCALE", Value = LocaleHelper.GetLocaleCookieValue() };
                 await mngr.SetCookieAsync(ControlPanelLiteUtils.SETTINGSSTR, localeCookie);
                 var cookieLang = new Cookie { Name = "COOKIE_LOCALE_LANG", Value = LocaleHelper.GetLocaleLangCookieValue() };
                 await mngr.SetCookieAsync(ControlPanelLiteUtils.SETTINGSSTR, cookieLang);
-                WebBrowser.FrameLoadEnd += Browser_FrameLoadEnd;
-                WebBrowser.FrameLoadStart += WebBrowser_FrameLoadStart;
-                WebBrowser.LoadError += WebBrowser_LoadError;
-                WebBrowser.RequestHandler = new KioskRequestHandler();
-                WebBrowser.DownloadHandler = new DownloadHandler();
             }
             catch (Exception e)
             {

@@ -313,6 +313,7 @@ namespace ControlPanelUI.ViewModels
                     {
                         System.Windows.Application.Current.Shutdown();
                     });
+                    return;
                 }
 
                 string label = "login";
@@ -545,6 +546,14 @@ namespace ControlPanelUI.ViewModels
                 WebBrowser.JavascriptObjectRepository.Settings.LegacyBindingEnabled = true;
                 WebBrowser.JavascriptObjectRepository.Register("callbackObj", _callbackObj, isAsync: false, options: BindingOptions.DefaultBinder);
 
+                WebBrowser.FrameLoadEnd += Browser_FrameLoadEnd;
+                WebBrowser.FrameLoadStart += WebBrowser_FrameLoadStart;
+                WebBrowser.LoadError += WebBrowser_LoadError;
+                KioskResourceRequestHandler resourceHandler = new KioskResourceRequestHandler(this);
+                resourceHandler.LoginUrl = _isLoadedOnClient ? settings.RegistrationInfo.ServerUrl + "/login" : null;
+                WebBrowser.RequestHandler = new KioskRequestHandler(resourceHandler);
+                WebBrowser.DownloadHandler = new Domain.DownloadHandler();
+
                 //reset authentication cookie
                 var mngr = Cef.GetGlobalCookieManager(null);
                 mngr.DeleteCookies();
@@ -563,15 +572,6 @@ namespace ControlPanelUI.ViewModels
                     Value = LocaleHelper.GetLocaleLangCookieValue(),
                 };
                 var setResult2 = await mngr.SetCookieAsync(_navigateUrl, cookie2);
-
-
-                WebBrowser.FrameLoadEnd += Browser_FrameLoadEnd;
-                WebBrowser.FrameLoadStart += WebBrowser_FrameLoadStart;
-                WebBrowser.LoadError += WebBrowser_LoadError;
-                KioskResourceRequestHandler resourceHandler = new KioskResourceRequestHandler(this);
-                resourceHandler.LoginUrl = _isLoadedOnClient ? settings.RegistrationInfo.ServerUrl + "/login" : null;
-                WebBrowser.RequestHandler = new KioskRequestHandler(resourceHandler);
-                WebBrowser.DownloadHandler = new Domain.DownloadHandler();
             }
             catch (Exception ex)
             {
