@@ -51,8 +51,16 @@ namespace ControlPanelUI.ViewModels
                     {
                         parent.WebBrowser.GetCookieManager().VisitAllCookiesAsync().ContinueWith(t =>
                         {
-                            if (t.Result.FirstOrDefault(x => x.Name.Equals("XSRF-TOKEN")) != null)
-                                parent.OnLoginLoaded(LoginUrl, t.Result.FirstOrDefault(x => x.Name.Equals("XSRF-TOKEN")).Value);
+                            try
+                            {
+                                if (t.Result.FirstOrDefault(x => x.Name.Equals("XSRF-TOKEN")) != null)
+                                    parent.OnLoginLoaded(LoginUrl, t.Result.FirstOrDefault(x => x.Name.Equals("XSRF-TOKEN")).Value);
+                            }
+                            catch (Exception ex)
+                            {
+                                Log.Error(ex.Message, ex);
+                                chromiumWebBrowser.Load(parent.Address);
+                            }
                         });
                     }
                     catch (Exception e)
