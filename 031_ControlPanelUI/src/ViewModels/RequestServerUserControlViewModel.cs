@@ -77,11 +77,16 @@ namespace ControlPanelUI.ViewModels
         bool ValidateData()
         {
             Uri validatedUri = null;
-            if (!String.IsNullOrWhiteSpace(ServerUrlRelative) && Uri.TryCreate(ServerUrlRelative, UriKind.RelativeOrAbsolute, out validatedUri))
+            if (!String.IsNullOrWhiteSpace(ServerUrlRelative) && Uri.TryCreate(GetServerUrl(), UriKind.Absolute, out validatedUri))
             {
                 return true;
             }
             return false;
+        }
+
+        string GetServerUrl()
+        {
+            return ServerUrlRelative.StartsWith("https://", StringComparison.OrdinalIgnoreCase) ? ServerUrlRelative : "https://" + ServerUrlRelative;
         }
 
         private void SearchNetwork()
@@ -154,7 +159,7 @@ namespace ControlPanelUI.ViewModels
         {
             if (ValidateData())
             {
-                ControlPanelUtis.SETTINGSSTR = "https://" + ServerUrlRelative;
+                ControlPanelUtis.SETTINGSSTR = GetServerUrl();
                 NavigationParameters np = new NavigationParameters();
                 np.Add("navigateUrl", ControlPanelUtis.SETTINGSSTR);
                 Application.Current.Dispatcher.Invoke(() =>
@@ -181,6 +186,13 @@ namespace ControlPanelUI.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            if (probe != null)
+            {
+                probe.BeaconsUpdated -= Probe_BeaconsUpdated;
+                probe.OnStopped -= Probe_OnStopped;
+                probe.Stop();
+                probe = null;
+            }
             HasError = false;
             Error = "";
             ServerUrlRelative = "";
