@@ -122,6 +122,7 @@ namespace Program.Tests
             Assert.Equal(new byte[] { 4, 5 }, found.AuthenticationData.Single().Template);
 
             Assert.True(service.DeletePerson(person.PersonID).ReturnValue.IsDeleted);
+            Assert.Equal(NCheckResponseStatus.USER_NOT_AVAILABLE, service.DeletePerson(424242).StatusCode);
             Assert.True(service.FindPersonByEmployeeCode("E1").ReturnValue.IsDeleted);
             var audit = service.GetAuditLogs(DateTime.Today, DateTime.Today, null).ReturnValue.Select(x => x.AuditAction);
             Assert.Equal("ADD_PERSON,ADD_PERSON,MODIFY_PERSON,DELETE_PERSON", string.Join(",", audit));

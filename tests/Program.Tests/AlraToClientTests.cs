@@ -150,6 +150,7 @@ namespace Program.Tests
             Assert.False(_terminal.Users.ContainsKey("u2"));
 
             Assert.Equal(3, client.GetLogCount());
+            Assert.Equal(3, client.GetLogs(-1, -1, LogEventType.All).Count);
             Assert.Equal(new[] { "u1", "u2" }, client.GetLogs(LogEventType.Recognition).Select(l => l.SubjectUID));
             client.DeleteLog(1);
             Assert.Equal(2, client.GetLogCount());

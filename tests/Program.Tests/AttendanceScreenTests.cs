@@ -102,6 +102,10 @@ namespace Program.Tests
             Assert.Empty(server.EventLogs);
             using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
                 Assert.Equal(person.PersonID, db.EventLogs.Single().PersonID);
+
+            var noImage = Ask<object>(NCheckOperation.UPDATE_IDENTIFIED_EVENT_DATA, checkIn.ReturnValue,
+                new Dictionary<string, object> { { "peripheral", null }, { "eventImage", null }, { "eventIdReference", 1 } });
+            Assert.Equal(NCheckResponseStatus.ERROR, noImage.StatusCode);
         }
 
         private static byte[] Picture()

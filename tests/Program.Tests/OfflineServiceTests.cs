@@ -270,6 +270,9 @@ namespace Program.Tests
             Assert.Equal(person.PersonID, manual.ReturnValue.EventLog.PersonID);
             Assert.Equal(EventOrigin.GUARD, manual.ReturnValue.EventLog.EventOrigin);
             Assert.True(admin.GetUnidentifiedEvent(errorEventId).ReturnValue.IsDeleted);
+
+            var missing = service.RegisterEvent(new RegisterEventData { RegisterEventIdData = new List<EventIdData>(), ErrorEventId = errorEventId + 1000, EventType = EventType.CHECKIN, Origin = EventOrigin.GUARD });
+            Assert.Equal(NCheckResponseStatus.ERROR, missing.StatusCode);
         }
 
         [Fact]
