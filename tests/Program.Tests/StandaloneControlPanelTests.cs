@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The standalone control panel's view model as its view wires it (issue 23): Log out asks the data service to log
+    // The standalone control panel's view model as its view wires it: Log out asks the data service to log
     // the administrator out and leaves the admin screens.
     [Collection("ContainerLocator")]
     public class StandaloneControlPanelTests : IDisposable
