@@ -19,7 +19,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// 002's terminal client (UMXClient, as 018 creates it) against the stand-in terminal on
+    /// AlraTo.Client's terminal client (UMXClient, as EF45ML creates it) against the stand-in terminal on
     /// 127.0.0.1. Mono's WCF web client cannot write a JSON request body, so the jobs here run
     /// through the calls that carry none; the lock session is handed to the client.
     /// </summary>

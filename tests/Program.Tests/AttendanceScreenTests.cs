@@ -25,7 +25,7 @@ using Xunit;
 namespace Program.Tests
 {
     // The attendance screen's jobs as the client program joins them: the container holds the registrations of the
-    // 007, 014 and 026 modules and the remote service (talking to the attendance server stand-in on a free loopback
+    // Licensing, BiometricSupport and NCheckDatabase modules and the remote service (talking to the attendance server stand-in on a free loopback
     // port), and the program's data service answers the screen's requests. The screen's view models
     // (PeripheralGroupUserControlViewModel, ResultsControlViewModel) hold WPF types and cannot load here, so the
     // tests send the requests they send for a capture or a cancel and check the answers they act on.

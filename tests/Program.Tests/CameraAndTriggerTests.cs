@@ -28,7 +28,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // 027's camera read as 001's camera screen reads it, external executables' arguments, and the local MQTT broker's start.
+    // MelreTor's camera read as Common.UI's camera screen reads it, external executables' arguments, and the local MQTT broker's start.
     [Collection("ContainerLocator")]
     public class CameraAndTriggerTests
     {
@@ -42,7 +42,7 @@ namespace Program.Tests
             }
         }
 
-        // The camera screen (001 ReusableCameraUserControlViewModel._biometricService_OnFaceResultAvailable) needs WPF
+        // The camera screen (Common.UI ReusableCameraUserControlViewModel._biometricService_OnFaceResultAvailable) needs WPF
         // to run, so its reading is followed here: a camera sender with Objects gives the tracked faces, a camera
         // sender's NotDetected/NotExtracted/Timeout/SpoofDetected is a message to the user, a string sender is a
         // tracked face whose Attribute changed.
@@ -123,7 +123,7 @@ namespace Program.Tests
         }
 
         // TCP, UDP and MQTT addresses get the key=value pairs joined as a query's are; the MQTT message goes to the
-        // topic that 001's MQTTClient subscribes to for the same address.
+        // topic that Common.UI's MQTTClient subscribes to for the same address.
         [Fact]
         public async Task NetworkAddressesGetSeparatedPairsAndMqttReachesTheClientOfTheSameUrl()
         {
@@ -204,8 +204,8 @@ namespace Program.Tests
             return await BrokerAccepts();
         }
 
-        // The local broker as 017 and 028 register it follows the attendance states: a request to start (031's, the
-        // attendance screen's) is not yet the start; the answer START (024's data service) starts it, STOP stops it.
+        // The local broker as NCheckControlPanel and NCheckControlPanelLite register it follows the attendance states: a request to start (ControlPanelUI's, the
+        // attendance screen's) is not yet the start; the answer START (CyviLin's data service) starts it, STOP stops it.
         [Fact]
         public async Task LocalBrokerRunsFromStartToStop()
         {

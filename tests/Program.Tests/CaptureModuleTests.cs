@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The capture modules as 017 creates them, on the biometric SDK stand-in.
+    // The capture modules as NCheckControlPanel creates them, on the biometric SDK stand-in.
     [Collection("ContainerLocator")]
     public class CaptureModuleTests
     {

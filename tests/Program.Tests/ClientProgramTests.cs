@@ -77,7 +77,7 @@ namespace Program.Tests
             registry.RegisterInstance<INCheckSettings>(settings);
             registry.RegisterInstance<INCheckService>(new NCheckRemoteService(SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
             registry.RegisterSingleton<NCheckDataService>();
-            // the modules: LicensingModule (the full edition's licence service; its checks stay in force), 014, 026, 024
+            // the modules: LicensingModule (the full edition's licence service; its checks stay in force), BiometricSupport, NCheckDatabase, CyviLin
             registry.RegisterSingleton<ILicensingService, LicensingServiceExt>();
             new BiometricSupportModule(null).RegisterTypes(registry);
             new NCheckDatabaseModule(null).RegisterTypes(registry);

@@ -19,8 +19,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The web control panels' script bridge (031 for the full edition's 017, 019 for the free edition's 028), called as the
-    // page's script calls callbackObj, with the attendance server stand-in on a free loopback port. 017's licence check
+    // The web control panels' script bridge (ControlPanelUI for the full edition's NCheckControlPanel, ControPanelLiteUI for the free edition's NCheckControlPanelLite), called as the
+    // page's script calls callbackObj, with the attendance server stand-in on a free loopback port. NCheckControlPanel's licence check
     // stays in force (no licence is made or passed): these tests begin behind it. WPF cannot load under Mono, so only
     // the methods that name no WPF type run; the rest is followed through the code (README).
     [Collection("ContainerLocator")]
@@ -55,7 +55,7 @@ namespace Program.Tests
 
         public void Dispose() => server.Dispose();
 
-        // 031's view model constructor names WPF's Application (its browser-start failure branch), so Mono cannot compile
+        // ControlPanelUI's view model constructor names WPF's Application (its browser-start failure branch), so Mono cannot compile
         // it: the view model is made without it and its handlers are joined to the bridge as that constructor joins them.
         private static ControlPanelUI.Domain.CallbackObjectForJs FullEditionBridge()
         {
@@ -83,7 +83,7 @@ namespace Program.Tests
             Assert.True(((string)properties["deviceToken"]).Length > "Bearer ".Length);
         }
 
-        // What 031's setOauthUserRoles handler writes for an accepted role, read back as the client reads the IPC file
+        // What ControlPanelUI's setOauthUserRoles handler writes for an accepted role, read back as the client reads the IPC file
         // (the handler itself names WPF's Application for a refused role, which closes the panel).
         [Fact]
         public void EmployeeAdminLoginIsWrittenToTheFileTheClientReads()

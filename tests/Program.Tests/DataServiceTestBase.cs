@@ -23,8 +23,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // 024's data service as the client program creates it: the container holds the registrations of the
-    // 007 (licensing), 014 (biometrics) and 026 (local database) modules and the remote service, which talks
+    // CyviLin's data service as the client program creates it: the container holds the registrations of the
+    // Licensing (licensing), BiometricSupport (biometrics) and NCheckDatabase (local database) modules and the remote service, which talks
     // to the attendance server stand-in on a free loopback port; the screens' requests go through the events.
     // The data service's and the attendance screen's tests start from it.
     public abstract class DataServiceTestBase : IDisposable

@@ -21,7 +21,7 @@ using Xunit;
 namespace Program.Tests
 {
     // The offline attendance service as the client resolves it (INCheckStanaloneService from NCheckDatabaseModule),
-    // with the matcher from 014 on the SDK stand-in, on a real SQLCipher database file under Mono.
+    // with the matcher from BiometricSupport on the SDK stand-in, on a real SQLCipher database file under Mono.
     [Collection("ContainerLocator")]
     public class OfflineServiceTests : IDisposable
     {

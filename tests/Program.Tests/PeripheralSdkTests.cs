@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The capture plug-in loader (010) as 001 uses it, with the Futronic plug-in (003) on the stand-in scanner.
+    // The capture plug-in loader (Neurotec.NCheck.PeripheralSDK) as Common.UI uses it, with the Futronic plug-in on the stand-in scanner.
     public class PeripheralSdkTests : IDisposable
     {
         private class Listener : ICaptureDeviceListener

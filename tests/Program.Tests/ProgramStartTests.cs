@@ -28,7 +28,7 @@ namespace Program.Tests
         [Fact]
         public async Task LicensingCheckWithoutLicenceOpensTheStatusScreenWhoseCheckIsRefused()
         {
-            // What PrismApplication and 009's App register; the modules' views are WPF, so their view models stand under the views' names.
+            // What PrismApplication and NCheckLicensing's App register; the modules' views are WPF, so their view models stand under the views' names.
             ContainerLocator.SetContainerExtension(() => new UnityContainerExtension());
             var registry = ContainerLocator.Current;
             var events = new EventAggregator();
