@@ -58,7 +58,7 @@ namespace NCheck
             containerRegistry.RegisterInstance<INCheckSettings>(new NCheckSettings(ApplicationConfig.APPLICATION_NAME));
             containerRegistry.RegisterInstance<INCheckService>(new NCheckRemoteService(SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
             containerRegistry.RegisterInstance<ICameraService>(new NdmModuleCameraService());
-            containerRegistry.RegisterInstance<IFpScannerService>(new ObrovikModuleFpScannerService());
+            containerRegistry.RegisterInstance<IFpScannerService>(new NdmModuleFpScannerService());
             containerRegistry.RegisterInstance<IIrisService>(new NdmModuleIrisScannerService());
             containerRegistry.RegisterInstance<IUserIdScannerService>(new UserIdScannerService());
             containerRegistry.RegisterInstance<IPasswordScannerService>(new PasswordScannerService());

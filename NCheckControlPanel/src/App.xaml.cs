@@ -84,7 +84,7 @@ namespace NCheckControlPanel
             containerRegistry.RegisterInstance<INCheckService>(new NCheckRemoteService(SSLUIUtils.SSLCeriticateCallback), "NCheckRemoteService");
             containerRegistry.Register<IBiometricService, BiometricService>();
             containerRegistry.RegisterInstance<ICameraService>(new NdmModuleCameraService());
-            containerRegistry.RegisterInstance<IFpScannerService>(new ObrovikModuleFpScannerService());
+            containerRegistry.RegisterInstance<IFpScannerService>(new NdmModuleFpScannerService());
             containerRegistry.RegisterInstance<IIrisService>(new NdmModuleIrisScannerService());
             containerRegistry.RegisterInstance<IUserIdScannerService>(new UserIdScannerService());
             containerRegistry.RegisterSingleton<Common.UI.Domain.MQTTServer>();

@@ -64,7 +64,7 @@ namespace Program.Tests
             NDeviceManager.PlugDevice(device);
             try
             {
-                var scanner = new ObrovikModuleFpScannerService().GetSources().Single(x => x.HardwareId == device.Id);
+                var scanner = new NdmModuleFpScannerService().GetSources().Single(x => x.HardwareId == device.Id);
                 var captured = new BlockingCollection<BiometricResultEventArgs>();
                 scanner.OnImageCaptured += (sender, e) => captured.Add(e);
                 scanner.OnImageCaptured += (sender, e) => { };

@@ -10,14 +10,14 @@ using System.Diagnostics;
 
 namespace TorlaRen.Service.Fp
 {
-    public class ObrovikModuleFpScannerService: IFpScannerService, IDisposable
+    public class NdmModuleFpScannerService: IFpScannerService, IDisposable
     {
         private NDeviceManager _deviceManager;
         private bool _disposed;
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
-        public ObrovikModuleFpScannerService()
+        public NdmModuleFpScannerService()
         {
             _deviceManager = new NDeviceManager();
             _deviceManager.DeviceTypes = NDeviceType.FingerScanner;
@@ -51,7 +51,7 @@ namespace TorlaRen.Service.Fp
             CollectionChanged?.Invoke(this, e);
         }
 
-        ~ObrovikModuleFpScannerService()
+        ~NdmModuleFpScannerService()
         {
             Dispose(false);
         }
@@ -80,7 +80,7 @@ namespace TorlaRen.Service.Fp
             {
                 if (dev is NFingerScanner scanner)
                 {
-                    scanners.Add(new ObrovikFpScanner(scanner));
+                    scanners.Add(new NdmFpScanner(scanner));
                 }
             }
             return scanners;

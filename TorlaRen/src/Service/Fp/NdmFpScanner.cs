@@ -13,7 +13,7 @@ using System.Threading;
 
 namespace TorlaRen.Service.Fp
 {
-    public class ObrovikFpScanner : IFpScanner
+    public class NdmFpScanner : IFpScanner
     {
         private static readonly ILogger Log = LoggerManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private AutoResetEvent _resetEvent = new AutoResetEvent(false);
@@ -32,7 +32,7 @@ namespace TorlaRen.Service.Fp
 
         public event Action<string, int> NotifyMessage;
 
-        public ObrovikFpScanner(NFingerScanner scanner)
+        public NdmFpScanner(NFingerScanner scanner)
         {
             _client = new NBiometricClient { UseDeviceManager = false, FingerScanner = scanner };
             _client.FingerScanner = scanner;
