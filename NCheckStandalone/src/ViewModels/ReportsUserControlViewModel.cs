@@ -1069,7 +1069,6 @@ namespace NCheckStandalone.ViewModels
                             byte[] utf8BOMBytes = new byte[] { 0xEF, 0xBB, 0xBF };
                             csvFile.BaseStream.Write(utf8BOMBytes, 0, utf8BOMBytes.Length);
                             csvFile.BaseStream.Write(textToExport, 0, textToExport.Length);
-                            csvFile.Close();
                         }
                     }
                 }
