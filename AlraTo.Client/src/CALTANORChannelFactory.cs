@@ -1,7 +1,10 @@
 using System;
 using System.Net;
+using System.IdentityModel.Selectors;
+using System.IdentityModel.Tokens;
 using System.Net.Security;
 using System.ServiceModel;
+using System.ServiceModel.Security;
 using System.ServiceModel.Web;
 using System.Security.Cryptography.X509Certificates;
 
@@ -85,22 +88,24 @@ namespace AlraTo.Client
                 _webChannelFactory.Credentials.UserName.UserName = "AlraTo";
 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                // Accept only the device certificate.
-                ServicePointManager.ServerCertificateValidationCallback =
-                new RemoteCertificateValidationCallback
-                    (
-                       (sender, certificate, chain, sslPolicyErrors) =>
-                       {
-                           if (certificate.Subject == "E=info@device-vendor.example, CN=\"Device Vendor Co., Ltd.\", O=\"Device Vendor Co., Ltd.\", L=Sample-si, S=Sample-do, C=KR")
-                               return true;
-
-                           else
-                               throw new Exception("SSL certificate failed!");
-                       }
-                    );
+                // Accept only the device certificate, on this factory's requests alone.
+                _webChannelFactory.Credentials.ServiceCertificate.SslCertificateAuthentication = new X509ServiceCertificateAuthentication()
+                {
+                    CertificateValidationMode = X509CertificateValidationMode.Custom,
+                    CustomCertificateValidator = new DeviceCertificateValidator()
+                };
 
             }
             return (_webChannelFactory.State == CommunicationState.Created);
+        }
+
+        private class DeviceCertificateValidator : X509CertificateValidator
+        {
+            public override void Validate(X509Certificate2 certificate)
+            {
+                if (certificate.Subject != "E=info@device-vendor.example, CN=\"Device Vendor Co., Ltd.\", O=\"Device Vendor Co., Ltd.\", L=Sample-si, S=Sample-do, C=KR")
+                    throw new SecurityTokenValidationException("SSL certificate failed!");
+            }
         }
 
         /// <summary>

@@ -179,10 +179,10 @@ namespace AlraTo.Client
         public byte[] leftEye;
 
         /// <summary>
-        /// A plain string field marshals as a native char pointer, so this slot is pointer-sized
-        /// and the struct layout differs between 32-bit and 64-bit processes.
+        /// A native pointer to the raw image bytes, so this slot is pointer-sized and the struct
+        /// layout differs between 32-bit and 64-bit processes.
         /// </summary>
-        public string leftEye_raw;
+        public IntPtr leftEye_raw;
 
         /// <summary>
         /// Byte count for the data behind the raw pointer above; it is declared next to that
@@ -219,7 +219,7 @@ namespace AlraTo.Client
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = (250000 * 2) + 1)]
         public byte[] rightEye;
 
-        public string rightEye_raw;
+        public IntPtr rightEye_raw;
 
         public int rightEye_raw_size;
         [MarshalAs(UnmanagedType.R8)]
@@ -254,7 +254,7 @@ namespace AlraTo.Client
         /// blocks put the pointer first; the order must follow the native layout, not the other
         /// blocks.
         /// </summary>
-        public string irisOffFace_raw;
+        public IntPtr irisOffFace_raw;
 
         public int irisOffFace_raw_size;
 
@@ -293,7 +293,7 @@ namespace AlraTo.Client
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128 * 2)]
         public byte[] farOffFaceDuplicateUUID;
 
-        public string farOffFace_raw;
+        public IntPtr farOffFace_raw;
 
         public int farOffFace_raw_size;
 
@@ -333,7 +333,7 @@ namespace AlraTo.Client
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128 * 2)]
         public byte[] farOnFaceDuplicateUUID;
 
-        public string farOnFace_raw;
+        public IntPtr farOnFace_raw;
 
         public int farOnFace_raw_size;
 
@@ -367,7 +367,7 @@ namespace AlraTo.Client
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128 * 2)]
         public byte[] nearOffFaceDuplicateUUID;
 
-        public string nearOffFace_raw;
+        public IntPtr nearOffFace_raw;
 
         public int nearOffFace_raw_size;
 
@@ -403,7 +403,7 @@ namespace AlraTo.Client
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128 * 2)]
         public byte[] nearOnFaceDuplicateUUID;
 
-        public string nearOnFace_raw;
+        public IntPtr nearOnFace_raw;
 
         public int nearOnFace_raw_size;
 

@@ -3,15 +3,11 @@ using System.Runtime.InteropServices;
 
 namespace AlraTo.Client
 {
-	/// <summary>
-	/// This field is a single USER_SIMPLE_DATA, not an array, even though it carries a ByValArray
-	/// attribute.
-	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
 	struct USER_DATA_COLLECTION
 	{
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
-		public USER_SIMPLE_DATA users;
+		public USER_SIMPLE_DATA[] users;
 		public int count;
 	}
 

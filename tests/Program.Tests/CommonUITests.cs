@@ -96,6 +96,11 @@ namespace Program.Tests
         {
             var eventAggregator = NewContainer();
             var server = new MQTTServer();
+            // A start that fails while another broker holds the port leaves the next start free to run.
+            var other = new MQTTServer();
+            await other.Start_Server();
+            await Assert.ThrowsAnyAsync<Exception>(() => server.Start_Server());
+            await other.Stop_Server();
             await server.Start_Server();
             var client = new MQTTClient();
             var received = new TaskCompletionSource<MQTTServer.MsgRcvdArgs>();
@@ -120,6 +125,8 @@ namespace Program.Tests
         {
             var device = new MQTTExternalDeviceService(new Uri("mqtt://127.0.0.1/finger"), PeripheralType.FINGER);
             Assert.Equal(Neurotec.NCheck.PeripheralSDK.CaptureDataType.FINGERPRINT, device.GetCaptureTypes().Single());
+            // An external scanner setting's entry that is a module path, not an address, names that module.
+            Assert.Equal("modules/scanner.dll", ExternalCaptureDeviceWrapper.GetDeviceInstances("[{\"url\":\"modules/scanner.dll\"}]").Single().StrUri);
         }
 
         private static X509Certificate2 SelfSignedCertificate()

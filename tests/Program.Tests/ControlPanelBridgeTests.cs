@@ -100,6 +100,11 @@ namespace Program.Tests
                 var login = Assert.IsType<IPCPayLoad>(InterProcessCommunicationUtil.ReadObjectFromMMF(mmf));
                 Assert.Equal("login", login.Label);
                 Assert.Equal(new List<string> { "EMP_ADMIN", "USER" }, ((SessionInfo)login.Data).Roles);
+
+                // The client reads no type that the programs do not write there.
+                File.Delete(mmf);
+                InterProcessCommunicationUtil.WriteObjectToMMF(mmf, new Version(1, 2));
+                Assert.Null(InterProcessCommunicationUtil.ReadObjectFromMMF(mmf));
             }
             finally
             {

@@ -108,6 +108,7 @@ namespace Program.Tests
             // Tokens that expire within a second: the client logs in again to the server once it is restarted.
             server.TokenLifetimeSeconds = 1;
             server.Seed("person", JObject.FromObject(new { firstName = "Ada", lastName = "Tester", employeeCode = "E1" }));
+            server.Seed("person", JObject.FromObject(new { firstName = "Bea", lastName = "Tester", employeeCode = "E2" }));
             Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.Cloud,
                 (ServiceSettingKey.OFFLINE_ENABLED, "true"), (ServiceSettingKey.OfflineEnableSyncClientDeviceState, "true"));
             var rounds = new List<bool>();
@@ -116,6 +117,7 @@ namespace Program.Tests
             events.GetEvent<AttendanceStateChangedEvent>().Publish(AttendanceState.REQUEST_START);
             var ada = WaitFor(() => LocalPeople().FirstOrDefault(p => p.EmployeeCode == "E1"));
             Assert.NotNull(ada);
+            var bea = WaitFor(() => LocalPeople().FirstOrDefault(p => p.EmployeeCode == "E2"));
 
             // The server goes away; a card check-in is recorded in the local database.
             server.Dispose();
@@ -125,10 +127,11 @@ namespace Program.Tests
                 HardwareId = "HW-1",
                 Peripherals = new List<Peripheral> { new Peripheral { PeripheralCode = "CARD-1", PeripheralName = "Card reader", PeripheralType = PeripheralType.RFID } }
             }).StatusCode);
-            var checkIn = Ask<EventReport>(NCheckOperation.REGSITER_EVENT, new RegisterEventData
+            // Ada checked in ten seconds ago, Bea just now: a sync takes events older than its threshold (5 s) alone.
+            Func<Person, DateTime, NCheckResponse<EventReport>> checkIn = (person, time) => Ask<EventReport>(NCheckOperation.REGSITER_EVENT, new RegisterEventData
             {
-                PersonID = ada.PersonID,
-                Time = DateTime.Now,
+                PersonID = person.PersonID,
+                Time = time,
                 TimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalSeconds,
                 RegisterEventIdData = new List<EventIdData>
                 {
@@ -136,13 +139,14 @@ namespace Program.Tests
                     {
                         Peripheral = new Peripheral { PeripheralCode = "CARD-1", PeripheralType = PeripheralType.RFID },
                         PeripheralType = PeripheralType.RFID,
-                        TemplateData = Encoding.UTF8.GetBytes("E1"),
+                        TemplateData = Encoding.UTF8.GetBytes(person.EmployeeCode),
                         RawData = new byte[] { 1 }
                     }
                 }
             });
-            Assert.Equal(NCheckResponseStatus.SUCCESS, checkIn.StatusCode);
+            Assert.Equal(NCheckResponseStatus.SUCCESS, checkIn(ada, DateTime.Now.AddSeconds(-10)).StatusCode);
             Assert.Equal(SyncStatus.PENDING, LocalEvents().Single().SyncStatus);
+            Assert.Equal(NCheckResponseStatus.SUCCESS, checkIn(bea, DateTime.Now).StatusCode);
 
             // The server is back; the try-again screen asks for a sync.
             StartServer();
@@ -152,6 +156,7 @@ namespace Program.Tests
             Assert.NotNull(WaitFor(() => LocalEvents().FirstOrDefault(e => e.SyncStatus == SyncStatus.SUCCESS)));
             // Both rounds (the service's first and the one asked for) end before the next test's container is set.
             Assert.NotNull(WaitFor(() => { lock (rounds) return rounds.Count == 2 ? rounds : null; }));
+            Assert.Equal(SyncStatus.PENDING, LocalEvents().Single(e => e.PersonID == bea.PersonID).SyncStatus);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Common.UI.EventAggregators;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
@@ -55,6 +56,27 @@ namespace Program.Tests
 
             Assert.Equal(NCheckOperation.STANDALONE_CONTROL_PANEL_LOGOUT, Assert.Single(requests));
             Assert.Equal(NCheckState.CONTINUE_ATTENDANCE, Assert.Single(states));
+        }
+
+        // The re-extraction screen asks the data service to re-extract and shows its answer; a failed one is not shown as finished.
+        [Fact]
+        public void ReExtractionShowsAFailedAnswerAsFailed()
+        {
+            var events = new EventAggregator();
+            events.GetEvent<NCheckDataServiceRequestEvent>().Subscribe(p =>
+            {
+                p.Response = new NCheckResponse<bool> { StatusCode = NCheckResponseStatus.ERROR, ReturnValue = false };
+                events.GetEvent<NCheckDataServiceResponseEvent>().Publish(p);
+            });
+
+            var screen = new BiometricReExtractionUserControlViewModel(null, events);
+            screen.ReEnrollTemplatesCommand.Execute(null);
+            // The answer reaches the screen on the test's synchronization context.
+            for (int i = 0; i < 50 && screen.IsEnrolling; i++)
+                Thread.Sleep(100);
+
+            Assert.Equal(NCheck.Core.Resources.Resource.FAILED_TO_EXTRACT_Str, screen.Status);
+            Assert.False(screen.CanFinish);
         }
     }
 }

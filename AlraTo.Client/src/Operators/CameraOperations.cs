@@ -261,9 +261,8 @@ namespace AlraTo.Client.Operators
 
                 CameraControlResponseData responseData = _umxLockingConnection.Client.CaptureWideViewImage(_umxLockingConnection.LockUID);
 
-                // Returns true only when the call succeeds and the status is anything other than
-                // "Started capture".
-                if (responseData.Status != "Started capture" && responseData.Success == true)
+                // Returns true only when the call succeeds and the status is "Started capture".
+                if (responseData.Status == "Started capture" && responseData.Success == true)
                 {
                     return true;
                 }

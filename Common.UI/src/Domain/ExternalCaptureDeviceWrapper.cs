@@ -181,7 +181,7 @@ namespace Common.UI.Domain
                     }
                     else
                     {
-                        captureDeviceList.Add(new ExternalCaptureDeviceWrapper(path));
+                        captureDeviceList.Add(new ExternalCaptureDeviceWrapper(item.url));
 
                     }
                 }

@@ -60,7 +60,8 @@ namespace Common.UI.Domain
             {
                 if (_serverTask != null)
                 {
-                    _serverTask.Wait();
+                    // A failed start or stop was thrown to its own caller; the next one only waits for it to end.
+                    ((IAsyncResult)_serverTask).AsyncWaitHandle.WaitOne();
                 }
                 _serverTask = Task.Run(async () =>
                   {
@@ -117,7 +118,8 @@ namespace Common.UI.Domain
             {
                 if (_serverTask != null)
                 {
-                    _serverTask.Wait();
+                    // A failed start or stop was thrown to its own caller; the next one only waits for it to end.
+                    ((IAsyncResult)_serverTask).AsyncWaitHandle.WaitOne();
                 }
 
                 _serverTask = Task.Run(async () =>

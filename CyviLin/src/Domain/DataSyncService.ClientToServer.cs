@@ -70,7 +70,7 @@ namespace CyviLin.Domain
             LEFT JOIN eventlogs E_COUT ON E.nextEventId = E_COUT.eventlogId 
             LEFT JOIN eventlogs E_CIN ON E.eventlogId = E_CIN.nextEventId 
             INNER JOIN person P ON E.personId = P.personId LEFT JOIN tasks T ON E.taskId = T.taskId 
-            WHERE E.syncStatus = {0} AND E.eventTimeLocal < {1} ", (int)NCheck.Core.Model.SyncStatus.PENDING, DateTime.Now.AddSeconds(syncEventAge)).ToList();
+            WHERE E.syncStatus = {0} AND E.eventTimeLocal < {1} ", (int)NCheck.Core.Model.SyncStatus.PENDING, DateTime.Now.AddSeconds(0 - syncEventAge)).ToList();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -107,7 +107,7 @@ namespace CyviLin.Domain
                                 clientInfo.Application))
                     {
 
-                        var syncEventIdList = events.Where((t, i) =>
+                        var syncEventIdList = events.Where((t, i) => i < response.ReturnValue.Count &&
                                 response.ReturnValue[i].ResponseStatus == NCheckResponseStatus.SUCCESS)
                             .Select(t => t.EventlogID).ToList();
                         var eventLogs = db.EventLogs.Where(x => syncEventIdList.Contains(x.EventLogID)).ToList();

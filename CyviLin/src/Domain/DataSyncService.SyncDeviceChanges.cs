@@ -241,6 +241,7 @@ namespace CyviLin.Domain
                 {
                     settings = Container.Resolve<INCheckSettings>().Settings;
                     settings = Container.Resolve<INCheckSettings>().Settings;
+                    settings.RegistrationInfo.RestrictedLocations = response.ReturnValue;
                     if (UpdateLocationRestrictions(response.ReturnValue))
                     {
                         settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseLocationRestrictions = dUpd.lastUpdate;
@@ -252,7 +253,6 @@ namespace CyviLin.Domain
                     logger.Error("Get location restrictions failed");
                     if (response != null) { logger.Error(response.StatusCode.ToString()); }
                 }
-                settings.RegistrationInfo.RestrictedLocations = response?.ReturnValue;
             }
         }
         

@@ -157,11 +157,13 @@ namespace CyviLin.Domain
                                         UserGroupPerson userGroupPerson = (from x in localDbContext.UserGroupPeople.Include("UserGroup").Include("Person")
                                                                            where x.Person.PersonID == person.PersonID && x.UserGroupID == userGroup.UserGroupID
                                                                            select x).FirstOrDefault();
-                                        if (userGroupPerson != null)
+                                        // The server ends a membership by its end date; one without an end date, or ending later, stays.
+                                        bool ended = syncMembershipView.EndDate != default(DateTime) && syncMembershipView.EndDate <= DateTime.Now;
+                                        if (userGroupPerson != null && ended)
                                         {
                                             localDbContext.Remove(userGroupPerson);
                                         }
-                                        else if (userGroupPerson == null)
+                                        else if (userGroupPerson == null && !ended)
                                         {
                                             UserGroupPerson userGroupPerson2 = new UserGroupPerson();
                                             userGroupPerson2.PersonID = person.PersonID;

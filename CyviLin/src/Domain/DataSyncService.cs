@@ -575,14 +575,11 @@ namespace CyviLin.Domain
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
             {
                 latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass) != 0)
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseDevice) != 0)
                 {
-                    if (SyncPassesFromCentral(GetTimeSettings(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass)))
-                    {
-                        latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabasePass = latestFRTransaction.lastUpdate;
-                        ContainerLocator.Container.Resolve<INCheckSettings>().Settings = latestlocalOfflineSettings;
-                        logger.Info("Synchronizing pass from server to client completed.");
-                    }
+                    // The device sync keeps its own time and saves the settings.
+                    ObsoleteMethod800(remoteUpdadedDeviceList);
+                    logger.Info("Synchronizing device from server to client completed.");
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace CyviLin.ViewModels
                     logger.Info("API Call Response: Register event not success");
                 }
 
-                if (response.StatusCode == NCheckResponseStatus.LIMIT_EXCEEDS)
+                if (response?.StatusCode == NCheckResponseStatus.LIMIT_EXCEEDS)
                 {
                     logger.Error(response.StatusDescription);
                     total_payload.Remove(payload);
@@ -95,7 +95,7 @@ namespace CyviLin.ViewModels
                     peripheral = data.RegisterEventIdData[1].Peripheral;
 
 
-                if (response.ReturnValue != null)
+                if (response?.ReturnValue != null)
                 {
                     if (response.ReturnValue.EventImage==null && idRegisterEventIdData.Count>0)
                         response.ReturnValue.EventImage = idRegisterEventIdData[0].RawData;
@@ -115,7 +115,7 @@ namespace CyviLin.ViewModels
                 }
 
 
-                if (response.StatusCode == NCheckResponseStatus.EVENT_PENDING_FOR_APPROVAL)
+                if (response?.StatusCode == NCheckResponseStatus.EVENT_PENDING_FOR_APPROVAL)
                 {
                     PeripheralGroupInfo.IsDataReady = false;
 
@@ -140,7 +140,7 @@ namespace CyviLin.ViewModels
                     }
                 }
 
-                if (response.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED && !_licensingService.IsFree() && _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.IDENTIFICATION)
+                if (response?.StatusCode == NCheckResponseStatus.LOCATION_RESTRICTED && !_licensingService.IsFree() && _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.VerifyOnDuplicate && _settings.RegistrationInfo.DeviceInfo.DefaultConfiguration.Mode == PeripheralConfigMode.IDENTIFICATION)
                 {
                     logger.Info($"Start verification on duplicate identification");
                     // this is where we need some special handling. We have to ask verification of the same visitor
@@ -177,7 +177,7 @@ namespace CyviLin.ViewModels
                 }
 
 
-                if (response.StatusCode == NCheckResponseStatus.SUCCESS)
+                if (response?.StatusCode == NCheckResponseStatus.SUCCESS)
                 {
                     LockReply_DoOnEventPublish(response, peripheral, data);
                     StopIntervalClock(0);

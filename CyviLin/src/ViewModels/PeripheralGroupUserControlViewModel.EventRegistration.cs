@@ -303,7 +303,7 @@ namespace CyviLin.ViewModels
 						}
 						return false;
 					}).FirstOrDefault();
-					List<ComplianceValue> compliance2 = compliance?.Where((ComplianceValue c) => c.Value != 0).ToList();
+					List<ComplianceValue> compliance2 = compliance?.Where((ComplianceValue c) => c.Value != 0).ToList() ?? new List<ComplianceValue>();
 					if (resultEventArgs.Result == BiometricResult.BadObject || compliance2?.Count > 0)
 					{
 						if (resultEventArgs.Result == BiometricResult.BadObject && !compliance2.Any((ComplianceValue c) => c.Type == ComplianceValueType.NONE))

@@ -66,8 +66,8 @@ namespace NCheckStandalone.ViewModels
             {
                 var response = c.Response as NCheckResponse<bool>;
                 IsEnrolling = false;
-                CanFinish = true;
-                Status = Resource.FINISHED_Str;
+                CanFinish = response != null && response.StatusCode == NCheckResponseStatus.SUCCESS && response.ReturnValue;
+                Status = CanFinish ? Resource.FINISHED_Str : Resource.FAILED_TO_EXTRACT_Str;
             }
         }
 

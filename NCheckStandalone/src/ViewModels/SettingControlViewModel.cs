@@ -708,7 +708,7 @@ namespace NCheckStandalone.ViewModels
                                 if (string.Compare(_clientInfo.Application, ApplicationConfig.GetApplicationNameFor(ClientType.STANDARD)) == 0)
                                 {
                                     List<ServiceSetting> serviceSettings = Settings.RegistrationInfo.ServiceSettings;
-                                    var storedSetting = serviceSettings.Where(x => x.Key == ServiceSettingKey.KIOSK_MODE_ENABLED.ToString()).FirstOrDefault();
+                                    var storedSetting = serviceSettings.Where(x => x.Key == ServiceSettingKey.KIOSK_MODE_ENABLED.ToString() && x.Key == response.ReturnValue.Key).FirstOrDefault();
                                     if (storedSetting != null)
                                     {
                                         storedSetting.Value = response.ReturnValue.Value;

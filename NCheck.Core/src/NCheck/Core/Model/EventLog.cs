@@ -114,7 +114,7 @@ namespace NCheck.Core.Model
         [JsonProperty("syncStatus")]
         public SyncStatus SyncStatus { get; set; }
 
-        [JsonProperty("faceMaskConfidence ")]
+        [JsonProperty("faceMaskConfidence")]
         public int? FaceMaskConfidence { get; set; }
 
         [JsonIgnore]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Management;
@@ -148,7 +149,7 @@ namespace NCheck.Core.Util
         {
             try
             {
-                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                BinaryFormatter binaryFormatter = new BinaryFormatter() { Binder = new PayLoadBinder() };
                 MemoryStream ms = new MemoryStream(buffer);
                 return binaryFormatter.Deserialize(ms);
             }
@@ -156,6 +157,18 @@ namespace NCheck.Core.Util
             {
                 logger.Error(ex);
                 return null;
+            }
+        }
+
+        /// <summary>   Reads only the types that the programs write to the MMF: the payload, its session and an empty object. </summary>
+        private sealed class PayLoadBinder : SerializationBinder
+        {
+            private static readonly Type[] types = { typeof(IPCPayLoad), typeof(SessionInfo), typeof(System.Collections.Generic.List<string>), typeof(string[]), typeof(object) };
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                return types.FirstOrDefault(t => t.FullName == typeName && t.Assembly.FullName == assemblyName) ?? throw new SerializationException("The MMF holds a type that no program writes: " + typeName);
             }
         }
 

@@ -314,7 +314,7 @@ namespace Neurotec.NCheck.SDK.Samples
             CancellationTokenSource tokenSource = new CancellationTokenSource();
 
             connectingTokenSource = tokenSource;
-            while (isConnected)
+            while (isConnected && !tokenSource.Token.IsCancellationRequested)
             {
                 if (!_umxClient.IsConnected())
                 {
