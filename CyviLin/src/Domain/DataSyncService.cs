@@ -568,20 +568,8 @@ namespace CyviLin.Domain
         {
             OperationProgress = 85;
             UpdateUIProgress(OperationProgress);
-            var latestFRTransaction = remoteUpdadedDeviceList
-                .Where(obj => obj.deviceUpdateKey == DeviceUpdateKey.DEVICE)
-                .FirstOrDefault();
-            var latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-            if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
-            {
-                latestlocalOfflineSettings = ContainerLocator.Container.Resolve<INCheckSettings>().Settings;
-                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseDevice) != 0)
-                {
-                    // The device sync keeps its own time and saves the settings.
-                    ObsoleteMethod800(remoteUpdadedDeviceList);
-                    logger.Info("Synchronizing device from server to client completed.");
-                }
-            }
+            // The device sync finds the DEVICE update, compares and saves its own time.
+            ObsoleteMethod800(remoteUpdadedDeviceList);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
