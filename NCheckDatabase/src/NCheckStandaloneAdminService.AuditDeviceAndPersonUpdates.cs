@@ -238,7 +238,7 @@ namespace NCheckDatabase
         protected NCheckResponse<DeviceView> UpdateDevice(Device device, bool update)
         {
 
-            LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null);
+            using LocalDbContext localDbContext = new LocalDbContext(DbHelper.GetCurrentDbPath(_clientInfo, _Settings), _clientInfo.Application, null);
             localDbContext.Database.OpenConnection();
             localDbContext.Database.EnsureCreated();
             var serviceSettings = localDbContext.ServiceSettings.ToList();

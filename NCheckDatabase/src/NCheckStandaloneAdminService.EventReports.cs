@@ -85,8 +85,8 @@ namespace NCheckDatabase
                             imageData = idData.RawData;
                         }
                         List<CloseMatch> closeMatchData = item.CloseMatchData.Where(c => c.Score >= 48).ToList();                        
-                        int maxFinalScore = closeMatchData.Max(c => c.Score);
-                        Person person = closeMatchData.Where(x => x.Score == maxFinalScore).First().Person;
+                        int maxFinalScore = closeMatchData.Select(c => c.Score).DefaultIfEmpty().Max();
+                        Person person = closeMatchData.Where(x => x.Score == maxFinalScore).FirstOrDefault()?.Person;
                         EventReport eventReport = new EventReport()
                         {
                             ErrorEventId = item.UnIdentifiedEventLogID,

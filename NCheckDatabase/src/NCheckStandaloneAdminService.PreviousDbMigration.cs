@@ -162,7 +162,7 @@ namespace NCheckDatabase
                             pairView.CheckoutDescription = reader.IsDBNull(reader.GetOrdinal("checkoutdescription")) ? null : reader.GetString(reader.GetOrdinal("checkoutdescription"));
 
 
-                            pairView.ShiftSpanSeconds = reader.GetInt64(reader.GetOrdinal("taskspanseconds"));
+                            pairView.ShiftSpanSeconds = reader.IsDBNull(reader.GetOrdinal("taskspanseconds")) ? 0 : reader.GetInt64(reader.GetOrdinal("taskspanseconds"));
                             pairView.WorkHours = reader.IsDBNull(reader.GetOrdinal("worktimeseconds")) ? (long?)null : reader.GetInt64(reader.GetOrdinal("worktimeseconds"));
                             pairView.OtSpanSeconds = reader.IsDBNull(reader.GetOrdinal("otspanseconds")) ? (long?)null : reader.GetInt64(reader.GetOrdinal("otspanseconds"));
 

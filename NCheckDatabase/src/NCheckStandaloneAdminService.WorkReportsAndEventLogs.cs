@@ -303,16 +303,16 @@ namespace NCheckDatabase
                 if (neighbourEvent != null && neighbourEvent.PreviousEventID == currentEvent.EventLogID)
                 {
                     neighbourEvent.PreviousEventID = null;
+                    currentEvent.NextEventID = null;
                 }
-                currentEvent.NextEventID = null;
             }
             if (currentEvent != null && currentEvent.PreviousEventID != null)
             {
                 if (neighbourEvent != null && neighbourEvent.NextEventID == currentEvent.EventLogID)
                 {
                     neighbourEvent.NextEventID = null;
+                    currentEvent.PreviousEventID = null;
                 }
-                currentEvent.PreviousEventID = null;
             }
         }
     }

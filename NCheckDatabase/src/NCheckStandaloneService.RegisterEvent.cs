@@ -372,9 +372,9 @@ namespace NCheckDatabase
                 || String.Compare(clientInfo.Application, NCheck.Core.Util.URLUtils.ApplicationConfig.GetApplicationNameFor(ClientType.Mobile)) == 0)
             {
                 var personRestricedLocation = dbContext.RestrictedLocation.Where(x => x.PersonID == person.PersonID || (x.PersonID == null && x.UserGroupID == null)).ToList();
-                var groupRestictedLocation = dbContext.RestrictedLocation.Join(dbContext.UserGroupPeople
-                                      , rl => rl.PersonID
-                                      , ugp => ugp.PersonID
+                var groupRestictedLocation = dbContext.RestrictedLocation.Join(dbContext.UserGroupPeople.Where(ugp => ugp.PersonID == person.PersonID)
+                                      , rl => rl.UserGroupID
+                                      , ugp => (long?)ugp.UserGroupID
                                       , (rl, ugp) => rl);
                 List<RestrictedLocation> allRestrictedLocation = new List<RestrictedLocation>();
                 allRestrictedLocation.AddRange(personRestricedLocation);

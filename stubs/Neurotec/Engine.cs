@@ -8,7 +8,7 @@ using Neurotec.Collections.ObjectModel;
 
 namespace Neurotec.Biometrics
 {
-    public sealed class NBiometricTask
+    public sealed class NBiometricTask : IDisposable
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
@@ -28,6 +28,10 @@ namespace Neurotec.Biometrics
         public void SetProperty(string name, object value)
         {
             _properties[name] = value;
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -153,6 +153,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MultiMatchEventsAreReportedWithTheirBestCloseMatch()
+        {
+            var ada = AddPerson("E1", "Ada");
+            var bob = AddPerson("E2", "Bob");
+            using (var db = new LocalDbContext(DbHelper.GetStandaloneDbPath(clientInfo, settings.Settings), app))
+            {
+                var device = db.Devices.First();
+                // The later event's close matches are good; the earlier one's all score below the threshold (48).
+                foreach (var (minutes, score) in new[] { (1, 30), (2, 60) })
+                    db.UnidentifiedEventLogs.Add(new UnIdentifiedEventLog
+                    {
+                        DeviceID = device.DeviceID,
+                        CustomerID = db.Customers.First().CustomerID,
+                        ErrorEventType = ErrorEventType.MULTIPLE_MATCHING,
+                        timeLocal = Day.AddMinutes(minutes),
+                        CloseMatchData = new List<CloseMatch> { new CloseMatch { PersonId = ada.PersonID, Score = score }, new CloseMatch { PersonId = bob.PersonID, Score = score - 1 } }
+                    });
+                db.SaveChanges();
+            }
+
+            var reports = service.GetEventReportsBefore(Day.AddDays(1), EventReportFilterType.CloseMatch).ReturnValue.Select(x => x.EventReport.UnidentifiedEventLogView).ToList();
+            Assert.Equal(new[] { 60, 0 }, reports.Select(x => x.MaximumScore));
+            Assert.Equal(new[] { 2, 0 }, reports.Select(x => x.CloseMatchingConut));
+            Assert.Equal("Ada", reports[0].Person.FirstName);
+        }
+
+        [Fact]
         public void AttendanceAndWorkHourReportsCoverSeveralDays()
         {
             var ada = AddPerson("E1", "Ada");
@@ -248,7 +275,7 @@ namespace Program.Tests
                         INSERT INTO user VALUES (1, 1, 'sys', 'admin', '', 'admin', NULL, x'00');
                         INSERT INTO user VALUES (2, 1, 'Ada', 'Tester', 'ada@example.com', 'ada', 'E1', x'0102');
                         INSERT INTO identificationrecord VALUES (1, 2, 2, x'0708', x'09');
-                        INSERT INTO eventlog VALUES (1, 2, NULL, 1, 2, 0, '2026-03-02 09:00:00', '1.5', '2.5', 'Gate', 'in', '2026-03-02 08:00:00', 32400, 28800, 0, 0);
+                        INSERT INTO eventlog VALUES (1, 2, NULL, 1, 2, 0, '2026-03-02 09:00:00', '1.5', '2.5', 'Gate', 'in', '2026-03-02 08:00:00', NULL, 28800, 0, 0);
                         INSERT INTO eventlog VALUES (2, 2, NULL, 2, NULL, 0, '2026-03-02 17:00:00', '1.5', '2.5', 'Gate', 'out', '2026-03-02 08:00:00', 32400, 28800, 0, 0);";
                     command.ExecuteNonQuery();
                 }

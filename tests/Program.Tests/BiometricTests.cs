@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using BiometricSupport;
+using BiometricSupport.Service;
 using BiometricSupport.util;
 using Common.UI.EventAggregators;
 using NCheck.Core.Model;
@@ -98,11 +99,15 @@ namespace Program.Tests
         [Fact]
         public void IdentifiesAnEnrolledPersonAndNoUnknownOne()
         {
-            var service = MatcherWith(Person(1, Template(Picture(0))), Person(2, Template(Picture(1))));
+            // A person without biometric data in the answer does not stop the others from being loaded.
+            var service = MatcherWith(new Person { PersonID = 3 }, Person(1, Template(Picture(0))), Person(2, Template(Picture(1))));
 
             Assert.Equal(new List<long> { 1 }, service.Identify(Template(Picture(0))));
             Assert.Equal(new List<long> { 2 }, service.Identify(Template(Picture(1))));
             Assert.Empty(service.Identify(Template(Picture(2))));
+            // A best match above the lower score kept for close second matches, but below the recognition accuracy, identifies no one.
+            ((BiometricMatchingService)service).RecognitionAccuracy = 600;
+            Assert.Empty(service.Identify(Template(Picture(0, brightness: 4))));
         }
 
         [Fact]
@@ -115,6 +120,8 @@ namespace Program.Tests
             Assert.False(service.CanAssignAuthenticationData(new AuthenticationData { PersonID = 2, Template = Template(Picture(0)) }));
             Assert.True(service.CanAssignAuthenticationData(new AuthenticationData { PersonID = 1, Template = Template(Picture(0)) }));
             Assert.True(service.CanAssignAuthenticationData(new AuthenticationData { PersonID = 3, Template = Template(Picture(2)) }));
+            // A template the matcher cannot read is not checked for duplicates, so it is not assigned.
+            Assert.False(service.CanAssignAuthenticationData(new AuthenticationData { PersonID = 3, Template = new byte[] { 1, 2, 3 } }));
         }
 
         [Fact]

@@ -23,6 +23,7 @@ namespace Program.Tests
             Assert.Equal(NCheckResponseStatus.UNKNOWN_ERROR, JsonConvert.DeserializeObject<NCheckResponseStatus>("\"NO_SUCH_STATUS\""));
             Assert.Equal(EventType.NOTKNOWN, JsonConvert.DeserializeObject<EventType>("null"));
             Assert.Equal(80, JsonConvert.DeserializeObject<EventLog>("{\"faceMaskConfidence\":80}").FaceMaskConfidence);
+            Assert.False(JsonConvert.DeserializeObject<VisitJob>("{\"autoschedule\":false}").autoSchedule);
 
             var licence = JsonConvert.DeserializeObject<LicenseContent>("{\"expiredAt\":86400}");
             Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), licence.ExpiredAt);

@@ -9,6 +9,7 @@ using System.Threading;
 using BiometricSupport;
 using Common.UI.EventAggregators;
 using CyviLin.Domain;
+using Microsoft.EntityFrameworkCore;
 using NCheck.Licensing.Service;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
@@ -36,6 +37,12 @@ namespace Program.Tests
         {
             using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
                 return db.EventLogs.ToList();
+        }
+
+        private Pass LocalPass()
+        {
+            using (var db = new LocalDbContext(DbHelper.GetCurrentDbPath(clientInfo, settings.Settings), app))
+                return db.Passes.Include(x => x.PassAssignments).SingleOrDefault();
         }
 
         [Fact]
@@ -109,6 +116,12 @@ namespace Program.Tests
             server.TokenLifetimeSeconds = 1;
             server.Seed("person", JObject.FromObject(new { firstName = "Ada", lastName = "Tester", employeeCode = "E1" }));
             server.Seed("person", JObject.FromObject(new { firstName = "Bea", lastName = "Tester", employeeCode = "E2" }));
+            // The server's event logs changed after its roster items: the event log download keeps the later time.
+            server.Seed("passes", JObject.FromObject(new { systemId = "P1", passCode = "A-1", passAssignments = new[] { new { systemId = "PA1", personView = new { employeeCode = "E1" } } } }));
+            server.Seed("roster_item", JObject.FromObject(new { systemId = "R1", deletedDate = "2026-01-01 00:00:00" }));
+            Thread.Sleep(1100);
+            var eventLogsChanged = DateTime.Now.AddTicks(-DateTime.Now.Ticks % TimeSpan.TicksPerSecond);
+            server.Seed("eventlogviews", JObject.FromObject(new { eventTime = "2026-01-01 09:00:00", personSystemId = "nobody" }));
             Start("DataServiceTests" + Guid.NewGuid().ToString("N"), ServiceType.Cloud,
                 (ServiceSettingKey.OFFLINE_ENABLED, "true"), (ServiceSettingKey.OfflineEnableSyncClientDeviceState, "true"));
             var rounds = new List<bool>();
@@ -118,6 +131,9 @@ namespace Program.Tests
             var ada = WaitFor(() => LocalPeople().FirstOrDefault(p => p.EmployeeCode == "E1"));
             Assert.NotNull(ada);
             var bea = WaitFor(() => LocalPeople().FirstOrDefault(p => p.EmployeeCode == "E2"));
+            Assert.NotNull(WaitFor(() => { lock (rounds) return rounds.Count == 1 ? rounds : null; }));
+            Assert.True(settings.Settings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs >= eventLogsChanged);
+            Assert.Single(LocalPass().PassAssignments);
 
             // The server goes away; a card check-in is recorded in the local database.
             server.Dispose();
@@ -151,12 +167,16 @@ namespace Program.Tests
             // The server is back; the try-again screen asks for a sync.
             StartServer();
             server.TokenLifetimeSeconds = 1;
+            // The pass comes back renamed and without its assignment list: it is renamed and keeps its assignment.
+            server.Seed("passes", JObject.Parse("{\"systemId\":\"P1\",\"passCode\":\"A-2\",\"passAssignments\":null}"));
             events.GetEvent<ManualDataSyncEvent>().Publish(SyncOption.SERVER_TO_CLIENT);
             Assert.NotNull(WaitFor(() => server.Items("eventlogviews").FirstOrDefault()));
             Assert.NotNull(WaitFor(() => LocalEvents().FirstOrDefault(e => e.SyncStatus == SyncStatus.SUCCESS)));
             // Both rounds (the service's first and the one asked for) end before the next test's container is set.
             Assert.NotNull(WaitFor(() => { lock (rounds) return rounds.Count == 2 ? rounds : null; }));
             Assert.Equal(SyncStatus.PENDING, LocalEvents().Single(e => e.PersonID == bea.PersonID).SyncStatus);
+            Assert.Equal("A-2", LocalPass().PassCode);
+            Assert.Single(LocalPass().PassAssignments);
         }
     }
 }

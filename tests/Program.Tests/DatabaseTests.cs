@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using NCheck.Core.Model;
 using NCheck.Core.Service;
 using NCheckDatabase;
@@ -67,7 +69,13 @@ namespace Program.Tests
                 Assert.Equal("HW-1", ctx.Devices.Single().HardwareId);
                 Assert.Equal("db42", ctx.ServiceSettings.Single(x => x.Key == ServiceSettingKey.DATABASEID.ToString()).Value);
                 Assert.Empty(ctx.Passes.ToList());
+                // A database file holding another id is used as it is, and not seeded again at each start.
+                ctx.Database.ExecuteSqlRaw("UPDATE ServiceSettings SET Value = 'db41' WHERE Key = 'DATABASEID'");
             }
+            Assert.True(DBUtils.TryCreateStandaloneDatabase(standalonePath));
+            Assert.True(DBUtils.TryCreateStandaloneDatabase(standalonePath));
+            using (var ctx = new LocalDbContext(standalonePath, app))
+                Assert.Single(ctx.OAuth2Users.ToList());
 
             settings.Settings.RegistrationInfo.ServiceInfo.ServiceType = ServiceType.OnPremises;
             var offlinePath = DbHelper.GetOfflineDbPath(clientInfo, settings.Settings);
@@ -79,6 +87,28 @@ namespace Program.Tests
                 Assert.Equal("device-user", user.UserName);
                 Assert.True(PasswordHelper.ValidatePassword("device-pass", user.Password));
                 Assert.Equal("DEV-1", ctx.Devices.Single().DeviceCode);
+            }
+        }
+
+        [Fact]
+        public void AnUpgradeKeepsTheEventsAndTheirIdDataWithForeignKeysOn()
+        {
+            var path = Path.Combine(Path.GetDirectoryName(DbHelper.GetStandaloneDbPath(clientInfo, settings.Settings)), "upgrade.db");
+            using (var ctx = new LocalDbContext(path, app))
+            {
+                ctx.GetService<IMigrator>().Migrate("20210819100331_Add_VerifyOnDuplicate_To_PeripheralConfiguration");
+                var customer = new Customer { Name = "C" };
+                ctx.Add(new Device { DeviceCode = "DEV-1", Customer = customer });
+                ctx.Add(new Person { FirstName = "Ada", LastName = "Tester", EmployeeCode = "E1", Customer = customer });
+                ctx.SaveChanges();
+                ctx.Database.ExecuteSqlRaw(@"PRAGMA foreign_keys = ON;
+                    INSERT INTO EventLogs (EventOrigin, DeviceID, PersonID, EventTimeLocal, EventTime, EventTimeZone, EventType, IsDeleted, ShiftStart, ShiftSpanSeconds,
+                        WorkHours, IsOtEnabled, IsLimitOT, Latitude, Longitude, CreatedAt, ModifiedAt, EventlogStatus)
+                    SELECT 0, Devices.DeviceID, person.PersonID, '2026-03-02 09:00:00', '2026-03-02 09:00:00', 0, 1, 0, '2026-03-02 08:00:00', 32400, 0, 0, 0, 0, 0, '2026-03-02', '2026-03-02', 0 FROM Devices, person;
+                    INSERT INTO EventIdData (PeripheralType, EventLogID, RawData) SELECT 3, EventLogID, x'01' FROM EventLogs;");
+                ctx.Database.Migrate();
+                Assert.Equal("Ada", ctx.EventLogs.Include(x => x.Person).Single().Person.FirstName);
+                Assert.Equal(new byte[] { 1 }, ctx.EventIdData.Single().RawData);
             }
         }
 

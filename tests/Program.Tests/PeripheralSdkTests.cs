@@ -86,7 +86,12 @@ namespace Program.Tests
             ExternalCaptureDevice device = new ExternalCaptureDevice(PluginFile);
             device.SetCaptureDeviceListener(listener);
             device.Connect();
+            Assert.True(LastStatusBecomes(listener, CaptureDeviceStatus.READY));
             device.Disconnect();
+            // A poll of the scanner queued before the disconnect runs after it: the scanner stays disconnected.
+            var service = device.Service;
+            service.GetType().GetMethod("CheckNCaptureFingerprint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null });
+            Assert.Null(service.GetType().GetField("mConectionRetryTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service));
 
             lock (listener.Statuses)
             {

@@ -46,9 +46,9 @@ namespace BiometricSupport.Service
                 {
                     NCheckResponse<List<Person>> ncr = payload.Response as NCheckResponse<List<Person>>;
 
-                    if (ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
                     {
-                        foreach (Person p in ncr.ReturnValue)
+                        foreach (Person p in ncr.ReturnValue.Where(x => x.AuthenticationData != null))
                         {
                             AddTemplateToMatcher(p, p.AuthenticationData.Where(x => !x.IsDeleted).ToList());
                         }
@@ -58,7 +58,7 @@ namespace BiometricSupport.Service
                 {
                     NCheckResponse<Person> ncr = payload.Response as NCheckResponse<Person>;
 
-                    if (ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
+                    if (ncr != null && ncr.StatusCode == NCheckResponseStatus.SUCCESS && ncr.ReturnValue != null)
                     {
                         Person p = ncr.ReturnValue;
 
@@ -349,7 +349,7 @@ namespace BiometricSupport.Service
                 {
                     var matches = adIdDictionary.Select(id => _personAuthenticationDataMap.Where(p => p.Value.Any(ad => ad.AuthenticationDataID == id.Key)).Select(pi => new KeyValuePair<AuthenticationData, KeyValuePair<int, int>>(pi.Value.FirstOrDefault(adi => adi.AuthenticationDataID == id.Key), id)).FirstOrDefault()).OrderByDescending(x => x.Value.Value);
 
-                    if (matches.Count() > 0)
+                    if (matches.Count() > 0 && matches.First().Value.Value >= recognitionAccuracy)
                     {
                         retVal.Add(matches.First().Key.PersonID);
 
@@ -383,6 +383,9 @@ namespace BiometricSupport.Service
             {
                 Log.Error("Identify failed");
                 Log.Error(ex);
+                // An enrolment's duplicate check that could not run approves nothing: its caller refuses.
+                if (!isRecognition)
+                    throw;
             }
 
             return retVal;

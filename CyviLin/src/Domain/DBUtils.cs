@@ -56,7 +56,7 @@ namespace CyviLin.Domain
                 var databaseVersionSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == ServiceSettingKey.DATABASE_VERSION.ToString());
                 idSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == nameof(ServiceSettingKey.DATABASEID));
             }
-            if (idSetting == null || idSetting.Value != settings.RegistrationInfo.DatabaseId)
+            if (idSetting == null)
             {
                 using (var context = new LocalDbContext(dbPath, clientInfo.Application))
                 {
@@ -170,7 +170,7 @@ namespace CyviLin.Domain
                 idSetting = context.ServiceSettings.FirstOrDefault(x => x.Key == nameof(ServiceSettingKey.DATABASEID));
             }
 
-            if (idSetting == null || idSetting.Value != settings.RegistrationInfo.DatabaseId)
+            if (idSetting == null)
             {
                 using (var context = new LocalDbContext(onPremisesOfflinedbPath, clientInfo.Application))
                 {

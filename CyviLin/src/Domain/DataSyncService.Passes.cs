@@ -84,7 +84,7 @@ namespace CyviLin.Domain
                                         if (dbPass.PassIdData == null)
                                             dbPass.PassIdData = new List<PassIdData>();
 
-                                        dbPass.PassIdData.RemoveAll(currentPersonData => !pass.PassIdData.Any(serverPersonData => serverPersonData.PassIdType == currentPersonData.PassIdType && serverPersonData.Data == currentPersonData.Data));
+                                        dbPass.PassIdData.RemoveAll(currentPersonData => pass.PassIdData != null && !pass.PassIdData.Any(serverPersonData => serverPersonData.PassIdType == currentPersonData.PassIdType && serverPersonData.Data == currentPersonData.Data));
 
                                         if(pass.PassIdData != null)
                                         {
@@ -108,7 +108,7 @@ namespace CyviLin.Domain
                                         if (dbPass.PassAssignments == null)
                                             dbPass.PassAssignments = new List<PassAssignment>();
 
-                                        dbPass.PassAssignments.RemoveAll(currentPersonData => !pass.PassAssignments.Any(serverPersonData => serverPersonData.SystemId == currentPersonData.SystemId));
+                                        dbPass.PassAssignments.RemoveAll(currentPersonData => pass.PassAssignments != null && !pass.PassAssignments.Any(serverPersonData => serverPersonData.SystemId == currentPersonData.SystemId));
 
                                         if(pass.PassAssignments != null)
                                         {

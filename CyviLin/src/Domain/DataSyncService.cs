@@ -474,7 +474,8 @@ namespace CyviLin.Domain
                 .FirstOrDefault();
             if (latestFRTransaction != null && latestlocalOfflineSettings.RegistrationInfo != null)
             {
-                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs) != 0)
+                // A schedule change newer than the event logs' last download brings the event logs since then; an older one is in them already.
+                if (DateTime.Compare(latestFRTransaction.lastUpdate, latestlocalOfflineSettings.OfflineSyncStatus.LastUpdatedTimeOfflineDatabaseEventLogs) > 0)
                 {
                     if (latestFRTransaction.lastUpdate < DateTime.Now.AddDays(-7))
                     {

@@ -11,6 +11,9 @@ namespace NCheckDatabase.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
+            // The tables are rebuilt: with foreign keys on, dropping a table would delete the rows that refer to it.
+            migrationBuilder.Sql("PRAGMA foreign_keys = 0", suppressTransaction: true);
+
              migrationBuilder.Sql("CREATE TABLE RosterItems1(\r\n                RosterItemID INTEGER NOT NULL CONSTRAINT PK_RosterItems PRIMARY KEY AUTOINCREMENT,\r\n                RosterID INTEGER NOT NULL,\r\n                ShiftID INTEGER,\r\n                UserGroupID INTEGER NULL,\r\n                PersonID INTEGER NULL,\r\n                DayNumber INTEGER NOT NULL,\r\n                CreatedAt TEXT NOT NULL,\r\n                ModifiedAt TEXT NOT NULL,\r\n                DeletedDate TEXT NULL,\r\n                SystemId TEXT NULL,\r\n                JobLocationID INTEGER NULL,\r\n                CONSTRAINT FK_RosterItems_person_PersonID FOREIGN KEY(PersonID) REFERENCES person(PersonID) ON DELETE RESTRICT,\r\n                CONSTRAINT FK_RosterItems_Rosters_RosterID FOREIGN KEY(RosterID) REFERENCES Rosters(RosterID) ON DELETE CASCADE,\r\n                CONSTRAINT FK_RosterItems_Tasks_ShiftID FOREIGN KEY(ShiftID) REFERENCES Tasks(TaskID) ON DELETE CASCADE,\r\n                CONSTRAINT FK_RosterItems_UserGroups_UserGroupID FOREIGN KEY(UserGroupID) REFERENCES UserGroups(UserGroupID) ON DELETE RESTRICT)");
 
             migrationBuilder.Sql("INSERT INTO RosterItems1(RosterItemID, RosterID, ShiftID, UserGroupID, PersonID, DayNumber, CreatedAt, CreatedAt, ModifiedAt, DeletedDate, SystemId, JobLocationID)\r\n                SELECT RosterItemID, RosterID, ShiftID, UserGroupID, PersonID, DayNumber, CreatedAt, CreatedAt, ModifiedAt, DeletedDate, SystemId, JobLocationID FROM RosterItems");
@@ -73,10 +76,14 @@ namespace NCheckDatabase.Migrations
                 name: "IX_ComplianceValues_UnIdentifiedIdDataID",
                 table: "ComplianceValues",
                 column: "UnIdentifiedIdDataID");
+
+            migrationBuilder.Sql("PRAGMA foreign_keys = 1", suppressTransaction: true);
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
+            migrationBuilder.Sql("PRAGMA foreign_keys = 0", suppressTransaction: true);
+
             migrationBuilder.DropTable(
                 name: "ComplianceValues");
 
@@ -103,6 +110,8 @@ namespace NCheckDatabase.Migrations
             migrationBuilder.Sql("DROP TABLE EventIdData");
 
             migrationBuilder.Sql("ALTER TABLE EventIdData1 RENAME TO EventIdData");
+
+            migrationBuilder.Sql("PRAGMA foreign_keys = 1", suppressTransaction: true);
         }
 
         protected override void BuildTargetModel(ModelBuilder modelBuilder)

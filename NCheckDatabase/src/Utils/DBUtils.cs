@@ -57,7 +57,7 @@ namespace NCheckDatabase.Utils
 
             }
 
-            if (dbSetting == null || dbSetting.Value != appsettings.RegistrationInfo.DatabaseId)
+            if (dbSetting == null)
                 using (var ctx = new LocalDbContext(dbPath, clientInfo.Application))
                 {
                     try
@@ -186,7 +186,7 @@ namespace NCheckDatabase.Utils
 
 
             }
-            if (dbSetting == null || dbSetting.Value != appsettings.RegistrationInfo.DatabaseId)
+            if (dbSetting == null)
             {
                 using (var ctx = new LocalDbContext(onPremisesOfflinedbPath, clientInfo.Application))
                 {

@@ -480,7 +480,7 @@ namespace MelreTor.Service.Camera
                         break;
                     }
                 }
-                NBiometricTask task = _client.CreateTask(operations, subject);
+                using NBiometricTask task = _client.CreateTask(operations, subject);
 
                 _client.PerformTask(task);
 

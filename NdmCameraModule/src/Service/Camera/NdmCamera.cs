@@ -226,6 +226,7 @@ namespace NdmCameraModule.Service.Camera
         {
             if (!_worker.IsBusy)
             {
+                InitParams(_client);
                 SetCameraFormat();
                 _worker.RunWorkerAsync();
             }

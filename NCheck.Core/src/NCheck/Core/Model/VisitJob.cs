@@ -18,7 +18,7 @@ namespace NCheck.Core.Model
 
         [JsonProperty("kioskaccessible")]
         public bool kioskAccessible;
-        [JsonProperty("autoachedule")]
+        [JsonProperty("autoschedule")]
 
 
         public bool autoSchedule;

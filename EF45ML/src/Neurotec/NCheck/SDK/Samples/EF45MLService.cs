@@ -174,10 +174,9 @@ namespace Neurotec.NCheck.SDK.Samples
                 }
                 else if (captureCompletedEventArgs.CaptureData.LeftEye8bitBmpByteArray != null)
                 {
-                    using (var imgLeftEye = new MemoryStream(captureCompletedEventArgs.CaptureData.LeftEye8bitBmpByteArray))
-                    {
-                        leftImage = Image.FromStream(imgLeftEye);
-                    }
+                    // The image reads from its stream for as long as it is used, so the stream stays open.
+                    var imgLeftEye = new MemoryStream(captureCompletedEventArgs.CaptureData.LeftEye8bitBmpByteArray);
+                    leftImage = Image.FromStream(imgLeftEye);
                 }
                 if (leftImage != null && currentCaptureType != CaptureDataType.FACE)
                 {
@@ -206,10 +205,9 @@ namespace Neurotec.NCheck.SDK.Samples
                 }
                 else if (captureCompletedEventArgs.CaptureData.RightEye8bitBmpByteArray != null)
                 {
-                    using (var imgRightEye = new MemoryStream(captureCompletedEventArgs.CaptureData.RightEye8bitBmpByteArray))
-                    {
-                        rightImage = Image.FromStream(imgRightEye);
-                    }
+                    // The image reads from its stream for as long as it is used, so the stream stays open.
+                    var imgRightEye = new MemoryStream(captureCompletedEventArgs.CaptureData.RightEye8bitBmpByteArray);
+                    rightImage = Image.FromStream(imgRightEye);
                 }
                 if (rightImage != null && currentCaptureType != CaptureDataType.FACE)
                 {

@@ -186,6 +186,9 @@ namespace Neurotec.NCheck.SDK.Samples
         {
             lock (this)
             {
+                // A tick queued before the scanner was closed finds no scanner to poll.
+                if (mDeviceHandle == IntPtr.Zero)
+                    return;
                 SCAN_FRAME_PARAMETERS fpar;
                 if (ftrScanIsFingerPresent(mDeviceHandle, out fpar))
                 {
