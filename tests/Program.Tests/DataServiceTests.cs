@@ -116,8 +116,8 @@ namespace Program.Tests
             server.TokenLifetimeSeconds = 1;
             server.Seed("person", JObject.FromObject(new { firstName = "Ada", lastName = "Tester", employeeCode = "E1" }));
             server.Seed("person", JObject.FromObject(new { firstName = "Bea", lastName = "Tester", employeeCode = "E2" }));
-            // The server's event logs changed after its roster items: the event log download keeps the later time.
             server.Seed("passes", JObject.FromObject(new { systemId = "P1", passCode = "A-1", passAssignments = new[] { new { systemId = "PA1", personView = new { employeeCode = "E1" } } } }));
+            // The server's event logs changed after its roster items: the event log download keeps the later time.
             server.Seed("roster_item", JObject.FromObject(new { systemId = "R1", deletedDate = "2026-01-01 00:00:00" }));
             Thread.Sleep(1100);
             var eventLogsChanged = DateTime.Now.AddTicks(-DateTime.Now.Ticks % TimeSpan.TicksPerSecond);
