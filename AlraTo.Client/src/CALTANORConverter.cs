@@ -216,25 +216,23 @@ namespace AlraTo.Client
         // CameraModule3.0の場合処理
         static internal void VerticalFlip(ref byte[] tmp)
         {
-            // Swaps rows in place: row j with row height-1-j. Row length is width times bytes per
-            // pixel, and BMP 4-byte row padding is not included.
+            // Swaps rows in place: row j with row height-1-j. Each row holds its 4-byte BMP padding.
             if (tmp == null) return;
             int off_bits = tmp[0x0A] + tmp[0x0A + 1] * 256 + tmp[0x0A + 2] * 256 * 256 + tmp[0x0A + 3] * 256 * 256 * 256;
             int width = tmp[0x12] + tmp[0x12 + 1] * 256 + tmp[0x12 + 2] * 256 * 256 + tmp[0x12 + 3] * 256 * 256 * 256;
             int height = tmp[0x16] + tmp[0x16 + 1] * 256 + tmp[0x16 + 2] * 256 * 256 + tmp[0x16 + 3] * 256 * 256 * 256;
-            // Bytes per pixel comes from biBitCount at 0x1C, for example 24 bits gives 3.
+            // biBitCount at 0x1C: a row is width times bits per pixel, rounded up to 4 bytes.
             ushort bitCnt = (ushort)(tmp[0x1c] + tmp[0x1c + 1] * 256);
-            // unit ⇒ pixel
             int byteCntPerLine;
-            byteCntPerLine = bitCnt / 8;
+            byteCntPerLine = (width * bitCnt + 31) / 32 * 4;
             for (int j = 0; j < height / 2; j++)
             {
-                for (int i = 0; i < width * byteCntPerLine; i++)
+                for (int i = 0; i < byteCntPerLine; i++)
                 {
                     byte temp;
-                    temp = tmp[off_bits + i + (height - j - 1) * (width * byteCntPerLine)];
-                    tmp[off_bits + i + (height - j - 1) * (width * byteCntPerLine)] = tmp[off_bits + i + (j * (width * byteCntPerLine))];
-                    tmp[off_bits + i + (j * (width * byteCntPerLine))] = temp;
+                    temp = tmp[off_bits + i + (height - j - 1) * byteCntPerLine];
+                    tmp[off_bits + i + (height - j - 1) * byteCntPerLine] = tmp[off_bits + i + (j * byteCntPerLine)];
+                    tmp[off_bits + i + (j * byteCntPerLine)] = temp;
 
                 }
             }

@@ -266,10 +266,10 @@ namespace AlraTo.Client
             // Offset 10 holds the start of the pixel data, and offset 28 holds the bits per pixel.
             int startBMPHeadPos = tmp[10] + (tmp[10 + 1] * 256) + (tmp[10 + 2] * 256 * 256) + (tmp[10 + 3] * 256 * 256 * 256);
             int off = (ushort)(tmp[28] + (tmp[29] * 256));
-            // Bytes per pixel. For example, 24 bits gives 3, so a 640-pixel row is 640 * 3 = 1920
-            // bytes.
-            int rowwidth = off / 8;
-            long rowBytes = (long)w * rowwidth;
+            // Bytes per row, padded to a multiple of 4. For example, 24 bits gives a 640-pixel row
+            // of 640 * 3 = 1920 bytes.
+            long rowBytes = ((long)w * off + 31) / 32 * 4;
+            int rowwidth = (int)rowBytes;
             // The sum is computed in long so that a corrupt width or height cannot overflow past
             // the length check.
             if (h / 2 > 0 && rowBytes > 0 &&
@@ -280,11 +280,11 @@ namespace AlraTo.Client
             }
             for (int i = 0; i < h / 2; i++)
             {
-                for (int j = 0; j < w * rowwidth; j++)
+                for (int j = 0; j < rowwidth; j++)
                 {
-                    byte tmpBuffer = tmp[startBMPHeadPos + j + (h - i - 1) * (w * rowwidth)];
-                    tmp[startBMPHeadPos + j + (h - i - 1) * (w * rowwidth)] = tmp[startBMPHeadPos + j + i * (w * rowwidth)];
-                    tmp[startBMPHeadPos + j + i * (w * rowwidth)] = tmpBuffer;
+                    byte tmpBuffer = tmp[startBMPHeadPos + j + (h - i - 1) * rowwidth];
+                    tmp[startBMPHeadPos + j + (h - i - 1) * rowwidth] = tmp[startBMPHeadPos + j + i * rowwidth];
+                    tmp[startBMPHeadPos + j + i * rowwidth] = tmpBuffer;
                 }
             }
         }

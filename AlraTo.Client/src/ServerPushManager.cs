@@ -95,6 +95,7 @@ namespace AlraTo.Client
                 try
                 {
                     recieveSocket = _server.Accept();
+                    recieveSocket.ReceiveTimeout = 5000;
                     string content = "";
                     byte[] bytes = new byte[1024];
                     bool closed = false;
@@ -288,17 +289,18 @@ namespace AlraTo.Client
             if (dataOffset < 0 || dataWidth <= 0 || dataHeight <= 0 || pixSize <= 0)
                 return;
 
-            long rowBytes = (long)dataWidth * pixSize;
+            // Each BMP row is padded to a multiple of 4 bytes.
+            long rowBytes = ((long)dataWidth * dataBitperPix + 31) / 32 * 4;
             if ((long)dataOffset + rowBytes * dataHeight > tmp.Length)
                 return;
 
             for (int i = 0; i < dataHeight / 2; i++)
             {
-                for (int j = 0; j < dataWidth * pixSize; j++)
+                for (int j = 0; j < rowBytes; j++)
                 {
-                    byte temp = tmp[dataOffset + j + (dataHeight - i - 1) * (dataWidth * pixSize)];
-                    tmp[dataOffset + j + (dataHeight - i - 1) * (dataWidth * pixSize)] = tmp[dataOffset + j + i * (dataWidth * pixSize)];
-                    tmp[dataOffset + j + i * (dataWidth * pixSize)] = temp;
+                    byte temp = tmp[dataOffset + j + (dataHeight - i - 1) * rowBytes];
+                    tmp[dataOffset + j + (dataHeight - i - 1) * rowBytes] = tmp[dataOffset + j + i * rowBytes];
+                    tmp[dataOffset + j + i * rowBytes] = temp;
                 }
             }
         }

@@ -238,6 +238,7 @@ namespace NCheckDatabase
         {
             try
             {
+                var restored = true;
                 try
                 {
                     using (var ctx = new LocalDbContext(DbHelper.GetCurrentDbPath(this._clientInfo, this._Settings), this._clientInfo.Application))
@@ -264,21 +265,25 @@ namespace NCheckDatabase
                     if (!RestorePeople(path))
                     {
                         _logger.Error("Error occurred while restoring person data.");
+                        restored = false;
                     }
 
                     if (!RestoreAuthenticationData(path))
                     {
                         _logger.Error("Error occurred while restoring authentication data.");
+                        restored = false;
                     }
 
                     if (!RestoreEventLogs(path))
                     {
                         _logger.Error("Error occurred while restoring event logs data.");
+                        restored = false;
                     }
 
                     if (!RestoreSettings(path))
                     {
                         _logger.Error("Error occurred while restoring settings.");
+                        restored = false;
                     }
                 }
                 catch (Exception)
@@ -292,9 +297,9 @@ namespace NCheckDatabase
                 }
                 return new NCheckResponse<bool>
                 {
-                    StatusCode = NCheckResponseStatus.SUCCESS,
+                    StatusCode = restored ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.ERROR,
                     ReturnValue = false,
-                    StatusDescription = "Database restored successfully."
+                    StatusDescription = restored ? "Database restored successfully." : "Error occured while restoring."
                 };
             }
             catch (Exception ex)
@@ -401,6 +406,8 @@ namespace NCheckDatabase
             }
             catch (Exception ex)
             {
+                foreach (var entry in ctx.ChangeTracker.Entries().Where(x => x.State != EntityState.Unchanged).ToList())
+                    entry.State = EntityState.Detached;
                 _logger.Error(ex);
             }
         }
@@ -550,6 +557,8 @@ namespace NCheckDatabase
             }
             catch (Exception)
             {
+                foreach (var entry in ctx.ChangeTracker.Entries().Where(x => x.State != EntityState.Unchanged).ToList())
+                    entry.State = EntityState.Detached;
                 _logger.Error("Error occurred while restoring person - Employee code " + person.EmployeeCode);
             }
         }

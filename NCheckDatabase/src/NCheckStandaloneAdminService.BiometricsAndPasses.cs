@@ -178,7 +178,7 @@ namespace NCheckDatabase
                                 StatusDescription = "Duplicate id data"
                             };
                         }
-                        if (idDataItem.PassId > 0)
+                        if (idDataItem.DataId > 0)
                         {
                             //update
                             var pidItem = dbPass.PassIdData.FirstOrDefault(x => x.DataId == idDataItem.DataId);
@@ -193,7 +193,7 @@ namespace NCheckDatabase
                             dbContext.Add(new PassIdData
                             {
                                 Data = idDataItem.Data,
-                                PassId = idDataItem.PassId,
+                                PassId = dbPass.PassId,
                                 PassIdType = idDataItem.PassIdType
                             });
                         }

@@ -244,6 +244,14 @@ namespace NCheckDatabase
                     StatusDescription = "Error occurred while exporting person"
                 };
 
+            if (shouldExportAuthentication == true && BackupAuthenticationData(path) == false)
+                return new NCheckResponse<bool>()
+                {
+                    StatusCode = NCheckResponseStatus.ERROR,
+                    ReturnValue = false,
+                    StatusDescription = "Error occurred while exporting authentication data"
+                };
+
             if (shouldExportEventLogs == true && ExportData(path) == false)
                 return new NCheckResponse<bool>()
                 {
@@ -265,13 +273,20 @@ namespace NCheckDatabase
         {
             try
             {
+                var imported = true;
                 try
                 {
                     if (shouldImportPerson == true && ExecuteCSVCommand(path) == false)
+                    {
                         _logger.Error("Error occurred while importing persons");
+                        imported = false;
+                    }
 
                     if (shouldImportEventLogs == true && ImportEventlogs(path) == false)
+                    {
                         _logger.Error("Error occurred while importing eventlogs");
+                        imported = false;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -285,9 +300,9 @@ namespace NCheckDatabase
 
                 return new NCheckResponse<bool>()
                 {
-                    StatusCode = NCheckResponseStatus.SUCCESS,
+                    StatusCode = imported ? NCheckResponseStatus.SUCCESS : NCheckResponseStatus.ERROR,
                     ReturnValue = false,
-                    StatusDescription = "Data imported successfully."
+                    StatusDescription = imported ? "Data imported successfully." : "Error occured while importing."
                 };
             }
             catch (Exception ex)

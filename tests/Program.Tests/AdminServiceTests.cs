@@ -238,16 +238,22 @@ namespace Program.Tests
             var events = EventsOn(Day);
             Assert.Equal(new[] { Day.AddHours(9), Day.AddHours(17) }, events.Select(x => x.EventTimeLocal));
             Assert.Equal(events[1].EventLogID, events[0].NextEventID);
+
+            // A backup whose person file cannot be read is not reported as restored.
+            File.WriteAllText(Path.Combine(restored, "person.json"), "{");
+            Assert.Equal(NCheckResponseStatus.ERROR, service.RestoreDatabaseData(restored).StatusCode);
         }
 
         [Fact]
         public void PeopleAndEventsExportedToCsvAreImportedIntoAnEmptyDatabase()
         {
             var person = AddPerson("E1", "Ada");
+            service.UpdateBiometrics(person.PersonID, new List<AuthenticationData> { new AuthenticationData { Modality = BiometricType.FACE, Template = new byte[] { 7 } } });
             AddEvent(person, Day.AddHours(9), EventType.CHECKIN);
             AddEvent(person, Day.AddHours(17), EventType.CHECKOUT);
             var folder = TempFolder("export");
-            Assert.True(service.ExportData(folder, true, false, true).ReturnValue);
+            Assert.True(service.ExportData(folder, true, true, true).ReturnValue);
+            Assert.True(File.Exists(Path.Combine(folder, "authetication.json")));
             Assert.StartsWith("employeeCode,firstName,lastName", File.ReadLines(Path.Combine(folder, "PersonData.csv")).First());
 
             NewDatabase("db3");
@@ -256,6 +262,10 @@ namespace Program.Tests
             var events = EventsOn(Day);
             Assert.Equal("CHECKIN,CHECKOUT", string.Join(",", events.Select(x => x.EventType)));
             Assert.Equal(Day.AddHours(17), events[1].EventTimeLocal);
+
+            // A person file that cannot be read is not reported as imported.
+            File.WriteAllText(Path.Combine(folder, "PersonData.csv"), "nothing\n1");
+            Assert.Equal(NCheckResponseStatus.ERROR, service.ImportData(folder, true, false, false).StatusCode);
         }
 
         [Fact]

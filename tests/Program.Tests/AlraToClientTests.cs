@@ -59,6 +59,26 @@ namespace Program.Tests
             }
         }
 
+        // A 3-pixel-wide BMP, whose rows are padded, red at the top left and blue elsewhere.
+        private static byte[] RedCornerBmp()
+        {
+            using (Bitmap bitmap = new Bitmap(3, 2, PixelFormat.Format24bppRgb))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                    graphics.Clear(Color.Blue);
+                bitmap.SetPixel(0, 0, Color.Red);
+                bitmap.Save(stream, ImageFormat.Bmp);
+                return stream.ToArray();
+            }
+        }
+
+        private static Color BottomLeft(byte[] bmp)
+        {
+            using (Bitmap bitmap = new Bitmap(new MemoryStream(bmp)))
+                return bitmap.GetPixel(0, 1);
+        }
+
         [Fact]
         public void ReadsVersionsAndFreesTheLockOnDisconnect()
         {
@@ -209,11 +229,13 @@ namespace Program.Tests
                     ["site"] = new JObject { ["name"] = "Gate A" },
                     ["leftFeature"] = Convert.ToBase64String(new byte[] { 1 }),
                     ["rightFeature"] = Convert.ToBase64String(new byte[] { 2 }),
-                    ["leftImgData"] = "",
+                    ["leftImgData"] = Convert.ToBase64String(RedCornerBmp()),
                     ["rightImgData"] = "",
                     ["serialNo"] = "K123",
                 }.ToString(Newtonsoft.Json.Formatting.None);
-                using (TcpClient terminal = new TcpClient("127.0.0.1", port))
+                // A client that connects and sends nothing does not hold up the next push.
+                using TcpClient silent = new TcpClient("127.0.0.1", port);
+                using (TcpClient terminal = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 15000 })
                 {
                     byte[] request = Encoding.ASCII.GetBytes("POST /Auth HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: " + body.Length + "\r\n\r\n" + body);
                     terminal.GetStream().Write(request, 0, request.Length);
@@ -230,6 +252,9 @@ namespace Program.Tests
             Assert.Equal("00:11:22:33:44:55", data.MacAddress);
             Assert.Equal("K123", data.SerialNo);
             Assert.Equal(new byte[] { 2 }, data.FeatureData.RightFeature);
+            // The eye image is flipped whole rows at a time, as the converter flips one.
+            Assert.Equal(Color.Red.ToArgb(), BottomLeft(data.ImageData.LeftEye8bitBmpByteArray).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), BottomLeft(CALTANORConverter.GetByteFromBase64(Convert.ToBase64String(RedCornerBmp()), false, true)).ToArgb());
         }
             [Fact]
         public void TerminalServerAcknowledgesAConnectingTerminal()

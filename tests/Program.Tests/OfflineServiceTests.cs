@@ -174,12 +174,17 @@ namespace Program.Tests
         {
             var carded = AddPerson("E1");
             var keyed = AddPerson("E2");
-            Assert.Equal(NCheckResponseStatus.SUCCESS, admin.UpdatePassAssignment(new PassAssignment
+            var assigned = admin.UpdatePassAssignment(new PassAssignment
             {
                 PersonId = keyed.PersonID,
                 ValidFrom = DateTime.Now.AddDays(-1),
-                Pass = new Pass { PassCode = "keypad", PassIdData = new List<PassIdData> { new PassIdData { PassIdType = PeripheralType.USER_ID, Data = "U-2" } } }
-            }).StatusCode);
+                Pass = new Pass { PassCode = "keypad", PassIdData = new List<PassIdData> { new PassIdData { PassIdType = PeripheralType.USER_ID, Data = "U-1" } } }
+            });
+            Assert.Equal(NCheckResponseStatus.SUCCESS, assigned.StatusCode);
+            // The pass is updated with an id added to it.
+            var pass = assigned.ReturnValue.Pass;
+            pass.PassIdData.Add(new PassIdData { PassIdType = PeripheralType.USER_ID, Data = "U-2" });
+            Assert.Equal(new[] { "U-1", "U-2" }, admin.UpdatePass(pass).ReturnValue.PassIdData.Select(x => x.Data).OrderBy(x => x));
             var faced = AddPerson("E3");
             var face = EnrolFace(faced, squares: true);
             var now = DateTime.Today.AddHours(10);

@@ -776,11 +776,9 @@ namespace AlraTo.Client.Operators
             int width = tmp[18] + tmp[19] * 256 + tmp[20] * 256 * 256 + tmp[21] * 256 * 256 * 256;
             int height = tmp[22] + tmp[23] * 256 + tmp[24] * 256 * 256 + tmp[25] * 256 * 256 * 256;
             ushort nBitCount = (ushort)(tmp[28] + tmp[29] * 256);
-            // Whole bytes per pixel are used with no row padding, so rows are assumed to be
-            // packed. 24-bit gives 3 bytes, and 8-bit gives 1.
-            int bytesPerLine = nBitCount / 8;
-
-            long rowBytes = (long)width * bytesPerLine;
+            // Each row is padded to a multiple of 4 bytes, as in every BMP.
+            long rowBytes = ((long)width * nBitCount + 31) / 32 * 4;
+            int bytesPerLine = (int)rowBytes;
             if (height > 1 && rowBytes > 0)
             {
                 // Bounds are checked only when there is more than one row to swap. Out-of-range
@@ -794,11 +792,11 @@ namespace AlraTo.Client.Operators
 
             for (int i = 0; i < (height / 2); i++)
             {
-                for (int j = 0; j < (width * bytesPerLine); j++)
+                for (int j = 0; j < bytesPerLine; j++)
                 {
-                    byte temp = tmp[offBits + j + (height - i - 1) * (width * bytesPerLine)];
-                    tmp[offBits + j + (height - i - 1) * (width * bytesPerLine)] = tmp[offBits + j + i * (width * bytesPerLine)];
-                    tmp[offBits + j + i * (width * bytesPerLine)] = temp;
+                    byte temp = tmp[offBits + j + (height - i - 1) * bytesPerLine];
+                    tmp[offBits + j + (height - i - 1) * bytesPerLine] = tmp[offBits + j + i * bytesPerLine];
+                    tmp[offBits + j + i * bytesPerLine] = temp;
                 }
             }
         }

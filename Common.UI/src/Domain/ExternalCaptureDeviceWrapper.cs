@@ -468,6 +468,7 @@ namespace Common.UI.Domain
                     }
                 }
             });
+            listener.Stop();
             
 
         }

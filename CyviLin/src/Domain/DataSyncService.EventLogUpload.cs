@@ -57,7 +57,7 @@ namespace CyviLin.Domain
                                                clientInfo.Application))
                                 {
                                     rlstEvents = db.EventIdData
-                                        .Where(x => x.EventLogID == syncEventLog.EventlogID)
+                                        .Where(x => x.EventLogID == syncEventLog.EventlogID && x.Peripheral != null)
                                         .Include(x => x.Peripheral)
                                         .Include(x => x.ComplianceValues)
                                         .OrderBy(x => x.EventIdDataID)
@@ -198,7 +198,7 @@ namespace CyviLin.Domain
                     {
                         var response1 = iNCheckService.UpdateEventLogToServer(eventLog, false);
 
-                        if (response1.StatusCode == NCheckResponseStatus.SUCCESS   )
+                        if (response1?.StatusCode == NCheckResponseStatus.SUCCESS)
                         {
                             using (var db = new LocalDbContext(
                                                                 DbHelper.GetCurrentDbPath(clientInfo, settings),
@@ -236,7 +236,7 @@ namespace CyviLin.Domain
                         }
                         else
                         {
-                            logger.Error(response1.StatusCode);
+                            logger.Error(response1?.StatusCode);
                         }
                         
 

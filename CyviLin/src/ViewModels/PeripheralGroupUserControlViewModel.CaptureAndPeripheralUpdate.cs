@@ -380,18 +380,15 @@ namespace CyviLin.ViewModels
                         {
                             foreach (var location in restrictedLocations)
                             {
-                                if (!location.AllowBypass)
-                                {
-                                    sender.EventStatusMessage = Resource.RestrictedLocationMessage_Str;
-                                    sender.SetResult(true, true);
-                                    return;
-                                }
-                                else
+                                if (location.AllowBypass)
                                 {
                                     ShowLocationBypassConfirmation(sender, registerEventInfo);
                                     return;
                                 }
                             }
+                            sender.EventStatusMessage = Resource.RestrictedLocationMessage_Str;
+                            sender.SetResult(true, true);
+                            return;
                         }
                         else
                         {

@@ -386,10 +386,10 @@ namespace CyviLin.ViewModels
 
             if (result)
             {
-                var eventFpIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FINGER);
-                var eventFaceIdData = this.PeripheralGroupInfo.Results[0].RegisterEventIdData.FirstOrDefault(x => x.PeripheralType == PeripheralType.FACE);
+                var eventFpIdData = this.PeripheralGroupInfo.Results?.FirstOrDefault()?.RegisterEventIdData?.FirstOrDefault(x => x.PeripheralType == PeripheralType.FINGER);
+                var eventFaceIdData = this.PeripheralGroupInfo.Results?.FirstOrDefault()?.RegisterEventIdData?.FirstOrDefault(x => x.PeripheralType == PeripheralType.FACE);
 
-                result = this.PeripheralGroupInfo.Results != null && this.PeripheralGroupInfo.Results[0].RegisterEventIdData != null &&
+                result = this.PeripheralGroupInfo.Results != null && this.PeripheralGroupInfo.Results.FirstOrDefault()?.RegisterEventIdData != null &&
                     (eventFpIdData != null || this._settings.RegistrationInfo.DeviceInfo.Person != null) && eventFaceIdData != null &&
                      eventFaceIdData.RawData != null;
             }

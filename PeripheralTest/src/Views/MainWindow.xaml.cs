@@ -358,10 +358,10 @@ namespace PeripheralTest.Views
                     }
                 }
 
+                mExternalDevice.ShowResults($"Event complete", 0, "08:30:00", "16:30:00");
             }
             catch (Exception)
             { }
-            mExternalDevice.ShowResults($"Event complete", 0, "08:30:00", "16:30:00");
         }
 
         #endregion

@@ -216,7 +216,7 @@ namespace MelreTor.Service.Camera
                     {
                         if (_enableICAO)
                         {
-                            NotifyMessage.Invoke(("Neurotec"), 100);
+                            NotifyMessage?.Invoke(("Neurotec"), 100);
                         }
                         _client.Force();
                     }
@@ -391,7 +391,7 @@ namespace MelreTor.Service.Camera
                     {
                         if (_enableICAO)
                         {
-                            NotifyMessage.Invoke(("Neurotec"), 101);
+                            NotifyMessage?.Invoke(("Neurotec"), 101);
                         }
                         _isExtracting = false;
                     }

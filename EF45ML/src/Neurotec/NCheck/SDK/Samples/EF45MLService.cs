@@ -93,7 +93,7 @@ namespace Neurotec.NCheck.SDK.Samples
             if (previewImageEventArgs != null && previewImageEventArgs.FaceIrisCapture != null && previewImageEventArgs.FaceIrisCapture.FaceImage != null)
             {
                 var drawImage = previewImageEventArgs.FaceIrisCapture.FaceImage;
-                var targetImage = new Bitmap(drawImage.Width, drawImage.Height, PixelFormat.Format24bppRgb);
+                using var targetImage = new Bitmap(drawImage.Width, drawImage.Height, PixelFormat.Format24bppRgb);
                 Graphics g = Graphics.FromImage(targetImage);
                 g.DrawImage(drawImage, 0, 0, drawImage.Width, drawImage.Height);
                 g.Dispose();
